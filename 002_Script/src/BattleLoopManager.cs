@@ -1,0 +1,146 @@
+using UnityEngine;
+using System;
+using System.Collections.Generic;
+
+
+// setLoopModel GameObject type(group) idInGroup
+// delLoopModel type(group) idInGroup
+public class BattleLoopManager : MonoBehaviour
+{
+    public class GameObjectGroup
+    {
+        private Dictionary<string, GameObject> modelNames = new Dictionary<string, GameObject>();
+
+        public GameObjectGroup()
+        {
+
+        }
+
+        // false - ID既存
+        // true  - 追加成功
+        public bool add(GameObject gameObject, string id)
+        {
+            if (modelNames.ContainsKey(id))
+            {
+                return false;
+            }
+            modelNames.Add(id, gameObject);
+            return true;
+        }
+
+        /// <summary>
+        /// Destroys the object and forgets it; unknown ids are ignored.
+        /// </summary>
+        public void del(string id)
+        {
+            if (!modelNames.ContainsKey(id))
+            {
+                return;
+            }
+
+            GameObject go = modelNames[id];
+            GameObject.Destroy(go);
+            modelNames.Remove(id);
+        }
+
+        public void delAll()
+        {
+            foreach (KeyValuePair<string, GameObject> kvp in modelNames)
+            {
+                GameObject.Destroy(kvp.Value);
+            }
+            modelNames.Clear();
+        }
+
+        public void dump(string headerName)
+        {
+            foreach (KeyValuePair<string, GameObject> kvp in modelNames)
+            {
+                BattleDebug.Log(headerName + kvp.Key + ": " + kvp.Value.name);
+            }
+        }
+    }
+
+    public enum Type
+    {
+        GAMEOJECT,
+        SE
+    }
+
+    public bool dump_;
+
+    private bool preDump;
+
+    private Dictionary<string, GameObjectGroup> gameObjects = new Dictionary<string, GameObjectGroup>();
+
+    /// <summary>
+    /// Runs on garbage collection, so the destruction of grouped objects is not tied to when the
+    /// component is disabled or destroyed.
+    /// </summary>
+    ~BattleLoopManager()
+    {
+        foreach (KeyValuePair<string, GameObjectGroup> group in this.gameObjects)
+        {
+            group.Value.delAll();
+        }
+    }
+
+    void Update()
+    {
+        // Flipping dump_ either way prints the contents once.
+        if (this.dump_ != this.preDump)
+        {
+            this.dump();
+        }
+        this.preDump = this.dump_;
+
+    }
+
+    public bool setLoopModel(GameObject gameObject, string groupName, string idInGroup)
+    {
+        if (this.gameObjects.ContainsKey(groupName))
+        {
+            GameObjectGroup group = this.gameObjects[groupName];
+            return group.add(gameObject, idInGroup);
+        }
+
+        GameObjectGroup newGroup = new GameObjectGroup();
+        // The first object of a new group is always accepted, so true is returned without
+        // checking.
+        newGroup.add(gameObject, idInGroup);
+        this.gameObjects.Add(groupName, newGroup);
+
+        return true;
+    }
+
+    public void delLoopModel(string groupName, string idInGroup)
+    {
+        if (this.gameObjects.ContainsKey(groupName))
+        {
+            GameObjectGroup group = this.gameObjects[groupName];
+            group.del(idInGroup);
+        }
+    }
+
+    /// <summary>
+    /// The group entry itself stays registered but empty.
+    /// </summary>
+    public void delGroup(string groupName)
+    {
+        if (this.gameObjects.ContainsKey(groupName))
+        {
+            GameObjectGroup group = this.gameObjects[groupName];
+            group.delAll();
+        }
+    }
+
+    public void dump()
+    {
+        BattleDebug.LogWarning("**** BattleLoopManager Dump ****");
+        foreach (KeyValuePair<string, GameObjectGroup> kvp in gameObjects)
+        {
+            kvp.Value.dump(kvp.Key + "/");
+        }
+        BattleDebug.LogWarning("**** BattleLoopManager Dump End ****");
+    }
+}

@@ -1,0 +1,483 @@
+using System;
+using System.Collections.Generic;
+using UnityEngine;
+
+/// <summary>
+/// Character-specific sort and filter handlers for the deck screen. Each handler writes into one
+/// slot of the base class's sortFunc_ or refineFunc_ arrays, and sort/refine then combine the
+/// slots.
+/// </summary>
+public class DeckSortAndRefineCharacter : DeckSortAndRefine
+{
+	/// <summary>
+	/// The troop-class strings below are the exact values compared against getTroopClass results.
+	/// </summary>
+	private const string troop_ = "troop";
+
+	private const string gun_ = "gun";
+
+	private const string spear_ = "spear";
+
+	private const string blade_ = "blade";
+
+	private const string bow_ = "bow";
+
+	private const string navy_ = "navy";
+
+	public DeckConflateCards_Character character;
+
+	private CharacterTableAccessor characterTable_;
+
+	private void Start()
+	{
+		// The table accessor must be cached before any handler runs, because the number sort and
+		// troop filters read it inside their delegates.
+		this.characterTable_ = Singleton<CharacterTableAccessor>.Instance;
+		DeckSortAndRefineCharacter deckSortAndRefineCharacter = this;
+		// Maps each sort or refine button kind to the handler that fills its slot. Every
+		// SortRefine value a button can send needs an entry here, and Dictionary.Add throws on a
+		// duplicate key.
+		Dictionary<SortRefine, DeckSortAndRefine.SortCall> dictionary = new Dictionary<SortRefine, DeckSortAndRefine.SortCall>();
+		dictionary.Add(SortRefine.IdDec, new DeckSortAndRefine.SortCall(this.setSortIdDec));
+		dictionary.Add(SortRefine.NameAcc, new DeckSortAndRefine.SortCall(this.setSortNameAcc));
+		dictionary.Add(SortRefine.NameDec, new DeckSortAndRefine.SortCall(this.setSortNameDec));
+		dictionary.Add(SortRefine.AtkDec, new DeckSortAndRefine.SortCall(this.setSortAtkDec));
+		dictionary.Add(SortRefine.AtkAcc, new DeckSortAndRefine.SortCall(this.setSortAtkAcc));
+		dictionary.Add(SortRefine.DefDec, new DeckSortAndRefine.SortCall(this.setSortDefDec));
+		dictionary.Add(SortRefine.DefAcc, new DeckSortAndRefine.SortCall(this.setSortDefAcc));
+		dictionary.Add(SortRefine.IntDec, new DeckSortAndRefine.SortCall(this.setSortIntDec));
+		dictionary.Add(SortRefine.IntAcc, new DeckSortAndRefine.SortCall(this.setSortIntAcc));
+		dictionary.Add(SortRefine.AroundDec, new DeckSortAndRefine.SortCall(this.setSortAroundDec));
+		dictionary.Add(SortRefine.AroundAcc, new DeckSortAndRefine.SortCall(this.setSortAroundAcc));
+		dictionary.Add(SortRefine.GradeDec, new DeckSortAndRefine.SortCall(this.setSortGradeDec));
+		dictionary.Add(SortRefine.GradeAcc, new DeckSortAndRefine.SortCall(this.setSortGradeAcc));
+		dictionary.Add(SortRefine.LevelDec, new DeckSortAndRefine.SortCall(this.setSortLevelDec));
+		dictionary.Add(SortRefine.LevelAcc, new DeckSortAndRefine.SortCall(this.setSortLevelAcc));
+		dictionary.Add(SortRefine.NumberAcc, new DeckSortAndRefine.SortCall(this.setSortNumberAcc));
+        dictionary.Add(SortRefine.NumberDec, new DeckSortAndRefine.SortCall(this.setSortNumberDec));
+        dictionary.Add(SortRefine.AllRefAttribute, new DeckSortAndRefine.SortCall(this.setRefineAll));
+		dictionary.Add(SortRefine.HumRef, new DeckSortAndRefine.SortCall(this.setRefineHum));
+		dictionary.Add(SortRefine.OniRef, new DeckSortAndRefine.SortCall(this.setRefineOni));
+		dictionary.Add(SortRefine.EvilRef, new DeckSortAndRefine.SortCall(this.setRefineEvil));
+        dictionary.Add(SortRefine.AllRefOther, new DeckSortAndRefine.SortCall(this.setRefineAll));
+		dictionary.Add(SortRefine.MaleRef, new DeckSortAndRefine.SortCall(this.setRefineMale));
+		dictionary.Add(SortRefine.FemaleRef, new DeckSortAndRefine.SortCall(this.setRefineFemale));
+		dictionary.Add(SortRefine.UnknownRef, new DeckSortAndRefine.SortCall(this.setRefineUnknown));
+		dictionary.Add(SortRefine.ProtectRef, new DeckSortAndRefine.SortCall(this.setRefineProtect));
+		dictionary.Add(SortRefine.NonProtectRef, new DeckSortAndRefine.SortCall(this.setRefineNoProtect));
+		dictionary.Add(SortRefine.BladeRef, new DeckSortAndRefine.SortCall(this.setRefineBlade));
+		dictionary.Add(SortRefine.SpearRef, new DeckSortAndRefine.SortCall(this.setRefineSpear));
+		dictionary.Add(SortRefine.BowRef, new DeckSortAndRefine.SortCall(this.setRefineBow));
+		dictionary.Add(SortRefine.TroopRef, new DeckSortAndRefine.SortCall(this.setRefineTroop));
+		dictionary.Add(SortRefine.GunRef, new DeckSortAndRefine.SortCall(this.setRefineGun));
+		dictionary.Add(SortRefine.NavyRef, new DeckSortAndRefine.SortCall(this.setRefineNavy));
+        dictionary.Add(SortRefine.PowerUpCardRef, new DeckSortAndRefine.SortCall(this.setRefinePowerUpCard));
+		dictionary.Add(SortRefine.WildCardRef, new DeckSortAndRefine.SortCall(this.setRefineWildCard));
+		dictionary.Add(SortRefine.SkillCardRef, new DeckSortAndRefine.SortCall(this.setRefineSkillCard));
+		// The map is assigned before startUp so that setup in the base class can dispatch through
+		// it.
+		deckSortAndRefineCharacter.callList_ = dictionary;
+		this.startUp();
+    }
+	protected override void sort()
+	{
+		// Comparators are chained in slot order: the first non-null slot that returns nonzero
+		// decides, so later slots only break ties. A null slot leaves num at its last value (0
+		// here, since a nonzero value already broke out). All slots null or equal gives 0 for the
+		// pair.
+		this.character.Sort(delegate(CardStatus x, CardStatus y)
+		{
+			int num = 0;
+			int i = 0;
+			while (i < this.sortFunc_.Length)
+			{
+				if (this.sortFunc_[i] != null)
+				{
+					num = this.sortFunc_[i](x, y);
+				}
+				if (num != 0)
+				{
+					break;
+				}
+				i++;
+			}
+			return num;
+		});
+	}
+	protected override void refine()
+	{
+		// Every non-null filter slot must accept the card (logical AND, with no short-circuit).
+		// Null slots impose nothing, so with all slots null every card passes.
+		this.character.Refine(delegate(CardStatus x)
+		{
+			bool flag = true;
+			int i = 0;
+			while (i < this.refineFunc_.Length)
+			{
+				if (this.refineFunc_[i] != null)
+				{
+					flag &= this.refineFunc_[i](x);
+				}
+				i++;
+			}
+			return flag;
+		});
+	}
+	public void setSortAtkDec(DeckSortAndRefineParentButton parentButton)
+	{
+		// The slot index is the button's position in sortParentList_, so each parent button owns
+		// one comparator slot. A button missing from the list gives IndexOf -1 and the write
+		// throws.
+		this.sortFunc_[this.sortParentList_.IndexOf(parentButton)] = delegate(CardStatus base1, CardStatus base2)
+		{
+			// Stats are widened to long before subtracting so the difference cannot overflow int,
+			// then folded to -1/0/1. Base2 minus base1 puts the larger value first.
+			long num = (long)((CharacterStatus)((object)base2)).Atk - (long)((CharacterStatus)((object)base1)).Atk;
+			int result = 0;
+			if (num < 0L)
+			{
+				result = -1;
+			}
+			else if (num > 0L)
+			{
+				result = 1;
+			}
+			return result;
+		};
+	}
+	public void setSortAtkAcc(DeckSortAndRefineParentButton parentButton)
+	{
+		this.sortFunc_[this.sortParentList_.IndexOf(parentButton)] = delegate(CardStatus base1, CardStatus base2)
+		{
+			// Same as the descending form but base1 minus base2, giving smallest first.
+			long num = (long)((CharacterStatus)((object)base1)).Atk - (long)((CharacterStatus)((object)base2)).Atk;
+			int result = 0;
+			if (num < 0L)
+			{
+				result = -1;
+			}
+			else if (num > 0L)
+			{
+				result = 1;
+			}
+			return result;
+		};
+	}
+	public void setSortDefDec(DeckSortAndRefineParentButton parentButton)
+	{
+		this.sortFunc_[this.sortParentList_.IndexOf(parentButton)] = delegate(CardStatus base1, CardStatus base2)
+		{
+			long num = (long)((CharacterStatus)((object)base2)).Def - (long)((CharacterStatus)((object)base1)).Def;
+			int result = 0;
+			if (num < 0L)
+			{
+				result = -1;
+			}
+			else if (num > 0L)
+			{
+				result = 1;
+			}
+			return result;
+		};
+	}
+	public void setSortDefAcc(DeckSortAndRefineParentButton parentButton)
+	{
+		this.sortFunc_[this.sortParentList_.IndexOf(parentButton)] = delegate(CardStatus base1, CardStatus base2)
+		{
+			long num = (long)((CharacterStatus)((object)base1)).Def - (long)((CharacterStatus)((object)base2)).Def;
+			int result = 0;
+			if (num < 0L)
+			{
+				result = -1;
+			}
+			else if (num > 0L)
+			{
+				result = 1;
+			}
+			return result;
+		};
+	}
+	public void setSortIntDec(DeckSortAndRefineParentButton parentButton)
+	{
+		this.sortFunc_[this.sortParentList_.IndexOf(parentButton)] = delegate(CardStatus base1, CardStatus base2)
+		{
+			long num = (long)((CharacterStatus)((object)base2)).Int - (long)((CharacterStatus)((object)base1)).Int;
+			int result = 0;
+			if (num < 0L)
+			{
+				result = -1;
+			}
+			else if (num > 0L)
+			{
+				result = 1;
+			}
+			return result;
+		};
+	}
+	public void setSortIntAcc(DeckSortAndRefineParentButton parentButton)
+	{
+		this.sortFunc_[this.sortParentList_.IndexOf(parentButton)] = delegate(CardStatus base1, CardStatus base2)
+		{
+			long num = (long)((CharacterStatus)((object)base1)).Int - (long)((CharacterStatus)((object)base2)).Int;
+			int result = 0;
+			if (num < 0L)
+			{
+				result = -1;
+			}
+			else if (num > 0L)
+			{
+				result = 1;
+			}
+			return result;
+		};
+	}
+    public void setSortAroundDec(DeckSortAndRefineParentButton parentButton)
+	{
+		this.sortFunc_[this.sortParentList_.IndexOf(parentButton)] = delegate(CardStatus base1, CardStatus base2)
+		{
+			CharacterStatus characterStatus = (CharacterStatus)((object)base1);
+			CharacterStatus characterStatus2 = (CharacterStatus)((object)base2);
+			// Sum of Atk, Def and Int, computed in long so three large ints cannot overflow. E.g.
+			// 100+50+30=180 vs 90+90+10=190 gives 10, so the 190 card sorts first.
+			long num = (long)characterStatus2.Atk + (long)characterStatus2.Def + (long)characterStatus2.Int - ((long)characterStatus.Atk + (long)characterStatus.Def + (long)characterStatus.Int);
+			int result = 0;
+			if (num < 0L)
+			{
+				result = -1;
+			}
+			else if (num > 0L)
+			{
+				result = 1;
+			}
+			return result;
+		};
+	}
+	public void setSortAroundAcc(DeckSortAndRefineParentButton parentButton)
+	{
+		this.sortFunc_[this.sortParentList_.IndexOf(parentButton)] = delegate(CardStatus base1, CardStatus base2)
+		{
+			CharacterStatus characterStatus = (CharacterStatus)((object)base1);
+			CharacterStatus characterStatus2 = (CharacterStatus)((object)base2);
+			// Ascending total: base1's sum minus base2's sum.
+			long num = (long)characterStatus.Atk + (long)characterStatus.Def + (long)characterStatus.Int - ((long)characterStatus2.Atk + (long)characterStatus2.Def + (long)characterStatus2.Int);
+			int result = 0;
+			if (num < 0L)
+			{
+				result = -1;
+			}
+			else if (num > 0L)
+			{
+				result = 1;
+			}
+			return result;
+		};
+	}
+	public void setSortGradeDec(DeckSortAndRefineParentButton parentButton)
+	{
+		this.sortFunc_[this.sortParentList_.IndexOf(parentButton)] = delegate(CardStatus base1, CardStatus base2)
+		{
+			// Plain subtraction is used here without widening, so it relies on Grade values
+			// staying small enough not to overflow int.
+			return (int)((CharacterStatus)((object)base2)).Grade - (int)((CharacterStatus)((object)base1)).Grade;
+		};
+	}
+	public void setSortGradeAcc(DeckSortAndRefineParentButton parentButton)
+	{
+		this.sortFunc_[this.sortParentList_.IndexOf(parentButton)] = delegate(CardStatus base1, CardStatus base2)
+		{
+			return (int)((CharacterStatus)((object)base1)).Grade - (int)((CharacterStatus)((object)base2)).Grade;
+		};
+	}
+	public void setSortLevelDec(DeckSortAndRefineParentButton parentButton)
+	{
+		this.sortFunc_[this.sortParentList_.IndexOf(parentButton)] = delegate(CardStatus base1, CardStatus base2)
+		{
+			return (int)((CharacterStatus)((object)base2)).Level - (int)((CharacterStatus)((object)base1)).Level;
+		};
+	}
+	public void setSortLevelAcc(DeckSortAndRefineParentButton parentButton)
+	{
+		this.sortFunc_[this.sortParentList_.IndexOf(parentButton)] = delegate(CardStatus base1, CardStatus base2)
+		{
+			return (int)((CharacterStatus)((object)base1)).Level - (int)((CharacterStatus)((object)base2)).Level;
+		};
+	}
+	public void setSortNameDec(DeckSortAndRefineParentButton parentButton)
+	{
+		this.sortFunc_[this.sortParentList_.IndexOf(parentButton)] = delegate(CardStatus base1, CardStatus base2)
+		{
+			// YomiSortId holds the precomputed name order, so comparing it sorts by name without
+			// any string comparison.
+			return (int)((CharacterStatus)((object)base2)).YomiSortId - (int)((CharacterStatus)((object)base1)).YomiSortId;
+		};
+	}
+	public void setSortNameAcc(DeckSortAndRefineParentButton parentButton)
+	{
+		this.sortFunc_[this.sortParentList_.IndexOf(parentButton)] = delegate(CardStatus base1, CardStatus base2)
+		{
+			return (int)((CharacterStatus)((object)base1)).YomiSortId - (int)((CharacterStatus)((object)base2)).YomiSortId;
+		};
+	}
+	public void setSortNumberAcc(DeckSortAndRefineParentButton parentButton)
+	{
+		this.sortFunc_[this.sortParentList_.IndexOf(parentButton)] = delegate(CardStatus base1, CardStatus base2)
+		{
+            // Orders cards by their catalogue number, looked up from the base card id, so
+            // different cards of the same character compare equal here and are left to later
+            // slots.
+            return this.characterTable_.getCharacterNum(((CharacterStatus)((object)base1)).BaseCardId) - this.characterTable_.getCharacterNum(((CharacterStatus)((object)base2)).BaseCardId);
+        };
+	}
+	public void setSortNumberDec(DeckSortAndRefineParentButton parentButton)
+	{
+		this.sortFunc_[this.sortParentList_.IndexOf(parentButton)] = delegate(CardStatus base1, CardStatus base2)
+		{
+            return this.characterTable_.getCharacterNum(((CharacterStatus)((object)base2)).BaseCardId) - this.characterTable_.getCharacterNum(((CharacterStatus)((object)base1)).BaseCardId);
+        };
+	}
+	public void setSortIdDec(DeckSortAndRefineParentButton parentButton)
+	{
+		this.sortFunc_[this.sortParentList_.IndexOf(parentButton)] = delegate(CardStatus base1, CardStatus base2)
+		{
+			// Ids of different lengths are left-padded with '0' to a common width so the ordinal
+			// string compare acts like a numeric compare, e.g. "9" vs "12" becomes "09" vs "12".
+			// Descending: base2 is compared against base1.
+			int totalWidth = Mathf.Max(base1.Id.Length, base2.Id.Length);
+			string text = base1.Id.PadLeft(totalWidth, '0');
+			string text2 = base2.Id.PadLeft(totalWidth, '0');
+			return text2.CompareTo(text);
+		};
+	}
+	public void setRefineAll(DeckSortAndRefineParentButton parentButton)
+	{
+		// Clearing the slot removes this group's filter, so every card passes it; both "all"
+		// buttons share this handler.
+		this.refineFunc_[this.refineParentList_.IndexOf(parentButton)] = null;
+	}
+	public void setRefineHum(DeckSortAndRefineParentButton parentButton)
+	{
+		// Filters cast to CharacterStatus, so the list is expected to hold only character cards;
+		// any other CardStatus throws InvalidCastException.
+		this.refineFunc_[this.refineParentList_.IndexOf(parentButton)] = delegate(CardStatus x)
+		{
+			return ((CharacterStatus)((object)x)).AttributeType == CharacterTableAccessor.AttributeType.HUM;
+		};
+    }
+    public void setRefineEvil(DeckSortAndRefineParentButton parentButton)
+	{
+		this.refineFunc_[this.refineParentList_.IndexOf(parentButton)] = delegate(CardStatus x)
+		{
+			return ((CharacterStatus)((object)x)).AttributeType == CharacterTableAccessor.AttributeType.GENMA;
+		};
+    }
+    public void setRefineOni(DeckSortAndRefineParentButton parentButton)
+	{
+		this.refineFunc_[this.refineParentList_.IndexOf(parentButton)] = delegate(CardStatus x)
+		{
+			return ((CharacterStatus)((object)x)).AttributeType == CharacterTableAccessor.AttributeType.ONI;
+		};
+    }
+    public void setRefineMale(DeckSortAndRefineParentButton parentButton)
+	{
+		this.refineFunc_[this.refineParentList_.IndexOf(parentButton)] = delegate(CardStatus x)
+		{
+			return ((CharacterStatus)((object)x)).Gender == CharacterTableAccessor.SexType.MALE;
+		};
+    }
+    public void setRefineFemale(DeckSortAndRefineParentButton parentButton)
+	{
+		this.refineFunc_[this.refineParentList_.IndexOf(parentButton)] = delegate(CardStatus x)
+		{
+			return ((CharacterStatus)((object)x)).Gender == CharacterTableAccessor.SexType.FEMALE;
+		};
+    }
+    public void setRefineUnknown(DeckSortAndRefineParentButton parentButton)
+	{
+		this.refineFunc_[this.refineParentList_.IndexOf(parentButton)] = delegate(CardStatus x)
+		{
+			return ((CharacterStatus)((object)x)).Gender == CharacterTableAccessor.SexType.UNKNOWN;
+		};
+    }
+    public void setRefineTroop(DeckSortAndRefineParentButton parentButton)
+	{
+		this.refineFunc_[this.refineParentList_.IndexOf(parentButton)] = delegate(CardStatus x)
+		{
+			// Troop class is matched by exact string against the constants above, so any value the
+			// table returns outside those five matches no troop filter.
+			return this.characterTable_.getTroopClass(((CharacterStatus)((object)x)).BaseCardId) == troop_;
+		};
+    }
+    public void setRefineBow(DeckSortAndRefineParentButton parentButton)
+	{
+		this.refineFunc_[this.refineParentList_.IndexOf(parentButton)] = delegate(CardStatus x)
+		{
+			return this.characterTable_.getTroopClass(((CharacterStatus)((object)x)).BaseCardId) == bow_;
+		};
+    }
+    public void setRefineGun(DeckSortAndRefineParentButton parentButton)
+	{
+		this.refineFunc_[this.refineParentList_.IndexOf(parentButton)] = delegate(CardStatus x)
+		{
+			return this.characterTable_.getTroopClass(((CharacterStatus)((object)x)).BaseCardId) == gun_;
+		};
+    }
+    public void setRefineBlade(DeckSortAndRefineParentButton parentButton)
+	{
+		this.refineFunc_[this.refineParentList_.IndexOf(parentButton)] = delegate(CardStatus x)
+		{
+			return this.characterTable_.getTroopClass(((CharacterStatus)((object)x)).BaseCardId) == blade_;
+		};
+    }
+    public void setRefineSpear(DeckSortAndRefineParentButton parentButton)
+	{
+		this.refineFunc_[this.refineParentList_.IndexOf(parentButton)] = delegate(CardStatus x)
+		{
+			return this.characterTable_.getTroopClass(((CharacterStatus)((object)x)).BaseCardId) == spear_;
+		};
+    }
+    public void setRefineNavy(DeckSortAndRefineParentButton parentButton)
+	{
+		this.refineFunc_[this.refineParentList_.IndexOf(parentButton)] = delegate(CardStatus x)
+		{
+			return this.characterTable_.getTroopClass(((CharacterStatus)((object)x)).BaseCardId) == navy_;
+		};
+    }
+    public void setRefineNoProtect(DeckSortAndRefineParentButton parentButton)
+	{
+		// Complement of the protect filter: only unprotected cards pass.
+		this.refineFunc_[this.refineParentList_.IndexOf(parentButton)] = delegate(CardStatus x)
+		{
+			return !((CharacterStatus)((object)x)).Protect;
+		};
+    }
+    public void setRefineProtect(DeckSortAndRefineParentButton parentButton)
+	{
+		this.refineFunc_[this.refineParentList_.IndexOf(parentButton)] = delegate(CardStatus x)
+		{
+			return ((CharacterStatus)((object)x)).Protect;
+		};
+    }
+    public void setRefinePowerUpCard(DeckSortAndRefineParentButton parentButton)
+	{
+		// The card-kind checks belong to DeckScene, so these filters follow whatever rule it
+		// applies.
+		this.refineFunc_[this.refineParentList_.IndexOf(parentButton)] = delegate(CardStatus x)
+		{
+			return DeckScene.checkPowerUpCard((CharacterStatus)((object)x));
+		};
+    }
+    public void setRefineWildCard(DeckSortAndRefineParentButton parentButton)
+	{
+		this.refineFunc_[this.refineParentList_.IndexOf(parentButton)] = delegate(CardStatus x)
+		{
+			return DeckScene.checkWildCard((CharacterStatus)((object)x));
+		};
+    }
+    public void setRefineSkillCard(DeckSortAndRefineParentButton parentButton)
+	{
+		this.refineFunc_[this.refineParentList_.IndexOf(parentButton)] = delegate(CardStatus x)
+		{
+			return DeckScene.checkSkilInheritancelCard((CharacterStatus)((object)x));
+		};
+    }
+}

@@ -1,0 +1,287 @@
+using System.Collections.Generic;
+
+/// <summary>
+/// Lists the player's buildings for delivery in a three-column grid, filtered by one building
+/// category at a time.
+/// </summary>
+public class InventoryUpdateDeliverBuild : InventoryUpdate
+{
+    #region variable
+    // 定数
+    float itemBasePosY_g  = -29.0f;
+    /// <summary>
+    /// Base row height per layout; the constructor copies one of these into itemBasePosY_g, so the
+    /// field's initial value is only a default.
+    /// </summary>
+    const float itemBasePosYLow_g  = -29.0f;
+    const float itemBasePosYHig_g  = -64.0f;
+    // 表示最大数
+    const int itemDispUpperLimit_g = 3;
+    // アイテムの表示基準位置
+    const float itemBasePosX_g  = -216.0f;
+    // ページの大きさ
+    const float itemOffsetSizeX_g = 216.0f;
+    /// <summary>
+    /// Zero row offset puts every line at the same y, so only the first row of three has distinct
+    /// positions.
+    /// </summary>
+    const float itemOffsetSizeY_g = 0.0f;
+
+    const int itemColumn_g =    3;      // 一ライン3つ
+    const float itemZ_g    =   -0.3f;
+    const int itemBottomLine_g = 3;      // 一ページの最大ライン数
+    List<UnityEngine.GameObject> dispItem_;
+    List<InventoryItemObject> sellList_;
+    #endregion
+
+    // フィルタリング
+    BuildingFilter filterType_;
+    /// <summary>
+    /// Indexed by the filter index and by the classify id cast to int, so its order must match
+    /// those ids; an index past 4 throws.
+    /// </summary>
+    List<BuildingFilter> filterTable_ = new List<BuildingFilter>()
+    {
+        BuildingFilter.product,
+        BuildingFilter.castleTown,
+        BuildingFilter.tactics,
+        BuildingFilter.friend,
+        BuildingFilter.decoration,
+    };
+
+	public InventoryUpdateDeliverBuild( InventoryWindow win )
+    {
+        win_ = win;
+        prefabItem_ = SceneResources.load<UnityEngine.GameObject>( "InventoryItemDeliverBuild" );
+        dispItem_ = new List<UnityEngine.GameObject>();
+        filterType_ = BuildingFilter.product;
+
+        // レイアウトによって描画位置の調整
+        if (ServiceLocator<Configs>.Instance.Layout == Configs.LayoutType.Low)
+        {
+            itemBasePosY_g = itemBasePosYLow_g;
+        }
+        else
+        {
+            itemBasePosY_g = itemBasePosYHig_g;
+        }
+	}
+    void setFilter(int index)
+    {
+        // Throws ArgumentOutOfRangeException if index is outside 0 to 4.
+        filterType_ = filterTable_[index];
+    }
+
+    #region IF
+    /// <summary>
+    /// 初期化
+    /// </summary>
+    public override void init( PageObject pageObj, int filterIndex )
+	{
+        string[] list = ServiceLocator<PoliticBuildingInventory>.Instance.getBuildingsIds();
+        setFilter(filterIndex);
+        // Rebuilds list_, filter_ and sort_ in that order, then sizes the page from sort_.Count.
+        setInventoryList( pageObj, list, itemDispUpperLimit_g );
+    }
+
+    /// <summary>
+    /// 表示するアイテム群を変更する
+    /// </summary>
+    public override void changeClassify( PageObject pageObj, InventoryClassify.InventoryClassifyId id )
+    {
+        int index = (int)id;
+        filterType_ = filterTable_[index];
+
+        filterItems();
+        sortItems();
+        // Only the filter changes here; list_ is reused, so buildings added since init do not
+        // appear until init runs again.
+        pageObj.init( sort_.Count, itemDispUpperLimit_g );
+        // Returns to the first page because the old page number may exceed the new item count.
+        win_.jump( 1 );
+	}
+
+	/// <summary>
+	/// 更新
+	/// </summary>
+	public override int update( PageObject pageObj )
+	{
+        int num = 0;
+
+        // 表示範囲外は更新しない
+        num = updateItem( pageObj.BeginItemNo, pageObj.EndItemNo );
+
+		return num;
+	}
+    #endregion
+
+    #region private
+    /// <summary>
+    /// アイテムを更新
+    /// </summary>
+    int updateItem(int startNo, int endNo)
+    {
+        // ディリバリー用のリスト
+        sellList_ = win_.DeliverList;
+
+        dispItem_.Clear();
+        int num = 0;
+        int itemCount = 0;
+        int itemLine = 0;
+        bool unselectable = false;
+        UnityEngine.Vector3 pos = new UnityEngine.Vector3();
+
+        // endNo is inclusive, so this creates endNo - startNo + 1 objects.
+        for (int i = startNo; i <= endNo; i++)
+        {
+            // Column position: x = -216, 0, 216 for columns 0, 1, 2.
+            pos.x = itemCount * itemOffsetSizeX_g + itemBasePosX_g;
+            pos.y = itemLine * itemOffsetSizeY_g + itemBasePosY_g;
+
+            // 生成
+            UnityEngine.GameObject item = UnityEngine.Object.Instantiate( prefabItem_ ) as UnityEngine.GameObject;
+            dispItem_.Add( item );
+            item.transform.parent = win_.transform;
+            item.transform.localPosition = new UnityEngine.Vector3( pos.x, pos.y, itemZ_g );
+            InventoryItemDeliverBuild itemObj = item.GetComponent<InventoryItemDeliverBuild>();
+            // The selected flag is written back into sort_, so the entry stays marked until the
+            // next update.
+            InventoryItemObject info = sort_[i];
+            info.Selected = checkSelected(info.BuildId);
+            sort_[i] = info;
+            itemObj.init( sort_[i], i, unselectable );
+            itemObj.OnSelectedFunc = onSelect;
+
+            // After three items the column resets and the line advances.
+            if ((++itemCount) == itemColumn_g)
+            {
+                itemCount = 0;
+                itemLine++;
+
+                // With three lines per page, this turns true once line 2 is reached, so items from
+                // the seventh on are unselectable.
+                if (itemLine >= itemBottomLine_g - 1)
+                {
+                    unselectable = true;
+                }
+            }
+            // Number of objects created this pass, returned to the caller.
+            num++;
+        }
+
+        return num;
+    }
+
+    /// <summary>
+    /// リストの設定
+    /// </summary>
+    void setInventoryList( PageObject pageObj, string[] list, int upperLimit )
+	{
+        resetItems( list );
+		filterItems();
+		sortItems();
+        pageObj.init( sort_.Count, upperLimit );
+
+        win_.jump( 1 );
+	}
+
+	/// <summary>
+	/// アイテムリストの作成
+	/// </summary>
+	InventoryItemObject createItemObject( PoliticBuildingParameter param, string buildId)
+	{
+        BuildingsTableAccessor buildAcc = Singleton<BuildingsTableAccessor>.Instance;
+        InventoryItemObject obj = new InventoryItemObject();
+        obj.Key = param.buildingTypeId_;
+        obj.No = buildAcc.getSortNo(param.buildingTypeId_);
+        obj.BuildId = buildId;
+        obj.BuildingTypeId = obj.Key;
+        obj.Amount = 1;
+        obj.ItemId = buildAcc.getItemId( obj.BuildingTypeId );
+        // Sale price is looked up through the building's item id.
+        obj.SellPrice = Singleton<ItemIdToShopIdTableAccessor>.Instance.getPrice(obj.ItemId);
+        obj.Exp = param.exp_;
+        obj.Level = param.level_;
+        obj.Grade = buildAcc.getGrade( param.buildingTypeId_ );
+        UnityEngine.Vector2 size = buildAcc.getSize( param.buildingTypeId_ );
+        obj.Size = (int)size.x;
+        obj.LevelupTypeId = buildAcc.getLevelUpTypeId( obj.BuildingTypeId );
+        // Replaces the plain level-up type id with a key built from type, grade and level.
+        obj.LevelupTypeId = LevelUpTableAccessor.createKey(obj.LevelupTypeId, obj.Grade, obj.Level);
+        obj.Selected = false;
+        return obj;
+    }
+
+    /// <summary>
+    /// 再設定
+    /// </summary>
+    public override void resetItems(string[] list)
+    {
+        list_.Clear();
+
+        for (int i = 0; i < list.Length; i++)
+        {
+            PoliticBuildingParameter param = ServiceLocator<PoliticBuildingInventory>.Instance.get(list[i]);
+            InventoryItemObject obj = createItemObject( param, list[i] );
+
+            list_.Add(obj);
+        }
+
+        // アイテム表示IDでソート
+        list_.Sort( (lsh, rsh) => { return lsh.No - rsh.No; } );
+    }
+
+    /// <summary>
+    /// フィルタリング
+    /// </summary>
+    public override void filterItems()
+    {
+        UserStatus userStatus = Singleton<UserStatus>.Instance;
+        BuildingsTableAccessor buildAcc = Singleton<BuildingsTableAccessor>.Instance;
+        // フィルタのクリア
+        filter_.Clear();
+
+        // フィルタリング
+        for (int i = 0; i < list_.Count; i++)
+        {
+            InventoryItemObject item = list_[i];
+
+            // A building passes only if its category maps to the current filter through the user's
+            // settings.
+            if (filterType_ == userStatus.getFilter( buildAcc.getCategoryType( item.BuildingTypeId ) ) )
+            {
+                filter_.Add( item );
+            }
+        }
+    }
+
+    /// <summary>
+    /// 選択済みか確認する
+    /// </summary>
+    bool checkSelected(string buildId)
+    {
+        // ８個まで
+        if (sellList_.Count <= 8)
+        {
+            for (int i = 0; i < sellList_.Count; i++)
+            {
+                InventoryItemObject obj = sellList_[i];
+                if (obj.BuildId == buildId)
+                {
+                    return true;
+                }
+            }
+        }
+        return false;
+    }
+
+    /// <summary>
+    /// 押下した時に呼ばれる
+    /// </summary>
+    bool onSelect(InventoryItemObject itemObj)
+    {
+        // Returns the window's answer on whether the item was added.
+        return win_.AddDeliverItem(itemObj);
+    }
+    #endregion
+}

@@ -1,0 +1,6 @@
+/// <summary>
+/// Shared name string used as a transition flag key.
+/// </summary>
+public class LoginTransFlag {
+	public static string bushoTrans = "BushoTrans";
+}

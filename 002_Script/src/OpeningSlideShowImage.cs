@@ -1,0 +1,8 @@
+using UnityEngine;
+
+/// <summary>
+/// Empty component kept for scene attachment.
+/// </summary>
+public class OpeningSlideShowImage : MonoBehaviour {
+
+}

@@ -1,0 +1,9 @@
+using UnityEngine;
+
+/// <summary>
+/// Map change dialog; its behavior comes entirely from WindowBase.
+/// </summary>
+public class PoliticChangeMapWindow : WindowBase {
+
+
+}

@@ -1,0 +1,158 @@
+using System.Collections;
+
+/// <summary>
+/// Reads entries of the potion table; every getter returns an empty or sentinel value when the key
+/// is missing.
+/// </summary>
+public class PotionTableAccessor : TableAccessorCore
+{
+	private const string tableFilename_g = "potion.json";
+
+	public struct PotionTableObject
+	{
+		public int no;
+
+		public string name;
+
+		public ItemCategory category;
+
+		public ArrayList uses;
+
+		public ArrayList effects;
+
+		public int initialAmount;
+
+		public string itemId;
+	}
+
+	public PotionTableAccessor()
+	{
+		this.setup();
+	}
+
+	public void setup()
+	{
+		this.reset("potion.json", "potion");
+	}
+
+	public string getName(string key)
+	{
+		Hashtable hashtable = this.get(key);
+		if (hashtable == null)
+		{
+			return string.Empty;
+		}
+		string messageId = (string)hashtable["name"];
+		MessageTableAccessor instance = Singleton<MessageTableAccessor>.Instance;
+		return instance.getMessage(messageId);
+	}
+
+	/// <summary>
+	/// Category names not in the map give none, the same as a missing key.
+	/// </summary>
+	public ItemCategory getCategory(string key)
+	{
+		Hashtable hashtable = this.get(key);
+		if (hashtable == null)
+		{
+			return ItemCategory.none;
+		}
+		var hashtable2 = new Hashtable();
+		hashtable2.Add("potion", ItemCategory.potion);
+		hashtable2.Add("doping", ItemCategory.doping);
+		hashtable2.Add("skill", ItemCategory.skill);
+		hashtable2.Add("gradeup", ItemCategory.gradeup);
+		hashtable2.Add("inheritskill", ItemCategory.inheritskill);
+		hashtable2.Add("ticket", ItemCategory.ticket);
+		hashtable2.Add("key", ItemCategory.key);
+		hashtable2.Add("dopingRemove", ItemCategory.dopingRemove);
+		hashtable2.Add("buildingFabric", ItemCategory.buildingFabric);
+		var hashtable3 = hashtable2;
+		if (!hashtable3.ContainsKey(hashtable["category"].ToString()))
+		{
+			return ItemCategory.none;
+		}
+		return (ItemCategory)hashtable3[hashtable["category"].ToString()];
+	}
+
+	public ArrayList getUses(string key)
+	{
+		Hashtable hashtable = this.get(key);
+		if (hashtable == null)
+		{
+			return null;
+		}
+		return (ArrayList)hashtable["uses"];
+	}
+
+	public ArrayList getEffects(string key)
+	{
+		Hashtable hashtable = this.get(key);
+		if (hashtable == null)
+		{
+			return null;
+		}
+		return (ArrayList)hashtable["effects"];
+	}
+
+	/// <summary>
+	/// Numbers from the table are read as double and truncated to int.
+	/// </summary>
+	public int getInitialAmount(string key)
+	{
+		Hashtable hashtable = this.get(key);
+		if (hashtable == null)
+		{
+			return 0;
+		}
+		return (int)((double)hashtable["initialAmount"]);
+	}
+
+	public string getItemId(string key)
+	{
+		Hashtable hashtable = this.get(key);
+		if (hashtable == null)
+		{
+			return string.Empty;
+		}
+		// This field is read under the key itemID, spelled differently from the struct field.
+		return (string)hashtable["itemID"];
+	}
+
+	public PotionTableAccessor.PotionTableObject getPotionObject(string key)
+	{
+		return new PotionTableAccessor.PotionTableObject
+		{
+			no = this.getSortNo(key),
+			name = this.getName(key),
+			category = this.getCategory(key),
+			uses = this.getUses(key),
+			effects = this.getEffects(key),
+			initialAmount = this.getInitialAmount(key),
+			itemId = this.getItemId(key)
+		};
+	}
+
+	/// <summary>
+	/// A missing key gives -1.
+	/// </summary>
+	public int getSortNo(string key)
+	{
+		Hashtable hashtable = this.get(key);
+		if (hashtable == null)
+		{
+			return -1;
+		}
+		return (int)((double)hashtable["sortno"]);
+	}
+
+	public ArrayList getRange(string key)
+	{
+		Hashtable hashtable = this.get(key);
+		if (hashtable == null)
+		{
+			return null;
+		}
+		return (ArrayList)hashtable["range"];
+	}
+}

@@ -1,0 +1,409 @@
+using System;
+using System.Collections;
+using UnityEngine;
+
+/// <summary>
+/// Shop row for support items: shows name, brief, owned count and cost, and routes buy, detail and
+/// top-up clicks to the matching windows.
+/// </summary>
+public class ShopItemSupport : ShopItem
+{
+    public new const int itemMax_g = 999;
+    public SpriteText shopItemName_g;
+    public SpriteText brief_g;
+    public SpriteText popName_g;
+    public SpriteText popDesc_g;
+    public SpriteText posessionNum_g;
+    public UIButton creditButton_g;
+    public UIButton creditButton2_g;
+    
+    private ShopWindow parentWindow_;
+    private ItemCategory category_;
+    private int ammount;
+    private int maxAmmount;
+    
+    public ShopWindow ParentWindow
+    {
+        get
+        {
+            return this.parentWindow_;
+        }
+        set
+        {
+            this.parentWindow_ = value;
+        }
+    }
+    
+    /// <summary>
+    /// Category is resolved per item id; with several ids the last one that yields a category wins,
+    /// and a none result falls back to the shop row's class field.
+    /// </summary>
+    public override void init(int no, ShopItemObject itemObj, bool isBottomLine, bool isRecommendedFlag)
+    {
+        base.init(no, itemObj, isBottomLine, isRecommendedFlag);
+        ShopItemTableAccessor exists = Singleton<ShopItemTableAccessor>.Instance;
+        Hashtable itemIds = exists.getItemIds(itemObj.ShopItemId);
+        foreach (string text in itemIds.Keys)
+        {
+            string text2 = Singleton<ItemsTableAccessor>.Instance.getParameterId(text);
+            if (text2 != null)
+            {
+                this.category_ = Singleton<PotionTableAccessor>.Instance.getCategory(text2);
+            }
+            if (this.category_ == ItemCategory.none)
+            {
+                this.category_ = Singleton<ShopItemTableAccessor>.Instance.getClassItemType(itemObj.ShopItemId);
+            }
+        }
+        this.isSale_ = exists.isNew(itemObj.ShopItemId);
+        base.setAttention(itemObj.IsNewBuyable, this.isSale_, itemObj.IsInSaleState);
+        Hashtable costs = exists.getCosts(itemObj.ShopItemId);
+        int credit = exists.getCredit(itemObj.ShopItemId);
+        this.setCost(costs, credit);
+        this.shopItemName_g.Text = exists.getName(itemObj.ShopItemId);
+        this.brief_g.Text = exists.getBrief(itemObj.ShopItemId);
+        // Owned count stays "-" unless the shop entry holds exactly one item id, since a bundle
+        // has no single count to show.
+        string text3 = "-";
+        ArrayList itemIdsArray = exists.getItemIdsArray(itemObj.ShopItemId);
+        if (itemIdsArray.Count == 1)
+        {
+            string itemId = Singleton<ItemsTableAccessor>.Instance.getParameterId((string)itemIdsArray[0]);
+            PoliticItemParameter politicItemParameter = ServiceLocator<PoliticItemInventory>.Instance.get(itemId);
+            if (politicItemParameter != null)
+            {
+                this.ammount = politicItemParameter.Amount;
+                text3 = politicItemParameter.Amount.ToString();
+            }
+            else
+            {
+                this.ammount = 0;
+                text3 = this.ammount.ToString();
+            }
+        }
+        this.posessionNum_g.Text = text3;
+        this.checkResource();
+        // Special items that map to a build type are blueprints: itemObj is filled as a fresh
+        // grade 1, level 1 building and the owned count is read from drafts instead of the item
+        // inventory.
+        if (this.category_ == ItemCategory.special)
+        {
+            // Indexes itemIdsArray without the single-item check above, so a special entry needs
+            // at least one item id.
+            string text4 = Singleton<ItemsTableAccessor>.Instance.getParameterId((string)itemIdsArray[0]);
+            string buildType = Singleton<DraftTableAccessor>.Instance.getBuildType(text4);
+            if (buildType != null)
+            {
+                itemObj.DraftId = Singleton<ItemsTableAccessor>.Instance.getParameterId(itemObj.ItemId);
+                itemObj.BuildingTypeId = Singleton<DraftTableAccessor>.Instance.getBuildType(itemObj.DraftId);
+                itemObj.Grade = 1;
+                itemObj.Level = 1;
+                itemObj.Exp = 0;
+                itemObj.Remain = -1;
+                BuildingsTableAccessor instance = Singleton<BuildingsTableAccessor>.Instance;
+                itemObj.LevelupTypeId = instance.getLevelUpTypeId(itemObj.BuildingTypeId);
+                // The level-up key is built from the type id with grade and level, so Grade and
+                // Level must be set before this line.
+                itemObj.LevelupTypeId = LevelUpTableAccessor.createKey(itemObj.LevelupTypeId, itemObj.Grade, itemObj.Level);
+                itemObj.Price = this.setPrice(itemObj.ShopItemId);
+                Vector2 size = instance.getSize(itemObj.BuildingTypeId);
+                itemObj.Size = (int)size.x;
+                BuildingDrafts.BuildingDraft draft = ServiceLocator<BuildingDrafts>.Instance.getDraft(itemObj.DraftId);
+                this.ammount = 0;
+                if (draft != null)
+                {
+                    this.ammount = draft.amount;
+                }
+                text3 = this.ammount.ToString();
+                this.posessionNum_g.Text = text3;
+            }
+        }
+        // Only the first quantity is used; with quantity 5 and 3 owned, maxAmmount is 8.
+        ArrayList quantities = Singleton<ShopItemTableAccessor>.Instance.getQuantities(this.itemObj_.ShopItemId);
+        int num = (int)((double)quantities[0]);
+        this.maxAmmount = this.ammount + num;
+        UserStatus instance3 = Singleton<UserStatus>.Instance;
+        int resourceValue = instance3.getResourceValue(UserStatus.resourcesCreditKeyName_g);
+        // Not enough credit hides the buy buttons and blocks buying; otherwise the top-up buttons
+        // are hidden, so only one pair is ever visible.
+        if (resourceValue < credit)
+        {
+            this.buyButton_g.gameObject.SetActiveRecursively(false);
+            this.buyButton2_g.gameObject.SetActiveRecursively(false);
+            this.isBuy_ = false;
+        }
+        else
+        {
+            this.creditButton_g.gameObject.SetActiveRecursively(false);
+            this.creditButton2_g.gameObject.SetActiveRecursively(false);
+        }
+        this.popup(false);
+        base.loadIcon(exists, itemObj.ShopItemId);
+    }
+
+    /// <summary>
+    /// Returns the gold cost, discounted while the item is flagged new, or the credit cost; the
+    /// first matching cost key decides and 0 means neither key is present.
+    /// </summary>
+    protected virtual int setPrice(string shopItemId)
+    {
+        ShopItemTableAccessor instance = Singleton<ShopItemTableAccessor>.Instance;
+        Hashtable costs = instance.getCosts(shopItemId);
+        int num = 0;
+        if (costs != null)
+        {
+            int num2 = 0;
+            // Discount applies only while isNew is true, matching the sale flag set in init.
+            if (instance.isNew(shopItemId))
+            {
+                num2 = instance.getDiscountRate(shopItemId);
+            }
+            foreach (string text in costs.Keys)
+            {
+                int num3 = (int)costs[text];
+                if (text == UserStatus.resourcesGoldKeyName_g)
+                {
+                    num = num3;
+                    if (num2 != 0)
+                    {
+                        num = Singleton<UserStatus>.Instance.calcPrice(num3, num2);
+                    }
+                    break;
+                }
+                if (text == UserStatus.resourcesCreditKeyName_g)
+                {
+                    num = Singleton<ShopItemTableAccessor>.Instance.getCredit(shopItemId);
+                    break;
+                }
+            }
+        }
+        return num;
+    }
+    
+    /// <summary>
+    /// Ignores flag and always hides the popup.
+    /// </summary>
+    public override void popup(bool flag)
+    {
+        this.popup_g.SetActiveRecursively(false);
+    }
+
+    /// <summary>
+    /// Ignored while buying is blocked; set items open the set sale window, all others the single
+    /// sale window.
+    /// </summary>
+    private void onBuyButtonClicked()
+    {
+        if (!this.isBuy_)
+        {
+            return;
+        }
+        ShopWindow component = base.transform.parent.GetComponent<ShopWindow>();
+        component.minoOyajiVoice(NavigatorVoiceTableAccessor.VoiceScene.EventStart);
+        Hashtable argv = new Hashtable
+        {
+            {
+                "ShopItemObject",
+                this.itemObj_
+            },
+            {
+                "Exec",
+                this.isBuy_
+            }
+        };
+        ShopItemTableAccessor instance = Singleton<ShopItemTableAccessor>.Instance;
+        if (instance.getCategoryType(this.itemObj_.ShopItemId) == ShopItemTableAccessor.CategoryType.setitem)
+        {
+            ServiceLocator<WindowController>.Instance.create("ShopSaleSetSupportWindow", "Item", argv, true, false, false, new WindowController.WindowResultCallback(this.saleWindowResult));
+            return;
+        }
+        ServiceLocator<WindowController>.Instance.create("ShopSaleSupportWindow", "Item", argv, true, false, false, new WindowController.WindowResultCallback(this.saleWindowResult));
+    }
+
+    /// <summary>
+    /// After the top-up dialog closes, the parent shop window is refreshed so the credit checks are
+    /// redone.
+    /// </summary>
+    private void onCreditButtonClicked()
+    {
+        ServiceLocator<SoundPlayer>.Instance.sePlay("se005");
+        WindowController instance = ServiceLocator<WindowController>.Instance;
+        string text = CreditChargeDialog.prefabName_g;
+        string reopenType = CreditChargeDialog.prefabName_g;
+        Hashtable argv = null;
+        bool registReopen = true;
+        bool playOpenSE = false;
+        bool userLock = false;
+        WindowController.WindowResultCallback pResultCB = delegate(WindowController.WindowResult result)
+        {
+            this.setCredit();
+        };
+        instance.create(text, reopenType, argv, registReopen, playOpenSE, userLock, pResultCB);
+    }
+    
+    public void setCredit()
+    {
+        ShopWindow component = base.transform.parent.GetComponent<ShopWindow>();
+        component.update();
+    }
+
+    private void onDetailButtonClicked()
+    {
+        ServiceLocator<SoundPlayer>.Instance.sePlay("se005");
+        // Only blueprints with a known build type get the building detail window; everything else
+        // gets the item detail window, which also receives category and maxAmmount.
+        if (this.category_ == ItemCategory.special && this.itemObj_.DraftId != null && Singleton<DraftTableAccessor>.Instance.getBuildType(this.itemObj_.DraftId) != null)
+        {
+            Hashtable argv = new Hashtable
+            {
+                {
+                    "ItemObj",
+                    this.itemObj_
+                },
+                {
+                    "Exec",
+                    this.isBuy_
+                }
+            };
+            ServiceLocator<WindowController>.Instance.create("BuildingDetailWindow", "shop", argv, true, false, false, new WindowController.WindowResultCallback(this.detailWindowResult));
+        }
+        else
+        {
+            Hashtable argv = new Hashtable
+            {
+                {
+                    "ItemObj",
+                    this.itemObj_
+                },
+                {
+                    "Exec",
+                    this.isBuy_
+                },
+                {
+                    "category",
+                    this.category_.ToString()
+                },
+                {
+                    "maxAmmount",
+                    this.maxAmmount
+                }
+            };
+            ShopItemTableAccessor instance = Singleton<ShopItemTableAccessor>.Instance;
+            if (instance.getCategoryType(this.itemObj_.ShopItemId) == ShopItemTableAccessor.CategoryType.setitem)
+            {
+                ServiceLocator<WindowController>.Instance.create("ShopItemSetSupportDetailWIndow", "shop", argv, true, false, false, new WindowController.WindowResultCallback(this.detailWindowResult));
+                return;
+            }
+            ServiceLocator<WindowController>.Instance.create("ShopItemSupportDetailWIndow", "shop", argv, true, false, false, new WindowController.WindowResultCallback(this.detailWindowResult));
+        }
+    }
+
+    /// <summary>
+    /// A buy result from the detail window runs the normal buy flow, so the isBuy_ check still
+    /// applies.
+    /// </summary>
+    protected void detailWindowResult(WindowController.WindowResult winResult)
+    {
+        switch (winResult.id)
+        {
+            case WindowController.WindowResultId.buy:
+                this.onBuyButtonClicked();
+                break;
+            case WindowController.WindowResultId.close:
+                ShopWindow component = base.transform.parent.GetComponent<ShopWindow>();
+                component.minoOyajiVoice(NavigatorVoiceTableAccessor.VoiceScene.Wish);
+                break;
+        }
+    }
+    
+    /// <summary>
+    /// Local inventory is updated before the server replies; isValidate_g stays true until the
+    /// reply is handled.
+    /// </summary>
+    protected override void saleWindowResult(WindowController.WindowResult winResult)
+    {
+        ShopWindow component = base.transform.parent.GetComponent<ShopWindow>();
+        if (winResult.id == WindowController.WindowResultId.close)
+        {
+            component.minoOyajiVoice(NavigatorVoiceTableAccessor.VoiceScene.Wish);
+            return;
+        }
+        else if (winResult.id == WindowController.WindowResultId.buy)
+        {
+            component.minoOyajiVoice(NavigatorVoiceTableAccessor.VoiceScene.Attack);
+            // ItemIds and quantities are paired by index; each quantity is multiplied by the
+            // bought count, e.g. 3 per set times 2 sets gives 6.
+            int count = this.itemObj_.ItemIds.Count;
+            for (int i = 0; i < count; i++)
+            {
+                ArrayList quantities = Singleton<ShopItemTableAccessor>.Instance.getQuantities(this.itemObj_.ShopItemId);
+                int amount = (int)(double)quantities[i] * winResult.num;
+                string parameterId = Singleton<ItemsTableAccessor>.Instance.getParameterId(this.itemObj_.ItemIds[i]);
+                PoliticItemParameter politicItemParameter = ServiceLocator<PoliticItemInventory>.Instance.get(parameterId);
+                if (politicItemParameter != null)
+                {
+                    this.ammount = politicItemParameter.addItem(amount);
+                }
+                else if (this.category_ == ItemCategory.special && this.itemObj_.DraftId != null && this.itemObj_.DraftId.Length > 0)
+                {
+                    BuildingDrafts.BuildingDraft draft = ServiceLocator<BuildingDrafts>.Instance.getDraft(this.itemObj_.DraftId);
+                    if (draft == null || draft.id == "none")
+                    {
+                        draft = ServiceLocator<BuildingDrafts>.Instance.addDraft(this.itemObj_.ItemIds[i]);
+                    }
+                    this.ammount = ServiceLocator<BuildingDrafts>.Instance.addAmount(draft.id, amount);
+                }
+                else
+                {
+                    PoliticItemParameter politicItemParameter2 = new PoliticItemParameter(parameterId, amount);
+                    ServiceLocator<PoliticItemInventory>.Instance.putIn(politicItemParameter2);
+                    this.ammount = amount;
+                }
+                // With several item ids the label ends up showing the last item's count.
+                this.posessionNum_g.Text = this.ammount.ToString();
+            }
+        }
+        // Runs for any result id, close returns early so only buy and other ids reach here.
+        component.update();
+        ShopItem.isValidate_g = true;
+        ShopItemTableAccessor instance2 = Singleton<ShopItemTableAccessor>.Instance;
+        bool flag = instance2.isSet(this.itemObj_.ShopItemId);
+        // Non-set items send index 0 and set items send -1.
+        int index = -1;
+        if (!flag)
+        {
+            index = 0;
+        }
+        string storeTable = ServiceLocator<PoliticShopSaleManager>.Instance.UsingStoreTable;
+        ServiceLocator<RpcQueue>.Instance.predicable(delegate(object sender)
+        {
+            WebApiClient webApiClient = (WebApiClient)sender;
+            webApiClient.buyShopItem(this.itemObj_.ShopItemId, index, winResult.num, storeTable, delegate(object result)
+            {
+                Hashtable hashtable = result as Hashtable;
+                // errorReason is shown in a dialog; isValidate_g is still cleared afterwards.
+                if (hashtable.Contains("errorReason"))
+                {
+                    hashtable["SceneId"] = MessageWindow.MessageWindowSceneId.shop;
+                    hashtable["DialogCode"] = hashtable["errorReason"];
+                    ServiceLocator<WindowController>.Instance.createMessageWindow(MessageWindow.MessageWindowSize.s, MessageWindow.MessageWindowType.a, hashtable, true, false, false, null);
+                }
+                else
+                {
+                    // errorTable refreshes sale data and returns early, so isValidate_g is left
+                    // true on this path.
+                    if (hashtable.Contains("errorTable"))
+                    {
+                        string message = Singleton<MessageTableAccessor>.Instance.getMessage("POLITIC_MSG_SHOPSALE_ERROR");
+                        ServiceLocator<PoliticShopSaleManager>.Instance.AskGetShopSaleDataNow();
+                        ServiceLocator<WindowController>.Instance.createMessageWindowCS(message, true, false, false, null);
+                        return;
+                    }
+                    this.updateResources(hashtable["resources"] as Hashtable);
+                    Debug.Log(this.itemObj_.ShopItemId + ", " + index + ", " + winResult.num);
+                }
+                ShopItem.isValidate_g = false;
+            });
+        });
+    }
+}

@@ -1,0 +1,461 @@
+using System;
+using System.Collections;
+using UnityEngine;
+
+/// <summary>
+/// Reads rows of the shop item table by shop item id; missing rows give empty, null, zero or none
+/// values instead of throwing.
+/// </summary>
+public class ShopItemTableAccessor : TableAccessorCore
+{
+    public enum CategoryType
+    {
+        none,
+        draft,
+        navigator,
+        consumable,
+        setitem
+    }
+
+    private const string tableFilename_g = "shop_item.json";
+    
+    public ShopItemTableAccessor()
+    {
+        this.setup();
+    }
+    
+    public void setup()
+    {
+        base.reset("shop_item.json", "shop_item");
+    }
+    
+    /// <summary>
+    /// Reloads from another table file; the name is used without extension as the table key and
+    /// with ".json" as the file.
+    /// </summary>
+    public void resetShopTable(string filename = "shop_item")
+    {
+        base.reset(filename + ".json", filename);
+    }
+
+    private string getMessage(string key)
+    {
+        MessageTableAccessor instance = Singleton<MessageTableAccessor>.Instance;
+        return instance.getMessage(key);
+    }
+    
+    public string getName(string key)
+    {
+        Hashtable hashtable = base.get(key);
+        if (hashtable == null)
+        {
+            return string.Empty;
+        }
+        return this.getMessage((string)hashtable["name"]);
+    }
+    
+    public string getBrief(string key)
+    {
+        Hashtable hashtable = base.get(key);
+        if (hashtable == null)
+        {
+            return string.Empty;
+        }
+        return this.getMessage((string)hashtable["brief"]);
+    }
+    
+    public string getOpenedDesc(string key)
+    {
+        Hashtable hashtable = base.get(key);
+        if (hashtable == null)
+        {
+            return string.Empty;
+        }
+        return (string)hashtable["openDesc"];
+    }
+    
+    /// <summary>
+    /// Reads discount as a bool, while getDiscountRate reads the same field as a number.
+    /// </summary>
+    public bool getDiscount(string key)
+    {
+        Hashtable hashtable = base.get(key);
+        return hashtable != null && (bool)hashtable["discount"];
+    }
+    
+    public string getLockedDesc(string key)
+    {
+        Hashtable hashtable = base.get(key);
+        if (hashtable == null)
+        {
+            return string.Empty;
+        }
+        return (string)hashtable["lockDesc"];
+    }
+
+    /// <summary>
+    /// An unknown category string is not in the map and the cast then throws, unlike the class
+    /// lookups below, which log and return none.
+    /// </summary>
+    public ShopItemTableAccessor.CategoryType getCategoryType(string key)
+    {
+        Hashtable hashtable = base.get(key);
+        if (hashtable == null)
+        {
+            return ShopItemTableAccessor.CategoryType.none;
+        }
+        Hashtable hashtable2 = new Hashtable
+        {
+            {
+                "draft",
+                ShopItemTableAccessor.CategoryType.draft
+            },
+            {
+                "navigator",
+                ShopItemTableAccessor.CategoryType.navigator
+            },
+            {
+                "consumable",
+                ShopItemTableAccessor.CategoryType.consumable
+            },
+            {
+                "setitem",
+                ShopItemTableAccessor.CategoryType.setitem
+            }
+        };
+        return (ShopItemTableAccessor.CategoryType)((int)hashtable2[hashtable["category"].ToString()]);
+    }
+
+    public BuildingCategory getClassBuildingType(string key)
+    {
+        Hashtable hashtable = base.get(key);
+        if (hashtable == null)
+        {
+            return BuildingCategory.none;
+        }
+        Hashtable hashtable2 = new Hashtable
+        {
+            {
+                "castle",
+                BuildingCategory.castle
+            },
+            {
+                "farmHouse",
+                BuildingCategory.farmHouse
+            },
+            {
+                "technicalHouse",
+                BuildingCategory.technicalHouse
+            },
+            {
+                "merchantHouse",
+                BuildingCategory.merchantHouse
+            },
+            {
+                "swordHouse",
+                BuildingCategory.swordHouse
+            },
+            {
+                "bowHouse",
+                BuildingCategory.bowHouse
+            },
+            {
+                "horseHouse",
+                BuildingCategory.horseHouse
+            },
+            {
+                "wildCardHouse",
+                BuildingCategory.wildCardHouse
+            },
+            {
+                "trainingHall",
+                BuildingCategory.trainingHall
+            },
+            {
+                "landmark",
+                BuildingCategory.landmark
+            },
+            {
+                "factory",
+                BuildingCategory.factory
+            },
+            {
+                "goldBlock",
+                BuildingCategory.goldBlock
+            },
+            {
+                "goldProduction",
+                BuildingCategory.goldProduction
+            },
+            {
+                "foodProduction",
+                BuildingCategory.foodProduction
+            },
+            {
+                "woodProduction",
+                BuildingCategory.woodProduction
+            },
+            {
+                "ironProduction",
+                BuildingCategory.ironProduction
+            },
+            {
+                "store",
+                BuildingCategory.store
+            },
+            {
+                "market",
+                BuildingCategory.market
+            },
+            {
+                "friendTactics",
+                BuildingCategory.friendTactics
+            },
+            {
+                "friend",
+                BuildingCategory.friend
+            },
+            {
+                "road",
+                BuildingCategory.road
+            },
+            {
+                "moat",
+                BuildingCategory.moat
+            },
+            {
+                "decor",
+                BuildingCategory.decor
+            },
+            {
+                "topography",
+                BuildingCategory.topography
+            },
+            {
+                "trader",
+                BuildingCategory.trader
+            },
+            {
+                "fishingBoat",
+                BuildingCategory.fishingBoat
+            },
+            {
+                "warship",
+                BuildingCategory.warship
+            }
+        };
+        // Unknown class strings are logged and mapped to none.
+        if (!hashtable2.ContainsKey(hashtable["class"].ToString()))
+        {
+            Debug.Log("ShopItemTableAccessor::getClassType() : illegal classType : " + hashtable["class"]);
+            return BuildingCategory.none;
+        }
+        return (BuildingCategory)((int)hashtable2[hashtable["class"].ToString()]);
+    }
+
+    public ItemCategory getClassItemType(string key)
+    {
+        Hashtable hashtable = base.get(key);
+        if (hashtable == null)
+        {
+            return ItemCategory.none;
+        }
+        Hashtable hashtable2 = new Hashtable
+        {
+            {
+                "potion",
+                ItemCategory.potion
+            },
+            {
+                "doping",
+                ItemCategory.doping
+            },
+            {
+                "skill",
+                ItemCategory.skill
+            },
+            {
+                "gradeup",
+                ItemCategory.gradeup
+            },
+            {
+                "inheritskill",
+                ItemCategory.inheritskill
+            },
+            {
+                "ticket",
+                ItemCategory.ticket
+            },
+            {
+                "key",
+                ItemCategory.key
+            },
+            {
+                "special",
+                ItemCategory.special
+            }
+        };
+        if (!hashtable2.ContainsKey(hashtable["class"].ToString()))
+        {
+            Debug.Log("ShopItemTableAccessor::getClassType() : illegal classType : " + hashtable["class"]);
+            return ItemCategory.none;
+        }
+        return (ItemCategory)((int)hashtable2[hashtable["class"].ToString()]);
+    }
+
+    public bool isSet(string key)
+    {
+        Hashtable hashtable = base.get(key);
+        return hashtable != null && (bool)hashtable["isSet"];
+    }
+
+    /// <summary>
+    /// Returns null if the id and quantity lists differ in length; a repeated id keeps its first
+    /// quantity.
+    /// </summary>
+    public Hashtable getItemIds(string key)
+    {
+        Hashtable hashtable = base.get(key);
+        if (hashtable == null)
+        {
+            return null;
+        }
+        ArrayList arrayList = (ArrayList)hashtable["itemIds"];
+        ArrayList arrayList2 = (ArrayList)hashtable["quantities"];
+        if (arrayList.Count != arrayList2.Count)
+        {
+            return null;
+        }
+        Hashtable hashtable2 = new Hashtable();
+        for (int i = 0; i < arrayList.Count; i++)
+        {
+            if (!hashtable2.ContainsKey(arrayList[i].ToString()))
+            {
+                hashtable2.Add(arrayList[i].ToString(), (int)((double)arrayList2[i]));
+            }
+        }
+        return hashtable2;
+    }
+
+    /// <summary>
+    /// Numbers in the table are doubles, so quantities are cast through double; an id not in the
+    /// entry gives 0.
+    /// </summary>
+    public int getItemQuantity(string key, string itemId)
+    {
+        ArrayList itemIdsArray = this.getItemIdsArray(key);
+        ArrayList quantities = this.getQuantities(key);
+        for (int i = 0; i < itemIdsArray.Count; i++)
+        {
+            if (itemId == itemIdsArray[i].ToString())
+            {
+                return (int)((double)quantities[i]);
+            }
+        }
+        return 0;
+    }
+
+    public ArrayList getItemIdsArray(string key)
+    {
+        Hashtable hashtable = base.get(key);
+        if (hashtable == null)
+        {
+            return null;
+        }
+        return (ArrayList)hashtable["itemIds"];
+    }
+
+    public string getIconName(string key)
+    {
+        Hashtable hashtable = base.get(key);
+        if (hashtable == null)
+        {
+            return null;
+        }
+        return (string)hashtable["iconName"];
+    }
+
+    /// <summary>
+    /// Cost types must be unique, as Hashtable.Add throws on a duplicate key; mismatched list
+    /// lengths give null.
+    /// </summary>
+    public Hashtable getCosts(string key)
+    {
+        Hashtable hashtable = base.get(key);
+        if (hashtable == null)
+        {
+            return null;
+        }
+        ArrayList arrayList = (ArrayList)hashtable["costTypes"];
+        ArrayList arrayList2 = (ArrayList)hashtable["costAmounts"];
+        if (arrayList.Count != arrayList2.Count)
+        {
+            return null;
+        }
+        Hashtable hashtable2 = new Hashtable();
+        for (int i = 0; i < arrayList.Count; i++)
+        {
+            hashtable2.Add(arrayList[i].ToString(), (int)((double)arrayList2[i]));
+        }
+        return hashtable2;
+    }
+
+    public bool isOpenCondition(string key)
+    {
+        Hashtable hashtable = base.get(key);
+        return hashtable != null && (bool)hashtable["openCondition"];
+    }
+
+    public bool isListingCondition(string key)
+    {
+        Hashtable hashtable = base.get(key);
+        return hashtable != null && (bool)hashtable["listingCondition"];
+    }
+
+    public bool isNew(string key)
+    {
+        Hashtable hashtable = base.get(key);
+        return hashtable != null && (bool)hashtable["isNew"];
+    }
+
+    public int getDiscountRate(string key)
+    {
+        Hashtable hashtable = base.get(key);
+        if (hashtable == null)
+        {
+            return 0;
+        }
+        return (int)((double)hashtable["discount"]);
+    }
+
+    public int getSortNo(string key)
+    {
+        Hashtable hashtable = base.get(key);
+        if (hashtable == null)
+        {
+            return -1;
+        }
+        // A missing row sorts as -1.
+        return (int)((double)hashtable["sortno"]);
+    }
+
+    public int getCredit(string key)
+    {
+        Hashtable hashtable = base.get(key);
+        if (hashtable == null)
+        {
+            return 0;
+        }
+        return (int)((double)hashtable["credit"]);
+    }
+
+    public ArrayList getQuantities(string key)
+    {
+        Hashtable hashtable = base.get(key);
+        if (hashtable == null)
+        {
+            return null;
+        }
+        return (ArrayList)hashtable["quantities"];
+    }
+}

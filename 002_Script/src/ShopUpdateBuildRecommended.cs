@@ -1,0 +1,7 @@
+using UnityEngine;
+
+/// <summary>
+/// Adds nothing to ShopUpdate.
+/// </summary>
+public class ShopUpdateBuildRecommended : ShopUpdate {
+}

@@ -1,0 +1,303 @@
+using System.Collections;
+using System.Collections.Generic;
+using System.Text.RegularExpressions;
+
+public static class StrategyCommandResultProcessor
+{
+	/// <summary>
+	/// The result is expected to be a Hashtable parsed from the server's JSON response.
+	/// </summary>
+	private delegate void Callback(Strategy strategy, int cmdId, object result);
+
+	// Commandの並びは必ずStrategyCommandButtonReceiver.Commandの定義と一致すること
+	private static List<Callback> callback_ = new List<Callback>()
+	{
+		{ new Callback(processCancel) },
+		{ new Callback(processMarch) },
+		{ new Callback(processRush) },
+		{ new Callback(processBattle) },
+		{ new Callback(processTraining) },
+		{ new Callback(processRecruit) },
+		{ new Callback(processCastellation) },
+		{ new Callback(processResupply) },
+		{ new Callback(processForcedMarch) },
+		{ new Callback(processAmbush) },
+		{ new Callback(processSiege) },
+		{ new Callback(processRefuge) },
+		{ new Callback(processDisconcertion) },
+		{ new Callback(processEmploy) },
+		{ new Callback(processIdle) },
+		{ new Callback(processChangeBase) },
+		{ new Callback(processAssault) },
+		{ new Callback(processStrategize) },
+		{ new Callback(processRevenge) },
+		{ new Callback(processInformation) },
+
+	};
+
+	/// <summary>
+	/// This runs before the dead and failed checks, so the cached flags, rivalId and playerCounts
+	/// are updated even for a rejected command.
+	/// </summary>
+	private static void setExecuted(object result)
+	{
+		Hashtable selfData = Singleton<StrategyDataCache>.Instance.SelfData;
+		Hashtable tmpRes = (Hashtable)result;
+
+		if (tmpRes.ContainsKey("isExecuted"))
+		{
+			if(!selfData.ContainsKey("isExecuted"))
+			{
+				selfData.Add("isExecuted",tmpRes["isExecuted"]);
+			}
+			else
+			{
+				selfData["isExecuted"] = tmpRes["isExecuted"];
+			}
+		}
+		if (tmpRes.ContainsKey("rivalId"))
+		{
+			selfData["rivalId"] = tmpRes["rivalId"];
+		}
+		else
+		{
+			// A missing rivalId is stored as the string "none" rather than removed.
+			selfData["rivalId"] = "none";
+		}
+		selfData["isAlive"] = tmpRes["isAlive"];
+
+		Hashtable cellData = Singleton<StrategyDataCache>.Instance.CellData;
+		if (tmpRes.ContainsKey("playerCounts"))
+		{
+			cellData["playerCounts"] = tmpRes["playerCounts"];
+		}
+
+	}
+
+	/// <summary>
+	/// cmdId must be a valid Command id, because it indexes callback_ and, in processCommonUpdate,
+	/// cmdNameAry_g.
+	/// </summary>
+	public static bool process(Strategy strategy, int cmdId, object result)
+	{
+		setExecuted(result);
+
+		// The per-command handler and the common update are skipped when the player died or the
+		// command was not executed.
+		if (isDead(strategy, result) || isCommandFailed(strategy, result))
+		{
+			return false;
+		}
+
+		callback_[cmdId](strategy, cmdId, result);
+
+		processCommonUpdate(strategy, cmdId, result);
+
+		return true;
+	}
+	
+	public static bool isDead(Strategy strategy, object result)
+	{
+		Hashtable tmpRes = (Hashtable)result;
+		// This throws if isAlive is missing or is not a boxed bool.
+		bool isAlive = (bool)tmpRes["isAlive"];
+		return (!isAlive);
+	}
+	
+	public static bool isCommandFailed(Strategy strategy, object result)
+	{
+		Hashtable tmpRes = (Hashtable)result;
+		bool isExecuted = (bool)tmpRes["isExecuted"];
+		return (!isExecuted);
+	}
+	
+	private static string getCommandText(int cmdId)
+	{
+		return StrategyCommandButtonReceiver.cmdNameAry_g[cmdId];
+	}
+	
+	private static void useResource(object  result)
+	{
+		Hashtable tmpRes = (Hashtable)result;
+		Hashtable resources = (Hashtable)tmpRes["resources"];
+		UserStatus userStatus = Singleton<UserStatus>.Instance;
+		if(userStatus == null)
+		{
+			return;
+		}
+		foreach(DictionaryEntry pair in resources)
+		{
+			//名前、アマウント
+			string name = (string)pair.Key;	
+			Hashtable value = (Hashtable)pair.Value;
+			// Amounts are read as double, as parsed from JSON, and then truncated; for example,
+			// 12.9 becomes 12.
+			int amount = (int)((double)value["amount"]);
+			userStatus.setResourceValue(name, amount);
+		}
+	}
+	
+	/// <summary>
+	/// This copies the server's player fields into the cache, records the command name, applies the
+	/// resources and refreshes the HUD command display.
+	/// </summary>
+	private static bool processCommonUpdate(Strategy strategy, int cmdId, object result)
+	{
+		string cmdStr = getCommandText(cmdId);
+		Hashtable tmpRes = (Hashtable)result;
+		
+		Hashtable	selfData = Singleton<StrategyDataCache>.Instance.SelfData;
+		selfData["isAlive"] = tmpRes["isAlive"];
+		selfData["isExecuted"] = tmpRes["isExecuted"];
+		selfData["nextOperableTime"] = tmpRes["nextOperableTime"];
+		selfData["operatedTime"] = tmpRes["operatedTime"];
+		selfData["proficiency"] = tmpRes["proficiency"];
+		selfData["currentForceSize"] = tmpRes["currentForceSize"];
+
+		selfData["command"] = cmdStr;
+		
+		Hashtable	cellData = Singleton<StrategyDataCache>.Instance.CellData;
+		cellData["aroundEffect"] = tmpRes["aroundEffect"];
+		
+		useResource(result);
+	
+		strategy.hudController_.updateCommand(cmdStr, () => { });
+
+		return true;
+	}
+	
+	private static void processCancel(Strategy strategy, int cmdId, object result)
+	{
+		Hashtable tmpRes = (Hashtable)result;
+	}
+
+	private static void processMarch(Strategy strategy, int cmdId, object result)
+	{
+		Hashtable tmpRes = (Hashtable)result;
+		ServiceLocator<SoundPlayer>.Instance.sePlay("se300");
+
+		Hashtable selfData = Singleton<StrategyDataCache>.Instance.SelfData;
+		selfData["position"] = tmpRes["position"];
+		selfData["base"] = tmpRes["base"];
+
+		if (tmpRes.ContainsKey("route"))
+		{
+			selfData["route"] = tmpRes["route"];
+		}
+
+		// The cast throws if position is not a string; mc is computed but not used.
+		string destination = (string)tmpRes["position"];
+
+		Regex r = new Regex("([0-9]+)");
+
+		MatchCollection mc = r.Matches(destination);
+
+	}
+
+	private static void processRush(Strategy strategy, int cmdId, object result)
+	{
+		Hashtable tmpRes = (Hashtable)result;
+		ServiceLocator<SoundPlayer>.Instance.sePlay("dgs_cmd_totsugeki");
+	}
+
+	private static void processBattle(Strategy strategy, int cmdId, object result)
+	{
+		Hashtable tmpRes = (Hashtable)result;
+	}
+
+	private static void processTraining(Strategy strategy, int cmdId, object result)
+	{
+		Hashtable tmpRes = (Hashtable)result;
+		ServiceLocator<SoundPlayer>.Instance.sePlay("se302");
+	}
+
+	private static void processRecruit(Strategy strategy, int cmdId, object result)
+	{
+		Hashtable tmpRes = (Hashtable)result;
+		ServiceLocator<SoundPlayer>.Instance.sePlay("se303");
+	}
+	
+	private static void processCastellation(Strategy strategy, int cmdId, object result)
+	{
+		Hashtable tmpRes = (Hashtable)result;
+		ServiceLocator<SoundPlayer>.Instance.sePlay("se313");
+	}
+	
+	private static void processResupply(Strategy strategy, int cmdId, object result)
+	{
+		Hashtable tmpRes = (Hashtable)result;
+		ServiceLocator<SoundPlayer>.Instance.sePlay("se304");
+	}
+
+	private static void processForcedMarch(Strategy strategy, int cmdId, object result)
+	{
+		Hashtable tmpRes = (Hashtable)result;
+		ServiceLocator<SoundPlayer>.Instance.sePlay("dgs_cmd_shingun");
+	}
+
+	private static void processAmbush(Strategy strategy, int cmdId, object result)
+	{
+		Hashtable tmpRes = (Hashtable)result;
+		ServiceLocator<SoundPlayer>.Instance.sePlay("dgs_cmd_shingun");
+	}
+
+	private static void processSiege(Strategy strategy, int cmdId, object result)
+	{
+		Hashtable tmpRes = (Hashtable)result;
+		ServiceLocator<SoundPlayer>.Instance.sePlay("dgs_cmd_fukuhei");
+	}
+
+	private static void processRefuge(Strategy strategy, int cmdId, object result)
+	{
+		Hashtable tmpRes = (Hashtable)result;
+		ServiceLocator<SoundPlayer>.Instance.sePlay("dgs_cmd_renpei");
+	}
+
+	private static void processDisconcertion(Strategy strategy, int cmdId, object result)
+	{
+		Hashtable tmpRes = (Hashtable)result;
+		ServiceLocator<SoundPlayer>.Instance.sePlay("dgs_cmd_hojyu");
+	}
+
+	private static void processEmploy(Strategy strategy, int cmdId, object result)
+	{
+		Hashtable tmpRes = (Hashtable)result;
+		ServiceLocator<SoundPlayer>.Instance.sePlay("dgs_cmd_hojyu");
+	}
+
+
+	private static void processIdle(Strategy strategy, int cmdId, object result)
+	{
+		Hashtable tmpRes = (Hashtable)result;
+	}
+
+	private static void processChangeBase(Strategy strategy, int cmdId, object result)
+	{
+		Hashtable tmpRes = (Hashtable)result;
+		ServiceLocator<SoundPlayer>.Instance.sePlay("dgs_cmd_hojyu");
+	}
+
+	private static void processAssault(Strategy strategy, int cmdId, object result)
+	{
+		Hashtable tmpRes = (Hashtable)result;
+		ServiceLocator<SoundPlayer>.Instance.sePlay("dgs_cmd_hojyu");
+	}
+
+	private static void processStrategize(Strategy strategy, int cmdId, object result)
+	{
+		Hashtable tmpRes = (Hashtable)result;
+		ServiceLocator<SoundPlayer>.Instance.sePlay("se314");
+	}
+
+	private static void processRevenge(Strategy strategy, int cmdId, object result)
+	{
+		Hashtable tmpRes = (Hashtable)result;
+		ServiceLocator<SoundPlayer>.Instance.sePlay("se314");
+	}
+
+	private static void processInformation(Strategy strategy, int cmdId, object result)
+	{
+		Hashtable tmpRes = (Hashtable)result;
+		ServiceLocator<SoundPlayer>.Instance.sePlay("dgs_cmd_hojyu");
+	}
+}

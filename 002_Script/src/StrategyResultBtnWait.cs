@@ -1,0 +1,7 @@
+using UnityEngine;
+
+/// <summary>
+/// Empty component; it carries no behaviour of its own.
+/// </summary>
+public class StrategyResultBtnWait : MonoBehaviour {
+}

@@ -1,0 +1,6 @@
+using UnityEngine;
+
+
+/// ストラテジーの戦況ログ
+public class StrategyResultWindow : WindowBase {
+}

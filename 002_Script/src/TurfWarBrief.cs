@@ -1,0 +1,123 @@
+using UnityEngine;
+using System.Collections;
+
+public class TurfWarBrief : MonoBehaviour
+{
+	public Camera camera_;
+
+	public TurfWarWorldMap worldMap_;
+
+	private float saveWinCameraDepth_;
+
+	void Awake()
+	{
+        // Starts the fader at the first argument's level so the scene is covered before setup
+        // runs; onSetup later plays it back the other way over half a second.
+        ServiceLocator<Fader>.Instance.play( 1f, 0f );
+	}
+
+	void Start()
+	{
+		ServiceLocator<FullScreenChanger>.Instance.addFullScreenCamera(camera_);
+
+		onSetup ();
+
+		// The two cameras are looked up by absolute path each frame until both exist, so the swap
+		// may finish several frames after Start.
+		StartCoroutine( swapCamera( "/ServiceLocatorRoot/WinCamera", "/ServiceLocatorRoot/GlobalCamera" ) );
+
+	}
+
+	// Update is called once per frame
+	void Update ()
+	{
+	
+	}
+
+
+	void onSetup()
+	{
+        // Without a valid cache the scene is left for "politic" at once, and no UI camera, music
+        // or map setup is done.
+        if( false == Singleton<TurfWarBriefCache>.Instance.IsValid )
+		{
+            ServiceLocator<StreamingSceneChanger>.Instance.process("politic", 0.5f, null);
+            return;
+		}
+
+		UIManager.instance.AddCamera (camera_, -1, 10000f, UIManager.instance.uiCameras.Length);
+
+        worldMap_.setup();
+
+        StatusView.Instance.setTimerView(false);
+
+		ServiceLocator<Fader>.Instance.play(0f, 0.5f);
+        ServiceLocator<SoundPlayer>.Instance.bgmPlayStream("music_war", 0.5f);
+
+        var status = StatusView.Instance;
+        status.enableGotoMypage(false);
+        status.setTimerView(false);
+	}
+
+	public void destroy()
+	{
+		StopAllCoroutines ();
+
+
+		Transform t_camera1 = transform.Find( "/ServiceLocatorRoot/WinCamera" );
+		Transform t_camera2 = transform.Find( "/ServiceLocatorRoot/GlobalCamera" );
+
+		// The swap runs only when both cameras are found, but the depth restore below still uses
+		// the first camera even when only the second is missing.
+		if( t_camera1 != null && t_camera2 != null )
+		{
+			GlobalCamera.swapUIManagerCamera (t_camera1.GetComponent<Camera> (), t_camera2.GetComponent<Camera> ());
+		}
+
+		t_camera1.GetComponent<Camera>().depth = saveWinCameraDepth_;
+	}
+
+
+	IEnumerator swapCamera( string camera1, string camera2 )
+	{
+		Transform obj1 = null;
+		Transform obj2 = null;
+
+		bool bloop = true;
+		while( bloop )
+		{
+			if( obj1 == null )
+			{
+				obj1 = transform.Find( camera1 );
+			}
+
+			if( obj2 == null )
+			{
+				obj2 = transform.Find( camera2 );
+			}
+
+			if( obj1 == null || obj2 == null )
+			{
+				yield return null;
+				continue;
+			}
+
+			bloop = false;
+			break;
+
+		}
+
+		// Retried every frame until the swap reports success; the original depth is saved only
+		// after that, so destroy restores whatever depth was last saved.
+		while( GlobalCamera.swapUIManagerCamera (obj1.GetComponent<Camera> (), obj2.GetComponent<Camera> ()) == false )
+		{
+			yield return null;
+		}
+
+		saveWinCameraDepth_ = obj1.GetComponent<Camera> ().depth;
+		// Depth 8 keeps the win camera drawing above cameras with a lower depth while the briefing
+		// is shown.
+		obj1.GetComponent<Camera> ().depth = 8f;
+	}
+
+}

@@ -1,0 +1,189 @@
+using UnityEngine;
+using System;
+using System.Collections.Generic;
+
+/// <summary>
+/// Spawns up to ten prefabs from animation events; each eff_spownNN is called by name, so renaming
+/// one silently breaks its event.
+/// </summary>
+[Serializable]
+public class eff_Unit_Rev_EffectEvent_CS : MonoBehaviour {
+
+	//インスペクターから各要素を代入
+	//エフェクト本体
+	public	Transform   eff_01;
+	public	Transform   eff_02;
+	public	Transform   eff_03;
+	public	Transform   eff_04;
+	public	Transform   eff_05;
+	public	Transform   eff_06;
+	public	Transform   eff_07;
+	public	Transform   eff_08;
+	public	Transform   eff_09;
+	public	Transform   eff_10;
+
+	//各エフェクトの表示位置（調節用）
+	public	Vector3    eff_01_pos;
+	public	Vector3    eff_02_pos;
+	public	Vector3    eff_03_pos;
+	public	Vector3    eff_04_pos;
+	public	Vector3    eff_05_pos;
+	public	Vector3    eff_06_pos;
+	public	Vector3    eff_07_pos;
+	public	Vector3    eff_08_pos;
+	public	Vector3    eff_09_pos;
+	public	Vector3    eff_10_pos;
+
+	//エフェクトのための簡易表示
+	public List<Transform> objects;
+
+	//処理
+	
+	//初期化
+	void  Awake (){
+		// Created in Awake so spawn events fired later always have a list to add to.
+		objects = new List<Transform>();
+	}
+	
+	//ここのエフェクトが消えるときに、展開したエフェクトを一括削除
+	void  OnDestroy (){
+		
+		// Spawned effects are not parented to this object, so they would outlive it without this
+		// loop.
+		for (int index = 0; index < objects.Count; index++){
+			// Entries already destroyed, for example by their own timer, compare equal to null in
+			// Unity and are skipped.
+			if (objects[index] != null){
+				UnityEngine.Object.Destroy(objects[index].gameObject);			
+			}
+		}
+		// Cleared after use; any spawn event arriving after this point would have no list to add
+		// to.
+		objects = null;
+	}
+
+
+	//各エフェクトを発生
+	
+	//エフェクト01
+	void  eff_spown01 (){
+		// An empty slot logs an error and spawns nothing. The same check guards every spawn method
+		// below.
+		if(null == eff_01)
+		{
+			Debug.LogError("error:eff01 is null");
+			return;
+		}		
+		//エフェクト本体の生成	
+		objects.Add((Transform)UnityEngine.Object.Instantiate(eff_01, eff_01_pos, transform.rotation));
+		return;
+	}
+
+	//エフェクト02
+	void  eff_spown02 (){
+		if(null == eff_02)
+		{
+			Debug.LogError("error:eff02 is null");
+			return;
+		}		
+		//エフェクト本体の生成	
+		objects.Add((Transform)UnityEngine.Object.Instantiate(eff_02, eff_02_pos, transform.rotation));
+		return;
+	}
+	
+	//エフェクト03
+	void  eff_spown03 (){
+		if(null == eff_03)
+		{
+			Debug.LogError("error:eff03 is null");
+			return;
+		}		
+		//エフェクト本体の生成	
+		objects.Add((Transform)UnityEngine.Object.Instantiate(eff_03, eff_03_pos, transform.rotation));
+		return;
+	}
+	
+	//エフェクト04
+	void  eff_spown04 (){
+		if(null == eff_04)
+		{
+			Debug.LogError("error:eff04 is null");
+			return;
+		}		
+		//エフェクト本体の生成	
+		objects.Add((Transform)UnityEngine.Object.Instantiate(eff_04, eff_04_pos, transform.rotation));
+		return;
+	}
+	
+	//エフェクト05
+	void  eff_spown05 (){
+		if(null == eff_05)
+		{
+			Debug.LogError("error:eff05 is null");
+			return;
+		}		
+		//エフェクト本体の生成	
+		objects.Add((Transform)UnityEngine.Object.Instantiate(eff_05, eff_05_pos, transform.rotation));
+		return;
+	}
+	
+	//エフェクト06
+	void  eff_spown06 (){
+		if(null == eff_06)
+		{
+			Debug.LogError("error:eff06 is null");
+			return;
+		}		
+		//エフェクト本体の生成	
+		objects.Add((Transform)UnityEngine.Object.Instantiate(eff_06, eff_06_pos, transform.rotation));
+		return;
+	}
+	
+	//エフェクト07
+	void  eff_spown07 (){
+		if(null == eff_07)
+		{
+			Debug.LogError("error:eff07 is null");
+			return;
+		}		
+		//エフェクト本体の生成	
+		objects.Add((Transform)UnityEngine.Object.Instantiate(eff_07, eff_07_pos, transform.rotation));
+		return;
+	}	
+	
+	//エフェクト08
+	void  eff_spown08 (){
+		if(null == eff_08)
+		{
+			Debug.LogError("error:eff08 is null");
+			return;
+		}		
+		//エフェクト本体の生成	
+		objects.Add((Transform)UnityEngine.Object.Instantiate(eff_08, eff_08_pos, transform.rotation));
+		return;
+	}
+	
+	//エフェクト09
+	void  eff_spown09 (){
+		if(null == eff_09)
+		{
+			Debug.LogError("error:eff09 is null");
+			return;
+		}		
+		//エフェクト本体の生成	
+		objects.Add((Transform)UnityEngine.Object.Instantiate(eff_09, eff_09_pos, transform.rotation));
+		return;
+	}
+	
+	//エフェクト10
+	void  eff_spown10 (){
+		if(null == eff_10)
+		{
+			Debug.LogError("error:eff10 is null");
+			return;
+		}		
+		//エフェクト本体の生成	
+		objects.Add((Transform)UnityEngine.Object.Instantiate(eff_10, eff_10_pos, transform.rotation));
+		return;
+	}
+}

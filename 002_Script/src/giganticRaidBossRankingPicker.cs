@@ -1,0 +1,8 @@
+using UnityEngine;
+
+/// <summary>
+/// Uses RankingPicker unchanged for this boss's ranking.
+/// </summary>
+public class giganticRaidBossRankingPicker : RankingPicker 
+{
+}

@@ -1,0 +1,8 @@
+using UnityEngine;
+
+/// <summary>
+/// Component whose GameObject the page shows or hides through enableAvatar.
+/// </summary>
+public class mypageAvatar : MonoBehaviour
+{
+}

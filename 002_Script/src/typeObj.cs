@@ -1,0 +1,12 @@
+using UnityEngine;
+using jp_co_elnezo_fw.animation;
+
+/// <summary>
+/// Pairs a battle mode with the sprite that shows it.
+/// </summary>
+[System.Serializable]
+public class typeObj
+{
+	public CharacterConflatePreviewSkillType.vsSkilEnableType type_;
+	public PackedSprite typeSprite_ = null;
+}
