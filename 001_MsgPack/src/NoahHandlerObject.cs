@@ -59,19 +59,19 @@ public class NoahHandlerObject : MonoBehaviour, NoahUnity.NoahHandlerInterface {
 			/// IsCallback rebuilds the bit from the kind. A new kind needs its own flag and an
 			/// index below 32 to fit the uint mask; the last kind, 12, gives 4096.
 			/// </summary>
-			OnCommitFlag = 1 << OnCommit,
-			OnConnectFlag = 1 << OnConnect,
-			OnDeleteFlag = 1 << OnDelete,
-			OnGetPointFlag = 1 << OnGetPoint,
-			OnGUIDFlag = 1 << OnGUID,
-			OnPurchasedFlag = 1 << OnPurchased,
-			OnUsedPointFlag = 1 << OnUsedPoint,
-			OnBannerViewFlag = 1 << OnBannerView,
-			OnReviewFlag = 1 << OnReview,
-			OnRewardViewFlag = 1 << OnRewardView,
-			OnOfferFlag = 1 << OnOffer,
-			OnShopFlag = 1 << OnShop,
-			NoahBannerWallViewControllerDidFnishFlag = 1 << NoahBannerWallViewControllerDidFnish,
+			OnCommitFlag = 1 << (int)OnCommit,
+			OnConnectFlag = 1 << (int)OnConnect,
+			OnDeleteFlag = 1 << (int)OnDelete,
+			OnGetPointFlag = 1 << (int)OnGetPoint,
+			OnGUIDFlag = 1 << (int)OnGUID,
+			OnPurchasedFlag = 1 << (int)OnPurchased,
+			OnUsedPointFlag = 1 << (int)OnUsedPoint,
+			OnBannerViewFlag = 1 << (int)OnBannerView,
+			OnReviewFlag = 1 << (int)OnReview,
+			OnRewardViewFlag = 1 << (int)OnRewardView,
+			OnOfferFlag = 1 << (int)OnOffer,
+			OnShopFlag = 1 << (int)OnShop,
+			NoahBannerWallViewControllerDidFnishFlag = 1 << (int)NoahBannerWallViewControllerDidFnish,
 		};
 		
 		protected Responder responder_;

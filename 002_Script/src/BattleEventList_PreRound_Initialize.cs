@@ -1,8 +1,8 @@
 using UnityEngine;
 using System.Collections;
 
-using BattleLogManager;
-using BattleLogManager.Process;
+using static BattleLogManager;
+using static BattleLogManager.Process;
 using HashTable = System.Collections.Hashtable;
 using ProcMessage = BattleLogManager.Process.ProcMessage;
 

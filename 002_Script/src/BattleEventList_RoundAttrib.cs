@@ -1,7 +1,6 @@
 using System.Collections.Generic;
 using UnityEngine;
-using Master;
-using BattleLogManager.Process;
+using static BattleLogManager.Process;
 
 /// <summary>
 /// Turns one round-attribute message into a single clip of attribute effects, with stat changes

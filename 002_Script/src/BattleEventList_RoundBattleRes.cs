@@ -1,8 +1,7 @@
 using System.Collections;
 using System.Collections.Generic;
 using UnityEngine;
-using Master;
-using BattleLogManager.Process;
+using static BattleLogManager.Process;
 
 /// <summary>
 /// Builds the clash result clips for one round, branching on whether the attacker won.

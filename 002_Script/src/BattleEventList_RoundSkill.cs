@@ -1,8 +1,7 @@
 using System;
 using System.Collections.Generic;
 using UnityEngine;
-using BattleLogManager.Process;
-using Master;
+using static BattleLogManager.Process;
 using Debug = UnityEngine.Debug;
 
 /// <summary>

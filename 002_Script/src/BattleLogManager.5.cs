@@ -5,21 +5,6 @@ using System.Collections.Generic;
 public partial class BattleLogManager {
     public partial class Process {
 	
-		// プロセスメッセージ.
-		public const string msg_round_end = "msg_round_end";
-		public const string msg_final_result = "msg_final_result";
-		
-		public List<ProcMessage> procMessages;	// プロセスメッセージの格納先.
-		private List<bool> roundSeparatorList;
-		
-		// 結果HPのひな形.
-		private HPResult hpResult;
-		
-		// バトログの情報を整理する過程でスキルの発動順にスキル名を記述したリストを取得する.
-		public List<string> skillPlates;
-		
-		// バトログの情報を整理する過程で戦術の発動順にスキル名を記述したリストを取得する.
-		public List<string> tacticsPlates;
 		
 		
 		

@@ -1,7 +1,6 @@
 using UnityEngine;
 using System.Collections;
 
-using Boomlagoon.JSON;
 
 /** ボードのWebView
   * 各リソースをHTML上で置き換えるため、置き換え用の関数がいくつか用意されている

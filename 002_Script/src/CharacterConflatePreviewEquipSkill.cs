@@ -1,6 +1,5 @@
 using UnityEngine;
 using System.Collections.Generic;
-using jp_co_elnezo_fw.animation;
 
 /// <summary>
 /// Preview row for one equipment skill: category icon, name, description, rarity colour, learn

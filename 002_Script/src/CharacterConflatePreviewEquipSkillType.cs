@@ -1,6 +1,5 @@
 using UnityEngine;
 using System.Collections;
-using jp_co_elnezo_fw.animation;
 using System.Collections.Generic;
 
 [System.Serializable]

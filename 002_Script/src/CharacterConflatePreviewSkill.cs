@@ -1,5 +1,4 @@
 using UnityEngine;
-using jp_co_elnezo_fw.animation;
 
 /// <summary>
 /// Preview row for one character skill; its parts are found by child name, first under the hover

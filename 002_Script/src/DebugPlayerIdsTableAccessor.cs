@@ -1,6 +1,5 @@
 using System.Collections;
 using UnityEngine;
-using UniLinq;
 using System.Xml.Serialization;
 
 /// <summary>

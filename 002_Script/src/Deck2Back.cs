@@ -1,6 +1,4 @@
 using UnityEngine;
-using Cute;
-using Galvitia;
 
 public partial class Deck2Back : MonoBehaviour
 {

@@ -1,7 +1,6 @@
 using UnityEngine;
 using System.Collections;
 using System.Collections.Generic;
-using J = JsonMapper;
 
 public class DeckConflateCards_Character : DeckConflateCards
 {

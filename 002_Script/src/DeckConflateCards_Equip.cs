@@ -1,8 +1,6 @@
 using UnityEngine;
 using System.Collections;
 using System.Collections.Generic;
-using U = UI;
-using J = JsonMapper;
 
 public class DeckConflateCards_Equip : DeckConflateCards
 {

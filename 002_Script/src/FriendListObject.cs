@@ -1,7 +1,6 @@
 using UnityEngine;
 using System.Collections;
 using System.Collections.Generic;
-using FriendAccessor;
 
 public class FriendListObject : MonoBehaviour {
 	private GameObject renderObj_;

@@ -1,8 +1,6 @@
 using UnityEngine;
-using FriendAccessor;
 using System.Collections;
 using System.Collections.Generic;
-using Window;
 
 public class FriendListResultWindow : FriendListWindow {
 

@@ -1,6 +1,4 @@
 using UnityEngine;
-using Bacon2d;
-using GameDataEditor;
 
 /// <summary>
 /// Debug key handling, active only while Configs reports debug mode.

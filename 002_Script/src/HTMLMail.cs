@@ -3,7 +3,6 @@ using System.Collections;
 using System.Diagnostics;
 using System.Linq;
 using UnityEngine;
-using GameDataEditor;
 
 // メールシステム　for htmlAPI
 public class HTMLMailCore {

@@ -1,8 +1,6 @@
 using UnityEngine;
 using System;
 using System.Collections;
-using ItemIDStruct;
-using XMLDLCD.RewardUtil;
 using System.Collections.Generic;
 
 /// <summary>

@@ -2,9 +2,6 @@ using UnityEngine;
 using System.Collections;
 using System.Collections.Generic;
 using System;
-using Manager.Invite;
-using WS.Manager;
-using Calmenia.CPIChecker;
 
 /// <summary>
 /// Mediator between the game and an embedded reward web page: fetches the player's standing for the

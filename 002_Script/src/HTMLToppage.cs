@@ -1,6 +1,5 @@
 using System;
 using System.Security.Cryptography;
-using Pelberix.Disk;
 using UnityEngine;
 
 

@@ -2,7 +2,6 @@ using System;
 using System.Collections;
 using System.Text;
 using System.Net;
-using Pelberix.Disk;
 using UnityEngine;
 using NoahUnity;
 

@@ -1,7 +1,5 @@
 using NoahUnity;
-using UnibillHandler;
 using UnityEngine;
-using Pelberix.Debugging;
 
 public class HTMLTreasureMediatorBase : HTMLCore
 {

@@ -1,6 +1,5 @@
 using System;
 using System.Collections;
-using Tactics.parameter;
 using UnityEngine;
 
 public class InventoryBuildDetailWindow : WindowBase

@@ -1,6 +1,5 @@
 using System.Collections;
 using System.Collections.Generic;
-using Sage;
 
 /// <summary>
 /// Weighted prize table. Each entry's probability is its weight divided by the sum of all weights.

@@ -2,8 +2,6 @@ using System.Collections;
 using System.Collections.Generic;
 using UnityEngine;
 
-using ServiceStatusId = ServerDataIndexDefine.ServiceStatusId;
-
 /// <summary>
 /// Resolves keys starting with "SPERROR_MSG_" to the table loaded from spErrorMessage.json; entries
 /// are read through the configured language code with a fallback.

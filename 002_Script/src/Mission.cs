@@ -1,7 +1,5 @@
 using UnityEngine;
 
-using PVPBattleTypeId	= ServerDataDefine.PVPBattleTypeId;
-
 /// <summary>
 /// This class has no members.
 /// </summary>

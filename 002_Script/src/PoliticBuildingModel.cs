@@ -2,7 +2,6 @@ using System;
 using UnityEngine;
 using System.Collections.Generic;
 using System.Collections;
-using CodeCrypt;
 
 /// <summary>
 /// Shows one building model: loads its prefab and its click mask (a BitsTexture read from a ".bin"

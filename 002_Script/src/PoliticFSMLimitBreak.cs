@@ -1,5 +1,4 @@
 using UnityEngine;
-using SerializableElement;
 
 /// <summary>
 /// Nothing is set up here; this component has no behaviour.

@@ -1,4 +1,3 @@
-using SerializableElement;
 using UnityEngine;
 
 public class PoliticFSMMenuStarter : PoliticFSMBase

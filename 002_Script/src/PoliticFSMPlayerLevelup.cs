@@ -1,5 +1,4 @@
 using System.Collections;
-using SerializableElement;
 using UnityEngine;
 
 /// <summary>

@@ -1,9 +1,6 @@
 using UnityEngine;
 using System.Collections;
 using System.Collections.Generic;
-using Cryptography;
-using Persist;
-using NaMaster;
 
 public class QuestDataCache 
 {

@@ -2,13 +2,6 @@ using System;
 using System.Collections;
 using System.Collections.Generic;
 using UnityEngine;
-using SimpleJson;
-using LoadCustomJson;
-using MessageEnum;
-using window;
-using ItemDataDefinition;
-using CommandEnum;
-using PoliticServerDefine;
 
 /// <summary>
 /// Shop page for buildings: builds paged three-column cards from the server lists and keeps draft

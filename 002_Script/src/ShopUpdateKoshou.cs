@@ -1,7 +1,5 @@
 using UnityEngine;
 using System.Collections;
-using LoadCustomJson;
-using window;
 
 /// <summary>
 /// Page that loads the ShopItemKoshou prefab; init does nothing and update always reports no cards.

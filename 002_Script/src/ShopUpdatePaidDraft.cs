@@ -2,12 +2,6 @@ using System;
 using System.Collections;
 using System.Collections.Generic;
 using UnityEngine;
-using SimpleJson;
-using LoadCustomJson;
-using CommandEnum;
-using MessageEnum;
-using window;
-using ItemDataDefinition;
 
 public class ShopUpdatePaidDraft : ShopUpdate
 {

@@ -2,11 +2,6 @@ using System;
 using System.Collections;
 using System.Collections.Generic;
 using UnityEngine;
-using SimpleJson;
-using LoadCustomJson;
-using window;
-using ItemDataDefinition;
-using PoliticServerDefine;
 
 /// <summary>
 /// Shop page for support items, paged three per row, reloaded when the sale state changes.

@@ -1,7 +1,5 @@
 using UnityEngine;
 using System;
-using Config;
-using UI.Common;
 
 /// <summary>
 /// 通常Picker

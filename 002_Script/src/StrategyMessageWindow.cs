@@ -1,6 +1,5 @@
 using System.Collections;
 using UnityEngine;
-using XmlOperation;
 
 /// <summary>
 /// Confirm dialog for a map command: shows title, message, terrain effect, both forces and up to

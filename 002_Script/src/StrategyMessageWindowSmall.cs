@@ -1,7 +1,6 @@
 using System;
 using System.Collections;
 using UnityEngine;
-using XmlOperation;
 
 /// <summary>
 /// Message or error dialog with three prepared sizes; setup currently always uses size s and type

@@ -1,6 +1,5 @@
 using System.Collections;
 using UnityEngine;
-using XmlOperation;
 
 /// <summary>
 /// Map step that lets the player pick a destination, confirms the march with costs, then sends it.

@@ -1,7 +1,6 @@
 using System;
 using UnityEngine;
 using System.Collections;
-using Comment;
 
 /// <summary>
 /// Dialog that shows the turf-war ranking page; it closes itself when the page reports back.

@@ -3,7 +3,6 @@ using System.Collections;
 using System.Collections.Generic;
 
 using UnityEngine;
-using Utility;
 
 /// <summary>
 /// Series detail window: pages through the series' items (10 per page) and its reward items, and

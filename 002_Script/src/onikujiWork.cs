@@ -1,7 +1,7 @@
 using UnityEngine;
 using System.Collections;
 using System.Collections.Generic;
-using HTMLOnikuzi;
+using static HTMLOnikuzi;
 
 /// <summary>
 /// Holds the draw state for one screen: soul balances per draw type, the last draw result and the

@@ -1,5 +1,5 @@
 using UnityEngine;
-using HTMLOnikuzi;
+using static HTMLOnikuzi;
 
 public class siegeBriefBg : MonoBehaviour {
 

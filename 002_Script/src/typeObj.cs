@@ -1,5 +1,4 @@
 using UnityEngine;
-using jp_co_elnezo_fw.animation;
 
 /// <summary>
 /// Pairs a battle mode with the sprite that shows it.

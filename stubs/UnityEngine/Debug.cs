@@ -8,5 +8,8 @@ namespace UnityEngine
 		public static void Log (object message) { Console.WriteLine (message); }
 		public static void LogWarning (object message) { Console.WriteLine ("Warning: " + message); }
 		public static void LogError (object message) { Console.Error.WriteLine ("Error: " + message); }
+		public static void LogException (Exception exception) { Console.Error.WriteLine ("Exception: " + exception); }
+		// pauses the editor; there is none
+		public static void Break () { }
 	}
 }

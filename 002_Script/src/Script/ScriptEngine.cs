@@ -3,7 +3,7 @@ using System.Collections;
 using System.Collections.Generic;
 using System.Xml;
 using Script;
-using Script.Parser;
+using static Script.Parser;
 
 namespace Script
 {

@@ -2,7 +2,6 @@ using System;
 using System.Collections;
 using UnityEngine;
 using System.Collections.Generic;
-using DataBase;
 
 namespace Script {
   // 他クラスからの呼び出してつかう

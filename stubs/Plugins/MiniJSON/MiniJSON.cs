@@ -21,6 +21,12 @@ public class MiniJSON
 		}
 	}
 
+	/// <summary>JsonDecode for a coroutine: one step, after which Current holds the decoded value.</summary>
+	public static IEnumerator JsonDecodeAsync (string json)
+	{
+		yield return JsonDecode (json);
+	}
+
 	static object ToObject (JsonElement e)
 	{
 		switch (e.ValueKind) {

@@ -1,0 +1,23 @@
+// Stand-in for UnityEngine's AndroidJavaObject and AndroidJavaClass: there is no Java runtime, so a
+// call does nothing and answers its type's default (null, false, 0): nothing is ever granted.
+using System;
+
+namespace UnityEngine
+{
+	public class AndroidJavaObject : IDisposable
+	{
+		public AndroidJavaObject (string className, params object[] args) { }
+
+		public void Call (string methodName, params object[] args) { }
+		public T Call<T> (string methodName, params object[] args) { return default (T); }
+		public void CallStatic (string methodName, params object[] args) { }
+		public T CallStatic<T> (string methodName, params object[] args) { return default (T); }
+		public T GetStatic<T> (string fieldName) { return default (T); }
+		public void Dispose () { }
+	}
+
+	public class AndroidJavaClass : AndroidJavaObject
+	{
+		public AndroidJavaClass (string className) : base (className) { }
+	}
+}
