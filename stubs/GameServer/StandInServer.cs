@@ -1,0 +1,75 @@
+// Stand-in for the game's API server: an HttpListener on 127.0.0.1 that answers each API the
+// client posts (<ServerBase>/api/<group>/<name>, form field "params" = JSON) with the JSON file
+// responses/<group>/<name>.json, and 404 where no file is. It keeps the calls it was sent.
+using System;
+using System.Collections.Generic;
+using System.IO;
+using System.Net;
+using System.Net.Sockets;
+using System.Text;
+using System.Threading;
+
+namespace GameServer
+{
+	public class StandInServer : IDisposable
+	{
+		readonly HttpListener listener = new HttpListener ();
+		readonly string responses;
+		public readonly List<KeyValuePair<string, string>> Calls = new List<KeyValuePair<string, string>> ();
+
+		public int Port { get; private set; }
+		public string Host { get { return "127.0.0.1:" + Port; } }
+
+		public StandInServer (string responsesFolder = null)
+		{
+			responses = responsesFolder ?? Path.Combine (AppContext.BaseDirectory, "responses");
+			TcpListener probe = new TcpListener (IPAddress.Loopback, 0);
+			probe.Start ();
+			Port = ((IPEndPoint)probe.LocalEndpoint).Port;
+			probe.Stop ();
+			listener.Prefixes.Add ("http://127.0.0.1:" + Port + "/");
+			listener.Start ();
+			new Thread (Serve) { IsBackground = true }.Start ();
+		}
+
+		void Serve ()
+		{
+			while (listener.IsListening) {
+				HttpListenerContext context;
+				try {
+					context = listener.GetContext ();
+				} catch (Exception) {
+					return;
+				}
+				Answer (context);
+			}
+		}
+
+		void Answer (HttpListenerContext context)
+		{
+			string path = context.Request.Url.AbsolutePath;
+			int api = path.IndexOf ("/api/", StringComparison.Ordinal);
+			string name = api < 0 ? path.TrimStart ('/') : path.Substring (api + 5);
+			string body = new StreamReader (context.Request.InputStream).ReadToEnd ();
+			string parameters = null;
+			foreach (string pair in body.Split ('&')) {
+				if (pair.StartsWith ("params=", StringComparison.Ordinal))
+					parameters = WebUtility.UrlDecode (pair.Substring (7));
+			}
+			lock (Calls)
+				Calls.Add (new KeyValuePair<string, string> (name, parameters));
+
+			string file = Path.Combine (responses, name + ".json");
+			byte[] answer = File.Exists (file) ? File.ReadAllBytes (file) : Encoding.UTF8.GetBytes ("not found: " + name);
+			context.Response.StatusCode = File.Exists (file) ? 200 : 404;
+			context.Response.ContentType = "application/json";
+			context.Response.OutputStream.Write (answer, 0, answer.Length);
+			context.Response.Close ();
+		}
+
+		public void Dispose ()
+		{
+			listener.Close ();
+		}
+	}
+}

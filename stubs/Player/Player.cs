@@ -1,0 +1,57 @@
+// Stand-in for the Unity player: it starts the first scene, "bootup", whose object carries BootUp
+// (with the scene objects its inspector fields name), runs the engine's frame loop, and passes on
+// what the Android wrapper would send with UnitySendMessage. It starts the game-server stand-in on
+// 127.0.0.1 and hands its address to the login.
+//
+//   dotnet run --project stubs/Player -- [--slogin | --devlogin NAME | --send OBJECT METHOD ARG]...
+//       [--start CLASS] [--until SCENE] [--frames N]
+//
+//   --slogin            the host's login message, {"token":…,"host":"127.0.0.1:PORT","id":…}
+//   --devlogin NAME     BootUp.devlogin with an account name
+//   --send O M A        any UnitySendMessage(object, method, arg); {host} in A is the server's address
+//   --start CLASS       a MonoBehaviour to start by class name instead of BootUp (a try)
+//   --until SCENE       stop once that scene is loaded (default afterLogin)
+//   --frames N          stop after N frames (default 3000)
+using System;
+using System.Collections.Generic;
+using GameServer;
+using UnityEngine;
+
+public static class Player
+{
+	public static int Main (string[] args)
+	{
+		string until = "afterLogin", start = "BootUp";
+		int frames = 3000;
+		var messages = new List<string[]> ();
+		for (int i = 0; i < args.Length; i++) {
+			switch (args [i]) {
+			case "--slogin": messages.Add (new[] { "bootup", "slogin", "{\"token\":\"player-token\",\"host\":\"{host}\",\"id\":\"player-id\"}" }); break;
+			case "--devlogin": messages.Add (new[] { "bootup", "devlogin", args [++i] }); break;
+			case "--send": messages.Add (new[] { args [++i], args [++i], args [++i] }); break;
+			case "--start": start = args [++i]; break;
+			case "--until": until = args [++i]; break;
+			case "--frames": frames = int.Parse (args [++i]); break;
+			default: Console.Error.WriteLine ("unknown argument: " + args [i]); return 2;
+			}
+		}
+
+		using (var server = new StandInServer ()) {
+			Console.WriteLine ("game server: " + server.Host);
+			Engine.SceneLoaded += name => Console.WriteLine ("scene: " + name);
+			Application.LoadLevel ("bootup");
+			Engine.Step (1);
+			var sceneResources = new GameObject ("sceneResources");
+			sceneResources.SetActive (false);
+			MonoBehaviour boot = Engine.Create ("bootup", start);
+			if (start == "BootUp")
+				boot.GetType ().GetField ("sceneResources_").SetValue (boot, sceneResources);
+			Engine.Step (1);
+			foreach (string[] m in messages)
+				Engine.SendMessage (m [0], m [1], m [2].Replace ("{host}", server.Host));
+			bool reached = Engine.RunUntil (() => Application.loadedLevelName == until, frames);
+			Console.WriteLine (reached ? "reached scene " + until : "stopped after " + Time.frameCount + " frames in scene " + Application.loadedLevelName);
+			return reached ? 0 : 1;
+		}
+	}
+}
