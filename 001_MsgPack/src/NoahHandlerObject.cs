@@ -163,7 +163,7 @@ public class NoahHandlerObject : MonoBehaviour, NoahUnity.NoahHandlerInterface {
 				CommandQueue que = (CommandQueue)this.queue_.Dequeue();
 				if ( que.IsCallback(cbkind) )
 				{
-					Hashtable ht = NewJSON.JsonDecode( arg ) as Hashtable;
+					Hashtable ht = MiniJSON.JsonDecode( arg ) as Hashtable;
 					bool bRetry = false;
 					if( null != ht ) {
 						// The decoded object must hold a "result" whose text is an integer; a
@@ -290,7 +290,7 @@ public class NoahHandlerObject : MonoBehaviour, NoahUnity.NoahHandlerInterface {
 			// caller's responder is not called, so the caller hears once, on the commit result or
 			// on a connect result that is not Success.
 			bool bResult = true;
-			Hashtable ht = NewJSON.JsonDecode( arg ) as Hashtable;
+			Hashtable ht = MiniJSON.JsonDecode( arg ) as Hashtable;
 			if( null != ht ) {
 				string strTmp = ht["result"].ToString();
 				switch (cbkind) {
@@ -388,7 +388,7 @@ public class NoahHandlerObject : MonoBehaviour, NoahUnity.NoahHandlerInterface {
 			// Close and any other result remove it. Unconnected and Failure only arrive here after
 			// the retries are used up. The caller is told about every decoded result.
 			bool bResult = true;
-			Hashtable ht = NewJSON.JsonDecode( arg ) as Hashtable;
+			Hashtable ht = MiniJSON.JsonDecode( arg ) as Hashtable;
 			if( null != ht ) {
 				string strTmp = ht["result"].ToString();
 				switch (NoahUnity.Noah.ConvertResultState(int.Parse(strTmp))) {
@@ -471,7 +471,7 @@ public class NoahHandlerObject : MonoBehaviour, NoahUnity.NoahHandlerInterface {
 
 		public override bool responder(CallbackKind cbkind,string arg)
 		{
-			Hashtable ht = NewJSON.JsonDecode( arg ) as Hashtable;
+			Hashtable ht = MiniJSON.JsonDecode( arg ) as Hashtable;
 			// An undecodable arg only gets here after the retries are used up; the entry is
 			// dropped without notifying the caller.
 			if( null == ht ) {
@@ -520,7 +520,7 @@ public class NoahHandlerObject : MonoBehaviour, NoahUnity.NoahHandlerInterface {
 		public override bool responder(CallbackKind cbkind,string arg)
 		{
 			bool bResult = true;
-			Hashtable ht = NewJSON.JsonDecode( arg ) as Hashtable;
+			Hashtable ht = MiniJSON.JsonDecode( arg ) as Hashtable;
 			if( null == ht ) {
 				// nullだから実行したことにしていいよ
 				return true;
@@ -911,7 +911,7 @@ public class NoahHandlerObject : MonoBehaviour, NoahUnity.NoahHandlerInterface {
 						// Reconnect result after resume: only Success goes on to commit action_id,
 						// and listeners then get the commit result; any other decoded result goes
 						// to listeners directly. An undecodable result notifies nobody.
-						Hashtable ht = NewJSON.JsonDecode( arg ) as Hashtable;
+						Hashtable ht = MiniJSON.JsonDecode( arg ) as Hashtable;
 						if( null != ht ) {
 							string strTmp = ht["result"].ToString();
 							NoahUnity.Noah.ResultState state = NoahUnity.Noah.ConvertResultState(int.Parse(strTmp));
@@ -964,7 +964,7 @@ public class NoahHandlerObject : MonoBehaviour, NoahUnity.NoahHandlerInterface {
 	}
 	
 	public void OnConnect( string arg ) {
-		Hashtable ht = NewJSON.JsonDecode( arg ) as Hashtable;
+		Hashtable ht = MiniJSON.JsonDecode( arg ) as Hashtable;
 		if( null != ht ) {
 			string strTmp = ht["result"].ToString();
 			switch (NoahUnity.Noah.ConvertResultState(int.Parse(strTmp))) {

@@ -2,6 +2,7 @@ using System;
 using System.Collections.Generic;
 using UnityEngine;
 using static BattleLogManager.Process;
+using Master;
 using Debug = UnityEngine.Debug;
 
 /// <summary>

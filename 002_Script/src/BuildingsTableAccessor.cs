@@ -248,6 +248,12 @@ public class BuildingsTableAccessor : TableAccessorCore
         return enableHash_[category];
     }
 
+    public static BuildingFilter getFilterType(BuildingCategory category)
+    {
+        BuildingFilter filter;
+        return filterHash_.TryGetValue(category.ToString(), out filter) ? filter : BuildingFilter.none;
+    }
+
     public BuildingFilter getFilterType(String key)
     {
         Hashtable data = get(key);

@@ -124,6 +124,29 @@ public class CharacterConflateBase : MonoBehaviour {
 	}
 
 	/// <summary>
+	/// Shows the after-bonus mark of the status on every fablic of the card.
+	/// </summary>
+	public void setAfterBonusStatus(CharacterStatus status) {
+		foreach (CharacterConflateFablic fablic in fablics_) {
+			if (fablic.afterBonus_ == null) {
+				continue;
+			}
+			fablic.afterBonus_.gameObject.active = status.AfterBonus > 0;
+			if (status.AfterBonus > 0) {
+				fablic.afterBonus_.PlayAnim("afterBonus" + status.AfterBonus.ToString());
+			}
+		}
+	}
+
+	public void eraseAfterBonus(CharacterStatus status) {
+		foreach (CharacterConflateFablic fablic in fablics_) {
+			if (fablic.afterBonus_ != null) {
+				fablic.afterBonus_.gameObject.active = false;
+			}
+		}
+	}
+
+	/// <summary>
 	/// Takes the server's new status for the card and makes its fablics anew. Returns the new
 	/// first fablic.
 	/// </summary>

@@ -844,7 +844,7 @@ public class DeckMake : DeckModeObject
             }
 
             //  適用リストに登録
-            SafeSampleCharacter sampleChara = deck_.cards_.characters_.getCard(status , false);
+            CharacterConflateBase sampleChara = deck_.cards_.characters_.getCard(status , false);
             CharacterConflateFablic currentFablic = sampleChara.LastFablic;
             // Skips a character that is already posted in another panel, so auto-fill never takes
             // one from a different deck.

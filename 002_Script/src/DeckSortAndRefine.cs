@@ -18,6 +18,8 @@ public abstract class DeckSortAndRefine : MonoBehaviour {
 	public delegate void SortEndCall();
 
 	public Vector2 buttonSize_ = new Vector2(124, 24);
+	public Deck2StockBack stock_;
+	public Deck2Sorter sorter_;
 
 	protected Dictionary<SortRefine, SortCall> callList_ = new Dictionary<SortRefine, SortCall>();
 	protected List<DeckSortAndRefineParentButton> sortParentList_ = new List<DeckSortAndRefineParentButton>();
@@ -71,6 +73,35 @@ public abstract class DeckSortAndRefine : MonoBehaviour {
 			parent.switchingSortAndRefine(false);
 		}
 		openParent_ = null;
+	}
+
+	/// <summary>
+	/// Turns the refine buttons off, showing text on them, or back on.
+	/// </summary>
+	public void enebleRefine(bool enabled, string text) {
+		closeAllButton();
+		foreach (DeckSortAndRefineParentButton parent in refineParentList_) {
+			parent.setControlEnabled(enabled);
+			if (text.Length != 0) {
+				parent.setText(text);
+			}
+		}
+	}
+
+	/// <summary>
+	/// Clears every refine slot, puts each refine button back on its first option and refines.
+	/// </summary>
+	public void defaultRefine() {
+		for (int i = 0; i < refineParentList_.Count; i++) {
+			refineFunc_[i] = null;
+			DeckSortAndRefineParentButton parent = refineParentList_[i];
+			foreach (DeckSortAndRefineButton button in parent.parentButtonPos_.GetComponentsInChildren<DeckSortAndRefineButton>(true)) {
+				if (parent.sortRefines.Length > 0 && button.sortType == parent.sortRefines[0]) {
+					parent.setText(button.spriteText_.Text);
+				}
+			}
+		}
+		refine();
 	}
 
 	/// <summary>

@@ -55,10 +55,10 @@ public class IABFSMBase : FSMBase
 	{
 		switch ( signal )
 		{
-		case Constants.Message.DESTROY:
+		case FSMBase.Signal.Exit:
 			break;
 
-		case Constants.Message.UPDATE:
+		case FSMBase.Signal.Execute:
 			break;
 		}
 		return 0;

@@ -63,7 +63,7 @@ public class IABFSMConfirm : IABFSMBase
 	{
 		switch ( signal )
 		{
-		case Constants.Message.INITIALIZE:
+		case FSMBase.Signal.Enter:
 			gui_.Visible = true;
 			
 			gui_.setMessage( Control.downloadMSize, Control.unpackedMSize, Control.timeInstall3G, Control.timeInstallLTE, Control.timeInstallWifi );
@@ -73,12 +73,12 @@ public class IABFSMConfirm : IABFSMBase
 			waitcnt_ = 100;
 			break;
 			
-		case Constants.Message.UPDATE:
+		case FSMBase.Signal.Execute:
 			if ( waitcnt_ < 0 ) { transitionObserveInput(); }
 			else { --waitcnt_; }
 			break;
 			
-		case Constants.Message.DESTROY:
+		case FSMBase.Signal.Exit:
 			break;
 		}
 		return 0;
@@ -88,13 +88,13 @@ public class IABFSMConfirm : IABFSMBase
 	{
 		switch ( signal )
 		{
-		case Constants.Message.INITIALIZE:
+		case FSMBase.Signal.Enter:
 			break;
 			
-		case Constants.Message.UPDATE:
+		case FSMBase.Signal.Execute:
 			break;
 			
-		case Constants.Message.DESTROY:
+		case FSMBase.Signal.Exit:
 			break;
 		}
 		

@@ -96,17 +96,17 @@ public class IABFSMInstall : IABFSMBase
 	{
 		switch ( signal )
 		{
-		case Constants.Message.INITIALIZE:
+		case FSMBase.Signal.Enter:
 			gui_.Visible = true;
 			
 			progressVal_ = 0.0f;
 			break;
 			
-		case Constants.Message.UPDATE:
+		case FSMBase.Signal.Execute:
 			transition( new State( trFileLoad ) );
 			break;
 			
-		case Constants.Message.DESTROY:
+		case FSMBase.Signal.Exit:
 			break;
 		}
 		return 0;
@@ -116,7 +116,7 @@ public class IABFSMInstall : IABFSMBase
 	{
 		switch ( signal )
 		{
-		case Constants.Message.INITIALIZE:
+		case FSMBase.Signal.Enter:
 			// Sets up the database if it is not valid yet; UPDATE then waits until it becomes
 			// valid.
 			if ( !Singleton<InstallFileDataBase>.Instance.IsValid )
@@ -127,11 +127,11 @@ public class IABFSMInstall : IABFSMBase
 			
 			break;
 			
-		case Constants.Message.UPDATE:
+		case FSMBase.Signal.Execute:
 			if ( Singleton<InstallFileDataBase>.Instance.IsValid ) { startInstall(); }
 			break;
 			
-		case Constants.Message.DESTROY:
+		case FSMBase.Signal.Exit:
 			break;
 		}
 		return 0;
@@ -141,10 +141,10 @@ public class IABFSMInstall : IABFSMBase
 	{
 		switch (signal)
 		{
-		case Constants.Message.INITIALIZE:
+		case FSMBase.Signal.Enter:
 			break;
 
-		case Constants.Message.UPDATE:
+		case FSMBase.Signal.Execute:
 			// Keeps no more than loadLimit_ (4) downloads running at once.
 			while ( nLoad_ < loadLimit_ )
 			{
@@ -236,7 +236,7 @@ public class IABFSMInstall : IABFSMBase
 			
 			break;
 			
-		case Constants.Message.DESTROY:
+		case FSMBase.Signal.Exit:
 			break;
 		}
 		
@@ -274,14 +274,14 @@ public class IABFSMInstall : IABFSMBase
 	{
 		switch ( signal )
 		{
-		case Constants.Message.INITIALIZE:
+		case FSMBase.Signal.Enter:
 			createErrorDialog( Singleton<MessageTableAccessor>.Instance.getMessage("SP_MSG_INSTALL_ERROR") );
 			break;
 			
-		case Constants.Message.UPDATE:
+		case FSMBase.Signal.Execute:
 			break;
 			
-		case Constants.Message.DESTROY:
+		case FSMBase.Signal.Exit:
 			break;
 		}
 		
@@ -318,12 +318,12 @@ public class IABFSMInstall : IABFSMBase
 	{
 		switch ( signal )
 		{
-		case Constants.Message.INITIALIZE:
+		case FSMBase.Signal.Enter:
 			ServiceLocator<Fader>.Instance.play( 1f, 1f );
 			count_ = 0;
 			break;
 			
-		case Constants.Message.UPDATE:
+		case FSMBase.Signal.Execute:
 			// Waits for the fade to finish and more than 60 updates before freeing caches and
 			// changing scene.
 			if ( ServiceLocator<Fader>.Instance.IsRunning == false && count_ > 60 )
@@ -340,7 +340,7 @@ public class IABFSMInstall : IABFSMBase
 			else { count_++; }
 			break;
 			
-		case Constants.Message.DESTROY:
+		case FSMBase.Signal.Exit:
 			break;
 		}
 

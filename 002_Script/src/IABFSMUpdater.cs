@@ -50,10 +50,10 @@ public class IABFSMUpdater
 		{
 			switch (signal)
 			{
-			case FsmSignal.Exit:
+			case FSMBase.Signal.Exit:
 				break;
 			
-			case FsmSignal.Update:
+			case FSMBase.Signal.Execute:
 				// Waits here every frame until the async table init is done, then moves on to
 				// Confirm and fades in.
 				if ( SceneStarter.IsEndASyncTableInit())
@@ -64,10 +64,10 @@ public class IABFSMUpdater
 				}
 				break;
 
-			case FsmSignal.Enter:
+			case FSMBase.Signal.Enter:
 				break;
 			}
-			return FsmSignal.Continue;
+			return 0;
 		}
 	}
 	

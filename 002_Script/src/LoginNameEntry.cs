@@ -248,7 +248,7 @@ public class LoginNameEntry : MonoBehaviour
 		trans.transform.parent = this.gameObject.transform;
 
 		//ボタン有効化
-		Destroy( trans.GetComponentInChildren<LoginColorMask>() );
+		Destroy( trans.GetComponentInChildren<mypageColorMask>() );
 		
 		sceneState = new SceneState( sceneState_CountrySelect );
 	}

@@ -141,7 +141,7 @@ public class MigrateTransEntry : MonoBehaviour
         curRootObject.transform.parent = transform.gameObject.transform;
 
         // カラーマップの影響をなくしたいので、ディテール表示用を仕方なく削除
-        Object.Destroy(curRootObject.GetComponentInChildren<LoginColorMask>());
+        Object.Destroy(curRootObject.GetComponentInChildren<mypageColorMask>());
 
         // Fade を再設定
         ServiceLocator<Fader>.Instance.play(0,1);

@@ -500,8 +500,8 @@ public class NavigatorChangeSelect : MonoBehaviour {
 
 	private void onTestVoice() {
 		Configs config = ServiceLocator<Configs> .Instance;
-		Configs.VoiceSettingInfo vsi = config.VoiceSetting;
-		if (vsi == Configs.VoiceSettingInfo.OFF) {
+		Configs.SwitchType vsi = config.VoiceSetting;
+		if (vsi == Configs.SwitchType.Off) {
 			MessageTableAccessor messageDB = Singleton<MessageTableAccessor> .Instance;
 			string msg = string.Format(messageDB.getMessage("SP_MSG_VOICE_OFF_WARNING"));
 			ServiceLocator<WindowController>.Instance.createMessageWindowCS(msg, true, false, false, delegate(WindowController.WindowResult result) {

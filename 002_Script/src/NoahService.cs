@@ -64,7 +64,7 @@ public class NoahService : MonoBehaviour
 					  secret_key,
 					  delegate( string arg ) {
 			
-						Hashtable  hasharg = NewJSON.JsonDecode( arg ) as Hashtable;
+						Hashtable  hasharg = MiniJSON.JsonDecode( arg ) as Hashtable;
 						if( hasharg == null ) {
 							return;
 						}
@@ -82,7 +82,7 @@ public class NoahService : MonoBehaviour
 							noahandle_.commit( action_id,
 											   delegate( string arg2 ) {
 											
-													Hashtable	hasharg2 = NewJSON.JsonDecode( arg2 ) as Hashtable;
+													Hashtable	hasharg2 = MiniJSON.JsonDecode( arg2 ) as Hashtable;
 													if( hasharg2 == null ) {
 														return;
 													}
@@ -143,7 +143,7 @@ public class NoahService : MonoBehaviour
 												(Screen.width - vt.x) / 2,
 												 0,
 												delegate( string arg ) {
-													Hashtable	hasharg = NewJSON.JsonDecode( arg ) as Hashtable;
+													Hashtable	hasharg = MiniJSON.JsonDecode( arg ) as Hashtable;
 													if( hasharg == null ) {
 														return;
 													}
@@ -284,7 +284,7 @@ public class NoahService : MonoBehaviour
 	{
 		// Only resume is handled; pausing does nothing here.
 		if( bPause == false ) {		// 再開
-			Hashtable	hasharg = NewJSON.JsonDecode( arg ) as Hashtable;	// ポーズの通知用
+			Hashtable	hasharg = MiniJSON.JsonDecode( arg ) as Hashtable;	// ポーズの通知用
 			if( hasharg == null ) {
 				return;
 			}

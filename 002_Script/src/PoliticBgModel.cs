@@ -53,7 +53,7 @@ public class BgModelWork {
 		Configs config = ServiceLocator<Configs>.Instance;
 		// Only the highest quality keeps the animation and adds the effect modifier. Any other
 		// level strips both to save cost.
-		if (Configs.GRAPHICS_QUALITY.FANCY == config.Performance) {
+		if (Configs.PerformanceType.Hi == config.Performance) {
 			Animation animation = model_.GetComponent<Animation>();
 			if (null != animation) {
 				ModelEffectModifier modEffect = model_.AddComponent<ModelEffectModifier>();

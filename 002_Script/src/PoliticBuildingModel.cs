@@ -241,7 +241,7 @@ public class PoliticBuildingModel : IndirectModel {
 		Configs configs = ServiceLocator<Configs>.Instance;
 		// Animation is kept only when the performance setting is None; otherwise it is stopped and
 		// removed.
-		if (Configs.PerformanceState.None != configs.Performance) {
+		if (Configs.PerformanceType.Hi != configs.Performance) {
 			myAnimation.playAutomatically = false;
 			myAnimation.Stop();
 			UnityEngine.Object.Destroy(myAnimation);

@@ -359,7 +359,7 @@ public class PoliticFSMConstruction : PoliticFSMBase
 		backupZ_ = 0f;
 		if ( errorType == PoliticBuilding.ErrorType.notError ) {
 			// Connecting chips such as road pieces hide this model.
-			if ( selectBuilding_.ConnectChipType != PoliticBuilding.ConnectChip.normal ) {
+			if ( selectBuilding_.ConnectChipType != BuildingsTableAccessor.ConnectChipType.none ) {
 				selectBuilding_.Model.IsVisible = false;
 			}
 

@@ -275,7 +275,7 @@ public class PoliticFSMInventory : PoliticFSMBase
 		// 倉庫から取り出したものを設置
 		building.deployInventory(callback);
 		// Buildings with a connect chip type are hidden after deployment.
-		if (building.ConnectChipType != ConnectChipType.NONE) {
+		if (building.ConnectChipType != BuildingsTableAccessor.ConnectChipType.none) {
 			building.Model.IsVisible = false;
 		}
 

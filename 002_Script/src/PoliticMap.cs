@@ -290,7 +290,7 @@ public class PoliticMap : MonoBehaviour {
 				PoliticBuilding b = buildingList_.createBuilding(null, param, gp, false );
 				if( null == b ) {
 					Debug.LogError("error: create error buildingid: "+buildingId);
-				}else if( b.ConnectChipType != PoliticBuilding.ConnectChipType.none ) {
+				}else if( b.ConnectChipType != BuildingsTableAccessor.ConnectChipType.none ) {
 					// Connector-type buildings are created but hidden.
 					b.Model.IsVisible = false;
 				}

@@ -114,7 +114,7 @@ public class PoliticMapCamera : MonoBehaviour {
 		orthoZoomTime_ = 0.15f;
 		
 		var configPerformance = ServiceLocator<Configs>.Instance.Performance;
-		if ( configPerformance == global::Constant.PerformanceMode.High ) {
+		if ( configPerformance == Configs.PerformanceType.Hi ) {
 			isEnableFilter_ = true;
 		}else{
 			isEnableFilter_ = false;

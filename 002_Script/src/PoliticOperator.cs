@@ -408,7 +408,7 @@ public class PoliticOperator : MonoBehaviour
 		lastConflictBuilding_ = conflictBuilding_;
 		// A building counts as conflicting only when it is nearer than the pointed one, differs
 		// from it, and has connect type NONE.
-		conflictBuilding_ = (null != conflictBuilding && conflictBuilding != pointingBuilding && conflictBuilding.ConnectChipType == BlockChipMainData.ConnectChipType.NONE) ? conflictBuilding : null;
+		conflictBuilding_ = (null != conflictBuilding && conflictBuilding != pointingBuilding && conflictBuilding.ConnectChipType == BuildingsTableAccessor.ConnectChipType.none) ? conflictBuilding : null;
 
 
 	}

@@ -1290,7 +1290,7 @@ public class PoliticScriptCommand
 	public static bool playNavigatorVoice(NavigatorVoiceTableAccessor.VoiceScene voiceSceneId)
 	{
 		Configs	config = ServiceLocator<Configs>.Instance;
-		if(config.VoiceSetting == Configs.VOICESETTING.Unable)
+		if(config.VoiceSetting == Configs.SwitchType.Off)
 		{
 			return false;
 		}
@@ -1541,7 +1541,7 @@ public class PoliticScriptCommand
 	private void playResultDeckCharacterVoice(int index)
 	{
 		Configs	config = ServiceLocator<Configs>.Instance;
-		if(config.VoiceSetting == Configs.VOICESETTING.Unable)
+		if(config.VoiceSetting == Configs.SwitchType.Off)
 		{
 			return;
 		}
@@ -1778,7 +1778,7 @@ public class PoliticScriptCommand
 	private bool playOutBreakMonsterVoice(string sceneCode)
 	{
 		Configs	config = ServiceLocator<Configs>.Instance;
-		if(config.VoiceSetting == Configs.VOICESETTING.Unable)
+		if(config.VoiceSetting == Configs.SwitchType.Off)
 		{
 			return false;
 		}
@@ -1961,7 +1961,7 @@ public class PoliticScriptCommand
 	private bool playMyAvatorVoiceFileRandom(string scene)
 	{
 		Configs	config = ServiceLocator<Configs>.Instance;
-		if(config.VoiceSetting == Configs.VOICESETTING.Unable)
+		if(config.VoiceSetting == Configs.SwitchType.Off)
 		{
 			return false;
 		}
@@ -2012,7 +2012,7 @@ public class PoliticScriptCommand
 	private bool playCharacterVoiceFileRandom(string charaCode, string scene)
 	{
 		Configs	config = ServiceLocator<Configs>.Instance;
-		if(config.VoiceSetting == Configs.VOICESETTING.Unable)
+		if(config.VoiceSetting == Configs.SwitchType.Off)
 		{
 			return false;
 		}

@@ -549,7 +549,7 @@ public class ShopWindow : WindowBase
 	{
 		//ボイス再生なしなら無視する
 		Configs conf = ServiceLocator<Configs>.Instance;
-		if(conf.VoiceSetting == Configs.VoiceSettingType.NONE)
+		if(conf.VoiceSetting == Configs.SwitchType.Off)
 		{
 			return;	
 		}

@@ -965,22 +965,22 @@ public class StrategyCommandSelector : StrategyFSMBase
 				strategy_.mapCamera_.CanSwipe = true;
 				// Only attack, assault, siege and refuge continue into a battle or an action log.
 				// The other commands end once their result is processed.
-				if (cmdId == (int)StrategyCommandButtonReceiver.ButtonCallId.battle)
+				if (cmdId == (int)StrategyCommandButtonReceiver.Command.battle)
 				{
 					string battleCommand = StrategyCommandButtonReceiver.cmdNameAry_g[cmdId];
 					this.processDirectActionLogView(battleCommand);
 				}
-				else if (cmdId == (int)StrategyCommandButtonReceiver.ButtonCallId.assault)
+				else if (cmdId == (int)StrategyCommandButtonReceiver.Command.assault)
 				{
 					string battleCommand = StrategyCommandButtonReceiver.cmdNameAry_g[cmdId];
 					this.processDirectActionLogView(battleCommand);
 				}
-				else if (cmdId == (int)StrategyCommandButtonReceiver.ButtonCallId.siege)
+				else if (cmdId == (int)StrategyCommandButtonReceiver.Command.siege)
 				{
 					string battleCommand = StrategyCommandButtonReceiver.cmdNameAry_g[cmdId];
 					this.processDirectActionLogView(battleCommand);
 				}
-				else if (cmdId == (int)StrategyCommandButtonReceiver.ButtonCallId.refuge)
+				else if (cmdId == (int)StrategyCommandButtonReceiver.Command.refuge)
 				{
 					string battleCommand = StrategyCommandButtonReceiver.cmdNameAry_g[cmdId];
 					this.processDirectActionLogView(battleCommand);
@@ -1110,7 +1110,7 @@ public class StrategyCommandSelector : StrategyFSMBase
 		{
 		case (int)Signal.onEnter:
 			this.createConfirmDialog(
-			(int)StrategyCommandButtonReceiver.ButtonCallId.battle,
+			(int)StrategyCommandButtonReceiver.Command.battle,
 			"attack",
 			delegate() {
 				// The troop icon enters its waiting state only after the player confirms. The
@@ -1123,7 +1123,7 @@ public class StrategyCommandSelector : StrategyFSMBase
 						
 						client.sendStrategyCommandIntercept("attack",
 						                                    delegate(object result) {
-							this.executeCommand(troop, (int)StrategyCommandButtonReceiver.ButtonCallId.battle, result);
+							this.executeCommand(troop, (int)StrategyCommandButtonReceiver.Command.battle, result);
 						});
 					});
 			});
@@ -1155,7 +1155,7 @@ public class StrategyCommandSelector : StrategyFSMBase
 		{
 		case (int)Signal.onEnter:
 			this.createConfirmDialog(
-			(int)StrategyCommandButtonReceiver.ButtonCallId.assault,
+			(int)StrategyCommandButtonReceiver.Command.assault,
 			"assault",
 			delegate() {
 				StrategyBuildingIcon troop = this.enterCommand();
@@ -1166,7 +1166,7 @@ public class StrategyCommandSelector : StrategyFSMBase
 					
 					client.sendStrategyCommandIntercept("assault",
 					                                    delegate(object result) {
-						this.executeCommand(troop, (int)StrategyCommandButtonReceiver.ButtonCallId.assault, result);
+						this.executeCommand(troop, (int)StrategyCommandButtonReceiver.Command.assault, result);
 					});
 				});
 			});
@@ -1198,7 +1198,7 @@ public class StrategyCommandSelector : StrategyFSMBase
 		{
 		case (int)Signal.onEnter:
 			this.createConfirmDialog(
-			(int)StrategyCommandButtonReceiver.ButtonCallId.siege,
+			(int)StrategyCommandButtonReceiver.Command.siege,
 			"siege",
 			delegate() {
 				StrategyBuildingIcon troop = this.enterCommand();
@@ -1209,7 +1209,7 @@ public class StrategyCommandSelector : StrategyFSMBase
 					
 					client.sendStrategyCommandIntercept("siege",
 					                                    delegate(object result) {
-						this.executeCommand(troop, (int)StrategyCommandButtonReceiver.ButtonCallId.siege, result);
+						this.executeCommand(troop, (int)StrategyCommandButtonReceiver.Command.siege, result);
 					});
 				});
 			});
@@ -1235,7 +1235,7 @@ public class StrategyCommandSelector : StrategyFSMBase
 		{
 		case (int)Signal.onEnter:
 			this.createConfirmDialog(
-			(int)StrategyCommandButtonReceiver.ButtonCallId.refuge,
+			(int)StrategyCommandButtonReceiver.Command.refuge,
 			"refuge",
 			delegate() {
 				StrategyBuildingIcon troop = this.enterCommand();
@@ -1246,7 +1246,7 @@ public class StrategyCommandSelector : StrategyFSMBase
 					
 					client.sendStrategyCommandIntercept("refuge",
 					                                    delegate(object result) {
-						this.executeCommand(troop, (int)StrategyCommandButtonReceiver.ButtonCallId.refuge, result);
+						this.executeCommand(troop, (int)StrategyCommandButtonReceiver.Command.refuge, result);
 					});
 				});
 			});
@@ -1274,7 +1274,7 @@ public class StrategyCommandSelector : StrategyFSMBase
 		{
 		case (int)Signal.onEnter:
 			this.createConfirmDialog(
-			(int)StrategyCommandButtonReceiver.ButtonCallId.training,
+			(int)StrategyCommandButtonReceiver.Command.training,
 			"training",
 			delegate() {
 				StrategyBuildingIcon troop = this.enterCommand("training");
@@ -1284,7 +1284,7 @@ public class StrategyCommandSelector : StrategyFSMBase
 						WebApiClient client = (WebApiClient)sender;
 						
 						client.sendStrategyCommandTraining(delegate(object result) {
-							this.executeCommand(troop, (int)StrategyCommandButtonReceiver.ButtonCallId.training, result);
+							this.executeCommand(troop, (int)StrategyCommandButtonReceiver.Command.training, result);
 						});
 					});
 			});
@@ -1314,7 +1314,7 @@ public class StrategyCommandSelector : StrategyFSMBase
 		{
 		case (int)Signal.onEnter:
 			this.createConfirmDialog(
-			(int)StrategyCommandButtonReceiver.ButtonCallId.conscription,
+			(int)StrategyCommandButtonReceiver.Command.recruit,
 			"conscript",
 			delegate() {
 				StrategyBuildingIcon troop = this.enterCommand("conscript");
@@ -1324,7 +1324,7 @@ public class StrategyCommandSelector : StrategyFSMBase
 						WebApiClient client = (WebApiClient)sender;
 						
 						client.sendStrategyCommandConscript(delegate(object result) {
-							this.executeCommand(troop, (int)StrategyCommandButtonReceiver.ButtonCallId.conscription, result);
+							this.executeCommand(troop, (int)StrategyCommandButtonReceiver.Command.recruit, result);
 						});
 					});
 			});
@@ -1354,7 +1354,7 @@ public class StrategyCommandSelector : StrategyFSMBase
 		{
 		case (int)Signal.onEnter:
 			this.createConfirmDialog(
-				(int)StrategyCommandButtonReceiver.ButtonCallId.supply,
+				(int)StrategyCommandButtonReceiver.Command.resupply,
 				"supply",
 				delegate() {
 				StrategyBuildingIcon troop = this.enterCommand("supply");
@@ -1364,7 +1364,7 @@ public class StrategyCommandSelector : StrategyFSMBase
 						WebApiClient client = (WebApiClient)sender;
 						
 						client.sendStrategyCommandSupply(delegate(object result) {
-							this.executeCommand(troop, (int)StrategyCommandButtonReceiver.ButtonCallId.supply, result);
+							this.executeCommand(troop, (int)StrategyCommandButtonReceiver.Command.resupply, result);
 						});
 					});
 			});
@@ -1394,7 +1394,7 @@ public class StrategyCommandSelector : StrategyFSMBase
 		{
 		case (int)Signal.onEnter:
 			this.createConfirmDialog(
-				(int)StrategyCommandButtonReceiver.ButtonCallId.changeBase,
+				(int)StrategyCommandButtonReceiver.Command.changeBase,
 				"changeBase",
 				delegate() {
 				StrategyBuildingIcon troop = this.enterCommand("changeBase");
@@ -1405,7 +1405,7 @@ public class StrategyCommandSelector : StrategyFSMBase
 					
 					client.sendStrategyCommandChangeBase(delegate(object result) {
 						this.executeCommand(troop,
-						                    (int)StrategyCommandButtonReceiver.ButtonCallId.changeBase,
+						                    (int)StrategyCommandButtonReceiver.Command.changeBase,
 						                    result);
 					});
 				});
@@ -1435,7 +1435,7 @@ public class StrategyCommandSelector : StrategyFSMBase
 		case (int)Signal.onEnter:
 			this.strategizeRegionSelector_ = 
 				new StrategyStrategizeRegionSelector(this.strategy_,
-				                                     (int)StrategyCommandButtonReceiver.ButtonCallId.strategize,
+				                                     (int)StrategyCommandButtonReceiver.Command.strategize,
 				                                     this);
 			// The strategize selector ends by re-enabling the log and condition buttons before it
 			// picks the next state.
@@ -1490,7 +1490,7 @@ public class StrategyCommandSelector : StrategyFSMBase
 		{
 		case (int)Signal.onEnter:
 			this.createConfirmDialog(
-				(int)StrategyCommandButtonReceiver.ButtonCallId.construction,
+				(int)StrategyCommandButtonReceiver.Command.castellation,
 				"buildCastle",
 				delegate() {
 				StrategyBuildingIcon troop = this.enterCommand("buildCastle");
@@ -1500,7 +1500,7 @@ public class StrategyCommandSelector : StrategyFSMBase
 					WebApiClient client = (WebApiClient)sender;
 					
 					client.sendStrategyCommandBuildCastle(delegate(object result) {
-						this.executeCommand(troop, (int)StrategyCommandButtonReceiver.ButtonCallId.construction, result);
+						this.executeCommand(troop, (int)StrategyCommandButtonReceiver.Command.castellation, result);
 					});
 				});
 			});
@@ -1528,7 +1528,7 @@ public class StrategyCommandSelector : StrategyFSMBase
 		case (int)Signal.onEnter:
 			this.strategizeRegionSelector_ = 
 				new StrategyStrategizeRegionSelector(this.strategy_,
-				                                     (int)StrategyCommandButtonReceiver.ButtonCallId.revenge,
+				                                     (int)StrategyCommandButtonReceiver.Command.revenge,
 				                                     this);
 			// Same exit handling as strategize, for the revenge variant of the region selector.
 			this.strategizeRegionSelector_.registerExitCallback(delegate() {

@@ -76,12 +76,12 @@ public class StrategyGridSelector : StrategyFSMBase
     {
         switch (signal)
         {
-        case FSMSignal.Enter:
+        case FSMBase.Signal.Enter:
             break;
-        case FSMSignal.Update:
+        case FSMBase.Signal.Execute:
             onPickupAndSelection();
             break;
-        case FSMSignal.Exit:
+        case FSMBase.Signal.Exit:
             break;
         }
         return 0;
@@ -91,7 +91,7 @@ public class StrategyGridSelector : StrategyFSMBase
     {
         switch (signal)
         {
-        case FSMSignal.Enter:
+        case FSMBase.Signal.Enter:
             {
                 commandState_ = new StrategyCommandSelector(strategy_, string.Empty);
                 // When the menu closes, the map goes back to idle, and leaving this state drops
@@ -100,14 +100,14 @@ public class StrategyGridSelector : StrategyFSMBase
             }
             break;
 
-        case FSMSignal.Update:
+        case FSMBase.Signal.Execute:
             {
                 // The menu is updated only while this state receives Update signals.
                 commandState_.update();
             }
             break;
 
-        case FSMSignal.Exit:
+        case FSMBase.Signal.Exit:
             {
                 commandState_ = null;
             }

@@ -1834,6 +1834,33 @@ public class StrategyHUDController : MonoBehaviour
     }
 
     /// <summary>
+    /// メニューの選択結果。コマンド選択のステートへシグナルとして送られる。
+    /// </summary>
+    public enum MenuResult
+    {
+        none,
+        march,
+        attack,
+        training,
+        conscript,
+        exit,
+        construction,
+        supply,
+        view,
+        search,
+        siege,
+        refuge,
+        entry,
+        information,
+        create,
+        changeBase,
+        assault,
+        strategize,
+        revenge,
+        unitRegruit,
+    }
+
+    /// <summary>
     /// コマンドのモード。
     /// </summary>
     public enum CommandModeType

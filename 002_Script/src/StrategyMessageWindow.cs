@@ -127,11 +127,11 @@ public class StrategyMessageWindow : WindowBase
 			// 「攻める」は占拠しているか探索中か
 			if("attack" == command)
 			{
-				if(cellOccupiedType == (int)StrategyMapUtil.CellOccupiedType.MANUAL)
+				if(cellOccupiedType == (int)StrategyCommandSelector.OccupiedType.self)
 				{
 					command = "occupy";
 				}
-				else if(cellOccupiedType == (int)StrategyMapUtil.CellOccupiedType.AUTO)
+				else if(cellOccupiedType == (int)StrategyCommandSelector.OccupiedType.other)
 				{
 					command = "lookout";
 				}
@@ -139,11 +139,11 @@ public class StrategyMessageWindow : WindowBase
 			// 「制圧する」は占拠しているか探索中か
 			else if("assault" == command)
 			{
-				if(cellOccupiedType == (int)StrategyMapUtil.CellOccupiedType.MANUAL)
+				if(cellOccupiedType == (int)StrategyCommandSelector.OccupiedType.self)
 				{
 					command = "strongOccupy";
 				}
-				else if(cellOccupiedType == (int)StrategyMapUtil.CellOccupiedType.AUTO)
+				else if(cellOccupiedType == (int)StrategyCommandSelector.OccupiedType.other)
 				{
 					command = "strongLookout";
 				}

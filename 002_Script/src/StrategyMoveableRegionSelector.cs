@@ -65,7 +65,7 @@ public class StrategyMoveableRegionSelector : StrategyFSMBase
 	{
 		switch (signal)
 		{
-		case FSMSignal.Enter:
+		case FSMBase.Signal.Enter:
 			MessageTableAccessor commonMessageTable = Singleton<MessageTableAccessor>.Instance;
 			iconSelector_ = new StrategyIconSelector(strategy_, false, false);
 			StrategyDataCache dataCache = Singleton<StrategyDataCache>.Instance;
@@ -74,10 +74,10 @@ public class StrategyMoveableRegionSelector : StrategyFSMBase
 			iconSelector_.process(teamSide, onPickupIcon);
 			iconSelector_.createMapMarkers();
 			break;
-		case FSMSignal.Update:
+		case FSMBase.Signal.Execute:
 			iconSelector_.update();
 			break;
-		case FSMSignal.Exit:
+		case FSMBase.Signal.Exit:
 			clear();
 			break;
 		// ResultType.cancel is also used as a signal, sent when the player taps their own
@@ -88,7 +88,7 @@ public class StrategyMoveableRegionSelector : StrategyFSMBase
 			exit();
 			break;
 		}
-		return FSMSignal.None;
+		return 0;
 	}
 
 	//////////////////////////////
@@ -98,11 +98,11 @@ public class StrategyMoveableRegionSelector : StrategyFSMBase
 	{
 		switch (signal)
 		{
-		case FSMSignal.Enter: createConfirmDialog(); break;
-		case FSMSignal.Update: break;
-		case FSMSignal.Exit: break;
+		case FSMBase.Signal.Enter: createConfirmDialog(); break;
+		case FSMBase.Signal.Execute: break;
+		case FSMBase.Signal.Exit: break;
 		}
-		return FSMSignal.None;
+		return 0;
 	}
 
 	//////////////////////////////
@@ -113,11 +113,11 @@ public class StrategyMoveableRegionSelector : StrategyFSMBase
 		switch (signal)
 		{
 		// The error state builds the same confirm dialog as confirm.
-		case FSMSignal.Enter: createConfirmDialog(); break;
-		case FSMSignal.Update: break;
-		case FSMSignal.Exit: break;
+		case FSMBase.Signal.Enter: createConfirmDialog(); break;
+		case FSMBase.Signal.Execute: break;
+		case FSMBase.Signal.Exit: break;
 		}
-		return FSMSignal.None;
+		return 0;
 	}
 
 	/// <summary>
@@ -272,7 +272,7 @@ public class StrategyMoveableRegionSelector : StrategyFSMBase
 				if (res.id == WindowController.WindowResultId.ok)
 				{
 					strategy_.hudController_.CommandMode = StrategyHUDController.CommandModeType.none;
-					strategy_.hudController_.playNaviVoice(StrategyHUDController.Voice.CONFIRM_DECGENERAL);
+					strategy_.hudController_.playNaviVoice(commandId_);
 					strategy_.cmdButtonReceiver_.tempHideStrategizeConditionButton();
 					executeCommand(seqId);
 				}

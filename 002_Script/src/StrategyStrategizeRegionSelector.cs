@@ -369,7 +369,7 @@ public class StrategyStrategizeRegionSelector : StrategyFSMBase
 				if (res.id == WindowController.WindowResultId.ok)
 				{
 					// OK.
-					strategy_.hudController_.playNaviVoice(StrategyHUDController.NaviBaseVoice.selectedRegionVoice);
+					strategy_.hudController_.playNaviVoice(commandId_);
 					if (commandId_ == strategizeCommandId_)
 					{
 						// Coordinates are truncated to int for the server call.

@@ -30,7 +30,7 @@ public class mypageCollectionIcon : MonoBehaviour {
 		if( "character" == category ) {
 			string paramId = Singleton<ItemsTableAccessor>.Instance.getParameterId( itemId_ );
 			CharacterTableAccessor cta = Singleton<CharacterTableAccessor>.Instance;
-			CharacterTableAccessor.ATTRIBUTE attribute = cta.getAttribute( paramId );
+			CharacterTableAccessor.AttributeType attribute = cta.getAttribute( paramId );
 			attribute_g.PlayAnim( attribute.GetHashCode() );
 			atk_g.Text = cta.getAttack( paramId );
 			def_g.Text = cta.getDefence( paramId );

@@ -26,7 +26,7 @@ namespace UnityEngine
 		public static float Pow (float f, float p) { return (float)Math.Pow (f, p); }
 		public static float Sin (float f) { return (float)Math.Sin (f); }
 		public static float Cos (float f) { return (float)Math.Cos (f); }
-		public static float Atan (float f) { return (float)Math.Atan (f); }
+		public static float Atan2 (float y, float x) { return (float)Math.Atan2 (y, x); }
 
 		// Round sends halves to the even neighbour, as Math.Round does.
 		public static float Round (float f) { return (float)Math.Round (f); }

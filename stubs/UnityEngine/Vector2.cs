@@ -17,6 +17,7 @@ namespace UnityEngine
 		public Vector2 normalized { get { Vector2 v = this; v.Normalize (); return v; } }
 
 		public void Set (float newX, float newY) { x = newX; y = newY; }
+		public float SqrMagnitude () { return sqrMagnitude; }
 
 		public void Normalize ()
 		{
