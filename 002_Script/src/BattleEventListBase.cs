@@ -495,7 +495,7 @@ public class BattleEventListBase {
         private bool request() {
             Configs config = ServiceLocator<Configs>.Instance;
             //ボイス再生OFFだったら直接callback.
-            if(config.VoiceSetting == Configs.BattleSetting.Setting.OFF){
+            if(config.VoiceSetting == Configs.SwitchType.Off){
                 if(voiceEndCallback != null) {
                     voiceEndCallback();
                 }
@@ -550,7 +550,7 @@ public class BattleEventListBase {
         //---------------------------------------------------------------------
         private bool requestForFrined() {                        
             Configs config = ServiceLocator<Configs>.Instance;
-            if(config.VoiceSetting == Configs.BattleSetting.Setting.OFF){
+            if(config.VoiceSetting == Configs.SwitchType.Off){
                 if(voiceEndCallback != null) {
                     voiceEndCallback();
                 }

@@ -343,10 +343,10 @@ public class BattleEventList_Friend : BattleEventListBase {
 			this.name = friend.name;
 			this.level = "Lv. " + friend.level;
 
-			CountrySettingAccessor countryAccessor = CountrySettingAccessor.Instance;
+			CountrySettingAccessor countryAccessor = Singleton<CountrySettingAccessor>.Instance;
 			this.countryName = countryAccessor.getDoubleCountryNameMessage(friend.countryId);
 
-			CountryRankTableAccessor rankAccessor = CountryRankTableAccessor.Instance;
+			CountryRankTableAccessor rankAccessor = Singleton<CountryRankTableAccessor>.Instance;
 			this.rank = rankAccessor.getName(friend.countryRank);
 
 			// プレハブロード＆初期化

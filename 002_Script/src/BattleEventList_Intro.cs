@@ -621,9 +621,9 @@ public class BattleEventList_Intro : BattleEventListBase
             int Attcaker = 0;
             int Defencer = 1;
             var a = adic[BattleLogManager.Process.HPManager.Ev.key(Attcaker, -1)];
-            startC.addTask(new BattleEventListBase.ChangeValue(BattleEventListBase.ChangeValue.Target.PlayerParam, "L_ATK", a.total_atk));
-            startC.addTask(new BattleEventListBase.ChangeValue(BattleEventListBase.ChangeValue.Target.PlayerParam, "L_DEF", a.total_def));
-            startC.addTask(new BattleEventListBase.ChangeValue(BattleEventListBase.ChangeValue.Target.PlayerParam, "L_INT", a.total_intel));
+            startC.addTask(new BattleEventListBase.ChangeValue(BattleEventListBase.ChangeValue.Target.PlayerParam, "L_ATK", a.total_atk, true));
+            startC.addTask(new BattleEventListBase.ChangeValue(BattleEventListBase.ChangeValue.Target.PlayerParam, "L_DEF", a.total_def, true));
+            startC.addTask(new BattleEventListBase.ChangeValue(BattleEventListBase.ChangeValue.Target.PlayerParam, "L_INT", a.total_intel, true));
             var b = adic[BattleLogManager.Process.HPManager.Ev.key(Defencer, -1)];
             if (info.isBoss)
             {
@@ -652,12 +652,12 @@ public class BattleEventList_Intro : BattleEventListBase
                 if (b != null)
                 {
                     // ボス戦はR側のステータス表示が異なる
-                    startC.addTask(new BattleEventListBase.ChangeValue(BattleEventListBase.ChangeValue.Target.BushoParam, "R_B_ATK", b.total_atk));
-                    startC.addTask(new BattleEventListBase.ChangeValue(BattleEventListBase.ChangeValue.Target.BushoParam, "R_B_DEF", b.total_def));
-                    startC.addTask(new BattleEventListBase.ChangeValue(BattleEventListBase.ChangeValue.Target.BushoParam, "R_B_INT", b.total_intel));
+                    startC.addTask(new BattleEventListBase.ChangeValue(BattleEventListBase.ChangeValue.Target.BushoParam, "R_B_ATK", b.total_atk, true));
+                    startC.addTask(new BattleEventListBase.ChangeValue(BattleEventListBase.ChangeValue.Target.BushoParam, "R_B_DEF", b.total_def, true));
+                    startC.addTask(new BattleEventListBase.ChangeValue(BattleEventListBase.ChangeValue.Target.BushoParam, "R_B_INT", b.total_intel, true));
                 }
                 startC.addTask(new BattleEventListBase.SetAttribute("R_B_SP", info.logManager.getMonsterAttributeInitial()));
-                startC.addTask(new BattleEventListBase.ChangeValue("R_B_RND", "d"));
+                startC.addTask(new BattleEventListBase.ChangeValue("R_B_RND", "d", false));
                 startC.addTask(new BattleEventListBase.SetGrade("R_B_GRD", 1));
             }
             else if (b != null)
@@ -669,7 +669,7 @@ public class BattleEventList_Intro : BattleEventListBase
             }
         }
         startC.addTask(new BattleEventListBase.SetAttribute("L_B_SP", "H"));
-        startC.addTask(new BattleEventListBase.ChangeValue(BattleEventListBase.ChangeValue.Target.Other, "L_B_RND", 1));
+        startC.addTask(new BattleEventListBase.ChangeValue(BattleEventListBase.ChangeValue.Target.Other, "L_B_RND", 1, true));
         startC.addTask(new BattleEventListBase.SetGrade("L_B_GRD", 1));
 
         // スキップボタンを表示するまでの時間をあける

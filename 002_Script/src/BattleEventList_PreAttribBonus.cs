@@ -86,7 +86,7 @@ public class BattleEventList_PreAttribBonus : BattleEventListBase
 		// The parameter up/down effects are optional; without ADI only the white flash clip is
 		// queued.
 		if( ADIs!=null ){
-			addPreParamUpDownClipName( info , ref flowClips , ADIs );
+			addPreParamUpDownClipName( info , ref flowClips , ADIs , null );
 		}
 
 		clips.Add( flowClips );

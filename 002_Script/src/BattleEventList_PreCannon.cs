@@ -87,10 +87,8 @@ public class BattleEventList_PreCannon : BattleEventListBase
 		// counter and the defender HP bar.
 		long damage = HashAccessFuncs.getLong( param.hash , "damage" );
 		long remainHP = HashAccessFuncs.getLong( param.hash , "remainHP" );
-		// Damage counts up toward the value with to100 set and may exceed the normal range because
-		// of allowExceed.
-		flowClips.addTask( new ChangeValue( ChangeValue.Target.DamageParam , "DAMAGE" , damage , to100:true , allowExceed:true ) );
-		flowClips.addTask( new ChangeHP( BattleEventListBase.defender , remainHP ) );
+		flowClips.addTask( new ChangeValue( ChangeValue.Target.DamageParam , "DAMAGE" , damage , true , true ) );
+		flowClips.addTask( new ChangeHP( defender , remainHP ) );
 		
 		//ダメージ音
 		PlayVoice voiceTask = new PlayVoice( 1 , 4 , VoiceTableAccessor.VoiceScene.Damage , true );

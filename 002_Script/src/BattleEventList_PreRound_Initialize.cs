@@ -24,21 +24,19 @@ public class BattleEventList_PreRound_Initialize : BattleEventListBase
 		GameObject paramObj = GameObject.Find("BattleParameters");
 		BattleParameters paramManager = paramObj.GetComponent<BattleParameters>();
 
-		int offence = BattleEventListBase.attacker;   // or "offense"
-		int defence = BattleEventListBase.defender;   // or "deffense"
+		int offence = (int)BattleLogManager.Target.Attacker;
+		int defence = (int)BattleLogManager.Target.Defender;
 
 		//データを展開して、画面上のパラメータを初期化できるようにしておく
 		ProcMessage msg = it.get();
 		
-		// Only the first loop sizes by the longList it reads; the rest size by the intList of
-		// another key, so each matching longList must be at least that long or indexing throws.
 		for(int i=0; i< msg.paramMap["atk_a"].longList.Count; i++) paramManager.setAtk(offence, i, msg.paramMap["atk_a"].longList[i]);
-		for(int i=0; i< msg.paramMap["atk_d"].intList.Count;  i++) paramManager.setAtk(defence,  i, msg.paramMap["atk_d"].longList[i]);
-		for(int i=0; i< msg.paramMap["def_a"].intList.Count;  i++) paramManager.setDef(offence, i, msg.paramMap["def_a"].longList[i]);
-		for(int i=0; i< msg.paramMap["atk_d"].intList.Count;  i++) paramManager.setDef(defence,  i, msg.paramMap["def_d"].longList[i]);
+		for(int i=0; i< msg.paramMap["atk_d"].longList.Count; i++) paramManager.setAtk(defence,  i, msg.paramMap["atk_d"].longList[i]);
+		for(int i=0; i< msg.paramMap["def_a"].longList.Count; i++) paramManager.setDef(offence, i, msg.paramMap["def_a"].longList[i]);
+		for(int i=0; i< msg.paramMap["def_d"].longList.Count; i++) paramManager.setDef(defence,  i, msg.paramMap["def_d"].longList[i]);
 		
-		for(int i=0; i< msg.paramMap["atk_a"].intList.Count;  i++) paramManager.setIntel(offence, i, msg.paramMap["intel_a"].longList[i]);
-		for(int i=0; i< msg.paramMap["atk_d"].intList.Count;  i++) paramManager.setIntel(defence,  i, msg.paramMap["intel_d"].longList[i]);
+		for(int i=0; i< msg.paramMap["intel_a"].longList.Count; i++) paramManager.setIntel(offence, i, msg.paramMap["intel_a"].longList[i]);
+		for(int i=0; i< msg.paramMap["intel_d"].longList.Count; i++) paramManager.setIntel(defence,  i, msg.paramMap["intel_d"].longList[i]);
 		
 		// Consumes the init message so the following event list starts on the next one.
 		it.next();   // ひとつ終わった、という動作をさせる

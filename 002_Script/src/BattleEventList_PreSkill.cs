@@ -109,7 +109,7 @@ public class BattleEventList_PreSkill : BattleEventListBase
 		//パラメ修正処理
 		Dictionary<string,HPManager.Ev> ADIs = param.hash["ADI"] as Dictionary<string,HPManager.Ev>;
 		if( ADIs!=null ){
-			addPreParamUpDownClipName( info , ref flowClips , ADIs );
+			addPreParamUpDownClipName( info , ref flowClips , ADIs , null );
 		}
 
 		
@@ -170,7 +170,7 @@ public class BattleEventList_PreSkill : BattleEventListBase
 				//パラメ修正処理
 				Dictionary<string,HPManager.Ev> ADIs = param.hash["ADI"] as Dictionary<string,HPManager.Ev>;
 				if( ADIs!=null ){
-					addPreParamUpDownClipName( info , ref flowClips , ADIs );
+					addPreParamUpDownClipName( info , ref flowClips , ADIs , null );
 				}
 				
 				clips.Add( flowClips );
@@ -270,11 +270,11 @@ public class BattleEventList_PreSkill : BattleEventListBase
 					continue;
 				}
 				//名前ゾーン取得
-				GameObject buObj = GameObject.Find( "btl_eff_SSkill_Name_00"+(skillOrder*5+1+i).ToString("D2") );
-				if( buObj==null ){
+				GameObject nameObj = GameObject.Find( "btl_eff_SSkill_Name_00"+(skillOrder*5+1+i).ToString("D2") );
+				if( nameObj==null ){
 					return false;
 				}
-				Transform child = buObj.transform.FindChild("SSkill_Name_001");
+				Transform child = nameObj.transform.FindChild("SSkill_Name_001");
 				if( child==null ){
 					return false;
 				}
@@ -292,7 +292,7 @@ public class BattleEventList_PreSkill : BattleEventListBase
 				);
 			}
 	
-			BattleLogManager.Target target = ((this.target==0)?(BattleLogManager.Target.Offense):(BattleLogManager.Target.Deffense));
+			BattleLogManager.Target target = ((this.target==0)?(BattleLogManager.Target.Attacker):(BattleLogManager.Target.Defender));
 			string LR = ((this.target==0)?("L"):("R"));
 			
 			//-----------------------

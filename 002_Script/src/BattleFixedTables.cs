@@ -63,8 +63,8 @@ public class BattleFixedTables : object
 	public static string getVoiceName( BattleLogManager.Target target,
 		int order, VoiceTableAccessor.VoiceScene type )
 	{
-		// Only ATTACKSER maps to Attacker; every other target value is treated as the defender.
-		if( target == BattleLogManager.Target.ATTACKSER )
+		// Only Attacker maps to the attacker; every other target value is treated as the defender.
+		if( target == BattleLogManager.Target.Attacker )
 		{
 		  	// With order 2 the result is "Attacker_Voice2" followed by the enum name of type.
 		  	return "Attacker_Voice" + order.ToString() + type.ToString();
@@ -139,7 +139,7 @@ public class BattleFixedTables : object
 	/// <returns>ゲームオブジェクト名</returns>
 	public static string getNameplateGameObjectName(BattleLogManager.Target target)
 	{
-		string lr = (target == BattleLogManager.Target.ATTACKSER
+		string lr = (target == BattleLogManager.Target.Attacker
 					 ? "L_" : "R_");
 		string entryname = "Param_Busho_" + lr + "Name_001";
 		return entryname;
@@ -165,7 +165,7 @@ public class BattleFixedTables : object
 	public static string getTexChangeGameObjectName(BattleLogManager.Target target,
 		int order, string type)
 	{
-		string lr = (target == BattleLogManager.Target.ATTACKSER ? "L_" : "R_");
+		string lr = (target == BattleLogManager.Target.Attacker ? "L_" : "R_");
 		// Order is counted in reverse from 5 and padded to three digits, so order 1 gives "004"
 		// and order 0 gives "005". An order above 5 gives a negative number.
 		string num = string.Format("{0:000}", 5-order);
@@ -189,7 +189,7 @@ public class BattleFixedTables : object
 	public static List<GameObject> getTexChangeGameObject(
 		BattleLogManager.Target target, int order, string type )
 	{
-		string lr = ( target == BattleLogManager.Target.ATTACKSER ? "L_" : "R_" );
+		string lr = ( target == BattleLogManager.Target.Attacker ? "L_" : "R_" );
 		string num = string.Format("{0:000}", 5-order);
 		
 		if( type == "_3_01" )

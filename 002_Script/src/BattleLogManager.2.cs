@@ -216,7 +216,7 @@ public partial class BattleLogManager
 
 	public Information.Base.Bonus getBonus( Target target, int order )
 	{
-		if ( target == Target.attacker ) {
+		if ( target == Target.Attacker ) {
 			if ( order >= information.attacker.characters.Count ) {
 				// An out-of-range order returns a new default Bonus rather than null.
 				return new Information.Base.Bonus();
@@ -270,7 +270,7 @@ public partial class BattleLogManager
 		if ( Singleton<BattleCategory>.Instance.category == BattleCategory.Category.Strategy ) {
 			return result.commandResult;
 		} else {
-			if ( target == Target.attacker ) {
+			if ( target == Target.Attacker ) {
 				return information.attacker.resources;
 			} else {
 				return information.defender.resources;

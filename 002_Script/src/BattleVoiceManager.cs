@@ -129,7 +129,7 @@ public class BattleVoiceManager : MonoBehaviour
 	public void load(List<BattleVoiceInfo> infos)
 	{
 		Configs config = ServiceLocator<Configs>.Instance;
-		if (config.VoiceSetting == Configs.OptionSetting.OFF) { return; }
+		if (config.VoiceSetting == Configs.SwitchType.Off) { return; }
 		
 		foreach (BattleVoiceInfo info in infos)
 		{
@@ -200,7 +200,7 @@ public class BattleVoiceManager : MonoBehaviour
 	public bool load(BattleVoiceInfo info, Callback callback)
 	{
 		Configs config = ServiceLocator<Configs>.Instance;
-		if (config.VoiceSetting == Configs.OptionSetting.OFF) { return false; }
+		if (config.VoiceSetting == Configs.SwitchType.Off) { return false; }
 		
 		if (info.voiceId != string.Empty)
 		{
@@ -233,7 +233,7 @@ public class BattleVoiceManager : MonoBehaviour
 	public bool load(string keyName, string voiceId, NavigatorVoiceTableAccessor.VoiceScene voiceScene, Callback callback)
 	{
 		Configs config = ServiceLocator<Configs>.Instance;
-		if (config.VoiceSetting == Configs.OptionSetting.OFF) { return false; }
+		if (config.VoiceSetting == Configs.SwitchType.Off) { return false; }
 		
 		if (voiceId != string.Empty)
 		{
@@ -268,7 +268,7 @@ public class BattleVoiceManager : MonoBehaviour
 	public bool load(string keyName, string voiceId, int index, NavigatorVoiceTableAccessor.VoiceScene voiceScene, Callback callback)
 	{
 		Configs config = ServiceLocator<Configs>.Instance;
-		if (config.VoiceSetting == Configs.OptionSetting.OFF) { return false; }
+		if (config.VoiceSetting == Configs.SwitchType.Off) { return false; }
 		
 		if (voiceId != string.Empty)
 		{

@@ -216,7 +216,7 @@ public class BoardFSMBase : FSMBase {
     //スレッド削除(確認部分)
     protected virtual int trDeleteThreadConfirm(int signal) {
         switch (signal) {
-        case SIG_ENTER:
+        case Signal.Enter:
             var mesBox = createDialogWindowBS(BoardMessage.getMessage(BoardMessage.Code.ConfirmDeleteThread));
             mesBox.OkButtonCallback = () => {
                 GUICallback(true);
@@ -227,9 +227,9 @@ public class BoardFSMBase : FSMBase {
                 transitionObserveInput();
             };
             break;
-        case SIG_UPDATE:
+        case Signal.Execute:
             break;
-        case SIG_EXIT:
+        case Signal.Exit:
             break;
         }
         return 0;
@@ -239,7 +239,7 @@ public class BoardFSMBase : FSMBase {
     protected virtual int trDeleteThread(int signal) {
         BoardBody Body = BControl.Body;
         switch (signal) {
-        case SIG_ENTER:
+        case Signal.Enter:
             // Deleting sends the player back to the thread list, because the current thread no
             // longer exists. Open and close stay on ViewComment.
             sendWebCnt();
@@ -259,9 +259,9 @@ public class BoardFSMBase : FSMBase {
                 recvWebCnt();
             });
             break;
-        case SIG_UPDATE:
+        case Signal.Execute:
             break;
-        case SIG_EXIT:
+        case Signal.Exit:
             break;
         }
         return 0;
@@ -270,7 +270,7 @@ public class BoardFSMBase : FSMBase {
     //スレッド開放(確認部分)
     protected virtual int trOpenThreadConfirm(int signal) {
         switch (signal) {
-        case SIG_ENTER:
+        case Signal.Enter:
             var mesBox = createDialogWindowBS(BoardMessage.getMessage(BoardMessage.Code.ConfirmOpenThread));
             mesBox.OkButtonCallback = () =>
             {
@@ -284,9 +284,9 @@ public class BoardFSMBase : FSMBase {
             };
 
             break;
-        case SIG_UPDATE:
+        case Signal.Execute:
             break;
-        case SIG_EXIT:
+        case Signal.Exit:
             break;
         }
         return 0;
@@ -296,7 +296,7 @@ public class BoardFSMBase : FSMBase {
     protected virtual int trOpenThread(int signal) {
         BoardBody Body = BControl.Body;
         switch (signal) {
-        case SIG_ENTER:
+        case Signal.Enter:
             sendWebCnt();
             Body.reqWebOpenThread(Body.settingOpenThread_, (result) => {
                 HashAccessor respons = (HashAccessor)BControl.Body.getHashAccessor(result);
@@ -314,9 +314,9 @@ public class BoardFSMBase : FSMBase {
                 recvWebCnt();
             });
             break;
-        case SIG_UPDATE:
+        case Signal.Execute:
             break;
-        case SIG_EXIT:
+        case Signal.Exit:
             break;
         }
         return 0;
@@ -325,7 +325,7 @@ public class BoardFSMBase : FSMBase {
     //スレッド閉鎖(確認部分)
     protected virtual int trCloseThreadConfirm(int signal) {
         switch (signal) {
-        case SIG_ENTER:
+        case Signal.Enter:
             var mesBox = createDialogWindowBS(BoardMessage.getMessage(BoardMessage.Code.ConfirmCloseThread));
             mesBox.OkButtonCallback = () =>
             {
@@ -338,9 +338,9 @@ public class BoardFSMBase : FSMBase {
                 transitionObserveInput();
             };
             break;
-        case SIG_UPDATE:
+        case Signal.Execute:
             break;
-        case SIG_EXIT:
+        case Signal.Exit:
             break;
         }
         return 0;
@@ -350,7 +350,7 @@ public class BoardFSMBase : FSMBase {
     protected virtual int trCloseThread(int signal) {
         BoardBody Body = BControl.Body;
         switch (signal) {
-        case SIG_ENTER:
+        case Signal.Enter:
             sendWebCnt();
             Body.reqWebCloseThread(Body.settingCloseThread_, (result) => {
                 HashAccessor respons = (HashAccessor)BControl.Body.getHashAccessor(result);
@@ -368,9 +368,9 @@ public class BoardFSMBase : FSMBase {
                 recvWebCnt();
             });
             break;
-        case SIG_UPDATE:
+        case Signal.Execute:
             break;
-        case SIG_EXIT:
+        case Signal.Exit:
             break;
         }
         return 0;
@@ -384,10 +384,10 @@ public class BoardFSMBase : FSMBase {
     /// </summary>
     protected virtual int trInspectFriendInfo(int signal) {
         switch (signal) {
-        case SIG_ENTER:
+        case Signal.Enter:
             onGUI(false);
             break;
-        case SIG_UPDATE:
+        case Signal.Execute:
 		    bool IsFriendExist = false;
 			object[] objs = GameObject.FindSceneObjectsOfType (typeof(GameObject));
 			foreach (object o in objs) {
@@ -414,7 +414,7 @@ public class BoardFSMBase : FSMBase {
 
 
             break;
-        case SIG_EXIT:
+        case Signal.Exit:
             onGUI(true);
             break;
         }
@@ -424,13 +424,13 @@ public class BoardFSMBase : FSMBase {
     //ギルドに加入申請する
     protected virtual int trSubscriptionGuild(int signal) {
         switch (signal) {
-        case SIG_ENTER:
+        case Signal.Enter:
             onGUI(false);
             break;
-        case SIG_UPDATE:
+        case Signal.Execute:
             transitionObserveInput();
             break;
-        case SIG_EXIT:
+        case Signal.Exit:
             onGUI(true);
             break;
         }
@@ -439,11 +439,11 @@ public class BoardFSMBase : FSMBase {
 
     protected virtual int trObserveInput(int signal) {
         switch (signal) {
-        case SIG_ENTER:
+        case Signal.Enter:
             break;
-        case SIG_UPDATE:
+        case Signal.Execute:
             break;
-        case SIG_EXIT:
+        case Signal.Exit:
             break;
         }
         return 0;

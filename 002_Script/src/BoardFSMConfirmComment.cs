@@ -72,13 +72,13 @@ public class BoardFSMConfirmComment : BoardFSMBase {
     private int trBuilder(int signal) {
         BoardBody Body = BControl.Body;
         switch (signal) {
-        case SIG_ENTER:
+        case Signal.Enter:
             underBoard_.setComment(Body.settingPostComment_.comment_);
             transitionObserveInput();
             break;
-        case SIG_UPDATE:
+        case Signal.Execute:
             break;
-        case SIG_EXIT:
+        case Signal.Exit:
             break;
         }
         return 0;
@@ -90,7 +90,7 @@ public class BoardFSMConfirmComment : BoardFSMBase {
     /// </summary>
     private int trPostComment(int signal) {
         switch (signal) {
-        case SIG_ENTER:
+        case Signal.Enter:
             BoardBody Body = BControl.Body;
             Body.settingPostComment_.comment_ = Body.settingPostComment_.comment_.TrimEnd();
             sendWebCnt();
@@ -112,9 +112,9 @@ public class BoardFSMConfirmComment : BoardFSMBase {
                 recvWebCnt();
             });
             break;
-        case SIG_UPDATE:
+        case Signal.Execute:
             break;
-        case SIG_EXIT:
+        case Signal.Exit:
             break;
         }
         return 0;
@@ -123,7 +123,7 @@ public class BoardFSMConfirmComment : BoardFSMBase {
 	protected override int trObserveInput(int signal) {
 		BoardBody Body = BControl.Body;
 		switch (signal) {
-		case SIG_ENTER:
+		case Signal.Enter:
 			topBoard_.setBtnStatusYes(true);
 			topBoard_.setBtnStatusNo(true);
 			// Delete and open/close are shown only when the player holds the matching board role.
@@ -134,11 +134,11 @@ public class BoardFSMConfirmComment : BoardFSMBase {
 			topBoard_.setBtnStatusGuildSubscription(BoardBody.IsGuildSubscription);
 			header_.setButtonAllEnable(true);
 			break;
-		case SIG_UPDATE:
+		case Signal.Execute:
 			break;
 		// Every button turned on at enter is turned off again, so none stays usable while a
 		// request or dialog is active.
-		case SIG_EXIT:
+		case Signal.Exit:
 			topBoard_.setBtnStatusYes(false);
 			topBoard_.setBtnStatusNo(false);
 			topBoard_.setBtnStatusDeleteThread(false);

@@ -70,7 +70,7 @@ public class BoardFSMConfirmThread : BoardFSMBase {
 
     private int trBuilder(int signal) {
         switch (signal) {
-        case SIG_ENTER:
+        case Signal.Enter:
             BoardBody Body = BControl.Body;
             board_.Visible = true;
             board_.setName(Body.settingCreateThread_.name_);
@@ -79,9 +79,9 @@ public class BoardFSMConfirmThread : BoardFSMBase {
             // the step that turns the Yes and No buttons on.
             transitionObserveInput();
             break;
-        case SIG_UPDATE:
+        case Signal.Execute:
             break;
-        case SIG_EXIT:
+        case Signal.Exit:
             break;
         }
         return 0;
@@ -93,7 +93,7 @@ public class BoardFSMConfirmThread : BoardFSMBase {
     /// </summary>
     private int trCommitThreadInfo(int signal) {
         switch (signal) {
-        case SIG_ENTER:
+        case Signal.Enter:
             BoardBody Body = BControl.Body;
             // Trailing whitespace is stripped only at submit time. The edit screen checked
             // TrimStart alone, so text such as "abc   " posts as "abc".
@@ -125,9 +125,9 @@ public class BoardFSMConfirmThread : BoardFSMBase {
                 recvWebCnt();
             });
             break;
-        case SIG_UPDATE:
+        case Signal.Execute:
             break;
-        case SIG_EXIT:
+        case Signal.Exit:
             break;
         }
         return 0;
@@ -135,14 +135,14 @@ public class BoardFSMConfirmThread : BoardFSMBase {
 
     protected override int trObserveInput(int signal) {
         switch (signal) {
-        case SIG_ENTER:
+        case Signal.Enter:
             board_.setBtnStatusYes(true);
             board_.setBtnStatusNo(true);
             header_.setButtonAllEnable(true);
             break;
-        case SIG_UPDATE:
+        case Signal.Execute:
             break;
-        case SIG_EXIT:
+        case Signal.Exit:
             board_.setBtnStatusYes(false);
             board_.setBtnStatusNo(false);
             header_.setButtonAllEnable(false);

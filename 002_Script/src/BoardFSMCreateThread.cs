@@ -121,16 +121,16 @@ public class BoardFSMCreateThread : BoardFSMBase {
     private int trBuilder(int signal) {
         BoardBody Body = BControl.Body;
         switch (signal) {
-        case SIG_ENTER:
+        case Signal.Enter:
             board_.Visible = true;
             board_.setFormName(Body.settingCreateThread_.name_);
             board_.setFormExplain(Body.settingCreateThread_.description_);
             board_.setErrorMessage(BoardMessage.getMessage(errMessage_));
             break;
-        case SIG_UPDATE:
+        case Signal.Execute:
             transitionObserveInput();
             break;
-        case SIG_EXIT:
+        case Signal.Exit:
             break;
         }
         return 0;
@@ -138,7 +138,7 @@ public class BoardFSMCreateThread : BoardFSMBase {
 
     protected override int trObserveInput(int signal) {
         switch (signal) {
-        case SIG_ENTER:
+        case Signal.Enter:
             header_.setButtonAllEnable(true);
             bWriteEnable_ = false;
             board_.setBtnStatusWriteConfirm(false);
@@ -149,7 +149,7 @@ public class BoardFSMCreateThread : BoardFSMBase {
             explainString_.Length = 0;
             explainString_.Append(board_.getFormExplain());
             break;
-        case SIG_UPDATE:
+        case Signal.Execute:
             {
                 string name;
                 string explain;
@@ -181,7 +181,7 @@ public class BoardFSMCreateThread : BoardFSMBase {
                 }
             }
             break;
-        case SIG_EXIT:
+        case Signal.Exit:
             header_.setButtonAllEnable(false);
             break;
         }

@@ -90,7 +90,7 @@ public class BoardFSMSelectMenu : BoardFSMBase
         // ENTER sends the board-list request once; UPDATE and EXIT do nothing, so the state waits
         // for the callback to move on.
         switch( signal ){
-        case FSMBase.ENTER :
+        case FSMBase.Signal.Enter :
             // Paired with recvWebCnt at the end of the callback, so the pending-request count
             // stays balanced on both the success and the error path.
             sendWebCnt();
@@ -139,9 +139,9 @@ public class BoardFSMSelectMenu : BoardFSMBase
                 }
             );
             break;
-        case FSMBase.UPDATE :
+        case FSMBase.Signal.Execute :
             break;
-        case FSMBase.EXIT :
+        case FSMBase.Signal.Exit :
             break;
         }
         return 0;
@@ -150,12 +150,12 @@ public class BoardFSMSelectMenu : BoardFSMBase
     protected override int trObserveInput( int signal ){
  
         switch( signal ){
-        case FSMBase.ENTER :
+        case FSMBase.Signal.Enter :
             header_.setButtonAllEnable(true);
             break;
-        case FSMBase.UPDATE :
+        case FSMBase.Signal.Execute :
             break;
-        case FSMBase.EXIT :
+        case FSMBase.Signal.Exit :
             header_.setButtonAllEnable(false);
             break;
         }
@@ -166,9 +166,9 @@ public class BoardFSMSelectMenu : BoardFSMBase
     protected int trWebViewWaitStart( int signal )
     {
         switch( signal ){
-        case FSMBase.ENTER :
+        case FSMBase.Signal.Enter :
             break;
-        case FSMBase.UPDATE :
+        case FSMBase.Signal.Execute :
             // Polled every update until the web view reports ready; input is only accepted after
             // this.
             if (BControl.boardDisplay_.IsWebViewReady)
@@ -186,7 +186,7 @@ public class BoardFSMSelectMenu : BoardFSMBase
             }
 
             break;
-        case FSMBase.EXIT :
+        case FSMBase.Signal.Exit :
             break;
         }
         return 0;

@@ -249,7 +249,7 @@ public class BoardFSMViewComment : BoardFSMBase
     private int trBuilderTop( int signal ){
         BoardBody b = BControl.Body;
         switch( signal ){
-        case FSMBase.ENTER:
+        case FSMBase.Signal.Enter:
             sendWebCnt();
             b.reqWebInfoThread( b.settingInfoThread_,
                 delegate(object result)
@@ -328,9 +328,9 @@ public class BoardFSMViewComment : BoardFSMBase
                     recvWebCnt();
                 } );
             break;
-        case FSMBase.UPDATE:
+        case FSMBase.Signal.Execute:
             break;
-        case FSMBase.EXIT:
+        case FSMBase.Signal.Exit:
             break;
         }
         return 0;
@@ -340,11 +340,11 @@ public class BoardFSMViewComment : BoardFSMBase
     private int trBuilderUnder( int signal ){
         BoardBody b = BControl.Body;
         switch( signal ){
-        case FSMBase.ENTER:
+        case FSMBase.Signal.Enter:
             underBoard_.clearItem();
             underBoard_.startAppend();
             break;
-        case FSMBase.UPDATE:
+        case FSMBase.Signal.Execute:
             // Only one comment request is in flight at a time. Each update waits for the previous
             // reply before asking for the next comment.
             if (WebCnt() > 0)
@@ -471,7 +471,7 @@ public class BoardFSMViewComment : BoardFSMBase
                     recvWebCnt();
                 } );
             break;
-        case FSMBase.EXIT:
+        case FSMBase.Signal.Exit:
             // Closing the append on exit keeps the list from staying in append mode when the build
             // is left early.
             underBoard_.endAppend();
@@ -529,7 +529,7 @@ public class BoardFSMViewComment : BoardFSMBase
     //コメント削除確認
     private int trDeleteCommentConfirm( int signal ){
         switch( signal ){
-        case FSMBase.ENTER:
+        case FSMBase.Signal.Enter:
             MessageWindow msgWindow = createDialogWindowBS(BoardMessage.getMessage(BoardMessage.Code.ConfirmDeleteComment));
             msgWindow.OkButtonCallback = delegate()
                               {
@@ -543,9 +543,9 @@ public class BoardFSMViewComment : BoardFSMBase
                                   transitionObserveInput();
                               };
             break;
-        case FSMBase.UPDATE:
+        case FSMBase.Signal.Execute:
             break;
-        case FSMBase.EXIT:
+        case FSMBase.Signal.Exit:
             break;
         }
         
@@ -557,7 +557,7 @@ public class BoardFSMViewComment : BoardFSMBase
         BoardBody b = BControl.Body;
 
         switch( signal ){
-        case FSMBase.ENTER:
+        case FSMBase.Signal.Enter:
             sendWebCnt();
             b.reqWebDeleteComment( b.settingDeleteComment_,
                 delegate(object result)
@@ -624,9 +624,9 @@ public class BoardFSMViewComment : BoardFSMBase
                 } );
             break;
 
-        case FSMBase.UPDATE:
+        case FSMBase.Signal.Execute:
             break;
-        case FSMBase.EXIT:
+        case FSMBase.Signal.Exit:
             break;
         }
         return 0;
@@ -638,7 +638,7 @@ public class BoardFSMViewComment : BoardFSMBase
     protected override int trObserveInput( int signal ){
         BoardBody b = BControl.Body;
         switch( signal ){
-        case FSMBase.ENTER:
+        case FSMBase.Signal.Enter:
 
             // A thread holding 999 or more comments is treated as full, and posting is blocked.
             bool enable = threadCommentNum_ < 999;
@@ -683,9 +683,9 @@ public class BoardFSMViewComment : BoardFSMBase
             topBoard_.setBtnStatusGuildSubscription( BoardBody.IsGuildSubscription );
             header_.setButtonAllEnable( true );
             break;
-        case FSMBase.UPDATE:
+        case FSMBase.Signal.Execute:
             break;
-        case FSMBase.EXIT:
+        case FSMBase.Signal.Exit:
             topBoard_.setBtnStatusWriteComment( false );
             underBoard_.setPageBarStatus( false );
             topBoard_.setBtnStatusDeleteThread( false );

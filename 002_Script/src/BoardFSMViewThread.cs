@@ -251,7 +251,7 @@ public class BoardFSMViewThread : BoardFSMBase
 		BoardBody Body = BControl.Body;
 		switch(signal)
 		{
-		case Signal_Enter:
+		case Signal.Enter:
 			{
 				// リロードをおさえる
 				sendWebCnt();
@@ -275,7 +275,7 @@ public class BoardFSMViewThread : BoardFSMBase
 				board_.startAppend();
 				Body.reqWebListThread(Body.settingListThread_, delegate(object result)
 				{
-					var hash = Body.getHashAccessor(result);
+					var hash = (HashAccessor)Body.getHashAccessor(result);
 					if(hash != null)
 					{
 						int listNum = hash.getInt("numofthread");
@@ -395,9 +395,9 @@ public class BoardFSMViewThread : BoardFSMBase
 				);// end_of web
 			}
 			break;
-		case Signal_Leave:
+		case Signal.Exit:
 			break;
-		case Signal_Update:
+		case Signal.Execute:
 			break;
 		}
 		return 0;
@@ -411,7 +411,7 @@ public class BoardFSMViewThread : BoardFSMBase
 		switch( signal )
 		{
 		// 初期処理
-		case Signal_Enter:
+		case Signal.Enter:
 			{
 				BoardMessage.Code codeErrMsgLr;		// エラー(左右のボタン)
 				BoardSpViewThread.ErrStrPos posErrMsgLr;	// エラー表示位置(左右ボタン)
@@ -437,7 +437,7 @@ public class BoardFSMViewThread : BoardFSMBase
 				header_.setButtonAllEnable(true);
 			}
 			break;
-		case Signal_Leave:
+		case Signal.Exit:
 			if(body.checkBbsRole(BoardBody.ControlKind.THREAD_CREATE) || !body.IsOpenCurrentBoard)
 			{
 				board_.setBtnStatusSubmit(false);
@@ -446,7 +446,7 @@ public class BoardFSMViewThread : BoardFSMBase
 			board_.setPageBarStatus(false);
 			header_.setButtonAllEnable(false);
 			break;
-		case Signal_Update:
+		case Signal.Execute:
 			updateAffiliationName();
 			break;
 		}
@@ -459,7 +459,7 @@ public class BoardFSMViewThread : BoardFSMBase
 		switch( signal )
 		{
 		// 初期処理
-		case Signal_Enter:
+		case Signal.Enter:
 			{
 				board_.setBtnSortActive(true);
 				// While the sort menu is open, list input is turned off. Leave turns it back on
@@ -467,14 +467,14 @@ public class BoardFSMViewThread : BoardFSMBase
 				onGUI(false);
 			}
 			break;
-		case Signal_Leave:
+		case Signal.Exit:
 			{
 				onGUI(true);
 				board_.setBtnSortActive(false);
 				buildSortButton();
 			}
 			break;
-		case Signal_Update:
+		case Signal.Execute:
 			break;
 		}
 

@@ -118,7 +118,7 @@ public class BoardFSMWriteComment : BoardFSMBase
 		switch( signal )
 		{
 		// 初期処理
-		case Signal_Enter:
+		case Signal.Enter:
 			{
 				underBoard_.setFormComment(body.settingPostComment_.comment_);
 
@@ -140,9 +140,9 @@ public class BoardFSMWriteComment : BoardFSMBase
 				transitionObserveInput();
 			}
 			break;
-		case Signal_Leave:
+		case Signal.Exit:
 			break;
-		case Signal_Update:
+		case Signal.Execute:
 			break;
 		}
 
@@ -157,7 +157,7 @@ public class BoardFSMWriteComment : BoardFSMBase
 		switch( signal )
 		{
 		// 初期処理
-		case Signal_Enter:
+		case Signal.Enter:
 			// This starts as false so that the first Update with text turns on the confirm button.
 			// The XOR below calls setBtnStatusWriteConfirm only when the state changes.
 			bPostEnable_ = false;
@@ -173,7 +173,7 @@ public class BoardFSMWriteComment : BoardFSMBase
 			writeString_.Length = 0;
 			writeString_.Append(underBoard_.getFormComment());
 			break;
-		case Signal_Update:
+		case Signal.Execute:
 			{
 			string ilast, fTemp;
 			var form = underBoard_.FormComment;
@@ -195,7 +195,7 @@ public class BoardFSMWriteComment : BoardFSMBase
 			}
 			}
 			break;
-		case Signal_Leave:
+		case Signal.Exit:
 			topBoard_.setBtnStatusWriteConfirm(false);
 			topBoard_.setBtnStatusDeleteThread(false);
 			topBoard_.setBtnStatusOpenCloseThread(false);

@@ -47,9 +47,9 @@ public class BoardSpDisplay : MonoBehaviour {
             258,    // SpUnderConfirmComment
         };
 
-    private BoardFSMUpdater.Mode   controlBoardMode_ = BoardFSMUpdater.Mode.None;
+    private BoardFSMUpdater.Mode   controlBoardMode_ = BoardFSMUpdater.Mode.Idle;
     /// <summary>
-    /// Slots indexed by BoardControl.DisplayBoard (Header, Main, Footer); the array size must cover
+    /// Slots indexed by BoardControl.DisplayBoard (CurrentBoard, UpperBoard, HeaderBoard); the array size must cover
     /// every value used.
     /// </summary>
     private GameObject[]           controlObject_    = new GameObject[3];
@@ -182,7 +182,7 @@ public class BoardSpDisplay : MonoBehaviour {
     /// in the page.
     /// </summary>
     public void refreshWebview() {
-        GameObject mainObject = controlObject_[(int)BoardControl.DisplayBoard.Main];
+        GameObject mainObject = controlObject_[(int)BoardControl.DisplayBoard.CurrentBoard];
         bool bNeedsVisibleWeb = false;  // Webを表示する必要があるか
 
         switch (controlBoardMode_) {
@@ -238,8 +238,8 @@ public class BoardSpDisplay : MonoBehaviour {
             // by its height.
             int displayBaseY = (ServiceLocator<Configs>.Instance.ScreenHeight / 2) - gHeaderHeight_;
 
-            if (mode != BoardFSMUpdater.Mode.None) {
-                controlObject_[(int)BoardControl.DisplayBoard.Header] = boardHeader_;
+            if (mode != BoardFSMUpdater.Mode.Idle) {
+                controlObject_[(int)BoardControl.DisplayBoard.HeaderBoard] = boardHeader_;
             }
 
             // スレッド／コメントの名前表示部分
@@ -249,9 +249,9 @@ public class BoardSpDisplay : MonoBehaviour {
             case BoardFSMUpdater.Mode.ConfirmComment:
                 // スレッド・コメント名表示プレハブを配置しなおす
                 // スレッド表示の時は表示しておき切り替え時には表示しない、というのがめんどかったので…
-                if (controlObject_[(int)BoardControl.DisplayBoard.Footer] == null) {
+                if (controlObject_[(int)BoardControl.DisplayBoard.UpperBoard] == null) {
                     GameObject obj = Instantiate(prefab_[(int)Prefab.TopViewComment]) as GameObject;
-                    controlObject_[(int)BoardControl.DisplayBoard.Footer] = obj;
+                    controlObject_[(int)BoardControl.DisplayBoard.UpperBoard] = obj;
                     obj.GetComponent<BoardSpTopViewComment>().boardControl_ = boardControl_;
                     obj.transform.parent = transform;
                     obj.transform.localPosition = new Vector3(0, displayBaseY, 0);
@@ -259,9 +259,9 @@ public class BoardSpDisplay : MonoBehaviour {
                 displayBaseY -= gPrefabHeight_[(int)Prefab.TopViewComment];
                 break;
             default:
-                if (controlObject_[(int)BoardControl.DisplayBoard.Footer] != null) {
-                    Destroy(controlObject_[(int)BoardControl.DisplayBoard.Footer]);
-                    controlObject_[(int)BoardControl.DisplayBoard.Footer] = null;
+                if (controlObject_[(int)BoardControl.DisplayBoard.UpperBoard] != null) {
+                    Destroy(controlObject_[(int)BoardControl.DisplayBoard.UpperBoard]);
+                    controlObject_[(int)BoardControl.DisplayBoard.UpperBoard] = null;
                 }
                 break;
             }
@@ -270,9 +270,9 @@ public class BoardSpDisplay : MonoBehaviour {
             // set.
             Prefab prefab = Prefab.Num;
 
-            if (controlObject_[(int)BoardControl.DisplayBoard.Main] != null) {
-                Destroy(controlObject_[(int)BoardControl.DisplayBoard.Main]);
-                controlObject_[(int)BoardControl.DisplayBoard.Main] = null;
+            if (controlObject_[(int)BoardControl.DisplayBoard.CurrentBoard] != null) {
+                Destroy(controlObject_[(int)BoardControl.DisplayBoard.CurrentBoard]);
+                controlObject_[(int)BoardControl.DisplayBoard.CurrentBoard] = null;
             }
 
             GameObject subObj = null;
@@ -325,7 +325,7 @@ public class BoardSpDisplay : MonoBehaviour {
                 subObj.GetComponent<BoardSpUnderConfirmComment>().boardControl_ = boardControl_;
                 break;
             default:
-                // Mode None (or any unlisted mode) tears down every slot, header slot included.
+                // Mode Idle (or any unlisted mode) tears down every slot, header slot included.
                 for (int obj = 0; obj < controlObject_.Length; obj++) {
                     if (controlObject_[obj] != null) {
                         Destroy(controlObject_[obj]);
@@ -338,7 +338,7 @@ public class BoardSpDisplay : MonoBehaviour {
             if (subObj != null) {
                 subObj.transform.parent = transform;
                 subObj.transform.localPosition = new Vector3(0, displayBaseY, 0);
-                controlObject_[(int)BoardControl.DisplayBoard.Main] = subObj;
+                controlObject_[(int)BoardControl.DisplayBoard.CurrentBoard] = subObj;
                 displayBaseY -= gPrefabHeight_[(int)prefab];
             }
             // Records where the panels end so visibleWeb can size the web view's top margin.

@@ -38,7 +38,7 @@ public class BoardSpriteTextSetFromMsgTable : MonoBehaviour {
     // Use this for initialization
     void Start() {
         if (msgName_.Length > 0) {
-            spriteText_.Text = MessageTableAccessor.Instance.getMessage(msgName_);
+            spriteText_.Text = Singleton<MessageTableAccessor>.Instance.getMessage(msgName_);
         }
     }
 
@@ -57,7 +57,7 @@ public class BoardSpriteTextSetFromMsgTable : MonoBehaviour {
     public string MsgName {
         set {
             msgName_ = value;
-            spriteText_.Text = MessageTableAccessor.Instance.getMessage(msgName_);
+            spriteText_.Text = Singleton<MessageTableAccessor>.Instance.getMessage(msgName_);
         }
     }
 }

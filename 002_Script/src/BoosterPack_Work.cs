@@ -364,7 +364,7 @@ public class BoosterPack_Work : MonoBehaviour
 			client.getPotions((result) =>
 			{
 				Hashtable potions = (Hashtable) ((Hashtable) result)["potions"];
-				PotionTableAccessor potionTA = PotionTableAccessor.Instance;
+				PotionTableAccessor potionTA = Singleton<PotionTableAccessor>.Instance;
 				
 				foreach(DictionaryEntry entry in potions)
 				{
@@ -407,14 +407,14 @@ public class BoosterPack_Work : MonoBehaviour
 		// refreshed and the shop is reset once the player dismisses the message.
 		if(Result.hasKey("ErrorCode"))
 		{
-			MessageTableAccessor	messageTable = MessageTableAccessor.Instance;
+			MessageTableAccessor	messageTable = Singleton<MessageTableAccessor>.Instance;
 			string					message		 = messageTable.getMessage("BOOSTER_MSG_UPDATE_PRICE");
 			
 			// 残数の更新
-			int remains = Result.getInt("remains");
+			int remainCount = Result.getInt("remains");
 			Hashtable creditStep = Result.getHash("creditStepCount");
-			Hashtable receivedGiftExtra = Result.getHash("receivedGiftExtra");
-			boosterPack_.character_.setRemainCount(remains, creditStep, receivedGiftExtra);
+			Hashtable giftExtra = Result.getHash("receivedGiftExtra");
+			boosterPack_.character_.setRemainCount(remainCount, creditStep, giftExtra);
 			
 			ServiceLocator<WindowController>.Instance.createMessageWindowCS(message,
 			                                              true,
@@ -440,7 +440,7 @@ public class BoosterPack_Work : MonoBehaviour
 		if(null == prizeTable_ || prizeTablePackId_ != boosterPackId)
 		{
 			prizeTablePackId_ = boosterPackId;
-			prizeTable_ = BoosterPackSheetTableAccessor.Instance.getNormalTable(boosterPackId);
+			prizeTable_ = Singleton<BoosterPackSheetTableAccessor>.Instance.getNormalTable(boosterPackId);
 		}
 		
 		int				remains					 = Result.getInt("remains");
@@ -546,14 +546,14 @@ public class BoosterPack_Work : MonoBehaviour
 	/// <param name="price"> 1箱単価 </param>
 	public void	excute(string packId, int amount, int credit, int price, bool useItem = false)
 	{
-		MessageTableAccessor		messageTable	= MessageTableAccessor.Instance;
-		BoosterPackTableAccessor	packTableAccessor	= BoosterPackTableAccessor.Instance;
+		MessageTableAccessor		messageTable	= Singleton<MessageTableAccessor>.Instance;
+		BoosterPackTableAccessor	packTableAccessor	= Singleton<BoosterPackTableAccessor>.Instance;
 		string				message			= string.Empty;
 		
 		//ガチポン
 		if(useItem)
 		{
-			ItemsTableAccessor		itemTable		= ItemsTableAccessor.Instance;
+			ItemsTableAccessor		itemTable		= Singleton<ItemsTableAccessor>.Instance;
 			// Fixed ticket id; every ticket purchase uses this item.
 			useItemId_			= "item07_0080011";
 			string				useItemParamId	= itemTable.getParameterId(useItemId_);
@@ -654,11 +654,11 @@ public class BoosterPack_Work : MonoBehaviour
 	/// <param name="table"> 購入時レスポンスのキャラクターのハッシュ</param>
 	private void createCharacterStatus(Hashtable table)
 	{
-		SkillTableAccessor				skillTable		= SkillTableAccessor.Instance;
-		SkillLevelTableAccessor			skillLvTable	= SkillLevelTableAccessor.Instance;
-		CharacterTableAccessor			charaTable		= CharacterTableAccessor.Instance;
-		CharacterLavelTableAccessor		charaLvTable	= CharacterLavelTableAccessor.Instance;
-		CharacterGradeTableAccessor		charaGradeTable	= CharacterGradeTableAccessor.Instance;
+		SkillTableAccessor				skillTable		= Singleton<SkillTableAccessor>.Instance;
+		SkillLevelTableAccessor			skillLvTable	= Singleton<SkillLevelTableAccessor>.Instance;
+		CharacterTableAccessor			charaTable		= Singleton<CharacterTableAccessor>.Instance;
+		CharacterLavelTableAccessor		charaLvTable	= Singleton<CharacterLavelTableAccessor>.Instance;
+		CharacterGradeTableAccessor		charaGradeTable	= Singleton<CharacterGradeTableAccessor>.Instance;
 
 		foreach (DictionaryEntry entry in table)
 		{
@@ -684,7 +684,7 @@ public class BoosterPack_Work : MonoBehaviour
 	private void createItemList(Hashtable item, Hashtable extra)
 	{
 		int				charaCount		= 0;
-		ItemsTableAccessor	itemTable		= ItemsTableAccessor.Instance;
+		ItemsTableAccessor	itemTable		= Singleton<ItemsTableAccessor>.Instance;
 		
 		foreach (DictionaryEntry entry in item)
 		{
@@ -707,7 +707,7 @@ public class BoosterPack_Work : MonoBehaviour
 	/// <param name="charaCount">  キャラクター数</param>
 	private void addItemData(Hashtable datas, List<ItemData> addList, ref int charaCount)
 	{
-		ItemsTableAccessor itemTable = ItemsTableAccessor.Instance;
+		ItemsTableAccessor itemTable = Singleton<ItemsTableAccessor>.Instance;
 		foreach (DictionaryEntry entry in datas)
 		{
 			string			itemId			= entry.Key.ToString();

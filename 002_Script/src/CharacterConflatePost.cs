@@ -110,9 +110,9 @@ public class CharacterConflatePost : MonoBehaviour {
 					// order.
 					for(int i=0;i<settingObj_.transform.childCount;++i)
 					{
-						jp_co_elnezo_fw.animation.PackedSprite sp1 , sp2;
-						sp1 = ins.transform.GetChild(i).GetComponent<jp_co_elnezo_fw.animation.PackedSprite>();
-						sp2 = settingObj_.transform.GetChild(i).GetComponent<jp_co_elnezo_fw.animation.PackedSprite>();
+						PackedSprite sp1 , sp2;
+						sp1 = ins.transform.GetChild(i).GetComponent<PackedSprite>();
+						sp2 = settingObj_.transform.GetChild(i).GetComponent<PackedSprite>();
 						if(sp1 != null && sp2 != null)
 						{
 							sp1.PlayAnim( sp2.GetCurAnim() );

@@ -72,8 +72,8 @@ public class CharacterConflatePreviewEquipSkill : MonoBehaviour {
 			this.collider.enabled = true;
 		}
 
-		MessageTableAccessor messageAccessor = MessageTableAccessor.Instance;
-		EquipSkillTableAccessor skillAccessor = EquipSkillTableAccessor.Instance;
+		MessageTableAccessor messageAccessor = Singleton<MessageTableAccessor>.Instance;
+		EquipSkillTableAccessor skillAccessor = Singleton<EquipSkillTableAccessor>.Instance;
 		string animName = string.Empty;
 		switch(skillAccessor.getCategory(skill.id_))
 		{
@@ -199,7 +199,7 @@ public class CharacterConflatePreviewEquipSkill : MonoBehaviour {
 			}
 		}
 		
-		MessageTableAccessor messageAccessor = MessageTableAccessor.Instance;
+		MessageTableAccessor messageAccessor = Singleton<MessageTableAccessor>.Instance;
 		CharacterStatusSprites.setSpriteText(name_ , name , textColor);
 		CharacterStatusSprites.setSpriteText(desc_ , desc , textColor2);
 	

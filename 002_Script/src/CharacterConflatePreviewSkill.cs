@@ -141,8 +141,8 @@ public class CharacterConflatePreviewSkill : MonoBehaviour {
 			this.collider.enabled = true;
 		}
 
-		MessageTableAccessor messageAccessor = MessageTableAccessor.Instance;
-		SkillTableAccessor skillAccessor = SkillTableAccessor.Instance;
+		MessageTableAccessor messageAccessor = Singleton<MessageTableAccessor>.Instance;
+		SkillTableAccessor skillAccessor = Singleton<SkillTableAccessor>.Instance;
 		string animName = string.Empty;
 		switch(skillAccessor.getCategory(skill.id_))
 		{
@@ -280,7 +280,7 @@ public class CharacterConflatePreviewSkill : MonoBehaviour {
 			CharacterStatusSprites.setSpriteText(level_ , level.ToString() + "/" + maxLevel.ToString() , textColor2);
 		}
 		
-		MessageTableAccessor messageAccessor = MessageTableAccessor.Instance;
+		MessageTableAccessor messageAccessor = Singleton<MessageTableAccessor>.Instance;
 		CharacterStatusSprites.setSpriteText(name_ , name , textColor);
 		CharacterStatusSprites.setSpriteText(desc_ , desc , textColor2);
 		// The message must hold a {0} slot for the learn grade, or string.Format throws.

@@ -94,7 +94,7 @@ public class Deck2StockBack : MonoBehaviour
                     upPagePos = new Vector3(-300f, 50f, 0f);
                     break;
                 }
-            case (Configs.LayoutType.High):
+            case (Configs.LayoutType.Hi):
             default:
                 {
                     upPagePos = new Vector3(-375f, 90f, 0f);
@@ -208,7 +208,7 @@ public class Deck2StockBack : MonoBehaviour
                         conflateInfo_g.transform.localPosition = Vector3.up * 55f;
                         break;
                     }
-                case (Configs.LayoutType.High):
+                case (Configs.LayoutType.Hi):
                 default:
                     {
                         conflateInfo_g.transform.localPosition = Vector3.left * 40f + Vector3.up * 85f;

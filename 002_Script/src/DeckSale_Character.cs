@@ -391,7 +391,7 @@ public class DeckSale_Character : MonoBehaviour {
         Configs config = ServiceLocator<Configs>.Instance;
         // No voice plays when voices are turned off or when the character uses the placeholder
         // voice id.
-        if (config.VoiceSetting == Configs.VoiceValue.NO) {
+        if (config.VoiceSetting == Configs.SwitchType.Off) {
             return;
         }
         if (characterStatus.Voice == "vse000_0_000000") { //ボイスないよね

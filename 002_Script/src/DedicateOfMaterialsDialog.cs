@@ -180,7 +180,7 @@ public class DedicateOfMaterialsDialog : WindowBase
         if (itemIds_.Count <= idx) {
             return string.Empty;
         }
-        ItemsTableAccessor itemAccessor = ItemsTableAccessor.Instance;
+        ItemsTableAccessor itemAccessor = Singleton<ItemsTableAccessor>.Instance;
         return itemAccessor.getName((string)itemIds_[idx]);
     }
 
@@ -197,7 +197,7 @@ public class DedicateOfMaterialsDialog : WindowBase
             power = (int)(double)result["nationalPower"];
         }
 
-        MessageTableAccessor accessor = MessageTableAccessor.Instance;
+        MessageTableAccessor accessor = Singleton<MessageTableAccessor>.Instance;
         UserStatus.Dedication dedication = UserStatus.Instance.DedicationInfo;
 
         return string.Format(
@@ -271,7 +271,7 @@ public class DedicateOfMaterialsDialog : WindowBase
     /// </summary>
     IEnumerator openBonusEffect(string name, double ratio)
     {
-        MessageTableAccessor msgTbl = MessageTableAccessor.Instance;
+        MessageTableAccessor msgTbl = Singleton<MessageTableAccessor>.Instance;
         string msg = string.Format(
             msgTbl.getMessage("MIGHTOFNATION_MSG_LIMITED_ITEM"),
             name,

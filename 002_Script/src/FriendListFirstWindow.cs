@@ -155,21 +155,21 @@ public class FriendListFirstWindow : FriendListWindow
 	public void goFind()
 	{
 		controller_.playDefaultSe();
-		controller_.createWindow("FriendSearchWindow", "friend_search");
+		controller_.createWindow("FriendSearchWindow", "friend_search", null);
 	}
 
 	public void goReceive()
 	{
 		controller_.playDefaultSe();
 		controller_.moveFirstWindow();
-		controller_.createWindow("FriendResultWindow", "friend_receive");
+		controller_.createWindow("FriendResultWindow", "friend_receive", null);
 	}
 
 	public void goSend()
 	{
 		controller_.playDefaultSe();
 		controller_.moveFirstWindow();
-		controller_.createWindow("FriendResultWindow", "friend_send");
+		controller_.createWindow("FriendResultWindow", "friend_send", null);
 	}
 
 	public void gotoMyPageInvitation() 

@@ -70,7 +70,7 @@ public class FriendListMissionWindow : WindowBase
 				// Each key of the reply is a friend id, and its value is that friend's data hash.
 				foreach(DictionaryEntry p in hash)
 				{
-					FriendData friend = new FriendData(p.Key.ToString(), (Hashtable)p.Value);
+					FriendData friend = new FriendData(p.Key.ToString(), (Hashtable)p.Value, false);
 					data.Add(friend);
 				}
 				createList(data);

@@ -197,7 +197,7 @@ public class FriendWindowControll : MonoBehaviour
             stack_.Push( nowWindow_ );
         }
 
-		FriendWindow window = controller_.create( name , id , hash).GetComponent<FriendWindow>();
+		FriendWindow window = controller_.create( name , id , hash, true, false, false, null).GetComponent<FriendWindow>();
         window.controller_ = this;
 		nowWindow_ = window;
 		

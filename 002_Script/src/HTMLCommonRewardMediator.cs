@@ -116,8 +116,8 @@ public class HTMLCommonRewardMediator : HTMLRewardMediator {
 			{"unit", units[type]}
 		};
 
-		var itemTable = ItemsTableAccessor.Instance;
-		var rewardTable = RewardTableAccessor.Instance;
+		var itemTable = Singleton<ItemsTableAccessor>.Instance;
+		var rewardTable = Singleton<RewardTableAccessor>.Instance;
 		var rewardLen = 0;
 
 

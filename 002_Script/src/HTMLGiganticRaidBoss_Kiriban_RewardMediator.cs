@@ -36,9 +36,9 @@ public class HTMLGiganticRaidBoss_Kiriban_RewardMediator : HTMLRewardMediator {
 			{"unit", "ban"}
 		};
 
-		var itemTable = ItemsTableAccessor.Instance;
-		var rewardTable = RewardTableAccessor.Instance;
-		var luckyTable = GiganticLuckyCountTableAccessor.Instance;
+		var itemTable = Singleton<ItemsTableAccessor>.Instance;
+		var rewardTable = Singleton<RewardTableAccessor>.Instance;
+		var luckyTable = Singleton<GiganticLuckyCountTableAccessor>.Instance;
 		var rewardLen = 0;
 
 		// Asks for 20 entries around curKiri; in debug mode with bShowCurrent set, every entry

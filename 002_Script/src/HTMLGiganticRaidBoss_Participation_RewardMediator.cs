@@ -36,9 +36,9 @@ public class HTMLGiganticRaidBoss_Participation_RewardMediator : HTMLRewardMedia
 			{"unit", "tai"}
 		};
 		
-		var itemTable = ItemsTableAccessor.Instance;
-		var rewardTable = RewardTableAccessor.Instance;
-		var partiTable = GiganticParticipationRewardTableAccessor.Instance;
+		var itemTable = Singleton<ItemsTableAccessor>.Instance;
+		var rewardTable = Singleton<RewardTableAccessor>.Instance;
+		var partiTable = Singleton<GiganticParticipationRewardTableAccessor>.Instance;
 		var rewardLen = 0;
 
 		// Asks for 5 tiers around curNum; in debug mode with bShowCurrent set, all tiers from 0 up

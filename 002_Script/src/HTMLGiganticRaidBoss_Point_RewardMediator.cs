@@ -37,9 +37,9 @@ public class HTMLGiganticRaidBoss_Point_RewardMediator : HTMLRewardMediator
 			{"unit", "pt"}
 		};
 
-		var itemTable = ItemsTableAccessor.Instance;
-		var rewardTable = RewardTableAccessor.Instance;
-		var rbTable = GiganticRaidBossTrophyTableAccessor.Instance;
+		var itemTable = Singleton<ItemsTableAccessor>.Instance;
+		var rewardTable = Singleton<RewardTableAccessor>.Instance;
+		var rbTable = Singleton<GiganticRaidBossTrophyTableAccessor>.Instance;
 		var rewardLen = 0;
 
 

@@ -40,9 +40,9 @@ public class HTMLRaidBossRewardMediator : HTMLRewardMediator
 			{"category", category.ToString()},
 		};
 
-		var itemTable = ItemsTableAccessor.Instance;
-		var rewardTable = RewardTableAccessor.Instance;
-		var rbTable = RaidBossTrophyTableAccessor.Instance;
+		var itemTable = Singleton<ItemsTableAccessor>.Instance;
+		var rewardTable = Singleton<RewardTableAccessor>.Instance;
+		var rbTable = Singleton<RaidBossTrophyTableAccessor>.Instance;
 		var rewardLen = 0;
 
 

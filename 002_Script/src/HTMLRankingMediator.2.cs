@@ -106,7 +106,7 @@ public class HTMLRankingMediator_NationalPower : HTMLRankingMediator
 		int endRank = 0;
 		// The rank window is derived from args, so its values depend on what the caller stored
 		// there.
-		calcRankRange(out topRank, out endRank, args);
+		calcRankRange(ref topRank, ref endRank, args);
 		client.getRankersInNationalPower(convToTurnStr(turn), topRank, endRank, delegate(object result) {
 			send(result, args);
 		});
@@ -125,7 +125,7 @@ public class HTMLRankingMediator_NationalPower : HTMLRankingMediator
 			{
 				localHash["aroundRank"] = myRank;
 			}
-			calcRankRange(out topRank, out endRank, localHash);
+			calcRankRange(ref topRank, ref endRank, localHash);
 			client.getRankersInNationalPower(convToTurnStr(turn), 0, 49, delegate(object result) {
 				send(result, localHash);
 			});
@@ -433,7 +433,7 @@ public class HTMLRankingMediator_Tenka : HTMLRankingMediator
 		HTMLRanking.Turn turn = (HTMLRanking.Turn)args["turn"];
 		int topRank = 0;
 		int endRank = 0;
-		calcRankRange(out topRank, out endRank, args);
+		calcRankRange(ref topRank, ref endRank, args);
 		client.getRankersInTurfWar(convToTurnStr(turn), battleFieldCatalogueId, convToTeamStr(team), topRank, endRank, delegate(object result) {
 			send(result, localHash);
 		});
@@ -445,7 +445,7 @@ public class HTMLRankingMediator_Tenka : HTMLRankingMediator
 		HTMLRanking.Turn turn = (HTMLRanking.Turn)args["turn"];
 		int topRank = 0;
 		int endRank = 0;
-		calcRankRange(out topRank, out endRank, args);
+		calcRankRange(ref topRank, ref endRank, args);
 		client.getDailyRankersInTurfWar(convToTurnStr(turn), battleFieldCatalogueId, convToTeamStr(team), topRank, endRank, delegate(object result) {
 			send(result, localHash);
 		});
@@ -462,7 +462,7 @@ public class HTMLRankingMediator_Tenka : HTMLRankingMediator
 			{
 				localHash["aroundRank"] = myRank;
 			}
-			calcRankRange(out topRank, out endRank, localHash);
+			calcRankRange(ref topRank, ref endRank, localHash);
 			client.getRankersInTurfWar(convToTurnStr(turn), battleFieldCatalogueId, convToTeamStr(team), topRank, endRank, delegate(object result) {
 				send(result, localHash);
 			});
@@ -480,7 +480,7 @@ public class HTMLRankingMediator_Tenka : HTMLRankingMediator
 			{
 				localHash["aroundRank"] = myRank;
 			}
-			calcRankRange(out topRank, out endRank, localHash);
+			calcRankRange(ref topRank, ref endRank, localHash);
 			client.getDailyRankersInTurfWar(convToTurnStr(turn), battleFieldCatalogueId, convToTeamStr(team), topRank, endRank, delegate(object result) {
 				send(result, localHash);
 			});

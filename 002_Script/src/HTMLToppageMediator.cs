@@ -600,7 +600,7 @@ public class HTMLToppageMediator : HTMLToppageMediatorBase
 
 		ServiceLocator<SoundPlayer>.Instance.sePlay(LoginGamePortal.instance.clickOk_, 1.0f, false);
 		ServiceLocator<NoahService>.Instance.openOffer(delegate(string arg) {
-			Hashtable results = NewJSON.JsonDecode(arg) as Hashtable;
+			Hashtable results = MiniJSON.JsonDecode(arg) as Hashtable;
 			if (results == null) return;
 			string result = results["result"].ToString();
 

@@ -18,7 +18,7 @@ internal class HTMLToppageMediatorMaintenanceCallback : CallbackMaintenanceYesNo
 	
 	public override void DidFinishedYes(string str)
 	{
-		ServiceLocator<SoundPlayer>.Instance.sePlay(LoginGamePortal.instance.clickCancel_);
+		ServiceLocator<SoundPlayer>.Instance.sePlay(LoginGamePortal.instance.clickCancel_, 1.0f, false);
 		StoreKit.OpenDialog2(LoginGamePortal.instance.gameObject.name, 0);
 	}
 
@@ -33,7 +33,7 @@ internal class CloseFrameCallback : HTMLToppageMediatorMaintenanceCallback
 {
 	public override void DidFinishedYes(string str)
 	{
-		ServiceLocator<SoundPlayer>.Instance.sePlay(LoginGamePortal.instance.clickCancel_);
+		ServiceLocator<SoundPlayer>.Instance.sePlay(LoginGamePortal.instance.clickCancel_, 1.0f, false);
 		switch(LoginGamePortal.loginFlow_){
 		case LoginGamePortal.InputPortal.CopyDialog:
 			StoreKit.OpenDialog2(LoginGamePortal.instance.gameObject.name, 0);
@@ -53,7 +53,7 @@ internal class CloseFrameCallback : HTMLToppageMediatorMaintenanceCallback
 	{
 		switch(HTMLToppage.getHtmlType()){
 		case 6:
-			ServiceLocator<SoundPlayer>.Instance.sePlay(LoginGamePortal.instance.click_ok_b_);
+			ServiceLocator<SoundPlayer>.Instance.sePlay(LoginGamePortal.instance.click_ok_b_, 1.0f, false);
 			_mediator.updateTimeStamp();
 			if (LoginGamePortal.IsLogout()){
 				LoginGamePortal.Login(LoginGamePortal.Portal._GUEST);
@@ -70,7 +70,7 @@ internal class CloseFrameCallback : HTMLToppageMediatorMaintenanceCallback
 			// 何もしない
 			break;
 		default:
-			ServiceLocator<SoundPlayer>.Instance.sePlay(LoginGamePortal.instance.clickCancel_);
+			ServiceLocator<SoundPlayer>.Instance.sePlay(LoginGamePortal.instance.clickCancel_, 1.0f, false);
 			break;
 		}
 
@@ -89,7 +89,7 @@ internal class onLoginPortalCallback : HTMLToppageMediatorMaintenanceCallback
 	{
 		// Nothing is sent and no sound plays when the mediator has no callback.
 		if (_mediator.callback != null){
-			ServiceLocator<SoundPlayer>.Instance.sePlay(LoginGamePortal.instance.clickOk_);
+			ServiceLocator<SoundPlayer>.Instance.sePlay(LoginGamePortal.instance.clickOk_, 1.0f, false);
 			_mediator.callback("0,login,"+_args[0]);
 		}
 	}
@@ -100,14 +100,14 @@ internal class onIdLinkCallback : HTMLToppageMediatorMaintenanceCallback
 {
 	public override void DidFinishedYes(string str)
 	{
-		ServiceLocator<SoundPlayer>.Instance.sePlay(LoginGamePortal.instance.clickCancel_);
+		ServiceLocator<SoundPlayer>.Instance.sePlay(LoginGamePortal.instance.clickCancel_, 1.0f, false);
 		StoreKit.OpenDialog2(LoginGamePortal.instance.gameObject.name, 1);
 	}
 
 	public override void DidFinishedNo(string str)
 	{
 		if (_mediator.callback != null){
-			ServiceLocator<SoundPlayer>.Instance.sePlay(LoginGamePortal.instance.clickOk_);
+			ServiceLocator<SoundPlayer>.Instance.sePlay(LoginGamePortal.instance.clickOk_, 1.0f, false);
 			_mediator.callback("0,IdLink,"+_args[0]);
 		}
 	}

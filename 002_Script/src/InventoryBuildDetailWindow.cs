@@ -79,7 +79,7 @@ public class InventoryBuildDetailWindow : WindowBase
 			uiButton.transform.localScale = new Vector3 (0.95f, 0.95f, 1.0f);
 			cardIconScale_ = 0.8f;
 		}
-		MessageTableAccessor msgacs = MessageTableAccessor.Instance;
+		MessageTableAccessor msgacs = Singleton<MessageTableAccessor>.Instance;
 		if (descTitle_) {
 			descTitle_.Text = msgacs.getMessage ("SP_MSG_SHOP_DESC");
 		}
@@ -95,8 +95,8 @@ public class InventoryBuildDetailWindow : WindowBase
 	void disp ()
 	{
 
-		ItemsTableAccessor itemsacs = ItemsTableAccessor.Instance;
-		BuildingsTableAccessor buildingsacs = BuildingsTableAccessor.Instance;
+		ItemsTableAccessor itemsacs = Singleton<ItemsTableAccessor>.Instance;
+		BuildingsTableAccessor buildingsacs = Singleton<BuildingsTableAccessor>.Instance;
 		nameValue_g.Text = itemsacs.getName (itemObj_.ItemId);
 		levelupTypeValue_g.Text = LevelUpTableAccessor.Instance.getName (itemObj_.LevelupTypeId);
 		descValue_g.Text = itemsacs.getDesc (itemObj_.ItemId);
@@ -104,7 +104,7 @@ public class InventoryBuildDetailWindow : WindowBase
 		sizeValue_g.Text = buildingSize.x.ToString () + "x" + buildingSize.y.ToString ();
 		deliverValue_g.Text = buildingsacs.getDedication (itemObj_.BuildingTypeId).ToString ();
 		kokudakaValue_g.Text = buildingsacs.getKokudakaMin (itemObj_.BuildingTypeId).ToString ();
-		repayValue_g.Text = ItemIdToShopIdTableAccessor.Instance.getPrice (itemObj_.ItemId).ToString ();
+		repayValue_g.Text = Singleton<ItemIdToShopIdTableAccessor>.Instance.getPrice (itemObj_.ItemId).ToString ();
 		gradeValue_g.Text = itemObj_.Grade.ToString ();
 		level ();
 		exp ();
@@ -165,7 +165,7 @@ public class InventoryBuildDetailWindow : WindowBase
 
 	int resource (Transform parent, float x, float offx, float y, float offy)
 	{
-		BuildingsTableAccessor.ProduceCost? resource = BuildingsTableAccessor.Instance.getProduceCost (itemObj_.BuildingTypeId);
+		BuildingsTableAccessor.ProduceCost? resource = Singleton<BuildingsTableAccessor>.Instance.getProduceCost (itemObj_.BuildingTypeId);
 		int count = 0;
 		// Buildings with no produce cost show no icons and return 0.
 		if (resource != null) {
@@ -190,7 +190,7 @@ public class InventoryBuildDetailWindow : WindowBase
 
 	string productDesc (BuildingsTableAccessor buildingAccessor, BuildingsTableAccessor.ProduceType produceType)
 	{
-		ProductsTableAccessor productAccessor = ProductsTableAccessor.Instance;
+		ProductsTableAccessor productAccessor = Singleton<ProductsTableAccessor>.Instance;
 		string productId = itemObj_.BuildingTypeId;
 		if (produceType == BuildingsTableAccessor.ProduceType.manual) {
 			ArrayList productList = buildingAccessor.getProducts (itemObj_.BuildingTypeId);
@@ -208,13 +208,13 @@ public class InventoryBuildDetailWindow : WindowBase
 		// The message key is built from the enum name in upper case, so the value manual reads
 		// "SHOP_MSG_PRODUCT_MANUAL". Each ProduceType value needs a matching message entry.
 		msgKey = "SHOP_MSG_PRODUCT_" + produceType.ToString ().ToUpper ();
-		string message = MessageTableAccessor.Instance.getMessage (msgKey);
+		string message = Singleton<MessageTableAccessor>.Instance.getMessage (msgKey);
 		return message;
 	}
 
 	string productTime (BuildingsTableAccessor buildingAccessor, BuildingsTableAccessor.ProduceType produceType)
 	{
-		ProductsTableAccessor productAccessor = ProductsTableAccessor.Instance;
+		ProductsTableAccessor productAccessor = Singleton<ProductsTableAccessor>.Instance;
 		string productId = itemObj_.BuildingTypeId;
 		if (produceType == BuildingsTableAccessor.ProduceType.manual) {
 			ArrayList productList = buildingAccessor.getProducts (itemObj_.BuildingTypeId);
@@ -222,19 +222,19 @@ public class InventoryBuildDetailWindow : WindowBase
 		}
 		// The interval is shown as a number followed by a space and the "SHOP_MSG_SEC" message
 		// text.
-		return productAccessor.getDueInterval (productId).ToString () + " " + MessageTableAccessor.Instance.getMessage ("SHOP_MSG_SEC");
+		return productAccessor.getDueInterval (productId).ToString () + " " + Singleton<MessageTableAccessor>.Instance.getMessage ("SHOP_MSG_SEC");
 	}
 
 	int produceResource (Transform parent, float x, float offx, float y, float offy)
 	{
-		BuildingsTableAccessor buildingAccessor = BuildingsTableAccessor.Instance;
+		BuildingsTableAccessor buildingAccessor = Singleton<BuildingsTableAccessor>.Instance;
 		ArrayList productList = buildingAccessor.getProducts (itemObj_.BuildingTypeId);
 		if (productList.Count == 0) {
 			return 0;
 		}
 		string productId = (string)productList [0];
-		ProductsTableAccessor productAccessor = ProductsTableAccessor.Instance;
-		RewardTableAccessor rewardAccessor = RewardTableAccessor.Instance;
+		ProductsTableAccessor productAccessor = Singleton<ProductsTableAccessor>.Instance;
+		RewardTableAccessor rewardAccessor = Singleton<RewardTableAccessor>.Instance;
 		string rewardId = productAccessor.getRewardId (productId);
 		if (String.Empty == rewardId) {
 			return 0;
@@ -278,7 +278,7 @@ public class InventoryBuildDetailWindow : WindowBase
 						// For ids starting with "item15_" the amount shown is the item's damage
 						// value, not the reward's countMin.
 						if (rewardData.itemId.StartsWith ("item15_")) {
-							amount = ItemsTableAccessor.Instance.getDamageValue (rewardData.itemId);
+							amount = Singleton<ItemsTableAccessor>.Instance.getDamageValue (rewardData.itemId);
 						} else {
 							amount = rewardData.countMin;
 						}
@@ -308,12 +308,12 @@ public class InventoryBuildDetailWindow : WindowBase
 
 	bool produceCostResourceCastle (Transform parent, float x, float y, string rewardId)
 	{
-		if (BuildingsTableAccessor.Instance.getCategory (itemObj_.BuildingTypeId) != "castle") {
+		if (Singleton<BuildingsTableAccessor>.Instance.getCategory (itemObj_.BuildingTypeId) != "castle") {
 			return false;
 		}
 
 		RewardTableAccessor.RewardData rewardData
-			= RewardTableAccessor.Instance.getReward (rewardId, 1);
+			= Singleton<RewardTableAccessor>.Instance.getReward (rewardId, 1);
 
 		GameObject resource_object = (GameObject)UnityEngine.Object.Instantiate (resourcePrefab_);
 		resource_object.transform.parent = parent;
@@ -326,13 +326,13 @@ public class InventoryBuildDetailWindow : WindowBase
 
 	int produceCostResource (Transform parent, float x, float offx, float y, float offy)
 	{
-		BuildingsTableAccessor buildingAccessor = BuildingsTableAccessor.Instance;
+		BuildingsTableAccessor buildingAccessor = Singleton<BuildingsTableAccessor>.Instance;
 		ArrayList productList = buildingAccessor.getProducts (itemObj_.BuildingTypeId);
 		if (productList.Count == 0) {
 			return 0;
 		}
 		string productId = (string)productList [0];
-		ProductsTableAccessor productAccessor = ProductsTableAccessor.Instance;
+		ProductsTableAccessor productAccessor = Singleton<ProductsTableAccessor>.Instance;
 		ProductsTableAccessor.ProduceCost? resource = productAccessor.getProduceCost (productId);
 		if (resource == null) {
 			return 0;
@@ -383,7 +383,7 @@ public class InventoryBuildDetailWindow : WindowBase
 		Transform dst = b3_castle_g.transform.FindChild ("dst");
 		Transform src = b3_castle_g.transform.FindChild ("src");
 		
-		ItemsTableAccessor itemsacs = ItemsTableAccessor.Instance;
+		ItemsTableAccessor itemsacs = Singleton<ItemsTableAccessor>.Instance;
 		
 		loadIcon (dst.FindChild ("01_parts").FindChild ("icon").GetComponent<AsyncLoadSprite> (),
 			itemsacs.getIconName (itemObj_.ItemId),
@@ -433,14 +433,14 @@ public class InventoryBuildDetailWindow : WindowBase
 		enableSmallB3 (false);
 		b3_house_g.SetActiveRecursively (true);
 		
-		ItemsTableAccessor itemsacs = ItemsTableAccessor.Instance;
+		ItemsTableAccessor itemsacs = Singleton<ItemsTableAccessor>.Instance;
 		loadIcon (b3_house_g.transform.FindChild ("src").FindChild ("01_parts").FindChild ("icon").GetComponent<AsyncLoadSprite> (),
 			itemsacs.getIconName (itemObj_.ItemId),
 			itemObj_.Grade);
 
 		UserStatus userstatus = UserStatus.Instance;
 		string iconName;
-		switch (CountrySettingAccessor.Instance.getAttribute (userstatus.Entry.country_)) {
+		switch (Singleton<CountrySettingAccessor>.Instance.getAttribute (userstatus.Entry.country_)) {
 		case "oni":
 			iconName = "item04_0200001";
 			break;
@@ -506,16 +506,16 @@ public class InventoryBuildDetailWindow : WindowBase
 		enableLargeB3 (false);
 		b3_tactics_g.SetActiveRecursively (true);
 		string buildingTypeId = itemObj_.BuildingTypeId;
-		ArrayList productList = BuildingsTableAccessor.Instance.getProducts (buildingTypeId);
+		ArrayList productList = Singleton<BuildingsTableAccessor>.Instance.getProducts (buildingTypeId);
 		// With no products the card slots keep their previous state, and the action buttons are
 		// never enabled.
 		if (productList.Count == 0) {
 			return;
 		}
 		string productId = (string)productList [0];
-		string rewardId = ProductsTableAccessor.Instance.getRewardId (productId);
-		RewardTableAccessor rewardAccessor = RewardTableAccessor.Instance;
-		ItemsTableAccessor itemsAccessor = ItemsTableAccessor.Instance;
+		string rewardId = Singleton<ProductsTableAccessor>.Instance.getRewardId (productId);
+		RewardTableAccessor rewardAccessor = Singleton<RewardTableAccessor>.Instance;
+		ItemsTableAccessor itemsAccessor = Singleton<ItemsTableAccessor>.Instance;
 		TacticsTableAccessor tacticsAccessor = TacticsTableAccessor.Instance;
 		for (int num = 1; num <= 4; ++num) {
 			RewardTableAccessor.RewardData rewardData
@@ -554,7 +554,7 @@ public class InventoryBuildDetailWindow : WindowBase
 					// index outside the five-entry array and throw.
 					int enumIndex = type.GetHashCode () - 1;
 					string msgId = msgIds [enumIndex];
-					child.FindChild ("type").gameObject.GetComponent<SpriteText> ().Text = MessageTableAccessor.Instance.getMessage (msgId);
+					child.FindChild ("type").gameObject.GetComponent<SpriteText> ().Text = Singleton<MessageTableAccessor>.Instance.getMessage (msgId);
 					disp = true;
 				}
 			}
@@ -770,8 +770,8 @@ public class InventoryBuildDetailWindow : WindowBase
 
 	void fabric ()
 	{
-		ItemsTableAccessor itemsacs = ItemsTableAccessor.Instance;
-		BuildingsTableAccessor bldaccs = BuildingsTableAccessor.Instance;
+		ItemsTableAccessor itemsacs = Singleton<ItemsTableAccessor>.Instance;
+		BuildingsTableAccessor bldaccs = Singleton<BuildingsTableAccessor>.Instance;
 		enableLarge (false);
 		enableSmallB3 (false);
 		b3_fabric_g.SetActiveRecursively (true);

@@ -143,8 +143,8 @@ public class KokugiScene : UnityEngine.MonoBehaviour
 			country= child.gameObject.GetComponent<AsyncLoadSprite>();
 			if(null!= country)
 			{
-				string	path= CountrySettingAccessor.Instance.getNamePlate(UserStatus.Instance.Entry.country_);
-				country.load(AssetPathConverter.convertUnity3dUrl(path), path+"_01", (AsyncLoadSprite loader, Sprite sprite, System.Object context)=>{});
+				string	path= Singleton<CountrySettingAccessor>.Instance.getNamePlate(UserStatus.Instance.Entry.country_);
+				country.load(AssetPathConverter.convertUnity3dUrl(path), path+"_01", ()=>{});
 			}
 		}
 
@@ -163,7 +163,7 @@ public class KokugiScene : UnityEngine.MonoBehaviour
 			}
 		}
 
-        ServiceLocator<SoundPlayer>.Instance.bgmPlayStream(UserStatus.PlayerEntry.getDefaultPoliticBgmName(CountrySettingAccessor.Instance.getEthnicType(UserStatus.Instance.Entry.country_)), 0.25f);
+        ServiceLocator<SoundPlayer>.Instance.bgmPlayStream(UserStatus.PlayerEntry.getDefaultPoliticBgmName(Singleton<CountrySettingAccessor>.Instance.getEthnicType(UserStatus.Instance.Entry.country_)), 0.25f);
 		tabSelectedMessage("KOKUGI_MSG_TAB_BATTLE");
 		listupIds("battle");
 	}
@@ -313,7 +313,7 @@ public class KokugiScene : UnityEngine.MonoBehaviour
 	{
 		ids.Clear();
 
-		KokugiTableAccessor table= KokugiTableAccessor.Instance;
+		KokugiTableAccessor table= Singleton<KokugiTableAccessor>.Instance;
 		foreach(string key in table.Keys)
 		{
 			if("TRUE"==table.get(key)["valid"].ToString() && type==table.get(key)["type"].ToString())
@@ -472,20 +472,20 @@ public class KokugiScene : UnityEngine.MonoBehaviour
 			if(dedicatePoint != consumedPoint)
 			{
 		        Hashtable args = new Hashtable();
-				args.Add("DirectMessage", String.Format(MessageTableAccessor.Instance.getMessage("KOKUGI_MSG_DEDICATE_CONSUME_CLAMP"), dedicatePoint, consumedPoint, prev, current));
+				args.Add("DirectMessage", String.Format(Singleton<MessageTableAccessor>.Instance.getMessage("KOKUGI_MSG_DEDICATE_CONSUME_CLAMP"), dedicatePoint, consumedPoint, prev, current));
 				ServiceLocator<WindowController>.Instance.createMessageWindow(MessageWindow.MessageWindowSize.s, MessageWindow.MessageWindowType.c, args, true, false, false, (result)=> {});
 			}
 			else
 			{
 		        Hashtable args = new Hashtable();
-				args.Add("DirectMessage", String.Format(MessageTableAccessor.Instance.getMessage("KOKUGI_MSG_DEDICATE_CONSUME_LEVELUP"), dedicatePoint, prev, current));
+				args.Add("DirectMessage", String.Format(Singleton<MessageTableAccessor>.Instance.getMessage("KOKUGI_MSG_DEDICATE_CONSUME_LEVELUP"), dedicatePoint, prev, current));
 				ServiceLocator<WindowController>.Instance.createMessageWindow(MessageWindow.MessageWindowSize.s, MessageWindow.MessageWindowType.c, args, true, false, false, (result)=> {});
 			}
 		}
 		else
 		{
 	        Hashtable args = new Hashtable();
-			args.Add("DirectMessage", String.Format(MessageTableAccessor.Instance.getMessage("KOKUGI_MSG_DEDICATE_CONSUME"), dedicatePoint));
+			args.Add("DirectMessage", String.Format(Singleton<MessageTableAccessor>.Instance.getMessage("KOKUGI_MSG_DEDICATE_CONSUME"), dedicatePoint));
 			ServiceLocator<WindowController>.Instance.createMessageWindow(MessageWindow.MessageWindowSize.s, MessageWindow.MessageWindowType.c, args, true, false, false, (result)=> {});
 		}
 	}
@@ -628,7 +628,7 @@ public class KokugiScene : UnityEngine.MonoBehaviour
 			if(null != obj)
 			{
 				// A null message id clears the text instead of looking up a message.
-				obj.Text= (null==messageId) ? string.Empty : MessageTableAccessor.Instance.getMessage(messageId);
+				obj.Text= (null==messageId) ? string.Empty : Singleton<MessageTableAccessor>.Instance.getMessage(messageId);
 			}
 		}
 	}
@@ -655,14 +655,14 @@ public class KokugiScene : UnityEngine.MonoBehaviour
 	/// </summary>
 	public static int toLevel(string id, long point, int limitlevel, float rate)
 	{
-		Hashtable kokugi= KokugiTableAccessor.Instance.get(id);
+		Hashtable kokugi= Singleton<KokugiTableAccessor>.Instance.get(id);
 		string levelUpType= kokugi["levelUpType"].ToString();
 		long lastpoint= 0;
 		// The result is capped at limitlevel; a limitlevel of zero or less skips the loop and
 		// returns limitlevel itself.
 		for(int next = 1; next <= limitlevel; ++next)
 		{
-			lastpoint= lastpoint+(long)(float.Parse(KokugiLevelTableAccessor.Instance.get(next.ToString())[levelUpType].ToString())*rate);
+			lastpoint= lastpoint+(long)(float.Parse(Singleton<KokugiLevelTableAccessor>.Instance.get(next.ToString())[levelUpType].ToString())*rate);
 			if(point < lastpoint)
 			{
 				return next-1;
@@ -677,12 +677,12 @@ public class KokugiScene : UnityEngine.MonoBehaviour
 	/// </summary>
 	public static long toPoint(string id, int level, float rate)
 	{
-		Hashtable kokugi= KokugiTableAccessor.Instance.get(id);
+		Hashtable kokugi= Singleton<KokugiTableAccessor>.Instance.get(id);
 		string levelUpType= kokugi["levelUpType"].ToString();
 		long lastpoint= 0;
 		for(int next = 1; next <= level; ++next)
 		{
-			lastpoint= lastpoint+(long)(float.Parse(KokugiLevelTableAccessor.Instance.get(next.ToString())[levelUpType].ToString())*rate);
+			lastpoint= lastpoint+(long)(float.Parse(Singleton<KokugiLevelTableAccessor>.Instance.get(next.ToString())[levelUpType].ToString())*rate);
 		}
 		return lastpoint;
 	}
@@ -702,14 +702,14 @@ public class KokugiScene : UnityEngine.MonoBehaviour
 
 	public static int toMaxLevel(string id)
 	{
-		Hashtable kokugi= KokugiTableAccessor.Instance.get(id);
+		Hashtable kokugi= Singleton<KokugiTableAccessor>.Instance.get(id);
 		return int.Parse(kokugi["maxLevel"].ToString());
 	}
 
 	public static string toName(string id)
 	{
-		Hashtable kokugi= KokugiTableAccessor.Instance.get(id);
-		return MessageTableAccessor.Instance.getMessage(kokugi["name"].ToString());
+		Hashtable kokugi= Singleton<KokugiTableAccessor>.Instance.get(id);
+		return Singleton<MessageTableAccessor>.Instance.getMessage(kokugi["name"].ToString());
 	}
 
 	/// <summary>
@@ -720,11 +720,11 @@ public class KokugiScene : UnityEngine.MonoBehaviour
 	{
 		if(level < 1)
 		{
-			return MessageTableAccessor.Instance.getMessage("KOKUGI_MSG_LEVEL_ZERO");
+			return Singleton<MessageTableAccessor>.Instance.getMessage("KOKUGI_MSG_LEVEL_ZERO");
 		}
 
-		Hashtable kokugi= KokugiTableAccessor.Instance.get(id);
-		return string.Format(MessageTableAccessor.Instance.getMessage(kokugi["desc"].ToString()), kokugi["lv"+level.ToString()].ToString());
+		Hashtable kokugi= Singleton<KokugiTableAccessor>.Instance.get(id);
+		return string.Format(Singleton<MessageTableAccessor>.Instance.getMessage(kokugi["desc"].ToString()), kokugi["lv"+level.ToString()].ToString());
 	}
 
 	public void onPushDeck()

@@ -18,7 +18,7 @@ public class MightOfNationAchievement : MonoBehaviour
     public void updateSetting(int rank, int power)
     {
         string rankStr = rank.ToString();
-        NationalPowerGoalTableAccessor tbl = NationalPowerGoalTableAccessor.Instance;
+        NationalPowerGoalTableAccessor tbl = Singleton<NationalPowerGoalTableAccessor>.Instance;
         if (!tbl.ContainsKey(rankStr))
         {
             title_.Color = diableColor_g;

@@ -19,14 +19,14 @@ public class MightOfNationAchievementDialog : WindowBase
 
     int getTotalCount()
     {
-        NationalPowerGoalTableAccessor accessor = NationalPowerGoalTableAccessor.Instance;
+        NationalPowerGoalTableAccessor accessor = Singleton<NationalPowerGoalTableAccessor>.Instance;
         return accessor.Count;
     }
 
     public void createAchievementsCells()
     {
         achievements_ = new MightOfNationAchievement[posNodes_.Length];
-        NationalPowerGoalTableAccessor tbl = NationalPowerGoalTableAccessor.Instance;
+        NationalPowerGoalTableAccessor tbl = Singleton<NationalPowerGoalTableAccessor>.Instance;
         // Only as many cells as goals are created, so with fewer goals than nodes the trailing
         // achievements_ slots stay null.
         int cellCount = Mathf.Min(getTotalCount(), posNodes_.Length);
@@ -50,7 +50,7 @@ public class MightOfNationAchievementDialog : WindowBase
     public void updateAchievement(int power)
     {
         currentPower_ = power;
-        NationalPowerGoalTableAccessor tbl = NationalPowerGoalTableAccessor.Instance;
+        NationalPowerGoalTableAccessor tbl = Singleton<NationalPowerGoalTableAccessor>.Instance;
         int cellCount = posNodes_.Length;
         for (int i = 0; i < cellCount; i++)
         {
@@ -84,7 +84,7 @@ public class MightOfNationAchievementDialog : WindowBase
     public void onDown()
     {
         ServiceLocator<SoundPlayer>.Instance.sePlay("se005");
-        NationalPowerGoalTableAccessor tbl = NationalPowerGoalTableAccessor.Instance;
+        NationalPowerGoalTableAccessor tbl = Singleton<NationalPowerGoalTableAccessor>.Instance;
         // Last cursor position is total minus visible nodes, never below 0. With 12 goals and 5
         // nodes it stops at 7.
         int end = Mathf.Max((getTotalCount() - posNodes_.Length), 0);

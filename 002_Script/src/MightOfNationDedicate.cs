@@ -200,7 +200,7 @@ public class MightOfNationDedicate : WindowBase
         updateInformation(winParam.hash);
         ServiceLocator<GestureEvent>.Instance.AddRayCamera(cameraObject);
 
-        MessageTableAccessor tbl = MessageTableAccessor.Instance;
+        MessageTableAccessor tbl = Singleton<MessageTableAccessor>.Instance;
         maxText_.Text = tbl.getMessage("SYSTEM_POINTTIMER_FULL");
 
         return true;

@@ -71,7 +71,7 @@ public class PoliticFSMAutoHarvest : PoliticFSMBase
     {
         switch(signal)
         {
-        case FSMBase.EnterSignal:
+        case FSMBase.Signal.Enter:
 			// With no AP or nothing ready, no request is made and the next update goes straight
 			// back to Product.
 			if(!requestCompleteTasks())
@@ -85,14 +85,14 @@ public class PoliticFSMAutoHarvest : PoliticFSMBase
 			}
             break;
 
-        case FSMBase.UpdateSignal:
+        case FSMBase.Signal.Execute:
 			if(isComplete_)
 			{
 				Map.FSMUpdater.changeMode(PoliticFSMUpdater.Mode.Product);	// 完了したらｱﾎﾞかﾀﾞﾝｽ
 			}
             break;
 
-        case FSMBase.ExitSignal:
+        case FSMBase.Signal.Exit:
             break;
         }
         return 0;

@@ -35,7 +35,7 @@ public class PoliticFSMBoosterPackCampaign : PoliticFSMBase
 		string scriptName = "scr2_000019_01";
 		switch(signal)
 		{
-		case FSMBase.EnterSignal:
+		case FSMBase.Signal.Enter:
 			operator_.lockOperate();
 			isQuit_ = false;
 			startScript(scriptName, null, () =>
@@ -44,7 +44,7 @@ public class PoliticFSMBoosterPackCampaign : PoliticFSMBase
 			});
 			break;
 			
-		case FSMBase.UpdateSignal:
+		case FSMBase.Signal.Execute:
 			if(isQuit_)
 			{
 				// SelectId 0 is the first choice in the script and opens the shop; any other
@@ -61,7 +61,7 @@ public class PoliticFSMBoosterPackCampaign : PoliticFSMBase
 		
 			break;
 			
-		case FSMBase.ExitSignal:
+		case FSMBase.Signal.Exit:
 			endScript();
 			operator_.unlockOperate();
 			// The flag is set on exit whatever the answer, so the prompt is marked as shown.
@@ -77,17 +77,17 @@ public class PoliticFSMBoosterPackCampaign : PoliticFSMBase
 	{
 		switch(signal)
 		{
-		case FSMBase.EnterSignal:
+		case FSMBase.Signal.Enter:
 			// gotoBoosterPack only starts the scene change; it leaves no path back to Product.
 			ServiceLocator<SoundPlayer>.Instance.bgmStopWWW(0.25f);
 			// streaming scene change boosterPack
 			ServiceLocator<StreamingSceneChanger>.Instance.process("boosterPack", 0.25f, null);
 			break;
 			
-		case FSMBase.UpdateSignal:
+		case FSMBase.Signal.Execute:
 			break;
 			
-		case FSMBase.ExitSignal:
+		case FSMBase.Signal.Exit:
 			break;
 		}
 		

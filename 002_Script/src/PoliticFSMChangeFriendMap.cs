@@ -48,13 +48,13 @@ public class PoliticFSMChangeFriendMap : PoliticFSMBase
 	{
 		switch(signal)
 		{
-		case FSMBase.EnterSignal:
+		case FSMBase.Signal.Enter:
 			// Each state locks on enter and unlocks on exit, so the lock is held once at a time
 			// across transitions.
 			operator_.lockOperate();
 			break;
 			
-		case FSMBase.UpdateSignal:
+		case FSMBase.Signal.Execute:
 			if(Loader.IsSomethingLoading)
 			{
 				break;
@@ -70,7 +70,7 @@ public class PoliticFSMChangeFriendMap : PoliticFSMBase
 			transition(new FSMBase.State(fadeout));
 			break;
 			
-		case FSMBase.ExitSignal:
+		case FSMBase.Signal.Exit:
 			operator_.unlockOperate();
 			break;
 		}
@@ -83,7 +83,7 @@ public class PoliticFSMChangeFriendMap : PoliticFSMBase
 	{
 		switch(signal)
 		{
-		case FSMBase.EnterSignal:
+		case FSMBase.Signal.Enter:
 			operator_.lockOperate();
 			isDone_ = false;
 			PoliticMapFade.Instance.FadeOut(0.25f, () => {
@@ -95,7 +95,7 @@ public class PoliticFSMChangeFriendMap : PoliticFSMBase
 			
 			break;
 			
-		case FSMBase.UpdateSignal:
+		case FSMBase.Signal.Execute:
 			if(!isDone_)
 			{
 				break;
@@ -104,7 +104,7 @@ public class PoliticFSMChangeFriendMap : PoliticFSMBase
 			transition(new FSMBase.State(changeMap));
 			break;
 			
-		case FSMBase.ExitSignal:
+		case FSMBase.Signal.Exit:
 			operator_.unlockOperate();
 			break;
 		}
@@ -117,7 +117,7 @@ public class PoliticFSMChangeFriendMap : PoliticFSMBase
 	{		
 		switch(signal)
 		{
-		case FSMBase.EnterSignal:
+		case FSMBase.Signal.Enter:
 			operator_.lockOperate();
 			isDone_ = false;
 
@@ -144,14 +144,14 @@ public class PoliticFSMChangeFriendMap : PoliticFSMBase
 			);
 			break;
 			
-		case FSMBase.UpdateSignal:
+		case FSMBase.Signal.Execute:
 			if(isDone_)
 			{
 				transition(new FSMBase.State(fadein));
 			}
 			break;
 			
-		case FSMBase.ExitSignal:
+		case FSMBase.Signal.Exit:
 			operator_.unlockOperate();
 			break;
 		}
@@ -164,7 +164,7 @@ public class PoliticFSMChangeFriendMap : PoliticFSMBase
 	{
 		switch(signal)
 		{
-		case FSMBase.EnterSignal:
+		case FSMBase.Signal.Enter:
 			operator_.lockOperate();
 			isDone_ = false;
 			PoliticMapFade.Instance.FadeIn(0.25f, () => {
@@ -172,7 +172,7 @@ public class PoliticFSMChangeFriendMap : PoliticFSMBase
 			});
 			break;
 			
-		case FSMBase.UpdateSignal:
+		case FSMBase.Signal.Execute:
 			if(isDone_)
 			{
 				PoliticMissionManager.Instance.IsEnable = true;
@@ -180,7 +180,7 @@ public class PoliticFSMChangeFriendMap : PoliticFSMBase
 			}
 			break;
 			
-		case FSMBase.ExitSignal:
+		case FSMBase.Signal.Exit:
 			operator_.unlockOperate();
 			break;
 		}

@@ -55,7 +55,7 @@ public class PoliticFSMChangeMap : PoliticFSMBase
 	{
 		switch(signal)
 		{
-		case FSMBase.EnterSignal:
+		case FSMBase.Signal.Enter:
 		{
 			operator_.lockOperate();
 				
@@ -68,7 +68,7 @@ public class PoliticFSMChangeMap : PoliticFSMBase
 
 			break;
 		}
-		case FSMBase.UpdateSignal:
+		case FSMBase.Signal.Execute:
 			if(isEnd_)
 			{
 				if(result_.id == WindowController.WindowResultId.ok)
@@ -86,7 +86,7 @@ public class PoliticFSMChangeMap : PoliticFSMBase
 		
 			break;
 			
-		case FSMBase.ExitSignal:
+		case FSMBase.Signal.Exit:
 			operator_.unlockOperate();
 			break;
 		}
@@ -99,7 +99,7 @@ public class PoliticFSMChangeMap : PoliticFSMBase
 	{
 		switch(signal)
 		{
-		case FSMBase.EnterSignal:
+		case FSMBase.Signal.Enter:
 			operator_.lockOperate();
 
 			RpcQueue queue = ServiceLocator<RpcQueue>.Instance;
@@ -116,14 +116,14 @@ public class PoliticFSMChangeMap : PoliticFSMBase
 			});
 			break;
 			
-		case FSMBase.UpdateSignal:
+		case FSMBase.Signal.Execute:
 			if(isSwitch_)
 			{
 				transition(new FSMBase.State(waitMap));
 			}
 			break;
 			
-		case FSMBase.ExitSignal:
+		case FSMBase.Signal.Exit:
 			operator_.unlockOperate();
 			break;
 		}
@@ -136,11 +136,11 @@ public class PoliticFSMChangeMap : PoliticFSMBase
 	{
 		switch(signal)
 		{
-		case FSMBase.EnterSignal:
+		case FSMBase.Signal.Enter:
 			operator_.lockOperate();
 			break;
 			
-		case FSMBase.UpdateSignal:
+		case FSMBase.Signal.Execute:
 
 			if(Loader.IsSomethingLoading)
 			{
@@ -153,7 +153,7 @@ public class PoliticFSMChangeMap : PoliticFSMBase
 			}
 			break;
 			
-		case FSMBase.ExitSignal:
+		case FSMBase.Signal.Exit:
 			operator_.unlockOperate();
 			break;
 		}
@@ -166,7 +166,7 @@ public class PoliticFSMChangeMap : PoliticFSMBase
 	{
 		switch(signal)
 		{
-		case FSMBase.EnterSignal:
+		case FSMBase.Signal.Enter:
 			operator_.lockOperate();
 			// The fade to 1.0 hides the reload, and the return to 0.0 only runs after resetMap
 			// calls back.
@@ -180,7 +180,7 @@ public class PoliticFSMChangeMap : PoliticFSMBase
 			});
 			break;
 			
-		case FSMBase.UpdateSignal:
+		case FSMBase.Signal.Execute:
 			if(isQuit_)
 			{
 				ServiceLocator<Fader>.Instance.play(0.0f, 0.5f);
@@ -188,7 +188,7 @@ public class PoliticFSMChangeMap : PoliticFSMBase
 			}
 			break;
 			
-		case FSMBase.ExitSignal:
+		case FSMBase.Signal.Exit:
 			operator_.unlockOperate();
 			break;
 		}

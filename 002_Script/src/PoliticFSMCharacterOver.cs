@@ -34,7 +34,7 @@ public class PoliticFSMCharacterOver : PoliticFSMBase
 		string scriptName = "scr2_000011_01";
 		switch(signal)
 		{
-		case FSMBase.EnterSignal:
+		case FSMBase.Signal.Enter:
 			operator_.lockOperate();
 			isQuit_ = false;
 			startScript(scriptName, null, () =>
@@ -43,7 +43,7 @@ public class PoliticFSMCharacterOver : PoliticFSMBase
 			});
 			break;
 			
-		case FSMBase.UpdateSignal:
+		case FSMBase.Signal.Execute:
 			if(isQuit_)
 			{
 				if(command_.SelectId == 0)
@@ -58,7 +58,7 @@ public class PoliticFSMCharacterOver : PoliticFSMBase
 		
 			break;
 			
-		case FSMBase.ExitSignal:
+		case FSMBase.Signal.Exit:
 			endScript();
 			operator_.unlockOperate();
 			break;
@@ -72,7 +72,7 @@ public class PoliticFSMCharacterOver : PoliticFSMBase
 	{
 		switch(signal)
 		{
-		case FSMBase.EnterSignal:
+		case FSMBase.Signal.Enter:
 			ServiceLocator<SoundPlayer>.Instance.bgmStopWWW(0.25f);
 			// The shortcut is set before the scene change so the deck scene opens on it.
 			ServiceLocator<LauncherManager>.Instance.SetShortCut(LauncherManager.ShortCut.deck);
@@ -80,10 +80,10 @@ public class PoliticFSMCharacterOver : PoliticFSMBase
 			ServiceLocator<StreamingSceneChanger>.Instance.process("deck", 0.25f, null);
 			break;
 			
-		case FSMBase.UpdateSignal:
+		case FSMBase.Signal.Execute:
 			break;
 			
-		case FSMBase.ExitSignal:
+		case FSMBase.Signal.Exit:
 			break;
 		}
 		

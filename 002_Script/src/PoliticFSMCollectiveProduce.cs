@@ -81,7 +81,7 @@ public class PoliticFSMCollectiveProduce : PoliticFSMBase
     {
 		switch(signal)
 		{
-		case FSMBase.EnterSignal:
+		case FSMBase.Signal.Enter:
 			Debug.Log(" === start collective produce === ");
 			lockOperate();
 			
@@ -184,7 +184,7 @@ public class PoliticFSMCollectiveProduce : PoliticFSMBase
 			
 			break;
 			
-		case FSMBase.UpdateSignal:
+		case FSMBase.Signal.Execute:
 			if(isQuit_)
 			{
 				// ok means everything affordable was started; otherwise the error shows after a
@@ -200,7 +200,7 @@ public class PoliticFSMCollectiveProduce : PoliticFSMBase
 			}
 			break;
 			
-		case FSMBase.ExitSignal:
+		case FSMBase.Signal.Exit:
 			unlockOperate();
 			break;
 		}
@@ -213,13 +213,13 @@ public class PoliticFSMCollectiveProduce : PoliticFSMBase
 	{
 		switch(signal)
 		{
-		case FSMBase.EnterSignal:
+		case FSMBase.Signal.Enter:
 			lockOperate();
 			// The 0.75s pause lets the first popups play before an error window covers them.
 			waitTimer_ = 0.75f;
 			break;
 			
-		case FSMBase.UpdateSignal:
+		case FSMBase.Signal.Execute:
 			waitTimer_ -= Time.deltaTime;
 			if(waitTimer_ <= 0.0f)
 			{
@@ -244,7 +244,7 @@ public class PoliticFSMCollectiveProduce : PoliticFSMBase
 			}
 			break;
 			
-		case FSMBase.ExitSignal:
+		case FSMBase.Signal.Exit:
 			unlockOperate();
 			break;
 		}
@@ -258,7 +258,7 @@ public class PoliticFSMCollectiveProduce : PoliticFSMBase
 	{
 		switch(signal)
 		{
-		case FSMBase.EnterSignal:
+		case FSMBase.Signal.Enter:
 			lockOperate();
 			isWindowClosed_ = false;
 			
@@ -292,14 +292,14 @@ public class PoliticFSMCollectiveProduce : PoliticFSMBase
 				});
 			break;
 			
-		case FSMBase.UpdateSignal:
+		case FSMBase.Signal.Execute:
 			if(isWindowClosed_)
 			{
 				Map.FSMUpdater.changeMode(PoliticFSMUpdater.Mode.Product);
 			}
 			break;
 			
-			case FSMBase.ExitSignal:
+			case FSMBase.Signal.Exit:
 			unlockOperate();
 			break;		
 		}
@@ -312,7 +312,7 @@ public class PoliticFSMCollectiveProduce : PoliticFSMBase
 	{
 		switch(signal)
 		{
-		case FSMBase.EnterSignal:
+		case FSMBase.Signal.Enter:
 			// This locks only the operator, while the exit calls unlockOperate, which also
 			// releases the status view.
 			Map.Operator.lockOperate();
@@ -329,7 +329,7 @@ public class PoliticFSMCollectiveProduce : PoliticFSMBase
 			ServiceLocator<SoundPlayer>.Instance.sePlay("se005");
 			break;
 			
-		case FSMBase.UpdateSignal:
+		case FSMBase.Signal.Execute:
 			if(isResult_)
 			{
 				isResult_ = false;
@@ -337,7 +337,7 @@ public class PoliticFSMCollectiveProduce : PoliticFSMBase
 			}
 			break;
 
-		case FSMBase.ExitSignal:
+		case FSMBase.Signal.Exit:
 			unlockOperate();
 			break;
 		}

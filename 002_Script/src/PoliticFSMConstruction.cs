@@ -78,7 +78,7 @@ public class PoliticFSMConstruction : PoliticFSMBase
 	private int execute( int signal )
 	{
 		switch( signal ) {
-		case FSMBase.SIGNAL_ENTER:
+		case FSMBase.Signal.Enter:
 			lockOnlyReturnSp();
 			Map.BuildingList.allIconVisible( false );
 
@@ -98,7 +98,7 @@ public class PoliticFSMConstruction : PoliticFSMBase
 			createSelectBuilding( draftTypeId_, buildingTypeId_ );
 			break;
 
-		case FSMBase.SIGNAL_UPDATE:
+		case FSMBase.Signal.Execute:
 			if ( checkChangeMode() ) {
 				break;
 			}
@@ -184,7 +184,7 @@ public class PoliticFSMConstruction : PoliticFSMBase
 			break;
 
 
-		case FSMBase.SIGNAL_LEAVE:
+		case FSMBase.Signal.Exit:
 			// Leaving the state removes the preview and restores the icons and input lock that
 			// ENTER changed.
 			destroySelectBuilding( draftTypeId_, buildingTypeId_ );
@@ -210,7 +210,7 @@ public class PoliticFSMConstruction : PoliticFSMBase
 	private int check( int signal )
 	{
 		switch( signal ) {
-		case FSMBase.SIGNAL_ENTER:
+		case FSMBase.Signal.Enter:
 			operator_.lockOperate();
 
 			draftTypeId_ = operator_.SelectDraftId;
@@ -229,7 +229,7 @@ public class PoliticFSMConstruction : PoliticFSMBase
 			}
 			break;
 
-		case FSMBase.SIGNAL_UPDATE:
+		case FSMBase.Signal.Execute:
 
 			if ( !isClosed_ ) {
 				break;
@@ -247,7 +247,7 @@ public class PoliticFSMConstruction : PoliticFSMBase
 
 			break;
 
-		case FSMBase.SIGNAL_LEAVE:
+		case FSMBase.Signal.Exit:
 			operator_.unlockOperate();			
 			break;
 
@@ -264,7 +264,7 @@ public class PoliticFSMConstruction : PoliticFSMBase
 	private int errorMenu( int signal )
 	{
 		switch( signal ) {
-		case FSMBase.SIGNAL_ENTER:
+		case FSMBase.Signal.Enter:
 			operator_.lockOperate();
 			PoliticCostEmptyMsg.costEmptyWindowFromResourceName( errorSource_, PoliticCostEmptyMsg.ErrorType.Building, ( result ) => {
 				isResult_ = true;
@@ -273,14 +273,14 @@ public class PoliticFSMConstruction : PoliticFSMBase
 			ServiceLocator<SoundPlayer>.Instance.sePlay( "se005" );
 			break;
 
-		case FSMBase.SIGNAL_UPDATE:
+		case FSMBase.Signal.Execute:
 			if ( isResult_ ) {
 				isResult_ = false;
 				Map.FSMUpdater.changeMode( PoliticFSMUpdater.Mode.Product );
 			}
 			break;
 
-		case FSMBase.SIGNAL_LEAVE:
+		case FSMBase.Signal.Exit:
 			operator_.unlockOperate();
 			break;
 
@@ -385,7 +385,7 @@ public class PoliticFSMConstruction : PoliticFSMBase
 	private int traceExecute( int signal )
 	{
 		switch( signal ) {
-			case FSMBase.SIGNAL_ENTER:
+			case FSMBase.Signal.Enter:
 				lockOnlyReturn();
 				Map.BuildingList.allIconVisible( false );
 	
@@ -405,7 +405,7 @@ public class PoliticFSMConstruction : PoliticFSMBase
 				createSelectBuilding( draftTypeId_, buildingTypeId_ );
 				break;
 
-			case FSMBase.SIGNAL_UPDATE:
+			case FSMBase.Signal.Execute:
 				if ( checkChangeMode() ) {
 					break;
 				}
@@ -463,7 +463,7 @@ public class PoliticFSMConstruction : PoliticFSMBase
 				}
 				break;
 
-			case FSMBase.SIGNAL_LEAVE:
+			case FSMBase.Signal.Exit:
 				destroySelectBuilding( draftTypeId_, buildingTypeId_ );
 				draftTypeId_ = string.Empty;
 				buildingTypeId_ = string.Empty;

@@ -40,7 +40,7 @@ public class PoliticFSMConstructionMenu : PoliticFSMBase
 	private int menuWait( int signal )
 	{
 		switch( signal ) {
-		case FSMBase.SIGNAL_ENTER:
+		case FSMBase.Signal.Enter:
 			// Swipe is saved and turned off while the window is open. LEAVE puts it back.
 			lastCanSwipe_ = camera_.CanSwipe;
 			camera_.CanSwipe = false;
@@ -70,7 +70,7 @@ public class PoliticFSMConstructionMenu : PoliticFSMBase
 
 			break;
 
-		case FSMBase.SIGNAL_UPDATE:
+		case FSMBase.Signal.Execute:
 			if ( checkChangeMode() ) {
 				break;
 			}
@@ -91,7 +91,7 @@ public class PoliticFSMConstructionMenu : PoliticFSMBase
 			}
 			break;
 
-		case FSMBase.SIGNAL_LEAVE:
+		case FSMBase.Signal.Exit:
 			operator_.unlockOperate();
 			camera_.CanSwipe = lastCanSwipe_;
 			break;
@@ -109,7 +109,7 @@ public class PoliticFSMConstructionMenu : PoliticFSMBase
 	private int check( int signal )
 	{
 		switch( signal ) {
-		case FSMBase.SIGNAL_ENTER:
+		case FSMBase.Signal.Enter:
 			lastCanSwipe_ = camera_.CanSwipe;
 			camera_.CanSwipe = false;
 
@@ -134,7 +134,7 @@ public class PoliticFSMConstructionMenu : PoliticFSMBase
 
 			break;
 
-		case FSMBase.SIGNAL_UPDATE:
+		case FSMBase.Signal.Execute:
 
 			if ( isClosed_ ) {
 				button_.changeReturnButton(true);
@@ -147,7 +147,7 @@ public class PoliticFSMConstructionMenu : PoliticFSMBase
 
 			break;
 
-		case FSMBase.SIGNAL_LEAVE:
+		case FSMBase.Signal.Exit:
 			camera_.CanSwipe = lastCanSwipe_;
 			break;
 

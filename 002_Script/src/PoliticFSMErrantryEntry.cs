@@ -26,7 +26,7 @@ public class PoliticFSMErrantryEntry : PoliticFSMBase
 	private int waitMenu( int signal )
 	{
 		switch( signal ) {
-		case FSMBase.SIGNAL_ENTER:
+		case FSMBase.Signal.Enter:
 			Map.Operator.lockOperate();
 			isQuit_ = false;
 			ServiceLocator<WindowController>.Instance.setMaskCamera( WindowController.WindowMaskCamera.uiCamera );
@@ -42,12 +42,12 @@ public class PoliticFSMErrantryEntry : PoliticFSMBase
 				isQuit_ = true;
 			} );
 			break;
-		case FSMBase.SIGNAL_UPDATE:
+		case FSMBase.Signal.Execute:
 			if ( isQuit_ ) {
 				Map.FSMUpdater.changeMode(PoliticFSMUpdater.Mode.Product);
 			}
 			break;
-		case FSMBase.SIGNAL_LEAVE:
+		case FSMBase.Signal.Exit:
 			Map.Operator.unlockOperate();
 			break;
 		default:

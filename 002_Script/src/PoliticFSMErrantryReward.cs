@@ -110,7 +110,7 @@ public class PoliticFSMErrantryReward : PoliticFSMBase
 	private int recieveErrantry( int signal )
 	{
 		switch( signal ) {
-		case FSMBase.SIGNAL_ENTER:
+		case FSMBase.Signal.Enter:
 			Map.Operator.lockOperate();
 
 			isQuit_ = false;
@@ -134,13 +134,13 @@ public class PoliticFSMErrantryReward : PoliticFSMBase
 			});
 			break;
 
-		case FSMBase.SIGNAL_UPDATE:
+		case FSMBase.Signal.Execute:
 			if ( isQuit_ ) {
 				transition( waitScript );
 			}
 			break;
 
-		case FSMBase.SIGNAL_LEAVE:
+		case FSMBase.Signal.Exit:
 			Map.Operator.unlockOperate();
 			break;
 
@@ -153,7 +153,7 @@ public class PoliticFSMErrantryReward : PoliticFSMBase
 	private int waitScript( int signal )
 	{
 		switch( signal ) {
-		case FSMBase.SIGNAL_ENTER:
+		case FSMBase.Signal.Enter:
 			System.Collections.Hashtable args = new System.Collections.Hashtable();
 			args[ "mapId" ] = MapId;
 			args[ "results" ] = resultHash_;
@@ -167,13 +167,13 @@ public class PoliticFSMErrantryReward : PoliticFSMBase
 			
 			break;
 
-		case FSMBase.SIGNAL_UPDATE:
+		case FSMBase.Signal.Execute:
 			if ( isQuit_ ) {
 				Map.FSMUpdater.changeMode( PoliticFSMUpdater.Mode.Product );
 			}
 			break;
 
-		case FSMBase.SIGNAL_LEAVE:
+		case FSMBase.Signal.Exit:
 			endScript();
 			Map.Operator.unlockOperate();
 			break;

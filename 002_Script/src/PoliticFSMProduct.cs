@@ -290,12 +290,12 @@ public class PoliticFSMProduct : PoliticFSMBase
 	{
 		switch( signal )
 		{
-		case	TRANSITION_BEGIN:
+		case	FSMBase.Signal.Enter:
 			operator_.SelectBuilding	= null;
 			PoliticPeople.IsStop = false;
 			operator_.IsHold = false;
 			break;
-		case	UPDATE:
+		case	FSMBase.Signal.Execute:
 			if( checkChangeMode() )
 			{
 				break;
@@ -369,7 +369,7 @@ public class PoliticFSMProduct : PoliticFSMBase
 				}
 			}
 			break;
-		case	TRANSITION_END:
+		case	FSMBase.Signal.Exit:
 			// People on the map move only while in idle and stop in every other state.
 			PoliticPeople.IsStop = true;
 			if( null != lastSelectBuilding_ )
@@ -380,14 +380,14 @@ public class PoliticFSMProduct : PoliticFSMBase
 			break;
 		}
 
-		return	SUCCESS;
+		return	0;
 	}
 	
 	private int menuExtra( int signal )
 	{
 		switch( signal )
 		{
-		case	TRANSITION_BEGIN:
+		case	FSMBase.Signal.Enter:
 			// Swiping is turned off while the menu is open and the previous setting is put back at
 			// TRANSITION_END.
 			lastCanSwipe_ = camera_.CanSwipe;
@@ -405,7 +405,7 @@ public class PoliticFSMProduct : PoliticFSMBase
 				menu_.travelButtonDisable();
 			}
 			break;
-		case	UPDATE:
+		case	FSMBase.Signal.Execute:
 			if( checkChangeMode() )
 			{
 				break;
@@ -446,30 +446,30 @@ public class PoliticFSMProduct : PoliticFSMBase
 				}
 			}
 			break;
-		case	TRANSITION_END:
+		case	FSMBase.Signal.Exit:
 			ServiceLocator<WindowController>.Instance.Remove( menu_ );
 			camera_.CanSwipe = lastCanSwipe_;
 			break;
 		}
 		
-		return	SUCCESS;
+		return	0;
 	}
 
 	private int erase( int signal )
 	{
 		switch( signal )
 		{
-		case	TRANSITION_BEGIN:
+		case	FSMBase.Signal.Enter:
 			operator_.SelectBuilding.putInInventory();
 			break;
-		case	UPDATE:
+		case	FSMBase.Signal.Execute:
 			transition( idle );
 			break;
-		case	TRANSITION_END:
+		case	FSMBase.Signal.Exit:
 			break;
 		}
 
-		return	SUCCESS;
+		return	0;
 	}
 	//連続レベルアップ対象建物にアイコン
 	private void startStatusContinueLevelupList()
@@ -556,7 +556,7 @@ public class PoliticFSMProduct : PoliticFSMBase
 	{
 		switch( signal )
 		{
-		case	TRANSITION_BEGIN:
+		case	FSMBase.Signal.Enter:
 			lockOnlyReturn();
 			//レベルアップ処理実施前にパネルに表示処理を実施
 			judgeAppearanceSelectLevelUp( Map.BuildingList.makeContinueLevelupList(), true );
@@ -597,7 +597,7 @@ public class PoliticFSMProduct : PoliticFSMBase
 				}
 			}
 			break;
-		case	UPDATE:
+		case	FSMBase.Signal.Execute:
 			//レベルアップ建物リストを取得
 			levelupBuildingList_	= Map.BuildingList.makeContinueLevelupList();
 			if( null == levelupBuildingList_ || levelupBuildingList_.Count == 0 )
@@ -612,13 +612,13 @@ public class PoliticFSMProduct : PoliticFSMBase
 				transition( continueLevelup );
 			}
 			break;
-		case	TRANSITION_END:
+		case	FSMBase.Signal.Exit:
 			GameObjectUtil.SetActiveRecursively( button_.selectLevelUp_.gameObject, false );
 			unlockOnlyReturn();
 			break;
 		}
 		
-		return	SUCCESS;
+		return	0;
 	}
 	
 	private int continueLevelup( int signal )
@@ -629,14 +629,14 @@ public class PoliticFSMProduct : PoliticFSMBase
 		
 		switch( signal )
 		{
-			case	TRANSITION_BEGIN:
+			case	FSMBase.Signal.Enter:
 				lastSelectBuilding_		= null;
 				operator_.SelectBuilding	= null;
 				lockOnlyReturn();
 				startStatusContinueLevelupList();
 				operator_.IsHold = false;
 				break;
-			case	UPDATE:
+			case	FSMBase.Signal.Execute:
 				if( operator_.IsGridInHold )
 				{
 					operator_.IsHold = true;
@@ -725,7 +725,7 @@ public class PoliticFSMProduct : PoliticFSMBase
 					}
 				}
 				break;
-			case	TRANSITION_END:
+			case	FSMBase.Signal.Exit:
 				GameObjectUtil.SetActiveRecursively( button_.selectLevelUp_.gameObject, false );
 				unlockOnlyReturn();
 				if( null != lastSelectBuilding_ )
@@ -736,14 +736,14 @@ public class PoliticFSMProduct : PoliticFSMBase
 				break;
 		}
 		
-		return	SUCCESS;
+		return	0;
 	}
 
 	private int menuFarm( int signal )
 	{
 		switch( signal )
 		{
-		case	TRANSITION_BEGIN:
+		case	FSMBase.Signal.Enter:
 			lastCanSwipe_ = camera_.CanSwipe;
 			camera_.CanSwipe = false;
 			operator_.IsUpdateBuildingInfo = false;
@@ -775,7 +775,7 @@ public class PoliticFSMProduct : PoliticFSMBase
 				);
 
 			break;
-		case	UPDATE:
+		case	FSMBase.Signal.Execute:
 			if( isResult_ )
 			{
 				// Any other result id keeps the farm menu waiting.
@@ -790,20 +790,20 @@ public class PoliticFSMProduct : PoliticFSMBase
 				}
 			}
 			break;
-		case	TRANSITION_END:
+		case	FSMBase.Signal.Exit:
 			operator_.IsUpdateBuildingInfo = true;
 			camera_.CanSwipe = lastCanSwipe_;
 			break;
 		}
 		
-		return	SUCCESS;
+		return	0;
 	}
 	
 	private int startSingleCrop( int signal )
 	{
 		switch( signal )
 		{
-		case	TRANSITION_BEGIN:
+		case	FSMBase.Signal.Enter:
 			ServiceLocator<SoundPlayer>.Instance.sePlay("se069");
 
 			ServiceLocator<RpcQueue>.Instance.reliable
@@ -829,7 +829,7 @@ public class PoliticFSMProduct : PoliticFSMBase
 					}
 				);
 			break;
-		case	UPDATE:
+		case	FSMBase.Signal.Execute:
 			// produceType_ is cleared to null before entering this state, so a non-null value
 			// means the server reply has arrived.
 			if(produceType_ != null)
@@ -837,11 +837,11 @@ public class PoliticFSMProduct : PoliticFSMBase
 				transition( startCrop );
 			}
 			break;
-		case	TRANSITION_END:
+		case	FSMBase.Signal.Exit:
 			break;
 		}
 
-		return	SUCCESS;
+		return	0;
 	}
 
 	private int startCrop( int signal )
@@ -852,7 +852,7 @@ public class PoliticFSMProduct : PoliticFSMBase
 		string givenProduceCode = calcProductCode(produceType_, operator_.SelectBuilding.Grade);
 		switch( signal )
 		{
-		case	TRANSITION_BEGIN:
+		case	FSMBase.Signal.Enter:
 			result = operator_.SelectBuilding.submitProduce( givenProduceCode );
 			if( result != PoliticBuilding.ErrorType.Success )
 			{
@@ -887,13 +887,13 @@ public class PoliticFSMProduct : PoliticFSMBase
 				}
 			}
 			break;
-		case	UPDATE:
+		case	FSMBase.Signal.Execute:
 			break;
-		case	TRANSITION_END:
+		case	FSMBase.Signal.Exit:
 			break;
 		}
 		
-		return	SUCCESS;
+		return	0;
 	}
 
 	private int continueCrop( int signal )
@@ -905,7 +905,7 @@ public class PoliticFSMProduct : PoliticFSMBase
 		int							decide	= result.decideList_.Count;
 		switch( signal )
 		{
-		case	TRANSITION_BEGIN:
+		case	FSMBase.Signal.Enter:
 			lastBuildingTypeId_ = operator_.SelectBuilding.buildingParameter.buildingTypeId_;
 			lastProduce_	= produceType_;
 			string productCode = calcProductCode( lastProduce_, operator_.SelectBuilding.Grade );
@@ -918,7 +918,7 @@ public class PoliticFSMProduct : PoliticFSMBase
 			startStatusContinueCropList();
 			operator_.IsHold = false;
 			break;
-		case	UPDATE:
+		case	FSMBase.Signal.Execute:
 			// There is no break after leaving, so the rest of UPDATE still runs this frame.
 			if( button_.IsClickReturnButton || operator_.IsGridOverClick  )
 			{
@@ -991,7 +991,7 @@ public class PoliticFSMProduct : PoliticFSMBase
 				}
 			}
 			break;
-		case	TRANSITION_END:
+		case	FSMBase.Signal.Exit:
 			button_.setStatusCropMsg( false, null );
 			button_.selectProduceStatus	= false;
 			unlockOnlyReturn();
@@ -1004,7 +1004,7 @@ public class PoliticFSMProduct : PoliticFSMBase
 			break;
 		}
 		
-		return	SUCCESS;
+		return	0;
 	}
 	
 	//連続収穫対象建物にアイコン
@@ -1063,7 +1063,7 @@ public class PoliticFSMProduct : PoliticFSMBase
 	{
 		switch( signal )
 		{
-		case	TRANSITION_BEGIN:
+		case	FSMBase.Signal.Enter:
 			lockOnlyReturn();
 			lockStatusButton();
 			button_.selectProduceStatus	= true;
@@ -1150,7 +1150,7 @@ public class PoliticFSMProduct : PoliticFSMBase
 
 			}
 			break;
-		case	UPDATE:
+		case	FSMBase.Signal.Execute:
 			if( isQuit_ )
 			{
 				// The UPDATE check only runs once isQuit_ is set, either right away for an empty
@@ -1166,13 +1166,13 @@ public class PoliticFSMProduct : PoliticFSMBase
 				}
 			}
 			break;
-		case	TRANSITION_END:
+		case	FSMBase.Signal.Exit:
 			button_.selectProduceStatus	= false;
 			unlockStatusButton();
 			unlockOnlyReturn();
 			break;
 		}
-		return	SUCCESS;
+		return	0;
 	}
 
 	// 1建物*複数作物テストのためのウェイト
@@ -1180,14 +1180,14 @@ public class PoliticFSMProduct : PoliticFSMBase
 	{
 		switch( signal )
 		{
-		case	TRANSITION_BEGIN:
+		case	FSMBase.Signal.Enter:
 			operator_.lockOperate();
 			lockStatusButton();
 			// Waits 0.75 s before the error dialog or mode change so the icon and message effects
 			// can play first.
 			waitTimer_	= 0.75f;
 			break;
-		case ( UPDATE ):
+		case ( FSMBase.Signal.Execute ):
 			waitTimer_ -= Time.deltaTime;
 			if ( 0.0f >= waitTimer_ )
 			{
@@ -1207,14 +1207,14 @@ public class PoliticFSMProduct : PoliticFSMBase
 				}
 			}
 			break;
-		case ( TRANSITION_END ):
+		case ( FSMBase.Signal.Exit ):
 			unlockStatusButton();
 			operator_.unlockOperate();
 			break;
 		default:
 			break;
 		}
-		return SUCCESS;
+		return 0;
 	}
 
 	private bool isResult_ = false;
@@ -1224,7 +1224,7 @@ public class PoliticFSMProduct : PoliticFSMBase
 	{
 		switch( signal )
 		{
-		case	TRANSITION_BEGIN:
+		case	FSMBase.Signal.Enter:
 			operator_.lockOperate();
 			PoliticCostEmptyMsg.costEmptyWindowFromResourceName( errorSource_, errMess_,
 				(result) =>
@@ -1234,7 +1234,7 @@ public class PoliticFSMProduct : PoliticFSMBase
 			);
 			ServiceLocator<SoundPlayer>.Instance.sePlay("se005");
 			break;
-		case	UPDATE:
+		case	FSMBase.Signal.Execute:
 			if( isResult_ )
 			{
 				// Reset here because menuFarm also reads isResult_.
@@ -1242,13 +1242,13 @@ public class PoliticFSMProduct : PoliticFSMBase
 				transition( idle );
 			}
 			break;
-		case	TRANSITION_END:
+		case	FSMBase.Signal.Exit:
 			operator_.unlockOperate();
 			break;
 		default:
 			break;
 		}
-		return	SUCCESS;
+		return	0;
 	}
 
 	private bool isWindowClosed_ = false;
@@ -1257,7 +1257,7 @@ public class PoliticFSMProduct : PoliticFSMBase
 	{
 		switch( signal )
 		{
-		case	TRANSITION_BEGIN:
+		case	FSMBase.Signal.Enter:
 			operator_.lockOperate();
 			lockStatusButton();
 			Hashtable results = new Hashtable();
@@ -1287,20 +1287,20 @@ public class PoliticFSMProduct : PoliticFSMBase
 							}
 			);
 			break;
-		case (UPDATE):
+		case (FSMBase.Signal.Execute):
 			if (isWindowClosed_)
 			{
 				transition(idle);
 			}
 			break;
-		case	TRANSITION_END:
+		case	FSMBase.Signal.Exit:
 			unlockStatusButton();
 			operator_.unlockOperate();
 			break;
 		default:
 			break;
 		}
-		return	SUCCESS;
+		return	0;
 	}
 	
 	//ステータスボタンのロック
@@ -1330,7 +1330,7 @@ public class PoliticFSMProduct : PoliticFSMBase
 	{
 		switch( signal )
 		{
-		case	TRANSITION_BEGIN:
+		case	FSMBase.Signal.Enter:
 			lockOnlyReturn();
 			lockStatusButton();
 			button_.setCallbackSelectLevelUp( ()=>{} );
@@ -1440,26 +1440,26 @@ public class PoliticFSMProduct : PoliticFSMBase
 					}
 				);
 			break;
-		case ( UPDATE ):
+		case ( FSMBase.Signal.Execute ):
 			break;
-		case	TRANSITION_END:
+		case	FSMBase.Signal.Exit:
 			unlockOnlyReturn();
 			unlockStatusButton();
 			break;
 		}
-		return	SUCCESS;
+		return	0;
 	}
 	
 	private int phaseErrorBuildingLevelUp( int signal )
 	{
 		switch( signal )
 		{
-		case	TRANSITION_BEGIN:
+		case	FSMBase.Signal.Enter:
 			operator_.lockOperate();
 			lockStatusButton();
 			waitTimer_	= 0.75f;
 			break;
-		case ( UPDATE ):
+		case ( FSMBase.Signal.Execute ):
 			waitTimer_ -= Time.deltaTime;
 			if ( 0.0f >= waitTimer_ )
 			{
@@ -1483,13 +1483,13 @@ public class PoliticFSMProduct : PoliticFSMBase
 				}
 			}
 			break;
-		case ( TRANSITION_END ):
+		case ( FSMBase.Signal.Exit ):
 			unlockStatusButton();
 			operator_.unlockOperate();
 			break;
 		default:
 			break;
 		}
-		return SUCCESS;
+		return 0;
 	}
 }

@@ -63,14 +63,14 @@ public class PoliticFSMRelocate : PoliticFSMBase
 	{
 		switch( signal )
 		{
-			case ( int )FSMBase.Signal.ENTER:
+			case ( int )FSMBase.Signal.Enter:
 			operator_.SelectBuilding = null;
 			lockOnlyReturnSp();
 			Map.BuildingList.allIconVisible( false );
 			break;
 
 
-			case ( int )FSMBase.Signal.UPDATE:
+			case ( int )FSMBase.Signal.Execute:
 			if( checkChangeMode2() ) break;
 
 			// A tap, not a drag-over, on the building pointed at in the previous update starts a
@@ -102,7 +102,7 @@ public class PoliticFSMRelocate : PoliticFSMBase
 			break;
 
 
-			case ( int )FSMBase.Signal.EXIT:
+			case ( int )FSMBase.Signal.Exit:
 			Map.BuildingList.allIconVisible( true );
 			unlockOnlyReturnSp();
 			break;
@@ -117,7 +117,7 @@ public class PoliticFSMRelocate : PoliticFSMBase
 	{
 		switch( signal )
 		{
-			case ( int )FSMBase.Signal.ENTER:
+			case ( int )FSMBase.Signal.Enter:
 			operator_.initWaitTimer();
 			// Frees the building's old cells first, so its own footprint is not on the grid while
 			// it is being placed.
@@ -132,7 +132,7 @@ public class PoliticFSMRelocate : PoliticFSMBase
 			break;
 
 
-			case ( int )FSMBase.Signal.UPDATE:
+			case ( int )FSMBase.Signal.Execute:
 			// The timer runs even when the mode changes. The 0.5 s gate below ignores confirm and
 			// cancel input just after lifting, so the starting tap does not also end the move.
 			waitTimer_ += Time.deltaTime;
@@ -193,7 +193,7 @@ public class PoliticFSMRelocate : PoliticFSMBase
 			break;
 
 
-			case ( int )FSMBase.Signal.EXIT:
+			case ( int )FSMBase.Signal.Exit:
 			operator_.SelectBuilding.changeColor( Color.white, 0.0F );
 			operator_.SelectBuilding.detachCursorModel();
 			operator_.SelectBuilding = null;
@@ -245,7 +245,7 @@ public class PoliticFSMRelocate : PoliticFSMBase
 	{
 		switch( signal )
 		{
-			case ( int )FSMBase.Signal.ENTER:
+			case ( int )FSMBase.Signal.Enter:
 			lockOnlyReturn();
 			Map.BuildingList.allIconVisible( false );
 			{
@@ -265,7 +265,7 @@ public class PoliticFSMRelocate : PoliticFSMBase
 			break;
 
 
-			case ( int )FSMBase.Signal.UPDATE:
+			case ( int )FSMBase.Signal.Execute:
 			if( checkChangeMode() ) break;
 			if( isResult_ )
 			{
@@ -275,7 +275,7 @@ public class PoliticFSMRelocate : PoliticFSMBase
             break;
 			
 
-			case ( int )FSMBase.Signal.EXIT:
+			case ( int )FSMBase.Signal.Exit:
 			Map.BuildingList.allIconVisible( true );
 			unlockOnlyReturn();
 			break;

@@ -49,7 +49,7 @@ public class PoliticFSMStrategyFirst : PoliticFSMBase
 		PoliticMissionManager.FirstSelectMissionSequence eventSeq = missionMan.FirstSelectEventSeq;
 
 		switch (signal) {
-		case FSMBase.ENTER:
+		case FSMBase.Signal.Enter:
 			operator_.lockOperate();
 			//(2013/5/17一時)選択肢ミッションの対処
 			if("event_first_select" != FuncName || (statusAsProgress == null && eventSeq == PoliticMissionManager.FirstSelectMissionSequence.init)){
@@ -61,7 +61,7 @@ public class PoliticFSMStrategyFirst : PoliticFSMBase
 			}
 			break;
 
-		case FSMBase.UPDATE:
+		case FSMBase.Signal.Execute:
 			//選択肢ミッションかどうかの場合分け
 			if("event_first_select" != FuncName){
 				//いつもどおりの処理、選択肢ミッションでなければ無条件で通過
@@ -110,7 +110,7 @@ public class PoliticFSMStrategyFirst : PoliticFSMBase
 			}
 			break;
 
-		case FSMBase.LEAVE:
+		case FSMBase.Signal.Exit:
 			// The script is ended on every exit path, including mode changes from outside.
 			endScript();
 			operator_.unlockOperate();
@@ -124,17 +124,17 @@ public class PoliticFSMStrategyFirst : PoliticFSMBase
 	int checkFreezing(int signal)
 	{
 		switch (signal) {
-		case FSMBase.ENTER:
+		case FSMBase.Signal.Enter:
 			operator_.lockOperate();
 			break;
 			
-		case FSMBase.UPDATE:
+		case FSMBase.Signal.Execute:
 			if (IsEnableChangeMap()) {
 				transition(changeScene);
 			}
 			break;
 			
-		case FSMBase.LEAVE:
+		case FSMBase.Signal.Exit:
 			operator_.unlockOperate();
 			break;
 		}
@@ -146,7 +146,7 @@ public class PoliticFSMStrategyFirst : PoliticFSMBase
 	int changeScene(int signal)
 	{
 		switch (signal) {
-		case FSMBase.ENTER:
+		case FSMBase.Signal.Enter:
 			operator_.lockOperate();
 			
 			// bgmを止める
@@ -162,10 +162,10 @@ public class PoliticFSMStrategyFirst : PoliticFSMBase
 			}
 			break;
 			
-		case FSMBase.UPDATE:
+		case FSMBase.Signal.Execute:
 			break;
 			
-		case FSMBase.LEAVE:
+		case FSMBase.Signal.Exit:
 			operator_.unlockOperate();
 			break;
 		}

@@ -55,7 +55,7 @@ public class PoliticFSMTurfWarFirst : PoliticFSMBase
 		
 		
 		switch (signal) {
-		case FSMBase.ENTER:
+		case FSMBase.Signal.Enter:
 			operator_.lockOperate();
 			//(2013/5/17一時)選択肢ミッションの対処
 			if("event_first_select" != FuncName || (statusAsProgress == null && eventSeq == PoliticMissionManager.FirstSelectMissionSequence.init)){
@@ -67,7 +67,7 @@ public class PoliticFSMTurfWarFirst : PoliticFSMBase
 			}
 			break;
 
-		case FSMBase.UPDATE:
+		case FSMBase.Signal.Execute:
 			//選択肢ミッションかどうかの場合分け
 			if("event_first_select" != FuncName){
 				//いつもどおりの処理、選択肢ミッションでなければ無条件で通過
@@ -116,7 +116,7 @@ public class PoliticFSMTurfWarFirst : PoliticFSMBase
 			}
 			break;
 
-		case FSMBase.LEAVE:
+		case FSMBase.Signal.Exit:
 			// The script is ended on every exit path, including changes of mode from outside.
 			endScript();
 			operator_.unlockOperate();
@@ -130,18 +130,18 @@ public class PoliticFSMTurfWarFirst : PoliticFSMBase
 	int checkFreezing(int signal)
 	{
 		switch (signal) {
-		case FSMBase.ENTER:
+		case FSMBase.Signal.Enter:
 			operator_.lockOperate();
 			break;
 
-		case FSMBase.UPDATE:
+		case FSMBase.Signal.Execute:
 			// Stays locked here until the map can be changed, then starts the scene switch.
 			if (IsEnableChangeMap()) {
 				transition(changeScene);
 			}
 			break;
 
-		case FSMBase.LEAVE:
+		case FSMBase.Signal.Exit:
 			operator_.unlockOperate();
 			break;
 		}
@@ -153,7 +153,7 @@ public class PoliticFSMTurfWarFirst : PoliticFSMBase
 	int changeScene(int signal)
 	{
 		switch (signal) {
-		case FSMBase.ENTER:
+		case FSMBase.Signal.Enter:
 			operator_.lockOperate();
 
 			// bgmを止める
@@ -169,10 +169,10 @@ public class PoliticFSMTurfWarFirst : PoliticFSMBase
 			}
 			break;
 
-		case FSMBase.UPDATE:
+		case FSMBase.Signal.Execute:
 			break;
 
-		case FSMBase.LEAVE:
+		case FSMBase.Signal.Exit:
 			operator_.unlockOperate();
 			break;
 		}

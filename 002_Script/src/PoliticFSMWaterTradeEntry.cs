@@ -28,7 +28,7 @@ public class PoliticFSMWaterTradeEntry : PoliticFSMBase
 	int getFleetInfo(int signal)
 	{
 		switch (signal) {
-		case FSMBase.ENTER:
+		case FSMBase.Signal.Enter:
 			{
 				isQuit_ = false;
 				RpcQueue queue = ServiceLocator<RpcQueue>.Instance;
@@ -44,13 +44,13 @@ public class PoliticFSMWaterTradeEntry : PoliticFSMBase
 			}
 			break;
 
-		case FSMBase.UPDATE:
+		case FSMBase.Signal.Execute:
 			if(isQuit_) {
 				transition(getFriendInfo);
 			}
 			break;
 
-		case FSMBase.LEAVE:
+		case FSMBase.Signal.Exit:
 			break;
 		}
 
@@ -60,7 +60,7 @@ public class PoliticFSMWaterTradeEntry : PoliticFSMBase
 	int getFriendInfo(int signal)
 	{
 		switch (signal) {
-		case FSMBase.ENTER:
+		case FSMBase.Signal.Enter:
 			{
 				isQuit_ = false;
 				// Stays null when the reply has no "traders" key, and the window then gets null
@@ -80,13 +80,13 @@ public class PoliticFSMWaterTradeEntry : PoliticFSMBase
 			}
 			break;
 			
-		case FSMBase.UPDATE:
+		case FSMBase.Signal.Execute:
 			if(isQuit_) {
 				transition(waitMenu);
 			}
 			break;
 			
-		case FSMBase.LEAVE:
+		case FSMBase.Signal.Exit:
 			break;
 		}
 		
@@ -96,7 +96,7 @@ public class PoliticFSMWaterTradeEntry : PoliticFSMBase
 	int waitMenu(int signal)
 	{
 		switch (signal) {
-		case FSMBase.ENTER:
+		case FSMBase.Signal.Enter:
 			Map.Operator.lockOperate();
 			isQuit_ = false;
 			ServiceLocator<WindowController>.Instance.setMaskCamera (WindowController.WindowMaskCamera.uiCamera);
@@ -114,14 +114,14 @@ public class PoliticFSMWaterTradeEntry : PoliticFSMBase
 			});
 			break;
 
-		case FSMBase.UPDATE:
+		case FSMBase.Signal.Execute:
 			if(isQuit_) {
 				// Any window result returns to Product; the menu takes no other path out.
 				Map.FSMUpdater.changeMode(PoliticFSMUpdater.Mode.Product);
 			}
 			break;
 			
-		case FSMBase.LEAVE:
+		case FSMBase.Signal.Exit:
 			// Unlocks even when the mode changes away before the window closes.
 			Map.Operator.unlockOperate();
 			break;

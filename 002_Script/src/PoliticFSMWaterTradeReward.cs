@@ -62,7 +62,7 @@ public class PoliticFSMWaterTradeReward : PoliticFSMBase
 	int recieveWaterTrade(int signal)
 	{
 		switch (signal) {
-		case FSMBase.ENTER:
+		case FSMBase.Signal.Enter:
 			Map.Operator.lockOperate();
 			isQuit_ = false;
 			Debug.Log ("recieve waterTrade WEB API");
@@ -87,13 +87,13 @@ public class PoliticFSMWaterTradeReward : PoliticFSMBase
 			});
 			break;
 
-		case FSMBase.UPDATE:
+		case FSMBase.Signal.Execute:
 			if(isQuit_) {
 				transition(waitScript);
 			}
 			break;
 			
-		case FSMBase.LEAVE:
+		case FSMBase.Signal.Exit:
 			Map.Operator.unlockOperate();
 			break;
 		}
@@ -105,7 +105,7 @@ public class PoliticFSMWaterTradeReward : PoliticFSMBase
 	int waitScript(int signal)
 	{
 		switch (signal) {
-		case FSMBase.ENTER:
+		case FSMBase.Signal.Enter:
 			{
 				Hashtable message = new Hashtable();
 				message["buildingId"] = ProgressStatus_g.BuildingId;
@@ -120,13 +120,13 @@ public class PoliticFSMWaterTradeReward : PoliticFSMBase
 			}
 			break;
 			
-		case FSMBase.UPDATE:
+		case FSMBase.Signal.Execute:
 			if (isQuit_) {
 				Map.FSMUpdater.changeMode(PoliticFSMUpdater.Mode.Product);
 			}
 			break;
 			
-		case FSMBase.LEAVE:
+		case FSMBase.Signal.Exit:
 			endScript();
 			Map.Operator.unlockOperate();
 			// Cleared on leave so a later reward entry cannot reuse this trade's status.

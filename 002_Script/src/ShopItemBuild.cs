@@ -182,7 +182,7 @@ public class ShopItemBuild : ShopItem
                         hash["DialogCode"] = hash["errorReason"];
                         ServiceLocator<WindowController>.Instance.createMessageWindow(MessageWindow.MessageWindowSize.s,
                                                                                       MessageWindow.MessageWindowType.a, hash,
-                                                                                      true, false, false);
+                                                                                      true, false, false, null);
                         ShopItem.isValidate_g = false;
                     }
                     else {

@@ -23,14 +23,14 @@ public class ShopItemNationalPower : ShopItem
 	public override void init( int no, ShopItemObject itemObj, bool isBottomLine, bool isRecommended )
 	{
 		base.init( no, itemObj, isBottomLine, isRecommended );
-		NationalPowerShopTableAccessor shopTable = NationalPowerShopTableAccessor.Instance;
+		NationalPowerShopTableAccessor shopTable = Singleton<NationalPowerShopTableAccessor>.Instance;
 		
 		// Sale state is always off for this item type.
 		isSale_ = false;
 
 		setAttention( itemObj.IsNewBuyable, isSale_, itemObj.IsInSaleState );
 
-		string draftId  = shopTable.getCosts( itemObj.ShopItemId );
+		Hashtable draftId  = shopTable.getCosts( itemObj.ShopItemId );
 		setCost( draftId, itemObj.Price );
 
 		checkResource();
@@ -44,12 +44,12 @@ public class ShopItemNationalPower : ShopItem
 			isBuy_ = false;
 		}
 		
-		shopItemName_g.Text = ItemsTableAccessor.Instance.getName( itemObj.ItemId );
+		shopItemName_g.Text = Singleton<ItemsTableAccessor>.Instance.getName( itemObj.ItemId );
 		brief_g.Text = shopTable.getBrief( itemObj.ShopItemId );
 
 		// DraftId and BuildingTypeId are set here from the item id, before the popup and addDraft
 		// read them.
-		itemObj_.DraftId = ItemsTableAccessor.Instance.getParameterId( itemObj.ItemId );
+		itemObj_.DraftId = Singleton<ItemsTableAccessor>.Instance.getParameterId( itemObj.ItemId );
 		itemObj_.BuildingTypeId = convItemIdToBuildId( itemObj.ItemId );
 		
 		posessionNum_g.Text = itemObj.Amount.ToString();
@@ -65,7 +65,7 @@ public class ShopItemNationalPower : ShopItem
 		
 		// Castle icons come from the items table; other kinds use loadIcon's shop table lookup.
 		if( shopTable.getClassBuildingType( itemObj.ShopItemId ) == BuildingCategory.castle ) {
-			string iconName = ItemsTableAccessor.Instance.getIconName( itemObj.ItemId );
+			string iconName = Singleton<ItemsTableAccessor>.Instance.getIconName( itemObj.ItemId );
 			itemIcon_g.load(AssetPathConverter.convertUnity3dUrl(iconName));
 		}
 		else
@@ -90,10 +90,10 @@ public class ShopItemNationalPower : ShopItem
 				// before the icon lookup.
 				if( true == itemId.StartsWith( "country" )) {
 					string country = Singleton<UserStatus>.Instance.Entry.country_;
-					itemId = ShopItemCountryTableAccessor.Instance.getItemId( itemId, country );
+					itemId = Singleton<ShopItemCountryTableAccessor>.Instance.getItemId( itemId, country );
 				}
 
-				iconName = ItemsTableAccessor.Instance.getIconName( itemId );
+				iconName = Singleton<ItemsTableAccessor>.Instance.getIconName( itemId );
 			}
 		}
 		
@@ -154,10 +154,10 @@ public class ShopItemNationalPower : ShopItem
 	
 	private string convItemIdToBuildId( string itemId )
 	{
-		ItemsTableAccessor table = ItemsTableAccessor.Instance;
+		ItemsTableAccessor table = Singleton<ItemsTableAccessor>.Instance;
 		itemId = table.getParameterId( itemId );
 
-		DraftTableAccessor trans = DraftTableAccessor.Instance;
+		DraftTableAccessor trans = Singleton<DraftTableAccessor>.Instance;
 		itemId = trans.getBuildType( itemId );
 		
 		return itemId;
@@ -189,7 +189,7 @@ public class ShopItemNationalPower : ShopItem
 		setRemain( winResult.num );
 		checkRemain();
 		
-		NationalPowerShopTableAccessor shopTable = NationalPowerShopTableAccessor.Instance;
+		NationalPowerShopTableAccessor shopTable = Singleton<NationalPowerShopTableAccessor>.Instance;
 		bool isSet = shopTable.isSet( itemObj_.ShopItemId );
 
 		// RPC
@@ -272,7 +272,7 @@ public class ShopItemNationalPower : ShopItem
 		Vector3 pos = new Vector3( 0.0f, -93.0f, -1.0f );
 		popup_g.transform.localPosition = pos;
 		
-		category_ = NationalPowerShopTableAccessor.Instance.getClassBuildingType( itemObj_.ShopItemId );
+		category_ = Singleton<NationalPowerShopTableAccessor>.Instance.getClassBuildingType( itemObj_.ShopItemId );
 
 		itemPopup_ = popup_g.GetComponent<ShopItemPopup>();
 		itemPopup_.init( itemObj_ );

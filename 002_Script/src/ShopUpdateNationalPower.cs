@@ -85,8 +85,8 @@ public class ShopUpdateNationalPower : ShopUpdate {
 
         //設備アイコンのフィルター
         filterType_ = filterTable_[0];
-        shopTableAccessor_ = NationalPowerShopTableAccessor.Instance;
-        buildingTable_ = BuildingsTableAccessor.Instance;
+        shopTableAccessor_ = Singleton<NationalPowerShopTableAccessor>.Instance;
+        buildingTable_ = Singleton<BuildingsTableAccessor>.Instance;
         
         if (ServiceLocator<Configs>.Instance.Layout == Configs.LayoutType.Low) {
             this.itemBasePosY_g = itemBasePosYLow_g;
@@ -269,8 +269,8 @@ public class ShopUpdateNationalPower : ShopUpdate {
     }
 
     private ShopItemObject createItemObject(string key, Hashtable item) {
-        NationalPowerShopTableAccessor npsta = NationalPowerShopTableAccessor.Instance;
-        BuildingsTableAccessor bta = BuildingsTableAccessor.Instance;
+        NationalPowerShopTableAccessor npsta = Singleton<NationalPowerShopTableAccessor>.Instance;
+        BuildingsTableAccessor bta = Singleton<BuildingsTableAccessor>.Instance;
         HashAccessor ha = new HashAccessor(item);
         
         ShopItemObject obj = new ShopItemObject();
@@ -292,12 +292,12 @@ public class ShopUpdateNationalPower : ShopUpdate {
         // draft and building lookups.
         if (obj.ItemId.StartsWith("country")) {
             string country = UserStatus.Instance.Entry.country_;
-            obj.ItemId = ShopItemCountryTableAccessor.Instance.getItemId(obj.ItemId, country);
+            obj.ItemId = Singleton<ShopItemCountryTableAccessor>.Instance.getItemId(obj.ItemId, country);
         }
         
-        obj.DraftId = ItemsTableAccessor.Instance.getParameterId(obj.ItemId);
+        obj.DraftId = Singleton<ItemsTableAccessor>.Instance.getParameterId(obj.ItemId);
 
-        obj.BuildingTypeId = DraftTableAccessor.Instance.getBuildType(obj.DraftId);
+        obj.BuildingTypeId = Singleton<DraftTableAccessor>.Instance.getBuildType(obj.DraftId);
         Vector2 size = bta.getSize(obj.BuildingTypeId);
         obj.Size = (int)size.x;
         
@@ -310,7 +310,7 @@ public class ShopUpdateNationalPower : ShopUpdate {
     }
     
     protected override int setPrice(string shopItemId) {
-        NationalPowerShopTableAccessor npsta = NationalPowerShopTableAccessor.Instance;
+        NationalPowerShopTableAccessor npsta = Singleton<NationalPowerShopTableAccessor>.Instance;
         Hashtable costs = npsta.getCosts(shopItemId);
         int price = 0;
         if (costs != null) {
@@ -328,7 +328,7 @@ public class ShopUpdateNationalPower : ShopUpdate {
                     }
                     break;
                 } else if (key == UserStatus.resourcesCreditKeyName_g) {
-                    price = ShopItemTableAccessor.Instance.getCredit(shopItemId);
+                    price = Singleton<ShopItemTableAccessor>.Instance.getCredit(shopItemId);
                     break;
                 }
             }
@@ -411,7 +411,7 @@ public class ShopUpdateNationalPower : ShopUpdate {
         bool ret = true;
         
         UserStatus us = UserStatus.Instance;
-        BuildingsTableAccessor bta = BuildingsTableAccessor.Instance;
+        BuildingsTableAccessor bta = Singleton<BuildingsTableAccessor>.Instance;
         
         // No cost entry means nothing is required, and the check passes.
         BuildingsTableAccessor.ProduceCost? cost = bta.getProduceCost(buildingTypeId);
@@ -445,7 +445,7 @@ public class ShopUpdateNationalPower : ShopUpdate {
         drafts.updateAmount(itemObj.DraftId, itemObj.Amount);
 
         if (isBuild) {
-            MessageTableAccessor mta = MessageTableAccessor.Instance;
+            MessageTableAccessor mta = Singleton<MessageTableAccessor>.Instance;
             UserStatus us = UserStatus.Instance;
             
             // Zero political action points stops the build before resources are checked; the

@@ -284,7 +284,7 @@ public class StatusView : MonoBehaviour
         NoahService nservice = ServiceLocator<NoahService>.Instance;
     
         nservice.setGUID(playerId, (string arg) => {
-            Hashtable ht = NewJSON.JsonDecode (arg) as Hashtable;
+            Hashtable ht = MiniJSON.JsonDecode (arg) as Hashtable;
             if (ht == null)
             {
                 return;

@@ -42,7 +42,7 @@ public class StrategyBattleFieldCatalogueTableAccessor : TableAccessorCore
 		// Name, age and description hold message ids and are resolved through the message table;
 		// an unknown key gives an empty string.
 		string msgId = (string)row["name"];
-		MessageTableAccessor msgTable = MessageTableAccessor.Instance;
+		MessageTableAccessor msgTable = Singleton<MessageTableAccessor>.Instance;
 		return msgTable.getMessage(msgId);
 	}
 
@@ -60,7 +60,7 @@ public class StrategyBattleFieldCatalogueTableAccessor : TableAccessorCore
 			return string.Empty;
 		}
 		string msgId = (string)row["age"];
-		MessageTableAccessor msgTable = MessageTableAccessor.Instance;
+		MessageTableAccessor msgTable = Singleton<MessageTableAccessor>.Instance;
 		return msgTable.getMessage(msgId);
 	}
 
@@ -78,7 +78,7 @@ public class StrategyBattleFieldCatalogueTableAccessor : TableAccessorCore
 			return string.Empty;
 		}
 		string msgId = (string)row["desc"];
-		MessageTableAccessor msgTable = MessageTableAccessor.Instance;
+		MessageTableAccessor msgTable = Singleton<MessageTableAccessor>.Instance;
 		return msgTable.getMessage(msgId);
 	}
 

@@ -54,7 +54,7 @@ public class StrategyCellLog : MonoBehaviour
 			
 			logTexts_[i] = new GUISysfontReplacer(textObj.gameObject, false);
 			// The text field is set up with style_, so style_ must already exist.
-			logTexts_[i].startSysfontGUI(new Rect(0, 0, fieldWidth_g, fieldHeight_g), -1.0f, style_);
+			logTexts_[i].startSysfontGUI(new Rect(0, 0, fieldWidth_g, fieldHeight_g), -1.0f, style_, SysFontText.PivotAlignment.TOP_LEFT, false);
 			logTexts_[i].updateSysfont(string.Empty);
 			logTexts_[i].fontObject().transform.localPosition = new Vector3(0, 0, -1);
 		}

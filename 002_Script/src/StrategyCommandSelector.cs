@@ -214,7 +214,7 @@ public class StrategyCommandSelector : StrategyFSMBase
 	{
 		switch(signal)
 		{
-		case (int)Signal.onEnter:
+		case (int)Signal.Enter:
 			// The cell information panel is hidden whenever idle is entered.
 			strategy_.hudController_.cellInformation_.gameObject.SetActiveRecursively(false);
 			
@@ -227,11 +227,11 @@ public class StrategyCommandSelector : StrategyFSMBase
 			strategy_.mapCamera_.CanSwipe = true;
 			break;
 			
-		case (int)Signal.onUpdate:
+		case (int)Signal.Execute:
 			onIdleUpdate();
 			break;
 			
-		case (int)Signal.onExit:
+		case (int)Signal.Exit:
 			clear();
 			break;
 			
@@ -666,7 +666,7 @@ public class StrategyCommandSelector : StrategyFSMBase
 	{
 		switch(signal)
 		{
-		case (int)Signal.onEnter:
+		case (int)Signal.Enter:
 			// Without valid cached data the machine parks in none, which reacts to no signal.
 			if (false == Singleton<StrategyDataCache>.Valid)
 			{
@@ -688,14 +688,14 @@ public class StrategyCommandSelector : StrategyFSMBase
 			}
 			break;
 			
-		case (int)Signal.onUpdate:
+		case (int)Signal.Execute:
 			if (null != moveableRegionSelector_)
 			{
 				moveableRegionSelector_.update();
 			}
 			break;
 			
-		case (int)Signal.onExit:
+		case (int)Signal.Exit:
 			clear();
 			break;
 			
@@ -852,7 +852,7 @@ public class StrategyCommandSelector : StrategyFSMBase
 	{
 		switch(signal)
 		{
-		case (int)Signal.onEnter:
+		case (int)Signal.Enter:
 			{
 				Hashtable selfData = (Hashtable)Singleton<StrategyDataCache>.Instance.SelfData;
 				bool isAlive = true;
@@ -873,9 +873,9 @@ public class StrategyCommandSelector : StrategyFSMBase
 				}
 			}
 			break;
-		case (int)Signal.onUpdate:
+		case (int)Signal.Execute:
 			break;
-		case (int)Signal.onExit:
+		case (int)Signal.Exit:
 			break;
 		}
 		
@@ -889,7 +889,7 @@ public class StrategyCommandSelector : StrategyFSMBase
 	{
 		switch(signal)
 		{
-		case (int)Signal.onEnter:
+		case (int)Signal.Enter:
 			moveableRegionSelector_ = new StrategyMoveableRegionSelector(strategy_, ResultType.decide);
 			// The exit callback picks the next state from the selector result: decide returns to
 			// idle, cancel returns to input, and anything else is an error.
@@ -911,17 +911,17 @@ public class StrategyCommandSelector : StrategyFSMBase
 					transition(new State(error));
 				}
 				
-				// Dropped after the transition, so the onExit of march has already run clear on
+				// Dropped after the transition, so the Exit of march has already run clear on
 				// it.
 				this.moveableRegionSelector_ = null;
 			});
 			break;
 		
-		case (int)Signal.onUpdate:
+		case (int)Signal.Execute:
 			moveableRegionSelector_.update();
 			break;
 		
-		case (int)Signal.onExit:
+		case (int)Signal.Exit:
 			moveableRegionSelector_.clear();
 			break;
 		}
@@ -1108,7 +1108,7 @@ public class StrategyCommandSelector : StrategyFSMBase
 	{
 		switch(signal)
 		{
-		case (int)Signal.onEnter:
+		case (int)Signal.Enter:
 			this.createConfirmDialog(
 			(int)StrategyCommandButtonReceiver.Command.battle,
 			"attack",
@@ -1129,10 +1129,10 @@ public class StrategyCommandSelector : StrategyFSMBase
 			});
 			break;
 
-		case (int)Signal.onUpdate:
+		case (int)Signal.Execute:
 			break;
 
-		case (int)Signal.onExit:
+		case (int)Signal.Exit:
 			this.exitCommand();
 			break;
 		}
@@ -1153,7 +1153,7 @@ public class StrategyCommandSelector : StrategyFSMBase
 	{
 		switch(signal)
 		{
-		case (int)Signal.onEnter:
+		case (int)Signal.Enter:
 			this.createConfirmDialog(
 			(int)StrategyCommandButtonReceiver.Command.assault,
 			"assault",
@@ -1172,10 +1172,10 @@ public class StrategyCommandSelector : StrategyFSMBase
 			});
 			break;
 			
-		case (int)Signal.onUpdate:
+		case (int)Signal.Execute:
 			break;
 			
-		case (int)Signal.onExit:
+		case (int)Signal.Exit:
 			this.exitCommand();
 			break;
 		}
@@ -1196,7 +1196,7 @@ public class StrategyCommandSelector : StrategyFSMBase
 	{
 		switch(signal)
 		{
-		case (int)Signal.onEnter:
+		case (int)Signal.Enter:
 			this.createConfirmDialog(
 			(int)StrategyCommandButtonReceiver.Command.siege,
 			"siege",
@@ -1214,9 +1214,9 @@ public class StrategyCommandSelector : StrategyFSMBase
 				});
 			});
 			break;
-		case (int)Signal.onUpdate:
+		case (int)Signal.Execute:
 			break;
-		case (int)Signal.onExit:
+		case (int)Signal.Exit:
 			this.exitCommand();
 			break;
 		}
@@ -1233,7 +1233,7 @@ public class StrategyCommandSelector : StrategyFSMBase
 	{
 		switch(signal)
 		{
-		case (int)Signal.onEnter:
+		case (int)Signal.Enter:
 			this.createConfirmDialog(
 			(int)StrategyCommandButtonReceiver.Command.refuge,
 			"refuge",
@@ -1251,9 +1251,9 @@ public class StrategyCommandSelector : StrategyFSMBase
 				});
 			});
 			break;
-		case (int)Signal.onUpdate:
+		case (int)Signal.Execute:
 			break;
-		case (int)Signal.onExit:
+		case (int)Signal.Exit:
 			this.exitCommand();
 			break;
 		}
@@ -1272,7 +1272,7 @@ public class StrategyCommandSelector : StrategyFSMBase
 	{
 		switch(signal)
 		{
-		case (int)Signal.onEnter:
+		case (int)Signal.Enter:
 			this.createConfirmDialog(
 			(int)StrategyCommandButtonReceiver.Command.training,
 			"training",
@@ -1290,10 +1290,10 @@ public class StrategyCommandSelector : StrategyFSMBase
 			});
 			break;
 			
-		case (int)Signal.onUpdate:
+		case (int)Signal.Execute:
 			break;
 			
-		case (int)Signal.onExit:
+		case (int)Signal.Exit:
 			this.exitCommand();
 			break;
 		}
@@ -1312,7 +1312,7 @@ public class StrategyCommandSelector : StrategyFSMBase
 	{
 		switch(signal)
 		{
-		case (int)Signal.onEnter:
+		case (int)Signal.Enter:
 			this.createConfirmDialog(
 			(int)StrategyCommandButtonReceiver.Command.recruit,
 			"conscript",
@@ -1330,10 +1330,10 @@ public class StrategyCommandSelector : StrategyFSMBase
 			});
 			break;
 			
-		case (int)Signal.onUpdate:
+		case (int)Signal.Execute:
 			break;
 			
-		case (int)Signal.onExit:
+		case (int)Signal.Exit:
 			this.exitCommand();
 			break;
 		}
@@ -1352,7 +1352,7 @@ public class StrategyCommandSelector : StrategyFSMBase
 	{
 		switch(signal)
 		{
-		case (int)Signal.onEnter:
+		case (int)Signal.Enter:
 			this.createConfirmDialog(
 				(int)StrategyCommandButtonReceiver.Command.resupply,
 				"supply",
@@ -1370,10 +1370,10 @@ public class StrategyCommandSelector : StrategyFSMBase
 			});
 			break;
 			
-		case (int)Signal.onUpdate:
+		case (int)Signal.Execute:
 			break;
 			
-		case (int)Signal.onExit:
+		case (int)Signal.Exit:
 			this.exitCommand();
 			break;
 		}
@@ -1392,7 +1392,7 @@ public class StrategyCommandSelector : StrategyFSMBase
 	{
 		switch(signal)
 		{
-		case (int)Signal.onEnter:
+		case (int)Signal.Enter:
 			this.createConfirmDialog(
 				(int)StrategyCommandButtonReceiver.Command.changeBase,
 				"changeBase",
@@ -1411,9 +1411,9 @@ public class StrategyCommandSelector : StrategyFSMBase
 				});
 			});
 			break;
-		case (int)Signal.onUpdate:
+		case (int)Signal.Execute:
 			break;
-		case (int)Signal.onExit:
+		case (int)Signal.Exit:
 			this.exitCommand();
 			break;
 		}
@@ -1432,7 +1432,7 @@ public class StrategyCommandSelector : StrategyFSMBase
 	{
 		switch(signal)
 		{
-		case (int)Signal.onEnter:
+		case (int)Signal.Enter:
 			this.strategizeRegionSelector_ = 
 				new StrategyStrategizeRegionSelector(this.strategy_,
 				                                     (int)StrategyCommandButtonReceiver.Command.strategize,
@@ -1464,11 +1464,11 @@ public class StrategyCommandSelector : StrategyFSMBase
 			});
 			break;
 		
-		case (int)Signal.onUpdate:
+		case (int)Signal.Execute:
 			this.strategizeRegionSelector_.update();
 			break;
 		
-		case (int)Signal.onExit:
+		case (int)Signal.Exit:
 			this.strategizeRegionSelector_.clear();
 			break;
 		}
@@ -1488,7 +1488,7 @@ public class StrategyCommandSelector : StrategyFSMBase
 	{
 		switch(signal)
 		{
-		case (int)Signal.onEnter:
+		case (int)Signal.Enter:
 			this.createConfirmDialog(
 				(int)StrategyCommandButtonReceiver.Command.castellation,
 				"buildCastle",
@@ -1505,9 +1505,9 @@ public class StrategyCommandSelector : StrategyFSMBase
 				});
 			});
 			break;
-		case (int)Signal.onUpdate:
+		case (int)Signal.Execute:
 			break;
-		case (int)Signal.onExit:
+		case (int)Signal.Exit:
 			this.exitCommand();
 			break;
 		}
@@ -1525,7 +1525,7 @@ public class StrategyCommandSelector : StrategyFSMBase
 	{
 		switch(signal)
 		{
-		case (int)Signal.onEnter:
+		case (int)Signal.Enter:
 			this.strategizeRegionSelector_ = 
 				new StrategyStrategizeRegionSelector(this.strategy_,
 				                                     (int)StrategyCommandButtonReceiver.Command.revenge,
@@ -1556,11 +1556,11 @@ public class StrategyCommandSelector : StrategyFSMBase
 			});
 			break;
 		
-		case (int)Signal.onUpdate:
+		case (int)Signal.Execute:
 			this.strategizeRegionSelector_.update();
 			break;
 		
-		case (int)Signal.onExit:
+		case (int)Signal.Exit:
 			this.strategizeRegionSelector_.clear();
 			break;
 		}
@@ -1578,7 +1578,7 @@ public class StrategyCommandSelector : StrategyFSMBase
 	{
 		switch(signal)
 		{
-		case (int)Signal.onEnter:
+		case (int)Signal.Enter:
 			// Icon picking opens the log confirmation for the chosen icon through onPickupIcon.
 			this.iconSelector_ = new StrategyIconSelector(strategy_, false, false);
 			this.iconSelector_.process(onPickupIcon);
@@ -1600,16 +1600,16 @@ public class StrategyCommandSelector : StrategyFSMBase
 			};
 			break;
 			
-		case (int)Signal.onUpdate:
+		case (int)Signal.Execute:
 			this.iconSelector_.update();
 			break;
 			
-		case (int)Signal.onExit:
+		case (int)Signal.Exit:
 			this.iconSelector_.clear();
 			this.exitCommand();
 			break;
 
-		// The exit signal tears down picking the same way onExit does.
+		// The exit signal tears down picking the same way Exit does.
 		case (int)StrategyHUDController.MenuResult.exit:
 			this.iconSelector_.clear();
 			this.exitCommand();

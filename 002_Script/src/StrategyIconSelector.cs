@@ -321,9 +321,9 @@ public class StrategyIconSelector : StrategyFSMBase
 	int idle(int signal)
 	{
 		switch(signal){
-			case FSMBase.ENTRY    :break;
-			case FSMBase.UPDATE    :break;
-			case FSMBase.EXIT     :break;
+			case FSMBase.Signal.Enter    :break;
+			case FSMBase.Signal.Execute    :break;
+			case FSMBase.Signal.Exit     :break;
 		}
 		return 0;
 	}
@@ -331,12 +331,12 @@ public class StrategyIconSelector : StrategyFSMBase
 	int onSelection(int signal)
 	{
 		switch(signal){
-			case FSMBase.ENTRY    :break;
-			case FSMBase.UPDATE    :
+			case FSMBase.Signal.Enter    :break;
+			case FSMBase.Signal.Execute    :
 			{
 				onPickupAndSelection();
 			}break;
-			case FSMBase.EXIT     :break;
+			case FSMBase.Signal.Exit     :break;
 		}
 		return 0;
 	}
@@ -344,7 +344,7 @@ public class StrategyIconSelector : StrategyFSMBase
 	int onSelected(int signal)
 	{
 		switch(signal){
-			case FSMBase.ENTRY    :			
+			case FSMBase.Signal.Enter    :			
 			{
 				// True ends picking; false restarts selection with the same team and callback.
 				if(callback_(selectBuilding_)){
@@ -354,8 +354,8 @@ public class StrategyIconSelector : StrategyFSMBase
 					process(selfTeam_, callback_);
 				}
 			}break;
-			case FSMBase.UPDATE    :break;
-			case FSMBase.EXIT     :break;
+			case FSMBase.Signal.Execute    :break;
+			case FSMBase.Signal.Exit     :break;
 		}
 		return 0;
 	}

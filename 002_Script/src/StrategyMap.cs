@@ -59,10 +59,10 @@ public class StrategyMap : MonoBehaviour
 			gridPositionMatch = gridPosPattern.Matches(key);
 			// The first two digit runs in a key like "x3y7" give the cell, here (3, 7); a key with
 			// fewer than two runs throws.
-			Vector2 position	= new Vector2( int.Parse(gridPositionMatch[0].ToString()),int.Parse(gridPositionMatch[1].ToString()));
-			iconField_.setChip(data, position);
+			Vector2 cell	= new Vector2( int.Parse(gridPositionMatch[0].ToString()),int.Parse(gridPositionMatch[1].ToString()));
+			iconField_.setChip(data, cell);
 
-			StrategyBuildingIcon icon = buildingIconList_.getBuilding(position);
+			StrategyBuildingIcon icon = buildingIconList_.getBuilding(cell);
 			if(null != icon){
 				Vector3 pos = Vector3.zero;
 				if(accessor.getPosition(key, out pos)){

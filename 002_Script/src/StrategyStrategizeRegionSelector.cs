@@ -105,9 +105,9 @@ public class StrategyStrategizeRegionSelector : StrategyFSMBase
 	{
 		switch (signal)
 		{
-		case Signal.enter: // 入るときに1回.
+		case Signal.Enter: // 入るときに1回.
 			{
-				MessageTableAccessor msgTable = MessageTableAccessor.Instance;
+				MessageTableAccessor msgTable = Singleton<MessageTableAccessor>.Instance;
 				// Any command id other than 17 or 18 leaves msgId empty and revenge false, so it
 				// behaves as an invasion pick with an empty guide message.
 				bool revenge = false;
@@ -127,7 +127,7 @@ public class StrategyStrategizeRegionSelector : StrategyFSMBase
 
 				// アイコン選択はスフィアと敵国民の位置を認識できるようにする.
 				iconSelector_ = new StrategyIconSelector(strategy_, true, revenge);
-				StrategyDataCache table					= StrategyDataCache.Instance;
+				StrategyDataCache table					= Singleton<StrategyDataCache>.Instance;
 				Hashtable sourceData					= table.SelfData;
 				string myTeam							= (string)sourceData["team"];
 				// onPickupIcon is the pick callback; returning false from it refuses the icon and
@@ -149,13 +149,13 @@ public class StrategyStrategizeRegionSelector : StrategyFSMBase
 				}
 			break;
 
-		case Signal.update:	// ステートマシン動作中の毎フレームコール.
+		case Signal.Execute:	// ステートマシン動作中の毎フレームコール.
 			// Runs only while idle; confirm and error do no per-frame work, so icon picking stops
 			// once a dialog is requested.
 			iconSelector_.update();
 			break;
 
-		case Signal.exit: // 出るときに1回.
+		case Signal.Exit: // 出るときに1回.
 			// Leaving idle drops the icon selector and closes any open dialog, so a stale dialog
 			// cannot outlive the state.
 			clear();
@@ -179,16 +179,16 @@ public class StrategyStrategizeRegionSelector : StrategyFSMBase
 	{
 		switch (signal)
 		{
-		case Signal.enter: // 入るときに1回.
+		case Signal.Enter: // 入るときに1回.
 			// The dialog is shown only after the server answers with command info, so confirm may
 			// sit with no visible dialog for a while.
 			createConfirmDialog();
 			break;
 
-		case Signal.update:	// ステートマシン動作中の毎フレームコール.
+		case Signal.Execute:	// ステートマシン動作中の毎フレームコール.
 			break;
 
-		case Signal.exit: // 出るときに1回.
+		case Signal.Exit: // 出るときに1回.
 			break;
 		}
 		return 0;
@@ -203,15 +203,15 @@ public class StrategyStrategizeRegionSelector : StrategyFSMBase
 	{
 		switch (signal)
 		{
-		case Signal.enter: // 入るときに1回.
+		case Signal.Enter: // 入るときに1回.
 			// The error state opens the same confirmation dialog as confirm.
 			createConfirmDialog();
 			break;
 
-		case Signal.update:	// ステートマシン動作中の毎フレームコール.
+		case Signal.Execute:	// ステートマシン動作中の毎フレームコール.
 			break;
 
-		case Signal.exit: // 出るときに1回.
+		case Signal.Exit: // 出るときに1回.
 			break;
 		}
 		return 0;
@@ -226,7 +226,7 @@ public class StrategyStrategizeRegionSelector : StrategyFSMBase
 	public bool onPickupIcon(StrategyBuildingIcon icon)
 	{
 		// 地形データ
-		StrategyDataCache table				= StrategyDataCache.Instance;
+		StrategyDataCache table				= Singleton<StrategyDataCache>.Instance;
 		Hashtable battlefieldData			= table.BattlefieldData;
 		Hashtable selfData					= table.SelfData;
 		string myTeam						= (string)selfData["team"];
@@ -278,7 +278,7 @@ public class StrategyStrategizeRegionSelector : StrategyFSMBase
 				Hashtable comInfoResultHash = (Hashtable)comInfoResult;
 				selectIcon_.endWaitingIcon(delegate
 				{
-					StrategyDataCache cache = StrategyDataCache.Instance;
+					StrategyDataCache cache = Singleton<StrategyDataCache>.Instance;
 					Hashtable selfData				= cache.SelfData;
 					// The terrain id read from the map chip is passed on, but the dialog shows the
 					// icon's own terrain or building id instead.
@@ -309,7 +309,7 @@ public class StrategyStrategizeRegionSelector : StrategyFSMBase
 		// Map swiping is locked while the dialog is open; only the cancel answer unlocks it here.
 		strategy_.mapCamera_.CanSwipe = false;
 
-		MessageTableAccessor msgTable = MessageTableAccessor.Instance;
+		MessageTableAccessor msgTable = Singleton<MessageTableAccessor>.Instance;
 		strategy_.hudController_.setNaviCharacter(true);
 
 		string buildingId = (string)selectIcon_.Parameter["buildingId"];
@@ -326,7 +326,7 @@ public class StrategyStrategizeRegionSelector : StrategyFSMBase
 			texId = buildingId;
 		}
 
-		StrategyCommandTableAccessor sCmTbl = StrategyCommandTableAccessor.Instance;
+		StrategyCommandTableAccessor sCmTbl = Singleton<StrategyCommandTableAccessor>.Instance;
 		int proficiency = sCmTbl.getProficiency(cmdName);
 
 		int proficiencyProc = proficiency;
@@ -336,7 +336,7 @@ public class StrategyStrategizeRegionSelector : StrategyFSMBase
 		// Unlike onPickupIcon this formats the raw floats, so the key matches the int form only
 		// when the float values print as whole numbers.
 		string positionKey = string.Format("x{0}y{1}", endPos.x, endPos.y);
-		StrategyLayoutMessageTableAccessor slmTable = StrategyLayoutMessageTableAccessor.Instance;
+		StrategyLayoutMessageTableAccessor slmTable = Singleton<StrategyLayoutMessageTableAccessor>.Instance;
 		string layoutString = slmTable[positionKey];
 		string infomation = string.Empty;
 		if (commandId_ == strategizeCommandId_)
@@ -419,7 +419,7 @@ public class StrategyStrategizeRegionSelector : StrategyFSMBase
 						// The result processor returns true on success, so its value is negated to
 						// give the error flag.
 						setResult(!StrategyCommandResultProcessor.process(strategy_, commandId_, result));
-						StrategyDataCache cache = StrategyDataCache.Instance;
+						StrategyDataCache cache = Singleton<StrategyDataCache>.Instance;
 						Hashtable selfData						= cache.SelfData;
 					});
 				});
@@ -446,7 +446,7 @@ public class StrategyStrategizeRegionSelector : StrategyFSMBase
 					{
 						// The same success-to-error inversion as in the invasion command.
 						setResult(!StrategyCommandResultProcessor.process(strategy_, commandId_, result));
-						StrategyDataCache cache = StrategyDataCache.Instance;
+						StrategyDataCache cache = Singleton<StrategyDataCache>.Instance;
 						Hashtable selfData						= cache.SelfData;
 					});
 				});

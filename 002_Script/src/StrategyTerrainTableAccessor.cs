@@ -76,7 +76,7 @@ public class StrategyTerrainTableAccessor : TableAccessorCore
 		{
 			return string.Empty;
 		}
-		MessageTableAccessor msgTable = MessageTableAccessor.Instance;
+		MessageTableAccessor msgTable = Singleton<MessageTableAccessor>.Instance;
 		// The row holds a message id, not display text, so it is resolved through the message
 		// table.
 		return msgTable.getMessage((string)row["name"]);

@@ -160,7 +160,7 @@ public class StrategyWorldInformationUpdater : MonoBehaviour
 		setPoint(5, 6);
 		setTurn(7, 8);
 		setRecruital(9, false);
-		MessageTableAccessor msgTable = MessageTableAccessor.Instance;
+		MessageTableAccessor msgTable = Singleton<MessageTableAccessor>.Instance;
 		// Must be loaded before setTurnEndTime runs, otherwise the format string is null.
 		turnEndTimeFormat_ = msgTable["SP_MSG_STRATEGY_TURN_END_TIME_NUM"];
 	}
@@ -173,7 +173,7 @@ public class StrategyWorldInformationUpdater : MonoBehaviour
 		strategy_ = Strategy.Instance;
 		
 		// 文字のセットはここ。
-		turnEndTime_.Text = MessageTableAccessor.Instance.getMessage("SP_MSG_STRATEGY_TURN_END_TIME");
+		turnEndTime_.Text = Singleton<MessageTableAccessor>.Instance.getMessage("SP_MSG_STRATEGY_TURN_END_TIME");
 	}
 
 	/// <summary>
@@ -185,7 +185,7 @@ public class StrategyWorldInformationUpdater : MonoBehaviour
 	/// <param name="unitBNum">陣営B動員数.</param>
 	private void setSquad(int squadANum, int unitANum, int squadBNum, int unitBNum)
 	{
-		MessageTableAccessor msgTable = MessageTableAccessor.Instance;
+		MessageTableAccessor msgTable = Singleton<MessageTableAccessor>.Instance;
 		squadANum_.Text = string.Format(msgTable.getMessage("STRATEGY_MSG_WORLD_SQUAD_COUNT"), squadANum);
 		unitANum_.Text = msgTable.getMessage("SYSTEM_MSG_HUMAN");		/// "人"
 		unitANumUnit_.Text = unitANum.ToString();
@@ -226,7 +226,7 @@ public class StrategyWorldInformationUpdater : MonoBehaviour
 	/// <param name="turnMax">ターン最大数.</param>
 	private void setTurn(int trun, int turnMax)
 	{
-		MessageTableAccessor msgTable = MessageTableAccessor.Instance;
+		MessageTableAccessor msgTable = Singleton<MessageTableAccessor>.Instance;
 		turnValue_.Text = string.Format("{0:N0}/{1:N0}", trun, turnMax);
 	}
 
@@ -237,7 +237,7 @@ public class StrategyWorldInformationUpdater : MonoBehaviour
 	/// <param name="insufficientSupply">補給力が落ち込んでいる場合<c>true</c>.</param>
 	private void setRecruital(int recruital, bool insufficientSupply)
 	{
-		MessageTableAccessor msgTable = MessageTableAccessor.Instance;
+		MessageTableAccessor msgTable = Singleton<MessageTableAccessor>.Instance;
 
 		// 補給が落ち込んだら、募兵力のテキストを"補給不足"とする。
 		if (insufficientSupply)
@@ -265,16 +265,16 @@ public class StrategyWorldInformationUpdater : MonoBehaviour
 	/// </summary>
 	private void setCountryText()
 	{
-		MessageTableAccessor msgTable = MessageTableAccessor.Instance;
+		MessageTableAccessor msgTable = Singleton<MessageTableAccessor>.Instance;
 		UserStatus userStatus = UserStatus.Instance;
 		string country = userStatus.Entry.country_;
 
-		StrategyDataCache table					= StrategyDataCache.Instance;
+		StrategyDataCache table					= Singleton<StrategyDataCache>.Instance;
 		Hashtable sourceData					= table.SelfData;
 		string myTeam							= (string)sourceData["team"];
 
 		// 国名は、ゲームマスタから
-		CountrySettingAccessor csTable = CountrySettingAccessor.Instance;
+		CountrySettingAccessor csTable = Singleton<CountrySettingAccessor>.Instance;
 
 		// 配置は、自陣営防衛になるようにテーブルを切り替える
 		Hashtable battlefieldData				= table.BattlefieldData;
@@ -367,12 +367,12 @@ public class StrategyWorldInformationUpdater : MonoBehaviour
 	{
 		// 自国表示.
 		string team = strategy_.map_.PlayerTeam;
-		MessageTableAccessor msgTable = MessageTableAccessor.Instance;
+		MessageTableAccessor msgTable = Singleton<MessageTableAccessor>.Instance;
 		// Hide takes true to hide, so only the banner for the player's own team stays visible.
 		belongA_.Hide("a" != team);
 		belongB_.Hide("b" != team);
 
-		StrategyDataCache cache = StrategyDataCache.Instance;
+		StrategyDataCache cache = Singleton<StrategyDataCache>.Instance;
 		Hashtable battlefieldData = cache.BattlefieldData;
 		Hashtable selfData = cache.SelfData;
 

@@ -42,8 +42,8 @@ public class boosterPackChara : MonoBehaviour
 	private void loadAvatar(string avatarId, int avatarGrade,
 		Action<Texture2D> callback)
 	{
-		string filename = CharacterTableAccessor.Instance.getImageName(avatarId, avatarGrade, "_3_01");
-		string assetName = CharacterTableAccessor.Instance.getAssetName(avatarId, avatarGrade);
+		string filename = Singleton<CharacterTableAccessor>.Instance.getImageName(avatarId, avatarGrade, "_3_01");
+		string assetName = Singleton<CharacterTableAccessor>.Instance.getAssetName(avatarId, avatarGrade);
 
 		assetName_ = assetName;
 		isLoading_ = true;

@@ -1348,8 +1348,8 @@ public class mypageLibrary : mypageTask
                         CharacterTableAccessor.AttributeType attribute =
                             charaTable.getAttribute(paramId);
 
-                        // Human characters are the ones whose attribute is NONE.
-                        if (attribute == CharacterTableAccessor.AttributeType.NONE)
+                        // Human characters are the ones whose attribute is HUM.
+                        if (attribute == CharacterTableAccessor.AttributeType.HUM)
                         {
                             list.Add(charId);
                         }

@@ -51,7 +51,7 @@ public class mypageRankingUpdate : mypageUpdate2
 	{
 		Debug.Log("normal: term: " + list_.Count);
 		for( int ii = 0 ; ii < list_.Count ; ++ii ){
-			Destroy( list_[ii].gameObject );
+			UnityEngine.Object.Destroy( list_[ii].gameObject );
 		}
 		list_.Clear();
 	}
@@ -61,7 +61,7 @@ public class mypageRankingUpdate : mypageUpdate2
 		ServiceLocator<SoundPlayer>.Instance.sePlay("se005");
 
 		id_ = id;
-		GameObject obj = ServiceLocator<WindowController>.Instance.create( "mypageRankingWindow", id_ );
+		GameObject obj = ServiceLocator<WindowController>.Instance.create( "mypageRankingWindow", id_, null, true, false, false, null );
 		var script = obj.GetComponent<mypageRankingWindow>();
 	}
 
@@ -75,7 +75,7 @@ public class mypageRankingUpdate : mypageUpdate2
 		// has to be sized from this same list.
 		for( int i = pageObj_.BeginItemNo; i <= pageObj_.EndItemNo; i++ ){
 
-			GameObject prefabObj = (GameObject)Instantiate( prefabObj_ );
+			GameObject prefabObj = (GameObject)UnityEngine.Object.Instantiate( prefabObj_ );
 			prefabObj.transform.parent = parent_.parentItem_g;
 			if( ServiceLocator<Configs>.Instance.Layout == Configs.LayoutType.Low )
 			{

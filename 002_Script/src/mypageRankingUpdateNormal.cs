@@ -48,7 +48,7 @@ public class mypageRankingUpdateNormal : mypageUpdate
 		ServiceLocator<SoundPlayer>.Instance.sePlay("se005");
 
 		id_ = id;
-		GameObject obj = ServiceLocator<WindowController>.Instance.create( "mypageRankingWindow", id_ );
+		GameObject obj = ServiceLocator<WindowController>.Instance.create( "mypageRankingWindow", id_, null, true, false, false, null );
 		var script = obj.GetComponent<mypageRankingWindow>();
 	}
 

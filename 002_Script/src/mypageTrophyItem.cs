@@ -133,10 +133,10 @@ public class mypageTrophyItem : MonoBehaviour
 		ServiceLocator<WindowController>.Instance.create(	"mypageTrophyItemDetail",
 															"trophyItemDetail",
 															vars,
-															hasOtherWindow: true,
-															showBackButton: false,
-															windowCloseButton: false,
-															resultCallback: callbackDetail);
+															maskFlag: true,
+															operateFlag: false,
+															onlyFlag: false,
+															callback: callbackDetail);
 	}
 	
 	private void callbackDetail(WindowController.WindowResult result)
@@ -160,10 +160,10 @@ public class mypageTrophyItem : MonoBehaviour
 		ServiceLocator<WindowController>.Instance.create(	"mypageTrophyReward",
 															"reward",
 															vars,
-															hasOtherWindow: true,
-															showBackButton: false,
-															windowCloseButton: false,
-															resultCallback: callbackReward);
+															maskFlag: true,
+															operateFlag: false,
+															onlyFlag: false,
+															callback: callbackReward);
 	}
 	
 	private void callbackReward(WindowController.WindowResult result)

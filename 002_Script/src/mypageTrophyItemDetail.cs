@@ -176,10 +176,10 @@ public class mypageTrophyItemDetail : WindowBase
 		ServiceLocator<WindowController>.Instance.create(	"mypageTrophyReward",
 															"reward",
 															vars,
-															hasOtherWindow: true,
-															showBackButton: false,
-															windowCloseButton: false,
-															resultCallback: callbackReward);
+															maskFlag: true,
+															operateFlag: false,
+															onlyFlag: false,
+															callback: callbackReward);
 	}
 	
 	private void callbackReward(WindowController.WindowResult result)

@@ -118,27 +118,27 @@ public class onikujiMaster : MonoBehaviour {
     //種類選択した時のコールバック
     void callbackMenuSelect( onikujiWork.OnikujiType type ) {
         switch( type ) {
-        case onikujiWork.OnikujiType.V:
+        case onikujiWork.OnikujiType.purple:
             // Each type can be switched off through the on/off table; a disabled type ignores the
             // selection and leaves the menu as it is.
             if( Singleton<OnOffTableAccessor>.Instance.checkEnable( "Onikuji_V", true ) == false ) { return; }
             break;
-        case onikujiWork.OnikujiType.R:
+        case onikujiWork.OnikujiType.red:
             if( Singleton<OnOffTableAccessor>.Instance.checkEnable( "Onikuji_R", true ) == false ) { return; }
             break;
-        case onikujiWork.OnikujiType.G:
+        case onikujiWork.OnikujiType.green:
             if( Singleton<OnOffTableAccessor>.Instance.checkEnable( "Onikuji_G", true ) == false ) { return; }
             break;
-        case onikujiWork.OnikujiType.B:
+        case onikujiWork.OnikujiType.blue:
             if( Singleton<OnOffTableAccessor>.Instance.checkEnable( "Onikuji_B", true ) == false ) { return; }
             break;
-        case onikujiWork.OnikujiType.Y:
+        case onikujiWork.OnikujiType.yellow:
             if( Singleton<OnOffTableAccessor>.Instance.checkEnable( "Onikuji_Y", true ) == false ) { return; }
             break;
-        case onikujiWork.OnikujiType.D:
+        case onikujiWork.OnikujiType.black:
             if( Singleton<OnOffTableAccessor>.Instance.checkEnable( "Onikuji_D", true ) == false ) { return; }
             break;
-        case onikujiWork.OnikujiType.W:
+        case onikujiWork.OnikujiType.white:
             if( Singleton<OnOffTableAccessor>.Instance.checkEnable( "Onikuji_W", true ) == false ) { return; }
             break;
         default: break;

@@ -1199,7 +1199,7 @@ public class vsSetting_Siege : MonoBehaviour {
                 default: createSituationInstance(go, localScale); break;
             }
             logFields_.Add(fieldName, field);
-            field.setField(stageNo_ + "_" + fieldName, (Hashtable)e.Value, spotScore);
+            field.setField(stageNo_ + "_" + fieldName, (Hashtable)e.Value, spotScore, null);
             go.transform.parent = logBattleSituationRoot_;
             // Log and attack-view copies are display only. Their decide and entry controls are
             // removed and the references cleared.
@@ -1214,7 +1214,7 @@ public class vsSetting_Siege : MonoBehaviour {
             go = (GameObject)Instantiate(attackField);
             field = go.GetComponent<vsSetting_SiegeBattleField>();
             attackFields_.Add(fieldName, field);
-            field.setField(stageNo_ + "_" + fieldName, (Hashtable)e.Value, spotScore);
+            field.setField(stageNo_ + "_" + fieldName, (Hashtable)e.Value, spotScore, null);
             go.transform.parent = attackBattleSituationRoot_;
             Destroy(field.decideFieldButon_.gameObject);
             Destroy(field.entry_.gameObject);
@@ -1421,7 +1421,7 @@ public class vsSetting_Siege : MonoBehaviour {
     public void setAttackSpace(string fieldName) {
         attackField_ = fieldName;
         soundPlayer_.sePlay("se314");
-        GameObject obj = ServiceLocator<WindowController>.Instance.create("exchangeeResourceWindow_sp", "resourceWindow", null, true, false, true);
+        GameObject obj = ServiceLocator<WindowController>.Instance.create("exchangeeResourceWindow_sp", "resourceWindow", null, true, false, true, null);
         Vector3 vePos;
         Transform tempTransform = obj.transform;
         Configs.LayoutType layoutOffsetSetting = ServiceLocator<Configs>.Instance.Layout;
@@ -1534,7 +1534,7 @@ public class vsSetting_Siege : MonoBehaviour {
                         if (powerLevel_ > 1) {
                             msg += "\n" + Singleton<MessageTableAccessor>.Instance.getMessage("VS_MSG_SIEGE_DISTRIBUTIONSOUL");
                         }
-                        ServiceLocator<WindowController>.Instance.createInstantWindowDirect(msg);
+                        ServiceLocator<WindowController>.Instance.createInstantWindowDirect(msg, null);
                     }
                     visibleAttackGroupButton(false);
                 }));
@@ -1608,7 +1608,7 @@ public class vsSetting_Siege : MonoBehaviour {
         data.Add("Message","TerminateScene");
 
         // Launcherの処理を丸投げする場合のiOS対応用
-        ServiceLocator<WindowController>.Instance.create("Launcher", string.Empty, data, true, false, false);
+        ServiceLocator<WindowController>.Instance.create("Launcher", string.Empty, data, true, false, false, null);
     }
 
     public void TerminateScene() {

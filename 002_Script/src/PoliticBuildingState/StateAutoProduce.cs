@@ -7,7 +7,7 @@ namespace PoliticBuildingState
 {
 	/// <summary>
 	/// State machine for a building that restarts production by itself after each completion;
-	/// states are methods taking a signal and returning Signal.NONE, switched by transition().
+	/// states are methods taking a signal and returning 0, switched by transition().
 	/// </summary>
 	public class StateAutoProduce : PoliticBuildingFSMBase
 	{
@@ -211,12 +211,12 @@ namespace PoliticBuildingState
 		}
 		protected virtual int producing(int signal) {
 			switch(signal) {
-			case PoliticBuilding.entrySignal_g:
+			case FSMBase.Signal.Enter:
 				playTimer();
 				building_.calcStartIcon();
 				break;
 			}
-			return Signal.NONE;
+			return 0;
 		}
 		/// <summary>
 		/// Signals 0, 1 and 2 choose how the finished product is collected: completion request, no
@@ -224,13 +224,13 @@ namespace PoliticBuildingState
 		/// </summary>
 		protected int complete(int signal) {
 			switch(signal) {
-			case PoliticBuilding.entrySignal_g:
+			case FSMBase.Signal.Enter:
 				building_.calcCompleteIcon();
 				break;
-			case PoliticBuilding.executeSingnal_g:
+			case FSMBase.Signal.Execute:
 				building_.executeIcon();
 				break;
-			case PoliticBuilding.exitSignal_g:
+			case FSMBase.Signal.Exit:
 				building_.endIcon();
 				break;
 			case 0:
@@ -243,16 +243,16 @@ namespace PoliticBuildingState
 				transition(new State(checkAutoHarvest));
 				break;
 			}
-			return Signal.NONE;
+			return 0;
 		}
 		protected int dead(int signal) {
 			switch(signal) {
-			case PoliticBuilding.entrySignal_g:
+			case FSMBase.Signal.Enter:
 				building_.calcStartIcon();
 				break;
-			case PoliticBuilding.executeSingnal_g:
+			case FSMBase.Signal.Execute:
 				break;
-			case PoliticBuilding.exitSignal_g:
+			case FSMBase.Signal.Exit:
 				building_.endIcon();
 				break;
 			case 0:
@@ -262,7 +262,7 @@ namespace PoliticBuildingState
 			case 2:
 				break;
 			}
-			return Signal.NONE;
+			return 0;
 		}
 		/// <summary>
 		/// Sends the completion request through the reliable RPC queue. The user totals and the
@@ -270,7 +270,7 @@ namespace PoliticBuildingState
 		/// </summary>
 		private int checkInnerProduction(int signal) {
 			switch(signal) {
-			case PoliticBuilding.entrySignal_g:
+			case FSMBase.Signal.Enter:
 				building_.beginWaitingIcon();
 
 				ServiceLocator <RpcQueue>.Instance.reliable(delegate(object sender) {
@@ -288,19 +288,19 @@ namespace PoliticBuildingState
 				} );
 				break;
 			}
-			return Signal.NONE;
+			return 0;
 		}
 		private int checkOuterProduction(int signal) {
 
 			switch(signal) {
-			case PoliticBuilding.entrySignal_g:
+			case FSMBase.Signal.Enter:
 				break;
-			case PoliticBuilding.executeSingnal_g:
+			case FSMBase.Signal.Execute:
 				break;
-			case PoliticBuilding.exitSignal_g:
+			case FSMBase.Signal.Exit:
 				break;
 			}
-			return Signal.NONE;
+			return 0;
 		}
 		/// <summary>
 		/// Waits until endAutoHarvest supplies a result, then counts the given delay down per frame
@@ -308,7 +308,7 @@ namespace PoliticBuildingState
 		/// </summary>
 		private int checkAutoHarvest(int signal) {
 			switch(signal) {
-			case PoliticBuilding.entrySignal_g:
+			case FSMBase.Signal.Enter:
 				{
 					isHarvest_ = true;
 					isHarvestFinish_ = false;
@@ -317,7 +317,7 @@ namespace PoliticBuildingState
 					building_.beginWaitingIcon();
 					break;
 				}
-			case PoliticBuilding.executeSingnal_g:
+			case FSMBase.Signal.Execute:
 				{
 					if (null == harvestResult_) {
 						break;
@@ -340,13 +340,13 @@ namespace PoliticBuildingState
 					}
 				}
 				break;
-			case PoliticBuilding.exitSignal_g:
+			case FSMBase.Signal.Exit:
 				{
 					isHarvest_ = false;
 					break;
 				}
 			}
-			return Signal.NONE;
+			return 0;
 		}
 
 		public void onClickAuto() {

@@ -33,15 +33,15 @@ namespace PoliticBuildingState {
 
 		private int onBuilding(int signal) {
 			switch(signal) {
-			case FSMBase.ENTER:
+			case FSMBase.Signal.Enter:
 				building_.startIcon("ui1_550_027_1");
 				break;
-			case FSMBase.UPDATE:
+			case FSMBase.Signal.Execute:
 				break;
-			case FSMBase.EXIT:
+			case FSMBase.Signal.Exit:
 				building_.endIcon();
 				break;
-			case FSMBase.CLICK:
+			case clickSignal_g:
 				transition(waitBuildingCheck);
 				break;
 			};
@@ -51,7 +51,7 @@ namespace PoliticBuildingState {
 		// ネットワークから帰ってくるのを待つ。
 		private int waitBuildingCheck(int signal) {
 			switch(signal) {
-			case FSMBase.ENTER: // ネットワークの処理はEnter二回呼びがちなので注意
+			case FSMBase.Signal.Enter: // ネットワークの処理はEnter二回呼びがちなので注意
 				building_.beginWaitingIcon();
 				// Sent through the reliable queue. The next state is chosen from the click count
 				// the server returns, not from a local count.
@@ -86,18 +86,18 @@ namespace PoliticBuildingState {
 
 		private int complete(int signal) {
 			switch(signal) {
-			case FSMBase.ENTER:
+			case FSMBase.Signal.Enter:
 				building_.startIcon("ui1_550_027_1");
 				Debug.Log("buildingcost");
 				break;
-			case FSMBase.UPDATE:
+			case FSMBase.Signal.Execute:
 				break;
-			case FSMBase.EXIT:
+			case FSMBase.Signal.Exit:
 				// Leaving the completed state counts the building once for its type.
 				userStatus_.addBuildingCount(building_.buildingParameter.buildingTypeId_, 1);
 				building_.endIcon();
 				break;
-			case FSMBase.CLICK:
+			case clickSignal_g:
 				transition(waitCompleteCheck);
 				break;
 			};
@@ -133,7 +133,7 @@ namespace PoliticBuildingState {
 		// サーバの処理を待ち、建設物を建てて完了。
 		private int waitCompleteCheck(int signal) {
 			switch(signal) {
-			case FSMBase.ENTER: // ネットワークの処理はEnter二回呼びがちなので注意
+			case FSMBase.Signal.Enter: // ネットワークの処理はEnter二回呼びがちなので注意
 				building_.beginWaitingIcon();
 				ServiceLocator<RpcQueue>.Instance.reliable((object sender) => {
 					WebApiClient client = (WebApiClient)sender;

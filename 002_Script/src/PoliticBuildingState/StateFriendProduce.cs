@@ -21,23 +21,23 @@ namespace PoliticBuildingState
 
 		private int FriendProduce(int signal) {
 			switch(signal) {
-			case PoliticBuilding.entrySignal_g:
+			case FSMBase.Signal.Enter:
 				building_.calcStartIcon();
 				break;
-			case PoliticBuilding.executeSingnal_g:
+			case FSMBase.Signal.Execute:
 				break;
-			case PoliticBuilding.exitSignal_g:
+			case FSMBase.Signal.Exit:
 				building_.endIcon();
 				break;
 			}
-			return Signal.NONE;
+			return 0;
 		}
 
 		/// <summary>
 		/// Overridden as empty so a transition to producing never starts a timer.
 		/// </summary>
 		protected override int producing(int signal) {
-			return Signal.NONE;
+			return 0;
 		}
 
 		public override bool IsWaitProduce { get {

@@ -28,12 +28,12 @@ namespace PoliticBuildingState
 
 		private int waitProduce(int signal) {
 			switch(signal) {
-			case PoliticBuilding.entrySignal_g:
+			case FSMBase.Signal.Enter:
 				building_.calcStartIcon();
 				break;
-			case PoliticBuilding.executeSingnal_g:
+			case FSMBase.Signal.Execute:
 				break;
-			case PoliticBuilding.exitSignal_g:
+			case FSMBase.Signal.Exit:
 				building_.endIcon();
 				break;
 			// Signal 0 submits the product as a task. The state changes to producing at once, but
@@ -57,13 +57,13 @@ namespace PoliticBuildingState
 				transition(producing);
 				break;
 			}
-			return Signal.NONE;
+			return 0;
 		}
 		/// <summary>
 		/// Empty so that entering producing does not start a timer before the submit reply arrives.
 		/// </summary>
 		protected override int producing(int signal) {
-			return Signal.NONE;
+			return 0;
 		}
 
 		protected override void onComplite(object compliteResult) {
