@@ -131,9 +131,9 @@ public class BattleEventList_PreTactics : BattleEventListBase
 		// 戦法台詞.
 		clip.addTask(new PlayVoice(
 				target
-			,	(int)VoiceTableAccessor.VoiceOrder.Tactics
+			,	4
 			,	VoiceTableAccessor.VoiceScene.SkillAndCombo
-			,	info.getCurVoiceId(target, (int)VoiceTableAccessor.VoiceOrder.Tactics)
+			,	info.getCurVoiceId(target, 4)
 		));
 
 		clips.Add(clip);

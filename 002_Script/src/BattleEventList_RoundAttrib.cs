@@ -48,14 +48,14 @@ public class BattleEventList_RoundAttrib : BattleEventListBase {
 	}
 
 	private void roundAttribEffect( Info info, ref List<BattleFlowList.Clips> clips, ProcMessage.Param param ) {
-		List<RoundAttribBlock.Turn> list = param.hash[ RoundAttribBlock.hkey_turns ] as List<RoundAttribBlock.Turn>;
+		List<RoundAttribBlock.Turn> list = param.hash[ "turns" ] as List<RoundAttribBlock.Turn>;
 		string TB = target==attacker ? "A" : "D";
 		string LR = target==attacker ? "L" : "R";
 
 		// One clip carries the white flash and every stat change, so all of them play together.
 		BattleFlowList.Clips clip = new BattleFlowList.Clips( "Compati_After_0001", new string[] { "Compati_0001_WhiteFlash_0001" } );
 
-		Dictionary<string, HPManager.Ev> evAD = param.hash[ RoundAttribBlock.hkey_ADI ] as Dictionary<string, HPManager.Ev>;
+		Dictionary<string, HPManager.Ev> evAD = param.hash[ "ADI" ] as Dictionary<string, HPManager.Ev>;
 		// A message without the ADI entry still adds the flash clip, just with no stat changes.
 		if (evAD != null) {
 			addPreParamUpDownClipName( info, ref clip, evAD, null );

@@ -53,7 +53,7 @@ public class BattleEventList_RoundSkill : BattleEventListBase {
 			info.genmaSkill = false;
 		}
 		
-		List<RoundSkillBlock.Turn> list = turnsParam.hash[ RoundSkillBlock.hkey_turns] as List<RoundSkillBlock.Turn>;
+		List<RoundSkillBlock.Turn> list = turnsParam.hash[ "turns" ] as List<RoundSkillBlock.Turn>;
 
 		string TB = target==attacker ? "A" : "D";
 		string LR = target==attacker ? "L" : "R";

@@ -60,11 +60,11 @@ public class BattlePrefabManager : MonoBehaviour{
 			// The null placeholder marks the request so a repeat call does not start a second load
 			// and instance can report it as unfinished.
 			prefabs.Add(prefabName, null);
-			loader.load(prefabName, prefabName + ".unity3d", string.Empty, delegate(GameObject prefab) {
-				prefabs[prefabName] = prefab;
+			loader.load(prefabName, prefabName + ".unity3d", string.Empty, delegate(GameObject loaded) {
+				prefabs[prefabName] = loaded;
 				--loadingCount;
 
-				BattleEffectEvent	eventCtrl = prefab.GetComponent<BattleEffectEvent>();
+				BattleEffectEvent	eventCtrl = loaded.GetComponent<BattleEffectEvent>();
 				if (null == eventCtrl)
 					return;
 				List<Transform>		lstEffect = eventCtrl.getEffectList();

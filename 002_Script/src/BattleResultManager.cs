@@ -397,8 +397,8 @@ public class BattleResultManager : MonoBehaviour
 		}
 
 		// ＣＯＭメインテクスチャまち
-		texMng.requestTexture(BattleFixedTables.getTexChangeGameObjectName(BattleLogManager.Target.Attacker, 4, "_3_01"), (Texture tex)=>{
-			spliteMap["TaishoBustUp"].renderer.material.mainTexture=tex;
+		texMng.requestTexture(BattleFixedTables.getTexChangeGameObjectName(BattleLogManager.Target.Attacker, 4, "_3_01"), (Texture bustTex)=>{
+			spliteMap["TaishoBustUp"].renderer.material.mainTexture=bustTex;
 		});
 
 		// Boss battles get no per-card win/loss marks. Otherwise five rounds are marked, and round
@@ -1742,7 +1742,7 @@ public class BattleResultManager : MonoBehaviour
 	private bool setVoice(bool isAttackerWin) {
 		// Plays the result voice through a one-off PlayVoice event. 0 and 4 are passed as they
 		// stand.
-		var scene = isAttackerWin ? VoiceTableAccessor.VoiceScene.RESULT_WIN : VoiceTableAccessor.VoiceScene.RESULT_LOSE; 
+		var scene = isAttackerWin ? VoiceTableAccessor.VoiceScene.VsWon : VoiceTableAccessor.VoiceScene.VsLost; 
 		var voice = new BattleEventListBase.PlayVoice(0, 4, scene);
 		voice.update ();
 		return true;

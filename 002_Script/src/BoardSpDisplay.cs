@@ -49,8 +49,8 @@ public class BoardSpDisplay : MonoBehaviour {
 
     private BoardFSMUpdater.Mode   controlBoardMode_ = BoardFSMUpdater.Mode.Idle;
     /// <summary>
-    /// Slots indexed by BoardControl.DisplayBoard (CurrentBoard, UpperBoard, HeaderBoard); the array size must cover
-    /// every value used.
+    /// Slots indexed by BoardControl.DisplayBoard (CurrentBoard, UpperBoard, HeaderBoard); the array
+    /// size must cover every value used.
     /// </summary>
     private GameObject[]           controlObject_    = new GameObject[3];
     private GameObject             boardControl_;

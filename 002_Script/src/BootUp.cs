@@ -31,7 +31,7 @@ public class BootUp : MonoBehaviour
 	private static Configs.ContainerType[]	containerTypeList_g =
 		{
 		  Configs.ContainerType.cog, Configs.ContainerType.nhn, Configs.ContainerType.msn, Configs.ContainerType.nico,
-		  Configs.ContainerType.mixi, Configs.ContainerType.ymbga, Configs.ContainerType.nexon, Configs.ContainerType.yahoo
+		  Configs.ContainerType.mixi, Configs.ContainerType.ymbga, Configs.ContainerType.cyletix, Configs.ContainerType.yahoo
 		};
 
 	private List<string[]>	playerIds_;
@@ -64,7 +64,7 @@ public class BootUp : MonoBehaviour
 	{
 		// With a valid session the external function is never called and the game scene loads
 		// directly, so every call site skips the host call once logged in.
-		if( SessionKeeper.Instance.IsValid ) {
+		if( ServiceLocator<SessionKeeper>.Instance.IsValid ) {
 			// If Session is Valid, go to Game.
 			StreamingSceneChanger.Instance.process(nextScene_, 0.0f);
 		} else {
@@ -76,16 +76,16 @@ public class BootUp : MonoBehaviour
 	void				Awake()
 	{
 		// タイマー秒数取得
-		ClockTimer.Instance.Sec = ClockTimer.getUnixTime(DateTime.Now);
+		ServiceLocator<ClockTimer>.Instance.Sec = ClockTimer.getUnixTime(DateTime.Now);
 
-		Debug.Log( Loader.Instance.name );
-		Debug.Log( GameRestarter.Instance.name );
-		Debug.Log( Configs.Instance.name );
-		Debug.Log( SoundPlayer.Instance.name );
-		Debug.Log( RegularGarbageCollector.Instance.name );
+		Debug.Log( ServiceLocator<Loader>.Instance.name );
+		Debug.Log( ServiceLocator<GameRestarter>.Instance.name );
+		Debug.Log( ServiceLocator<Configs>.Instance.name );
+		Debug.Log( ServiceLocator<SoundPlayer>.Instance.name );
+		Debug.Log( ServiceLocator<RegularGarbageCollector>.Instance.name );
 
 		IAPController.Setup();
-		Fader.Instance.play(0.0f, 0.0f);
+		ServiceLocator<Fader>.Instance.play(0.0f, 0.0f);
 
 		// java側の再起動前の状態復元
 		externalCall("start", string.Empty);
@@ -95,7 +95,7 @@ public class BootUp : MonoBehaviour
 	
 	void				Start ()
 	{
-		Configs configs = Configs.Instance;
+		Configs configs = ServiceLocator<Configs>.Instance;
 		configs.loadPerfs();
 
 		externalCall("login", string.Empty);
@@ -128,7 +128,7 @@ public class BootUp : MonoBehaviour
 		// Scenes in this set change at once without global resources, "title" uses the streaming
 		// changer, and any other name waits for global data first.
 		if( withoutSceneResources.Contains( name ) )
-			SceneChanger.Instance.process( name, 0.0f );
+			ServiceLocator<SceneChanger>.Instance.process( name, 0.0f );
 		else if( name != "title" )
 			StartCoroutine( "loadGlobalData", name );
 		else
@@ -140,8 +140,8 @@ public class BootUp : MonoBehaviour
 	{
 		isRunnning_ = true;
 		status_ = "devLogin";
-		Configs.Instance.AccountId = userName;
-		SessionKeeper.Instance.devLogin( userName, delegate( bool isSucceded ) {
+		ServiceLocator<Configs>.Instance.AccountId = userName;
+		ServiceLocator<SessionKeeper>.Instance.devLogin( userName, delegate( bool isSucceded ) {
 			if( !isSucceded ) {
 				isRunnning_ = false;
 				status_ = "devLogin failed";
@@ -155,7 +155,7 @@ public class BootUp : MonoBehaviour
 	{
 		isRunnning_ = true;
 		status_ = "debugLoginCog";
-		SessionKeeper.Instance.debugLoginCog( cogId, cogPassword, delegate( bool playerExists ) {
+		ServiceLocator<SessionKeeper>.Instance.debugLoginCog( cogId, cogPassword, delegate( bool playerExists ) {
 			// When the account has no player, the start scene is used instead of nextScene_.
 			if( !playerExists ) {
 				transitionScene(startSceneName_g);
@@ -171,7 +171,7 @@ public class BootUp : MonoBehaviour
 	{
 		isRunnning_ = true;
 		status_ = "guestLogin";
-		SessionKeeper.Instance.guestLogin( delegate( bool isSucceded ) {
+		ServiceLocator<SessionKeeper>.Instance.guestLogin( delegate( bool isSucceded ) {
 			// The result is ignored, so a guest login always moves to the start scene.
 			transitionScene(startSceneName_g);
 		} );
@@ -182,8 +182,8 @@ public class BootUp : MonoBehaviour
 		status_ = "player Create";
 		// The name is "@" plus the 8-digit hex CRC32 of the current token, so the same token
 		// always gives the same name.
-		string userName = "@" + CRC32.Compute( WebApiClient.Instance.Token ).ToString( "x8" );
-		RpcQueue.Instance.reliable( delegate( object sender ) {
+		string userName = "@" + CRC32.Compute( ServiceLocator<WebApiClient>.Instance.Token ).ToString( "x8" );
+		ServiceLocator<RpcQueue>.Instance.reliable( delegate( object sender ) {
 			// Each step runs inside the previous call's callback, so the player is created only
 			// after the name request answers, and the scene changes only after creation answers.
 			WebApiClient webApiObj = (WebApiClient) sender;
@@ -236,8 +236,8 @@ public class BootUp : MonoBehaviour
 		string		host	 = (string)json["host"];
 		// Side effects happen before returning: the account id is stored and the config is pointed
 		// at the given host.
-		Configs.Instance.AccountId = (string)json["id"];
-		Configs.Instance.setup( host );
+		ServiceLocator<Configs>.Instance.AccountId = (string)json["id"];
+		ServiceLocator<Configs>.Instance.setup( host );
 		return hostName;
 	}
 
@@ -245,8 +245,8 @@ public class BootUp : MonoBehaviour
 	{
 		isRunnning_ = true;
 		status_ = "direct login";
-		Configs.Instance.AccountId = sessionKey;
-		SessionKeeper.Instance.directLogin( sessionKey, delegate( bool isSucceded ) {
+		ServiceLocator<Configs>.Instance.AccountId = sessionKey;
+		ServiceLocator<SessionKeeper>.Instance.directLogin( sessionKey, delegate( bool isSucceded ) {
 			status_ = "direct login success";
 			if( !isSucceded ) {
 				// A failed direct login is treated as "no player yet" and falls through to
@@ -269,7 +269,7 @@ public class BootUp : MonoBehaviour
 		// An empty token means the parameters were unusable; outside debug mode the host is asked
 		// to reload the top page.
 		if(string.Empty == token ) {
-			if( !Configs.Instance.IsDebugMode ) {
+			if( !ServiceLocator<Configs>.Instance.IsDebugMode ) {
 				externalCall( "reloadTop", string.Empty );
 			}
 			return;
@@ -277,7 +277,7 @@ public class BootUp : MonoBehaviour
 
 		isRunnning_ = true;
 		status_ = "login";
-		SessionKeeper.Instance.login( token, delegate( bool isSucceded ) {
+		ServiceLocator<SessionKeeper>.Instance.login( token, delegate( bool isSucceded ) {
 			status_ = "login success";
 				// The scene changes whether or not the login succeeded; isSucceded is not checked.
 				transitionScene(nextScene_);
@@ -296,7 +296,7 @@ public class BootUp : MonoBehaviour
 
 		isRunnning_ = true;
 		status_ = "login";
-		SessionKeeper.Instance.login( token, delegate( bool isSucceded ) {
+		ServiceLocator<SessionKeeper>.Instance.login( token, delegate( bool isSucceded ) {
 			status_ = "login success";
 			transitionScene(nextScene_);
 		} );
@@ -307,7 +307,7 @@ public class BootUp : MonoBehaviour
 		if( string.Empty == hostName ) {
 			return;
 		}
-		Configs.Instance.setup( hostName );
+		ServiceLocator<Configs>.Instance.setup( hostName );
 	}
 
 	/// Sets the player IDs debug.
@@ -343,10 +343,10 @@ public class BootUp : MonoBehaviour
 	void			OnGUI()
 	{
 		// Once a session is valid the debug screen is not drawn at all.
-		if (SessionKeeper.Instance.IsValid)
+		if (ServiceLocator<SessionKeeper>.Instance.IsValid)
 			return;
 		// GameScene移行が始まったらdebug非表示
-		if (SceneChanger.Instance.IsRunning) {
+		if (ServiceLocator<SceneChanger>.Instance.IsRunning) {
 			externalCall("reloadTop", string.Empty);
 			return;
 		}
@@ -360,7 +360,7 @@ public class BootUp : MonoBehaviour
 			return;
 
 		// label & button
-		Configs	configs = Configs.Instance;
+		Configs	configs = ServiceLocator<Configs>.Instance;
 		// The shared label style is swapped for a copy with no margin, padding or border, then
 		// restored after the info block so other labels are unaffected.
 		GUIStyle tmpStyle = GUI.skin.label;
@@ -639,7 +639,7 @@ public class BootUp : MonoBehaviour
 	bool				CacheGUI()
 	{
 		bool	run	= true;
-		Configs	configs = Configs.Instance;
+		Configs	configs = ServiceLocator<Configs>.Instance;
 		
 		// State 1 is the menu; 0 closes it and clears the log count; 3 to 6 run a sequence that
 		// ends back at 1.
@@ -694,7 +694,7 @@ public class BootUp : MonoBehaviour
 				nCacheFSM_ = 5;
 			} ) );
 			if( !bLoaded_ ) {
-				if( nFSMCount_ >= CharacterTableAccessor.Instance.Count )
+				if( nFSMCount_ >= Singleton<CharacterTableAccessor>.Instance.Count )
 				{
 					nCacheFSM_ = 5;
 				}
@@ -703,7 +703,7 @@ public class BootUp : MonoBehaviour
 		
 		case 5:
 			if( !bLoaded_ ) {
-				if( nFSMCount_ >= PotionTableAccessor.Instance.Count ) {
+				if( nFSMCount_ >= Singleton<PotionTableAccessor>.Instance.Count ) {
 					nCacheFSM_ = 6;
 				}
 			}
@@ -742,7 +742,7 @@ public class BootUp : MonoBehaviour
 	bool				ServerGUI()
 	{
 		bool	run		= true;
-		Configs	configs = Configs.Instance;
+		Configs	configs = ServiceLocator<Configs>.Instance;
 
 		// label used
 		GUIStyle tmpStyle = GUI.skin.label;

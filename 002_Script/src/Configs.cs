@@ -31,7 +31,7 @@ public class Configs :
 	private static readonly string localAssetServerHost_g = "192.168.1.203/reno_n01";
 	private static readonly string localIrcServerHost_g   = "192.168.8.20";
 
-	private static readonly string local2WebServerHost_g   = "192.168.1.205";
+	public static readonly string local2WebServerHost_g   = "192.168.1.205";
 	private static readonly string local2AssetServerHost_g = "192.168.1.205";
 	private static readonly string local2IrcServerHost_g   = "192.168.1.205";
 

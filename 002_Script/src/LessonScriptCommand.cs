@@ -351,7 +351,7 @@ public class LessonScriptCommand {
 	public void playNaviVoice()
 	{
 		Configs config = ServiceLocator<Configs>.Instance;
-		if( Configs.VoiceSettings.None == config.VoiceSetting ) {
+		if( Configs.SwitchType.Off == config.VoiceSetting ) {
 			return;
 		}
 		

@@ -358,7 +358,7 @@ public class NavigatorChangeSelectType : MonoBehaviour
 		hash.Add("Script", name);
 		hash.Add("Message", "TerminateScene");
 
-		ServiceLocator<WindowController>.Instance.create("Launcher", "", hash);
+		ServiceLocator<WindowController>.Instance.create("Launcher", "", hash, true, false, false, null);
 	}
 
 	public void TerminateScene()

@@ -1078,7 +1078,7 @@ public class PoliticBuilding : MonoBehaviour
 								ServiceLocator<WindowController>.Instance.setMaskCamera(WindowController.WindowMaskCamera.uiCamera);
 								ServiceLocator<WindowController>.Instance.Clear();
 								
-								ServiceLocator<WindowController>.Instance.createMessageWindowCL(mes, true, false, true);
+								ServiceLocator<WindowController>.Instance.createMessageWindowCL(mes, true, false, true, null);
 							}
 						});
 					}//end - result

@@ -305,7 +305,7 @@ public class PoliticBuildingModel : IndirectModel {
 			
 			filename_ = AssetPathConverter.convertUnity3dUrl(fileGroup_);
 
-			modelLoadingHandle_ = loader_.loadAsync<UnityEngine.GameObject>(filename_, resourceName_, buildingGroupName_g, modelLoadingCallback);
+			modelLoadingHandle_ = loader_.loadAsync(filename_, resourceName_, buildingGroupName_g, modelLoadingCallback);
 		}
 		
 		public delegate void SetupDelegate(UnityEngine.GameObject prefab, BitsTexture bitsTexture);
@@ -326,7 +326,7 @@ public class PoliticBuildingModel : IndirectModel {
 			
 			assetTexCache_ = Singleton<AssetLibrary<TexCache>>.Instance.find(fileGroup_);
 			if(null == assetTexCache_) {
-				textLoadingHandle_ = loader_.loadAsync<TextAsset>(filename_, fileGroup_ + collisionFileExtName_g, buildingGroupName_g, textLoadingCallback);
+				textLoadingHandle_ = loader_.loadAsync(filename_, fileGroup_ + collisionFileExtName_g, buildingGroupName_g, textLoadingCallback);
 			} else {
 				setup();
 			}

@@ -345,7 +345,7 @@ public class PoliticFSMConstruction : PoliticFSMBase
 			return;
 		}
 
-		PoliticBuilding.ErrorType errorType = PoliticBuilding.ErrorType.notError;
+		PoliticBuilding.ErrorType errorType = PoliticBuilding.ErrorType.Success;
 
 		if ( Map.DraftTable.isImmediateBuild( draftTypeId ) ) {
 			selectBuilding_.GridPosition = gridPos;
@@ -357,7 +357,7 @@ public class PoliticFSMConstruction : PoliticFSMBase
 		selectBuilding_.Model.IsForceHit = false;
 		selectBuilding_.Model.SetPosZ( backupZ_ );
 		backupZ_ = 0f;
-		if ( errorType == PoliticBuilding.ErrorType.notError ) {
+		if ( errorType == PoliticBuilding.ErrorType.Success ) {
 			// Connecting chips such as road pieces hide this model.
 			if ( selectBuilding_.ConnectChipType != BuildingsTableAccessor.ConnectChipType.none ) {
 				selectBuilding_.Model.IsVisible = false;

@@ -149,14 +149,14 @@ public class PoliticFSMInventory : PoliticFSMBase
 
                 if (operator_.IsGridInTap2) {
                     selectBuilding_.GridPosition = posP;
-                    selectBuilding_.changeColor(SelecColor_g);
+                    selectBuilding_.changeColor(SelecColor_g, 0f);
                 } else if (operator_.IsGridInClickSp) {
                     // A drag only starts when the press lands on the building being placed, and
                     // swiping is turned off while it is dragged.
                     if (selectBuilding_ == operator_.checkPick()) {
 						camera_.CanSwipe = false;
                         dragBuilding_ = true;
-                        selectBuilding_.changeColor(SelectingColor_g);
+                        selectBuilding_.changeColor(SelectingColor_g, 0f);
                     }
                 } else if (operator_.IsGridInDrag || operator_.IsGridOverDrag) {
                     // Without a drag on the building, the building follows the camera centre
@@ -168,7 +168,7 @@ public class PoliticFSMInventory : PoliticFSMBase
                 } else if (operator_.IsGridInClickUpSp) {
 					camera_.CanSwipe = true;
                     dragBuilding_ = false;
-                    selectBuilding_.changeColor(SelecColor_g);
+                    selectBuilding_.changeColor(SelecColor_g, 0f);
                 }
             }
             break;
@@ -223,7 +223,7 @@ public class PoliticFSMInventory : PoliticFSMBase
 		Vector2 posW = Vector2.zero;
 		selectBuilding_ = buildingList_.createMenuBuilding(param, posW);
 		selectBuilding_.Model.IsValidCollision = true;
-		selectBuilding_.changeColor(SelecColor_g);
+		selectBuilding_.changeColor(SelecColor_g, 0f);
 
 		selectBuilding_.GridPosition = fields_.getWorldToGridPosition(camera_.CenterPosition);
 
@@ -270,7 +270,7 @@ public class PoliticFSMInventory : PoliticFSMBase
 		// 出した建物だと分からなくするため、nullに設定
 		selectBuilding_ = null;
 
-		building.changeColor(Color.white);
+		building.changeColor(Color.white, 0f);
 
 		// 倉庫から取り出したものを設置
 		building.deployInventory(callback);

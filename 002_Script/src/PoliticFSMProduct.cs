@@ -395,7 +395,7 @@ public class PoliticFSMProduct : PoliticFSMBase
 			ServiceLocator<SoundPlayer>.Instance.sePlay( seBuildingMenu_ );
 			ServiceLocator<WindowController>.Instance.setMaskCamera(WindowController.WindowMaskCamera.uiCamera);
 			{
-				GameObject obj = ServiceLocator<WindowController>.Instance.create("PoliticMenuWindow", "PoliticMenu", null, true);
+				GameObject obj = ServiceLocator<WindowController>.Instance.create("PoliticMenuWindow", "PoliticMenu", null, true, false, false, null);
 				menu_   = obj.GetComponent<PoliticMenuWindow>();
 			}
 			menu_.Init( Map, operator_.SelectBuilding );
@@ -1387,9 +1387,9 @@ public class PoliticFSMProduct : PoliticFSMBase
 									UserStatus.updateKokudaka( results );
 
 									// The server returns totalUsedPoint as a double, so it is
-									// unboxed as double before negating; a cast straight to int
-									// would throw.
-									userStatus_.addActionPoint( UserStatus.politicActionPointkeyName_g, -(double)results[ "totalUsedPoint" ] );
+									// unboxed as double before the cast to int; a cast straight
+									// to int would throw.
+									userStatus_.addActionPoint( UserStatus.politicActionPointkeyName_g, -(int)(double)results[ "totalUsedPoint" ] );
 							        Hashtable   costResults     = (Hashtable)results[ "restResources" ];
 
 							        //消費したリソースのリストを作成(所持リソースが徐々に下がっていく演出のため)

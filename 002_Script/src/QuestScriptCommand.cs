@@ -923,7 +923,7 @@ public class QuestScriptCommand
 			getCharaVoice_ = null;
 
 			Configs config = ServiceLocator<Configs>.Instance;
-			if(Configs.Voice.Off == config.VoiceSetting)
+			if(Configs.SwitchType.Off == config.VoiceSetting)
 			{
 				break;
 			}
@@ -1047,7 +1047,7 @@ public class QuestScriptCommand
 		// never replayed.
 		raidBossVoice_ = null;
 		Configs config = ServiceLocator<Configs>.Instance;
-		if(Configs.Voice.Off == config.VoiceSetting)
+		if(Configs.SwitchType.Off == config.VoiceSetting)
 		{
 			return;
 		}
@@ -3070,7 +3070,7 @@ public class QuestScriptCommand
 		// keeps the last clip.
 		partyCharaVoice_ = null;
 		Configs config = ServiceLocator<Configs>.Instance;
-		if(Configs.Voice.Off == config.VoiceSetting)
+		if(Configs.SwitchType.Off == config.VoiceSetting)
 		{
 			return;
 		}
@@ -3375,7 +3375,7 @@ public class QuestScriptCommand
 	{
 		questCharaVoice_ = null;
 		Configs config = ServiceLocator<Configs>.Instance;
-		if(Configs.Voice.Off == config.VoiceSetting)
+		if(Configs.SwitchType.Off == config.VoiceSetting)
 		{
 			return;
 		}

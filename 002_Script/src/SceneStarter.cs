@@ -97,44 +97,44 @@ public class SceneStarter : MonoBehaviour {
 				SingletonClassCollection.registConstraintType( typeof( ItemsTableAccessor ) );
 				SingletonClassCollection.registConstraintType( typeof( MessageTableAccessor ) );
 				SingletonClassCollection.registConstraintType( typeof( QuestAreaTableAccessor ) );
-				DefinesTableAccessor definesTable = DefinesTableAccessor.Instance;	// kind of common parameter
+				DefinesTableAccessor definesTable = Singleton<DefinesTableAccessor>.Instance;	// kind of common parameter
 
-				MessageTableAccessor message = MessageTableAccessor.Instance;		// for preload message text files.
-				VoiceTableAccessor	voice = VoiceTableAccessor.Instance;		// for preload voice text files.
+				MessageTableAccessor message = Singleton<MessageTableAccessor>.Instance;		// for preload message text files.
+				VoiceTableAccessor	voice = Singleton<VoiceTableAccessor>.Instance;		// for preload voice text files.
 #endregion
 			}),
 			new System.Action( () => {
-				MonsterTableAccessor monster = MonsterTableAccessor.Instance;
+				MonsterTableAccessor monster = Singleton<MonsterTableAccessor>.Instance;
 			}),
 			new System.Action( () => {
-				MusicTableAccessor music = MusicTableAccessor.Instance;
-				SoundEffectTableAccessor sound = SoundEffectTableAccessor.Instance;
-				DraftTableAccessor draft = DraftTableAccessor.Instance;
-				EventCoefTableAccessor eventCoef = EventCoefTableAccessor.Instance;
-				ItemIdToShopIdTableAccessor itemIdToShopId = ItemIdToShopIdTableAccessor.Instance;
-				BuildingsTableAccessor building = BuildingsTableAccessor.Instance;
+				MusicTableAccessor music = Singleton<MusicTableAccessor>.Instance;
+				SoundEffectTableAccessor sound = Singleton<SoundEffectTableAccessor>.Instance;
+				DraftTableAccessor draft = Singleton<DraftTableAccessor>.Instance;
+				EventCoefTableAccessor eventCoef = Singleton<EventCoefTableAccessor>.Instance;
+				ItemIdToShopIdTableAccessor itemIdToShopId = Singleton<ItemIdToShopIdTableAccessor>.Instance;
+				BuildingsTableAccessor building = Singleton<BuildingsTableAccessor>.Instance;
 				LevelUpTableAccessor	level = LevelUpTableAccessor.Instance;
 			}),
 			new System.Action( () => {
-				CharacterTableAccessor character = CharacterTableAccessor.Instance;
-				CharacterGradeTableAccessor charaGrade = CharacterGradeTableAccessor.Instance;
-				CharacterLavelTableAccessor charaLevel = CharacterLavelTableAccessor.Instance;
+				CharacterTableAccessor character = Singleton<CharacterTableAccessor>.Instance;
+				CharacterGradeTableAccessor charaGrade = Singleton<CharacterGradeTableAccessor>.Instance;
+				CharacterLavelTableAccessor charaLevel = Singleton<CharacterLavelTableAccessor>.Instance;
 			}), 
 			new System.Action( () => {
-				NavigatorTableAccessor navigator = NavigatorTableAccessor.Instance;
-				PlayerLevelTableAccessor playerLevel = PlayerLevelTableAccessor.Instance;
-				ProductsTableAccessor products = ProductsTableAccessor.Instance;
-				ShopItemCountryTableAccessor shopItemCountry = ShopItemCountryTableAccessor.Instance;
-				ShopItemTableAccessor shopItem = ShopItemTableAccessor.Instance;
-				SkillLevelTableAccessor skillLevel = SkillLevelTableAccessor.Instance;
+				NavigatorTableAccessor navigator = Singleton<NavigatorTableAccessor>.Instance;
+				PlayerLevelTableAccessor playerLevel = Singleton<PlayerLevelTableAccessor>.Instance;
+				ProductsTableAccessor products = Singleton<ProductsTableAccessor>.Instance;
+				ShopItemCountryTableAccessor shopItemCountry = Singleton<ShopItemCountryTableAccessor>.Instance;
+				ShopItemTableAccessor shopItem = Singleton<ShopItemTableAccessor>.Instance;
+				SkillLevelTableAccessor skillLevel = Singleton<SkillLevelTableAccessor>.Instance;
 			}), 
 			new System.Action( () => {
-				PotionTableAccessor potionLevel = PotionTableAccessor.Instance;
-				ArtifactSeriesTableAccessor artifact = ArtifactSeriesTableAccessor.Instance;
-				JewelSeriesTableAccessor jewel = JewelSeriesTableAccessor.Instance;
-				SkillTableAccessor skill = SkillTableAccessor.Instance;
+				PotionTableAccessor potionLevel = Singleton<PotionTableAccessor>.Instance;
+				ArtifactSeriesTableAccessor artifact = Singleton<ArtifactSeriesTableAccessor>.Instance;
+				JewelSeriesTableAccessor jewel = Singleton<JewelSeriesTableAccessor>.Instance;
+				SkillTableAccessor skill = Singleton<SkillTableAccessor>.Instance;
 				TacticsTableAccessor tactics = TacticsTableAccessor.Instance;
-				TurfWarBattleFieldCatalogTableAccessor turfwar = TurfWarBattleFieldCatalogTableAccessor.Instance;
+				TurfWarBattleFieldCatalogTableAccessor turfwar = Singleton<TurfWarBattleFieldCatalogTableAccessor>.Instance;
 
 			}), 
 		};
@@ -157,8 +157,8 @@ public class SceneStarter : MonoBehaviour {
 			Loom.RunAsync(
 				() =>
 				{
-					ItemsTableAccessor items = ItemsTableAccessor.Instance;			// not thread safe
-					RewardTableAccessor reward = RewardTableAccessor.Instance;
+					ItemsTableAccessor items = Singleton<ItemsTableAccessor>.Instance;			// not thread safe
+					RewardTableAccessor reward = Singleton<RewardTableAccessor>.Instance;
 
 					while(isInitializeTables_g < actionList.Count )
 					{
@@ -167,9 +167,9 @@ public class SceneStarter : MonoBehaviour {
 					}
 					
 					
-					NavigatorVoiceTableAccessor naviVoice = NavigatorVoiceTableAccessor.Instance;
-					BuildingEventTableAccessor buildingEvent = BuildingEventTableAccessor.Instance;
-					ErrantryTableAccessor errant = ErrantryTableAccessor.Instance;
+					NavigatorVoiceTableAccessor naviVoice = Singleton<NavigatorVoiceTableAccessor>.Instance;
+					BuildingEventTableAccessor buildingEvent = Singleton<BuildingEventTableAccessor>.Instance;
+					ErrantryTableAccessor errant = Singleton<ErrantryTableAccessor>.Instance;
 
 					Loom.QueueOnMainThread(()=>
 					{

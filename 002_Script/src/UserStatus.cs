@@ -532,9 +532,14 @@ public class UserStatus
 		call(resource.updateCallback_, value, resource.max_);
 	}
 
-	public void addResourceValue(string key, int value)
+	// False when no resource has that key.
+	public bool addResourceValue(string key, int value)
 	{
+		if (null == getResource(key)) {
+			return false;
+		}
 		setResourceValue(key, getResourceValue(key) + value);
+		return true;
 	}
 
 	/// <summary>

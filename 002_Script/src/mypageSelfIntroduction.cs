@@ -157,7 +157,7 @@ public class mypageSelfIntroduction : WindowBase {
         // 450 + 13 = 203.
         intPos.x    = 640f - (fieldWidth_ * 0.5f) + 13.0f;
         intPos.y = 171f;
-        SysfontIntroText_.startSysfontGUI(new Rect(intPos.x, intPos.y, fieldWidth_, 90), -0.2f, skin_g.textArea);
+        SysfontIntroText_.startSysfontGUI(new Rect(intPos.x, intPos.y, fieldWidth_, 90), -0.2f, skin_g.textArea, SysFontText.PivotAlignment.LEFT_TOP, true);
 
         if (SysfontIntroText2_ == null)
         {
@@ -168,7 +168,7 @@ public class mypageSelfIntroduction : WindowBase {
         // differently.
         intPos.x = 640f - (fieldWidth_ * 0.5f);
         intPos.y = 315f;
-        SysfontIntroText2_.startSysfontGUI(new Rect(intPos.x, intPos.y, fieldWidth_, 90), -0.2f, skin_g.textArea);
+        SysfontIntroText2_.startSysfontGUI(new Rect(intPos.x, intPos.y, fieldWidth_, 90), -0.2f, skin_g.textArea, SysFontText.PivotAlignment.LEFT_TOP, true);
 
         // The body is stretched over the whole screen, covering whatever lies behind the window.
         transform.FindChild("body").GetComponent<CommonItemBase>().setSize(ServiceLocator<Configs>.Instance.ScreenWidth, ServiceLocator<Configs>.Instance.ScreenHeight);

@@ -113,7 +113,7 @@ public class mypageSelfIntroductionConfirm : WindowBase {
         // Same centring as the input window: at width 740 the x is 640 - 370 + 13 = 283.
         intPos.x = 640f - (fieldWidth_ * 0.5f) + 13.0f;
         intPos.y = 263f;
-        SysfontIntroText_.startSysfontGUI(new Rect(intPos.x, intPos.y, fieldWidth_, 90), -0.2f, skin_g.textArea);
+        SysfontIntroText_.startSysfontGUI(new Rect(intPos.x, intPos.y, fieldWidth_, 90), -0.2f, skin_g.textArea, SysFontText.PivotAlignment.LEFT_TOP, true);
 		
 		return true;
 	}

@@ -139,7 +139,7 @@ public class mypageSerialCodeWindow : WindowBase{
 		sysfont.startSysfontGUI(
 			                    new Rect(wp.x, wp.y, field_BoxWidth_g, field_BoxHeight_g), -1,
 			                    skin_g.textField,
-			                    SysFontText.PivotAlignment.center);
+			                    SysFontText.PivotAlignment.center, false);
 	}
 	#endregion setup
 	#region UpdateLoop

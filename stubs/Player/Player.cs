@@ -1,7 +1,8 @@
 // Stand-in for the Unity player: it starts the first scene, "bootup", whose object carries BootUp
 // (with the scene objects its inspector fields name), runs the engine's frame loop, and passes on
 // what the Android wrapper would send with UnitySendMessage. It starts the game-server stand-in on
-// 127.0.0.1 and hands its address to the login.
+// 127.0.0.1, points the device's network at it (WWW.RedirectHost, so no request leaves this
+// machine whatever host the game's settings name) and hands its address to the login.
 //
 //   dotnet run --project stubs/Player -- [--slogin | --devlogin NAME | --send OBJECT METHOD ARG]...
 //       [--start CLASS] [--until SCENE] [--frames N]
@@ -38,6 +39,7 @@ public static class Player
 
 		using (var server = new StandInServer ()) {
 			Console.WriteLine ("game server: " + server.Host);
+			WWW.RedirectHost = server.Host;
 			Engine.SceneLoaded += name => Console.WriteLine ("scene: " + name);
 			Application.LoadLevel ("bootup");
 			Engine.Step (1);

@@ -26,6 +26,9 @@ namespace UnityEngine
 
 		public string url { get; private set; }
 
+		/// <summary>Not Unity's: the setting that points every http request at this machine (host:port), as a device's network would; null sends requests where their URL says.</summary>
+		public static string RedirectHost;
+
 		public WWW (string url) : this (url, null, null) { }
 		public WWW (string url, WWWForm form) : this (url, form.data, form.headers) { }
 		public WWW (string url, byte[] postData, Hashtable headers) : this (url, postData, headers, null) { }
@@ -53,7 +56,12 @@ namespace UnityEngine
 					else failure = "Couldn't open file " + path;
 					return;
 				}
-				HttpRequestMessage request = new HttpRequestMessage (postData != null ? HttpMethod.Post : HttpMethod.Get, url);
+				string target = url;
+				if (RedirectHost != null && url.StartsWith ("http", StringComparison.OrdinalIgnoreCase)) {
+					Uri uri = new Uri (url);
+					target = uri.Scheme + "://" + RedirectHost + uri.PathAndQuery;
+				}
+				HttpRequestMessage request = new HttpRequestMessage (postData != null ? HttpMethod.Post : HttpMethod.Get, target);
 				if (postData != null) request.Content = new ByteArrayContent (postData);
 				if (headers != null)
 					foreach (DictionaryEntry h in headers) {
