@@ -188,7 +188,7 @@ public class BootUp : MonoBehaviour
 			// after the name request answers, and the scene changes only after creation answers.
 			WebApiClient webApiObj = (WebApiClient) sender;
 			webApiObj.registerName( userName, delegate( object result ) {
-				RpcQueue.Instance.reliable( delegate( object sender2 ) {
+				ServiceLocator<RpcQueue>.Instance.reliable( delegate( object sender2 ) {
 					WebApiClient webApiObj2 = (WebApiClient) sender2;
 					webApiObj2.createPlayer( userName, "country01", "navi8000101", "color1", string.Empty, delegate( object result2 ) {
 						transitionScene(nextScene_);

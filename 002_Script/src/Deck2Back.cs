@@ -309,16 +309,16 @@ public partial class Deck2Back : MonoBehaviour
             deckCards_g.setSortEndCall();
             // Each refiner gets the live card list, the stock panel and its owning sorter, so a
             // sort acts on the same lists deckCards_g shows.
-            script.characterSortRefine_.character = deckCards_g.characters_;
+            script.characterSortRefine_.character = (DeckConflateCards_Character)deckCards_g.characters_;
             script.characterSortRefine_.stock_ = deckStockBack_g;
             script.characterSortRefine_.sorter_ = script;
-            script.tacticsSortRefine_.tactics = deckCards_g.tacticses_;
+            script.tacticsSortRefine_.tactics = (DeckConflateCards_Tactics)deckCards_g.tacticses_;
             script.tacticsSortRefine_.stock_ = deckStockBack_g;
             script.tacticsSortRefine_.sorter_ = script;
-            script.storageSortRefine_.character = deckCards_g.storage_;
+            script.storageSortRefine_.character = (DeckConflateCards_Character)deckCards_g.storage_;
             script.storageSortRefine_.stock_ = deckStockBack_g;
             script.storageSortRefine_.sorter_ = script;
-            script.equipSortRefine_.equips = deckCards_g.equips_;
+            script.equipSortRefine_.equips = (DeckConflateCards_Equip)deckCards_g.equips_;
             script.equipSortRefine_.stock_ = deckStockBack_g;
             script.equipSortRefine_.sorter_ = script;
         }

@@ -104,7 +104,7 @@ public class DeckChangeVoice : DeckModeObject
 		string imageName = this.characterTable_.getImageName(this.targetStatus_.BaseCardId, this.targetStatus_.Grade, "_3_01");
 		string assetname = this.characterTable_.getAssetName(this.targetStatus_.BaseCardId, this.targetStatus_.Grade);
 		this.isLoading1_ = true;
-        this.handle1_ = ServiceLocator<AsyncAssetLoader>.Instance.load<UnityEngine.Texture2D>(assetname, imageName, string.Empty, delegate(UnityEngine.Texture2D texture)
+        this.handle1_ = ServiceLocator<AsyncAssetLoader>.Instance.load(assetname, imageName, string.Empty, delegate(UnityEngine.Texture2D texture)
 		{
 			this.isLoading1_ = false;
 			this.characterBustSprite_.renderer.material.mainTexture = texture;

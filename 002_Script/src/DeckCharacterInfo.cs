@@ -73,7 +73,7 @@ public class DeckCharacterInfo : UnityEngine.MonoBehaviour
         this.isLoading1_ = true;
         // One texture is used for bust, shadow and name, so the second loading flag is cleared
         // here too.
-        this.handle1_ = ServiceLocator<AsyncAssetLoader>.Instance.load<UnityEngine.Texture2D>(assetname, imageName, string.Empty, delegate(UnityEngine.Texture2D texture)
+        this.handle1_ = ServiceLocator<AsyncAssetLoader>.Instance.load(assetname, imageName, string.Empty, delegate(UnityEngine.Texture2D texture)
 		{
             this.isLoading1_ = false;
             this.characterBustSprite_.renderer.material.mainTexture = texture;

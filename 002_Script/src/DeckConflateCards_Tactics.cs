@@ -178,7 +178,7 @@ public class DeckConflateCards_Tactics: DeckConflateCards
         bool endFlag = false;
         AsyncAssetLoader loader = ServiceLocator<AsyncAssetLoader>.Instance;
         //                                          urlÇÕUnity.CreateáÃï˚éÆÇ≈
-        uint handle1 = loader.load<Texture2D>(fileName, pictureName, string.Empty, texture =>
+        uint handle1 = loader.load(fileName, pictureName, string.Empty, (Texture2D texture) =>
         {
             // A temporary object carries the card art and an amount label such as "x3". The
             // snapshot then turns it into one texture.

@@ -186,7 +186,7 @@ public class DeckConflate_Conflate : DeckConflate
 			name.setReturnButtonCallback(delegate(CharacterConflateFablic fablic)
 			{
 				// The return button on a label sends that card back out of the post.
-				fablic.returnBase();
+				fablic.returnBase(false);
 				deckScene_.ClickCardFablic(fablic);
 			});
 			characterName.SetActiveRecursively( false );
@@ -219,7 +219,7 @@ public class DeckConflate_Conflate : DeckConflate
 		// ポストにいるカードのリストを送る
 		if(conflateList.Count > MaxCount)
 		{
-			conflateList[MaxCount].returnBase();
+			conflateList[MaxCount].returnBase(false);
 			
 			Hashtable nip = new Hashtable();
 			nip.Add("DialogCode", "DECK_MSG_WARNING_MAXCOUNT_CONFLATE");
@@ -450,7 +450,7 @@ public class DeckConflate_Conflate : DeckConflate
 				{
 					foreach( CharacterConflateFablic conflate in leafPost.PostCharacterList )
 					{
-						conflate.returnBase();
+						conflate.returnBase(false);
 					}
 				});
 
@@ -928,7 +928,7 @@ public class DeckConflate_Conflate : DeckConflate
 		// ダブルクリックしたカードがポストにある時は戻す
 		if( fablicObj.IsPost == true && fablicObj.PostObj == leafPost )
 		{
-			fablicObj.returnBase();
+			fablicObj.returnBase(false);
 		}
 		else
 		{
@@ -987,7 +987,7 @@ public class DeckConflate_Conflate : DeckConflate
 				{
 					foreach( CharacterConflateFablic conflate in leafPost.PostCharacterList )
 					{
-						conflate.returnBase();
+						conflate.returnBase(false);
 					}
 				});
 

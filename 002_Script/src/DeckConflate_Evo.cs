@@ -270,7 +270,7 @@ public class DeckConflate_Evo : DeckConflate
             "\n",
             msgTable_.getMessage("DECK_MSG_CONFLATE_RIGHT")
             );
-        GameObject win = ServiceLocator<WindowController>.Instance.createMessageWindowBM(confirmMessage, true);
+        GameObject win = ServiceLocator<WindowController>.Instance.createMessageWindowBM(confirmMessage, true, false, true, null);
         win.GetComponent<MessageWindow>().OkButtonCallback = delegate()
         {
             // Confirm, cancel and close are disabled together with the request, so the player
@@ -419,7 +419,7 @@ public class DeckConflate_Evo : DeckConflate
                         if (result)
                         {
                             // 融合成功
-                            GameObject w = ServiceLocator<WindowController>.Instance.create("evoSuccessWindow", "DeckEvo", null, true);
+                            GameObject w = ServiceLocator<WindowController>.Instance.create("evoSuccessWindow", "DeckEvo", null, true, false, true, null);
                             EvoSuccessWindow successWin = w.GetComponent<EvoSuccessWindow>();
                             CharacterStatus newStatus = (CharacterStatus)setNewStatus(hashRes.getHash(characterDataKey_));
                             // rootCard holds the pre-evolution texture, loaded by evolitionEffect.
@@ -487,7 +487,7 @@ public class DeckConflate_Evo : DeckConflate
                             // 融合失敗
                             Hashtable dialogHash = new Hashtable();
                             dialogHash.Add("DialogCode", "DECK_MSG_CONFLATE_RESULT");
-                            GameObject w = ServiceLocator<WindowController>.Instance.createMessageWindow(MessageWindow.MessageWindowSize.s, MessageWindow.MessageWindowType.c, dialogHash, true);
+                            GameObject w = ServiceLocator<WindowController>.Instance.createMessageWindow(MessageWindow.MessageWindowSize.s, MessageWindow.MessageWindowType.c, dialogHash, true, false, true, null);
                             SpriteText text = w.GetComponentInChildren<SpriteText>();
                             text.Text = msgTable_.getMessage("DECK_MSG_EVOLUTION_FAILD");
                             ServiceLocator<SoundPlayer>.Instance.sePlay("se064");

@@ -99,7 +99,7 @@ public class DeckEquip_Evo : DeckConflate
 		{
 			common.caneclButton.SetControlState(UIButton.CONTROL_STATE.DISABLED);
 			conflateDecision_.SetControlState(UIButton.CONTROL_STATE.DISABLED);
-			setItemEnable(enable: false);
+			setItemEnable(false);
 			Odds = 0;
 		}
 		else
@@ -111,7 +111,7 @@ public class DeckEquip_Evo : DeckConflate
 			// Success items are only offered when the odds are below 100.
 			if (Odds < 100)
 			{
-				setItemEnable(enable: true);
+				setItemEnable(true);
 			}
 		}
 		// This runs after either branch, so lacking the gold always disables confirmation even
@@ -135,7 +135,7 @@ public class DeckEquip_Evo : DeckConflate
 	public override void startCall()
 	{
 		Odds = 0;
-		setItemEnable(enable: false);
+		setItemEnable(false);
 		base.startCall();
 		deckScene_.cards_.equips_.Refine(delegate(CardStatus x)
 		{
@@ -184,7 +184,7 @@ public class DeckEquip_Evo : DeckConflate
 		}
 		// The confirmation shows current gold and gold after the cost is paid.
 		string message = DeckConflate.buildString(text, "\n", msgTable_.getMessage("SYSTEM_MSG_GOLD"), common.moneyObj.HaveMoney, msgTable_.getMessage("DECK_MSG_ARROW"), common.moneyObj.HaveMoney - moneyCost_, "\n", msgTable_.getMessage("DECK_MSG_CONFLATE_RIGHT"));
-		UnityEngine.GameObject window = ServiceLocator<WindowController>.Instance.createMessageWindowBM(message, is_yesno: true);
+		UnityEngine.GameObject window = ServiceLocator<WindowController>.Instance.createMessageWindowBM(message, true, false, true, null);
 		window.GetComponent<MessageWindow>().OkButtonCallback = delegate
 		{
 			// Confirm, cancel and close are disabled so the request cannot be sent twice or the
@@ -218,15 +218,14 @@ public class DeckEquip_Evo : DeckConflate
 			text = "DECK_MSG_ERROR_EVOMAXLEVEL";
 		}
 		// The checks below are in priority order and only the first failure is reported. Any
-		// failure sends every posted card back to the list without animation, and no request is
-		// sent.
+		// failure sends every posted card back to the list, and no request is sent.
 		if (text.Length > 0)
 		{
 			DeckMode.createClientError(text, delegate
 			{
 				foreach (CharacterConflateFablic postCharacter in leafPost.PostCharacterList)
 				{
-					postCharacter.returnBase(is_animation: false);
+					postCharacter.returnBase(false);
 				}
 			});
 		}
@@ -314,18 +313,18 @@ public class DeckEquip_Evo : DeckConflate
 									common.moneyObj.setHaveMoney(StatusView.Status.getResourceValue(UserStatus.resourcesGoldKeyName_g));
 									if (result)
 									{
-										UnityEngine.GameObject gameObject = ServiceLocator<WindowController>.Instance.create("evoSuccessWindow", "DeckEvo");
+										UnityEngine.GameObject gameObject = ServiceLocator<WindowController>.Instance.create("evoSuccessWindow", "DeckEvo", null, true, false, true, null);
 										EvoSuccessWindow component2 = gameObject.GetComponent<EvoSuccessWindow>();
 										EquipStatus equipStatus2 = (EquipStatus)setNewStatus(hashAccessor.getHash("equipData"));
 										component2.OldEquipTexture = rootCard;
-										GameObjectUtil.SetActiveRecursively(component2.oldCardObj_.gameObject, state: false);
+										GameObjectUtil.SetActiveRecursively(component2.oldCardObj_.gameObject, false);
 										component2.oldCardObj_.active = false;
 										string imageName = equipTable_.getImageName(equipStatus2.BaseCardId, equipStatus2.Grade);
 										string assetName = equipTable_.getAssetName(equipStatus2.BaseCardId, equipStatus2.Grade);
 										ServiceLocator<AsyncAssetLoader>.Instance.load(assetName, imageName, string.Empty, delegate(UnityEngine.Texture2D texture)
 										{
 											component2.NewEquipTexture = texture;
-											GameObjectUtil.SetActiveRecursively(component2.newCardObj_.gameObject, state: false);
+											GameObjectUtil.SetActiveRecursively(component2.newCardObj_.gameObject, false);
 										});
 										string @string = msgTable_.getMessage("DECK_MSG_GRADE");
 										string string2 = msgTable_.getMessage("DECK_MSG_LEVEL");
@@ -360,7 +359,7 @@ public class DeckEquip_Evo : DeckConflate
 										System.Collections.Hashtable hashtable3 = new System.Collections.Hashtable();
 										hashtable3.Add("DialogCode", "DECK_MSG_CONFLATE_RESULT");
 										System.Collections.Hashtable param = hashtable3;
-										UnityEngine.GameObject gameObject2 = ServiceLocator<WindowController>.Instance.createMessageWindow(MessageWindow.MessageWindowSize.s, MessageWindow.MessageWindowType.c, param);
+										UnityEngine.GameObject gameObject2 = ServiceLocator<WindowController>.Instance.createMessageWindow(MessageWindow.MessageWindowSize.s, MessageWindow.MessageWindowType.c, param, true, false, true, null);
 										gameObject2.GetComponentInChildren<SpriteText>().Text = msgTable_.getMessage("DECK_MSG_EVOLUTION_FAILD");
 										ServiceLocator<SoundPlayer>.Instance.sePlay("se064");
 									}
@@ -537,10 +536,10 @@ public class DeckEquip_Evo : DeckConflate
 		System.Collections.Generic.List<CharacterConflateFablic> list2 = new System.Collections.Generic.List<CharacterConflateFablic>(leafPost.PostCharacterList);
 		foreach (CharacterConflateFablic item in list2)
 		{
-			item.returnBase(is_animation: true);
+			item.returnBase(true);
 			list.Add(item.ParentBase);
 		}
-		deckScene_.cards_.equips_.deleteCards(list, save: true);
+		deckScene_.cards_.equips_.deleteCards(list, true);
 		deckScene_.cards_.renewView();
 		// The owned-equipment count drops by the number of cards removed, for example -1 for a
 		// single material.
@@ -571,7 +570,7 @@ public class DeckEquip_Evo : DeckConflate
 		if (leafPost.PostCharacterList.Count > 0)
 		{
 			CharacterConflateFablic characterConflateFablic = leafPost.PostCharacterList[0];
-			characterConflateFablic.returnBase(is_animation: false);
+			characterConflateFablic.returnBase(false);
 			if (characterConflateFablic == fablicObj)
 			{
 				ServiceLocator<SoundPlayer>.Instance.sePlay("se053");

@@ -567,7 +567,7 @@ public class DeckPostPanel : MonoBehaviour {
 				// Only the active type keeps colliders enabled, so only those cards react to taps.
 				fablic.collider.enabled = true;
 				fablic.updateSkillRarityView();
-				fablic.setEquipDisabledView();
+				fablic.setEquipDisabledView(null);
 			}
 		}
 		//戦法ポスト
@@ -584,7 +584,7 @@ public class DeckPostPanel : MonoBehaviour {
 				if(null != fablic) {
 					fablic.collider.enabled = false;
 					fablic.setSkillRarityView(null);
-					fablic.setEquipDisabledView();
+					fablic.setEquipDisabledView(null);
 				}
 			}
 		}
@@ -635,7 +635,7 @@ public class DeckPostPanel : MonoBehaviour {
 			foreach(CharacterConflateFablic fablic in post.PostCharacterList) {
 				fablic.collider.enabled = false;
 				fablic.updateSkillRarityView();
-				fablic.setEquipDisabledView();
+				fablic.setEquipDisabledView(null);
 			}
 		}
 		//戦法ポスト
@@ -647,7 +647,7 @@ public class DeckPostPanel : MonoBehaviour {
 			foreach(CharacterConflateFablic fablic in post.PostCharacterList) {
 				fablic.collider.enabled = true;
 				fablic.setSkillRarityView(null);
-				fablic.setEquipDisabledView();
+				fablic.setEquipDisabledView(null);
 			}
 		}
 		//装備ポスト
@@ -689,7 +689,7 @@ public class DeckPostPanel : MonoBehaviour {
 			foreach(CharacterConflateFablic fablic in post.PostCharacterList) {
 				fablic.collider.enabled = false;
 				fablic.updateSkillRarityView();
-				fablic.setEquipDisabledView();
+				fablic.setEquipDisabledView(null);
 			}
 		}
 		//戦法ポスト
@@ -700,7 +700,7 @@ public class DeckPostPanel : MonoBehaviour {
 			foreach(CharacterConflateFablic fablic in post.PostCharacterList) {
 				fablic.collider.enabled = false;
 				fablic.setSkillRarityView(null);
-				fablic.setEquipDisabledView();
+				fablic.setEquipDisabledView(null);
 			}
 		}
 		//装備ポスト

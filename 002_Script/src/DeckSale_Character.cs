@@ -65,7 +65,7 @@ public class DeckSale_Character : MonoBehaviour {
             // The return button sends the card back to its base and then passes it to the deck
             // scene, so the scene can react to the change.
             fablicObj.setReturnButtonCallback((fablic) => {
-                fablic.returnBase();
+                fablic.returnBase(false);
                 deckScene_.ClickCardFablic(fablic);
             });
             characterName_.Add(fablicObj);
@@ -93,7 +93,7 @@ public class DeckSale_Character : MonoBehaviour {
         salePrice_ = 0;
         // ポストオーバー
         if (count > maxCount) {
-            salePost_Character.PostCharacterList[maxCount].returnBase();
+            salePost_Character.PostCharacterList[maxCount].returnBase(false);
             deckSale_.maxCountDialog(maxCount);
             return;
         }
@@ -146,7 +146,7 @@ public class DeckSale_Character : MonoBehaviour {
                 else {
                     // 100億Gオーバーならこの時点でセットする
                     if (deckSale_.checkDeliveryPoint(salePrice_, (kokudaka) => {
-                            lastFablic.returnBase();
+                            lastFablic.returnBase(false);
                         })) {
                         common_.AutoSetPostRestCount = 0;
                     }
@@ -219,7 +219,7 @@ public class DeckSale_Character : MonoBehaviour {
         // does nothing but play the sounds.
         if (fablicList.Count > 0) {
             foreach (var fablic in fablicList) {
-                fablic.returnBase();
+                fablic.returnBase(false);
             }
             deckScene_.CardDragDroped(fablicList[fablicList.Count - 1]);
         }

@@ -80,7 +80,14 @@ public class DraftTableAccessor : TableAccessorCore
 	public string searchDraft2BuildType(string draftId)
 	{
 		// Reverse lookup: finds the draft whose buildType field equals the argument.
-		return lookupKey("buildType", draftId);
+		foreach(string key in Keys)
+		{
+			if((string)get(key)["buildType"] == draftId)
+			{
+				return key;
+			}
+		}
+		return null;
 	}
 
 	/// <summary>

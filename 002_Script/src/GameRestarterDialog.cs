@@ -115,7 +115,7 @@ public class GameRestarterDialog : MonoBehaviour
         callback_ = callback;
         isValid_ = true;
 
-        ServiceLocator<SoundPlayer>.Instance.sePlay(showSe_);
+        ServiceLocator<SoundPlayer>.Instance.sePlay(showSe_, 1.0f, false);
 
         sysfont_.updateSysfont(message_);
 
@@ -228,7 +228,7 @@ public class GameRestarterDialog : MonoBehaviour
             // drawing.
             isValid_ = false;
 
-            ServiceLocator<SoundPlayer>.Instance.sePlay(clickSe_);
+            ServiceLocator<SoundPlayer>.Instance.sePlay(clickSe_, 1.0f, false);
 
             callback_();
         }
@@ -241,7 +241,7 @@ public class GameRestarterDialog : MonoBehaviour
             {
                 isValid_ = false;
 
-                ServiceLocator<SoundPlayer>.Instance.sePlay(clickSe2_);
+                ServiceLocator<SoundPlayer>.Instance.sePlay(clickSe2_, 1.0f, false);
 
                 callback2_();
             }

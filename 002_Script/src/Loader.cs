@@ -86,6 +86,8 @@ public class Loader : MonoBehaviour
 
     public int loadCount_;
     public int cancelCount_;
+    // shaders found ahead (fades etc.), kept referenced while the loader lives
+    public List<Shader> cachedShaderList = new List<Shader>();
 
     private Queue queue_ = new Queue();
     private Hashtable loadingTable_ = new Hashtable();

@@ -200,7 +200,7 @@ public class LoadingIcon : MonoBehaviour
         SysfontTitleText_.sysFontText().IsBold = true;
 
 		SysfontTipsText_ = new GUISysfontReplacer( gameObject, false );
-		SysfontTipsText_.startSysfontGUI( backGraund_, -0.2f, tipsStyle_ );
+		SysfontTipsText_.startSysfontGUI( backGraund_, -0.2f, tipsStyle_, SysFontText.PivotAlignment.CENTER_RIGHT ,true );
         SysfontTipsText_.sysFontText().IsBold = true;
 
         SysfontRoot_ = new GameObject();

@@ -603,7 +603,7 @@ public class LoginEnvironment : MonoBehaviour
 
 		// With voice off, the callback still receives the existing voice without playing it, so
 		// callers can carry on.
-		if (config.VoiceSetting == Configs.VoiceSettings.Disable) {
+		if (config.VoiceSetting == Configs.SwitchType.Off) {
 			playCall (voice);
 			return;
 		}
@@ -624,7 +624,7 @@ public class LoginEnvironment : MonoBehaviour
 	public void playVoice (BattleVoiceInfo info)
 	{
 		Configs config = ServiceLocator<Configs>.Instance;
-		if (config.VoiceSetting == Configs.VoiceSettings.Disable) {
+		if (config.VoiceSetting == Configs.SwitchType.Off) {
 			return;
 		}
 
@@ -642,7 +642,7 @@ public class LoginEnvironment : MonoBehaviour
 	public void playVoice (string keyName, string voiceId, NavigatorVoiceTableAccessor.VoiceScene voiceScene)
 	{
 		Configs config = ServiceLocator<Configs>.Instance;
-		if(config.VoiceSetting == Configs.VoiceSettings.Disable){
+		if(config.VoiceSetting == Configs.SwitchType.Off){
 			return;
 		}
 		

@@ -127,7 +127,7 @@ public class LoginTransInvitationCodeEntry : UnityEngine.MonoBehaviour {
 		trans = transform.FindChild( "ThrowButton" ) ;
 		switch( ServiceLocator<Configs>.Instance.Layout ) {
 		default : 
-		case Configs.LayoutType.Standard :
+		case Configs.LayoutType.Hi :
 			trans.localPosition = new UnityEngine.Vector3( trans.localPosition.x, -160f, trans.localPosition.z ) ;
 			break ;
 		case Configs.LayoutType.Low :
@@ -177,7 +177,7 @@ public class LoginTransInvitationCodeEntry : UnityEngine.MonoBehaviour {
 		
 		switch( ServiceLocator<Configs>.Instance.Layout ) {
 		default : 
-		case Configs.LayoutType.Standard :
+		case Configs.LayoutType.Hi :
 			trans.localPosition = new UnityEngine.Vector3( 0, 238f, 0 ) ;
 			attnMBtn.SetSize( 510, 60 ) ;
 			break ;
@@ -193,7 +193,7 @@ public class LoginTransInvitationCodeEntry : UnityEngine.MonoBehaviour {
 		
 		switch( ServiceLocator<Configs>.Instance.Layout ) {
 			default : 
-		case Configs.LayoutType.Standard :
+		case Configs.LayoutType.Hi :
 			trans.localPosition = new UnityEngine.Vector3( 353, -27f, 8990 ) ;
 			tgtSp.Setup( 448, 498 ) ;
 			break ;

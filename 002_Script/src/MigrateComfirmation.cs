@@ -21,7 +21,7 @@ public class MigrateComfirmation : LoginObserver {
 	private LoginEnvironment env;
 	private MigrateEnv migrateEnv;
 	
-	private BattleVoiceManager.Voice decideVoice = BattleVoiceManager.Voice.none;
+	private BattleVoiceManager.Voice decideVoice = new BattleVoiceManager.Voice();
 	
 	private List< UIButton > buttons = new List< UIButton >();
 

@@ -138,7 +138,7 @@ public class MigrateEnv : MonoBehaviour
 						CharacterTableAccessor charTable = Singleton<CharacterTableAccessor>.Instance;
 						string assetName = charTable.getAssetName( baseId, grade );
 						string imageName = charTable.getImageName( baseId, grade, "_3_01" );
-						ServiceLocator<AsyncAssetLoader>.Instance.load<Texture2D>( assetName, imageName, string.Empty,
+						ServiceLocator<AsyncAssetLoader>.Instance.load( assetName, imageName, string.Empty,
 							(Texture2D texture) => {
 								myBushoTexture = texture;
 								texCallback(myBushoTexture);

@@ -56,7 +56,7 @@ public class PlaySampleVoice : MonoBehaviour {
         Configs config = ServiceLocator<Configs>.Instance;
         // With voice off, the button is reset and the callback is fired at once, as if playback
         // had ended, before the warning window opens.
-        if (Configs.VoiceType.Off == config.VoiceSetting) {
+        if (Configs.SwitchType.Off == config.VoiceSetting) {
 
             // ボタンを通常状態に戻す
             this.button_.SetControlState(UIButton.CONTROL_STATE.NORMAL);

@@ -21,6 +21,14 @@ public class QuestHUDController : MonoBehaviour {
 
 	private Dictionary<string, GameObject> menuCollections_ = new Dictionary<string, GameObject>();
 
+	/// <summary>
+	/// スキップボタンの State の値
+	/// </summary>
+	public enum AutoStateFormat {
+		off = 0,
+		on = 1,
+	}
+
 
 	/// <summary>
 	/// 低画質用スキップボタンのスプライト幅
@@ -324,7 +332,7 @@ public class QuestHUDController : MonoBehaviour {
 		QuestDataCache cache = Singleton<QuestDataCache>.Instance;
 		QuestDataCache.ProgressParameter param = cache.QuestParameter;
 		QuestIndexTableAccessor table = Singleton<QuestIndexTableAccessor>.Instance;
-		string chapter = table.getChapterTitle( param.type_, param.questId_, param.chapterId_ );
+		string chapter = table.getChapterTitle( (QuestIndexTableAccessor.Type)param.type_, param.questId_, param.chapterId_ );
 		
 		// ストーリーの場合のみアイテム表示
 		if ( "story" == param.getType() ) {
@@ -341,14 +349,14 @@ public class QuestHUDController : MonoBehaviour {
 		MessageTableAccessor messageTable = Singleton<MessageTableAccessor>.Instance;
 		if( null != this.advanceRatio_ )
 		{
-			this.advanceRatio_.MaxValue = table.getAreaStep( param.type_, param.questId_, param.chapterId_, param.areaId_ );
+			this.advanceRatio_.MaxValue = table.getAreaStep( (QuestIndexTableAccessor.Type)param.type_, param.questId_, param.chapterId_, param.areaId_ );
 			this.advanceRatio_.CurrentValue = param.step_;
 			// This walks back from sectionId toward 1 and uses the first section with a non-empty
 			// battle rule. For example, if sectionId is 5 and only section 3 has a rule, section
 			// 3's rule is shown.
 			int i = sectionId;
 			for ( ; 0 < i; i-- ) {
-				string rule = Singleton<QuestAreaTableAccessor>.Instance.getBattleRule( param.type_, param.questId_, param.chapterId_, param.areaId_, i );
+				string rule = Singleton<QuestAreaTableAccessor>.Instance.getBattleRule( (QuestIndexTableAccessor.Type)param.type_, param.questId_, param.chapterId_, param.areaId_, i );
 				if ( string.Empty != rule ) {
 					this.advanceRatio_.CurrentRuleId = rule;
 					break;
@@ -442,12 +450,12 @@ public class QuestHUDController : MonoBehaviour {
 
 		QuestDataCache cache = Singleton<QuestDataCache>.Instance;
 		QuestDataCache.ProgressParameter param = cache.QuestParameter;
-		string rule = Singleton<QuestAreaTableAccessor>.Instance.getBattleRule( param.type_, param.questId_, param.chapterId_, param.areaId_, sectionId );
+		string rule = Singleton<QuestAreaTableAccessor>.Instance.getBattleRule( (QuestIndexTableAccessor.Type)param.type_, param.questId_, param.chapterId_, param.areaId_, sectionId );
 		// An empty rule keeps the previous rule rather than clearing it.
 		if ( string.Empty != rule ) {
 			this.advanceRatio_.CurrentRuleId = rule;
 		}
-		int cost = Singleton<QuestAreaTableAccessor>.Instance.getCost( param.type_, param.questId_, param.chapterId_, param.areaId_, sectionId );
+		int cost = Singleton<QuestAreaTableAccessor>.Instance.getCost( (QuestIndexTableAccessor.Type)param.type_, param.questId_, param.chapterId_, param.areaId_, sectionId );
 		// A cost of -1 or less leaves the shown cost as it is. Otherwise the cache's extra step
 		// cost is added: a table cost of 3 with an extra cost of 2 shows 5.
 		if ( -1 < cost ) {

@@ -122,7 +122,7 @@ public class QuestSelect : MonoBehaviour
 		// screen falls back to the type selection frame.
 		cache.cacheCompleteFlags(questType, delegate(bool isFirstTime)
 		{
-			List<QuestSelect.CompliteType> completeFlags = cache.getCompleteFlags(questType);
+			Hashtable completeFlags = cache.getCompleteFlags(questType);
 			if (0 < completeFlags.Count)
 			{
 				this.transition_.setup(framType);

@@ -371,7 +371,7 @@ public class QuestSelectFrameTransition : MonoBehaviour
 		data.Add("Script", name );
 		data.Add("Message", "TerminateScene");
 		
-		ServiceLocator<WindowController>.Instance.create( "Launcher", string.Empty, data, true );
+		ServiceLocator<WindowController>.Instance.create( "Launcher", string.Empty, data, true, false, false, null );
 	}
 
 	public void TerminateScene()

@@ -115,7 +115,7 @@ public class QuestStoryAreaConfirm : WindowBase
 
         QuestAreaTableAccessor atbl = Singleton<QuestAreaTableAccessor>.Instance;
 
-        if (questParam.type_ == (int)(QuestIndexTableAccessor.Type.STORY))
+        if (questParam.type_ == (int)(QuestIndexTableAccessor.Type.Story))
         {
             string rule = atbl.getBattleRule((QuestIndexTableAccessor.Type)questParam.type_,
             questParam.questId_, questParam.chapterId_, questParam.areaId_);
@@ -152,7 +152,7 @@ public class QuestStoryAreaConfirm : WindowBase
             areaItems_[i].SetActiveRecursively(false);
         }
         
-        if (questParam.type_ == (int)(QuestIndexTableAccessor.Type.STORY)
+        if (questParam.type_ == (int)(QuestIndexTableAccessor.Type.Story)
              && 0 < questParam.areaId_ )
         {
             // areaId_ is 1-based, so area 1 shows areaItems_[0]; an areaId_ above
@@ -165,15 +165,15 @@ public class QuestStoryAreaConfirm : WindowBase
             bar.SetActiveRecursively(false);
         }
 
-        if (questParam.type_ == (int)(QuestIndexTableAccessor.Type.RANDOM) ||
-            questParam.type_ == (int)(QuestIndexTableAccessor.Type.RANDOM_REWARD_REINFORCEMENT))
+        if (questParam.type_ == (int)(QuestIndexTableAccessor.Type.Random) ||
+            questParam.type_ == (int)(QuestIndexTableAccessor.Type.Random2))
         {
             // titleBars_ is indexed by kind: 0 for normal areas, 1 for RANDOM types and 2 for
             // timed events; all are hidden first so only one shows.
             titleBars_[1].gameObject.SetActiveRecursively(true);            
             information_.SetActiveRecursively(false);
             
-            if (questParam.type_ == (int)(QuestIndexTableAccessor.Type.RANDOM))
+            if (questParam.type_ == (int)(QuestIndexTableAccessor.Type.Random))
             {
                 // Plain RANDOM hides the second title variant; RANDOM_REWARD_REINFORCEMENT hides
                 // the first and also turns off the bar's own active flag.
@@ -237,9 +237,9 @@ public class QuestStoryAreaConfirm : WindowBase
             randomQuestProgressionRatio_.Text += "\n";
             randomQuestProgressionRatio_.Text += getRuleText(sectionId);
         }
-		else if (questParam.type_ == (int)(QuestIndexTableAccessor.Type.EVENT_WAVE_SURVIVAL) ||
-			questParam.type_ == (int)(QuestIndexTableAccessor.Type.ROYAL_ROAD) ||
-			questParam.type_ == (int)(QuestIndexTableAccessor.Type.HYAKKI_YAKOU))
+		else if (questParam.type_ == (int)(QuestIndexTableAccessor.Type.Event) ||
+			questParam.type_ == (int)(QuestIndexTableAccessor.Type.Event2) ||
+			questParam.type_ == (int)(QuestIndexTableAccessor.Type.Event3))
 		{
 			titleBars_[2].gameObject.SetActiveRecursively(true);            
 			information_.SetActiveRecursively(false);
@@ -410,12 +410,12 @@ public class QuestStoryAreaConfirm : WindowBase
             string[] atbls = { "preAtk", "preDef", "preInt" };
             int id = 0;
 
-            System.Collections.Hashtable parameter = atbl.getParameter(
+            System.Collections.Hashtable areaParameter = atbl.getParameter(
                 (QuestIndexTableAccessor.Type)questParam.type_, questParam.questId_, questParam.chapterId_, questParam.areaId_, 1);
 
             // With no parameter data the area cannot be shown, so the window cancels itself and
             // setup reports failure.
-            if (parameter == null)
+            if (areaParameter == null)
             {
                 onPushBack();
                 return false;
@@ -423,7 +423,7 @@ public class QuestStoryAreaConfirm : WindowBase
 
             foreach (string key in atbls)
             {
-                if (! parameter.ContainsKey(key))
+                if (! areaParameter.ContainsKey(key))
                 {
                     // 未収録
                     preferredStatus_[id].Text = "?";
@@ -434,7 +434,7 @@ public class QuestStoryAreaConfirm : WindowBase
                     continue;
                 }
 
-                object obj = parameter[key];
+                object obj = areaParameter[key];
 
                 // An empty value counts as unset, like a missing key, and shows "?" rather than
                 // failing the double cast.
@@ -608,9 +608,9 @@ public class QuestStoryAreaConfirm : WindowBase
         QuestDataCache.ProgressParameter param = questCache.QuestParameter;
 
         // 期間限定のクエストでなければ常に有効クエストとして扱います
-        if (param.type_ != (int)(QuestIndexTableAccessor.Type.EVENT_WAVE_SURVIVAL) &&
-			param.type_ != (int)(QuestIndexTableAccessor.Type.ROYAL_ROAD) && 
-			param.type_ != (int)(QuestIndexTableAccessor.Type.HYAKKI_YAKOU))
+        if (param.type_ != (int)(QuestIndexTableAccessor.Type.Event) &&
+			param.type_ != (int)(QuestIndexTableAccessor.Type.Event2) && 
+			param.type_ != (int)(QuestIndexTableAccessor.Type.Event3))
         {
             return true;
         }
@@ -715,9 +715,9 @@ public class QuestStoryAreaConfirm : WindowBase
         // デバッグ用テキスト出力 クエストが有効期限付きである場合は表示します
         QuestDataCache questCache = Singleton<QuestDataCache>.Instance;
         QuestDataCache.ProgressParameter param = questCache.QuestParameter;
-        if (param.type_ == (int)(QuestIndexTableAccessor.Type.EVENT_WAVE_SURVIVAL) ||
-			param.type_ == (int)(QuestIndexTableAccessor.Type.ROYAL_ROAD) || 
-			param.type_ == (int)(QuestIndexTableAccessor.Type.HYAKKI_YAKOU))
+        if (param.type_ == (int)(QuestIndexTableAccessor.Type.Event) ||
+			param.type_ == (int)(QuestIndexTableAccessor.Type.Event2) || 
+			param.type_ == (int)(QuestIndexTableAccessor.Type.Event3))
         {
             QuestIndexTableAccessor questTable = Singleton<QuestIndexTableAccessor>.Instance;
             GUILayout.BeginArea(new Rect(950, 200, 256, 768));

@@ -112,12 +112,11 @@ public class QuestStoryAreaSelector : MonoBehaviour
 			completes[i] = QuestSelect.CompliteType.none;
 
 			bool dataComplete = false;
-			// The server sends complete as a double; 1.0 means cleared. Story and other types use
-			// different completion marks.
+			// The server sends complete as a double; 1.0 means cleared, which
+			// shows the finish mark.
 			if ((double)data["complete"] == 1.0)
 			{
-				completes[i] = (param.type_ == (int)QuestIndexTableAccessor.Type.STORY) ?
-					QuestSelect.CompliteType.others : QuestSelect.CompliteType.other;
+				completes[i] = QuestSelect.CompliteType.finish;
 				dataComplete = true;
 			}
 
@@ -173,8 +172,7 @@ public class QuestStoryAreaSelector : MonoBehaviour
 		}
 		else if (chapterComplite)
 		{
-			complite = (param.type_ == (int)QuestIndexTableAccessor.Type.STORY) ?
-				QuestSelect.CompliteType.others : QuestSelect.CompliteType.other;
+			complite = QuestSelect.CompliteType.finish;
 		}
 		QuestSelect.setCompliteCheckBox(questItem_, complite);
 

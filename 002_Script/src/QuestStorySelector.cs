@@ -235,7 +235,7 @@ public class QuestStorySelector : MonoBehaviour {
         // Special completion wins over normal completion when both hold.
         if (allCleared || isOpenSpecial) {
             if (allCleared) {
-                compliteType = (type == QuestIndexTableAccessor.Type.Story) ? QuestSelect.CompliteType.normalComplite : QuestSelect.CompliteType.randomComplite;
+                compliteType = QuestSelect.CompliteType.finish;
             }
             if (isOpenSpecial) {
                 compliteType = QuestSelect.CompliteType.complite;
@@ -298,7 +298,7 @@ public class QuestStorySelector : MonoBehaviour {
                 compliteType = QuestSelect.CompliteType.none;
                 if (allCleared || isOpenSpecial) {
                     if (allCleared) {
-                        compliteType = (type == QuestIndexTableAccessor.Type.Story) ? QuestSelect.CompliteType.normalComplite : QuestSelect.CompliteType.randomComplite;
+                        compliteType = QuestSelect.CompliteType.finish;
                     }
                     if (isOpenSpecial) {
                         compliteType = QuestSelect.CompliteType.complite;

@@ -108,8 +108,8 @@ public class SkipBattleResult : WindowBase
 	{
 		Hashtable info = winParam.hash;
 
-		this.attackerName_g = this.transform.FindChild("name_a").gameObject.changeTextMeshToSysFontText(18, SysFontText.PivotAlignment.UpperLeft).GetComponent<SysFontText>();
-		this.defenderName_g = this.transform.FindChild("name_b").gameObject.changeTextMeshToSysFontText(18, SysFontText.PivotAlignment.UpperLeft).GetComponent<SysFontText>();
+		this.attackerName_g = MakeMiscComponent.changeTextMeshToSysFontText(this.transform.FindChild("name_a").gameObject, 18, SysFontText.PivotAlignment.UpperLeft, SysFont.Alignment.Left, 1, 10);
+		this.defenderName_g = MakeMiscComponent.changeTextMeshToSysFontText(this.transform.FindChild("name_b").gameObject, 18, SysFontText.PivotAlignment.UpperLeft, SysFont.Alignment.Left, 1, 10);
 		this.attackerName_g.Text = string.Empty;
 		this.defenderName_g.Text = string.Empty;
 

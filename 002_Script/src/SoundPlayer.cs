@@ -431,7 +431,7 @@ public class SoundPlayer : MonoBehaviour
 	public void bgmPlayStream(string musicId, float sec)
 	{
 		Configs instance = ServiceLocator<Configs>.Instance;
-		if (instance.BgmSetting == BGMSetting.OFF)
+		if (instance.BgmSetting == Configs.SwitchType.Off)
 		{
 			return;
 		}
@@ -503,7 +503,7 @@ public class SoundPlayer : MonoBehaviour
 			return;
 		}
 		Configs instance = ServiceLocator<Configs>.Instance;
-		if (instance.BgmSetting == BGMSetting.OFF)
+		if (instance.BgmSetting == Configs.SwitchType.Off)
 		{
 			return;
 		}
@@ -736,7 +736,7 @@ public class SoundPlayer : MonoBehaviour
 	private YieldInstruction bgmCrossFadePlayStream(string musicId, float sec)
 	{
 		Configs instance = ServiceLocator<Configs>.Instance;
-		if (instance.BgmSetting == BGMSetting.OFF)
+		if (instance.BgmSetting == Configs.SwitchType.Off)
 		{
 			return null;
 		}

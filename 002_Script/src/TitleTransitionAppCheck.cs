@@ -81,8 +81,8 @@ public class TitleTransitionAppCheck : TitleTransition
 		// Index 2 picks the same button texture entry for both the low and mid layouts.
 		int restartButtonTypeIndex = 2;
 		switch( config.Layout ) {
-			case Configs.LayoutType.High:		// 標準
-			case Configs.LayoutType.Ipad:
+			case Configs.LayoutType.Hi:		// 標準
+			case Configs.LayoutType.Mid:
 			default:
 				skin_.button.normal.background = Resources.Load( path+GameRestarterDialog.midButton[restartButtonTypeIndex]+"_1" ) as Texture2D;
 				skin_.button.active.background = skin_.button.hover.background = Resources.Load( path+GameRestarterDialog.midButton[restartButtonTypeIndex]+"_3" ) as Texture2D;

@@ -25,7 +25,7 @@ public class GiganticRaidBossResultRenderer : BrowserProxy
 		// whatever the device time zone. For example, open = 0 shows as 1970/01/01 09:00.
 		var dateBase = new System.DateTime(1970, 1, 1,0,0,0,0);
 		dateBase= dateBase.AddHours(9);
-		var msgTable = MessageTableAccessor.Instance;
+		var msgTable = Singleton<MessageTableAccessor>.Instance;
 
 		Hashtable schedule = (Hashtable)res["schedule"];
 		// JSON numbers arrive as double, so they are cast to long, and any fractional seconds are
@@ -38,7 +38,7 @@ public class GiganticRaidBossResultRenderer : BrowserProxy
 				end.ToString("yyyy/MM/dd HH:mm"));
 		// The raw country code is overwritten with its display message, so this conversion must
 		// run only once per result table.
-		res["country"] = CountrySettingAccessor.Instance.getDoubleCountryNameMessage((string)res["country"]);
+		res["country"] = Singleton<CountrySettingAccessor>.Instance.getDoubleCountryNameMessage((string)res["country"]);
 		res["punishPoint"] = string.Format(
 				msgTable.getMessage("RAIDBOSS_MSG_GIGANTIC_RESULT_PUNISHPOINT"),
 				res["punishPoint"].ToString());
@@ -92,7 +92,7 @@ public class GiganticRaidBossResultRenderer : BrowserProxy
 	/// <param name="res"></param>
 	private static void appendAttackerRank(ref Hashtable res)
 	{
-		MessageTableAccessor msgTable =  MessageTableAccessor.Instance;
+		MessageTableAccessor msgTable =  Singleton<MessageTableAccessor>.Instance;
 		Hashtable damage = (Hashtable)res["damage"];
 		Hashtable top =  (Hashtable)damage["top"];
 		Hashtable self = (Hashtable)damage["self"];
@@ -134,7 +134,7 @@ public class GiganticRaidBossResultRenderer : BrowserProxy
 	/// <param name="res"></param>
 	private static void appendContributeRank(ref Hashtable res)
 	{
-		MessageTableAccessor msgTable =  MessageTableAccessor.Instance;
+		MessageTableAccessor msgTable =  Singleton<MessageTableAccessor>.Instance;
 		Hashtable damage = (Hashtable)res["contribute"];
 		Hashtable top =  (Hashtable)damage["top"];
 		Hashtable self = (Hashtable)damage["self"];
@@ -173,7 +173,7 @@ public class GiganticRaidBossResultRenderer : BrowserProxy
 	private static void appendChainRanker(ref Hashtable res)
 	{
 		var chainer = (Hashtable)res["luckyCountList"];
-		var msgTable = MessageTableAccessor.Instance;
+		var msgTable = Singleton<MessageTableAccessor>.Instance;
 		var format = msgTable.getMessage("RAIDBOSS_MSG_GIGANTIC_RESULT_CHAIN_RANK_DESC");
 		// チェーンリストの取得
 		System.Collections.Generic.List<int> chainList = new System.Collections.Generic.List<int>();
@@ -241,7 +241,7 @@ public class GiganticRaidBossResultRenderer : BrowserProxy
 		// Any layout other than Low falls through to the mid page with an 800 width. A height of
 		// -1 is left for setupDefaultFrameSize.
 		default:
-		case Configs.LayoutType.MiddleToLow:
+		case Configs.LayoutType.Mid:
 			html = "giganticRaidBossResult_mid.html";
 			vector.x = 800f;
 			break;

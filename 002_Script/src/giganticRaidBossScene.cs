@@ -482,7 +482,7 @@ public class giganticRaidBossScene : MonoBehaviour {
 
 					if( (int)((double) res["phase"]) != prevPhase ) {
 						resetInformation( res );
-						ServiceLocator<WindowController>.Instance.createInstantWindowDirect( msgTable_.getMessage("RAIDBOSS_MSG_GIGANTIC_VANISH"));
+						ServiceLocator<WindowController>.Instance.createInstantWindowDirect( msgTable_.getMessage("RAIDBOSS_MSG_GIGANTIC_VANISH"), null);
 						return;
 					}
 
@@ -529,7 +529,7 @@ public class giganticRaidBossScene : MonoBehaviour {
 	/// on top of the next scene.
 	/// </summary>
 	private void changeScene (string nextScene ) {
-		soundPlayer_.bgmStopWWW ();
+		soundPlayer_.bgmStopWWW (0.5f);
 		HTMLRanking.close ();
 		HTMLReward.close ();
 
@@ -556,7 +556,7 @@ public class giganticRaidBossScene : MonoBehaviour {
 	// ランチャ呼出
 	private void OnLauncherSimple()
 	{
-		ServiceLocator<WindowController>.Instance.create("Launcher", string.Empty);
+		ServiceLocator<WindowController>.Instance.create("Launcher", string.Empty, null, true, false, false, null);
 	}
 
 	// ランチャ呼出
@@ -569,7 +569,7 @@ public class giganticRaidBossScene : MonoBehaviour {
 		parameter.Add( "Script", this.name );
 		parameter.Add( "Message", "TerminateScene" );
 		
-		ServiceLocator<WindowController>.Instance.create("Launcher", string.Empty, parameter);
+		ServiceLocator<WindowController>.Instance.create("Launcher", string.Empty, parameter, true, false, false, null);
 	}
 	// ランチャから呼ばれるコールバック
 	public void TerminateScene () {

@@ -21,7 +21,7 @@ public class innerInfo : MonoBehaviour
 
         LoginGamePortal.Open(LoginGamePortal.LoginFlow._InnerInfo);
 
-        HTMLToppage.callHTML(HTMLToppage.Type.InnerInfo, callback);
+        HTMLToppage.callHTML(HTMLToppage.Type.InnerInfo, callback, false);
     }
 
 

@@ -58,9 +58,9 @@ public class vsSettingMacroProvisionWindow : WindowBase
 	{
 		// The rects are offsets from the screen centre; for example, x -120 with width 240 centres
 		// the field.
-		sysfontInput_.startSysfontGUI(new Rect(GUISysfontReplacer.ScreenPc.x / 2 + inputRect_.x, GUISysfontReplacer.ScreenPc.y / 2 + inputRect_.y, inputRect_.width, inputRect_.height), -0.2f, styleInput_);
-		sysfontWord_.startSysfontGUI(new Rect(GUISysfontReplacer.ScreenPc.x / 2 + wordRect_.x, GUISysfontReplacer.ScreenPc.y / 2 + wordRect_.y, wordRect_.width, wordRect_.height), -0.2f, style_);
-		sysfontInput2_.startSysfontGUI(new Rect(GUISysfontReplacer.ScreenPc.x / 2 - inputRect_.width / 2, GUISysfontReplacer.ScreenPc.y / 2 - inputRect_.height / 2, inputRect_.width, inputRect_.height), -0.2f, styleInput_);
+		sysfontInput_.startSysfontGUI(new Rect(GUISysfontReplacer.ScreenPc.x / 2 + inputRect_.x, GUISysfontReplacer.ScreenPc.y / 2 + inputRect_.y, inputRect_.width, inputRect_.height), -0.2f, styleInput_, SysFontText.PivotAlignment.MiddleCenter, false);
+		sysfontWord_.startSysfontGUI(new Rect(GUISysfontReplacer.ScreenPc.x / 2 + wordRect_.x, GUISysfontReplacer.ScreenPc.y / 2 + wordRect_.y, wordRect_.width, wordRect_.height), -0.2f, style_, SysFontText.PivotAlignment.MiddleCenter, false);
+		sysfontInput2_.startSysfontGUI(new Rect(GUISysfontReplacer.ScreenPc.x / 2 - inputRect_.width / 2, GUISysfontReplacer.ScreenPc.y / 2 - inputRect_.height / 2, inputRect_.width, inputRect_.height), -0.2f, styleInput_, SysFontText.PivotAlignment.MiddleCenter, false);
 		sysfontInput_.updateSysfont(inputString_);
 		sysfontWord_.updateSysfont(writeWord_);
 		AndroidUtil.setClipBoard(writeWord_);

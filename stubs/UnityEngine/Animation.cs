@@ -84,6 +84,8 @@ namespace UnityEngine
 			Advance ();
 			return true;
 		}
+		// every state is on one layer here, so both modes stop all the others
+		public bool Play (string animation, PlayMode mode) { return Play (animation); }
 		public bool CrossFade (string animation, float fadeLength) { return Play (animation); }
 		public void Stop () { foreach (AnimationState s in states) s.playing = false; }
 		public void Stop (string name)
