@@ -40,7 +40,8 @@ public static class Player
 		using (var server = new StandInServer ()) {
 			Console.WriteLine ("game server: " + server.Host);
 			WWW.RedirectHost = server.Host;
-			Engine.SceneLoaded += name => Console.WriteLine ("scene: " + name);
+			System.Reflection.Assembly.Load ("Game");
+			Engine.RealTime = true;
 			Application.LoadLevel ("bootup");
 			Engine.Step (1);
 			var sceneResources = new GameObject ("sceneResources");
