@@ -39,22 +39,30 @@ public static class Player
 
 		using (var server = new StandInServer ()) {
 			Console.WriteLine ("game server: " + server.Host);
-			WWW.RedirectHost = server.Host;
-			System.Reflection.Assembly.Load ("Game");
-			Engine.RealTime = true;
-			Application.LoadLevel ("bootup");
-			Engine.Step (1);
-			var sceneResources = new GameObject ("sceneResources");
-			sceneResources.SetActive (false);
-			MonoBehaviour boot = Engine.Create ("bootup", start);
-			if (start == "BootUp")
-				boot.GetType ().GetField ("sceneResources_").SetValue (boot, sceneResources);
-			Engine.Step (1);
+			Boot (server, start);
 			foreach (string[] m in messages)
 				Engine.SendMessage (m [0], m [1], m [2].Replace ("{host}", server.Host));
 			bool reached = Engine.RunUntil (() => Application.loadedLevelName == until, frames);
 			Console.WriteLine (reached ? "reached scene " + until : "stopped after " + Time.frameCount + " frames in scene " + Application.loadedLevelName);
 			return reached ? 0 : 1;
 		}
+	}
+
+	/// <summary>The "bootup" scene: its object with the class to start (BootUp, with the sceneResources object its inspector field names), run for one frame against the server.</summary>
+	public static MonoBehaviour Boot (StandInServer server, string start = "BootUp")
+	{
+		System.Reflection.Assembly.Load ("Game");
+		Engine.Reset ();
+		Engine.RealTime = true;
+		WWW.RedirectHost = server.Host;
+		Application.LoadLevel ("bootup");
+		Engine.Step (1);
+		var sceneResources = new GameObject ("sceneResources");
+		sceneResources.SetActive (false);
+		MonoBehaviour boot = Engine.Create ("bootup", start);
+		if (start == "BootUp")
+			boot.GetType ().GetField ("sceneResources_").SetValue (boot, sceneResources);
+		Engine.Step (1);
+		return boot;
 	}
 }

@@ -1,0 +1,57 @@
+using System.Linq;
+using GameServer;
+using UnityEngine;
+using Xunit;
+
+// The start: BootUp as the Player joins it, against the game-server stand-in.
+[Collection("engine")]
+public class StartTests
+{
+	static bool RunTo(string scene, int frames) { return Engine.RunUntil(() => Application.loadedLevelName == scene, frames); }
+
+	[Fact]
+	public void HostLoginReachesAfterLogin()
+	{
+		using (var server = new StandInServer())
+		{
+			Player.Boot(server);
+			Engine.SendMessage("bootup", "slogin", "{\"token\":\"t1\",\"host\":\"" + server.Host + "\",\"id\":\"p1\"}");
+
+			Assert.True(RunTo("afterLogin", 300));
+			var login = server.Calls.Single(c => c.Key == "auth/gameLogin");
+			Assert.Equal("t1", ((System.Collections.Hashtable)MiniJSON.JsonDecode(login.Value))["token"]);
+			Assert.True(ServiceLocator<SessionKeeper>.Instance.IsValid);
+		}
+	}
+
+	[Theory]
+	[InlineData("")]
+	[InlineData("{broken")]
+	[InlineData("{\"token\":\"t1\",\"id\":\"p1\"}")]
+	public void BrokenHostLoginLogsNothingIn(string json)
+	{
+		using (var server = new StandInServer())
+		{
+			Player.Boot(server);
+			Engine.SendMessage("bootup", "slogin", json);
+
+			Assert.False(RunTo("afterLogin", 30));
+			Assert.DoesNotContain(server.Calls, c => c.Key == "auth/gameLogin");
+		}
+	}
+
+	[Fact]
+	public void DevLoginWithAccountName()
+	{
+		using (var server = new StandInServer())
+		{
+			Player.Boot(server);
+			Engine.SendMessage("bootup", "devlogin", "tester");
+
+			Assert.True(RunTo("afterLogin", 300));
+			var login = server.Calls.Single(c => c.Key == "debug/devLogin");
+			Assert.Equal("tester", ((System.Collections.Hashtable)MiniJSON.JsonDecode(login.Value))["username"]);
+			Assert.Equal("dev-player", ServiceLocator<Configs>.Instance.PlayerId);
+		}
+	}
+}
