@@ -1,6 +1,7 @@
 // Stand-in for the game's API server: an HttpListener on 127.0.0.1 that answers each API the
 // client posts (<ServerBase>/api/<group>/<name>, form field "params" = JSON) with the JSON file
-// responses/<group>/<name>.json, and 404 where no file is. It keeps the calls it was sent.
+// responses/<group>/<name>.json (or <name>.msgpack / <name>.igbinary, served first with that
+// content type), and 404 where no file is. It keeps the calls it was sent.
 using System;
 using System.Collections.Generic;
 using System.IO;
@@ -59,10 +60,19 @@ namespace GameServer
 			lock (Calls)
 				Calls.Add (new KeyValuePair<string, string> (name, parameters));
 
-			string file = Path.Combine (responses, name + ".json");
-			byte[] answer = File.Exists (file) ? File.ReadAllBytes (file) : Encoding.UTF8.GetBytes ("not found: " + name);
-			context.Response.StatusCode = File.Exists (file) ? 200 : 404;
-			context.Response.ContentType = "application/json";
+			// A binary answer (<api>.msgpack or <api>.igbinary) goes before the JSON one, with its content type.
+			string file = null, type = "application/json";
+			foreach (string ext in new[] { "msgpack", "igbinary", "json" }) {
+				string candidate = Path.Combine (responses, name + "." + ext);
+				if (File.Exists (candidate)) {
+					file = candidate;
+					type = "application/" + ext;
+					break;
+				}
+			}
+			byte[] answer = file != null ? File.ReadAllBytes (file) : Encoding.UTF8.GetBytes ("not found: " + name);
+			context.Response.StatusCode = file != null ? 200 : 404;
+			context.Response.ContentType = type;
 			context.Response.OutputStream.Write (answer, 0, answer.Length);
 			context.Response.Close ();
 		}
