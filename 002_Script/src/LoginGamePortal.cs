@@ -238,7 +238,8 @@ public class LoginGamePortal : MonoBehaviour, COGPlugin.COGCallback, HGLPlugin.H
 			}
 			break;
 		case Portal._HGL:
-			HGLPlugin.instance.callback = instance;
+			HGLPlugin.BuildEnv hglEnv = ServiceLocator<Configs>.Instance.IsDebugMode ? HGLPlugin.BuildEnv.KP_BUILD_ENV_TEST : HGLPlugin.BuildEnv.KP_BUILD_ENV_REAL;
+			HGLPlugin.instance.controller.Initialize(hglEnv, "YOUR_HGL_CLIENT_ID", "YOUR_HGL_SECRET", instance);
 			HGLPlugin.instance.controller.OpenLoginView();
 			break;
 		}

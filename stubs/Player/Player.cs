@@ -48,8 +48,8 @@ public static class Player
 		}
 	}
 
-	/// <summary>The "bootup" scene: its object with the class to start (BootUp, with the sceneResources object its inspector field names), run for one frame against the server.</summary>
-	public static MonoBehaviour Boot (StandInServer server, string start = "BootUp")
+	/// <summary>The "bootup" scene: its object with the class to start (BootUp, with the sceneResources object its inspector field names), run for one frame against the server; scene, if given, first makes what else the scene holds.</summary>
+	public static MonoBehaviour Boot (StandInServer server, string start = "BootUp", Action scene = null)
 	{
 		System.Reflection.Assembly.Load ("Game");
 		Engine.Reset ();
@@ -59,6 +59,8 @@ public static class Player
 		Engine.Step (1);
 		var sceneResources = new GameObject ("sceneResources");
 		sceneResources.SetActive (false);
+		if (scene != null)
+			scene ();
 		MonoBehaviour boot = Engine.Create ("bootup", start);
 		if (start == "BootUp")
 			boot.GetType ().GetField ("sceneResources_").SetValue (boot, sceneResources);

@@ -54,7 +54,7 @@ namespace UnityEngine
 			isPlaying = false;
 		}
 		public void PlayOneShot (AudioClip clip) { PlayOneShot (clip, 1f); }
-		public void PlayOneShot (AudioClip clip, float volumeScale) { }
+		public void PlayOneShot (AudioClip clip, float volumeScale) { Engine.OneShots.Add (clip); }
 	}
 
 	public class AudioListener : Behaviour { }

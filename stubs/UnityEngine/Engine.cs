@@ -7,7 +7,9 @@
 //   Engine.FrameTime (seconds a frame), Engine.RealTime (true: each frame also waits that long on the clock),
 //   Engine.Platform, Engine.Reachability (what Application answers), Engine.OpenedURLs (Application.OpenURL), Engine.QuitRequested,
 //   Engine.Exceptions (what the scripts threw; logged and swallowed, as Unity does), Engine.SceneLoaded (called after each LoadLevel)
-// One frame: Start (first frame of a script), Update, coroutines and Invokes, LateUpdate, OnGUI, WaitForEndOfFrame coroutines,
+//   Engine.OneShots (the clips AudioSource.PlayOneShot played, in order)
+//   Engine.Prefabs (path → an object a test builds for a prefab no file holds; Resources.Load serves it)
+// One frame: Start (first frame of a script), Update, coroutines and Invokes, LateUpdate, OnPostRender (scripts beside a camera), OnGUI, WaitForEndOfFrame coroutines,
 // Destroy()ed objects go, a LoadLevel asked for takes place.
 using System;
 using System.Collections;
@@ -27,7 +29,9 @@ namespace UnityEngine
 		public static RuntimePlatform Platform = RuntimePlatform.Android;
 		public static NetworkReachability Reachability = NetworkReachability.ReachableViaLocalAreaNetwork;
 		public static readonly List<string> OpenedURLs = new List<string> ();
+		public static readonly List<AudioClip> OneShots = new List<AudioClip> ();
 		public static bool QuitRequested;
+		public static readonly Dictionary<string, Object> Prefabs = new Dictionary<string, Object> ();
 
 		internal static readonly List<GameObject> objects = new List<GameObject> ();
 		internal static readonly List<MonoBehaviour> behaviours = new List<MonoBehaviour> ();
@@ -41,8 +45,9 @@ namespace UnityEngine
 
 		public static void Reset ()
 		{
-			foreach (GameObject g in objects.ToArray ())
-				if (g.transform.parent == null) DestroyNow (g);
+			// objects that scripts make while being destroyed (a service asked for in OnDestroy) go too
+			for (int pass = 0; pass < 10 && objects.Exists (g => !g.destroyed); pass++)
+				foreach (GameObject g in objects.FindAll (g => !g.destroyed)) DestroyNow (g.transform.root.gameObject);
 			objects.Clear ();
 			behaviours.Clear ();
 			kept.Clear ();
@@ -51,6 +56,8 @@ namespace UnityEngine
 			doomed.Clear ();
 			Exceptions.Clear ();
 			OpenedURLs.Clear ();
+			OneShots.Clear ();
+			Prefabs.Clear ();
 			QuitRequested = false;
 			pendingLevel = null;
 			Application.loadedLevelName = "";
@@ -107,6 +114,11 @@ namespace UnityEngine
 			RunRoutines (false);
 			RunInvokes ();
 			Each (live, "LateUpdate");
+			// each enabled camera has rendered: the scripts on its object hear OnPostRender
+			foreach (MonoBehaviour b in live) {
+				Camera c = b.started && Live (b) ? b.GetComponent<Camera> () : null;
+				if (c != null && c.enabled) Call (b, "OnPostRender");
+			}
 			Each (live, "OnGUI");
 			RunRoutines (true);
 			for (int i = 0; i < doomed.Count; i++)
@@ -390,7 +402,10 @@ namespace UnityEngine
 				foreach (Component c in g.components)
 					if (!c.destroyed && type.IsInstanceOfType (c)) found.Add (c);
 			}
-			return found.ToArray ();
+			// an array of the type asked for, so that "as T[]" takes it, as in Unity
+			Object[] typed = (Object[])Array.CreateInstance (typeof (Object).IsAssignableFrom (type) ? type : typeof (Object), found.Count);
+			found.CopyTo (typed);
+			return typed;
 		}
 
 		// ---- scenes

@@ -30,6 +30,8 @@ namespace UnityEngine
 		// path has no extension, as in Unity; the first file of that name is served.
 		public static Object Load (string path, Type systemTypeInstance)
 		{
+			Object prefab;
+			if (Engine.Prefabs.TryGetValue (path, out prefab) && systemTypeInstance.IsInstanceOfType (prefab)) return prefab;
 			string full = Path.Combine (Root, path.Replace ('\\', '/'));
 			string dir = Path.GetDirectoryName (full), stem = Path.GetFileName (full);
 			if (!Directory.Exists (dir)) return null;

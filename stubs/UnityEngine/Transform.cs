@@ -49,6 +49,11 @@ namespace UnityEngine
 		// "a/b/c" below this transform, inactive objects included
 		public Transform Find (string name)
 		{
+			// a leading '/' names a path from the scene's root objects
+			if (name.StartsWith ("/")) {
+				GameObject g = GameObject.Find (name);
+				return g == null ? null : g.transform;
+			}
 			Transform t = this;
 			foreach (string part in name.Split ('/')) {
 				Transform next = null;

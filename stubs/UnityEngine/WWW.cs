@@ -216,12 +216,14 @@ namespace UnityEngine
 			return bundle;
 		}
 
-		public bool Contains (string name) { return assets.ContainsKey (name); }
+		// A prefab (no zip file holds one) is served from Engine.Prefabs, as Resources.Load serves it.
+		public bool Contains (string name) { return assets.ContainsKey (name) || Engine.Prefabs.ContainsKey (name); }
 		public Object Load (string name) { return Load (name, typeof (Object)); }
 		public Object Load (string name, Type type)
 		{
 			Object asset;
-			return assets.TryGetValue (name, out asset) && type.IsInstanceOfType (asset) ? asset : null;
+			if (!assets.TryGetValue (name, out asset)) Engine.Prefabs.TryGetValue (name, out asset);
+			return asset != null && type.IsInstanceOfType (asset) ? asset : null;
 		}
 		public Object[] LoadAll () { return all.ToArray (); }
 		public AssetBundleRequest LoadAsync (string name, Type type) { return new AssetBundleRequest (Load (name, type)); }

@@ -258,12 +258,12 @@ namespace Script {
 				JsonDecode decode = (value) => MiniJSON.JsonDecode(value);
 				// JSON decoding runs on a thread-pool thread, and the coroutine polls once per
 				// frame until it is done, so a large table does not stall a frame.
-				IAsyncResult resultAsync = decode.BeginInvoke(getTextWithoutBOM(message), null, null);
+				System.Threading.Tasks.Task<object> resultAsync = System.Threading.Tasks.Task.Run(() => decode(getTextWithoutBOM(message)));
 				while (resultAsync.IsCompleted == false) {
 					yield return null;
 				}
 
-				Hashtable json = (Hashtable)decode.EndInvoke(resultAsync);
+				Hashtable json = (Hashtable)resultAsync.Result;
 				// bind adds this file's messages to the table already loaded, while load in load()
 				// replaces the table.
 				messages_.bind(json);
@@ -395,12 +395,12 @@ namespace Script {
 				}
 
 				JsonDecode decode = (value) => MiniJSON.JsonDecode(value);
-				IAsyncResult resultAsync = decode.BeginInvoke(getTextWithoutBOM(message), null, null);
+				System.Threading.Tasks.Task<object> resultAsync = System.Threading.Tasks.Task.Run(() => decode(getTextWithoutBOM(message)));
 				while (resultAsync.IsCompleted == false) {
 					yield return null;
 				}
 
-				Hashtable json = (Hashtable)decode.EndInvoke(resultAsync);
+				Hashtable json = (Hashtable)resultAsync.Result;
 				messages_.load(json);
 			} else {
 				IEnumerator loader;

@@ -1,0 +1,282 @@
+using System;
+using System.Collections;
+using System.IO;
+using System.Linq;
+using GameServer;
+using UnityEngine;
+using Xunit;
+
+// The battle part: a battle asked of the game-server stand-in and its log, the event lists, the result, vsSetting's choices.
+[Collection("engine")]
+public class BattleTests : IDisposable
+{
+	public void Dispose() { Singleton<BattleCategory>.Instance.category = BattleCategory.Category.None; }
+
+	// A copy of the stand-in's responses whose executeBattle answer is changed by edit.
+	static string Responses(Func<string, string> edit)
+	{
+		string from = Path.Combine(AppContext.BaseDirectory, "responses");
+		string to = Path.Combine(Path.GetTempPath(), "battle-" + Guid.NewGuid().ToString("N"));
+		foreach (string file in Directory.GetFiles(from, "*", SearchOption.AllDirectories))
+		{
+			string target = Path.Combine(to, Path.GetRelativePath(from, file));
+			Directory.CreateDirectory(Path.GetDirectoryName(target));
+			File.Copy(file, target);
+		}
+		string feed = Path.Combine(to, "battle", "executeBattle.json");
+		File.WriteAllText(feed, edit(File.ReadAllText(feed)));
+		return to;
+	}
+
+	// Logged in, with the battle scene's BattleEnvironment object and the BattleManager that BattleStarter makes
+	// (BattleStarter.Start itself stops at Fader.play: Fader's loading-icon prefab is missing).
+	static BattleManager StartBattle(StandInServer server, BattleCategory.Category category)
+	{
+		Player.Boot(server);
+		Engine.SendMessage("bootup", "devlogin", "tester");
+		Assert.True(Engine.RunUntil(() => Application.loadedLevelName == "afterLogin", 300));
+		Singleton<BattleCategory>.Instance.category = category;
+		Singleton<QuestDataCache>.Instance.IsPlaying = false;
+		new GameObject("BattleEnvironment").AddComponent<BattleEnvironment>();
+		var manager = new BattleManager(BattleDebuggerPerson.Person.User);
+		manager.initialize();
+		return manager;
+	}
+
+	// Updates the manager each frame as BattleStarter.Update does; what it throws is kept, as the engine keeps it.
+	static bool Drive(BattleManager manager, Func<bool> done, int frames = 150)
+	{
+		return Engine.RunUntil(() => {
+			try { manager.update(); } catch (Exception e) { Engine.Exceptions.Add(e); }
+			return done();
+		}, frames);
+	}
+
+	static bool Parsed(BattleManager m) { return m.LogManager.getProcessMessages().Count > 0; }
+
+	[Fact]
+	public void VsBattleLogBecomesRoundsAndResult()
+	{
+		using (var server = new StandInServer())
+		{
+			Singleton<vsSettingCache>.Instance.EnemyToken = "rival-1";
+			var manager = StartBattle(server, BattleCategory.Category.VS);
+			Assert.True(Drive(manager, () => Parsed(manager)));
+
+			var info = (Hashtable)((Hashtable)MiniJSON.JsonDecode(server.Calls.Single(c => c.Key == "battle/executeBattle").Value))["battleInformation"];
+			Assert.Equal("VS_BATTLE", info["battleType"]);
+			Assert.Equal("rival-1", info["rivalId"]);
+			var log = manager.LogManager;
+			Assert.Equal(new[] { "msg_initialize", "msg_round_begin", "msg_round_end", "msg_final_result" }, log.getProcessMessages().Select(m => m.msg));
+			Assert.Equal(new[] { "1st", "attacker" }, log.getProcessMessages()[2].paramMap["res"].strList);
+			Assert.True(log.isAttackerBattleWinner() && log.isAttackerWin(0) && !log.isAttackerWin(1));
+			Assert.Equal(120, log.getResult().payment.items["gold"]);
+			Assert.Equal(12, log.getResult().attackerBattlePoint);
+		}
+	}
+
+	[Theory]
+	[InlineData("attacker", "A")]
+	[InlineData("defender", "D")]
+	public void EventListPlaysTheLogBack(string winner, string side)
+	{
+		string responses = Responses(s => s.Replace("\"attacker\"}", "\"" + winner + "\"}"));
+		try
+		{
+			using (var server = new StandInServer(responses))
+			{
+				var manager = StartBattle(server, BattleCategory.Category.VS);
+				Assert.True(Drive(manager, () => Parsed(manager)));
+
+				var clips = new BattleEventListCreator(manager, Singleton<BattleTacticsTableAccessor>.Instance, false, 1).create();
+				var names = clips.Select(c => c.callName).ToList();
+				Assert.Equal("Intro_0001", names[0]);
+				Assert.True(names.IndexOf("VS_Start_0001") < names.IndexOf("Round_Intro_0001"));
+				Assert.Contains("Round_Result_Win_" + side + "0001", names);
+				Assert.Equal("Result_Win_" + side + "0001", names.Last());
+			}
+		}
+		finally { Directory.Delete(responses, true); }
+	}
+
+	// A raid boss beaten: the result figures the result screen shows (its Start and firstUpdate need the scene's
+	// fonts and status bar from the asset bundles, so the screen itself does not run).
+	const string RaidFeed = "{'log':{'winner':'attacker'},'information':{'attacker':{'maxHp':500},'defender':{'maxHp':1000,'characters':{'monster':{'id':'monster1'}}}},"
+		+ "'process':{'0':{'event':'beginBattle'},'1':{'event':'endBattle'}},"
+		+ "'result':{'payment':{'item11_0000101':120},'bonus':{'item11_0000101':30},'record':{'skillCount':{'value':3},'totalDamage':{'value':1500},'maxAttack':{'value':800}},'point':40}}";
+
+	static void SetBattlePoints(int points)
+	{
+		Singleton<UserStatus>.Instance.updateActionPoint(new Hashtable { { UserStatus.battleActionPointkeyName_g, new Hashtable { { "point", (double)points } } } });
+	}
+
+	[Fact]
+	public void RaidBossResultFigures()
+	{
+		string responses = Responses(s => RaidFeed.Replace('\'', '"'));
+		try
+		{
+			using (var server = new StandInServer(responses))
+			{
+				BattleRaidBossCache.setEntry(new Hashtable { { "raidBossId", "rb1" } }, 2, RaidBoss.AttackLevel.hard);
+				var manager = StartBattle(server, BattleCategory.Category.Akirasetsu);
+				SetBattlePoints(10);
+				Assert.True(Drive(manager, () => Parsed(manager)));
+
+				var info = (Hashtable)((Hashtable)MiniJSON.JsonDecode(server.Calls.Single(c => c.Key == "battle/executeBattle").Value))["battleInformation"];
+				Assert.Equal("RAIDBOSS_BATTLE", info["battleType"]);
+				Assert.Equal("hard", ((Hashtable)info["entry"])["attackLevel"]);
+				Assert.Equal(8, Singleton<UserStatus>.Instance.getActionPointValue(UserStatus.battleActionPointkeyName_g));
+				var log = manager.LogManager;
+				var result = log.getResult();
+				Assert.True(log.isBossBattle() && log.isAttackerBattleWinner());
+				Assert.Equal(0, log.getAttackerWinCount());
+				Assert.Equal(new long[] { 3, 1500, 800, 40 }, new long[] { result.record.skillCount, result.record.totalDamage, result.record.maxAttack, result.raidBossPoint });
+				Assert.Equal(120.0, result.getRewardHash()["item11_0000101"]);
+				Assert.Equal(30, result.bonus.items["item11_0000101"]);
+				Assert.Equal(1000, log.getHPResult().defence.maxHP);
+			}
+		}
+		finally { Directory.Delete(responses, true); }
+	}
+
+	// vsSetting's choices as it leaves them in vsSettingCache (toVsBattle: the cost; gotoBattle: rival, bot, category;
+	// the screen itself needs its layout prefab and inspector-wired decks), read by the battle: the request carries
+	// them and the cost is paid.
+	[Fact]
+	public void VsSettingChoicesMakeTheBattle()
+	{
+		using (var server = new StandInServer())
+		{
+			var cache = Singleton<vsSettingCache>.Instance;
+			cache.EnemyToken = "bot-3";
+			cache.IsBot = true;
+			cache.IsDecisiveBattle = true;
+			cache.ArtifactName = "artifact01";
+			cache.UseDeckNumber = 2;
+			cache.Cost = new System.Collections.Generic.Dictionary<string, int> { { UserStatus.resourcesGoldKeyName_g, 30 } };
+			try
+			{
+				var manager = StartBattle(server, BattleCategory.Category.Tenkawakeme);
+				Singleton<UserStatus>.Instance.updateResources(new Hashtable { { "gold", new Hashtable { { "amount", 100.0 }, { "max", 1000.0 } } } });
+				Assert.True(Drive(manager, () => Parsed(manager)));
+
+				var info = (Hashtable)((Hashtable)MiniJSON.JsonDecode(server.Calls.Single(c => c.Key == "battle/executeBattle").Value))["battleInformation"];
+				Assert.Equal(new object[] { "VS_BATTLE", "bot-3", "artifact01", true, true, 2.0 },
+					new[] { info["battleType"], info["rivalId"], info["itemId"], info["isTurfWar"], info["isBot"], ((Hashtable)info["deckIndex"])["attacker"] });
+				Assert.Equal(70, Singleton<UserStatus>.Instance.getResourceValue(UserStatus.resourcesGoldKeyName_g));
+			}
+			finally
+			{
+				cache.IsDecisiveBattle = cache.IsBot = false;
+				cache.Cost = null;
+				cache.UseDeckNumber = 0;
+			}
+		}
+	}
+
+	[Fact]
+	public void NoBattleModeAsksNothing()
+	{
+		using (var server = new StandInServer())
+		{
+			var manager = StartBattle(server, BattleCategory.Category.None);
+			Drive(manager, () => false, 20);
+			Assert.DoesNotContain(server.Calls, c => c.Key == "battle/executeBattle");
+			Assert.Empty(manager.LogManager.getProcessMessages());
+		}
+	}
+
+	[Fact]
+	public void RaidBossWarningSpendsNothing()
+	{
+		string responses = Responses(s => "{\"warning\":\"over\"}");
+		try
+		{
+			using (var server = new StandInServer(responses))
+			{
+				BattleRaidBossCache.setEntry(new Hashtable(), 2, RaidBoss.AttackLevel.normal);
+				var manager = StartBattle(server, BattleCategory.Category.Akirasetsu);
+				SetBattlePoints(10);
+				Assert.True(Drive(manager, () => manager.LogManager.isWarning()));
+				Assert.Equal(10, Singleton<UserStatus>.Instance.getActionPointValue(UserStatus.battleActionPointkeyName_g));
+				Assert.Empty(manager.LogManager.getProcessMessages());
+			}
+		}
+		finally { Directory.Delete(responses, true); }
+	}
+
+	static Hashtable Json(string json) { return (Hashtable)MiniJSON.JsonDecode(json.Replace('\'', '"')); }
+
+	static BattleLogManager.Information Info(string json)
+	{
+		var info = new BattleLogManager.Information();
+		info.setup(Json(json));
+		return info;
+	}
+
+	// The server's events come keyed by number in a table with no order: they are put back in numeric order.
+	[Fact]
+	public void EventsAreReadInNumericOrder()
+	{
+		Singleton<BattleCategory>.Instance.category = BattleCategory.Category.VS;
+		var process = new BattleLogManager.Process();
+		process.setup(false, new BattleLogManager(), Info("{}"), Json("{'100':{'event':'endBattle'},'30':{'event':'endRound','value':{'roundNumber':'1st','winner':'defender'}},"
+			+ "'2':{'event':'beginBattle'},'10':{'event':'beginRound','value':{'roundNumber':'1st'}}}"));
+		Assert.Equal(new[] { "msg_initialize", "msg_round_begin", "msg_round_end", "msg_final_result" }, process.procMessages.Select(m => m.msg));
+		Assert.Equal("defender", process.procMessages[2].paramMap["res"].strList[1]);
+	}
+
+	// A boss hit past its HP: overkill while the base HP covers it, complete overkill past that; raid bosses have none.
+	[Theory]
+	[InlineData(BattleCategory.Category.Boss, 1300, true, false, 700L, -300L)]
+	[InlineData(BattleCategory.Category.Boss, 2500, true, true, 0L, -1500L)]
+	[InlineData(BattleCategory.Category.Akirasetsu, 1300, false, false, null, 0L)]
+	public void BossOverkill(BattleCategory.Category category, int damage, bool overkill, bool complete, long? remain, long hpLeft)
+	{
+		Singleton<BattleCategory>.Instance.category = category;
+		var process = new BattleLogManager.Process();
+		process.setup(true, new BattleLogManager(), Info("{'attacker':{'maxHp':500},'defender':{'maxHp':1000}}"), Json("{'0':{'event':'beginBattle'},'1':{'event':'beginTurn','value':{'turn':1}},"
+			+ "'2':{'event':'beginRound','value':{'roundNumber':'1st','attacker':'1st'}},'3':{'event':'beginPlayer'},'4':{'event':'playerAttack','value':{'damage':" + damage + "}},"
+			+ "'5':{'event':'endPlayer'},'6':{'event':'endRound'},'7':{'event':'endTurn'},'8':{'event':'endBattle'}}"));
+
+		Hashtable hit = process.procMessages.Single(m => m.msg == "msg_round_end").paramMap["change"].hash;
+		Assert.Equal(overkill, hit["overkill"]);
+		Assert.Equal(complete, hit["compoverkill"]);
+		Assert.Equal(remain, hit.ContainsKey("overkillRemainHP") ? Convert.ToInt64(hit["overkillRemainHP"]) : (long?)null);
+		Assert.Equal(hpLeft, process.getHPResult().defence.remainHP);
+	}
+
+	// Strategy command rewards add to the payment; the force lost is the drop in force size.
+	[Fact]
+	public void CommandRewardsJoinThePayment()
+	{
+		var result = new BattleLogManager.Result();
+		result.setup(Json("{'payment':{'item11_0000101':100},'commandResult':{'rewards':{'item11_0000101':50,'item11_0000201':7},"
+			+ "'forceSize':{'prev':1200,'current':900},'attackerContribution':4}}"), Info("{}"));
+		Assert.Equal(150, result.payment.items["item11_0000101"]);
+		Assert.Equal(7, result.payment.items["item11_0000201"]);
+		Assert.Equal(100.0, result.getRewardHash()["item11_0000101"]);
+		Assert.Equal(new[] { 300, 4 }, new[] { result.strategy.damage, result.strategy.palm });
+	}
+
+	[Fact]
+	public void FourChainBonusesAreRefused()
+	{
+		var result = new BattleLogManager.Result();
+		Assert.Throws<IndexOutOfRangeException>(() => result.setup(Json("{'additional':{'chainBonus':{'0':1,'1':1,'2':1,'3':1}}}"), Info("{}")));
+		Assert.False(result.addition.isValidate);
+	}
+
+	// A skill bar shows a skill set in that slot whose learning grade the character has reached.
+	[Fact]
+	public void SkillLevelsNeedTheGrade()
+	{
+		var info = Info("{'attacker':{'characters':{'1st':{'grade':2,'skills':{'1':{'id':'skill1','learning':1},'2':{'id':'skill2','learning':3},'3':{'id':'empty'}}}}}}");
+		var result = new BattleLogManager.Result();
+		result.setup(Json("{'skill':{'1st':{'1':{'prevRatio':10,'afterRatio':40,'levelUpCount':1,'changeId':''},'2':{'prevRatio':5}}}}"), info);
+		Assert.Equal(new[] { true, false, false, false }, new[] { result.validateSkill(0, 0), result.validateSkill(0, 1), result.validateSkill(0, 2), result.validateSkill(1, 0) });
+		Assert.Equal(new[] { 10, 40, 1 }, new[] { result.getSkillInitRatio(0, 0), result.getSkillAfterRatio(0, 0), result.getSkillLevelUpCount(0, 0) });
+		Assert.Equal("none", result.getEvolvSkillName(0, 0));
+	}
+}

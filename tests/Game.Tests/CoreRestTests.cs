@@ -1,0 +1,516 @@
+using System;
+using System.Collections;
+using System.IO;
+using System.Linq;
+using System.Net;
+using System.Net.Sockets;
+using System.Threading;
+using System.Reflection;
+using GameServer;
+using UnityEngine;
+using Xunit;
+
+// The rest of the core part: title, new player, migration, sound, version and maintenance checks, plug-in wrappers.
+[Collection("engine")]
+public class CoreRestTests
+{
+	const BindingFlags Any = BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.Instance;
+
+	// Objects a scene would hold: "a/b/c" makes each missing level; the last gets the component.
+	static T Make<T>(string path, GameObject root = null) where T : Component
+	{
+		Transform at = root == null ? null : root.transform;
+		foreach (string name in path.Split('/'))
+		{
+			Transform next = at == null ? null : at.Find(name);
+			if (next == null)
+			{
+				next = new GameObject(name).transform;
+				next.parent = at;
+			}
+			at = next;
+		}
+		return at.GetComponent<T>() ?? at.gameObject.AddComponent<T>();
+	}
+
+	// A prefab that Resources.Load serves: an active object kept under an inactive shelf, so only its copies wake.
+	static T Prefab<T>(string path) where T : Component
+	{
+		var shelf = new GameObject("prefabs");
+		shelf.SetActive(false);
+		var g = new GameObject(Path.GetFileName(path));
+		g.transform.parent = shelf.transform;
+		Engine.Prefabs[path] = g;
+		return g.GetComponent<T>() ?? g.AddComponent<T>();
+	}
+
+	// The window controller's camera and the prefabs a message window is made of (global assets in the game).
+	static void Windows()
+	{
+		new GameObject("WinCamera").AddComponent<Camera>().transform.parent = ServiceLocator<ServiceLocatorRoot>.Instance.transform;
+		var color = Prefab<WindowMaskColor>("WindowMaskColor");
+		color.fadeObject = Make<SimpleSprite>("fade", color.gameObject).gameObject;
+		var panel = Prefab<WindowMaskPanel>("WindowMaskPanel");
+		panel.panelObject = Make<UIButton>("panel", panel.gameObject).gameObject;
+		Build(Prefab<MessageWindow>("MessageWindow"));
+		var buttons = Prefab<Transform>("globalMessageWindowButton").gameObject;
+		foreach (string name in new[] { "Cancel", "No", "Ok", "Yes" }) Make<UIButton>(name, buttons).methodToInvoke = "on" + name;
+		Prefab<UIButton>("globalDecideButton");
+	}
+
+	// A message window as its prefab holds it: the message and three sizes, each with its four buttons.
+	static MessageWindow Build(MessageWindow window)
+	{
+		window.message_g = Make<SpriteText>("message", window.gameObject);
+		foreach (string size in new[] { "s", "m", "l" })
+		{
+			var status = Make<MessageWindowStatus>(size, window.gameObject);
+			Make<Transform>("Button", status.gameObject);
+			status.ok_g = Make<UIButton>("ok", status.gameObject);
+			status.cancel_g = Make<UIButton>("cancel", status.gameObject);
+			status.yes_g = Make<UIButton>("yes", status.gameObject);
+			status.no_g = Make<UIButton>("no", status.gameObject);
+			typeof(MessageWindow).GetField(size + "_g").SetValue(window, status);
+		}
+		return window;
+	}
+
+	static void Tap(UIButton button)
+	{
+		var tap = new POINTER_INFO { evt = POINTER_INFO.INPUT_EVENT.TAP };
+		button.OnInput(ref tap);
+	}
+
+	// A fresh engine with the loading-icon prefab that Fader loads.
+	static void Fresh()
+	{
+		Engine.Reset();
+		WWW.RedirectHost = null;
+		Prefab<LoadingIcon>("jp/Loading/loadingIcon").tipsStyle_ = new GUIStyle();
+	}
+
+	// The scene's resources with no bundles: SceneResources.load then serves what Resources.Load serves.
+	static void SceneAssets()
+	{
+		var g = new GameObject("sceneResources");
+		g.SetActive(false);
+		var r = g.AddComponent<SceneResources>();
+		r.assetFileName_ = new string[0];
+		r.isGlobalAssetLoad_ = false;
+		r.isAutoLogin_ = false;
+		g.SetActive(true);
+	}
+
+	// A sound clip (Resources.Load serves it from Engine.Prefabs).
+	static AudioClip Clip(string name)
+	{
+		var clip = new WWW("file:///" + name + ".mp3").GetAudioClip(false, false, AudioType.MPEG);
+		Engine.Prefabs[name] = clip;
+		return clip;
+	}
+
+	// A host that answers every request with one HTTP status (the stand-in server gives 200 or 404).
+	static HttpListener Answering(int status, out string host)
+	{
+		var probe = new TcpListener(IPAddress.Loopback, 0);
+		probe.Start();
+		host = "127.0.0.1:" + ((IPEndPoint)probe.LocalEndpoint).Port;
+		probe.Stop();
+		var listener = new HttpListener();
+		listener.Prefixes.Add("http://" + host + "/");
+		listener.Start();
+		new Thread(() => { try { for (;;) { var c = listener.GetContext(); c.Response.StatusCode = status; c.Response.Close(); } } catch (Exception) { } }) { IsBackground = true }.Start();
+		return listener;
+	}
+
+	static string Errors() { return string.Join("\n", Engine.Exceptions.Select(e => e.Message + e.StackTrace.Split((char)10)[0]).Distinct()); }
+
+	static void Click()
+	{
+		Input.mouseUp.Add(0);
+		Engine.Step(1);
+		Input.mouseUp.Clear();
+	}
+
+	// An asset bundle (a zip) where the stand-in server answers the download of assets/<path>.unity3d.
+	static void Bundle(string responses, string path, string file, string text)
+	{
+		string dir = Path.Combine(responses, "client", Configs.Platform, "jp", "assets", Path.GetDirectoryName(path));
+		Directory.CreateDirectory(dir);
+		using (var zip = new System.IO.Compression.ZipArchive(File.Create(Path.Combine(dir, MD5.Compute(Path.GetFileName(path)) + ".unity3d.json")), System.IO.Compression.ZipArchiveMode.Create))
+			if (file != null)
+				using (var w = new StreamWriter(zip.CreateEntry(file).Open())) w.Write(text);
+	}
+
+	// The title scene: opening, start, version check, table load ("end"), as the sequencer's inspector lists them.
+	static TitleTransitionSequencer Title()
+	{
+		var seq = Make<TitleTransitionSequencer>("title");
+		var opening = Make<TitleTransitionOpening>("opening", seq.gameObject);
+		opening.intervalTime_ = 0.2f;
+		var start = Make<TitleTransitionStart>("start", seq.gameObject);
+		foreach (string child in new[] { "SoundSettingLow", "SoundSettingMid" }) Make<BoxCollider>(child, start.gameObject);
+		Make<Transform>("buttonLayout/sound", start.gameObject);
+		Make<Transform>("buttonLayout/soundLow", start.gameObject);
+		start.text_ = Make<SysFontText>("text", start.gameObject);
+		start.revision_ = Make<SysFontText>("revision", start.gameObject);
+		var end = Make<TitleTransitionLoadWait>("end", seq.gameObject);
+		end.progressBar_ = Make<UIProgressBar>("bar", end.gameObject);
+		end.digital_ = Make<SysFontText>("digital", end.gameObject);
+		seq.sequence_ = new TitleTransition[] { opening, start, Make<TitleTransitionAppCheck>("app_check", seq.gameObject), end };
+		return seq;
+	}
+
+	static string TempDir()
+	{
+		string dir = Path.Combine(Path.GetTempPath(), "core-rest-" + Guid.NewGuid().ToString("N"));
+		Directory.CreateDirectory(dir);
+		return dir;
+	}
+
+	// The title played against a version file naming the newest revision; true when the sequence ended.
+	static bool PlayTitle(int revision, out StandInServer server)
+	{
+		string responses = TempDir();
+		Bundle(responses, "scene/versionCheckAssets", "appver.json", "{\"revision\":" + revision + ",\"GooglePlayUrl\":\"market://app\"}");
+		Bundle(responses, "scene/tableAssets", null, null);
+		server = new StandInServer(responses);
+		Engine.RealTime = true;
+		WWW.RedirectHost = server.Host;
+		var seq = Title();
+		bool done = false;
+		Engine.Step(1);
+		seq.play(() => done = true);
+		Engine.Step(60);
+		Assert.True(seq.sequence_[1].gameObject.activeSelf);
+		Click();
+		return Engine.RunUntil(() => done, 300);
+	}
+
+	[Fact]
+	public void TitlePlaysItsStepsIntoTheLogin()
+	{
+		Fresh();
+		Assert.True(PlayTitle(5579, out StandInServer server), Errors());
+		using (server)
+			Assert.Contains(server.Calls, c => c.Key.EndsWith(MD5.Compute("versionCheckAssets") + ".unity3d"));
+	}
+
+	[Fact]
+	public void OldAppVersionStopsTheTitleWithItsNotice()
+	{
+		Fresh();
+		Engine.Prefabs["notifyVersionUp"] = new GameObject("notifyVersionUp");
+		Engine.Prefabs["jp/ErrorDialog/ErrorRestartGUISkin"] = new GUISkin();
+		Assert.False(PlayTitle(5580, out StandInServer server));
+		server.Dispose();
+		Transform title = GameObject.Find("title").transform;
+		Assert.False(title.Find("end").gameObject.activeSelf);
+		Assert.NotNull(title.Find("app_check/notifyVersionUp(Clone)"));
+		// Unanswered, the notice sends the player to the store page after five seconds.
+		Assert.True(Engine.RunUntil(() => Engine.OpenedURLs.Contains("market://app"), 200), Errors());
+	}
+
+	[Fact]
+	public void MaintenanceAnswerStopsTheLoginWithItsNotice()
+	{
+		using (var server = new StandInServer())
+		using (Answering(403, out string closed))
+		{
+			Player.Boot(server);
+			Prefab<GameRestarterDialog>("jp/ErrorDialog/ErrorRestartGameDialog").skin_ = new GUISkin();
+			WWW.RedirectHost = closed;
+			Engine.SendMessage("bootup", "slogin", "{\"token\":\"t1\",\"host\":\"" + server.Host + "\",\"id\":\"p1\"}");
+			Assert.True(Engine.RunUntil(() => Engine.OpenedURLs.Count > 0, 150), string.Join("\n", Engine.Exceptions.Select(e => e.Message + e.StackTrace.Split((char)10)[0]).Distinct()));
+			Assert.Equal(Configs.MaintenanceUrl_g, Engine.OpenedURLs.Single());
+			Assert.Equal("bootup", Application.loadedLevelName);
+			Assert.NotNull(GameObject.Find("ErrorRestartGameDialog(Clone)"));
+		}
+	}
+
+	[Fact]
+	public void SoundVolumesAreSavedAndRestoredOnTheNextStart()
+	{
+		Fresh();
+		var window = new GameObject("optionSound");
+		var option = window.AddComponent<OptionSound>();
+		Make<PackedSprite>("bg", window);
+		option.bgmSlider_ = Make<UISlider>("bgm", window);
+		option.seSlider_ = Make<UISlider>("se", window);
+		option.voiceSlider_ = Make<UISlider>("voice", window);
+		// As the window controller opens it; the window camera, a global-asset prefab, is missing and stops the rest.
+		window.SendMessage("setup");
+		Engine.Step(2);
+		try
+		{
+			option.seSlider_.Value = 0.25f;
+			option.voiceSlider_.Value = 0.5f;
+			Assert.Equal(0.25f, ServiceLocator<SoundPlayer>.Instance.SeVolume);
+			Engine.Step(1);
+			option.seSlider_.GetKnob().SendMessage("OnMouseUp");
+			option.voiceSlider_.GetKnob().SendMessage("OnMouseExit");
+			Engine.Reset();
+			Assert.Equal(0.25f, ServiceLocator<SoundPlayer>.Instance.SeVolume);
+			Assert.Equal(0.5f, ServiceLocator<SoundPlayer>.Instance.VoiceVolume);
+			Assert.Equal(1f, ServiceLocator<SoundPlayer>.Instance.BGMVolume);
+		}
+		finally
+		{
+			PlayerPrefs.DeleteKey(SoundPlayer.SeVolumeKey_g);
+			PlayerPrefs.DeleteKey(SoundPlayer.VoiceVolumeKey_g);
+			PlayerPrefs.Save();
+		}
+	}
+
+	[Fact]
+	public void SoundTestPlaysItsEntries()
+	{
+		Fresh();
+		SceneAssets();
+		AudioClip se = Clip("se005");
+		var menu = new GameObject("soundTest");
+		menu.SetActive(false);
+		var test = menu.AddComponent<SoundTestMenu>();
+		test.contents = new[] { Make<SETestWindow>("se", menu).gameObject, Make<Transform>("bgm", menu).gameObject, Make<Transform>("voice", menu).gameObject };
+		menu.SetActive(true);
+		Engine.Step(1);
+		GUI.pressed = "play";
+		Engine.Step(1);
+		Assert.Equal(new[] { se }, Engine.OneShots);
+		GUI.pressed = "Navi Voice Test!";
+		Engine.Step(1);
+		Assert.Equal(new[] { false, false, true }, test.contents.Select(c => c.activeSelf));
+	}
+
+	// The login scene's environment and the name-entry screen, as the scene and its prefab wire them; the name typed in.
+	static LoginEnvironment LoginEnv()
+	{
+		var root = new GameObject("root");
+		Make<MeshRenderer>("LoginEnvironment/Fader", root);
+		Make<SimpleSprite>("BGImage/BG1024", root);
+		Make<Camera>("LoginSceneCamera").tag = "MainCamera";
+		return Make<LoginEnvironment>("LoginEnvironment", root);
+	}
+
+	static LoginTransNameEntry EnterName(string name)
+	{
+		LoginEnv();
+		var screen = new GameObject("Trans_NameEntry");
+		screen.SetActive(false);
+		foreach (string sprite in new[] { "Marquee", "Header", "Attention" }) Make<PackedSprite>(sprite, screen);
+		var field = Make<LoginTextArea>("BG/NameEntryEdit", screen);
+		field.loginSkin = new GUISkin();
+		var entry = screen.AddComponent<LoginTransNameEntry>();
+		entry.loginTextArea_ = field;
+		var decide = Make<UIButton>("DecideButton", screen);
+		decide.scriptWithMethodToInvoke = entry;
+		decide.methodToInvoke = "onDecide";
+		screen.SetActive(true);
+		Engine.Step(40);
+		for (int i = 0; i < 2; i++)
+		{
+			GUI.typed["NameEntryEdit"] = name;
+			Engine.Step(1);
+		}
+		Tap(field.decideButton_);
+		return entry;
+	}
+
+	static StandInServer LoginScene()
+	{
+		var server = new StandInServer();
+		Fresh();
+		SceneAssets();
+		Windows();
+		WWW.RedirectHost = server.Host;
+		Engine.RealTime = true;
+		return server;
+	}
+
+	[Fact]
+	public void NewPlayerEntersAName()
+	{
+		using (var server = LoginScene())
+		{
+			var entry = EnterName("たろう");
+			Assert.True(Engine.RunUntil(() => entry.idDecide(), 60), Errors());
+			Assert.Equal("たろう", ((Hashtable)MiniJSON.JsonDecode(server.Calls.Single(c => c.Key == "auth/registerName").Value))["username"]);
+			Assert.Equal("たろう", GameObject.Find("LoginEnvironment").GetComponent<LoginEnvironment>().getName());
+		}
+	}
+
+	// The name rules, in the order the code checks them: length (defines table), bad words, characters.
+	[Theory]
+	[InlineData("た", "name length")]
+	[InlineData("ばかもの", "name not allowed")]
+	[InlineData("taro", "name characters")]
+	public void NameAgainstTheRulesIsRefusedWithADialog(string name, string message)
+	{
+		using (var server = LoginScene())
+		{
+			var entry = EnterName(name);
+			Engine.Step(5);
+			var window = (MessageWindow)UnityEngine.Object.FindObjectOfType(typeof(MessageWindow));
+			Assert.Equal(message, window.message_g.Text);
+			Assert.DoesNotContain(server.Calls, c => c.Key == "auth/registerName");
+			Assert.False(entry.idDecide());
+		}
+	}
+
+	[Fact]
+	public void NewPlayerPicksACountryAndAPageboyAndIsCreated()
+	{
+		using (var server = LoginScene())
+		{
+			var env = LoginEnv();
+			Make<DrumPicker>("CountryNamesDrum", Prefab<Transform>("CountryNamesSp").gameObject).menuList_ = new System.Collections.Generic.List<UIButton>();
+			var screen = new GameObject("Trans_CountrySelect");
+			screen.SetActive(false);
+			foreach (string child in new[] { "CountryNames", "JapanMap" }) Make<Transform>(child, screen);
+			foreach (string sprite in new[] { "Header", "Marquee" }) Make<PackedSprite>(sprite, screen);
+			var select = screen.AddComponent<LoginCountrySelect>();
+			screen.SetActive(true);
+			Engine.Step(1);
+			// The drum stands at its first entry, the red region of the map.
+			Tap(screen.transform.Find("globalDecideButton(Clone)").GetComponent<UIButton>());
+			Engine.Step(1);
+			Assert.True(select.isDecided(), Errors());
+			// What the name dialog and the pageboy screen register: the second pageboy in its second colour.
+			env.registerName("たろう");
+			env.registerNavigator(1);
+			env.registerNavigatorColor(1, 1);
+			bool created = false;
+			Assert.True(env.createNewPlayer(ok => created = ok));
+			Assert.True(Engine.RunUntil(() => created, 60));
+			var sent = (Hashtable)MiniJSON.JsonDecode(server.Calls.Single(c => c.Key == "auth/createPlayer").Value);
+			Assert.Equal(new[] { "たろう", "country01", "navi8000201", "color2", "" }, new[] { "username", "countryId", "navigatorId", "colorIndex", "invitationCode" }.Select(k => (string)sent[k]));
+		}
+	}
+
+	// The migration scene: its environment set up from the server's plan, the country drum (47 regions) and the confirmation screen.
+	[Fact]
+	public void PlayerMigratesToAnAllowedCountry()
+	{
+		using (var server = LoginScene())
+		{
+			var env = LoginEnv();
+			ServiceLocator<WebApiClient>.Instance.getMigratePlanCountryStatus("migrate_0001", r => Singleton<MigrateCache>.Instance.setUpMigrateData((Hashtable)r));
+			Assert.True(Engine.RunUntil(() => Singleton<MigrateCache>.Instance.MigratePlan == "migrate_0001", 60));
+			var migrateEnv = Make<MigrateEnv>("MigrateEnv");
+			migrateEnv.setup();
+			var drum = Make<DrumPicker>("CountryNamesDrum", Prefab<Transform>("CountryNamesSp").gameObject);
+			drum.menuList_ = Enumerable.Range(0, 47).Select(i => Make<SpriteText>("region" + i + "/name", drum.gameObject).transform.parent.gameObject.AddComponent<UIButton>()).ToList();
+			var countries = new GameObject("Migration_Trans_CountrySelect");
+			countries.SetActive(false);
+			foreach (string child in new[] { "CountryNames", "JapanMap" }) Make<Transform>(child, countries);
+			foreach (string sprite in new[] { "Header", "Marquee" }) Make<PackedSprite>(sprite, countries);
+			var select = countries.AddComponent<MigrateCountrySelect>();
+			select.rankText = Make<SpriteText>("rank", countries);
+			countries.SetActive(true);
+			Engine.Step(1);
+			var decide = countries.transform.Find("globalDecideButton(Clone)").GetComponent<UIButton>();
+			// The first region, the player's own country, is not migratable; the second is.
+			for (int region = 0; region < 2; region++)
+			{
+				Assert.False(select.isDecided());
+				countries.GetComponentInChildren<DrumPicker>().Number = region;
+				Tap(decide);
+				Engine.Step(1);
+			}
+			Assert.True(select.isDecided(), Errors());
+			Assert.Equal("country02", migrateEnv.getSelectCountryId());
+			env.registerNavigator(1);
+
+			var confirm = new GameObject("Migration_Trans_Comfirmation");
+			confirm.SetActive(false);
+			foreach (string sprite in new[] { "Pageboy", "PageboyFrame/PageboySprite", "Attribute" }) Make<SimpleSprite>(sprite, confirm);
+			foreach (string sprite in new[] { "Header", "Marquee" }) Make<PackedSprite>(sprite, confirm);
+			Make<SysFontText>("NameText", confirm);
+			Make<MeshRenderer>("LargeName", confirm);
+			var screen = confirm.AddComponent<MigrateComfirmation>();
+			foreach (string button in new[] { "ChabgePageboyButton", "ChangeCountryButton", "FinalDecideButton" })
+			{
+				Make<UIButton>(button, confirm);
+				Prefab<UIButton>(button.Replace("Chabge", "Change") + "_mid");
+			}
+			var final = confirm.transform.Find("FinalDecideButton").GetComponent<UIButton>();
+			final.scriptWithMethodToInvoke = screen;
+			final.methodToInvoke = "onFinalDecide";
+			var window = Prefab<MigrateConfirmWindow>("MigrateConfirmWindow");
+			window.messageWindow = Build(Make<MessageWindow>("window", window.gameObject));
+			var last = Prefab<MigrateLastConfirmWindow>("MigrateLastConfirmWindow");
+			last.messageWindow = Build(Make<MessageWindow>("window", last.gameObject));
+			confirm.SetActive(true);
+			Engine.Step(1);
+			Tap(confirm.transform.Find("FinalDecideButton").GetComponent<UIButton>());
+			Engine.Step(2);
+			Tap(GameObject.Find("MigrateConfirmWindow(Clone)").GetComponentsInChildren<UIButton>().First(b => b.name == "Yes"));
+			Assert.True(Engine.RunUntil(() => GameObject.Find("MigrateLastConfirmWindow(Clone)") != null, 60), Errors());
+			Engine.Step(1);
+			Tap(GameObject.Find("MigrateLastConfirmWindow(Clone)").GetComponentsInChildren<UIButton>().First(b => b.name == "Ok"));
+			Assert.True(Engine.RunUntil(() => screen.isDecided(), 10), Errors());
+			var sent = (Hashtable)MiniJSON.JsonDecode(server.Calls.Single(c => c.Key == "politic/mypage/migrate").Value);
+			Assert.Equal(new[] { "country02", "navi8000201", "color1", "migrate_0001" }, new[] { "countryId", "navigatorId", "colorIndex", "migratePlan" }.Select(k => (string)sent[k]));
+		}
+	}
+
+	// Ads, offers and analytics: the SDK stand-ins answer as a host with no account, so nothing is shown or granted.
+	[Fact]
+	public void AdAndOfferWrappersGetTheNoAccountAnswers()
+	{
+		Fresh();
+		var noah = ServiceLocator<NoahService>.Instance;
+		noah.visibleBanner(true);
+		string guid = null;
+		Assert.True(noah.setGUID("player-guid", r => guid = r));
+		Engine.Create("inmobi", "InMobiGUI");
+		Engine.Create("vpon", "VponManaer");
+		Assert.True(Engine.RunUntil(() => guid != null, 100));
+		Assert.Equal("0", ((Hashtable)MiniJSON.JsonDecode(guid))["result"].ToString());
+		Assert.False(noah.openOffer(r => { }));
+		Assert.False(NoahHandlerObject.IsConnect || noah.IsBannerFlag() || noah.IsRewardFlag());
+		Assert.Equal("YOUR_INMOBI_APP_ID", InMobiAndroid.AppId);
+		Assert.True(InMobiAndroid.InSession);
+		Assert.Empty(Engine.Exceptions);
+	}
+
+	// Sign-in: the portal's login view answers, as a host with no account does, with a refusal.
+	[Theory]
+	[InlineData(LoginGamePortal.Portal._COG, "COGPlugin", "COG_DidFinishedCOGLogin", "NO,")]
+	[InlineData(LoginGamePortal.Portal._HGL, "HGLPlugin", "HGL_DidFinishedHGLogin", "NO,,,,")]
+	public void PortalSignInWithNoAccountLogsNothingIn(LoginGamePortal.Portal portal, string plugin, string method, string answer)
+	{
+		Fresh();
+		LoginGamePortal.Logout();
+		LoginGamePortal.Setup();
+		Assert.True(LoginGamePortal.Login(portal), Errors());
+		Engine.SendMessage(plugin, method, answer);
+		Assert.True(LoginGamePortal.IsError(), Errors());
+		Assert.False(LoginGamePortal.IsLogin());
+	}
+
+	// Push registration gets no token on this host and ends without telling the server; a screenshot goes out as a JPEG; a snapshot renders.
+	[Fact]
+	public void PushScreenshotAndSnapshotWrappersRun()
+	{
+		using (var server = new StandInServer())
+		{
+			Fresh();
+			WWW.RedirectHost = server.Host;
+			var push = (RegisterForDeviceToken)Engine.Create("push", "RegisterForDeviceToken");
+			var output = Console.Out;
+			var log = new StringWriter();
+			Console.SetOut(log);
+			try
+			{
+				JPGScreenShot.create();
+				Texture snapshot = null;
+				new RenderingSnapshot().process(new GameObject("label"), 64, 32, RenderTextureFormat.ARGB32, t => snapshot = t);
+				Assert.True(Engine.RunUntil(() => push.IsEnd() && snapshot != null && log.ToString().Contains("base64,/9j/"), 100), Errors());
+				Assert.Equal(64, snapshot.width);
+				Assert.Empty(server.Calls);
+			}
+			finally { Console.SetOut(output); }
+		}
+	}
+}

@@ -1,0 +1,331 @@
+using System;
+using System.Collections;
+using System.Linq;
+using GameServer;
+using UnityEngine;
+using Xunit;
+
+// The social part's jobs (mypage, inbox, board, friends, rankings) as the program joins them, against the game-server stand-in.
+[Collection("engine")]
+public class SocialTests
+{
+	static StandInServer LoggedIn()
+	{
+		var server = new StandInServer();
+		Player.Boot(server);
+		Engine.SendMessage("bootup", "slogin", "{\"token\":\"t\",\"host\":\"" + server.Host + "\",\"id\":\"p\"}");
+		Until(() => Application.loadedLevelName == "afterLogin");
+		return server;
+	}
+
+	// A component on a new object, with each unset inspector field (an object or a component) set as a scene would: a child object carrying it.
+	static T Wired<T>() where T : Component
+	{
+		T c = new GameObject(typeof(T).Name).AddComponent<T>();
+		foreach (var f in typeof(T).GetFields(System.Reflection.BindingFlags.Public | System.Reflection.BindingFlags.Instance))
+		{
+			bool obj = f.FieldType == typeof(GameObject);
+			if (f.GetValue(c) != null || !obj && !typeof(Component).IsAssignableFrom(f.FieldType)) continue;
+			var child = new GameObject(f.Name);
+			child.transform.parent = c.transform;
+			f.SetValue(c, obj ? child : f.FieldType == typeof(Transform) ? child.transform : (object)child.AddComponent(f.FieldType));
+		}
+		return c;
+	}
+
+	static void Until(Func<bool> done) { Assert.True(Engine.RunUntil(done, 300)); }
+
+	static Hashtable Params(StandInServer server, string api) { return (Hashtable)MiniJSON.JsonDecode(server.Calls.Last(c => c.Key == api).Value); }
+
+	// The web view the page was opened in; the page's calls come through CallFromJS, its answers are the scripts run in it.
+	static WebViewObject Page()
+	{
+		Until(() => UnityEngine.Object.FindObjectOfType(typeof(WebViewObject)) != null);
+		return (WebViewObject)UnityEngine.Object.FindObjectOfType(typeof(WebViewObject));
+	}
+
+	static string Answer(WebViewObject page, string prefix)
+	{
+		Until(() => page.Scripts.Any(s => s.StartsWith(prefix)));
+		string s = page.Scripts.Last(x => x.StartsWith(prefix));
+		s = s.Substring(s.IndexOf('\'') + 1);
+		return s.Substring(0, s.LastIndexOf('\''));
+	}
+
+	// The inbox page as the present box opens it: a page of parcels newest first; one with a reward gone is hidden and not counted.
+	[Fact]
+	public void InboxListsParcelsNewestFirst()
+	{
+		using (var server = LoggedIn())
+		{
+			bool closed = false;
+			new GameObject("inbox").AddComponent<InboxReader>().open("inbox_frame", () => closed = true);
+			WebViewObject page = Page();
+			page.CallFromJS("inbox,receive," + Uri.EscapeDataString("{\"function\":\"reload\",\"argv\":{\"start\":10,\"end\":19},\"receive\":\"unityProxy.receive\",\"responseId\":\"1\"}"));
+
+			var answer = (Hashtable)MiniJSON.JsonDecode(Answer(page, "unityProxy.receive("));
+			Assert.Equal(new[] { "p2", "p1" }, ((ArrayList)answer["index"]).Cast<string>());
+			Assert.Equal(2.0, Convert.ToDouble(answer["totalCount"]));
+			Assert.Equal(10.0, Convert.ToDouble(Params(server, "inbox/getParcels")["start"]));
+			Assert.False(closed);
+		}
+	}
+
+	// Parcels chosen on the page are claimed: the badge count drops by them, the worker closes the inbox and lets go.
+	[Fact]
+	public void InboxClaimsChosenParcels()
+	{
+		using (var server = LoggedIn())
+		{
+			var social = Singleton<UserStatus>.Instance.SocialInfo;
+			int count = social.InboxParcelCount;
+			bool closed = false;
+			new GameObject("inbox").AddComponent<InboxReader>().open("inbox_frame", () => closed = true);
+			Page().CallFromJS("inbox,receive," + Uri.EscapeDataString("{\"function\":\"resolve\",\"argv\":{\"p1\":\"accept\"}}"));
+			Until(() => closed);
+
+			Assert.Equal("accept", ((Hashtable)Params(server, "inbox/resolveParcels")["responses"])["p1"]);
+			Assert.Equal(count - 1, social.InboxParcelCount);
+			Until(() => !InboxReader.IsOpenInboxReader);
+		}
+	}
+
+	// The ranking closed as its page closes it: the mediator goes and gives the input back.
+	static void Closed()
+	{
+		HTMLRanking.close();
+		Engine.Step(1);
+		Assert.False(UIManager.instance.blockInput);
+	}
+
+	// Each ranking page as its menu opens it: the page asks for the top of the latest term, the mediator answers from the server's rankers.
+	[Theory]
+	[InlineData("Battle", "ranking/getRankersInBattle")]
+	[InlineData("Kokudaka", "ranking/getRankersInKokudaka")]
+	[InlineData("RaidBoss", "ranking/getRankersInRaidBoss")]
+	[InlineData("Saga", "ranking/getRankersInBrawn")]
+	[InlineData("GenmuStep", "ranking/getRankersInRandomQuest")]
+	[InlineData("Delivery", "ranking/getRankersInDedication")]
+	[InlineData("Siege", "ranking/getRankersInSiege")]
+	public void RankingPageBuiltFromRankers(string ranking, string api)
+	{
+		using (var server = LoggedIn())
+		{
+			var pref = HTMLRanking.Region.Prefecture;
+			var top = HTMLRanking.Order.Top;
+			var all = HTMLRanking.Span.noSpan;
+			switch (ranking)
+			{
+				case "Battle": HTMLRanking.callHTML_Battle(pref, top, all, null); break;
+				case "Kokudaka": HTMLRanking.callHTML_Kokudaka(pref, top, all, null); break;
+				case "RaidBoss": HTMLRanking.callHTML_RaidBoss(pref, top, all, null); break;
+				case "Saga": HTMLRanking.callHTML_Saga(pref, top, all, null); break;
+				case "GenmuStep": HTMLRanking.callHTML_GenmuStep(pref, top, all, null); break;
+				case "Delivery": HTMLRanking.callHTML_Delivery(pref, top, all, null); break;
+				case "Siege": HTMLRanking.callHTML_Siege(HTMLRanking.Siege.Attacker, null); break;
+			}
+			WebViewObject page = Page();
+			page.CallFromJS("false,__HTMLRankingMediatorObject__,requestRanking,show,latest,1,50,showTop");
+
+			var answer = (Hashtable)MiniJSON.JsonDecode(Answer(page, "self.postMessage("));
+			Assert.Equal(2.0, Convert.ToDouble(answer["size"]));
+			Assert.Equal("top", ((Hashtable)answer["0"])["username"]);
+			Assert.Equal("current", Params(server, api)["term"]);
+			Closed();
+		}
+	}
+
+	// A term the mediator has no reader for gets an empty page, and the server is not asked.
+	[Fact]
+	public void RankingWithoutReaderAnswersEmpty()
+	{
+		using (var server = LoggedIn())
+		{
+			HTMLRanking.callHTML_Battle(HTMLRanking.Region.All, HTMLRanking.Order.Top, HTMLRanking.Span.noSpan, null);
+			WebViewObject page = Page();
+			page.CallFromJS("false,__HTMLRankingMediatorObject__,requestRanking,show,latest,1,50,showTop");
+
+			var answer = (Hashtable)MiniJSON.JsonDecode(Answer(page, "self.postMessage("));
+			Assert.Equal(0.0, Convert.ToDouble(answer["size"]));
+			Assert.DoesNotContain(server.Calls, c => c.Key.StartsWith("ranking/"));
+			Closed();
+		}
+	}
+
+	// The profile tab of mypage, wired as its prefab would be: the server's profile fills the player's figures.
+	[Fact]
+	public void ProfileShowsThePlayersProfile()
+	{
+		using (var server = LoggedIn())
+		{
+			var profile = Wired<mypageProfileUpdate>();
+			profile.setup();
+			Until(() => profile.info_g.activeSelf);
+
+			Assert.Contains("12", profile.playerLevelValue_g.Text);
+			Assert.Equal("30", profile.ppValue_g.Text);
+			Assert.Equal("   40", profile.draftsValue_g.Text);
+			Assert.StartsWith("    1", profile.redSoulValue_g.Text);
+			Assert.Equal("hello", profile.getTendency()["message"]);
+			Assert.Equal(2, profile.getTendency()["value2"]);
+			Assert.Equal(500, Singleton<UserStatus>.Instance.getMapEntry(0).kokudaka_);
+		}
+	}
+
+	// The battle log's reader, as mypageBattleLog starts it: entries in number order, those with details marked, five a page.
+	[Fact]
+	public void BattleLogListsEntriesPageByPage()
+	{
+		using (var server = LoggedIn())
+		{
+			var log = new GameObject("mypageBattleLog").AddComponent<mypageBattleLog>();
+			var defense = new mypageBattleLogUpdateVs(mypageBattleLog.BattleLogCategory.battleDefense);
+			bool loaded = false;
+			defense.init(log, ok => loaded = ok);
+			Until(() => loaded);
+
+			Assert.Equal("defender", Params(server, "battle/getVsBattleLogs")["force"]);
+			Assert.Equal(new[] { "a", "b", "c", "d", "e", "f" }, defense.GetList.Select(o => o.rival));
+			Assert.Equal(new[] { 2 }, defense.GetList.Where(o => o.bDetails).Select(o => o.no));
+			Assert.Equal("wait", defense.GetList[0].decision[0]);
+			var page = new PageObject(defense.GetList.Count, 5);
+			Assert.Equal(2, page.MaxPageNum);
+			Assert.True(page.next());
+			Assert.Equal(5, page.BeginItemNo);
+			Assert.Equal(5, page.EndItemNo);
+			Assert.False(page.next());
+		}
+	}
+
+	// The board as BoardControl makes it: the thread list of the open board, page by page, and a comment posted with a fresh session key.
+	[Fact]
+	public void BoardListsThreadsAndPostsComment()
+	{
+		using (var server = LoggedIn())
+		{
+			var control = new GameObject("board");
+			control.SetActive(false);
+			var body = new BoardBody(control.AddComponent<BoardControl>());
+			body.start();
+			body.setBbsRole(BoardHeader.Category.Country, true);
+			body.CurrentThreadListPage = 1;
+			object listed = null;
+			body.reqWebListThread(body.settingListThread_, r => listed = r);
+			Until(() => listed != null);
+			Assert.Equal(12, ((HashAccessor)body.getHashAccessor(listed)).getInt("numofthread"));
+			Assert.Equal(1.0, Convert.ToDouble(Params(server, "community/bbs/listThread")["page"]));
+
+			body.CurrentThreadId = 7;
+			body.settingPostComment_.comment_ = "hello";
+			object posted = null;
+			body.reqWebPostComment(body.settingPostComment_, r => posted = r);
+			Until(() => posted != null);
+			Assert.NotNull(body.getHashAccessor(posted));
+			var post = Params(server, "community/bbs/postComment");
+			Assert.Equal("sess-1", post["sess_key"]);
+			Assert.Equal("hello", post["comment"]);
+			Assert.Equal(7.0, Convert.ToDouble(post["thread_id"]));
+			Assert.False(body.settingBbsSession_.isValid());
+		}
+	}
+
+	// A board the player has no role on answers "not found" without asking the server; a failed answer names its reason.
+	[Fact]
+	public void BoardErrors()
+	{
+		using (var server = LoggedIn())
+		{
+			var body = new BoardBody(null);
+			object listed = null;
+			body.reqWebListThread(body.settingListThread_, r => listed = r);
+			Assert.Null(body.getHashAccessor(listed));
+			Assert.Equal(BoardBody.BbsErrorReason.BBS_NOT_FOUND, body.LastError);
+			Assert.DoesNotContain(server.Calls, c => c.Key.StartsWith("community/"));
+			Assert.Null(body.getHashAccessor(new Hashtable { { "result", false } }));
+			Assert.Equal(BoardBody.BbsErrorReason.UNKNOWN, body.LastError);
+			Assert.Null(body.getHashAccessor(new Hashtable()));
+			Assert.Equal(BoardBody.BbsErrorReason.FATAL, body.LastError);
+		}
+	}
+
+	// The friend windows read their lists through FriendListWindow (their own setup needs the window prefabs).
+	class FriendList : FriendListWindow
+	{
+		protected override void setupWindow(WindowController.WindowParameter winParam) { }
+		public override void removeAndRefresh(params FriendData[] removeDatas) { }
+		public void Read(string option, Action<System.Collections.Generic.List<FriendData>> done) { getFriendData(option, l => done(l)); }
+		public void Find(string type, Hashtable conditions, Action<System.Collections.Generic.List<FriendData>> done) { getFindData(type, conditions, l => done(l)); }
+	}
+
+	// Friends and the offers received (the invitations) are listed; an entry of the wrong shape is left out; a search sends its conditions.
+	[Fact]
+	public void FriendsListedAndSearched()
+	{
+		using (var server = LoggedIn())
+		{
+			var window = new GameObject("FriendResultWindow").AddComponent<FriendList>();
+			System.Collections.Generic.List<FriendData> got = null;
+			window.Read(FriendListWindow.optionReceive_g, l => got = l);
+			Until(() => got != null);
+			Assert.Equal("receive", Params(server, "friend/getFriends")["option"]);
+			var kai = Assert.Single(got);
+			Assert.Equal(new object[] { "p2", "Kai", 9, "receive" }, new object[] { kai.id_, kai.name_, kai.level_, kai.status_ });
+
+			got = null;
+			window.Find("condition", new Hashtable { { "level", 20 } }, l => got = l);
+			Until(() => got != null);
+			Assert.Equal("Sho", Assert.Single(got).name_);
+			var find = Params(server, "friend/findFriends");
+			Assert.Equal("condition", find["type"]);
+			Assert.Equal(20.0, Convert.ToDouble(((Hashtable)find["conditions"])["level"]));
+		}
+	}
+
+	// The serial code page's record tab: every code used is read and paged ("1/1": both on the first page); its rows need the record item prefab.
+	[Fact]
+	public void SerialCodeRecordsListed()
+	{
+		using (var server = LoggedIn())
+		{
+			var serial = Wired<mypageSerialCode>();
+			new GameObject("body").AddComponent<UIScrollList>().transform.parent = serial.transform;
+			serial.cautionText_g.gameObject.AddComponent<UIListItemContainer>();
+			var page = new GameObject("mypage");
+			page.SetActive(false);
+			serial.setup(page.AddComponent<mypage>());
+			serial.SendMessage("onRecord");
+			Until(() => serial.pageText_g.Text != "0/0");
+
+			Assert.Equal("1/1", serial.pageText_g.Text);
+			Assert.Equal(-1.0, Convert.ToDouble(Params(server, "politic/mypage/getEventcodeLogs")["end"]));
+		}
+	}
+
+	// A completed series' reward is claimed and applied (20 experience); its result window needs the window prefab.
+	[Fact]
+	public void CollectionRewardReceived()
+	{
+		using (var server = LoggedIn())
+		{
+			double before = Singleton<UserStatus>.Instance.Exp.exp_;
+			ServiceLocator<mypageCollectionWork>.Instance.execReward(CollectionType.jewel, "s1", null);
+			Until(() => Singleton<UserStatus>.Instance.Exp.exp_ == before + 20);
+			Assert.Equal("s1", Params(server, "politic/mypage/getJewelSeriesReward")["seriesId"]);
+		}
+	}
+
+	// The mypage login stamp dialog fetches the stamp sheet for the login bonus card.
+	[Fact]
+	public void LoginStampSheetReceived()
+	{
+		using (var server = LoggedIn())
+		{
+			var dialog = Wired<mypageLoginStampDialog>();
+			LoginBounusMenu.LoginHash = new Hashtable();
+			dialog.StartCoroutine("processMenu");
+			Until(() => LoginBounusMenu.LoginHash != null && LoginBounusMenu.LoginHash.ContainsKey("sheet"));
+			Assert.Equal(3.0, Convert.ToDouble(LoginBounusMenu.LoginHash["day"]));
+			LoginBounusMenu.LoginHash = null;
+		}
+	}
+}
