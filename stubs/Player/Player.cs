@@ -59,6 +59,13 @@ public static class Player
 		Engine.Step (1);
 		var sceneResources = new GameObject ("sceneResources");
 		sceneResources.SetActive (false);
+		// The loading icon's prefab (art that Resources doesn't hold), which Fader instantiates:
+		// a blank placeholder carrying its script.
+		var loadingIcon = new GameObject ("loadingIcon");
+		loadingIcon.SetActive (false);
+		loadingIcon.AddComponent<LoadingIcon> ().tipsStyle_ = new GUIStyle ();
+		UnityEngine.Object.DontDestroyOnLoad (loadingIcon);
+		Engine.Prefabs ["jp/Loading/loadingIcon"] = loadingIcon;
 		if (scene != null)
 			scene ();
 		MonoBehaviour boot = Engine.Create ("bootup", start);

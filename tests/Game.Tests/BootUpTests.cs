@@ -1,4 +1,3 @@
-using System.Reflection;
 using GameServer;
 using UnityEngine;
 using Xunit;
@@ -64,21 +63,13 @@ public class BootUpTests
 		}
 	}
 
-	// BootUp.Awake, once the loading icon its Fader instantiates is there, sets up the tables from Resources/tables/.
+	// BootUp.Awake sets up the tables from Resources/tables/.
 	[Fact]
 	public void AwakeSetsUpTheTables()
 	{
 		using (var server = new StandInServer())
 		{
-			// The loading icon its prefab would give the Fader (Resources serves no prefabs).
-			Player.Boot(server, "BootUp", delegate {
-				Fader fader = ServiceLocator<Fader>.Instance;
-				GameObject icon = new GameObject("loadingIcon");
-				icon.SetActive(false);
-				icon.AddComponent<LoadingIcon>().tipsStyle_ = new GUIStyle();
-				typeof(Fader).GetField("loadingIcon_", BindingFlags.NonPublic | BindingFlags.Instance).SetValue(fader, icon.GetComponent<LoadingIcon>());
-				typeof(Fader).GetField("underCommIcon_", BindingFlags.NonPublic | BindingFlags.Instance).SetValue(fader, new UnderCommIcon());
-			});
+			Player.Boot(server);
 
 			Assert.True(Engine.RunUntil(SceneStarter.IsEndASyncTableInit, 300));
 			Assert.Equal(60, Singleton<DefinesTableAccessor>.Instance.getQuestRecoveryPoint());

@@ -5,7 +5,6 @@ using System.Linq;
 using System.Net;
 using System.Net.Sockets;
 using System.Threading;
-using System.Reflection;
 using GameServer;
 using UnityEngine;
 using Xunit;
@@ -14,8 +13,6 @@ using Xunit;
 [Collection("engine")]
 public class CoreRestTests
 {
-	const BindingFlags Any = BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.Instance;
-
 	// Objects a scene would hold: "a/b/c" makes each missing level; the last gets the component.
 	static T Make<T>(string path, GameObject root = null) where T : Component
 	{
@@ -85,6 +82,7 @@ public class CoreRestTests
 	static void Fresh()
 	{
 		Engine.Reset();
+		Engine.RealTime = false;
 		WWW.RedirectHost = null;
 		Prefab<LoadingIcon>("jp/Loading/loadingIcon").tipsStyle_ = new GUIStyle();
 	}
@@ -168,32 +166,37 @@ public class CoreRestTests
 		return dir;
 	}
 
-	// The title played against a version file naming the newest revision; true when the sequence ended.
-	static bool PlayTitle(int revision, out StandInServer server)
+	static bool titleEnded;
+
+	// The title played against a version file naming the newest revision, up to a tap on its start step.
+	static StandInServer PlayTitle(int revision, string responses)
 	{
-		string responses = TempDir();
 		Bundle(responses, "scene/versionCheckAssets", "appver.json", "{\"revision\":" + revision + ",\"GooglePlayUrl\":\"market://app\"}");
 		Bundle(responses, "scene/tableAssets", null, null);
-		server = new StandInServer(responses);
+		var server = new StandInServer(responses);
 		Engine.RealTime = true;
 		WWW.RedirectHost = server.Host;
 		var seq = Title();
-		bool done = false;
+		titleEnded = false;
 		Engine.Step(1);
-		seq.play(() => done = true);
+		seq.play(() => titleEnded = true);
 		Engine.Step(60);
 		Assert.True(seq.sequence_[1].gameObject.activeSelf);
 		Click();
-		return Engine.RunUntil(() => done, 300);
+		return server;
 	}
 
 	[Fact]
 	public void TitlePlaysItsStepsIntoTheLogin()
 	{
 		Fresh();
-		Assert.True(PlayTitle(5579, out StandInServer server), Errors());
-		using (server)
+		string responses = TempDir();
+		using (var server = PlayTitle(5579, responses))
+		{
+			Assert.True(Engine.RunUntil(() => titleEnded, 300), Errors());
 			Assert.Contains(server.Calls, c => c.Key.EndsWith(MD5.Compute("versionCheckAssets") + ".unity3d"));
+		}
+		Directory.Delete(responses, true);
 	}
 
 	[Fact]
@@ -202,13 +205,14 @@ public class CoreRestTests
 		Fresh();
 		Engine.Prefabs["notifyVersionUp"] = new GameObject("notifyVersionUp");
 		Engine.Prefabs["jp/ErrorDialog/ErrorRestartGUISkin"] = new GUISkin();
-		Assert.False(PlayTitle(5580, out StandInServer server));
-		server.Dispose();
+		string responses = TempDir();
+		using (PlayTitle(5580, responses))
+			// Unanswered, the notice sends the player to the store page after five seconds.
+			Assert.True(Engine.RunUntil(() => Engine.OpenedURLs.Contains("market://app"), 300), Errors());
+		Directory.Delete(responses, true);
 		Transform title = GameObject.Find("title").transform;
-		Assert.False(title.Find("end").gameObject.activeSelf);
 		Assert.NotNull(title.Find("app_check/notifyVersionUp(Clone)"));
-		// Unanswered, the notice sends the player to the store page after five seconds.
-		Assert.True(Engine.RunUntil(() => Engine.OpenedURLs.Contains("market://app"), 200), Errors());
+		Assert.False(titleEnded || title.Find("end").gameObject.activeSelf);
 	}
 
 	[Fact]
@@ -221,7 +225,7 @@ public class CoreRestTests
 			Prefab<GameRestarterDialog>("jp/ErrorDialog/ErrorRestartGameDialog").skin_ = new GUISkin();
 			WWW.RedirectHost = closed;
 			Engine.SendMessage("bootup", "slogin", "{\"token\":\"t1\",\"host\":\"" + server.Host + "\",\"id\":\"p1\"}");
-			Assert.True(Engine.RunUntil(() => Engine.OpenedURLs.Count > 0, 150), string.Join("\n", Engine.Exceptions.Select(e => e.Message + e.StackTrace.Split((char)10)[0]).Distinct()));
+			Assert.True(Engine.RunUntil(() => Engine.OpenedURLs.Count > 0, 150), Errors());
 			Assert.Equal(Configs.MaintenanceUrl_g, Engine.OpenedURLs.Single());
 			Assert.Equal("bootup", Application.loadedLevelName);
 			Assert.NotNull(GameObject.Find("ErrorRestartGameDialog(Clone)"));
@@ -496,6 +500,7 @@ public class CoreRestTests
 		using (var server = new StandInServer())
 		{
 			Fresh();
+			Engine.RealTime = true;
 			WWW.RedirectHost = server.Host;
 			var push = (RegisterForDeviceToken)Engine.Create("push", "RegisterForDeviceToken");
 			var output = Console.Out;
@@ -511,6 +516,42 @@ public class CoreRestTests
 				Assert.Empty(server.Calls);
 			}
 			finally { Console.SetOut(output); }
+		}
+	}
+
+	// What counts as maintenance in an error text: a 403, or, where Android errors count, Java's file-not-found.
+	[Theory]
+	[InlineData("403 Forbidden", true, true)]
+	[InlineData("java.io.FileNotFoundException: /x", true, true)]
+	[InlineData("java.io.FileNotFoundException: /x", false, false)]
+	[InlineData("404 Not Found", true, false)]
+	public void MaintenanceIsReadFromTheErrorText(string error, bool android, bool maintenance)
+	{
+		Assert.Equal(maintenance, MaintenanceNotify.checkMaintenance(error, android));
+	}
+
+	class Answer : CallbackMaintenanceYesNo
+	{
+		public string Said;
+		public override void DidFinishedYes(string str) { Said = "yes"; }
+		public override void DidFinishedNo(string str) { Said = "no"; }
+	}
+
+	// The maintenance check asks the assets host for its check file: a 403 is maintenance, another error (retried) is not.
+	[Theory]
+	[InlineData(403, "yes")]
+	[InlineData(404, "no")]
+	public void MaintenanceCheckAsksTheAssetsHost(int status, string said)
+	{
+		using (Answering(status, out string host))
+		{
+			Fresh();
+			Engine.RealTime = true;
+			WWW.RedirectHost = host;
+			var answer = new Answer();
+			LoginGamePortal.chackMaintenanceCB(answer);
+			Assert.True(Engine.RunUntil(() => answer.Said != null, 400), Errors());
+			Assert.Equal(said, answer.Said);
 		}
 	}
 }
