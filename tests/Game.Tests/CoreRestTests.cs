@@ -286,7 +286,26 @@ public class CoreRestTests
 		Assert.Equal(new[] { false, false, true }, test.contents.Select(c => c.activeSelf));
 	}
 
-	// The login scene's environment and the name-entry screen, as the scene and its prefab wire them; the name typed in.
+	// The login scene's title: deciding there fades out and brings in the next screen's prefab.
+	[Fact]
+	public void LoginTitleHandsOverToTheNextScreen()
+	{
+		Fresh();
+		SceneAssets();
+		LoginEnv();
+		Prefab<Transform>("Trans_NameEntry");
+		var title = Make<LoginTitleTransition>("LoginTitle");
+		title.transisition = Make<LoginTransitionScene>("LoginTransition");
+		title.nextName = "Trans_NameEntry";
+		title.transisition.ready();
+		Engine.Step(2);
+		title.SendMessage("onDecide");
+		Assert.True(Engine.RunUntil(() => GameObject.Find("Trans_NameEntry") != null, 60), Errors());
+		Engine.Step(2);
+		Assert.Null(GameObject.Find("LoginTransition"));
+	}
+
+	// The login scene's environment with its fader, map background and camera.
 	static LoginEnvironment LoginEnv()
 	{
 		var root = new GameObject("root");
@@ -296,6 +315,7 @@ public class CoreRestTests
 		return Make<LoginEnvironment>("LoginEnvironment", root);
 	}
 
+	// The name-entry screen as its prefab wires it; the name typed in and decided.
 	static LoginTransNameEntry EnterName(string name)
 	{
 		LoginEnv();
