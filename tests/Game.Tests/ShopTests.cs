@@ -1,0 +1,472 @@
+using System;
+using System.Collections;
+using System.Linq;
+using GameServer;
+using UnityEngine;
+using Xunit;
+
+// The shop part: the shop window listing, sorting and paging its items, an item bought with credit,
+// a booster pack opened, a lottery drawn, rewards listed and received, a real-money purchase checked.
+[Collection("engine")]
+public class ShopTests
+{
+	// "a/b" under root: each missing level is made; the last gets the component.
+	static T Make<T>(string path, GameObject root) where T : Component
+	{
+		Transform at = root.transform;
+		foreach (string name in path.Split('/'))
+		{
+			Transform next = at.Find(name);
+			if (next == null)
+			{
+				next = new GameObject(name).transform;
+				next.parent = at;
+			}
+			at = next;
+		}
+		return at.GetComponent<T>() ?? at.gameObject.AddComponent<T>();
+	}
+
+	// A prefab Resources.Load serves: active itself, kept under an inactive shelf.
+	static GameObject shelf_;
+	static T Prefab<T>(string path) where T : Component
+	{
+		if (shelf_ == null)
+		{
+			shelf_ = new GameObject("prefabs");
+			shelf_.SetActive(false);
+		}
+		var g = new GameObject(path);
+		g.transform.parent = shelf_.transform;
+		Engine.Prefabs[path] = g;
+		return g.AddComponent<T>();
+	}
+
+	// The inspector's wiring as a scene holds it: each unset public field of a component or object type gets a child
+	// carrying it; the game's own components among them are wired in turn, depth levels down.
+	static T Wire<T>(T c, int depth = 1) where T : Component
+	{
+		foreach (var f in c.GetType().GetFields(System.Reflection.BindingFlags.Public | System.Reflection.BindingFlags.Instance))
+		{
+			Type t = f.FieldType;
+			bool game = t.Assembly == typeof(ShopWindow).Assembly;
+			if (f.GetValue(c) != null || t.IsAbstract || game && depth == 0 || t != typeof(GameObject) && !typeof(Component).IsAssignableFrom(t)) continue;
+			var child = new GameObject(f.Name);
+			child.transform.parent = c.transform;
+			object v = t == typeof(GameObject) ? child : t == typeof(Transform) ? child.transform : (object)child.AddComponent(t);
+			f.SetValue(c, v);
+			if (game) Wire((Component)v, depth - 1);
+		}
+		return c;
+	}
+
+	static string Errors() { return string.Join("\n", Engine.Exceptions.Select(e => e.Message + e.StackTrace.Split((char)10)[0]).Distinct()); }
+
+	static Hashtable Sent(StandInServer server, string api) { return (Hashtable)MiniJSON.JsonDecode(server.Calls.Last(c => c.Key == api).Value); }
+
+	static MessageWindow Dialog() { return (MessageWindow)UnityEngine.Object.FindObjectOfType(typeof(MessageWindow)); }
+
+	static void Tap(UIButton button)
+	{
+		var tap = new POINTER_INFO { evt = POINTER_INFO.INPUT_EVENT.TAP };
+		button.OnInput(ref tap);
+		Engine.Step(1);
+	}
+
+	// Logged in with room for 100 characters and the credit given; the scene's resources (no bundles); the global
+	// assets: cameras, window masks, message window, back button.
+	static void Login(StandInServer server, int credit = 0)
+	{
+		Player.Boot(server);
+		Engine.SendMessage("bootup", "devlogin", "tester");
+		Assert.True(Engine.RunUntil(() => Application.loadedLevelName == "afterLogin", 300));
+		var user = Singleton<UserStatus>.Instance;
+		user.updateLimits(new Hashtable { { "limits", new Hashtable { { "character", 100.0 } } } });
+		user.setResourceValue(UserStatus.resourcesCreditKeyName_g, credit);
+		shelf_ = null;
+		var scene = new GameObject("sceneResources");
+		scene.SetActive(false);
+		var resources = scene.AddComponent<SceneResources>();
+		resources.assetFileName_ = new string[0];
+		resources.isGlobalAssetLoad_ = false;
+		scene.SetActive(true);
+		new GameObject("WinCamera").AddComponent<Camera>().transform.parent = ServiceLocator<ServiceLocatorRoot>.Instance.transform;
+		new GameObject("MainCamera").AddComponent<Camera>().tag = "MainCamera";
+		var color = Prefab<WindowMaskColor>("WindowMaskColor");
+		color.fadeObject = Make<SimpleSprite>("fade", color.gameObject).gameObject;
+		var panel = Prefab<WindowMaskPanel>("WindowMaskPanel");
+		panel.panelObject = Make<UIButton>("panel", panel.gameObject).gameObject;
+		var window = Prefab<MessageWindow>("MessageWindow");
+		window.message_g = Make<SpriteText>("message", window.gameObject);
+		foreach (string size in new[] { "s", "m", "l" })
+		{
+			var status = Wire(Make<MessageWindowStatus>(size, window.gameObject));
+			Make<Transform>("Button", status.gameObject);
+			typeof(MessageWindow).GetField(size + "_g").SetValue(window, status);
+		}
+		var buttons = Prefab<Transform>("globalMessageWindowButton").gameObject;
+		foreach (string name in new[] { "Cancel", "No", "Ok", "Yes" }) Make<UIButton>(name, buttons);
+		Prefab<EZScreenPlacement>("globalBackButton").gameObject.AddComponent<UIButton>();
+		Engine.Exceptions.Clear();
+	}
+
+	// The reward window's prefab: title, eight plates of name and count, the button.
+	static void RewardPrefab()
+	{
+		var prefab = Prefab<RewardMenu>("RewardMenu");
+		for (int i = 1; i <= 8; i++)
+		{
+			Make<SpriteText>("BaseMenu/0" + i + "/item", prefab.gameObject);
+			Make<SpriteText>("BaseMenu/0" + i + "/count", prefab.gameObject);
+		}
+		Make<SpriteText>("BaseMenu/Name/mess", prefab.gameObject);
+		Make<UIButton>("BaseMenu/ok", prefab.gameObject);
+	}
+
+	static string Text(GameObject root, string path) { return root.transform.Find(path).GetComponent<SpriteText>().Text; }
+
+	// The reward window lists what it gives; its button, enabled once the list is up, hands it over.
+	[Fact]
+	public void RewardsAreListedAndReceived()
+	{
+		using (var server = new StandInServer())
+		{
+			Login(server);
+			RewardPrefab();
+			var user = Singleton<UserStatus>.Instance;
+			int gold = user.getResourceValue(UserStatus.resourcesGoldKeyName_g);
+			bool closed = false;
+			var menu = RewardMenu.create("Rewards", new Hashtable { { "item11_0000101", 500.0 } }, () => closed = true);
+			var button = menu.GetComponentInChildren<UIButton>();
+			Assert.Equal(UIButton.CONTROL_STATE.DISABLED, button.controlState);
+			Engine.Step(3);
+			Assert.Equal("Rewards", Text(menu, "BaseMenu/Name/mess"));
+			Assert.Equal("Gold", Text(menu, "BaseMenu/01/item"));
+			Assert.Equal("500", Text(menu, "BaseMenu/01/count"));
+			Tap(button);
+			Assert.True(closed, Errors());
+			Assert.Equal(gold + 500, user.getResourceValue(UserStatus.resourcesGoldKeyName_g));
+		}
+	}
+
+	// What went to the inbox is not given; the window says so, and closes only once that notice is answered.
+	[Fact]
+	public void RewardsSentToTheInboxAreNotGivenAndNoticed()
+	{
+		using (var server = new StandInServer())
+		{
+			Login(server);
+			RewardPrefab();
+			var user = Singleton<UserStatus>.Instance;
+			int gold = user.getResourceValue(UserStatus.resourcesGoldKeyName_g), characters = user.NowCharacterCount;
+			bool closed = false;
+			var reward = new Hashtable { { "item11_0000101", 500.0 }, { "item02_00012", 2.0 } };
+			var menu = RewardMenu.create("Rewards", reward, new Hashtable { { "item11_0000101", 200.0 }, { "item02_00012", 2.0 } }, () => closed = true);
+			Engine.Step(3);
+			Tap(menu.GetComponentInChildren<UIButton>());
+			Assert.Equal(gold + 300, user.getResourceValue(UserStatus.resourcesGoldKeyName_g));
+			Assert.Equal(characters, user.NowCharacterCount);
+			Assert.False(closed);
+			Assert.Equal("Sent to the inbox", Dialog().message_g.Text);
+			Dialog().SendMessage("onYes");
+			Assert.True(Engine.RunUntil(() => closed, 30), Errors());
+		}
+	}
+
+	// The lottery's worker as the lottery scene starts it (the scene itself kept asleep), its souls loaded.
+	static onikujiWork Lottery()
+	{
+		var scene = new GameObject("onikuji");
+		scene.SetActive(false);
+		var lottery = scene.AddComponent<onikuji>();
+		lottery.numBusho_ = Make<SpriteText>("numBusho", scene).gameObject;
+		var work = new GameObject("work").AddComponent<onikujiWork>();
+		work.onikuji = lottery;
+		work.init();
+		bool loaded = false;
+		work.loadSoul(ok => loaded = ok);
+		Assert.True(Engine.RunUntil(() => loaded, 100));
+		return work;
+	}
+
+	// A draw costs the lottery table's price a lot in souls; the prizes and the character drawn come back.
+	[Fact]
+	public void LotteryIsDrawnForItsCost()
+	{
+		using (var server = new StandInServer())
+		{
+			Login(server);
+			var work = Lottery();
+			int characters = Singleton<UserStatus>.Instance.NowCharacterCount;
+			onikujiWork.Type_ = onikujiWork.OnikujiType.purple;
+			bool drawn = false;
+			work.executeLot("oni", 5, r => drawn = true);
+			Assert.True(Engine.RunUntil(() => drawn, 100), Errors());
+			Assert.Equal(5.0, Sent(server, "politic/lottery/lot")["times"]);
+			Assert.Equal(500, work.getSoul(onikujiWork.OnikujiType.purple));
+			var prizes = work.getLot().prizeList;
+			Assert.Equal(new[] { "item02_00012", "item11_0000101" }, prizes.Select(p => p.id).OrderBy(id => id));
+			Assert.Equal(0, prizes.Single(p => p.id == "item02_00012").charaIndex);
+			Assert.Equal(new[] { "skill_01" }, work.getChara(0).skills);
+			Assert.Equal(characters + 1, Singleton<UserStatus>.Instance.NowCharacterCount);
+		}
+	}
+
+	// The prize list the lottery opens: its table's prizes, lightest first, each with its odds as one in N.
+	[Fact]
+	public void LotteryOddsComeFromItsTable()
+	{
+		using (var server = new StandInServer())
+		{
+			Login(server);
+			HTMLOnikuzi.callHTML(Lottery().htmlType_[onikujiWork.OnikujiType.purple], null);
+			Assert.True(Engine.RunUntil(() => UnityEngine.Object.FindObjectOfType(typeof(WebViewObject)) != null, 100), Errors());
+			var page = (WebViewObject)UnityEngine.Object.FindObjectOfType(typeof(WebViewObject));
+			page.CallFromJS("false,__HTMLOnikuziMediatorObject__,request,page,1,10");
+			Engine.Step(2);
+			string s = page.Scripts.Last(x => x.StartsWith("self.postMessage("));
+			var answer = (Hashtable)MiniJSON.JsonDecode(s.Substring(s.IndexOf('\'') + 1, s.LastIndexOf('\'') - s.IndexOf('\'') - 1));
+			Assert.Equal("4", ((Hashtable)answer["0"])["prob"]);
+			Assert.Equal("1", ((Hashtable)answer["1"])["prob"]);
+			Assert.Equal(500.0, Convert.ToDouble(((Hashtable)answer["1"])["amount"]));
+		}
+	}
+
+	// A draw needs room for what it gives before souls: the most draws is the lesser of room and souls over the table's cost.
+	[Fact]
+	public void LotteryDrawsAreBoundByRoomAndSouls()
+	{
+		using (var server = new StandInServer())
+		{
+			Login(server);
+			var work = Lottery();
+			var oni = onikujiWork.OnikujiType.purple;
+			work.bushouNum_g = 96;
+			work.bushouMax_g = 100;
+			Assert.Equal(4, work.getMaxDraw(oni));
+			Assert.False(work.isLot(oni, 5));
+			work.bushouMax_g = 300;
+			Assert.Equal(10, work.getMaxDraw(oni));
+			Assert.True(work.isLot(oni, 10));
+			Assert.False(work.isLot(oni, 11));
+			Assert.False(work.isLot(onikujiWork.OnikujiType.red, 1));
+		}
+	}
+
+	// The booster pack scene as its scene holds it, with the prefabs it makes its pack, menu and card effects from.
+	static BoosterPackScene BoosterScene()
+	{
+		var root = new GameObject("boosterPack");
+		root.SetActive(false);
+		var scene = root.AddComponent<BoosterPackScene>();
+		scene.worker_ = Make<BoosterPack_Work>("worker", root);
+		scene.worker_.boosterPack_ = scene;
+		var menu = Prefab<Transform>("ButtonLayout").gameObject;
+		Make<UIButton>("deckButtonLayout/deckButton", menu);
+		Make<UIButton>("creditButtonLayout/creditButton", menu);
+		var pack = Prefab<BoosterPackObject>("boosterObject");
+		pack.worker_ = scene.worker_;
+		Make<PackedSprite>("band", Wire(pack).gameObject);
+		Prefab<PackedSprite>("specIcon");
+		Prefab<AsyncLoadSprite>("boosterPackImage");
+		Wire(Prefab<boosterPackChara>("eff_BP_2D_if_Chara_01"));
+		Wire(Prefab<boosterPackParam>("eff_BP_Busho_Param"));
+		Prefab<Transform>("eff_BP_2D_Root");
+		Prefab<Transform>("eff_BP_3D_Event_01");
+		scene.character_ = pack;
+		Wire(scene).colliderObject_.gameObject.AddComponent<BoxCollider>();
+		Make<PackedSprite>("bg", root);
+		Make<PackedSprite>("credit/bg", root);
+		root.SetActive(true);
+		Assert.True(Engine.RunUntil(() => scene.character_ != pack, 100), Errors());
+		return scene;
+	}
+
+	// A pack bought with credit (after its confirmation) is opened: credit and cards counted, its card shown with its
+	// figures, the buttons back once the show is over.
+	[Fact]
+	public void BoosterPackIsOpenedAndItsCardShown()
+	{
+		using (var server = new StandInServer())
+		{
+			Login(server, 1000);
+			var user = Singleton<UserStatus>.Instance;
+			int characters = user.NowCharacterCount;
+			var scene = BoosterScene();
+			Assert.Equal("Warriors", scene.character_.title_.Text);
+			Assert.Equal("5 left", scene.character_.remainCountText_.Text);
+			scene.character_.buttonOne_.buyExcute();
+			Dialog().SendMessage("onYes");
+			Assert.True(Engine.RunUntil(() => UnityEngine.Object.FindObjectOfType(typeof(boosterPackChara)) != null, 100), Errors());
+			Engine.RealTime = false;
+			Assert.True(Engine.RunUntil(() => UnityEngine.Object.FindObjectOfType(typeof(boosterPackParam)) != null, 200), Errors());
+			Assert.Equal(300.0, Sent(server, "politic/boosterPack/buy")["cost"]);
+			Assert.Equal(700, user.getResourceValue(UserStatus.resourcesCreditKeyName_g));
+			Assert.Equal(characters + 1, user.NowCharacterCount);
+			Assert.Equal("120", ((boosterPackParam)UnityEngine.Object.FindObjectOfType(typeof(boosterPackParam))).atk_g.text);
+			Assert.True(Engine.RunUntil(() => !scene.worker_.on_, 400), Errors());
+		}
+	}
+
+	// A pack the player's credit does not cover is refused on the spot: a notice, no purchase sent, the buttons back.
+	[Fact]
+	public void BoosterPackWithoutCreditIsRefused()
+	{
+		using (var server = new StandInServer())
+		{
+			Login(server, 299);
+			var scene = BoosterScene();
+			scene.character_.buttonOne_.buyExcute();
+			Assert.Equal("Not enough credit", Dialog().message_g.Text);
+			Dialog().SendMessage("onOk");
+			Assert.True(Engine.RunUntil(() => !scene.worker_.on_, 30), Errors());
+			Assert.DoesNotContain(server.Calls, c => c.Key == "politic/boosterPack/buy");
+		}
+	}
+
+	// A real-money purchase: the store is asked, its answer (the billing plug-in's message, sent by the test) is checked
+	// with the server, which grants nothing: no credit, the purchase menu stays open.
+	[Fact]
+	public void RealMoneyPurchaseIsCheckedAndNotGranted()
+	{
+		using (var server = new StandInServer())
+		{
+			Login(server, 50);
+			IAPController.Setup();
+			IAPController.MakeProductList();
+			IAPController.BuyOfProductList(0);
+			Engine.SendMessage("IAPController", "RecieveJSON", "{\"orderId\":\"o1\"}");
+			Engine.SendMessage("IAPController", "DidFinishedInAppPurchase", "o1,p1,0,sig1");
+			Assert.True(Engine.RunUntil(() => server.Calls.Any(c => c.Key == "billing/androidVerifyTransaction"), 100), Errors());
+			Engine.Step(10);
+			var sent = Sent(server, "billing/androidVerifyTransaction");
+			Assert.Equal("sig1", sent["signature"]);
+			Assert.Equal("{\"orderId\":\"o1\"}", sent["signedData"]);
+			Assert.False(IAPController.IsCloseIAPMenu());
+			Assert.Equal(50, Singleton<UserStatus>.Instance.getResourceValue(UserStatus.resourcesCreditKeyName_g));
+			Assert.Empty(Engine.Exceptions);
+		}
+	}
+
+	// A store answer with no purchase under way is not sent for checking.
+	[Fact]
+	public void StoreAnswerWithoutPurchaseIsNotChecked()
+	{
+		using (var server = new StandInServer())
+		{
+			Login(server);
+			IAPController.Setup();
+			Engine.SendMessage("IAPController", "DidFinishedInAppPurchase", "o1,p1,0,sig1");
+			Engine.Step(10);
+			Assert.DoesNotContain(server.Calls, c => c.Key == "billing/androidVerifyTransaction");
+			Assert.False(IAPController.IsCloseIAPMenu());
+		}
+	}
+
+	// The politic scene as PoliticTests opens it (its map loaded) with its shop button, the shop window and its prefabs;
+	// the button opens the window and its support tab is chosen.
+	static ShopWindow OpenShop()
+	{
+		Prefab<TimerIcon>("WaitingIcon");
+		Prefab<PoliticProduceTimer>("ProduceTimer");
+		Prefab<PoliticButton>("Buttons");
+		var root = new GameObject("politic");
+		root.SetActive(false);
+		Make<Camera>("UICamera", root);
+		Make<Camera>("MissionCamera", root);
+		var mapCam = Make<PoliticMapCamera>("MapCameraRoot/MapCamera", root);
+		mapCam.gameObject.AddComponent<Camera>();
+		var map = Make<PoliticMap>("map", root);
+		map.mapCamera_ = mapCam;
+		new GameObject("bgMap").AddComponent<PoliticBgModel>().map_ = map;
+		var politic = root.AddComponent<Politic>();
+		politic.gridMap_ = map;
+		politic.controllers_ = new MonoBehaviour[] { mapCam };
+		root.SetActive(true);
+		politic.setup();
+		Assert.True(Engine.RunUntil(() => map.BuildingList.getBuilding("101") != null, 200));
+
+		Prefab<SpriteText>("jp_font/font");
+		Prefab<MinoOyaji>("MinoOyaji");
+		var prefab = Wire(Prefab<ShopWindow>("Shop/prefab/ShopWindow"), 0);
+		foreach (string name in new[] { "IjyuButton_kari", "KinkeiButton_kari", "KosyouButton_kari" }) Make<UIButton>(name, prefab.gameObject);
+		Wire(Prefab<ShopItemSupport>("ShopItemSupport"), 2);
+		Wire(Prefab<ShopSaleSupportWindow>("ShopSaleSupportWindow"));
+		var shop = Make<Shop>("shop", root);
+		shop.shopButton = Make<CommonButton>("shopButton", root).gameObject;
+		var button = Make<UIButton>("Button", shop.shopButton);
+		Engine.Step(1);
+		Tap(button);
+		Assert.True(Engine.RunUntil(() => UnityEngine.Object.FindObjectOfType(typeof(ShopWindow)) != null, 100), Errors());
+		var window = (ShopWindow)UnityEngine.Object.FindObjectOfType(typeof(ShopWindow));
+		window.SendMessage("changeCategory", ShopCategory.ShopCategoryID.support);
+		Assert.True(Engine.RunUntil(() => Shown(window).Length == 3, 100), Errors());
+		return window;
+	}
+
+	static string[] Shown(ShopWindow window) { return window.GetComponentsInChildren<ShopItemSupport>().Select(i => i.shopItemName_g.Text).ToArray(); }
+
+	// The support items are listed three a page in their table's order; sorted by price the cheapest lead; the next
+	// page holds the rest.
+	[Fact]
+	public void ShopListsItemsByPageAndSorts()
+	{
+		using (var server = new StandInServer())
+		{
+			Login(server, 1000);
+			var window = OpenShop();
+			Assert.Equal(new[] { "Potion 1", "Potion 2", "Potion 3" }, Shown(window));
+			Assert.Equal("1 / 2", window.pageText_g.Text);
+			window.onSortButtonClicked(ShopUpdate.ShopSortType.price);
+			Engine.Step(1);
+			Assert.Equal(new[] { "Potion 4", "Potion 2", "Potion 3" }, Shown(window));
+			window.SendMessage("onNextPageButtonClicked");
+			Engine.Step(1);
+			Assert.Equal(new[] { "Potion 1" }, Shown(window));
+			Assert.Equal("2 / 2", window.pageText_g.Text);
+		}
+	}
+
+	// A listed item bought with credit: its sale window (count 1) and confirmation, the server told, the stock and the
+	// credit the server answers kept.
+	[Fact]
+	public void ItemIsBoughtWithCredit()
+	{
+		using (var server = new StandInServer())
+		{
+			Login(server, 1000);
+			var window = OpenShop();
+			window.GetComponentsInChildren<ShopItemSupport>()[1].SendMessage("onBuyButtonClicked");
+			var sale = (ShopSaleSupportWindow)UnityEngine.Object.FindObjectOfType(typeof(ShopSaleSupportWindow));
+			Assert.Equal("Potion 2", sale.name_g.Text);
+			Assert.Equal("100", sale.total_g.Text);
+			sale.SendMessage("onBuy");
+			Dialog().SendMessage("onOk");
+			var user = Singleton<UserStatus>.Instance;
+			Assert.True(Engine.RunUntil(() => user.getResourceValue(UserStatus.resourcesCreditKeyName_g) == 900, 100), Errors());
+			var sent = Sent(server, "politic/shop/buyShopItem");
+			Assert.Equal("shop_p2", sent["shopItemId"]);
+			Assert.Equal(1.0, sent["quantity"]);
+			Assert.Equal(1, ServiceLocator<PoliticItemInventory>.Instance.get("potion_p2").Amount);
+			Assert.False(ShopItem.isValidate_g);
+		}
+	}
+
+	// A class tab lists only its class; an item the player's credit does not cover takes no purchase.
+	[Fact]
+	public void ShopTabsFilterAndCardsNeedCredit()
+	{
+		using (var server = new StandInServer())
+		{
+			Login(server, 299);
+			var window = OpenShop();
+			window.GetComponentsInChildren<ShopItemSupport>()[0].SendMessage("onBuyButtonClicked");
+			Engine.Step(1);
+			Assert.Null(UnityEngine.Object.FindObjectOfType(typeof(ShopSaleSupportWindow)));
+			window.SendMessage("changeClassify", ShopClassify.ShopClassifyId.c02);
+			Engine.Step(1);
+			Assert.Empty(Shown(window));
+			Assert.Equal("0 / 0", window.pageText_g.Text);
+		}
+	}
+}
