@@ -12,29 +12,11 @@ public class BattleTests : IDisposable
 {
 	public void Dispose() { Singleton<BattleCategory>.Instance.category = BattleCategory.Category.None; }
 
-	// A copy of the stand-in's responses whose executeBattle answer is changed by edit.
-	static string Responses(Func<string, string> edit)
-	{
-		string from = Path.Combine(AppContext.BaseDirectory, "responses");
-		string to = Path.Combine(Path.GetTempPath(), "battle-" + Guid.NewGuid().ToString("N"));
-		foreach (string file in Directory.GetFiles(from, "*", SearchOption.AllDirectories))
-		{
-			string target = Path.Combine(to, Path.GetRelativePath(from, file));
-			Directory.CreateDirectory(Path.GetDirectoryName(target));
-			File.Copy(file, target);
-		}
-		string feed = Path.Combine(to, "battle", "executeBattle.json");
-		File.WriteAllText(feed, edit(File.ReadAllText(feed)));
-		return to;
-	}
-
 	// Logged in, with the battle scene's BattleEnvironment object and the BattleManager that BattleStarter makes
 	// (BattleStarter.Start itself stops at Fader.play: Fader's loading-icon prefab is missing).
 	static BattleManager StartBattle(StandInServer server, BattleCategory.Category category)
 	{
-		Player.Boot(server);
-		Engine.SendMessage("bootup", "devlogin", "tester");
-		Assert.True(Engine.RunUntil(() => Application.loadedLevelName == "afterLogin", 300));
+		TestScene.LogIn(server);
 		Singleton<BattleCategory>.Instance.category = category;
 		Singleton<QuestDataCache>.Instance.IsPlaying = false;
 		new GameObject("BattleEnvironment").AddComponent<BattleEnvironment>();
@@ -80,8 +62,7 @@ public class BattleTests : IDisposable
 	[InlineData("defender", "D")]
 	public void EventListPlaysTheLogBack(string winner, string side)
 	{
-		string responses = Responses(s => s.Replace("\"attacker\"}", "\"" + winner + "\"}"));
-		try
+		TestScene.WithResponses(responses =>
 		{
 			using (var server = new StandInServer(responses))
 			{
@@ -95,8 +76,8 @@ public class BattleTests : IDisposable
 				Assert.Contains("Round_Result_Win_" + side + "0001", names);
 				Assert.Equal("Result_Win_" + side + "0001", names.Last());
 			}
-		}
-		finally { Directory.Delete(responses, true); }
+		}, "battle/executeBattle", File.ReadAllText(Path.Combine(AppContext.BaseDirectory, "responses", "battle", "executeBattle.json"))
+			.Replace("\"attacker\"}", "\"" + winner + "\"}"));
 	}
 
 	// A raid boss beaten: the result figures the result screen shows (its Start and firstUpdate need the scene's
@@ -113,8 +94,7 @@ public class BattleTests : IDisposable
 	[Fact]
 	public void RaidBossResultFigures()
 	{
-		string responses = Responses(s => RaidFeed.Replace('\'', '"'));
-		try
+		TestScene.WithResponses(responses =>
 		{
 			using (var server = new StandInServer(responses))
 			{
@@ -136,8 +116,7 @@ public class BattleTests : IDisposable
 				Assert.Equal(30, result.bonus.items["item11_0000101"]);
 				Assert.Equal(1000, log.getHPResult().defence.maxHP);
 			}
-		}
-		finally { Directory.Delete(responses, true); }
+		}, "battle/executeBattle", RaidFeed.Replace('\'', '"'));
 	}
 
 	// vsSetting's choices as it leaves them in vsSettingCache (toVsBattle: the cost; gotoBattle: rival, bot, category;
@@ -190,8 +169,7 @@ public class BattleTests : IDisposable
 	[Fact]
 	public void RaidBossWarningSpendsNothing()
 	{
-		string responses = Responses(s => "{\"warning\":\"over\"}");
-		try
+		TestScene.WithResponses(responses =>
 		{
 			using (var server = new StandInServer(responses))
 			{
@@ -202,8 +180,7 @@ public class BattleTests : IDisposable
 				Assert.Equal(10, Singleton<UserStatus>.Instance.getActionPointValue(UserStatus.battleActionPointkeyName_g));
 				Assert.Empty(manager.LogManager.getProcessMessages());
 			}
-		}
-		finally { Directory.Delete(responses, true); }
+		}, "battle/executeBattle", "{\"warning\":\"over\"}");
 	}
 
 	static Hashtable Json(string json) { return (Hashtable)MiniJSON.JsonDecode(json.Replace('\'', '"')); }

@@ -13,60 +13,32 @@ using Xunit;
 [Collection("engine")]
 public class CoreRestTests
 {
-	// Objects a scene would hold: "a/b/c" makes each missing level; the last gets the component.
-	static T Make<T>(string path, GameObject root = null) where T : Component
-	{
-		Transform at = root == null ? null : root.transform;
-		foreach (string name in path.Split('/'))
-		{
-			Transform next = at == null ? null : at.Find(name);
-			if (next == null)
-			{
-				next = new GameObject(name).transform;
-				next.parent = at;
-			}
-			at = next;
-		}
-		return at.GetComponent<T>() ?? at.gameObject.AddComponent<T>();
-	}
-
-	// A prefab that Resources.Load serves: an active object kept under an inactive shelf, so only its copies wake.
-	static T Prefab<T>(string path) where T : Component
-	{
-		var shelf = new GameObject("prefabs");
-		shelf.SetActive(false);
-		var g = new GameObject(Path.GetFileName(path));
-		g.transform.parent = shelf.transform;
-		Engine.Prefabs[path] = g;
-		return g.GetComponent<T>() ?? g.AddComponent<T>();
-	}
-
 	// The window controller's camera and the prefabs a message window is made of (global assets in the game).
 	static void Windows()
 	{
 		new GameObject("WinCamera").AddComponent<Camera>().transform.parent = ServiceLocator<ServiceLocatorRoot>.Instance.transform;
-		var color = Prefab<WindowMaskColor>("WindowMaskColor");
-		color.fadeObject = Make<SimpleSprite>("fade", color.gameObject).gameObject;
-		var panel = Prefab<WindowMaskPanel>("WindowMaskPanel");
-		panel.panelObject = Make<UIButton>("panel", panel.gameObject).gameObject;
-		Build(Prefab<MessageWindow>("MessageWindow"));
-		var buttons = Prefab<Transform>("globalMessageWindowButton").gameObject;
-		foreach (string name in new[] { "Cancel", "No", "Ok", "Yes" }) Make<UIButton>(name, buttons).methodToInvoke = "on" + name;
-		Prefab<UIButton>("globalDecideButton");
+		var color = TestScene.Prefab<WindowMaskColor>("WindowMaskColor");
+		color.fadeObject = TestScene.Make<SimpleSprite>("fade", color.gameObject).gameObject;
+		var panel = TestScene.Prefab<WindowMaskPanel>("WindowMaskPanel");
+		panel.panelObject = TestScene.Make<UIButton>("panel", panel.gameObject).gameObject;
+		Build(TestScene.Prefab<MessageWindow>("MessageWindow"));
+		var buttons = TestScene.Prefab<Transform>("globalMessageWindowButton").gameObject;
+		foreach (string name in new[] { "Cancel", "No", "Ok", "Yes" }) TestScene.Make<UIButton>(name, buttons).methodToInvoke = "on" + name;
+		TestScene.Prefab<UIButton>("globalDecideButton");
 	}
 
 	// A message window as its prefab holds it: the message and three sizes, each with its four buttons.
 	static MessageWindow Build(MessageWindow window)
 	{
-		window.message_g = Make<SpriteText>("message", window.gameObject);
+		window.message_g = TestScene.Make<SpriteText>("message", window.gameObject);
 		foreach (string size in new[] { "s", "m", "l" })
 		{
-			var status = Make<MessageWindowStatus>(size, window.gameObject);
-			Make<Transform>("Button", status.gameObject);
-			status.ok_g = Make<UIButton>("ok", status.gameObject);
-			status.cancel_g = Make<UIButton>("cancel", status.gameObject);
-			status.yes_g = Make<UIButton>("yes", status.gameObject);
-			status.no_g = Make<UIButton>("no", status.gameObject);
+			var status = TestScene.Make<MessageWindowStatus>(size, window.gameObject);
+			TestScene.Make<Transform>("Button", status.gameObject);
+			status.ok_g = TestScene.Make<UIButton>("ok", status.gameObject);
+			status.cancel_g = TestScene.Make<UIButton>("cancel", status.gameObject);
+			status.yes_g = TestScene.Make<UIButton>("yes", status.gameObject);
+			status.no_g = TestScene.Make<UIButton>("no", status.gameObject);
 			typeof(MessageWindow).GetField(size + "_g").SetValue(window, status);
 		}
 		return window;
@@ -84,7 +56,7 @@ public class CoreRestTests
 		Engine.Reset();
 		Engine.RealTime = false;
 		WWW.RedirectHost = null;
-		Prefab<LoadingIcon>("jp/Loading/loadingIcon").tipsStyle_ = new GUIStyle();
+		TestScene.Prefab<LoadingIcon>("jp/Loading/loadingIcon").tipsStyle_ = new GUIStyle();
 	}
 
 	// The scene's resources with no bundles: SceneResources.load then serves what Resources.Load serves.
@@ -143,19 +115,19 @@ public class CoreRestTests
 	// The title scene: opening, start, version check, table load ("end"), as the sequencer's inspector lists them.
 	static TitleTransitionSequencer Title()
 	{
-		var seq = Make<TitleTransitionSequencer>("title");
-		var opening = Make<TitleTransitionOpening>("opening", seq.gameObject);
+		var seq = TestScene.Make<TitleTransitionSequencer>("title");
+		var opening = TestScene.Make<TitleTransitionOpening>("opening", seq.gameObject);
 		opening.intervalTime_ = 0.2f;
-		var start = Make<TitleTransitionStart>("start", seq.gameObject);
-		foreach (string child in new[] { "SoundSettingLow", "SoundSettingMid" }) Make<BoxCollider>(child, start.gameObject);
-		Make<Transform>("buttonLayout/sound", start.gameObject);
-		Make<Transform>("buttonLayout/soundLow", start.gameObject);
-		start.text_ = Make<SysFontText>("text", start.gameObject);
-		start.revision_ = Make<SysFontText>("revision", start.gameObject);
-		var end = Make<TitleTransitionLoadWait>("end", seq.gameObject);
-		end.progressBar_ = Make<UIProgressBar>("bar", end.gameObject);
-		end.digital_ = Make<SysFontText>("digital", end.gameObject);
-		seq.sequence_ = new TitleTransition[] { opening, start, Make<TitleTransitionAppCheck>("app_check", seq.gameObject), end };
+		var start = TestScene.Make<TitleTransitionStart>("start", seq.gameObject);
+		foreach (string child in new[] { "SoundSettingLow", "SoundSettingMid" }) TestScene.Make<BoxCollider>(child, start.gameObject);
+		TestScene.Make<Transform>("buttonLayout/sound", start.gameObject);
+		TestScene.Make<Transform>("buttonLayout/soundLow", start.gameObject);
+		start.text_ = TestScene.Make<SysFontText>("text", start.gameObject);
+		start.revision_ = TestScene.Make<SysFontText>("revision", start.gameObject);
+		var end = TestScene.Make<TitleTransitionLoadWait>("end", seq.gameObject);
+		end.progressBar_ = TestScene.Make<UIProgressBar>("bar", end.gameObject);
+		end.digital_ = TestScene.Make<SysFontText>("digital", end.gameObject);
+		seq.sequence_ = new TitleTransition[] { opening, start, TestScene.Make<TitleTransitionAppCheck>("app_check", seq.gameObject), end };
 		return seq;
 	}
 
@@ -222,7 +194,7 @@ public class CoreRestTests
 		using (Answering(403, out string closed))
 		{
 			Player.Boot(server);
-			Prefab<GameRestarterDialog>("jp/ErrorDialog/ErrorRestartGameDialog").skin_ = new GUISkin();
+			TestScene.Prefab<GameRestarterDialog>("jp/ErrorDialog/ErrorRestartGameDialog").skin_ = new GUISkin();
 			WWW.RedirectHost = closed;
 			Engine.SendMessage("bootup", "slogin", "{\"token\":\"t1\",\"host\":\"" + server.Host + "\",\"id\":\"p1\"}");
 			Assert.True(Engine.RunUntil(() => Engine.OpenedURLs.Count > 0, 150), Errors());
@@ -238,10 +210,10 @@ public class CoreRestTests
 		Fresh();
 		var window = new GameObject("optionSound");
 		var option = window.AddComponent<OptionSound>();
-		Make<PackedSprite>("bg", window);
-		option.bgmSlider_ = Make<UISlider>("bgm", window);
-		option.seSlider_ = Make<UISlider>("se", window);
-		option.voiceSlider_ = Make<UISlider>("voice", window);
+		TestScene.Make<PackedSprite>("bg", window);
+		option.bgmSlider_ = TestScene.Make<UISlider>("bgm", window);
+		option.seSlider_ = TestScene.Make<UISlider>("se", window);
+		option.voiceSlider_ = TestScene.Make<UISlider>("voice", window);
 		// As the window controller opens it; the window camera, a global-asset prefab, is missing and stops the rest.
 		window.SendMessage("setup");
 		Engine.Step(2);
@@ -275,7 +247,7 @@ public class CoreRestTests
 		var menu = new GameObject("soundTest");
 		menu.SetActive(false);
 		var test = menu.AddComponent<SoundTestMenu>();
-		test.contents = new[] { Make<SETestWindow>("se", menu).gameObject, Make<Transform>("bgm", menu).gameObject, Make<Transform>("voice", menu).gameObject };
+		test.contents = new[] { TestScene.Make<SETestWindow>("se", menu).gameObject, TestScene.Make<Transform>("bgm", menu).gameObject, TestScene.Make<Transform>("voice", menu).gameObject };
 		menu.SetActive(true);
 		Engine.Step(1);
 		GUI.pressed = "play";
@@ -293,9 +265,9 @@ public class CoreRestTests
 		Fresh();
 		SceneAssets();
 		LoginEnv();
-		Prefab<Transform>("Trans_NameEntry");
-		var title = Make<LoginTitleTransition>("LoginTitle");
-		title.transisition = Make<LoginTransitionScene>("LoginTransition");
+		TestScene.Prefab<Transform>("Trans_NameEntry");
+		var title = TestScene.Make<LoginTitleTransition>("LoginTitle");
+		title.transisition = TestScene.Make<LoginTransitionScene>("LoginTransition");
 		title.nextName = "Trans_NameEntry";
 		title.transisition.ready();
 		Engine.Step(2);
@@ -309,10 +281,10 @@ public class CoreRestTests
 	static LoginEnvironment LoginEnv()
 	{
 		var root = new GameObject("root");
-		Make<MeshRenderer>("LoginEnvironment/Fader", root);
-		Make<SimpleSprite>("BGImage/BG1024", root);
-		Make<Camera>("LoginSceneCamera").tag = "MainCamera";
-		return Make<LoginEnvironment>("LoginEnvironment", root);
+		TestScene.Make<MeshRenderer>("LoginEnvironment/Fader", root);
+		TestScene.Make<SimpleSprite>("BGImage/BG1024", root);
+		TestScene.Make<Camera>("LoginSceneCamera").tag = "MainCamera";
+		return TestScene.Make<LoginEnvironment>("LoginEnvironment", root);
 	}
 
 	// The name-entry screen as its prefab wires it; the name typed in and decided.
@@ -321,12 +293,12 @@ public class CoreRestTests
 		LoginEnv();
 		var screen = new GameObject("Trans_NameEntry");
 		screen.SetActive(false);
-		foreach (string sprite in new[] { "Marquee", "Header", "Attention" }) Make<PackedSprite>(sprite, screen);
-		var field = Make<LoginTextArea>("BG/NameEntryEdit", screen);
+		foreach (string sprite in new[] { "Marquee", "Header", "Attention" }) TestScene.Make<PackedSprite>(sprite, screen);
+		var field = TestScene.Make<LoginTextArea>("BG/NameEntryEdit", screen);
 		field.loginSkin = new GUISkin();
 		var entry = screen.AddComponent<LoginTransNameEntry>();
 		entry.loginTextArea_ = field;
-		var decide = Make<UIButton>("DecideButton", screen);
+		var decide = TestScene.Make<UIButton>("DecideButton", screen);
 		decide.scriptWithMethodToInvoke = entry;
 		decide.methodToInvoke = "onDecide";
 		screen.SetActive(true);
@@ -387,11 +359,11 @@ public class CoreRestTests
 		using (var server = LoginScene())
 		{
 			var env = LoginEnv();
-			Make<DrumPicker>("CountryNamesDrum", Prefab<Transform>("CountryNamesSp").gameObject).menuList_ = new System.Collections.Generic.List<UIButton>();
+			TestScene.Make<DrumPicker>("CountryNamesDrum", TestScene.Prefab<Transform>("CountryNamesSp").gameObject).menuList_ = new System.Collections.Generic.List<UIButton>();
 			var screen = new GameObject("Trans_CountrySelect");
 			screen.SetActive(false);
-			foreach (string child in new[] { "CountryNames", "JapanMap" }) Make<Transform>(child, screen);
-			foreach (string sprite in new[] { "Header", "Marquee" }) Make<PackedSprite>(sprite, screen);
+			foreach (string child in new[] { "CountryNames", "JapanMap" }) TestScene.Make<Transform>(child, screen);
+			foreach (string sprite in new[] { "Header", "Marquee" }) TestScene.Make<PackedSprite>(sprite, screen);
 			var select = screen.AddComponent<LoginCountrySelect>();
 			screen.SetActive(true);
 			Engine.Step(1);
@@ -420,16 +392,16 @@ public class CoreRestTests
 			var env = LoginEnv();
 			ServiceLocator<WebApiClient>.Instance.getMigratePlanCountryStatus("migrate_0001", r => Singleton<MigrateCache>.Instance.setUpMigrateData((Hashtable)r));
 			Assert.True(Engine.RunUntil(() => Singleton<MigrateCache>.Instance.MigratePlan == "migrate_0001", 60));
-			var migrateEnv = Make<MigrateEnv>("MigrateEnv");
+			var migrateEnv = TestScene.Make<MigrateEnv>("MigrateEnv");
 			migrateEnv.setup();
-			var drum = Make<DrumPicker>("CountryNamesDrum", Prefab<Transform>("CountryNamesSp").gameObject);
-			drum.menuList_ = Enumerable.Range(0, 47).Select(i => Make<SpriteText>("region" + i + "/name", drum.gameObject).transform.parent.gameObject.AddComponent<UIButton>()).ToList();
+			var drum = TestScene.Make<DrumPicker>("CountryNamesDrum", TestScene.Prefab<Transform>("CountryNamesSp").gameObject);
+			drum.menuList_ = Enumerable.Range(0, 47).Select(i => TestScene.Make<SpriteText>("region" + i + "/name", drum.gameObject).transform.parent.gameObject.AddComponent<UIButton>()).ToList();
 			var countries = new GameObject("Migration_Trans_CountrySelect");
 			countries.SetActive(false);
-			foreach (string child in new[] { "CountryNames", "JapanMap" }) Make<Transform>(child, countries);
-			foreach (string sprite in new[] { "Header", "Marquee" }) Make<PackedSprite>(sprite, countries);
+			foreach (string child in new[] { "CountryNames", "JapanMap" }) TestScene.Make<Transform>(child, countries);
+			foreach (string sprite in new[] { "Header", "Marquee" }) TestScene.Make<PackedSprite>(sprite, countries);
 			var select = countries.AddComponent<MigrateCountrySelect>();
-			select.rankText = Make<SpriteText>("rank", countries);
+			select.rankText = TestScene.Make<SpriteText>("rank", countries);
 			countries.SetActive(true);
 			Engine.Step(1);
 			var decide = countries.transform.Find("globalDecideButton(Clone)").GetComponent<UIButton>();
@@ -447,23 +419,23 @@ public class CoreRestTests
 
 			var confirm = new GameObject("Migration_Trans_Comfirmation");
 			confirm.SetActive(false);
-			foreach (string sprite in new[] { "Pageboy", "PageboyFrame/PageboySprite", "Attribute" }) Make<SimpleSprite>(sprite, confirm);
-			foreach (string sprite in new[] { "Header", "Marquee" }) Make<PackedSprite>(sprite, confirm);
-			Make<SysFontText>("NameText", confirm);
-			Make<MeshRenderer>("LargeName", confirm);
+			foreach (string sprite in new[] { "Pageboy", "PageboyFrame/PageboySprite", "Attribute" }) TestScene.Make<SimpleSprite>(sprite, confirm);
+			foreach (string sprite in new[] { "Header", "Marquee" }) TestScene.Make<PackedSprite>(sprite, confirm);
+			TestScene.Make<SysFontText>("NameText", confirm);
+			TestScene.Make<MeshRenderer>("LargeName", confirm);
 			var screen = confirm.AddComponent<MigrateComfirmation>();
 			foreach (string button in new[] { "ChabgePageboyButton", "ChangeCountryButton", "FinalDecideButton" })
 			{
-				Make<UIButton>(button, confirm);
-				Prefab<UIButton>(button.Replace("Chabge", "Change") + "_mid");
+				TestScene.Make<UIButton>(button, confirm);
+				TestScene.Prefab<UIButton>(button.Replace("Chabge", "Change") + "_mid");
 			}
 			var final = confirm.transform.Find("FinalDecideButton").GetComponent<UIButton>();
 			final.scriptWithMethodToInvoke = screen;
 			final.methodToInvoke = "onFinalDecide";
-			var window = Prefab<MigrateConfirmWindow>("MigrateConfirmWindow");
-			window.messageWindow = Build(Make<MessageWindow>("window", window.gameObject));
-			var last = Prefab<MigrateLastConfirmWindow>("MigrateLastConfirmWindow");
-			last.messageWindow = Build(Make<MessageWindow>("window", last.gameObject));
+			var window = TestScene.Prefab<MigrateConfirmWindow>("MigrateConfirmWindow");
+			window.messageWindow = Build(TestScene.Make<MessageWindow>("window", window.gameObject));
+			var last = TestScene.Prefab<MigrateLastConfirmWindow>("MigrateLastConfirmWindow");
+			last.messageWindow = Build(TestScene.Make<MessageWindow>("window", last.gameObject));
 			confirm.SetActive(true);
 			Engine.Step(1);
 			Tap(confirm.transform.Find("FinalDecideButton").GetComponent<UIButton>());

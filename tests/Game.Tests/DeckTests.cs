@@ -10,74 +10,45 @@ using Xunit;
 [Collection("engine")]
 public class DeckTests
 {
-	static T Child<T>(Component parent, string name) where T : Component
-	{
-		var g = new GameObject(name);
-		g.transform.parent = parent.transform;
-		return g.GetComponent<T>() ?? g.AddComponent<T>();
-	}
-
 	// Logged in; the scene's SceneResources (no bundles: SceneResources.load reads Resources).
 	static void Login(StandInServer server)
 	{
-		Player.Boot(server);
-		Engine.SendMessage("bootup", "devlogin", "tester");
-		Assert.True(Engine.RunUntil(() => Application.loadedLevelName == "afterLogin", 300));
-		var g = new GameObject("sceneResources");
-		g.SetActive(false);
-		var resources = g.AddComponent<SceneResources>();
-		resources.assetFileName_ = new string[0];
-		resources.isGlobalAssetLoad_ = false;
-		g.SetActive(true);
-	}
-
-	// A prefab: active itself, kept out of the scene under an inactive holder.
-	static GameObject prefabs_;
-	static T Prefab<T>(string name) where T : Component
-	{
-		if (prefabs_ == null)
-		{
-			prefabs_ = new GameObject("prefabs");
-			prefabs_.SetActive(false);
-		}
-		var g = new GameObject(name);
-		g.transform.parent = prefabs_.transform;
-		Engine.Prefabs[name] = g;
-		return g.GetComponent<T>() ?? g.AddComponent<T>();
+		TestScene.LogIn(server);
+		TestScene.AddSceneResources();
 	}
 
 	// The card prefabs the lists instantiate: the base, the card (fablic) with its sprites, its backdrops.
 	static void CardPrefabs()
 	{
-		Prefab<Transform>("base");
-		Prefab<CharacterConflateBase>("characterSpriteBase2");
-		var fablic = Prefab<CharacterConflateFablic>("fablicObj");
+		TestScene.Prefab<Transform>("base");
+		TestScene.Prefab<CharacterConflateBase>("characterSpriteBase2");
+		var fablic = TestScene.Prefab<CharacterConflateFablic>("fablicObj");
 		fablic.gameObject.AddComponent<UIButton3D>();
-		fablic.fowardSprite_ = Child<SimpleSprite>(fablic, "foward");
-		fablic.backSprite_ = Child<SimpleSprite>(fablic, "back");
-		fablic.tropClass_ = Child<PackedSprite>(fablic, "trop");
-		fablic.afterBonus_ = Child<PackedSprite>(fablic, "afterBonus");
-		fablic.timeBonus_ = Child<PackedSprite>(fablic, "timeBonus");
-		fablic.skillRarity_ = Child<PackedSprite>(fablic, "skillRarity");
-		var bg = Prefab<Deck2BG>("deckBG");
-		bg.characterSprite_g = Child<SimpleSprite>(bg, "character");
-		var option = Prefab<DeckSortAndRefineButton>("sortButton2");
-		option.spriteText_ = Child<SpriteText>(option, "label");
+		fablic.fowardSprite_ = TestScene.Make<SimpleSprite>("foward", fablic.gameObject);
+		fablic.backSprite_ = TestScene.Make<SimpleSprite>("back", fablic.gameObject);
+		fablic.tropClass_ = TestScene.Make<PackedSprite>("trop", fablic.gameObject);
+		fablic.afterBonus_ = TestScene.Make<PackedSprite>("afterBonus", fablic.gameObject);
+		fablic.timeBonus_ = TestScene.Make<PackedSprite>("timeBonus", fablic.gameObject);
+		fablic.skillRarity_ = TestScene.Make<PackedSprite>("skillRarity", fablic.gameObject);
+		var bg = TestScene.Prefab<Deck2BG>("deckBG");
+		bg.characterSprite_g = TestScene.Make<SimpleSprite>("character", bg.gameObject);
+		var option = TestScene.Prefab<DeckSortAndRefineButton>("sortButton2");
+		option.spriteText_ = TestScene.Make<SpriteText>("label", option.gameObject);
 		option.spriteText_.gameObject.AddComponent<SpriteTextSetFromMsgTable>();
 		var optionButton = option.gameObject.AddComponent<UIButton>();
 		optionButton.scriptWithMethodToInvoke = option;
-		var stock = Prefab<Deck2StockBase>("StockBase2");
-		stock.baseSprite_ = Child<SimpleSprite>(stock, "sprite");
-		stock.tropClass_ = Child<PackedSprite>(stock, "trop");
+		var stock = TestScene.Prefab<Deck2StockBase>("StockBase2");
+		stock.baseSprite_ = TestScene.Make<SimpleSprite>("sprite", stock.gameObject);
+		stock.tropClass_ = TestScene.Make<PackedSprite>("trop", stock.gameObject);
 	}
 
 	// A sort or refine parent button with its option list.
 	static void SortParent(DeckSortAndRefine sorter, DeckSortAndRefine.Type type, params SortRefine[] options)
 	{
-		var parent = Child<DeckSortAndRefineParentButton>(sorter, type.ToString());
+		var parent = TestScene.Make<DeckSortAndRefineParentButton>(type.ToString(), sorter.gameObject);
 		var button = parent.gameObject.AddComponent<UIButton>();
-		button.spriteText = Child<SpriteText>(button, "label");
-		parent.parentButtonPos_ = Child<Transform>(parent, "options");
+		button.spriteText = TestScene.Make<SpriteText>("label", button.gameObject);
+		parent.parentButtonPos_ = TestScene.Make<Transform>("options", parent.gameObject);
 		parent.type_ = type;
 		parent.sortRefines = options;
 	}
@@ -89,46 +60,46 @@ public class DeckTests
 		var root = new GameObject("deck");
 		root.SetActive(false);
 		var deck = root.AddComponent<DeckScene>();
-		var cards = deck.cards_ = Child<DeckCards>(deck, "cards");
-		cards.selectingFrame_ = Child<PackedSprite>(cards, "frame");
+		var cards = deck.cards_ = TestScene.Make<DeckCards>("cards", deck.gameObject);
+		cards.selectingFrame_ = TestScene.Make<PackedSprite>("frame", cards.gameObject);
 		cards.bgBase_ = new GameObject("bg");
-		cards.pageSprite_ = Child<SpriteText>(cards, "page");
-		cards.sumSprite_ = Child<SpriteText>(cards, "sum");
-		cards.nowPreviewSprite_ = Child<SpriteText>(cards, "count");
-		cards.toHead_ = Child<UIButton>(cards, "head");
-		cards.toNext_ = Child<UIButton>(cards, "next");
-		cards.toPrev_ = Child<UIButton>(cards, "prev");
-		cards.toTail_ = Child<UIButton>(cards, "tail");
-		cards.characters_ = Child<DeckConflateCards_Character>(cards, "characters");
-		cards.tacticses_ = Child<DeckConflateCards_Tactics>(cards, "tactics");
-		cards.storage_ = Child<DeckConflateCards_StrageCharacter>(cards, "storage");
-		var sorter = Child<DeckSortAndRefineCharacter>(cards, "characterSort");
+		cards.pageSprite_ = TestScene.Make<SpriteText>("page", cards.gameObject);
+		cards.sumSprite_ = TestScene.Make<SpriteText>("sum", cards.gameObject);
+		cards.nowPreviewSprite_ = TestScene.Make<SpriteText>("count", cards.gameObject);
+		cards.toHead_ = TestScene.Make<UIButton>("head", cards.gameObject);
+		cards.toNext_ = TestScene.Make<UIButton>("next", cards.gameObject);
+		cards.toPrev_ = TestScene.Make<UIButton>("prev", cards.gameObject);
+		cards.toTail_ = TestScene.Make<UIButton>("tail", cards.gameObject);
+		cards.characters_ = TestScene.Make<DeckConflateCards_Character>("characters", cards.gameObject);
+		cards.tacticses_ = TestScene.Make<DeckConflateCards_Tactics>("tactics", cards.gameObject);
+		cards.storage_ = TestScene.Make<DeckConflateCards_StrageCharacter>("storage", cards.gameObject);
+		var sorter = TestScene.Make<DeckSortAndRefineCharacter>("characterSort", cards.gameObject);
 		sorter.character = (DeckConflateCards_Character)cards.characters_;
 		cards.characterSortRefine_ = sorter;
-		cards.tacticsSortRefine_ = Child<DeckSortAndRefineTactics>(cards, "tacticsSort");
-		cards.storageSortRefine_ = Child<DeckSortAndRefineCharacter>(cards, "storageSort");
-		cards.equipSortRefine_ = Child<DeckSortAndRefineEquip>(cards, "equipSort");
+		cards.tacticsSortRefine_ = TestScene.Make<DeckSortAndRefineTactics>("tacticsSort", cards.gameObject);
+		cards.storageSortRefine_ = TestScene.Make<DeckSortAndRefineCharacter>("storageSort", cards.gameObject);
+		cards.equipSortRefine_ = TestScene.Make<DeckSortAndRefineEquip>("equipSort", cards.gameObject);
 		SortParent(sorter, DeckSortAndRefine.Type.Sort, SortRefine.IdDec, SortRefine.AtkDec);
 		SortParent(sorter, DeckSortAndRefine.Type.Refine, SortRefine.AllRefAttribute, SortRefine.OniRef);
-		var mode = deck.mode_ = Child<DeckMode>(deck, "mode");
+		var mode = deck.mode_ = TestScene.Make<DeckMode>("mode", deck.gameObject);
 		mode.deckScene_ = deck;
-		mode.returnButton_ = Child<UIButton>(mode, "return");
-		var make = Child<DeckMake>(mode, "make");
+		mode.returnButton_ = TestScene.Make<UIButton>("return", mode.gameObject);
+		var make = TestScene.Make<DeckMake>("make", mode.gameObject);
 		mode.deckMake_ = make;
-		make.deckMaskObj_ = Child<UIButton>(make, "mask").gameObject;
-		var back = make.deckBack_ = Child<Deck2Back>(deck, "DeckBack");
+		make.deckMaskObj_ = TestScene.Make<UIButton>("mask", make.gameObject).gameObject;
+		var back = make.deckBack_ = TestScene.Make<Deck2Back>("DeckBack", deck.gameObject);
 		back.deckMake_g = make;
-		back.deckCard_g = Child<Deck2Card>(back, "card");
-		back.deckCardBack_g = Child<Deck2CardBack>(back, "cardBack");
+		back.deckCard_g = TestScene.Make<Deck2Card>("card", back.gameObject);
+		back.deckCardBack_g = TestScene.Make<Deck2CardBack>("cardBack", back.gameObject);
 		back.deckCardBack_g.board_g = new GameObject("board");
-		var preview = deck.preview_ = Child<DeckPreview>(deck, "preview");
-		var character = Child<CharacterConflatePreview_Character>(preview, "Character");
-		character.accession_ = Child<UIButton>(character, "accession");
+		var preview = deck.preview_ = TestScene.Make<DeckPreview>("preview", deck.gameObject);
+		var character = TestScene.Make<CharacterConflatePreview_Character>("Character", preview.gameObject);
+		character.accession_ = TestScene.Make<UIButton>("accession", character.gameObject);
 		preview.characterPreview_ = character;
-		preview.tacticsPreview_ = Child<CharacterConflatePreview_Tactics>(preview, "Tactics");
-		deck.characterButton_ = Child<UIRadioBtn>(deck, "characterTab");
-		deck.tacticsButton_ = Child<UIRadioBtn>(deck, "tacticsTab");
-		deck.storageButton_ = Child<UIRadioBtn>(deck, "storageTab");
+		preview.tacticsPreview_ = TestScene.Make<CharacterConflatePreview_Tactics>("Tactics", preview.gameObject);
+		deck.characterButton_ = TestScene.Make<UIRadioBtn>("characterTab", deck.gameObject);
+		deck.tacticsButton_ = TestScene.Make<UIRadioBtn>("tacticsTab", deck.gameObject);
+		deck.storageButton_ = TestScene.Make<UIRadioBtn>("storageTab", deck.gameObject);
 		root.SetActive(true);
 		return deck;
 	}
@@ -201,20 +172,20 @@ public class DeckTests
 	// A defence panel as deck making holds one: a name mark a post, one tactics post; the post and marker prefabs.
 	static DeckPostPanel MakeDefencePanel(DeckScene deck)
 	{
-		var mark = Prefab<postSettingObject>("settingBase2");
+		var mark = TestScene.Prefab<postSettingObject>("settingBase2");
 		mark.gameObject.AddComponent<PackedSprite>();
-		mark.deckType_ = Child<PackedSprite>(mark, "type");
-		mark.deckCount_ = Child<PackedSprite>(mark, "count");
-		mark.postType_ = Child<PackedSprite>(mark, "post");
-		mark.politicPostType_ = Child<PackedSprite>(mark, "politic");
-		Prefab<CharacterConflatePost>("postBase2");
-		var panel = Child<DeckPostPanelDefence>(deck.mode_.deckMake_, "defence");
+		mark.deckType_ = TestScene.Make<PackedSprite>("type", mark.gameObject);
+		mark.deckCount_ = TestScene.Make<PackedSprite>("count", mark.gameObject);
+		mark.postType_ = TestScene.Make<PackedSprite>("post", mark.gameObject);
+		mark.politicPostType_ = TestScene.Make<PackedSprite>("politic", mark.gameObject);
+		TestScene.Prefab<CharacterConflatePost>("postBase2");
+		var panel = TestScene.Make<DeckPostPanelDefence>("defence", deck.mode_.deckMake_.gameObject);
 		panel.deckType = DeckType.DefenceDeck;
-		panel.tacticsMsg = Child<SpriteText>(panel, "tacticsMsg");
-		panel.postNameObj_ = Enumerable.Range(0, 5).Select(i => Child<Transform>(panel, "name" + i).gameObject).ToList();
+		panel.tacticsMsg = TestScene.Make<SpriteText>("tacticsMsg", panel.gameObject);
+		panel.postNameObj_ = Enumerable.Range(0, 5).Select(i => TestScene.Make<Transform>("name" + i, panel.gameObject).gameObject).ToList();
 		panel.CharacterPosts_ = new List<CharacterConflatePost>();
 		panel.EquipPosts_ = new List<CharacterConflatePost>();
-		var tactics = Child<CharacterConflatePost>(panel, "tacticsPost");
+		var tactics = TestScene.Make<CharacterConflatePost>("tacticsPost", panel.gameObject);
 		tactics.baseType = BaseType.Tactics;
 		panel.TacticsPosts_ = new List<CharacterConflatePost> { tactics };
 		panel.settingPostObject();
@@ -246,17 +217,17 @@ public class DeckTests
 	{
 		var root = new GameObject("saleList");
 		var sale = root.AddComponent<InventorySaleList>();
-		sale.item_g = Child<Transform>(sale, "items").gameObject;
+		sale.item_g = TestScene.Make<Transform>("items", sale.gameObject).gameObject;
 		for (int i = 1; i <= InventorySaleList.sellItemMax_g; i++)
 		{
-			var slot = Child<UIButton>(sale.item_g.transform, "0" + i);
-			Child<SpriteText>(slot, "name");
-			Child<SpriteText>(slot, "price");
+			var slot = TestScene.Make<UIButton>("0" + i, sale.item_g);
+			TestScene.Make<SpriteText>("name", slot.gameObject);
+			TestScene.Make<SpriteText>("price", slot.gameObject);
 		}
-		Child<UIScrollList>(sale, "ItemRoot");
-		sale.total_g = Child<SpriteText>(sale, "total");
-		sale.sellButton_g = Child<UIButton>(sale, "sell");
-		sale.retButtons_g = Enumerable.Range(0, 8).Select(i => Child<UIButton>(sale, "remove" + i)).ToArray();
+		TestScene.Make<UIScrollList>("ItemRoot", sale.gameObject);
+		sale.total_g = TestScene.Make<SpriteText>("total", sale.gameObject);
+		sale.sellButton_g = TestScene.Make<UIButton>("sell", sale.gameObject);
+		sale.retButtons_g = Enumerable.Range(0, 8).Select(i => TestScene.Make<UIButton>("remove" + i, sale.gameObject)).ToArray();
 		return sale;
 	}
 

@@ -15,29 +15,14 @@ public class PoliticTests
 		return g;
 	}
 
-	static void Prefab(string name, Type component)
-	{
-		var g = new GameObject(name);
-		g.SetActive(false);
-		g.AddComponent(component);
-		Engine.Prefabs[name] = g;
-	}
-
 	// Logged in, then the politic scene's objects as the scene wires them; its map loaded.
 	static Politic OpenPolitic(StandInServer server)
 	{
-		Player.Boot(server);
-		Engine.SendMessage("bootup", "devlogin", "tester");
-		Assert.True(Engine.RunUntil(() => Application.loadedLevelName == "afterLogin", 300));
-		var scene = new GameObject("sceneResources");
-		scene.SetActive(false);
-		var resources = scene.AddComponent<SceneResources>();
-		resources.assetFileName_ = new string[0];
-		resources.isGlobalAssetLoad_ = false;
-		scene.SetActive(true);
-		Prefab("WaitingIcon", typeof(TimerIcon));
-		Prefab("ProduceTimer", typeof(PoliticProduceTimer));
-		Prefab("Buttons", typeof(PoliticButton));
+		TestScene.LogIn(server);
+		TestScene.AddSceneResources();
+		TestScene.Prefab<TimerIcon>("WaitingIcon");
+		TestScene.Prefab<PoliticProduceTimer>("ProduceTimer");
+		TestScene.Prefab<PoliticButton>("Buttons");
 
 		var root = new GameObject("politic");
 		root.SetActive(false);

@@ -14,45 +14,20 @@ using Xunit;
 [Collection("engine")]
 public class QuestTests
 {
-	static void Login(StandInServer server)
-	{
-		Player.Boot(server);
-		Engine.SendMessage("bootup", "devlogin", "tester");
-		Assert.True(Engine.RunUntil(() => Application.loadedLevelName == "afterLogin", 300));
-	}
+	static SpriteText Text(string name, GameObject parent) { return TestScene.Make<SpriteText>(name, parent); }
 
-	static T Make<T>(string name, GameObject parent = null) where T : Component
-	{
-		var g = new GameObject(name);
-		if (parent != null) g.transform.parent = parent.transform;
-		return g.AddComponent<T>();
-	}
-
-	static SpriteText Text(string name, GameObject parent) { return Make<SpriteText>(name, parent); }
-
-	// Runs body against a stand-in server whose responses are a copy of the shared ones with the
+	// Runs body, logged in, against a stand-in server on TestScene.WithResponses' copy of the responses with the
 	// given answers ("group/api", json, ...) replaced; the copy's folder is handed to body.
 	static void WithServer(Action<StandInServer, string> body, params string[] answers)
 	{
-		string from = Path.Combine(AppContext.BaseDirectory, "responses");
-		string to = Path.Combine(Path.GetTempPath(), "responses-" + Guid.NewGuid().ToString("N"));
-		foreach (string f in Directory.GetFiles(from, "*", SearchOption.AllDirectories))
+		TestScene.WithResponses(responses =>
 		{
-			string target = Path.Combine(to, Path.GetRelativePath(from, f));
-			Directory.CreateDirectory(Path.GetDirectoryName(target));
-			File.Copy(f, target);
-		}
-		for (int i = 0; i < answers.Length; i += 2)
-			File.WriteAllText(Path.Combine(to, answers[i] + ".json"), answers[i + 1]);
-		try
-		{
-			using (var server = new StandInServer(to))
+			using (var server = new StandInServer(responses))
 			{
-				Login(server);
-				body(server, to);
+				TestScene.LogIn(server);
+				body(server, responses);
 			}
-		}
-		finally { Directory.Delete(to, true); }
+		}, answers);
 	}
 
 	static string Compile(string source)
@@ -84,12 +59,12 @@ public class QuestTests
 		var go = new GameObject("hud");
 		go.SetActive(false);
 		var hud = go.AddComponent<QuestHUDController>();
-		hud.deckButton_ = Make<UIButton>("deckButton", go);
-		hud.raidBossButton_ = Make<UIButton>("raidBossButton", go);
-		hud.itemButton_ = Make<UIButton>("itemButton", go);
+		hud.deckButton_ = TestScene.Make<UIButton>("deckButton", go);
+		hud.raidBossButton_ = TestScene.Make<UIButton>("raidBossButton", go);
+		hud.itemButton_ = TestScene.Make<UIButton>("itemButton", go);
 		var ratio = new GameObject("advanceRatio");
 		ratio.transform.parent = go.transform;
-		Make<UIProgressBar>("bar", ratio);
+		TestScene.Make<UIProgressBar>("bar", ratio);
 		foreach (string n in new[] { "ratio", "rule", "cost", "costNum" }) Text(n, ratio);
 		hud.advanceRatio_ = ratio.AddComponent<QuestAdvanceRatio>();
 		go.SetActive(true);
@@ -139,15 +114,15 @@ public class QuestTests
 		go.SetActive(false);
 		var root = new GameObject("selectRoot");
 		root.transform.parent = go.transform;
-		Make<SimpleSprite>("bgImage1", root);
-		Make<SimpleSprite>("bgImage2", root);
+		TestScene.Make<SimpleSprite>("bgImage1", root);
+		TestScene.Make<SimpleSprite>("bgImage2", root);
 		var transition = go.AddComponent<QuestSelectFrameTransition>();
 		transition.frames_ = Enumerable.Range(0, 7).Select(i => new GameObject("frame" + i)).ToArray();
 		transition.bgImage_ = new[] { new GameObject("bg0"), new GameObject("bg1") };
 		transition.navigator_ = new GameObject("navigator");
 		transition.eventNavigator_ = new GameObject("eventNavigator");
 		var select = go.AddComponent<QuestSelect>();
-		select.politicButton_ = Make<UIButton>("politicButton");
+		select.politicButton_ = TestScene.Make<UIButton>("politicButton");
 		go.SetActive(true);
 		return select;
 	}
@@ -166,7 +141,7 @@ public class QuestTests
 	{
 		using (var server = new StandInServer())
 		{
-			Login(server);
+			TestScene.LogIn(server);
 			SetupQuestData();
 			var select = MakeQuestSelect();
 			select.Transition.setup(QuestSelectFrameTransition.Type.areaSelect);
@@ -174,7 +149,7 @@ public class QuestTests
 			Assert.True(Engine.RunUntil(() => Application.loadedLevelName == "quest", 300));
 
 			SetupQuestData(false);
-			var deck = Make<QuestDeckConstructor>("deck");
+			var deck = TestScene.Make<QuestDeckConstructor>("deck");
 			var stats = new[] { "attack", "defence", "intelligence" }.Select(n => Text(n, deck.gameObject)).ToArray();
 			deck.setup();
 
@@ -189,29 +164,29 @@ public class QuestTests
 	// GlobalButton's prefabs (the back and politic buttons, private fields).
 	static Lesson MakeLesson(int rows)
 	{
-		var lesson = Make<Lesson>("Lesson", new GameObject("root"));
-		lesson.toHead_ = Make<UIButton>("toTop");
-		lesson.toPrev_ = Make<UIButton>("up");
-		lesson.toNext_ = Make<UIButton>("down");
-		lesson.toTail_ = Make<UIButton>("toBottom");
-		lesson.beginnerButton_ = Make<UIButton>("beginnerButton");
-		lesson.intermediateButton_ = Make<UIButton>("intermediateButton");
-		lesson.advancedButton_ = Make<UIButton>("advancedButton");
+		var lesson = TestScene.Make<Lesson>("Lesson", new GameObject("root"));
+		lesson.toHead_ = TestScene.Make<UIButton>("toTop");
+		lesson.toPrev_ = TestScene.Make<UIButton>("up");
+		lesson.toNext_ = TestScene.Make<UIButton>("down");
+		lesson.toTail_ = TestScene.Make<UIButton>("toBottom");
+		lesson.beginnerButton_ = TestScene.Make<UIButton>("beginnerButton");
+		lesson.intermediateButton_ = TestScene.Make<UIButton>("intermediateButton");
+		lesson.advancedButton_ = TestScene.Make<UIButton>("advancedButton");
 		foreach (var b in new[] { lesson.beginnerButton_, lesson.intermediateButton_, lesson.advancedButton_ })
-			Make<PackedSprite>("newGradeIcon", b.gameObject);
+			TestScene.Make<PackedSprite>("newGradeIcon", b.gameObject);
 		foreach (string f in new[] { "backButton_", "politicButton_" })
-			typeof(Lesson).GetField(f, BindingFlags.NonPublic | BindingFlags.Instance).SetValue(lesson, Make<UIButton>(f));
-		var receiver = Make<LessonButtonReceiver>("buttonRoot");
+			typeof(Lesson).GetField(f, BindingFlags.NonPublic | BindingFlags.Instance).SetValue(lesson, TestScene.Make<UIButton>(f));
+		var receiver = TestScene.Make<LessonButtonReceiver>("buttonRoot");
 		receiver.buttons_ = new UIButton[rows];
 		receiver.displayEntries_ = new LessonMissionDisplayEntry[rows];
 		for (int i = 0; i < rows; i++)
 		{
-			receiver.buttons_[i] = Make<UIButton>("button" + i);
-			var entry = receiver.displayEntries_[i] = Make<LessonMissionDisplayEntry>("entry" + i);
+			receiver.buttons_[i] = TestScene.Make<UIButton>("button" + i);
+			var entry = receiver.displayEntries_[i] = TestScene.Make<LessonMissionDisplayEntry>("entry" + i);
 			entry.categoryText_ = Text("category", entry.gameObject);
 			entry.titleText_ = Text("title", entry.gameObject);
 			entry.oldListIcon_ = new GameObject("old");
-			entry.newListIcon_ = Make<PackedSprite>("new").gameObject;
+			entry.newListIcon_ = TestScene.Make<PackedSprite>("new").gameObject;
 		}
 		lesson.buttonReceiver_ = receiver;
 		return lesson;
@@ -231,10 +206,10 @@ public class QuestTests
 	// run to the end.
 	static Lesson ShowLessons(StandInServer server)
 	{
-		Login(server);
+		TestScene.LogIn(server);
 		var lesson = MakeLesson(3);
 		Engine.Step(1);
-		var manager = Make<LessonMissionSimpleStatusManager>("LessonMissionSimpleStatusManager", lesson.gameObject);
+		var manager = TestScene.Make<LessonMissionSimpleStatusManager>("LessonMissionSimpleStatusManager", lesson.gameObject);
 		lesson.lessonMissionSimpleStatusManager_ = manager;
 		IEnumerator setup = manager.setup(FilterButton("category"), FilterButton("arrival"), lesson);
 		Assert.True(Engine.RunUntil(() => !setup.MoveNext(), 300));
@@ -351,7 +326,7 @@ public class QuestTests
 	{
 		using (var server = new StandInServer())
 		{
-			Login(server);
+			TestScene.LogIn(server);
 			long now = ServiceLocator<ClockTimer>.Instance.Sec;
 			var cache = new GiganticRaidBossDataCache();
 			Func<string, long, GiganticRaidBossDataCache> set = (status, end) =>
@@ -374,7 +349,7 @@ public class QuestTests
 	{
 		using (var server = new StandInServer())
 		{
-			Login(server);
+			TestScene.LogIn(server);
 			// The raid boss scene's object with its tap mask (its Start needs the scene's prefabs).
 			var go = new GameObject("RaidBoss");
 			go.SetActive(false);

@@ -10,38 +10,6 @@ using Xunit;
 [Collection("engine")]
 public class ShopTests
 {
-	// "a/b" under root: each missing level is made; the last gets the component.
-	static T Make<T>(string path, GameObject root) where T : Component
-	{
-		Transform at = root.transform;
-		foreach (string name in path.Split('/'))
-		{
-			Transform next = at.Find(name);
-			if (next == null)
-			{
-				next = new GameObject(name).transform;
-				next.parent = at;
-			}
-			at = next;
-		}
-		return at.GetComponent<T>() ?? at.gameObject.AddComponent<T>();
-	}
-
-	// A prefab Resources.Load serves: active itself, kept under an inactive shelf.
-	static GameObject shelf_;
-	static T Prefab<T>(string path) where T : Component
-	{
-		if (shelf_ == null)
-		{
-			shelf_ = new GameObject("prefabs");
-			shelf_.SetActive(false);
-		}
-		var g = new GameObject(path);
-		g.transform.parent = shelf_.transform;
-		Engine.Prefabs[path] = g;
-		return g.AddComponent<T>();
-	}
-
 	// The inspector's wiring as a scene holds it: each unset public field of a component or object type gets a child
 	// carrying it; the game's own components among them are wired in turn, depth levels down.
 	static T Wire<T>(T c, int depth = 1) where T : Component
@@ -77,50 +45,42 @@ public class ShopTests
 	// assets: cameras, window masks, message window, back button.
 	static void Login(StandInServer server, int credit = 0)
 	{
-		Player.Boot(server);
-		Engine.SendMessage("bootup", "devlogin", "tester");
-		Assert.True(Engine.RunUntil(() => Application.loadedLevelName == "afterLogin", 300));
+		TestScene.LogIn(server);
 		var user = Singleton<UserStatus>.Instance;
 		user.updateLimits(new Hashtable { { "limits", new Hashtable { { "character", 100.0 } } } });
 		user.setResourceValue(UserStatus.resourcesCreditKeyName_g, credit);
-		shelf_ = null;
-		var scene = new GameObject("sceneResources");
-		scene.SetActive(false);
-		var resources = scene.AddComponent<SceneResources>();
-		resources.assetFileName_ = new string[0];
-		resources.isGlobalAssetLoad_ = false;
-		scene.SetActive(true);
+		TestScene.AddSceneResources();
 		new GameObject("WinCamera").AddComponent<Camera>().transform.parent = ServiceLocator<ServiceLocatorRoot>.Instance.transform;
 		new GameObject("MainCamera").AddComponent<Camera>().tag = "MainCamera";
-		var color = Prefab<WindowMaskColor>("WindowMaskColor");
-		color.fadeObject = Make<SimpleSprite>("fade", color.gameObject).gameObject;
-		var panel = Prefab<WindowMaskPanel>("WindowMaskPanel");
-		panel.panelObject = Make<UIButton>("panel", panel.gameObject).gameObject;
-		var window = Prefab<MessageWindow>("MessageWindow");
-		window.message_g = Make<SpriteText>("message", window.gameObject);
+		var color = TestScene.Prefab<WindowMaskColor>("WindowMaskColor");
+		color.fadeObject = TestScene.Make<SimpleSprite>("fade", color.gameObject).gameObject;
+		var panel = TestScene.Prefab<WindowMaskPanel>("WindowMaskPanel");
+		panel.panelObject = TestScene.Make<UIButton>("panel", panel.gameObject).gameObject;
+		var window = TestScene.Prefab<MessageWindow>("MessageWindow");
+		window.message_g = TestScene.Make<SpriteText>("message", window.gameObject);
 		foreach (string size in new[] { "s", "m", "l" })
 		{
-			var status = Wire(Make<MessageWindowStatus>(size, window.gameObject));
-			Make<Transform>("Button", status.gameObject);
+			var status = Wire(TestScene.Make<MessageWindowStatus>(size, window.gameObject));
+			TestScene.Make<Transform>("Button", status.gameObject);
 			typeof(MessageWindow).GetField(size + "_g").SetValue(window, status);
 		}
-		var buttons = Prefab<Transform>("globalMessageWindowButton").gameObject;
-		foreach (string name in new[] { "Cancel", "No", "Ok", "Yes" }) Make<UIButton>(name, buttons);
-		Prefab<EZScreenPlacement>("globalBackButton").gameObject.AddComponent<UIButton>();
+		var buttons = TestScene.Prefab<Transform>("globalMessageWindowButton").gameObject;
+		foreach (string name in new[] { "Cancel", "No", "Ok", "Yes" }) TestScene.Make<UIButton>(name, buttons);
+		TestScene.Prefab<EZScreenPlacement>("globalBackButton").gameObject.AddComponent<UIButton>();
 		Engine.Exceptions.Clear();
 	}
 
 	// The reward window's prefab: title, eight plates of name and count, the button.
 	static void RewardPrefab()
 	{
-		var prefab = Prefab<RewardMenu>("RewardMenu");
+		var prefab = TestScene.Prefab<RewardMenu>("RewardMenu");
 		for (int i = 1; i <= 8; i++)
 		{
-			Make<SpriteText>("BaseMenu/0" + i + "/item", prefab.gameObject);
-			Make<SpriteText>("BaseMenu/0" + i + "/count", prefab.gameObject);
+			TestScene.Make<SpriteText>("BaseMenu/0" + i + "/item", prefab.gameObject);
+			TestScene.Make<SpriteText>("BaseMenu/0" + i + "/count", prefab.gameObject);
 		}
-		Make<SpriteText>("BaseMenu/Name/mess", prefab.gameObject);
-		Make<UIButton>("BaseMenu/ok", prefab.gameObject);
+		TestScene.Make<SpriteText>("BaseMenu/Name/mess", prefab.gameObject);
+		TestScene.Make<UIButton>("BaseMenu/ok", prefab.gameObject);
 	}
 
 	static string Text(GameObject root, string path) { return root.transform.Find(path).GetComponent<SpriteText>().Text; }
@@ -179,7 +139,7 @@ public class ShopTests
 		var scene = new GameObject("onikuji");
 		scene.SetActive(false);
 		var lottery = scene.AddComponent<onikuji>();
-		lottery.numBusho_ = Make<SpriteText>("numBusho", scene).gameObject;
+		lottery.numBusho_ = TestScene.Make<SpriteText>("numBusho", scene).gameObject;
 		var work = new GameObject("work").AddComponent<onikujiWork>();
 		work.onikuji = lottery;
 		work.init();
@@ -259,24 +219,24 @@ public class ShopTests
 		var root = new GameObject("boosterPack");
 		root.SetActive(false);
 		var scene = root.AddComponent<BoosterPackScene>();
-		scene.worker_ = Make<BoosterPack_Work>("worker", root);
+		scene.worker_ = TestScene.Make<BoosterPack_Work>("worker", root);
 		scene.worker_.boosterPack_ = scene;
-		var menu = Prefab<Transform>("ButtonLayout").gameObject;
-		Make<UIButton>("deckButtonLayout/deckButton", menu);
-		Make<UIButton>("creditButtonLayout/creditButton", menu);
-		var pack = Prefab<BoosterPackObject>("boosterObject");
+		var menu = TestScene.Prefab<Transform>("ButtonLayout").gameObject;
+		TestScene.Make<UIButton>("deckButtonLayout/deckButton", menu);
+		TestScene.Make<UIButton>("creditButtonLayout/creditButton", menu);
+		var pack = TestScene.Prefab<BoosterPackObject>("boosterObject");
 		pack.worker_ = scene.worker_;
-		Make<PackedSprite>("band", Wire(pack).gameObject);
-		Prefab<PackedSprite>("specIcon");
-		Prefab<AsyncLoadSprite>("boosterPackImage");
-		Wire(Prefab<boosterPackChara>("eff_BP_2D_if_Chara_01"));
-		Wire(Prefab<boosterPackParam>("eff_BP_Busho_Param"));
-		Prefab<Transform>("eff_BP_2D_Root");
-		Prefab<Transform>("eff_BP_3D_Event_01");
+		TestScene.Make<PackedSprite>("band", Wire(pack).gameObject);
+		TestScene.Prefab<PackedSprite>("specIcon");
+		TestScene.Prefab<AsyncLoadSprite>("boosterPackImage");
+		Wire(TestScene.Prefab<boosterPackChara>("eff_BP_2D_if_Chara_01"));
+		Wire(TestScene.Prefab<boosterPackParam>("eff_BP_Busho_Param"));
+		TestScene.Prefab<Transform>("eff_BP_2D_Root");
+		TestScene.Prefab<Transform>("eff_BP_3D_Event_01");
 		scene.character_ = pack;
 		Wire(scene).colliderObject_.gameObject.AddComponent<BoxCollider>();
-		Make<PackedSprite>("bg", root);
-		Make<PackedSprite>("credit/bg", root);
+		TestScene.Make<PackedSprite>("bg", root);
+		TestScene.Make<PackedSprite>("credit/bg", root);
 		root.SetActive(true);
 		Assert.True(Engine.RunUntil(() => scene.character_ != pack, 100), Errors());
 		return scene;
@@ -367,16 +327,16 @@ public class ShopTests
 	// the button opens the window and its support tab is chosen.
 	static ShopWindow OpenShop()
 	{
-		Prefab<TimerIcon>("WaitingIcon");
-		Prefab<PoliticProduceTimer>("ProduceTimer");
-		Prefab<PoliticButton>("Buttons");
+		TestScene.Prefab<TimerIcon>("WaitingIcon");
+		TestScene.Prefab<PoliticProduceTimer>("ProduceTimer");
+		TestScene.Prefab<PoliticButton>("Buttons");
 		var root = new GameObject("politic");
 		root.SetActive(false);
-		Make<Camera>("UICamera", root);
-		Make<Camera>("MissionCamera", root);
-		var mapCam = Make<PoliticMapCamera>("MapCameraRoot/MapCamera", root);
+		TestScene.Make<Camera>("UICamera", root);
+		TestScene.Make<Camera>("MissionCamera", root);
+		var mapCam = TestScene.Make<PoliticMapCamera>("MapCameraRoot/MapCamera", root);
 		mapCam.gameObject.AddComponent<Camera>();
-		var map = Make<PoliticMap>("map", root);
+		var map = TestScene.Make<PoliticMap>("map", root);
 		map.mapCamera_ = mapCam;
 		new GameObject("bgMap").AddComponent<PoliticBgModel>().map_ = map;
 		var politic = root.AddComponent<Politic>();
@@ -386,15 +346,15 @@ public class ShopTests
 		politic.setup();
 		Assert.True(Engine.RunUntil(() => map.BuildingList.getBuilding("101") != null, 200));
 
-		Prefab<SpriteText>("jp_font/font");
-		Prefab<MinoOyaji>("MinoOyaji");
-		var prefab = Wire(Prefab<ShopWindow>("Shop/prefab/ShopWindow"), 0);
-		foreach (string name in new[] { "IjyuButton_kari", "KinkeiButton_kari", "KosyouButton_kari" }) Make<UIButton>(name, prefab.gameObject);
-		Wire(Prefab<ShopItemSupport>("ShopItemSupport"), 2);
-		Wire(Prefab<ShopSaleSupportWindow>("ShopSaleSupportWindow"));
-		var shop = Make<Shop>("shop", root);
-		shop.shopButton = Make<CommonButton>("shopButton", root).gameObject;
-		var button = Make<UIButton>("Button", shop.shopButton);
+		TestScene.Prefab<SpriteText>("jp_font/font");
+		TestScene.Prefab<MinoOyaji>("MinoOyaji");
+		var prefab = Wire(TestScene.Prefab<ShopWindow>("Shop/prefab/ShopWindow"), 0);
+		foreach (string name in new[] { "IjyuButton_kari", "KinkeiButton_kari", "KosyouButton_kari" }) TestScene.Make<UIButton>(name, prefab.gameObject);
+		Wire(TestScene.Prefab<ShopItemSupport>("ShopItemSupport"), 2);
+		Wire(TestScene.Prefab<ShopSaleSupportWindow>("ShopSaleSupportWindow"));
+		var shop = TestScene.Make<Shop>("shop", root);
+		shop.shopButton = TestScene.Make<CommonButton>("shopButton", root).gameObject;
+		var button = TestScene.Make<UIButton>("Button", shop.shopButton);
 		Engine.Step(1);
 		Tap(button);
 		Assert.True(Engine.RunUntil(() => UnityEngine.Object.FindObjectOfType(typeof(ShopWindow)) != null, 100), Errors());

@@ -57,25 +57,11 @@ public class StartTests
 			Assert.Equal("dev-player", ServiceLocator<Configs>.Instance.PlayerId);
 		}
 	}
-	// A copy of the stand-in's responses, to change one answer in.
-	static string CopyResponses()
-	{
-		string from = Path.Combine(AppContext.BaseDirectory, "responses");
-		string to = Path.Combine(Path.GetTempPath(), "responses-" + Guid.NewGuid().ToString("N"));
-		foreach (string file in Directory.GetFiles(from, "*", SearchOption.AllDirectories))
-		{
-			string target = Path.Combine(to, Path.GetRelativePath(from, file));
-			Directory.CreateDirectory(Path.GetDirectoryName(target));
-			File.Copy(file, target);
-		}
-		return to;
-	}
 
 	[Fact]
 	public void DevLoginAnsweredInMsgPack()
 	{
-		string responses = CopyResponses();
-		try
+		TestScene.WithResponses(responses =>
 		{
 			File.Delete(Path.Combine(responses, "debug", "devLogin.json"));
 			var answer = new Hashtable { { "succeeded", true }, { "token", "mp-token" }, { "now", 1765670400 }, { "playerId", "mp-player" } };
@@ -88,37 +74,34 @@ public class StartTests
 				Assert.True(RunTo("afterLogin", 300));
 				Assert.Equal("mp-player", ServiceLocator<Configs>.Instance.PlayerId);
 			}
-		}
-		finally { Directory.Delete(responses, true); }
+		});
 	}
 
 	[Fact]
 	public void DevLoginHttpErrorStaysInBootup()
 	{
-		string responses = CopyResponses();
 		var error = Console.Error;
 		var log = new StringWriter();
-		try
+		TestScene.WithResponses(responses =>
 		{
-			File.Delete(Path.Combine(responses, "debug", "devLogin.json"));
-			Console.SetError(log);
-			using (var server = new StandInServer(responses))
+			try
 			{
-				Player.Boot(server);
-				Engine.SendMessage("bootup", "devlogin", "tester");
+				File.Delete(Path.Combine(responses, "debug", "devLogin.json"));
+				Console.SetError(log);
+				using (var server = new StandInServer(responses))
+				{
+					Player.Boot(server);
+					Engine.SendMessage("bootup", "devlogin", "tester");
 
-				Assert.False(RunTo("afterLogin", 60));
-				Assert.Equal("bootup", Application.loadedLevelName);
-				Assert.Contains(server.Calls, c => c.Key == "debug/devLogin");
-				Assert.False(ServiceLocator<SessionKeeper>.Instance.IsValid);
+					Assert.False(RunTo("afterLogin", 60));
+					Assert.Equal("bootup", Application.loadedLevelName);
+					Assert.Contains(server.Calls, c => c.Key == "debug/devLogin");
+					Assert.False(ServiceLocator<SessionKeeper>.Instance.IsValid);
+				}
+				// WebApiClient's default error notifier logs the API and the HTTP status.
+				Assert.Contains("ERROR: WebAPI api = debug/devLogin error = 404", log.ToString());
 			}
-			// WebApiClient's default error notifier logs the API and the HTTP status.
-			Assert.Contains("ERROR: WebAPI api = debug/devLogin error = 404", log.ToString());
-		}
-		finally
-		{
-			Console.SetError(error);
-			Directory.Delete(responses, true);
-		}
+			finally { Console.SetError(error); }
+		});
 	}
 }

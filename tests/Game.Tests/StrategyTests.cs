@@ -1,7 +1,6 @@
 using System;
 using System.Collections;
 using System.Collections.Generic;
-using System.IO;
 using System.Linq;
 using System.Reflection;
 using GameServer;
@@ -25,25 +24,8 @@ public class StrategyTests : IDisposable
 	static StandInServer LoggedIn(string responses = null)
 	{
 		var server = new StandInServer(responses);
-		Player.Boot(server);
-		Engine.SendMessage("bootup", "devlogin", "tester");
-		Assert.True(Engine.RunUntil(() => Application.loadedLevelName == "afterLogin", 300));
+		TestScene.LogIn(server);
 		return server;
-	}
-
-	// The stand-in's responses copied, with the event statuses the server answers replaced.
-	static string ResponsesWithEvents(string events)
-	{
-		string from = Path.Combine(AppContext.BaseDirectory, "responses");
-		string to = Path.Combine(Path.GetTempPath(), "strategy-responses-" + Guid.NewGuid().ToString("N"));
-		foreach (string file in Directory.GetFiles(from, "*", SearchOption.AllDirectories))
-		{
-			string target = Path.Combine(to, Path.GetRelativePath(from, file));
-			Directory.CreateDirectory(Path.GetDirectoryName(target));
-			File.Copy(file, target);
-		}
-		File.WriteAllText(Path.Combine(to, "common", "getEventStatuses.json"), events);
-		return to;
 	}
 
 	// The global status bar as its scene holds it: the view with its mask layer and player entry.
@@ -78,8 +60,7 @@ public class StrategyTests : IDisposable
 	[Fact]
 	public void WarMapStatusGivesFieldTeamAndCells()
 	{
-		string responses = ResponsesWithEvents("{\"strategy\":{\"isEntry\":false,\"status\":\"open\",\"closeTime\":4102444800,\"endTime\":4102444800}}");
-		try
+		TestScene.WithResponses(responses =>
 		{
 			using (LoggedIn(responses))
 			{
@@ -96,8 +77,7 @@ public class StrategyTests : IDisposable
 				Assert.Equal(new[] { "x1y1", "x2y1" }, cache.MapData.Keys.Cast<string>().OrderBy(k => k));
 				Assert.Equal("Castle Gate", StrategyLogAnalizer.convToTerrainName(field, (string)cache.SelfData["position"]));
 			}
-		}
-		finally { Directory.Delete(responses, true); }
+		}, "common/getEventStatuses", "{\"strategy\":{\"isEntry\":false,\"status\":\"open\",\"closeTime\":4102444800,\"endTime\":4102444800}}");
 	}
 
 	[Theory]
@@ -215,8 +195,7 @@ public class StrategyTests : IDisposable
 	[Fact]
 	public void TurfWarNewcomerIsEnteredIntoATeam()
 	{
-		string responses = ResponsesWithEvents("{\"turfWar\":{\"status\":\"open\",\"closeWarTime\":4102444800,\"endWarTime\":4102444800}}");
-		try
+		TestScene.WithResponses(responses =>
 		{
 			using (var server = LoggedIn(responses))
 			{
@@ -229,8 +208,7 @@ public class StrategyTests : IDisposable
 				Assert.Contains(server.Calls, c => c.Key == "turfWar/entryWar");
 				Assert.True(cache.IsOpen);
 			}
-		}
-		finally { Directory.Delete(responses, true); }
+		}, "common/getEventStatuses", "{\"turfWar\":{\"status\":\"open\",\"closeWarTime\":4102444800,\"endWarTime\":4102444800}}");
 	}
 
 	[Theory]
@@ -238,8 +216,7 @@ public class StrategyTests : IDisposable
 	[InlineData("{}", null)]
 	public void SiegeBriefingFetchesTheBriefOrGoesBackToPolitics(string events, string brief)
 	{
-		string responses = ResponsesWithEvents(events);
-		try
+		TestScene.WithResponses(responses =>
 		{
 			using (var server = LoggedIn(responses))
 			{
@@ -255,8 +232,7 @@ public class StrategyTests : IDisposable
 				else
 					Assert.True(Engine.RunUntil(() => Application.loadedLevelName == "politic", 300));
 			}
-		}
-		finally { Directory.Delete(responses, true); }
+		}, "common/getEventStatuses", events);
 	}
 
 	[Fact]
