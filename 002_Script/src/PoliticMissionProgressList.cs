@@ -1015,6 +1015,8 @@ public class PoliticMissionProgressList :
 	/// never touches checkList_.
 	/// </summary>
 	IEnumerator wakeupMissionSlicer() {
+		// Counted across passes, so a table of fewer than 11 missions still yields.
+		int		checkCount = 0;
 		while ( true ) {
 			while ( 0 == missionTable_.Count ) {
 				yield return null;
@@ -1024,7 +1026,6 @@ public class PoliticMissionProgressList :
 				missionIds_ = missionTable_.Keys;
 			}
 
-			int		checkCount = 0;
 			foreach ( string missionCode in missionIds_ ) {
 				// ミッションが上限を超えてないか
 				while ( checkList_.Count >= listMax_ ) {

@@ -1,6 +1,8 @@
 // Stand-in for UnityEngine's AndroidJavaObject and AndroidJavaClass: there is no Java runtime, so a
-// call does nothing and answers its type's default (null, false, 0): nothing is ever granted.
+// call does nothing and answers its type's default (null, false, 0): nothing is ever granted. A test may set what a
+// static method answers (Answers[method name]) and clears it after.
 using System;
+using System.Collections.Generic;
 
 namespace UnityEngine
 {
@@ -11,7 +13,12 @@ namespace UnityEngine
 		public void Call (string methodName, params object[] args) { }
 		public T Call<T> (string methodName, params object[] args) { return default (T); }
 		public void CallStatic (string methodName, params object[] args) { }
-		public T CallStatic<T> (string methodName, params object[] args) { return default (T); }
+		public static readonly Dictionary<string, object> Answers = new Dictionary<string, object> ();
+		public T CallStatic<T> (string methodName, params object[] args)
+		{
+			object answer;
+			return Answers.TryGetValue (methodName, out answer) ? (T)answer : default (T);
+		}
 		public T GetStatic<T> (string fieldName) { return default (T); }
 		public void Dispose () { }
 	}

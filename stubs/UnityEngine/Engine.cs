@@ -119,7 +119,11 @@ namespace UnityEngine
 				Camera c = b.started && Live (b) ? b.GetComponent<Camera> () : null;
 				if (c != null && c.enabled) Call (b, "OnPostRender");
 			}
-			Each (live, "OnGUI");
+			foreach (MonoBehaviour b in live)
+				if (b.started && Live (b)) {
+					GUI.BeginScript (b.GetType ().Name);
+					Call (b, "OnGUI");
+				}
 			RunRoutines (true);
 			for (int i = 0; i < doomed.Count; i++)
 				if (doomed[i].Value <= Time.time) {

@@ -1,7 +1,7 @@
 // Stand-in for UnityEngine's immediate-mode GUI (GUI, GUILayout, GUIStyle, GUISkin, GUIContent…):
 // nothing is drawn. A button answers true once when the Player or a test has put its label in
 // GUI.pressed; a text field named by SetNextControlName takes the text put in GUI.typed under
-// that name; windows call their functions; the rest hands back what it was given.
+// that name (an unnamed one under "<script class>#<n>", the n-th unnamed field of that script's OnGUI); windows call their functions; the rest hands back what it was given.
 using System;
 using System.Collections.Generic;
 
@@ -139,10 +139,15 @@ namespace UnityEngine
 			return true;
 		}
 
+		static string script = "";
+		static int unnamed;
+		internal static void BeginScript (string name) { script = name; unnamed = 0; }
+
 		internal static string Type (string text, int maxLength)
 		{
 			string name = nextName, t;
 			nextName = "";
+			if (name.Length == 0) name = script + "#" + unnamed++;
 			if (name.Length > 0 && typed.TryGetValue (name, out t)) {
 				typed.Remove (name);
 				focusedName = name;

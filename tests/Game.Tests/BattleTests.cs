@@ -10,10 +10,14 @@ using Xunit;
 [Collection("engine")]
 public class BattleTests : IDisposable
 {
-	public void Dispose() { Singleton<BattleCategory>.Instance.category = BattleCategory.Category.None; }
+	public void Dispose()
+	{
+		Singleton<BattleCategory>.Instance.category = BattleCategory.Category.None;
+		BattleResourceLoader.bUseAssetBandle = false;
+	}
 
-	// Logged in, with the battle scene's BattleEnvironment object and the BattleManager that BattleStarter makes
-	// (BattleStarter.Start itself stops at Fader.play: Fader's loading-icon prefab is missing).
+	// Logged in, with the battle scene's BattleEnvironment object and the BattleManager that BattleStarter makes,
+	// held here so its log can be read (the scene's own run from BattleStarter is in BattleStarterPlaysTheBattleToTheResult).
 	static BattleManager StartBattle(StandInServer server, BattleCategory.Category category)
 	{
 		TestScene.LogIn(server);
@@ -54,6 +58,77 @@ public class BattleTests : IDisposable
 			Assert.True(log.isAttackerBattleWinner() && log.isAttackerWin(0) && !log.isAttackerWin(1));
 			Assert.Equal(120, log.getResult().payment.items["gold"]);
 			Assert.Equal(12, log.getResult().attackerBattlePoint);
+		}
+	}
+
+	// The battle scene as it stands: BattleEnvironment, the starter, the root's skip observer and replay icon, the
+	// intro's wait-button input, and the button and result prefabs, loaded through the scene's assets as a player does.
+	static void BattleScene()
+	{
+		new GameObject("BattleEnvironment").AddComponent<BattleEnvironment>();
+		BattleResourceLoader.bUseAssetBandle = true;
+		TestScene.AddSceneResources();
+		TestScene.Prefab<Transform>("BattleResultPrefab");
+		var root = new GameObject("root");
+		TestScene.Make<BattleSkipBtn>("SkipButtonObserver", root);
+		TestScene.Make<Transform>("ReplayingIcon", root);
+		TestScene.Make<BattlePlayerInput>("WaitButtonObj");
+		foreach (string button in new[] { "waitbutton", "SkipButton", "ReplayBtn" })
+			TestScene.Prefab<UIButton>(button);
+		var overcrank = TestScene.Prefab<UIButton>("OvercrankButton").gameObject;
+		overcrank.AddComponent<MeshRenderer>();
+		overcrank.AddComponent<BattleOvercrankBtnBlinker>().overCrankButton = overcrank;
+		new GameObject("starter").AddComponent<BattleStarter>();
+	}
+
+	// Run as the scene runs it: BattleStarter asks for the battle, the event lists play in turn (one timeline
+	// prefab, the intro's, holds the flow for its 2 s; the other clips have none and pass at once), the intro fetches the deck bonus and puts up the skip buttons, and the
+	// flow ends by bringing up the result prefab.
+	[Fact]
+	public void BattleStarterPlaysTheBattleToTheResult()
+	{
+		using (var server = new StandInServer())
+		{
+			TestScene.LogIn(server);
+			Singleton<BattleCategory>.Instance.category = BattleCategory.Category.VS;
+			Singleton<QuestDataCache>.Instance.IsPlaying = false;
+			Singleton<vsSettingCache>.Instance.EnemyToken = "rival-1";
+			Engine.Exceptions.Clear();
+			BattleScene();
+			TestScene.Prefab<BattleEventTimeline>("Intro_0001").eventInterval = 2f;
+			int start = Time.frameCount;
+			Assert.True(Engine.RunUntil(() => GameObject.Find("BattleResultPrefab(Clone)") != null, 900));
+			Assert.InRange(Time.frameCount - start, 60, 120);
+
+			Assert.Empty(Engine.Exceptions);
+			Assert.Equal(new[] { "battle/executeBattle", "deck/getDeckBonus" }, server.Calls.Select(c => c.Key).Where(k => k.StartsWith("battle/") || k.StartsWith("deck/")));
+			var root = GameObject.Find("root").transform;
+			Assert.True(root.Find("SkipButton").gameObject.activeSelf && root.Find("OvercrankButton").gameObject.activeSelf);
+			Assert.False(root.Find("ReplayBtn").gameObject.activeSelf);
+			Assert.Null(GameObject.Find("BattleGrandParent"));
+		}
+	}
+
+	// The skip button, once the intro shows it, drops the clips still to play and brings the result up at once.
+	[Fact]
+	public void SkipButtonGoesStraightToTheResult()
+	{
+		using (var server = new StandInServer())
+		{
+			TestScene.LogIn(server);
+			Singleton<BattleCategory>.Instance.category = BattleCategory.Category.VS;
+			Singleton<QuestDataCache>.Instance.IsPlaying = false;
+			BattleScene();
+			TestScene.Prefab<UIButton>("SkipButton").methodToInvoke = "onSkipBattle";
+			TestScene.Prefab<BattleEventTimeline>("VS_Start_0001").eventInterval = 100f;
+			Transform root = GameObject.Find("root").transform;
+			Assert.True(Engine.RunUntil(() => root.Find("SkipButton") != null && root.Find("SkipButton").gameObject.activeSelf, 300));
+			Engine.Step(30);
+			Assert.Null(GameObject.Find("BattleResultPrefab(Clone)"));
+
+			var tap = new POINTER_INFO { evt = POINTER_INFO.INPUT_EVENT.TAP };
+			root.Find("SkipButton").GetComponent<UIButton>().OnInput(ref tap);
+			Assert.True(Engine.RunUntil(() => GameObject.Find("BattleResultPrefab(Clone)") != null, 10));
 		}
 	}
 

@@ -140,6 +140,19 @@ public class CoreRestTests
 
 	static bool titleEnded;
 
+	// A silent WAV of 8000 one-byte samples a second.
+	static byte[] Wav(int samples)
+	{
+		var m = new MemoryStream();
+		using (var w = new BinaryWriter(m))
+		{
+			w.Write("RIFF".ToCharArray()); w.Write(36 + samples); w.Write("WAVEfmt ".ToCharArray()); w.Write(16);
+			w.Write((short)1); w.Write((short)1); w.Write(8000); w.Write(8000); w.Write((short)1); w.Write((short)8);
+			w.Write("data".ToCharArray()); w.Write(samples); w.Write(new byte[samples]);
+		}
+		return m.ToArray();
+	}
+
 	// The title played against a version file naming the newest revision, up to a tap on its start step.
 	static StandInServer PlayTitle(int revision, string responses)
 	{
@@ -167,6 +180,39 @@ public class CoreRestTests
 		{
 			Assert.True(Engine.RunUntil(() => titleEnded, 300), Errors());
 			Assert.Contains(server.Calls, c => c.Key.EndsWith(MD5.Compute("versionCheckAssets") + ".unity3d"));
+		}
+		Directory.Delete(responses, true);
+	}
+
+	// Left untapped, the start step moves on when the title's BGM reaches its loop point: through the movie step
+	// (which hands on at once) to the version check and the table load.
+	[Fact]
+	public void TitleMovesOnByItselfAtTheBgmLoopPoint()
+	{
+		Fresh();
+		string responses = TempDir();
+		Bundle(responses, "scene/versionCheckAssets", "appver.json", "{\"revision\":5579}");
+		Bundle(responses, "scene/tableAssets", null, null);
+		Directory.CreateDirectory(Path.Combine(responses, "client", Configs.Platform, "jp", "music"));
+		File.WriteAllBytes(Path.Combine(responses, "client", Configs.Platform, "jp", "music", "title.wav.json"), Wav(16000));
+		using (var server = new StandInServer(responses))
+		{
+			Engine.RealTime = true;
+			WWW.RedirectHost = server.Host;
+			var seq = Title();
+			var start = (TitleTransitionStart)seq.sequence_[1];
+			start.loopIntervalTime_ = 0.5f;
+			start.intervalTime_ = -1f;
+			var steps = seq.sequence_.ToList();
+			steps.Insert(2, TestScene.Make<TitleTransitionMovie>("movie", seq.gameObject));
+			seq.sequence_ = steps.ToArray();
+			titleEnded = false;
+			Engine.Step(1);
+			seq.play(() => titleEnded = true);
+			ServiceLocator<SoundPlayer>.Instance.bgmPlayWWW("music/title.wav", 0f);
+			Assert.True(Engine.RunUntil(() => titleEnded, 400), Errors());
+			Assert.Equal("", start.nextTransitionName_);
+			Assert.Empty(Engine.OneShots);
 		}
 		Directory.Delete(responses, true);
 	}
@@ -293,6 +339,14 @@ public class CoreRestTests
 		LoginEnv();
 		var screen = new GameObject("Trans_NameEntry");
 		screen.SetActive(false);
+		NameScreen(screen);
+		screen.SetActive(true);
+		TypeName(screen, name);
+		return screen.GetComponent<LoginTransNameEntry>();
+	}
+
+	static void NameScreen(GameObject screen)
+	{
 		foreach (string sprite in new[] { "Marquee", "Header", "Attention" }) TestScene.Make<PackedSprite>(sprite, screen);
 		var field = TestScene.Make<LoginTextArea>("BG/NameEntryEdit", screen);
 		field.loginSkin = new GUISkin();
@@ -301,20 +355,22 @@ public class CoreRestTests
 		var decide = TestScene.Make<UIButton>("DecideButton", screen);
 		decide.scriptWithMethodToInvoke = entry;
 		decide.methodToInvoke = "onDecide";
-		screen.SetActive(true);
+	}
+
+	static void TypeName(GameObject screen, string name)
+	{
 		Engine.Step(40);
 		for (int i = 0; i < 2; i++)
 		{
 			GUI.typed["NameEntryEdit"] = name;
 			Engine.Step(1);
 		}
-		Tap(field.decideButton_);
-		return entry;
+		Tap(screen.GetComponentInChildren<LoginTextArea>().decideButton_);
 	}
 
-	static StandInServer LoginScene()
+	static StandInServer LoginScene(string responses = null)
 	{
-		var server = new StandInServer();
+		var server = responses == null ? new StandInServer() : new StandInServer(responses);
 		Fresh();
 		SceneAssets();
 		Windows();
@@ -353,34 +409,150 @@ public class CoreRestTests
 		}
 	}
 
-	[Fact]
-	public void NewPlayerPicksACountryAndAPageboyAndIsCreated()
+	// The country screen as its prefab holds it, with the drum of regions (none listed) it brings in.
+	static void CountryScreen(GameObject screen)
 	{
-		using (var server = LoginScene())
+		TestScene.Make<DrumPicker>("CountryNamesDrum", TestScene.Prefab<Transform>("CountryNamesSp").gameObject).menuList_ = new System.Collections.Generic.List<UIButton>();
+		foreach (string child in new[] { "CountryNames", "JapanMap" }) TestScene.Make<Transform>(child, screen);
+		foreach (string sprite in new[] { "Header", "Marquee" }) TestScene.Make<PackedSprite>(sprite, screen);
+		screen.AddComponent<LoginCountrySelect>();
+	}
+
+	// The confirmation screen as its prefab holds it; the layout swaps its buttons for the "_mid" prefabs.
+	static void ConfirmScreen(GameObject confirm)
+	{
+		foreach (string sprite in new[] { "Pageboy", "PageboyFrame/PageboySprite", "Attribute" }) TestScene.Make<SimpleSprite>(sprite, confirm);
+		foreach (string sprite in new[] { "Header", "Marquee" }) TestScene.Make<PackedSprite>(sprite, confirm);
+		TestScene.Make<SysFontText>("NameText", confirm);
+		TestScene.Make<MeshRenderer>("LargeName", confirm);
+		var comfirmation = confirm.AddComponent<LoginComfirmation>();
+		foreach (string button in new[] { "ChabgePageboyButton", "ChangeCountryButton", "ChangeNameButton", "FinalDecideButton" })
 		{
-			var env = LoginEnv();
-			TestScene.Make<DrumPicker>("CountryNamesDrum", TestScene.Prefab<Transform>("CountryNamesSp").gameObject).menuList_ = new System.Collections.Generic.List<UIButton>();
-			var screen = new GameObject("Trans_CountrySelect");
-			screen.SetActive(false);
-			foreach (string child in new[] { "CountryNames", "JapanMap" }) TestScene.Make<Transform>(child, screen);
-			foreach (string sprite in new[] { "Header", "Marquee" }) TestScene.Make<PackedSprite>(sprite, screen);
-			var select = screen.AddComponent<LoginCountrySelect>();
-			screen.SetActive(true);
-			Engine.Step(1);
-			// The drum stands at its first entry, the red region of the map.
-			Tap(screen.transform.Find("globalDecideButton(Clone)").GetComponent<UIButton>());
-			Engine.Step(1);
-			Assert.True(select.isDecided(), Errors());
-			// What the name dialog and the pageboy screen register: the second pageboy in its second colour.
-			env.registerName("たろう");
-			env.registerNavigator(1);
-			env.registerNavigatorColor(1, 1);
-			bool created = false;
-			Assert.True(env.createNewPlayer(ok => created = ok));
-			Assert.True(Engine.RunUntil(() => created, 60));
-			var sent = (Hashtable)MiniJSON.JsonDecode(server.Calls.Single(c => c.Key == "auth/createPlayer").Value);
-			Assert.Equal(new[] { "たろう", "country01", "navi8000201", "color2", "" }, new[] { "username", "countryId", "navigatorId", "colorIndex", "invitationCode" }.Select(k => (string)sent[k]));
+			TestScene.Make<UIButton>(button, confirm).scriptWithMethodToInvoke = comfirmation;
+			TestScene.Prefab<UIButton>(button.Replace("Chabge", "Change") + "_mid");
 		}
+		confirm.transform.Find("FinalDecideButton").GetComponent<UIButton>().methodToInvoke = "onFinalDecide";
+	}
+
+	// The chosen colour's costume icon, a bundle of its own (an empty zip; the texture is served by name).
+	static Texture2D Costume(string responses)
+	{
+		Directory.CreateDirectory(Path.Combine(responses, "client", Configs.Platform, "jp"));
+		using (new System.IO.Compression.ZipArchive(File.Create(Path.Combine(responses, "client", Configs.Platform, "jp", MD5.Compute("navi8000201_2") + ".unity3d.json")), System.IO.Compression.ZipArchiveMode.Create)) { }
+		var costume = new Texture2D(128, 128);
+		Engine.Prefabs["navi8000201_2_02"] = costume;
+		return costume;
+	}
+
+	// The second pageboy clicked once the pageboys have slid in (their sex icons hidden meanwhile show again), then its second colour, then decide.
+	static void PickPageboy(GameObject pageboy)
+	{
+		Engine.Step(2);
+		Assert.True(Engine.RunUntil(() => pageboy.transform.Find("Pageboy2/Sex").renderer.enabled, 200), Errors());
+		pageboy.GetComponent<LoginPageboySelect>().handler("onclick", 0, 1, 0, new Hashtable());
+		var decide = pageboy.transform.Find("globalDecideButton(Clone)").gameObject;
+		Assert.True(Engine.RunUntil(() => decide.activeSelf, 200), Errors());
+		pageboy.GetComponentInChildren<LoginPageboyColors>().handler("onclick", 0, 1, 0, new Hashtable());
+		Tap(decide.GetComponent<UIButton>());
+	}
+
+	// The login scene's controller brings in each screen from its prefab in turn (name, country, busho check, pageboy,
+	// confirmation); the final decide (voice off, the default) creates the player and goes on to the main menu.
+	[Fact]
+	public void NewPlayerFlowPlaysItsScreensIntoTheMainMenu()
+	{
+		TestScene.WithResponses(responses =>
+		{
+			using (var server = LoginScene(responses))
+			{
+				var costume = Costume(responses);
+				var env = LoginEnv();
+				TestScene.Make<UIButton>("button", TestScene.Prefab<EZScreenPlacement>("globalBackButton").gameObject);
+				NameScreen(TestScene.Prefab<Transform>("Trans_NameEntry").gameObject);
+				CountryScreen(TestScene.Prefab<Transform>("Trans_CountrySelect").gameObject);
+				TestScene.Prefab<LoginBushoCheck>("Trans_BushoCheck");
+				Pageboys(TestScene.Prefab<Transform>("Trans_PageboySelect").gameObject);
+				ConfirmScreen(TestScene.Prefab<Transform>("Trans_Comfirmation").gameObject);
+				TestScene.Make<LoginNameEntry>("NameEntry");
+				Engine.Step(1);
+				TypeName(GameObject.Find("Trans_NameEntry(Clone)"), "たろう");
+				Assert.True(Engine.RunUntil(() => GameObject.Find("Trans_CountrySelect(Clone)") != null, 100), Errors());
+				Engine.Step(1);
+				Tap(GameObject.Find("Trans_CountrySelect(Clone)").transform.Find("globalDecideButton(Clone)").GetComponent<UIButton>());
+				Assert.True(Engine.RunUntil(() => GameObject.Find("Trans_BushoCheck(Clone)") != null, 100), Errors());
+				GameObject.Find("Trans_BushoCheck(Clone)").SendMessage("onDecide");
+				Assert.True(Engine.RunUntil(() => GameObject.Find("Trans_PageboySelect(Clone)") != null, 100), Errors());
+				PickPageboy(GameObject.Find("Trans_PageboySelect(Clone)"));
+				Assert.True(Engine.RunUntil(() => GameObject.Find("Trans_Comfirmation(Clone)") != null, 200), Errors());
+				Assert.Null(GameObject.Find("Trans_PageboySelect(Clone)"));
+				Engine.Step(30);
+				Tap(GameObject.Find("Trans_Comfirmation(Clone)").transform.Find("FinalDecideButton").GetComponent<UIButton>());
+				Assert.True(Engine.RunUntil(() => Application.loadedLevelName == "politic", 300), Errors());
+				var sent = (Hashtable)MiniJSON.JsonDecode(server.Calls.Single(c => c.Key == "auth/createPlayer").Value);
+				// The country drum's first entry; the second pageboy in its second colour, whose costume the pageboy screen loaded.
+				Assert.Equal(new[] { "たろう", "country01", "navi8000201", "color2", "" }, new[] { "username", "countryId", "navigatorId", "colorIndex", "invitationCode" }.Select(k => (string)sent[k]));
+				Assert.Same(costume, env.getNavigatorColorTexture());
+			}
+		});
+	}
+
+	// The character's sample-voice button with voices on: the voice of the first scene comes from its bundle (a half-second
+	// WAV), plays with the button disabled, and when it has run its length the button is free and the caller told.
+	[Fact]
+	public void SampleVoicePlaysThenFreesItsButton()
+	{
+		TestScene.WithResponses(responses =>
+		{
+			string dir = Path.Combine(responses, "client", Configs.Platform, "jp", "assets", "vse");
+			Directory.CreateDirectory(dir);
+			using (var zip = new System.IO.Compression.ZipArchive(File.Create(Path.Combine(dir, MD5.Compute("vse001_1_000001") + ".unity3d.json")), System.IO.Compression.ZipArchiveMode.Create))
+			using (var w = zip.CreateEntry("vse001_1_000001.wav").Open()) w.Write(Wav(4000));
+			using (var server = new StandInServer(responses))
+			{
+				Fresh();
+				Engine.RealTime = true;
+				WWW.RedirectHost = server.Host;
+				ServiceLocator<Configs>.Instance.VoiceSetting = Configs.SwitchType.On;
+				try
+				{
+					var button = TestScene.Make<UIButton>("voice");
+					var voice = button.gameObject.AddComponent<PlaySampleVoice>();
+					voice.VoiceId = "chara_voice_001";
+					bool ended = false;
+					voice.setVoiceEndCallback(() => ended = true);
+					voice.playCharacterVoice();
+					Assert.True(Engine.RunUntil(() => voice.IsPlaying, 100), Errors());
+					Assert.Equal(UIButton.CONTROL_STATE.DISABLED, button.controlState);
+					Assert.Equal("vse001_1_000001", ServiceLocator<SoundPlayer>.Instance.GetComponentsInChildren<AudioSource>().Single(a => a.isPlaying).clip.name);
+					Assert.True(Engine.RunUntil(() => ended, 200), Errors());
+					Assert.False(voice.IsPlaying);
+					Assert.Equal(UIButton.CONTROL_STATE.NORMAL, button.controlState);
+				}
+				finally { ServiceLocator<Configs>.Instance.VoiceSetting = Configs.SwitchType.Off; }
+			}
+		});
+	}
+
+	// The pageboy screen as its prefab holds it: two pageboys (each a cross-fading sprite pair), five colour cards, buttons and marquees.
+	static void Pageboys(GameObject screen)
+	{
+		var select = screen.AddComponent<LoginPageboySelect>();
+		foreach (string boy in new[] { "Pageboy1", "Pageboy2" })
+		{
+			TestScene.Make<LoginPageboyObserver>(boy, screen);
+			TestScene.Make<SimpleSprite>(boy + "/Sex", screen);
+			foreach (string sprite in new[] { "sp0", "sp1" }) TestScene.Make<SimpleSprite>(boy + "/fader/" + sprite, screen);
+			TestScene.Make<LoginCrossFader>(boy + "/fader", screen);
+			TestScene.Make<LoginCollideRect>(boy, screen);
+		}
+		for (int i = 0; i < 5; i++)
+			foreach (string sprite in new[] { "Frame", "PageboySprite" }) TestScene.Make<SimpleSprite>("PageboyColors/PageboyColor" + i + "/" + sprite, screen);
+		TestScene.Make<LoginPageboyColors>("PageboyColors", screen).observers = new System.Collections.Generic.List<LoginObserver> { select };
+		foreach (string child in new[] { "BackButton", "BackCountryButton", "OkinawaNormal", "OkinawaSpecial" }) TestScene.Make<Transform>(child, screen);
+		foreach (string sprite in new[] { "Header", "Marquee_Select", "Marquee_Color" }) TestScene.Make<PackedSprite>(sprite, screen);
+		var decide = TestScene.Make<UIButton>("DecideButton", screen);
+		decide.scriptWithMethodToInvoke = select;
+		decide.methodToInvoke = "onDecideColorSelect";
 	}
 
 	// The migration scene: its environment set up from the server's plan, the country drum (47 regions) and the confirmation screen.

@@ -5,8 +5,8 @@ using GameServer;
 using UnityEngine;
 using Xunit;
 
-// The deck part: the deck scene loading and showing the cards, sort and refine, a deck panel taking cards,
-// conflate costs and odds from their tables, the inventory selling buildings.
+// The deck part: the deck scene loading and showing the cards, sort and refine, a deck panel taking cards, deck saving,
+// an item used on a card, conflate costs and odds from their tables, the inventory selling and evolving buildings.
 [Collection("engine")]
 public class DeckTests
 {
@@ -24,6 +24,7 @@ public class DeckTests
 		TestScene.Prefab<CharacterConflateBase>("characterSpriteBase2");
 		var fablic = TestScene.Prefab<CharacterConflateFablic>("fablicObj");
 		fablic.gameObject.AddComponent<UIButton3D>();
+		fablic.gameObject.AddComponent<BoxCollider>();
 		fablic.fowardSprite_ = TestScene.Make<SimpleSprite>("foward", fablic.gameObject);
 		fablic.backSprite_ = TestScene.Make<SimpleSprite>("back", fablic.gameObject);
 		fablic.tropClass_ = TestScene.Make<PackedSprite>("trop", fablic.gameObject);
@@ -54,7 +55,7 @@ public class DeckTests
 	}
 
 	// The deck scene's objects as the scene wires them (deck making's slot panels left out).
-	static DeckScene MakeDeckScene()
+	static DeckScene MakeDeckScene(bool withPanels = false)
 	{
 		CardPrefabs();
 		var root = new GameObject("deck");
@@ -92,6 +93,8 @@ public class DeckTests
 		back.deckCard_g = TestScene.Make<Deck2Card>("card", back.gameObject);
 		back.deckCardBack_g = TestScene.Make<Deck2CardBack>("cardBack", back.gameObject);
 		back.deckCardBack_g.board_g = new GameObject("board");
+		back.deckCards_g = cards;
+		if (withPanels) MakePanels(make);
 		var preview = deck.preview_ = TestScene.Make<DeckPreview>("preview", deck.gameObject);
 		var character = TestScene.Make<CharacterConflatePreview_Character>("Character", preview.gameObject);
 		character.accession_ = TestScene.Make<UIButton>("accession", character.gameObject);
@@ -105,13 +108,73 @@ public class DeckTests
 	}
 
 	// The scene loaded up to deck making (whose slot panels are prefabs not built here), then its character tab.
-	static DeckScene OpenDeck(StandInServer server)
+	static DeckScene OpenDeck(StandInServer server, bool withPanels = false)
 	{
 		Login(server);
-		var deck = MakeDeckScene();
+		var deck = MakeDeckScene(withPanels);
 		Assert.True(Engine.RunUntil(() => deck.mode_.mode == DeckMode.Mode.Make, 300));
 		deck.cards_.changeCharacter();
 		return deck;
+	}
+
+	// A deck panel as its prefab or the scene holds it: five name marks, a tactics post, no equipment posts.
+	static T Fill<T>(T panel, DeckType type) where T : DeckPostPanel
+	{
+		panel.deckType = type;
+		panel.autoSetDeck_ = TestScene.Make<UIButton>("auto", panel.gameObject);
+		panel.postNameObj_ = Enumerable.Range(0, 5).Select(i => TestScene.Make<Transform>("names/name" + i, panel.gameObject).gameObject).ToList();
+		panel.CharacterPosts_ = new List<CharacterConflatePost>();
+		panel.EquipPosts_ = new List<CharacterConflatePost>();
+		var tactics = TestScene.Make<CharacterConflatePost>("tacticsPost", panel.gameObject);
+		tactics.baseType = BaseType.Tactics;
+		panel.TacticsPosts_ = new List<CharacterConflatePost> { tactics };
+		return panel;
+	}
+
+	// Deck making's slot panels: the attack and politic slot prefabs, the six fixed panels, the switchers and sums.
+	static void MakePanels(DeckMake make)
+	{
+		var mark = TestScene.Prefab<postSettingObject>("settingBase2");
+		mark.gameObject.AddComponent<PackedSprite>();
+		mark.deckType_ = TestScene.Make<PackedSprite>("type", mark.gameObject);
+		mark.deckCount_ = TestScene.Make<PackedSprite>("count", mark.gameObject);
+		mark.postType_ = TestScene.Make<PackedSprite>("post", mark.gameObject);
+		mark.politicPostType_ = TestScene.Make<PackedSprite>("politic", mark.gameObject);
+		TestScene.Prefab<CharacterConflatePost>("postBase2");
+		TestScene.Prefab<SpriteText>("politicSkillView");
+		var atk = Fill(TestScene.Prefab<DeckPostPanelAttack>("AtkSlot"), DeckType.AttackDeck);
+		atk.costObj_ = TestScene.Make<BattleCost>("cost", atk.gameObject);
+		atk.attention_ = TestScene.Make<SimpleSprite>("attention", atk.gameObject).gameObject;
+		TestScene.Make<SpriteText>("attention/text", atk.gameObject);
+		Fill(TestScene.Prefab<DeckPostPanelPolitic>("PoliticSlot"), DeckType.PoliticDeck);
+		var def = Fill(TestScene.Make<DeckPostPanelDefence>("defence", make.gameObject), DeckType.DefenceDeck);
+		def.tacticsMsg = TestScene.Make<SpriteText>("tacticsMsg", def.gameObject);
+		make.defPanel_ = def;
+		make.questPanel_ = Fill(TestScene.Make<DeckPostPanelQuest>("quest", make.gameObject), DeckType.QuestDeck);
+		make.bigWarFront_ = Fill(TestScene.Make<DeckPostPanelBigWar>("front", make.gameObject), DeckType.BigWarDeck);
+		make.bigWarBack_ = Fill(TestScene.Make<DeckPostPanelBigWar>("back", make.gameObject), DeckType.BigWarDeck);
+		make.bigWarBack_.deckCount_ = 1;
+		make.siegeAtk_ = Siege(make, "siegeAtk", true);
+		make.siegeDef_ = Siege(make, "siegeDef", false);
+		make.deckSwitchers_ = TestScene.Make<DeckMake_DeckChanger>("switch", make.gameObject);
+		make.polDeckSwitchers_ = TestScene.Make<DeckMake_DeckChanger>("polSwitch", make.gameObject);
+		make.deckSwitchers_.deckButtons_ = make.polDeckSwitchers_.deckButtons_ = new UIRadioBtn[0];
+		make.deckTabs_ = Enumerable.Range(0, 8).Select(i => TestScene.Make<UIRadioBtn>("tab" + i, make.gameObject)).ToArray();
+		make.sumParam_ = new GameObject("sums");
+		make.atkSumText_ = TestScene.Make<SpriteText>("atk", make.sumParam_);
+		make.defSumText_ = TestScene.Make<SpriteText>("def", make.sumParam_);
+		make.intSumText_ = TestScene.Make<SpriteText>("int", make.sumParam_);
+	}
+
+	static DeckPostPanel Siege(DeckMake make, string name, bool attack)
+	{
+		var siege = Fill(TestScene.Make<DeckPostPanelSiege>(name, make.gameObject), DeckType.SiegeDeck);
+		siege.isAttack_ = attack;
+		siege.costObj_ = TestScene.Make<BattleCost>("cost", siege.gameObject);
+		siege.tacticsMsg = TestScene.Make<SpriteText>("tacticsMsg", siege.gameObject);
+		siege.attentionText_ = TestScene.Make<SpriteText>("attention", siege.gameObject);
+		siege.dontPostNameObj_ = new List<GameObject>();
+		return siege;
 	}
 
 	[Fact]
@@ -134,6 +197,41 @@ public class DeckTests
 			Assert.Equal("1/1", deck.cards_.pageSprite_.Text);
 			Assert.Same(deck.cards_.PageBases[0], deck.nowPreviewFablic.ParentBase);
 		}
+	}
+
+	// Every deck the slot panels read: leaders card 3 (attack), 4 (defence) and 1 (quest); the others empty.
+	const string Decks = "{\"avatar\":{\"id\":\"3\",\"grade\":1},\"bonus\":{\"2\":{\"atk\":2}},\"isEntrySiege\":false,"
+		+ "\"attack\":{\"0\":{\"ids\":{\"4\":\"3\"}}},\"defense\":{\"0\":{\"ids\":{\"4\":\"4\"}}},\"politic\":{\"0\":{}},\"strategy\":{\"0\":{},\"1\":{}},\"siege\":{\"0\":{},\"1\":{}},"
+		+ "\"quest\":{\"0\":{\"ids\":{\"4\":\"1\"},\"tactics\":{},\"equip\":{}}}}";
+
+	[Fact]
+	public void DeckMakingSavesTheEditedDecks()
+	{
+		TestScene.WithResponses(responses =>
+		{
+			using (var server = new StandInServer(responses))
+			{
+				var deck = OpenDeck(server, true);
+				var make = (DeckMake)deck.mode_.deckMake_;
+				// The quest panel opens first with its saved leader; card 2 goes into its first slot.
+				Assert.Equal("1", make.questPanel_.CharacterPosts_[4].PostCharacterList[0].ParentBase.Status.Id);
+				Assert.True(deck.getCharacter("2", false).LastFablic.posting(make.questPanel_.CharacterPosts_[0], false));
+				bool? closed = null;
+				make.endCall(ok => closed = ok);
+				Assert.True(Engine.RunUntil(() => closed != null, 200));
+				Assert.True(closed.Value);
+				var sent = server.Calls.Single(c => c.Key == "deck/setDecks").Value;
+				// Each deck goes back slot by slot: the quest deck with card 2 added, the attack deck as it was.
+				var decks = System.Text.Json.JsonDocument.Parse(sent).RootElement.GetProperty("decks");
+				var quest = decks.GetProperty("quest").GetProperty("0").GetProperty("ids");
+				Assert.Equal(2, quest.GetProperty("0").GetInt32());
+				Assert.Equal(1, quest.GetProperty("4").GetInt32());
+				Assert.Equal("empty", quest.GetProperty("1").GetString());
+				Assert.Equal(3, decks.GetProperty("attack").GetProperty("0").GetProperty("ids").GetProperty("4").GetInt32());
+				// The server's attack warning code becomes the scene's warning message.
+				Assert.Equal("DECK_MSG_WARNING_TACTICS", deck.mode_.deckWarning);
+			}
+		}, "deck/getDecks", Decks, "deck/setDecks", "{\"attackDeckWarning\":{\"0\":\"slotEmpty\"}}");
 	}
 
 	static void Tap(AutoSpriteControlBase control)
@@ -254,6 +352,111 @@ public class DeckTests
 			Assert.Empty(sale.SellList);
 			Assert.Equal(gold + 120, status.getResourceValue(UserStatus.resourcesGoldKeyName_g));
 			Assert.Equal(4, status.TotalBuildingCount);
+		}
+	}
+
+	[Fact]
+	public void InventoryEvolvesABuildingWithAnother()
+	{
+		using (var server = new StandInServer())
+		{
+			Login(server);
+			var inventory = ServiceLocator<PoliticBuildingInventory>.Instance;
+			foreach (string id in new[] { "21", "22" })
+				inventory.putIn(new PoliticBuildingParameter(id, new Hashtable { { "buildingTypeId", "bld_farm" }, { "deployedMapKey", "none" } }));
+			TestScene.Prefab<Transform>("eff_Unit_Rev_Emitter");
+			var list = new GameObject("evolution").AddComponent<InventoryEvolutionList>();
+			list.setup(null);
+			list.setTarget(new InventoryItemObject { BuildId = "21", BuildingTypeId = "bld_farm", ItemId = "item01_0001", Grade = 1 });
+			Assert.False(list.IsReady);
+			list.setTarget(new InventoryItemObject { BuildId = "22", BuildingTypeId = "bld_farm", ItemId = "item01_0001", Grade = 1 });
+			Assert.True(list.IsReady);
+			list.execute(null);
+			// Both buildings leave the inventory and the server's merged one comes in.
+			Assert.True(Engine.RunUntil(() => inventory.get("23") != null, 100));
+			Assert.Contains("\"first\":21", server.Calls.Single(c => c.Key == "politic/building/conflateBuilding").Value);
+			Assert.Null(inventory.get("21"));
+			Assert.Null(inventory.get("22"));
+			Assert.Equal(3, Singleton<UserStatus>.Instance.TotalBuildingCount);
+		}
+	}
+
+	static UIProgressBar Gage(string name, GameObject at)
+	{
+		var bar = TestScene.Make<UIProgressBar>(name, at);
+		TestScene.Make<PackedSprite>("fill", bar.gameObject);
+		TestScene.Make<SpriteText>("label", bar.gameObject);
+		return bar;
+	}
+
+	// The item screen's view as the deck scene holds it: the stat texts and gauges, the skill picker,
+	// the step panels (only the confirmation shown), the "conflateBack2" backdrop prefab.
+	static DeckUseItem_ItemView MakeItemView()
+	{
+		TestScene.Prefab<PackedSprite>("conflateBack2");
+		var root = new GameObject("itemView");
+		root.SetActive(false);
+		var view = root.AddComponent<DeckUseItem_ItemView>();
+		view.title_ = TestScene.Make<SpriteText>("title", root);
+		view.prevFont_ = TestScene.Make<SpriteText>("prev", root);
+		view.atkParam_ = TestScene.Make<SpriteText>("atk", root);
+		view.defParam_ = TestScene.Make<SpriteText>("def", root);
+		view.intParam_ = TestScene.Make<SpriteText>("int", root);
+		view.sumParam_ = TestScene.Make<Transform>("sum", root).gameObject;
+		view.atkSumParam_ = TestScene.Make<Transform>("sum/atk", root).gameObject;
+		view.defSumParam_ = TestScene.Make<Transform>("sum/def", root).gameObject;
+		view.intSumParam_ = TestScene.Make<Transform>("sum/int", root).gameObject;
+		view.skillPos_ = TestScene.Make<Transform>("skillPos", root);
+		view.skillSelectingObj_ = TestScene.Make<DeckUseItem_SkillSelect>("skillSelect", root);
+		view.skillSelectingObj_.selectButton_ = Enumerable.Range(0, 3).Select(i => TestScene.Make<UIButton>("skill" + i, view.skillSelectingObj_.gameObject)).ToArray();
+		view.skillSelectingObj_.selectingSprite_ = TestScene.Make<PackedSprite>("selecting", view.skillSelectingObj_.gameObject);
+		var gage = view.dopingGage = TestScene.Make<DeckUseItem_ItemView_DopingGage>("gage", root);
+		gage.atkGage_ = Gage("atk", gage.gameObject);
+		gage.defGage_ = Gage("def", gage.gameObject);
+		gage.intGage_ = Gage("int", gage.gameObject);
+		view.typeObj_ = Step<DeckUseItem_typeSelect>(root);
+		view.itemObj_ = Step<DeckUseItem_itemSelect>(root);
+		view.itemReleaseObj_ = Step<DeckUseItem_itemSelectReleaseItem>(root);
+		view.numObj_ = Step<DeckUseItem_numSelect>(root);
+		view.resultObj_ = Step<DeckUseItem_result>(root);
+		var confirm = TestScene.Make<DeckUseItem_confimation>("confirm", root);
+		confirm.useItem = TestScene.Make<SpriteText>("text", confirm.gameObject);
+		confirm.decisionButton_ = TestScene.Make<UIButton>("ok", confirm.gameObject);
+		confirm.cancelButton_ = TestScene.Make<UIButton>("cancel", confirm.gameObject);
+		view.confimationObj_ = confirm;
+		root.SetActive(true);
+		return view;
+	}
+
+	// A step panel this job does not show: kept inactive.
+	static T Step<T>(GameObject root) where T : Component
+	{
+		var step = TestScene.Make<T>(typeof(T).Name, root);
+		step.gameObject.SetActive(false);
+		return step;
+	}
+
+	[Fact]
+	public void ItemIsUsedOnACard()
+	{
+		using (var server = new StandInServer())
+		{
+			var deck = OpenDeck(server);
+			var view = MakeItemView();
+			view.PotionHash = new Hashtable { { "potion_deck_atk", new Hashtable { { "amount", 5.0 } } } };
+			view.setTypeSelect((CharacterStatus)deck.getCharacter("2", false).Status);
+			view.setConfimation("potion_deck_atk", 2);
+			Assert.Equal(DeckUseItem_ItemView.Mode.Confirmation, view.ItemMode);
+			var confirm = (DeckUseItem_confimation)view.confimationObj_;
+			confirm.callUseApi();
+			Assert.Equal(UIButton.CONTROL_STATE.DISABLED, confirm.decisionButton_.controlState);
+			// The server's stock replaces the screen's: 5 held, 2 used. (The result step after it needs the
+			// DeckUseItem mode and the Deck2Item window that Deck2Back builds: not made here.)
+			Assert.True(Engine.RunUntil(() => (double)((Hashtable)view.PotionHash["potion_deck_atk"])["amount"] == 3, 100));
+			var sent = server.Calls.Single(c => c.Key == "politic/support_item/useDopingItem").Value;
+			Assert.Contains("\"count\":2", sent);
+			Assert.Contains("\"characterId\":\"2\"", sent);
+			Assert.Equal(DeckUseItem_ItemView.Mode.Result, view.ItemMode);
 		}
 	}
 

@@ -16,7 +16,7 @@ public class PoliticTests
 	}
 
 	// Logged in, then the politic scene's objects as the scene wires them; its map loaded.
-	static Politic OpenPolitic(StandInServer server)
+	static Politic OpenPolitic(StandInServer server, bool ready = false)
 	{
 		TestScene.LogIn(server);
 		TestScene.AddSceneResources();
@@ -39,10 +39,33 @@ public class PoliticTests
 		politic.gridMap_ = map;
 		politic.controllers_ = new MonoBehaviour[] { mapCam };
 		root.SetActive(true);
+		// For a ready map: the status bar GloabalObjectRead.setup makes from the global assets, left asleep (its StatusView needs the whole bar).
+		if (ready)
+		{
+			var bar = new GameObject("GlobalCamera");
+			bar.SetActive(false);
+			bar.AddComponent<StatusView>();
+			var status = bar.AddComponent<GlobalCamera>();
+			foreach (string part in new[] { "UserStatus", "Resources", "actionpoint" }) Child(status.gameObject, part);
+			typeof(GloabalObjectRead).GetField("userStatus_", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance)
+				.SetValue(ServiceLocator<GloabalObjectRead>.Instance, status);
+		}
 		politic.setup();
-		// Fader's loading icon (a prefab no file holds) is missing, so the fade-in after the map is built throws.
 		Assert.True(Engine.RunUntil(() => map.BuildingList.getBuilding("101") != null, 200));
 		return politic;
+	}
+
+	// The ready map with the mission manager the MissionCamera carries, its list's prefabs and icon base.
+	static PoliticMissionManager OpenMissions(StandInServer server)
+	{
+		OpenPolitic(server, true);
+		TestScene.Prefab<TrophyWindow>("trophyWindow");
+		TestScene.Prefab<UIButton>("MissionBtnPrev");
+		TestScene.Prefab<UIButton>("MissionBtnNext");
+		var missionCamera = GameObject.Find("MissionCamera");
+		Child(missionCamera, "MissionIconBase");
+		Singleton<UserStatus>.Instance.updatePlayerEntry(new Hashtable { { "playerId", "1" } });	// as the status bar does from the server's entity
+		return missionCamera.AddComponent<PoliticMissionManager>();
 	}
 
 	static PoliticMap OpenMap(StandInServer server, int points)
@@ -165,5 +188,46 @@ public class PoliticTests
 		Assert.True(mission.update());
 		Assert.Equal(PoMissionStatus.finished, mission.RequestStatus);
 		Assert.True(mission.IsUpdate);
+	}
+
+	// The mission list, once the map is ready and the player logged in, loads the missions from the server; the
+	// accepted one whose condition (two farms) holds is sent as finished, and the answer's state is taken.
+	[Fact]
+	public void MissionListSendsAFinishedMission()
+	{
+		TestScene.WithResponses(dir =>
+		{
+			using (var server = new StandInServer(dir))
+			{
+				var manager = OpenMissions(server);
+				Assert.True(Engine.RunUntil(() => server.Calls.Any(c => c.Key == "politic/mission/changeState"), 300));
+				var mission = manager.MissionList.getProgressStatus("po_mission_00050");
+				Assert.True(Engine.RunUntil(() => mission.NowStatus == PoMissionStatus.finished, 100));
+				Assert.True(manager.IsReady);
+				Assert.Equal(new ArrayList { "po_mission_00050" }, Sent(server, "politic/mission/changeState")["missionIds"]);
+				Assert.Equal(new ArrayList { "finished" }, Sent(server, "politic/mission/changeState")["states"]);
+			}
+			Singleton<UserStatus>.clear();	// the player entry set here would let the next tests' screens run on
+		}, "politic/mission/getMissionsInProgress", "{\"missions\":{\"po_mission_00050\":{\"state\":\"accepted\"}}}",
+			"politic/mission/changeState", "{\"mission\":{\"po_mission_00050\":{\"state\":\"finished\",\"reward\":{}}}}");
+	}
+
+	// Once the mission list is up and the politic points pass their trigger, an edict is raised: the answer's edict
+	// is posted as opened and the trigger takes the answer's value.
+	[Fact]
+	public void EdictIsRaisedPastTheTrigger()
+	{
+		using (var server = new StandInServer())
+		{
+			var manager = OpenMissions(server);
+			Assert.True(Engine.RunUntil(() => manager.IsReady, 300));
+			var user = Singleton<UserStatus>.Instance;
+			user.updateActionPointTotal(new Hashtable { { "politicPoint", 120.0 }, { "nextTriggerPoliticPoint", 100.0 } });
+			Assert.True(Engine.RunUntil(() => manager.MissionList.IsExistEdict, 100));
+			Assert.Equal(PoMissionStatus.opened, manager.MissionList.getEdictProgressStatus("edict_mission_00001").NowStatus);
+			Assert.Equal(200.0, user.getActionPoint(UserStatus.politicActionPointkeyName_g).triggerPoint_);
+			Assert.Single(server.Calls, c => c.Key == "politic/edict/raiseMission");
+		}
+		Singleton<UserStatus>.clear();
 	}
 }

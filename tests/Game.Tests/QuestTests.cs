@@ -259,6 +259,228 @@ public class QuestTests
 		}
 	}
 
+	// The lesson scene as Lesson.Start builds it: the missionMenu prefab (grade, slider and filter
+	// buttons, the rows), GlobalButton's back and politic prefabs, the scene's root, background and
+	// cameras, and the status bar's StatusView (left asleep, as its own Awake needs the whole bar).
+	static Lesson StartLesson(int rows)
+	{
+		TestScene.AddSceneResources();
+		TestScene.Make<Camera>("LessonCamera").tag = "MainCamera";
+		var bar = new GameObject("GlobalCamera");
+		bar.SetActive(false);
+		var view = bar.AddComponent<StatusView>();
+		view.playerEntryView_ = TestScene.Make<StatusPlayerEntryView>("playerEntry", bar);
+		view.playerEntryView_.gameObject.AddComponent<BoxCollider>();
+		bar.AddComponent<Camera>().depth = 4;
+		typeof(GloabalObjectRead).GetField("userStatus_", BindingFlags.NonPublic | BindingFlags.Instance)
+			.SetValue(ServiceLocator<GloabalObjectRead>.Instance, bar.AddComponent<GlobalCamera>());
+		typeof(StatusView).GetField("instance_", BindingFlags.NonPublic | BindingFlags.Static).SetValue(null, view);
+		foreach (string name in new[] { "globalBackButton", "globalPoliticButton" })
+			TestScene.Prefab<EZScreenPlacement>(name).gameObject.AddComponent<UIButton>();
+		// Loaded as the menu's component, so that is what the path serves.
+		var menuPrefab = TestScene.Prefab<LessonMissionMenu>("missionMenu");
+		Engine.Prefabs["missionMenu"] = menuPrefab;
+		GameObject menu = menuPrefab.gameObject;
+		TestScene.Make<PackedSprite>("headerLayout/header", menu);
+		Text("pane/titleText", menu);
+		foreach (string b in new[] { "beginnerButton", "intermediateButton", "advancedButton" })
+			TestScene.Make<PackedSprite>("newGradeIcon", TestScene.Make<UIButton>("gradeButtons/" + b, menu).gameObject);
+		foreach (string b in new[] { "upperButtons/toTopButton", "upperButtons/upButton", "lowerButtons/downButton", "lowerButtons/toBottomButton" })
+			TestScene.Make<UIButton>("sliderButtons/" + b, menu);
+		foreach (string f in new[] { "categoryFilterButton", "arrivalFilterButton" })
+		{
+			var filter = FilterButton(f);
+			filter.transform.parent = TestScene.Make<Transform>("filterButtons", menu);
+			filter.parentButtonPos_.parent = filter.transform;
+		}
+		var receiver = TestScene.Make<LessonButtonReceiver>("buttonRoot", menu);
+		receiver.buttons_ = new UIButton[rows];
+		receiver.displayEntries_ = new LessonMissionDisplayEntry[rows];
+		for (int i = 0; i < rows; i++)
+		{
+			receiver.buttons_[i] = TestScene.Make<UIButton>("button" + i, receiver.gameObject);
+			var entry = receiver.displayEntries_[i] = TestScene.Make<LessonMissionDisplayEntry>("entry" + i, receiver.gameObject);
+			entry.categoryText_ = Text("category", entry.gameObject);
+			entry.titleText_ = Text("title", entry.gameObject);
+			entry.oldListIcon_ = TestScene.Make<Transform>("old", entry.gameObject).gameObject;
+			entry.newListIcon_ = TestScene.Make<PackedSprite>("new", entry.gameObject).gameObject;
+		}
+		var root = new GameObject("root");
+		TestScene.Make<PackedSprite>("lessonBg", root);
+		var lesson = TestScene.Make<Lesson>("Lesson", root);
+		lesson.sceneTransitionButtonsParent_ = TestScene.Make<Transform>("sceneButtons", root).gameObject;
+		return lesson;
+	}
+
+	[Fact]
+	public void LessonSceneStartsWithItsMenuAndScript()
+	{
+		WithServer((server, responses) =>
+		{
+			AddScriptBundle(responses, "scr6_main_01", Compile("print(\"lesson begins\")"));
+			Lesson lesson = null;
+			string log = Output(sofar =>
+			{
+				lesson = StartLesson(3);
+				Engine.RunUntil(() => sofar.ToString().Contains("lesson script end"), 400);
+			});
+
+			Assert.Contains("lesson begins", log);
+			Assert.Contains("lesson script end", log);
+			Assert.Equal(new[] { "Quests|Quest|", "Taxes|Politics|new", "" }, Rows(lesson));
+			Assert.Same(lesson.missionMenu_.transform.parent, lesson.transform.parent);
+			Assert.Equal(new[] { "returnPrevScene", "toPoliticScene" },
+				lesson.sceneTransitionButtonsParent_.GetComponentsInChildren<UIButton>().Select(b => b.methodToInvoke));
+			Assert.Equal(UIButton.CONTROL_STATE.DISABLED, lesson.intermediateButton_.controlState);
+			Assert.Equal(5, Camera.main.depth);
+		});
+	}
+
+	const string RaidBossOwner = "{\"ownerInfo\":{\"playerId\":\"dev-player\",\"name\":\"tester\",\"avatar\":\"chara1_00012_01\",\"grade\":1},";
+	static string RaidBossRow(string owner, int hp, string status, int limit)
+	{
+		return owner + "\"raidBossInfo\":{\"id\":\"raid_001\",\"hp\":" + hp + ",\"maxHp\":5000,\"level\":3,\"status\":\"" + status
+			+ "\",\"limitDate\":" + limit + "},\"entry\":{\"index\":1,\"owner\":\"" + (owner == RaidBossOwner ? "dev-player" : status) + "\"}}";
+	}
+	static string Friend(string name) { return RaidBossOwner.Replace("dev-player", name).Replace("tester", name); }
+	static string Attacker(string name, int count, int damage, int last)
+	{
+		return "\"" + name + "\":{\"name\":\"" + name + "\",\"avatar\":\"chara1_00012_01\",\"grade\":1,\"attackCount\":" + count
+			+ ",\"totalDamage\":" + damage + ",\"lastDate\":" + last + "}";
+	}
+
+	// The raid boss scene's lists: the boss list with its boss slot prefab (raidBossSelect), the
+	// attack log with its row prefab (raidBossAttack), their page buttons and HP bars.
+	static void RaidBossPrefabs()
+	{
+		TestScene.AddSceneResources();
+		Engine.Prefabs["ChatSkin"] = new GUISkin();
+		foreach (string bar in new[] { "HpBar_01", "HpBar_02", "HpBar_03" })
+			TestScene.Prefab<UIProgressBar>(bar).gameObject.AddComponent<ExpObject>();
+		var pages = TestScene.Prefab<RaidBossPageButton>("pageButtons");
+		pages.prevButton_ = TestScene.Make<UIButton>("prev", pages.gameObject);
+		pages.nextButton_ = TestScene.Make<UIButton>("next", pages.gameObject);
+		var boss = TestScene.Prefab<RaidBoss>("raidBossSelect");
+		GameObject b = boss.gameObject;
+		boss.ornerText = TestScene.Make<TextMesh>("owner", b);
+		boss.timeText = Text("time", b);
+		boss.hpRootObj = new GameObject("hp");
+		boss.hpRootObj.transform.parent = b.transform;
+		boss.ornerAvatar = TestScene.Make<AsyncLoadSprite>("ownerAvatar", b);
+		boss.enemyAvatar = TestScene.Make<AsyncLoadSprite>("enemyAvatar", b);
+		boss.enemyNameText = Text("name", b);
+		boss.enemyLevelText = Text("level", b);
+		boss.frameObj = TestScene.Make<PackedSprite>("frame", b);
+		boss.button = TestScene.Make<UIButton>("button", b);
+		boss.button.gameObject.AddComponent<BoxCollider>();
+		boss.statusSprite = TestScene.Make<PackedSprite>("status", b);
+		var row = TestScene.Prefab<RaidBossBattleInfo>("raidBossAttack");
+		row.gameObject.AddComponent<PackedSprite>();
+		row.avatar = TestScene.Make<AsyncLoadSprite>("avatar", row.gameObject);
+		row.userName = TestScene.Make<TextMesh>("userName", row.gameObject);
+		row.attackCount = Text("attackCount", row.gameObject);
+		row.damage = Text("damage", row.gameObject);
+		row.lastAttackTime = Text("lastAttackTime", row.gameObject);
+	}
+
+	const int RaidBossNow = 1765670400;
+	static readonly string RaidBossEntries = "{\"now\":" + RaidBossNow + ",\"score\":120,\"rank\":4,\"normScore\":900,\"player\":"
+		+ RaidBossRow(RaidBossOwner, 2500, "alive", RaidBossNow + 2400) + ",\"friend\":{\"a\":" + RaidBossRow(Friend("ko"), 1000, "punish", RaidBossNow + 600)
+		+ ",\"b\":" + RaidBossRow(Friend("mo"), 4000, "alive", RaidBossNow + 7200) + "}}";
+
+	// The own boss's detail answer with the given attackers.
+	static string RaidBossDetail(params string[] attackers)
+	{
+		return "{\"now\":" + RaidBossNow + "," + RaidBossRow(RaidBossOwner, 2000, "alive", RaidBossNow + 2400).Substring(1)
+			.Replace("\"entry\":{\"index\":1,\"owner\":\"dev-player\"}", "\"playersInfo\":{" + string.Join(",", attackers) + "}");
+	}
+
+	// The boss list filled as the scene's createList asks for it; the scene (asleep: its Start needs
+	// the scene's prefabs) and the attack log beside it.
+	static RaidBossList ListRaidBosses(out RaidBossScene scene, out RaidBossBattleInfoList log)
+	{
+		RaidBossPrefabs();
+		var sceneObject = new GameObject("RaidBoss");
+		sceneObject.SetActive(false);
+		scene = sceneObject.AddComponent<RaidBossScene>();
+		var camera = TestScene.Make<Camera>("RaidBossCamera").gameObject;
+		var list = TestScene.Make<RaidBossList>("bossList", camera);
+		list.parent_ = scene;
+		list.ownRoot_ = TestScene.Make<Transform>("ownRoot", camera);
+		log = TestScene.Make<RaidBossBattleInfoList>("battleList", camera);
+		log.parent_ = scene;
+		log.raidBossRootPosition = new GameObject("rootPosition");
+		Engine.Step(1);
+		object result = null;
+		ServiceLocator<RpcQueue>.Instance.reliable(sender => ((WebApiClient)sender).getRaidBossEntries(r => result = r));
+		Assert.True(Engine.RunUntil(() => result != null, 300));
+		list.createBossList((Hashtable)result, null);
+		return list;
+	}
+
+	// The own boss chosen, as selectMonster does: its attack log asked for and shown.
+	static RaidBossBattleInfo[] ShowAttackLog(RaidBossList list, RaidBossScene scene, RaidBossBattleInfoList log)
+	{
+		scene.selectingBoss_ = list.ownRoot_.GetComponentInChildren<RaidBoss>();
+		log.setRaidBossHistory(scene.selectingBoss_);
+		Assert.True(Engine.RunUntil(() => log.GetComponentsInChildren<RaidBossBattleInfo>().Length > 0, 300));
+		return log.GetComponentsInChildren<RaidBossBattleInfo>();
+	}
+
+	[Fact]
+	public void RaidBossListAndAttackLogAreShown()
+	{
+		WithServer((server, responses) =>
+		{
+			RaidBossScene scene;
+			RaidBossBattleInfoList log;
+			var list = ListRaidBosses(out scene, out log);
+
+			var own = list.ownRoot_.GetComponentInChildren<RaidBoss>();
+			Assert.True(own.IsOwn);
+			Assert.Equal("Lv3", own.enemyLevelText.Text);
+			Assert.Equal("Red Oni", own.enemyNameText.Text);
+			Assert.StartsWith("45", own.timeText.Text);
+			Assert.Equal(2, own.Cost);
+			var friends = list.GetComponentsInChildren<RaidBoss>().Where(r => r != own).ToArray();
+			Assert.Equal(new[] { "mo", "ko" }, friends.Select(f => f.OwnerName));
+			Assert.Equal(1, friends[0].Cost);
+
+			// The attackers by damage, the owner's row marked.
+			var rows = ShowAttackLog(list, scene, log);
+			Assert.Equal(new[] { "2000", "1500" }, rows.Select(r => r.damage.Text));
+			Assert.Equal(new[] { "friend", "own" }, rows.Select(r => r.GetComponent<PackedSprite>().GetCurAnim().name));
+			Assert.True(rows[0].lastAttackTime.gameObject.active);
+			Assert.False(rows[1].lastAttackTime.gameObject.active);
+			Assert.Equal(2000, own.Hp);
+			var asked = (Hashtable)MiniJSON.JsonDecode(server.Calls.Single(c => c.Key == "battle/getRaidBossDetail").Value);
+			Assert.Equal("dev-player", ((Hashtable)asked["entry"])["owner"]);
+		}, "battle/getRaidBossEntries", RaidBossEntries, "battle/getRaidBossDetail",
+			RaidBossDetail(Attacker("dev-player", 2, 1500, 0), Attacker("ko", 1, 2000, RaidBossNow - 60)));
+	}
+
+	[Fact]
+	public void RaidBossAttackLogPagesWhenAttackersOutnumberRows()
+	{
+		WithServer((server, responses) =>
+		{
+			RaidBossScene scene;
+			RaidBossBattleInfoList log;
+			var rows = ShowAttackLog(ListRaidBosses(out scene, out log), scene, log);
+			var pages = log.GetComponentInChildren<RaidBossPageButton>();
+			Engine.Step(1);
+
+			Assert.True(pages.gameObject.active);
+			Assert.Equal(new[] { "500", "400", "300" }.Take(rows.Length), rows.Select(r => r.damage.Text));
+			Assert.Equal(UIButton.CONTROL_STATE.DISABLED, pages.prevButton_.controlState);
+			// The next page is clamped so the last one is full.
+			pages.nextPage();
+			Assert.Equal(new[] { "500", "400", "300", "200", "100" }.Skip(5 - rows.Length), rows.Select(r => r.damage.Text));
+			Assert.Equal(UIButton.CONTROL_STATE.DISABLED, pages.nextButton_.controlState);
+		}, "battle/getRaidBossEntries", RaidBossEntries, "battle/getRaidBossDetail",
+			RaidBossDetail(new[] { 100, 300, 500, 200, 400 }.Select(d => Attacker("p" + d, 1, d, 0)).ToArray()));
+	}
+
 	const string RaidBossStep = "{\"executeInfo\":{\"step\":3,\"missionPoint\":12,\"now\":1765670400},\"eventInfo\":{\"eventType\":8,\"eventScript\":\"none\","
 		+ "\"encountInfo\":{\"monsterId\":\"raid_001\",\"monsterLevel\":3,\"entry\":{\"raidBossId\":\"rb_1\",\"ownerId\":\"dev-player\"}}},\"rewardInfo\":{}}";
 
@@ -341,6 +563,68 @@ public class QuestTests
 			Assert.False(set("close", now + 100).IsOpen);
 			Assert.True(set("open", now + 10).IsEndOfWar);
 			Assert.False(cache.IsOpen);
+		}
+	}
+
+	[Fact]
+	public void GiganticRaidBossLogShowsTheLatestAttacks()
+	{
+		WithServer((server, responses) =>
+		{
+			// The scene's log panel, its background and row prefabs (a name in the system font, the damage after it).
+			TestScene.AddSceneResources();
+			TestScene.Prefab<Transform>("gigaLogbg");
+			var row = TestScene.Prefab<Transform>("attackListLog_sp").gameObject;
+			TestScene.Make<SysFontText>("attacker", row).FontSize = 20;
+			Text("damage", row);
+			var logs = TestScene.Make<giganticRaidBossLogs>("bossLogs");
+			Engine.Step(1);
+
+			// The attack list as the scene's setup takes it from the boss information.
+			object result = null;
+			ServiceLocator<RpcQueue>.Instance.reliable(sender => ((WebApiClient)sender).getGiganticRaidBossInfo(r => result = r));
+			Assert.True(Engine.RunUntil(() => result != null, 300));
+			logs.setup((Hashtable)((Hashtable)result)["attackList"]);
+			Engine.Step(1);
+
+			var rows = Enumerable.Range(1, 10).Select(i => logs.transform.GetChild(i)).ToArray();
+			Func<Transform, string> shown = r => r.Find("attacker").GetComponent<SysFontText>().Text + " " + r.GetComponentInChildren<SpriteText>().Text;
+			Assert.Equal(new[] { "ko (1 chain) dealt 500 damage", "tester (2 chain) dealt 800 damage", "mo (12 chain) dealt 20000 huge damage!", " " },
+				rows.Take(4).Select(shown));
+			var first = rows[0].Find("attacker").GetComponent<SysFontText>();
+			Assert.Equal(first.TextWidthPixels, rows[0].GetComponentInChildren<SpriteText>().transform.localPosition.x);
+		});
+	}
+
+	[Fact]
+	public void RaidBossRankingPickerShowsTopRanksThenTheOwn()
+	{
+		using (var server = new StandInServer())
+		{
+			TestScene.LogIn(server);
+			TestScene.AddSceneResources();
+			// The picker template: its title, toggle button with label, and three rows.
+			var template = TestScene.Prefab<Transform>("rankingPicker").gameObject;
+			Text("title", template);
+			Text("font12", TestScene.Make<UIButton>("button", template).gameObject);
+			foreach (string row in new[] { "rank1", "rank2", "rank3" })
+			{
+				Text(row + "/ranking", template);
+				TestScene.Make<TextMesh>(row + "/name", template);
+				Text(row + "/value", template);
+			}
+			var picker = new GameObject("raidBossRanking").AddComponent<RaidBossRankingPicker>();
+			Assert.Equal(UIButton.CONTROL_STATE.DISABLED, picker.Button.controlState);
+			Assert.True(Engine.RunUntil(() => picker.Button.controlState == UIButton.CONTROL_STATE.NORMAL, 300));
+			// Rows follow the answer's table order, not the rank.
+			Func<string[]> names = () => picker.Ranking.Select(r => r.Name.text + ":" + r.Value.Text).OrderBy(n => n).ToArray();
+
+			Assert.Equal(2, server.Calls.Count(c => c.Key == "ranking/getRankersInRaidBoss"));
+			Assert.Equal(2, picker.MyRank);
+			Assert.Equal(new[] { ":", "me:30", "top:50" }, names());
+			picker.onClick();
+			Assert.Equal(RankingPicker.MODE.TOP_RANK, picker.Mode);
+			Assert.Equal(new[] { ":", "me:30", "top:50" }, names());
 		}
 	}
 

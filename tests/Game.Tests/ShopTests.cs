@@ -133,6 +133,17 @@ public class ShopTests
 		}
 	}
 
+	// The window camera from the global assets (the global bundle serving its prefab), with its mask and hit panel.
+	static void WindowCamera()
+	{
+		ServiceLocator<AssetCache>.Instance.load("SceneResources", "globalAssets.unity3d", new AssetBundle());
+		var camera = TestScene.Prefab<GlobalCamera>("WinCamera").gameObject;
+		camera.AddComponent<Camera>();
+		TestScene.Make<WindowMaskColor>("mask", camera).fadeObject = TestScene.Make<SimpleSprite>("mask/fade", camera).gameObject;
+		TestScene.Make<WindowMaskPanel>("panel", camera).panelObject = TestScene.Make<UIButton>("panel/hit", camera).gameObject;
+		ServiceLocator<GloabalObjectRead>.Instance.setupWindowCamera();
+	}
+
 	// The lottery's worker as the lottery scene starts it (the scene itself kept asleep), its souls loaded.
 	static onikujiWork Lottery()
 	{
@@ -149,7 +160,8 @@ public class ShopTests
 		return work;
 	}
 
-	// A draw costs the lottery table's price a lot in souls; the prizes and the character drawn come back.
+	// A draw costs the lottery table's price a lot in souls; the prizes and the character drawn come back, and the
+	// multi-draw's result window lists them once skipped to.
 	[Fact]
 	public void LotteryIsDrawnForItsCost()
 	{
@@ -169,7 +181,103 @@ public class ShopTests
 			Assert.Equal(0, prizes.Single(p => p.id == "item02_00012").charaIndex);
 			Assert.Equal(new[] { "skill_01" }, work.getChara(0).skills);
 			Assert.Equal(characters + 1, Singleton<UserStatus>.Instance.NowCharacterCount);
+
+			// the result window of a multi-draw, its skip button showing the prizes
+			ResultWindow();
+			bool skipped = false;
+			var result = work.createResultWindow();
+			result.setSkipFunc(() => skipped = true);
+			Engine.Step(1);
+			Tap(result.skipButton_);
+			Assert.True(skipped, Errors());
+			Assert.Equal(new[] { "Goldx500", "Red Vanguard" }, result.GetComponentsInChildren<OnikujiResultPrizeObj>().Select(p => p.name_.Text).OrderBy(t => t));
+			Assert.Equal("1/1", result.pageText_.Text);
+			Assert.Empty(Engine.Exceptions);
 		}
+	}
+
+	// The global window camera and the lottery's result window with its prize plate.
+	static void ResultWindow()
+	{
+		WindowCamera();
+		var window = Wire(TestScene.Prefab<OnikujiResultWindow>("onikujiPrizeWindow"));
+		TestScene.Make<EZScreenPlacement>("skipButtonLayout", window.gameObject);
+		TestScene.Prefab<UIButton>("globalCloseButton");
+		var prize = Wire(TestScene.Prefab<OnikujiResultPrizeObj>("prizeObject"));
+		prize.gameObject.AddComponent<PackedSprite>();
+		prize.iconObj_.AddComponent<SimpleSprite>();
+		TestScene.Make<SpriteText>("skill", prize.skills_);
+		prize.typeMark_.AddComponent<PackedSprite>();
+	}
+
+	// The lottery scene as its scene holds it (worker, counters, collider button, notes) with the prefabs it makes its
+	// buttons, menus and effects from; started, its souls loaded and its master menu up.
+	static onikuji LotteryScene()
+	{
+		ResultWindow();
+		var buttons = TestScene.Prefab<Transform>("ButtonLayout").gameObject;
+		foreach (string path in new[] { "deckButtonLayout/deckButton", "itemListButtonLayout/itemListButton" }) TestScene.Make<UIButton>(path, buttons);
+		foreach (string n in new[] { "1", "5", "100" })
+		{
+			var button = TestScene.Make<UIButton>("lotButtonLayout/lot" + n + "Button", buttons);
+			TestScene.Make<SpriteText>("lot" + n, button.gameObject);
+			TestScene.Make<SpriteText>("lot" + n + "_price", button.gameObject);
+		}
+		var master = Wire(TestScene.Prefab<onikujiMaster>("Onikuji_Menu_01"));
+		master.menus_ = new onikujiMaster.onikujiMenu[0];
+		TestScene.Make<Transform>("Onikuji_01/boosterButton", master.gameObject);
+		Wire(TestScene.Prefab<onikujiSlave>("Onikuji_Menu_purple"));
+		Wire(TestScene.Prefab<onikujiCountNum>("Eff_Onikuji_CountNum_01"));
+		foreach (string n in new[] { "3D", "2D", "Waku", "3D_Short", "2D_Short" }) TestScene.Prefab<Transform>("Eff_Onikuji_" + n);
+		foreach (string n in new[] { "", "_Short" })
+		{
+			Wire(TestScene.Prefab<onikujiCard>("Eff_Onikuji_2D_if_Card" + n));
+			Wire(TestScene.Prefab<onikujiChara>("Eff_Onikuji_2D_if_Chara" + n));
+		}
+		Wire(TestScene.Prefab<onikujiParamCard>("Eff_Onikuji_CardParam"));
+		Wire(TestScene.Prefab<onikujiParam>("Eff_Onikuji_BushoParam"));
+		foreach (var text in master.transform.parent.GetComponentsInChildren<BattleFixedString>(true)) text.idMap = new System.Collections.Generic.List<string>();
+		var scene = new GameObject("onikuji");
+		scene.SetActive(false);
+		var lottery = Wire(scene.AddComponent<onikuji>(), 0);
+		lottery.work = TestScene.Make<onikujiWork>("work", scene);
+		lottery.colliderButton_.gameObject.AddComponent<BoxCollider>();
+		lottery.numBusho_.AddComponent<SpriteText>();
+		TestScene.Make<SpriteText>("notesText", lottery.notesBase_);
+		lottery.menuResource_ = new[] { new onikuji.resorceTable { type_ = onikujiWork.OnikujiType.purple, resourceName_ = "Onikuji_Menu_purple" } };
+		scene.SetActive(true);
+		Assert.True(Engine.RunUntil(() => scene.GetComponentInChildren<onikujiMaster>() != null, 100), Errors());
+		return lottery;
+	}
+
+	// In the lottery scene, with souls for two purple draws, its many-draw button is pressed: the draw sent, each
+	// prize's effect played in turn (the first long, the next short; the item's with its name and count), the result
+	// window closed at the end, the souls spent and the menu back to choosing.
+	[Fact]
+	public void LotterySceneDrawsAndPlaysEachPrize()
+	{
+		TestScene.WithResponses(responses =>
+		{
+			using (var server = new StandInServer(responses))
+			{
+				Login(server);
+				var lottery = LotteryScene();
+				onikujiWork.Type_ = onikujiWork.OnikujiType.purple;
+				lottery.onMenuSelect(onikujiWork.Type_);
+				Engine.Step(1);
+				lottery.SendMessage("onLot5");
+				Assert.True(Engine.RunUntil(() => lottery.work.getSoul(onikujiWork.OnikujiType.purple) == 0, 100), Errors());
+				Engine.RealTime = false;
+				Assert.True(Engine.RunUntil(() => UnityEngine.Object.FindObjectOfType(typeof(onikujiParamCard)) != null, 600), Errors());
+				Assert.Equal("Gold x500", ((onikujiParamCard)UnityEngine.Object.FindObjectOfType(typeof(onikujiParamCard))).name_g.Text);
+				Assert.NotNull(UnityEngine.Object.FindObjectOfType(typeof(OnikujiResultWindow)));
+				Assert.True(Engine.RunUntil(() => onikujiWork.Mode_ == onikujiWork.OnikujiMode.sel, 600), Errors());
+				Engine.Step(30);
+				Assert.Equal(2.0, Sent(server, "politic/lottery/lot")["times"]);
+				Assert.Null(UnityEngine.Object.FindObjectOfType(typeof(OnikujiResultWindow)));
+				Assert.Empty(Engine.Exceptions);
+			}
+		}, "politic/lottery/getSouls", "{\"purple\":200,\"red\":40}");
 	}
 
 	// The prize list the lottery opens: its table's prizes, lightest first, each with its odds as one in N.
@@ -308,6 +416,63 @@ public class ShopTests
 		}
 	}
 
+	// The credit charge's store window (a linked account: the store page, its products asked for by the page): a product
+	// the page buys passes the maintenance and the server's purchase checks and goes to the store, whose answer the server
+	// checks and does not grant; the window stays open.
+	[Fact]
+	public void StorePageBuysThroughTheChecks()
+	{
+		using (var server = new StandInServer())
+		{
+			Login(server, 50);
+			PlayerPrefs.SetString(IdLink.accountIdKeyName_g, "linked");
+			AndroidJavaObject.Answers["IsUseInAppBilling"] = true;
+			try
+			{
+				TestScene.Prefab<inAppPurchase>("toppage");
+				inAppPurchase.setupInAppPurchase();
+				ServiceLocator<WindowController>.Instance.create("toppage", "toppage", null, true, false, false, null);
+				Engine.Step(2);
+				Engine.SendMessage("__HTMLToppageMediatorObject__", "request", "page,4");
+				Engine.SendMessage("__HTMLToppageMediatorObject__", "onBuyProduct", "0");
+				Assert.True(Engine.RunUntil(() => server.Calls.Any(c => c.Key == "billing/checkPurchaseCredit"), 100), Errors());
+				Engine.Step(5);
+				Assert.Equal(IAPController.GetIdOfProductList(0), Sent(server, "billing/checkPurchaseCredit")["productId"]);
+				Engine.SendMessage("IAPController", "RecieveJSON", "{\"orderId\":\"o1\"}");
+				Engine.SendMessage("IAPController", "DidFinishedInAppPurchase", "o1,p1,0,sig1");
+				Assert.True(Engine.RunUntil(() => server.Calls.Any(c => c.Key == "billing/androidVerifyTransaction"), 100), Errors());
+				Engine.Step(10);
+				Assert.Equal(50, Singleton<UserStatus>.Instance.getResourceValue(UserStatus.resourcesCreditKeyName_g));
+				Assert.NotNull(UnityEngine.Object.FindObjectOfType(typeof(inAppPurchase)));
+				Assert.Empty(Engine.Exceptions);
+			}
+			finally
+			{
+				AndroidJavaObject.Answers.Clear();
+				PlayerPrefs.DeleteKey(IdLink.accountIdKeyName_g);
+			}
+		}
+	}
+
+	// Where the device's billing is not usable (the stand-in's own answer) the store page's buy goes no further.
+	[Fact]
+	public void StorePageBuyWithoutBillingIsRefused()
+	{
+		using (var server = new StandInServer())
+		{
+			Login(server);
+			TestScene.Prefab<inAppPurchase>("toppage");
+			inAppPurchase.setupInAppPurchase();
+			ServiceLocator<WindowController>.Instance.create("toppage", "toppage", null, true, false, false, null);
+			Engine.Step(2);
+			Engine.SendMessage("__HTMLToppageMediatorObject__", "request", "page,4");
+			Engine.SendMessage("__HTMLToppageMediatorObject__", "onBuyProduct", "0");
+			Engine.Step(10);
+			Assert.DoesNotContain(server.Calls, c => c.Key == "billing/checkPurchaseCredit");
+			Assert.False(StoreKit.IsUserTransactionKey());
+		}
+	}
+
 	// A store answer with no purchase under way is not sent for checking.
 	[Fact]
 	public void StoreAnswerWithoutPurchaseIsNotChecked()
@@ -323,13 +488,13 @@ public class ShopTests
 		}
 	}
 
-	// The politic scene as PoliticTests opens it (its map loaded) with its shop button, the shop window and its prefabs;
-	// the button opens the window and its support tab is chosen.
-	static ShopWindow OpenShop()
+	// The politic scene as PoliticTests opens it (its map loaded), the global window camera (the global bundle serving
+	// its prefab), the shop window and its cards' prefabs.
+	static PoliticMap ShopScene()
 	{
 		TestScene.Prefab<TimerIcon>("WaitingIcon");
 		TestScene.Prefab<PoliticProduceTimer>("ProduceTimer");
-		TestScene.Prefab<PoliticButton>("Buttons");
+		Wire(TestScene.Prefab<PoliticButton>("Buttons"));
 		var root = new GameObject("politic");
 		root.SetActive(false);
 		TestScene.Make<Camera>("UICamera", root);
@@ -346,19 +511,35 @@ public class ShopTests
 		politic.setup();
 		Assert.True(Engine.RunUntil(() => map.BuildingList.getBuilding("101") != null, 200));
 
+		WindowCamera();
 		TestScene.Prefab<SpriteText>("jp_font/font");
 		TestScene.Prefab<MinoOyaji>("MinoOyaji");
 		var prefab = Wire(TestScene.Prefab<ShopWindow>("Shop/prefab/ShopWindow"), 0);
 		foreach (string name in new[] { "IjyuButton_kari", "KinkeiButton_kari", "KosyouButton_kari" }) TestScene.Make<UIButton>(name, prefab.gameObject);
 		Wire(TestScene.Prefab<ShopItemSupport>("ShopItemSupport"), 2);
 		Wire(TestScene.Prefab<ShopSaleSupportWindow>("ShopSaleSupportWindow"));
+		Engine.Prefabs["ShopWindow"] = prefab.gameObject;
+		Wire(TestScene.Prefab<ShopItemBuild>("ShopItemBuild"), 2);
+		var popup = Wire(TestScene.Prefab<ShopItemPopup>("ShopItemPopup"));
+		TestScene.Make<SpriteText>("value", popup.costSAS_g);
+		Wire(TestScene.Make<ShopItemResource>("resource", popup.productSAP_g));
+		Wire(TestScene.Prefab<ShopSaleWindow>("ShopSaleWindow"));
+		return map;
+	}
+
+	static ShopWindow Window() { return (ShopWindow)UnityEngine.Object.FindObjectOfType(typeof(ShopWindow)); }
+
+	// The scene's shop button opens the window and its support tab is chosen.
+	static ShopWindow OpenShop()
+	{
+		var root = ShopScene().transform.parent.gameObject;
 		var shop = TestScene.Make<Shop>("shop", root);
 		shop.shopButton = TestScene.Make<CommonButton>("shopButton", root).gameObject;
 		var button = TestScene.Make<UIButton>("Button", shop.shopButton);
 		Engine.Step(1);
 		Tap(button);
-		Assert.True(Engine.RunUntil(() => UnityEngine.Object.FindObjectOfType(typeof(ShopWindow)) != null, 100), Errors());
-		var window = (ShopWindow)UnityEngine.Object.FindObjectOfType(typeof(ShopWindow));
+		Assert.True(Engine.RunUntil(() => Window() != null, 100), Errors());
+		var window = Window();
 		window.SendMessage("changeCategory", ShopCategory.ShopCategoryID.support);
 		Assert.True(Engine.RunUntil(() => Shown(window).Length == 3, 100), Errors());
 		return window;
@@ -428,5 +609,40 @@ public class ShopTests
 			Assert.Empty(Shown(window));
 			Assert.Equal("0 / 0", window.pageText_g.Text);
 		}
+	}
+
+	// The map's shop mode opens the window on its buildings (the shop's draft items, the map's drafts, its id) with the
+	// shopkeeper under the window camera: a gold-priced card showing what it yields, its sale window (count 1), the
+	// server told; the gold it answers kept and the draft counted; closed, the map's operation unlocked again.
+	[Fact]
+	public void BuildingIsBoughtWithGold()
+	{
+		TestScene.WithResponses(responses =>
+		{
+			using (var server = new StandInServer(responses))
+			{
+				Login(server);
+				var user = Singleton<UserStatus>.Instance;
+				user.setResourceValue(UserStatus.resourcesGoldKeyName_g, 1000);
+				ShopScene().FSMUpdater.changeMode(PoliticFSMUpdater.Mode.Shop);
+				Assert.True(Engine.RunUntil(() => Window() != null && Window().GetComponentInChildren<ShopItemBuild>() != null, 100), Errors());
+				var card = Window().GetComponentInChildren<ShopItemBuild>();
+				Assert.Equal("Gold mine", card.shopItemName_g.Text);
+				Assert.Equal("WinCamera", ((MinoOyaji)UnityEngine.Object.FindObjectOfType(typeof(MinoOyaji))).transform.parent.name);
+				Assert.Equal(100, card.GetComponentInChildren<ShopItemPopup>().productSAP_g.GetComponentInChildren<ShopItemResource>().Amount);
+				card.SendMessage("onSelectButtonClicked");
+				var sale = (ShopSaleWindow)UnityEngine.Object.FindObjectOfType(typeof(ShopSaleWindow));
+				Assert.Equal("400", sale.total_g.Text);
+				sale.SendMessage("onBuy");
+				Assert.True(Engine.RunUntil(() => user.getResourceValue(UserStatus.resourcesGoldKeyName_g) == 600, 100), Errors());
+				var sent = Sent(server, "politic/shop/buyShopItem");
+				Assert.Equal("shop_b1", sent["shopItemId"]);
+				Assert.Equal(1.0, sent["quantity"]);
+				Assert.Equal(3, ServiceLocator<BuildingDrafts>.Instance.getDraft("draft_b1").amount);
+				Window().SendMessage("onClose");
+				Assert.True(Engine.RunUntil(() => PoliticMissionIconBase.IsEnable, 100), Errors());
+			}
+		}, "politic/shop/getShopItems", "{\"shopItems\":{\"shop_b1\":{\"state\":\"open\",\"isNewBuyable\":false}},\"recommendedItems\":{}}",
+			"politic/building/getDrafts", "{\"draft_b1\":{\"amount\":2,\"buildCount\":0}}", "politic/shop/buyShopItem", "{\"resources\":{\"gold\":{\"amount\":600}}}");
 	}
 }

@@ -19,9 +19,10 @@ public class SocialTests
 	}
 
 	// A component on a new object, with each unset inspector field (an object or a component) set as a scene would: a child object carrying it.
-	static T Wired<T>() where T : Component
+	static T Wired<T>() where T : Component { return Wire(new GameObject(typeof(T).Name).AddComponent<T>()); }
+
+	static T Wire<T>(T c) where T : Component
 	{
-		T c = new GameObject(typeof(T).Name).AddComponent<T>();
 		foreach (var f in typeof(T).GetFields(System.Reflection.BindingFlags.Public | System.Reflection.BindingFlags.Instance))
 		{
 			bool obj = f.FieldType == typeof(GameObject);
@@ -281,12 +282,18 @@ public class SocialTests
 		}
 	}
 
-	// The serial code page's record tab: every code used is read and paged ("1/1": both on the first page); its rows need the record item prefab.
+	// The serial code page's record tab: every code used is read and paged ("1/1": both on the first page), a row each
+	// in number order.
 	[Fact]
 	public void SerialCodeRecordsListed()
 	{
 		using (var server = LoggedIn())
 		{
+			TestScene.AddSceneResources();
+			var row = TestScene.Prefab<mypageSerialCodeRecordItem>("mypageSerialCodeRecordItem");
+			row.serialCodeText_g = TestScene.Make<SpriteText>("serial", row.gameObject);
+			row.campaignText_g = TestScene.Make<SpriteText>("campaign", row.gameObject);
+			row.dateText_g = TestScene.Make<SpriteText>("date", row.gameObject);
 			var serial = Wired<mypageSerialCode>();
 			new GameObject("body").AddComponent<UIScrollList>().transform.parent = serial.transform;
 			serial.cautionText_g.gameObject.AddComponent<UIListItemContainer>();
@@ -297,6 +304,9 @@ public class SocialTests
 			Until(() => serial.pageText_g.Text != "0/0");
 
 			Assert.Equal("1/1", serial.pageText_g.Text);
+			var rows = serial.parentItem_g.GetComponentsInChildren<mypageSerialCodeRecordItem>();
+			Assert.Equal(new[] { "new year", "spring" }, rows.Select(r => r.campaignText_g.Text));
+			Assert.Equal("GGGG-HHHH-JJJJ-KKKK", rows[0].serialCodeText_g.Text);
 			Assert.Equal(-1.0, Convert.ToDouble(Params(server, "politic/mypage/getEventcodeLogs")["end"]));
 		}
 	}
@@ -314,18 +324,160 @@ public class SocialTests
 		}
 	}
 
-	// The mypage login stamp dialog fetches the stamp sheet for the login bonus card.
+	// The mypage login stamp dialog fetches the stamp sheet and lays out the login bonus card: a plate a day with its
+	// item and amount, the days already stamped marked.
 	[Fact]
-	public void LoginStampSheetReceived()
+	public void LoginStampCardShown()
 	{
 		using (var server = LoggedIn())
 		{
+			TestScene.AddSceneResources();
+			var card = TestScene.Prefab<Transform>("LoginBounusMenu").gameObject;
+			TestScene.Make<SpriteText>("Base/Limit", card);
+			TestScene.Make<Transform>("Base/Title", card);
+			var clear = TestScene.Make<PackedSprite>("Base/Menu00/ClearIcon", card);
+			clear.hideAtStart = true;
+			clear.gameObject.AddComponent<MeshRenderer>();
+			foreach (string name in new[] { "DayTitle", "ItemName", "ItemCount" }) TestScene.Make<SpriteText>("Base/Menu00/" + name, card);
 			var dialog = Wired<mypageLoginStampDialog>();
-			LoginBounusMenu.LoginHash = new Hashtable();
 			dialog.StartCoroutine("processMenu");
-			Until(() => LoginBounusMenu.LoginHash != null && LoginBounusMenu.LoginHash.ContainsKey("sheet"));
-			Assert.Equal(3.0, Convert.ToDouble(LoginBounusMenu.LoginHash["day"]));
-			LoginBounusMenu.LoginHash = null;
+			Until(() => dialog.GetComponentInChildren<LoginBounusMenu>() != null);
+			Engine.Step(1);
+
+			var plate = dialog.transform.Find("LoginBounusMenu(Clone)/Base");
+			Func<int, string, string> text = (day, name) => plate.Find("Menu0" + day + "/" + name).GetComponent<SpriteText>().Text;
+			Assert.Equal(new[] { "Gold", "Gold", "Experience" }, new[] { 0, 1, 2 }.Select(d => text(d, "ItemName")));
+			Assert.Equal("30", text(2, "ItemCount"));
+			Assert.Equal(new[] { false, false, true }, new[] { 0, 1, 2 }.Select(d => plate.Find("Menu0" + d + "/ClearIcon").GetComponent<PackedSprite>().IsHidden()));
+			Assert.Null(plate.Find("Menu00(Clone)"));
+		}
+	}
+
+	static string Errors() { return string.Join("\n", Engine.Exceptions.Select(e => e.Message + e.StackTrace.Split('\n')[0]).Distinct()); }
+
+	// The scene's resources and the global assets a window needs: cameras, window masks, the back button, the background tape.
+	static void WindowScene()
+	{
+		TestScene.AddSceneResources();
+		new GameObject("MainCamera").AddComponent<Camera>().tag = "MainCamera";
+		ServiceLocator<AssetCache>.Instance.load("SceneResources", "globalAssets.unity3d", new AssetBundle());
+		TestScene.Prefab<GlobalCamera>("WinCamera").gameObject.AddComponent<Camera>();
+		ServiceLocator<GloabalObjectRead>.Instance.setupWindowCamera();
+		var color = TestScene.Prefab<WindowMaskColor>("WindowMaskColor");
+		color.fadeObject = TestScene.Make<SimpleSprite>("fade", color.gameObject).gameObject;
+		var panel = TestScene.Prefab<WindowMaskPanel>("WindowMaskPanel");
+		panel.panelObject = TestScene.Make<UIButton>("panel", panel.gameObject).gameObject;
+		TestScene.Prefab<EZScreenPlacement>("globalBackButton").gameObject.AddComponent<UIButton>();
+		TestScene.Prefab<SimpleSprite>("bgTape");
+		TestScene.Prefab<SpriteText>("font18");
+	}
+
+	// A friend offer as the friend windows send it: the confirmation window opened through the controller checks the
+	// friend data, then sends the offer; the sent count goes up and the screen closes.
+	[Fact]
+	public void FriendOfferSent()
+	{
+		using (var server = LoggedIn())
+		{
+			WindowScene();
+			var prefab = TestScene.Prefab<FriendConfirmationWindow>("FriendConfirmationWindow");
+			prefab.title_ = TestScene.Make<SpriteText>("title", prefab.gameObject);
+			prefab.button_ = TestScene.Make<UIButton>("button", prefab.gameObject);
+			var control = new GameObject("friends").AddComponent<FriendWindowControll>();
+			Engine.Step(1);
+			var hash = new Hashtable { { "data", new FriendData { id_ = "p2" } }, { FriendConfirmationWindow.confirmationKey_g, FriendConfirmationWindow.orderConfirmation_g } };
+			var window = (FriendConfirmationWindow)control.createWindow("FriendConfirmationWindow", string.Empty, hash);
+			window.Invoke();
+			Until(() => control.FriendSendOrderNum == 1);
+
+			Assert.Equal("p2", Params(server, "friend/sendFriendOffer")["friendPlayerId"]);
+			Assert.Contains(server.Calls, c => c.Key == "friend/updateFriendData");
+			Assert.False(window.button_.gameObject.activeSelf);
+			Assert.True(control == null, Errors());
+		}
+	}
+
+	// A serial code typed into the entry window's four boxes (upper-cased) is sent joined by dashes; the result panel
+	// names the gift and what went to the inbox.
+	[Fact]
+	public void SerialCodeEntered()
+	{
+		using (var server = LoggedIn())
+		{
+			WindowScene();
+			TestScene.Prefab<UIButton>("globalDecideButton");
+			var prefab = TestScene.Prefab<mypageSerialCodeWindow>("mypageSerialCodeWindow");
+			prefab.skin_g = new GUISkin();
+			prefab.body_g = TestScene.Make<PackedSprite>("body", prefab.gameObject);
+			TestScene.Make<PackedSprite>("body/base", prefab.gameObject);
+			prefab.title_g = TestScene.Make<SpriteText>("body/title", prefab.gameObject);
+			prefab.message_g = TestScene.Make<SpriteText>("body/message", prefab.gameObject);
+			prefab.resultBody_g = TestScene.Make<PackedSprite>("resultBody", prefab.gameObject);
+			prefab.resultTitle_g = TestScene.Make<SpriteText>("resultBody/title", prefab.gameObject);
+			prefab.resultMessage_g = TestScene.Make<SpriteText>("resultBody/message", prefab.gameObject);
+			var window = ServiceLocator<WindowController>.Instance.create("mypageSerialCodeWindow", null, null, true, false, false, r => { }).GetComponent<mypageSerialCodeWindow>();
+			string[] boxes = { "ac12", "EFGH", "jk34", "WXY9" };
+			for (int i = 0; i < 4; i++) GUI.typed["mypageSerialCodeWindow#" + i] = boxes[i];
+			Engine.Step(1);
+			window.SendMessage("onOkButton");
+			Until(() => window.resultTitle_g.Text == "Spring gift");
+
+			Assert.Equal("AC12-EFGH-JK34-WXY9", Params(server, "politic/mypage/useEventcode")["eventcode"]);
+			Assert.True(window.resultBody_g.gameObject.activeSelf, Errors());
+			Assert.False(window.body_g.gameObject.activeSelf);
+			Assert.StartsWith("Gold", window.resultMessage_g.Text);
+		}
+	}
+
+	// The invitation tab as mypage opens it: the player's own code is fetched, shown in its field, and sharing is enabled.
+	[Fact]
+	public void InvitationCodeShown()
+	{
+		using (var server = LoggedIn())
+		{
+			TestScene.AddSceneResources();
+			new GameObject("MainCamera").AddComponent<Camera>().tag = "MainCamera";
+			Engine.Prefabs["ChatSkin"] = new GUISkin { customStyles = new[] { new GUIStyle { name = "mypageInvitationCode" } } };
+			var page = new GameObject("mypage");
+			page.SetActive(false);
+			var owner = page.AddComponent<mypage>();
+			owner.avatar_g = TestScene.Make<mypageAvatar>("avatar", page);
+			var invitation = Wired<mypageInvitation>();
+			TestScene.Make<PackedSprite>("body", invitation.gameObject);
+			invitation.setup(owner);
+			invitation.init(string.Empty);
+			var code = invitation.GetComponentInChildren<SysFontText>();
+			Until(() => code.Text == "K7Q2M9");
+
+			Assert.Contains(server.Calls, c => c.Key == "invitation/getMyCode");
+			Assert.Equal(UIButton.CONTROL_STATE.NORMAL, invitation.tweetButton.controlState);
+			Assert.False(owner.avatar_g.gameObject.activeSelf, Errors());
+		}
+	}
+
+	// The battle log tab as mypage opens it on the attack logs: one row a log on the first page (its prefab wired), the
+	// replay offered only where the log has details.
+	[Fact]
+	public void BattleLogRowsDrawn()
+	{
+		using (var server = LoggedIn())
+		{
+			TestScene.AddSceneResources();
+			var row = Wire(TestScene.Prefab<mypageBattleLogItem>("mypageBattleLogItem"));
+			TestScene.Make<SpriteText>("text", row.replay_g.gameObject);
+			Wire(row.battleUpdate_);
+			Wire(row.tenkawakemeUpdate_);
+			var page = new GameObject("mypage");
+			page.SetActive(false);
+			var log = Wired<mypageBattleLog>();
+			log.setup(page.AddComponent<mypage>());
+			log.init("vsAttack");
+			Until(() => log.parentItem_g.childCount > 0);
+
+			var rows = log.parentItem_g.GetComponentsInChildren<mypageBattleLogItem>(true);
+			Assert.Equal(5, rows.Length);
+			Assert.True(log.pageText_g.Text == "1/2", Errors());
+			Assert.Equal(new[] { false, true, false, false, false }, rows.Select(r => r.replay_g.controlIsEnabled));
 		}
 	}
 }

@@ -19,6 +19,7 @@ public class StrategyTests : IDisposable
 		Singleton<TurfWarBriefCache>.clear();
 		Singleton<SiegeBriefDataCache>.clear();
 		Singleton<BattleCategory>.clear();
+		Singleton<vsSettingCache>.clear();
 	}
 
 	static StandInServer LoggedIn(string responses = null)
@@ -163,24 +164,99 @@ public class StrategyTests : IDisposable
 		}
 	}
 
+	// Every text, button and panel a component names, as its scene or prefab wires them: a child each.
+	static T Wire<T>(T c) where T : Component
+	{
+		foreach (FieldInfo f in typeof(T).GetFields().Where(f => typeof(UnityEngine.Object).IsAssignableFrom(f.FieldType)))
+		{
+			var part = new GameObject(f.Name);
+			part.transform.parent = c.transform;
+			f.SetValue(c, f.FieldType == typeof(GameObject) ? (object)part : part.AddComponent(f.FieldType));
+		}
+		return c;
+	}
+
+	// The log window of a cell, as the war map opens it.
+	static StrategyLogManager LogWindow(string position)
+	{
+		var go = new GameObject("log");
+		go.SetActive(false);
+		var log = Wire(go.AddComponent<StrategyLogManager>());
+		log.setPosition(position);
+		go.SetActive(true);
+		return log;
+	}
+
+	static void Tap(UIButton button)
+	{
+		var tap = new POINTER_INFO { evt = POINTER_INFO.INPUT_EVENT.TAP };
+		button.OnInput(ref tap);
+		Engine.Step(1);
+	}
+
+	[Fact]
+	public void LogWindowPlaysBackTheCellsBattlesTurnByTurn()
+	{
+		TestScene.WithResponses(responses =>
+		{
+			using (LoggedIn(responses))
+			{
+				Singleton<StrategyDataCache>.Instance.UpdateData = Ask((api, r) => api.getStrategyStatus(r));
+				// The prefabs the window builds from: the text log, a team panel, an attack-order slot and their icons.
+				TestScene.AddSceneResources();
+				TestScene.Prefab<TextLogWindow>("TextLogWindow");
+				Wire(TestScene.Prefab<StrategyResultTeamInfo>("StrategyResultTeamInfo"));
+				Wire(TestScene.Prefab<StrategyResultAttackOrder>("StrategyResultAttackOrder"));
+				for (int i = 1; i <= 65; i++)
+					TestScene.Prefab<Transform>("ui8_040_" + i.ToString("000") + "_1");
+
+				var log = LogWindow("x2y1");
+				log.beforeButton.scriptWithMethodToInvoke = log.afterButton.scriptWithMethodToInvoke = log;
+				log.beforeButton.methodToInvoke = "onPushBeforeButton";
+				log.afterButton.methodToInvoke = "onPushAfterButton";
+				Assert.True(Engine.RunUntil(() => log.turnText.Text == "Turn 9", 100));
+
+				// The newest turn: a battle of both teams, its attack order and the text log of what each kept.
+				Assert.True(log.logWindowBG_Battle.activeSelf);
+				Assert.False(log.afterButton.controlIsEnabled);
+				Assert.True(log.beforeButton.controlIsEnabled);
+				var teams = log.resultRoot.GetComponentsInChildren<StrategyResultTeamInfo>();
+				Assert.Equal(2, teams.Length);
+				var west = teams.Single(t => t.team == StrategyResultTeamInfo.Team.West);
+				Assert.Equal("5 -> 3", west.player_value.Text);
+				Assert.Equal(StrategyResultTeamInfo.ResultState.Win, west.resultState);
+				Assert.Equal(2, west.resultStateRoot.transform.childCount);
+				var orders = log.attackOrderRoot.GetComponentsInChildren<StrategyResultAttackOrder>();
+				Assert.Equal(10, orders.Length);
+				Assert.Equal("120", orders[0].text.Text);
+				Assert.False(orders[2].bg_on.activeSelf);
+				var lines = log.logWindowBG.GetComponentInChildren<TextLogWindow>().Lines
+					.Select(l => string.Concat(l.pieces.Select(p => p.text))).ToList();
+				Assert.Contains("West kept 700 of 900", lines);
+				Assert.Contains("East was routed", lines);
+
+				// One turn back: a single team held the cell, no battle to show.
+				Tap(log.beforeButton);
+				Assert.Equal("Turn 8", log.turnText.Text);
+				Assert.True(log.afterButton.controlIsEnabled);
+				Assert.False(log.beforeButton.controlIsEnabled);
+				Assert.False(log.logWindowBG_Battle.activeSelf);
+				Assert.Equal("4", teams.Single(t => t.mode == StrategyResultTeamInfo.Mode.Single).player_value.Text);
+			}
+		}, "strategy/getStrategyLogs", "{\"0\":{\"turn\":9,\"flags\":{\"teamCount\":2},\"field\":{\"terrainId\":\"flat\",\"occupied\":\"b\"},"
+			+ "\"info\":{\"a\":{\"prevPlayerCount\":6,\"afterPlayerCount\":0,\"prevForceSize\":500,\"afterForceSize\":0,\"status\":6},"
+			+ "\"b\":{\"prevPlayerCount\":5,\"afterPlayerCount\":3,\"prevForceSize\":900,\"afterForceSize\":700,\"status\":7}},"
+			+ "\"damage\":{\"0\":{\"a\":{\"forwardSword\":120}},\"1\":{\"b\":{\"backGun\":80}}},\"detail\":{}},"
+			+ "\"1\":{\"turn\":8,\"flags\":{\"teamCount\":1},\"field\":{\"occupied\":\"b\"},\"info\":{\"b\":{\"prevPlayerCount\":4,\"status\":1}},\"damage\":{}}}");
+	}
+
 	[Fact]
 	public void LogWindowWithoutLogsShowsNoData()
 	{
 		using (var server = LoggedIn())
 		{
 			Singleton<StrategyDataCache>.Instance.UpdateData = Ask((api, r) => api.getStrategyStatus(r));
-			// The log window as its scene wires it: every text, button and panel it names.
-			var go = new GameObject("log");
-			go.SetActive(false);
-			var log = go.AddComponent<StrategyLogManager>();
-			foreach (FieldInfo f in typeof(StrategyLogManager).GetFields().Where(f => typeof(UnityEngine.Object).IsAssignableFrom(f.FieldType)))
-			{
-				var part = new GameObject(f.Name);
-				part.transform.parent = go.transform;
-				f.SetValue(log, f.FieldType == typeof(GameObject) ? (object)part : part.AddComponent(f.FieldType));
-			}
-			log.setPosition("x2y1");
-			go.SetActive(true);
+			var log = LogWindow("x2y1");
 			Assert.True(Engine.RunUntil(() => log.noDataText.Text != "", 100));
 
 			Assert.Contains(server.Calls, c => c.Key == "strategy/getStrategyLogs" && c.Value.Contains("x2y1"));
@@ -211,6 +287,72 @@ public class StrategyTests : IDisposable
 		}, "common/getEventStatuses", "{\"turfWar\":{\"status\":\"open\",\"closeWarTime\":4102444800,\"endWarTime\":4102444800}}");
 	}
 
+	[Fact]
+	public void TurfWarBriefingShowsTheFieldsAndGoesBack()
+	{
+		TestScene.WithResponses(responses =>
+		{
+			using (LoggedIn(responses))
+			{
+				Loaded(Status());
+				// The briefing scene's prefabs: the back and ranking buttons, their label, a field's information tile.
+				TestScene.AddSceneResources();
+				TestScene.Prefab<UIButton>("globalBackButton").gameObject.AddComponent<EZScreenPlacement>();
+				foreach (string button in new[] { "btnRanking", "btnRedRanking", "btnBlueRanking" })
+					TestScene.Prefab<UIButton>(button);
+				TestScene.Prefab<SpriteText>("font18");
+				var tile = Wire(TestScene.Prefab<TurfWarInformation>("information"));
+				Wire(tile.advantage_);
+				Wire(tile.enter_);
+				TestScene.Make<PackedSprite>("plane", tile.gameObject);
+
+				// The scene: /root/turfWarBrief with its camera and world map, wired as the scene holds them.
+				var root = new GameObject("root");
+				root.SetActive(false);
+				var brief = TestScene.Make<TurfWarBrief>("turfWarBrief", root);
+				brief.camera_ = TestScene.Make<Camera>("Camera", brief.gameObject);
+				var map = brief.worldMap_ = Wire(TestScene.Make<TurfWarWorldMap>("worldMap", brief.gameObject));
+				Wire(map.totalAdvantage_);
+				map.rankingButtons_ = new[] { "west", "all", "east" }.Select(n =>
+				{
+					var b = TestScene.Make<UIButton>(n, map.gameObject);
+					b.spriteText = TestScene.Make<SpriteText>("font12", b.gameObject);
+					return b;
+				}).ToArray();
+				foreach (string part in new[] { "advantage/east", "advantage/even", "advantage/west" })
+					TestScene.Make<PackedSprite>(part, map.gameObject);
+				foreach (string part in new[] { "endTime/name", "endTime/time", "endTime/moveable", "team/team", "situation" })
+					TestScene.Make<SpriteText>(part, map.gameObject);
+				TestScene.Make<SimpleSprite>("base", map.gameObject);
+				TestScene.Make<PackedSprite>("title", map.informationRoot_);
+				TestScene.Make<Transform>("base", map.turfWarRescueAll_.gameObject);
+				new GameObject("mainCamera") { tag = "MainCamera" }.AddComponent<Camera>().transform.parent = root.transform;
+				var winCamera = new GameObject("WinCamera");
+				winCamera.AddComponent<Camera>().transform.parent = ServiceLocator<ServiceLocatorRoot>.Instance.transform;
+				root.SetActive(true);
+				Engine.Step(3);
+
+				Assert.EndsWith("West", map.teamName_.Text);
+				Assert.EndsWith("Fighting at RGBA(0.51,0.12,0.12,1)North Plain", map.situationName_.Text);
+				var shown = map.informationRoot_.GetComponentInChildren<TurfWarInformation>();
+				Assert.Equal("North Plain", shown.fieldName_.Text);
+				Assert.Equal("120", shown.westAverage_.Text);
+				Assert.True(shown.enter_.activeFrame_.activeSelf);
+				Assert.EndsWith("m left", map.endTime_.Text);
+				Assert.False(map.moveable_.gameObject.activeSelf);
+
+				// Back: to politics, the briefing cache let go.
+				Tap(map.backButton_);
+				Assert.True(Engine.RunUntil(() => Application.loadedLevelName == "politic", 300));
+				Assert.False(Singleton<TurfWarBriefCache>.Valid);
+				UnityEngine.Object.Destroy(winCamera);
+			}
+		}, "common/getEventStatuses", "{\"turfWar\":{\"status\":\"open\",\"closeWarTime\":4102444800,\"endWarTime\":4102444800}}",
+			"turfWar/getWarSituation", "{\"selfBelong\":{\"team\":\"west\",\"battlefield\":\"field001\"},\"isMovable\":false,\"endWarTime\":4102444800,"
+			+ "\"bonus\":{\"team\":\"none\",\"battlefield\":\"none\",\"endTime\":-1},"
+			+ "\"situation\":{\"global\":{\"advantage\":\"west\"},\"battlefields\":{\"field001\":{\"advantage\":\"west\",\"westPoint\":120,\"eastPoint\":80}}}}");
+	}
+
 	[Theory]
 	[InlineData("{\"siege\":{\"isEntry\":false,\"status\":\"open\",\"advantage\":\"attacker\",\"closeTime\":4102444800,\"endTime\":4102444800}}", "siege/getBrief")]
 	[InlineData("{}", null)]
@@ -236,6 +378,49 @@ public class StrategyTests : IDisposable
 	}
 
 	[Fact]
+	public void SiegeBriefingEntersTheSiegeAndGoesToItsBattleSettings()
+	{
+		TestScene.WithResponses(responses =>
+		{
+			using (var server = LoggedIn(responses))
+			{
+				Status();
+				// The briefing scene's prefabs: the info panels, the day panel, the effect, a country, the buttons.
+				TestScene.AddSceneResources();
+				foreach (string panel in new[] { "info", "infoDefence", "infoDay", "eff_Siege_Back_Fire_Root" })
+					TestScene.Prefab<Transform>(panel);
+				var side = TestScene.Make<PackedSprite>("playerSide", TestScene.Prefab<Transform>("infoAttacker").gameObject);
+				side.hideAtStart = true;
+				side.Hide(true);
+				TestScene.Prefab<siegeBriefCountryInfo>("country");
+				foreach (string button in new[] { "btnRanking", "btnBlueRanking", "btnRedRanking", "ButtonDeck", "globalDecideButton" })
+					TestScene.Prefab<UIButton>(button);
+				TestScene.Prefab<UIButton>("globalBackButton").gameObject.AddComponent<EZScreenPlacement>();
+				TestScene.Prefab<SpriteText>("font18");
+				// The scene's camera and menu with its backdrop and button root.
+				new GameObject("camera") { tag = "MainCamera" }.AddComponent<Camera>();
+				var root = new GameObject("siegeBrief");
+				root.SetActive(false);
+				root.AddComponent<siegeBriefMenu>();
+				TestScene.Make<siegeBriefBg>("bg", root).gameObject.AddComponent<SimpleSprite>();
+				TestScene.Make<Transform>("button", root);
+				root.SetActive(true);
+				Func<UIButton> decide = () => root.GetComponentsInChildren<UIButton>().FirstOrDefault(b => b.name == "ButtonDecide");
+				Assert.True(Engine.RunUntil(() => decide() != null, 100));
+				Assert.NotNull(root.transform.Find("attacker"));
+				// The player's side (the attacker in the brief) is marked.
+				Assert.False(root.transform.Find("infoAttacker(Clone)/playerSide").GetComponent<PackedSprite>().IsHidden());
+
+				// Decide: the siege decks are checked, the player enters, and the battle settings open.
+				Tap(decide());
+				Assert.True(Engine.RunUntil(() => Application.loadedLevelName == "vsSetting_Siege", 300));
+				Assert.Contains(server.Calls, c => c.Key == "siege/enter");
+			}
+		}, "common/getEventStatuses", "{\"siege\":{\"isEntry\":false,\"status\":\"open\",\"advantage\":\"attacker\",\"closeTime\":4102444800,\"endTime\":4102444800}}",
+			"deck/getDecks", "{\"siege\":{\"0\":{\"ids\":{\"0\":101}},\"1\":{\"ids\":{\"0\":102}}}}");
+	}
+
+	[Fact]
 	public void SiegeResultShownFormatted()
 	{
 		using (var server = LoggedIn())
@@ -255,6 +440,37 @@ public class StrategyTests : IDisposable
 			Assert.Equal(new ArrayList { "attacker", "defender", "attacker" }, shown["winner"]);
 			Assert.Equal(2, shown["victoryPoint"]);
 			Assert.Equal("Two days won against Owari", shown["bonus"]);
+		}
+	}
+
+	[Fact]
+	public void TurfWarResultLogShownFormatted()
+	{
+		using (var server = LoggedIn())
+		{
+			var page = (TurfWarResultRenderer)Engine.Create("turfWarResult", "TurfWarResultRenderer");
+			Engine.Step(1);
+			page.openLog(() => { });
+			var functions = (Dictionary<string, BrowserProxy.Function>)typeof(BrowserProxy).GetField("functions_", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(page);
+			Hashtable shown = null;
+			functions["load"](new Hashtable(), r => shown = r);
+			Assert.True(Engine.RunUntil(() => shown != null, 100));
+
+			Assert.Contains(server.Calls, c => c.Key == "turfWar/getTurfWarResultLog");
+			Assert.Equal("1970/01/01 09:00 - 1970/01/02 09:00", shown["schedule"]);
+			Assert.Equal("12,345", shown["gainRedSoul"]);
+			Assert.Equal("Rank 4", shown["rank"]);
+			// A missing score (-1) shows as dashes; a missing rank as the invalid-rank text with no bonus icon.
+			Assert.Equal("1,500 pt / ---", shown["score"]);
+			var days = (ArrayList)((Hashtable)shown["global"])["daily"];
+			Assert.Equal(2, days.Count);
+			Assert.Equal("Day 3:      800 pt ---", ((ArrayList)days[1])[0]);
+			var fields = (Hashtable)shown["battlefield"];
+			Assert.StartsWith("North Plain:    1,500 pt Rank 2<img", (string)((ArrayList)fields["end"])[0]);
+			Assert.Equal(new ArrayList { "Day 1" }, ((Hashtable)shown["names"])["fieldRankDailyNames"]);
+			// A field won alone is no victory.
+			Assert.Equal(new ArrayList { "Field won: 2" }, shown["bonuses"]);
+			Assert.Equal(false, shown["victory"]);
 		}
 	}
 }
