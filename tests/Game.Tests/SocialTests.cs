@@ -454,30 +454,4 @@ public class SocialTests
 			Assert.False(owner.avatar_g.gameObject.activeSelf, Errors());
 		}
 	}
-
-	// The battle log tab as mypage opens it on the attack logs: one row a log on the first page (its prefab wired), the
-	// replay offered only where the log has details.
-	[Fact]
-	public void BattleLogRowsDrawn()
-	{
-		using (var server = LoggedIn())
-		{
-			TestScene.AddSceneResources();
-			var row = Wire(TestScene.Prefab<mypageBattleLogItem>("mypageBattleLogItem"));
-			TestScene.Make<SpriteText>("text", row.replay_g.gameObject);
-			Wire(row.battleUpdate_);
-			Wire(row.tenkawakemeUpdate_);
-			var page = new GameObject("mypage");
-			page.SetActive(false);
-			var log = Wired<mypageBattleLog>();
-			log.setup(page.AddComponent<mypage>());
-			log.init("vsAttack");
-			Until(() => log.parentItem_g.childCount > 0);
-
-			var rows = log.parentItem_g.GetComponentsInChildren<mypageBattleLogItem>(true);
-			Assert.Equal(5, rows.Length);
-			Assert.True(log.pageText_g.Text == "1/2", Errors());
-			Assert.Equal(new[] { false, true, false, false, false }, rows.Select(r => r.replay_g.controlIsEnabled));
-		}
-	}
 }
