@@ -131,8 +131,8 @@ public class DeckTests
 		return panel;
 	}
 
-	// Deck making's slot panels: the attack and politic slot prefabs, the six fixed panels, the switchers and sums.
-	static void MakePanels(DeckMake make)
+	// The post and its name-mark prefabs that deck panels build their slots from.
+	static void PostPrefabs()
 	{
 		var mark = TestScene.Prefab<postSettingObject>("settingBase2");
 		mark.gameObject.AddComponent<PackedSprite>();
@@ -141,6 +141,12 @@ public class DeckTests
 		mark.postType_ = TestScene.Make<PackedSprite>("post", mark.gameObject);
 		mark.politicPostType_ = TestScene.Make<PackedSprite>("politic", mark.gameObject);
 		TestScene.Prefab<CharacterConflatePost>("postBase2");
+	}
+
+	// Deck making's slot panels: the attack and politic slot prefabs, the six fixed panels, the switchers and sums.
+	static void MakePanels(DeckMake make)
+	{
+		PostPrefabs();
 		TestScene.Prefab<SpriteText>("politicSkillView");
 		var atk = Fill(TestScene.Prefab<DeckPostPanelAttack>("AtkSlot"), DeckType.AttackDeck);
 		atk.costObj_ = TestScene.Make<BattleCost>("cost", atk.gameObject);
@@ -270,13 +276,7 @@ public class DeckTests
 	// A defence panel as deck making holds one: a name mark a post, one tactics post; the post and marker prefabs.
 	static DeckPostPanel MakeDefencePanel(DeckScene deck)
 	{
-		var mark = TestScene.Prefab<postSettingObject>("settingBase2");
-		mark.gameObject.AddComponent<PackedSprite>();
-		mark.deckType_ = TestScene.Make<PackedSprite>("type", mark.gameObject);
-		mark.deckCount_ = TestScene.Make<PackedSprite>("count", mark.gameObject);
-		mark.postType_ = TestScene.Make<PackedSprite>("post", mark.gameObject);
-		mark.politicPostType_ = TestScene.Make<PackedSprite>("politic", mark.gameObject);
-		TestScene.Prefab<CharacterConflatePost>("postBase2");
+		PostPrefabs();
 		var panel = TestScene.Make<DeckPostPanelDefence>("defence", deck.mode_.deckMake_.gameObject);
 		panel.deckType = DeckType.DefenceDeck;
 		panel.tacticsMsg = TestScene.Make<SpriteText>("tacticsMsg", panel.gameObject);
