@@ -492,6 +492,7 @@ public class CoreRestTests
 				// The country drum's first entry; the second pageboy in its second colour, whose costume the pageboy screen loaded.
 				Assert.Equal(new[] { "たろう", "country01", "navi8000201", "color2", "" }, new[] { "username", "countryId", "navigatorId", "colorIndex", "invitationCode" }.Select(k => (string)sent[k]));
 				Assert.Same(costume, env.getNavigatorColorTexture());
+				Assert.Empty(Engine.Exceptions);
 			}
 		});
 	}
@@ -716,6 +717,70 @@ public class CoreRestTests
 			LoginGamePortal.chackMaintenanceCB(answer);
 			Assert.True(Engine.RunUntil(() => answer.Said != null, 400), Errors());
 			Assert.Equal(said, answer.Said);
+		}
+	}
+
+	// The navigator-change scene: the usable navigators (the server's answer) on one page, the first one picked, its colours
+	// (the server's details, one window a colour the table offers), the second colour set after the confirmation.
+	[Fact]
+	public void NavigatorChangeSetsAColourOfAUsableNavigator()
+	{
+		using (var server = LoginScene())
+		{
+			new GameObject("MainCamera").AddComponent<Camera>().tag = "MainCamera";
+			TestScene.Make<SimpleSprite>("root/BG");
+			TestScene.Make<PackedSprite>("root/BG_Header");
+			var bar = new GameObject("GlobalCamera");
+			typeof(GloabalObjectRead).GetField("userStatus_", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance)
+				.SetValue(ServiceLocator<GloabalObjectRead>.Instance, bar.AddComponent<GlobalCamera>());
+			bar.AddComponent<Camera>();
+			foreach (string button in new[] { "globalBackButton", "globalPoliticButton" }) TestScene.Make<UIButton>("button", TestScene.Prefab<EZScreenPlacement>(button).gameObject);
+			var type = TestScene.Prefab<NavigatorChangeSelectType>("NavigatorChangeSelectType");
+			type.allowLObj = TestScene.Make<UIButton>("left", type.gameObject).gameObject;
+			type.allowRObj = TestScene.Make<UIButton>("right", type.gameObject).gameObject;
+			var node = TestScene.Prefab<NavigatorChangeNode>("NavigatorChangeNode_Normal");
+			node.btn0 = TestScene.Make<NavigatorChangeNaviBtn>("btn0", node.gameObject);
+			node.btn1 = TestScene.Make<NavigatorChangeNaviBtn>("btn1", node.gameObject);
+			foreach (var btn in new[] { node.btn0, node.btn1 })
+			{
+				btn.gameObject.AddComponent<SimpleSprite>();
+				btn.messageReceiveObject = node.gameObject;
+				btn.methodName = "onDecide";
+			}
+			var select = TestScene.Prefab<NavigatorChangeSelect>("NavigatorChangeSelect");
+			select.naviLTNode = TestScene.Make<Transform>("windows", select.gameObject).gameObject;
+			select.naviBustUpFader = TestScene.Make<NavigatorChangeBustUpFader>("bustUp", select.gameObject);
+			select.naviBustUpFader.baseSprite = TestScene.Make<SimpleSprite>("bustUp/base", select.gameObject);
+			select.naviBustUpFader.topSprite = TestScene.Make<SimpleSprite>("bustUp/top", select.gameObject);
+			select.voiceActorText = TestScene.Make<SpriteText>("voiceActor", select.gameObject);
+			select.naviInformation = TestScene.Make<SpriteText>("information", select.gameObject);
+			select.naviEffect = TestScene.Make<SpriteText>("effect", select.gameObject);
+			select.voiceTestText_ = TestScene.Make<SpriteText>("voiceTest", select.gameObject);
+			var window = TestScene.Prefab<NavigatorChangeNVWindow>("NavigatorWindow");
+			foreach (string part in new[] { "btn", "buyBtn", "window", "frame", "price" })
+				typeof(NavigatorChangeNVWindow).GetField(part).SetValue(window, TestScene.Make<MeshRenderer>(part, window.gameObject).gameObject);
+			window.settingFont = TestScene.Make<SpriteText>("setting", window.gameObject);
+			window.priceFont = TestScene.Make<SpriteText>("priceFont", window.gameObject);
+			Build(TestScene.Prefab<MessageWindow>("VCMessageWindow"));
+			var env = TestScene.Make<NavigatorChangeEnv>("env");
+			Assert.True(Engine.RunUntil(() => GameObject.Find("btn0") != null, 100), Errors());
+			Engine.Step(1);
+			GameObject.Find("btn0").SendMessage("onClick");
+			Assert.True(Engine.RunUntil(() => GameObject.Find("NavigatorWindow(Clone)") != null, 100), Errors());
+			var windows = UnityEngine.Object.FindObjectsOfType(typeof(NavigatorChangeNVWindow)).Cast<NavigatorChangeNVWindow>().ToArray();
+			Assert.Equal(2, windows.Length);
+			Assert.Equal("A pageboy in two colours.", GameObject.Find("effect").GetComponent<SpriteText>().Text);
+			windows[1].SendMessage("onPushBtn");
+			Engine.Step(2);
+			Tap(GameObject.Find("VCMessageWindow(Clone)").GetComponentsInChildren<UIButton>().First(b => b.name == "Yes"));
+			MessageWindow done = null;
+			Assert.True(Engine.RunUntil(() => (done = UnityEngine.Object.FindObjectsOfType(typeof(MessageWindow)).Cast<MessageWindow>().FirstOrDefault(w => w.message_g.Text == "The colour is set.")) != null, 100), Errors());
+			Engine.Step(2);
+			Tap(done.GetComponentsInChildren<UIButton>().First(b => b.name == "Ok"));
+			Assert.True(Engine.RunUntil(() => env.getCurSelectNavigator() == "navi8000101", 10), Errors());
+			var sent = (Hashtable)MiniJSON.JsonDecode(server.Calls.Single(c => c.Key == "navigator/activateNavigator").Value);
+			Assert.Equal(new[] { "navi8000101", "color2" }, new[] { "navigatorId", "colorIndex" }.Select(k => (string)sent[k]));
+			Assert.Empty(Engine.Exceptions);
 		}
 	}
 }
