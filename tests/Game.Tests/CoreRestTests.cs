@@ -240,7 +240,6 @@ public class CoreRestTests
 		using (Answering(403, out string closed))
 		{
 			Player.Boot(server);
-			TestScene.Prefab<GameRestarterDialog>("jp/ErrorDialog/ErrorRestartGameDialog").skin_ = new GUISkin();
 			WWW.RedirectHost = closed;
 			Engine.SendMessage("bootup", "slogin", "{\"token\":\"t1\",\"host\":\"" + server.Host + "\",\"id\":\"p1\"}");
 			Assert.True(Engine.RunUntil(() => Engine.OpenedURLs.Count > 0, 150), Errors());

@@ -1,5 +1,6 @@
 using System;
 using System.Collections;
+using System.Collections.Generic;
 using System.IO;
 using System.Linq;
 using GameServer;
@@ -102,6 +103,36 @@ public class StartTests
 				Assert.Contains("ERROR: WebAPI api = debug/devLogin error = 404", log.ToString());
 			}
 			finally { Console.SetError(error); }
+		});
+	}
+
+	// An error answer to the login brings up the restart dialog (the Player's placeholder); its button (it has no label) reloads
+	// the game, which the Player starts again, and the login goes out again, answered this time.
+	[Fact]
+	public void ErrorAnswerShowsTheRestartDialogWhoseButtonRestarts()
+	{
+		TestScene.WithResponses(responses =>
+		{
+			string answer = Path.Combine(responses, "debug", "devLogin.json"), good = File.ReadAllText(answer);
+			File.WriteAllText(answer, "{\"errorReason\":\"session expired\"}");
+			int boots = 0;
+			Action<string> booted = level => { if (level == "bootup" && ++boots == 2) File.WriteAllText(answer, good); };
+			Engine.SceneLoaded += booted;
+			try
+			{
+				using (var server = new StandInServer(responses))
+				{
+					GUI.pressed = "";
+					Assert.True(Player.Run(server, "BootUp", new List<string[]> { new[] { "bootup", "devlogin", "tester" } }, "afterLogin", 600));
+					Assert.Equal(2, boots);
+					Assert.Equal(2, server.Calls.Count(c => c.Key == "debug/devLogin"));
+				}
+			}
+			finally
+			{
+				Engine.SceneLoaded -= booted;
+				GUI.pressed = null;
+			}
 		});
 	}
 }
