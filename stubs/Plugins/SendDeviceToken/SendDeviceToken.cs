@@ -1,3 +1,6 @@
+// Stand-in for the push notification plug-in (SendDeviceToken): this host has no push service, so
+// every registration answers an empty token; the button captions, the sender id and whether the
+// server knows the device are only kept.
 using UnityEngine;
 
 /// <summary>
