@@ -1,7 +1,8 @@
 // Stand-in for the game's API server: an HttpListener on 127.0.0.1 that answers each API the
 // client posts (<ServerBase>/api/<group>/<name>, form field "params" = JSON) with the JSON file
 // responses/<group>/<name>.json (or <name>.msgpack / <name>.igbinary, served first with that
-// content type), and 404 where no file is. It keeps the calls it was sent.
+// content type), and 404 where no file is. It keeps the calls it was sent; a client that hangs up
+// before its answer is written goes unanswered.
 using System;
 using System.Collections.Generic;
 using System.IO;
@@ -42,7 +43,11 @@ namespace GameServer
 				} catch (Exception) {
 					return;
 				}
-				Answer (context);
+				try {
+					Answer (context);
+				} catch (HttpListenerException) {
+					// the client hung up before its answer was written (a request the game cancelled)
+				}
 			}
 		}
 
