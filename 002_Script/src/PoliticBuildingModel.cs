@@ -237,9 +237,9 @@ public class PoliticBuildingModel : IndirectModel {
 			return null;
 		}
 
-		// remove animation unless performance is none
+		// remove animation unless performance is Hi
 		Configs configs = ServiceLocator<Configs>.Instance;
-		// Animation is kept only when the performance setting is None; otherwise it is stopped and
+		// Animation is kept only when the performance setting is Hi; otherwise it is stopped and
 		// removed.
 		if (Configs.PerformanceType.Hi != configs.Performance) {
 			myAnimation.playAutomatically = false;
