@@ -26,11 +26,22 @@ public class PoliticTests
 
 		var root = new GameObject("politic");
 		root.SetActive(false);
-		Child(root, "UICamera").AddComponent<Camera>();
+		var ui = Child(root, "UICamera").AddComponent<Camera>();
 		Child(root, "MissionCamera").AddComponent<Camera>();
 		var cam = Child(Child(root, "MapCameraRoot"), "MapCamera");
-		cam.AddComponent<Camera>();
+		var camera = cam.AddComponent<Camera>();
 		var mapCam = cam.AddComponent<PoliticMapCamera>();
+		// The produce's icons: made under the map camera, flown to the gold counter, credited when they land.
+		var gain = Child(cam, "GainResource").AddComponent<PoliticGainResourceCreate>();
+		gain.UICamera = ui;
+		gain.MapCamera = camera;
+		gain.PathPoints = new[] { new PathPoint() };
+		var counter = Child(ui.gameObject, "gold").AddComponent<PoliticGainResourceTarget>();
+		counter.type = new[] { ResourceType.Gold };
+		counter.camera_ = ui;
+		var icon = TestScene.Prefab<PoliticGainResourceObject>("ResourceIcon");
+		icon.gameObject.AddComponent<MeshRenderer>();
+		icon.gameObject.AddComponent<PackedSprite>();
 		var bg = new GameObject("bgMap").AddComponent<PoliticBgModel>();
 		var map = Child(root, "map").AddComponent<PoliticMap>();
 		map.mapCamera_ = mapCam;
@@ -110,16 +121,19 @@ public class PoliticTests
 		}
 	}
 
-	// Auto production is collected; the friend who helped has his building's exp set from the answer.
+	// Auto production is collected: its gold is credited once its icon lands, and the friend who helped has his building's exp set from the answer.
 	[Fact]
 	public void AutoProduceIsCollected()
 	{
 		using (var server = new StandInServer())
 		{
 			var building = OpenMap(server, 5).BuildingList.getBuilding("103");
+			var user = Singleton<UserStatus>.Instance;
+			int gold = user.getResourceValue(UserStatus.resourcesGoldKeyName_g);
 			Assert.Equal(PoliticBuilding.ErrorType.Success, building.onClick());
 			Assert.True(Engine.RunUntil(() => building.buildingParameter.exp_ == 7, 200));
 			Assert.False(building.IsComplite);
+			Assert.True(Engine.RunUntil(() => user.getResourceValue(UserStatus.resourcesGoldKeyName_g) == gold + 50, 300));
 			Assert.Equal(3, building.Map.BuildingList.getBuilding("105").buildingParameter.exp_);
 			Assert.Equal(new ArrayList { "103" }, Sent(server, "politic/task/completeTasks")["buildingIds"]);
 		}
@@ -172,22 +186,33 @@ public class PoliticTests
 		}
 	}
 
-	// An accepted mission finishes once its condition (two farms) holds; the list then sends the request.
+	// An accepted mission (two houses) stays accepted while one house stands; once the house being built is done,
+	// the list sends it as finished.
 	[Fact]
 	public void MissionProgressesWhenItsConditionHolds()
 	{
-		Engine.Reset();
-		ServiceLocator<ClockTimer>.Instance.setTime(1765670400);	// the server time, as a scene sets it
-		var user = Singleton<UserStatus>.Instance;
-		user.setBuildingCount("bld_farm", 1);
-		var table = Singleton<PoliticMissionTableAccessor>.Instance.getParam("po_mission_00050");
-		var mission = new PoliticMissionProgressStatus("po_mission_00050", table, new Hashtable { { "state", "accepted" } });
-		Assert.False(mission.update());
-		Assert.False(mission.IsUpdate);
-		user.setBuildingCount("bld_farm", 2);
-		Assert.True(mission.update());
-		Assert.Equal(PoMissionStatus.finished, mission.RequestStatus);
-		Assert.True(mission.IsUpdate);
+		TestScene.WithResponses(dir =>
+		{
+			using (var server = new StandInServer(dir))
+			{
+				var manager = OpenMissions(server);
+				Assert.True(Engine.RunUntil(() => manager.IsReady, 300));
+				Engine.Step(30);
+				var mission = manager.MissionList.getProgressStatus("po_mission_00051");
+				Assert.Equal(PoMissionStatus.accepted, mission.NowStatus);
+				Assert.DoesNotContain(server.Calls, c => c.Key == "politic/mission/changeState");
+				Singleton<UserStatus>.Instance.setActionPoint(UserStatus.politicActionPointkeyName_g, 5);
+				var house = PoliticMap.Instance.BuildingList.getBuilding("102");
+				house.onClick();
+				Assert.True(Engine.RunUntil(() => house.IsComplite && !house.IsFreezing, 200));
+				house.onClick();
+				Assert.True(Engine.RunUntil(() => server.Calls.Any(c => c.Key == "politic/mission/changeState"), 200));
+				Assert.Equal(2, Singleton<UserStatus>.Instance.getBuildingCount("bld_house"));
+				Assert.Equal(new ArrayList { "po_mission_00051" }, Sent(server, "politic/mission/changeState")["missionIds"]);
+				Assert.Equal(new ArrayList { "finished" }, Sent(server, "politic/mission/changeState")["states"]);
+			}
+			Singleton<UserStatus>.clear();
+		}, "politic/mission/getMissionsInProgress", "{\"missions\":{\"po_mission_00051\":{\"state\":\"accepted\"}}}");
 	}
 
 	// The mission list, once the map is ready and the player logged in, loads the missions from the server; the
