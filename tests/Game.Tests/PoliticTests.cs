@@ -19,14 +19,19 @@ public class PoliticTests
 	static Politic OpenPolitic(StandInServer server, bool ready = false)
 	{
 		TestScene.LogIn(server);
+		TestScene.Windows();
 		TestScene.AddSceneResources();
 		TestScene.Prefab<TimerIcon>("WaitingIcon");
 		TestScene.Prefab<PoliticProduceTimer>("ProduceTimer");
-		TestScene.Prefab<PoliticButton>("Buttons");
+		// The buttons that the map's lock (PoliticOperator.lockOperate) hides: the menu and the launcher.
+		var buttons = TestScene.Prefab<PoliticButton>("Buttons");
+		buttons.menuButton_ = TestScene.Make<UIButton>("menu", buttons.gameObject);
+		buttons.launcherButton_ = TestScene.Make<UIButton>("launcher", buttons.gameObject);
 
 		var root = new GameObject("politic");
 		root.SetActive(false);
 		var ui = Child(root, "UICamera").AddComponent<Camera>();
+		ui.tag = "MainCamera";	// the global buttons are placed with the main camera
 		Child(root, "MissionCamera").AddComponent<Camera>();
 		var cam = Child(Child(root, "MapCameraRoot"), "MapCamera");
 		var camera = cam.AddComponent<Camera>();
@@ -172,15 +177,25 @@ public class PoliticTests
 		}
 	}
 
+	// The trader's menu: the fleet and the friends are fetched, the map locked, and the window shows the fleet's effects.
 	[Fact]
 	public void WaterTradeIsEntered()
 	{
 		using (var server = new StandInServer())
 		{
 			var map = OpenMap(server, 5);
+			var prefab = TestScene.Prefab<PoliticWaterTradeWindow>("PoliticWaterTradeEntryWindow");
+			TestScene.Make<SpriteText>("playerInfo", prefab.gameObject);
+			TestScene.Make<UIScrollList>("bgTape", prefab.gameObject).gameObject.AddComponent<SimpleSprite>();
+			TestScene.Make<Transform>("bgTape/menu0", prefab.gameObject);
+			TestScene.Make<SpriteText>("infoTape/title", prefab.gameObject);
+			var effects = TestScene.Make<SpriteText>("infoTape/fleetInfo0", prefab.gameObject);
 			map.Operator.SelectBuilding = map.BuildingList.getBuilding("106");
 			map.FSMUpdater.changeMode(PoliticFSMUpdater.Mode.WaterTradeEntry);
-			Assert.True(Engine.RunUntil(() => server.Calls.Any(c => c.Key == "politic/waterborneTrade/getFriendTraders"), 100));
+			Assert.True(Engine.RunUntil(() => GameObject.Find("PoliticWaterTradeEntryWindow(Clone)") != null, 100));
+			var window = GameObject.Find("PoliticWaterTradeEntryWindow(Clone)");
+			Assert.Equal("Voyage time down 10%  Gold up 5%\n  Gold cost down 20%", window.transform.Find("infoTape/fleetInfo0").GetComponent<SpriteText>().Text);
+			Assert.False(PoliticMissionIconBase.IsEnable);
 			Assert.Equal(106.0, Sent(server, "politic/waterborneTrade/getFleet")["buildingId"]);
 			Assert.Equal(1.0, Sent(server, "politic/waterborneTrade/getFleet")["mapId"]);
 		}

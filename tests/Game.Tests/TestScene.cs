@@ -83,4 +83,15 @@ static class TestScene
 			if (Directory.Exists(to)) Directory.Delete(to, true);
 		}
 	}
+
+	// The global assets that WindowController opens windows with: its camera, the masks, the back button.
+	public static void Windows()
+	{
+		new GameObject("WinCamera").AddComponent<Camera>().transform.parent = ServiceLocator<ServiceLocatorRoot>.Instance.transform;
+		var color = Prefab<WindowMaskColor>("WindowMaskColor");
+		color.fadeObject = Make<SimpleSprite>("fade", color.gameObject).gameObject;
+		var panel = Prefab<WindowMaskPanel>("WindowMaskPanel");
+		panel.panelObject = Make<UIButton>("panel", panel.gameObject).gameObject;
+		Prefab<EZScreenPlacement>("globalBackButton").gameObject.AddComponent<UIButton>();
+	}
 }
