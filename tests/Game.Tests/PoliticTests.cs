@@ -19,8 +19,8 @@ public class PoliticTests
 	static Politic OpenPolitic(StandInServer server, bool ready = false)
 	{
 		TestScene.LogIn(server);
-		TestScene.Windows();
 		TestScene.AddSceneResources();
+		TestScene.Windows();
 		TestScene.Prefab<TimerIcon>("WaitingIcon");
 		TestScene.Prefab<PoliticProduceTimer>("ProduceTimer");
 		// The buttons that the map's lock (PoliticOperator.lockOperate) hides: the menu and the launcher.
@@ -269,5 +269,60 @@ public class PoliticTests
 			Assert.Single(server.Calls, c => c.Key == "politic/edict/raiseMission");
 		}
 		Singleton<UserStatus>.clear();
+	}
+
+	// The kokugi scene lists the battle arts at the levels their points reach; the dedicate window sends the points
+	// chosen for an art, and the scene tells the level it reached.
+	[Fact]
+	public void KokugiIsDedicated()
+	{
+		using (var server = new StandInServer())
+		{
+			TestScene.LogIn(server);
+			TestScene.AddSceneResources();
+			TestScene.Windows();
+			TestScene.Make<Camera>("MainCamera").tag = "MainCamera";
+			TestScene.Make<PackedSprite>("MainCamera/bg");
+			var buttons = TestScene.Prefab<Transform>("Buttons").gameObject;	// the kokugi scene's own
+			foreach (string tab in new[] { "TabButton/InvocationTab", "TabButton/TreasureTab", "delivery", "ExplainLayout/explain" })
+				TestScene.Make<UIButton>(tab, buttons);
+			var plate = TestScene.Prefab<Transform>("kokugiPlate").gameObject;
+			foreach (string part in new[] { "board", "active", "maxlevel", "skill/type/vs", "skill/type/siege", "skill/type/politic" })
+				TestScene.Make<PackedSprite>(part, plate);
+			foreach (string part in new[] { "skill/skillNameText", "skill/LevelValue", "skill/levelTitleText", "skill/commentText", "skill/commentText/textEffect",
+				"nextLevel/nextLvValue", "nextLevel/nextLvCommentText", "nextLevel/nextLvCommentText/textNextLvEffect" })
+				TestScene.Make<SpriteText>(part, plate);
+			TestScene.Make<UIProgressBar>("nextLevel/expBar", plate);
+			var window = TestScene.Prefab<KokugiDedicateWindow>("developWindow");
+			window.maxText_ = TestScene.Make<SpriteText>("max/text", window.gameObject);
+			TestScene.Make<PackedSprite>("develop/boardShadow", window.gameObject);
+			foreach (string part in new[] { "devSkillName", "myPointValue", "value" }) TestScene.Make<SpriteText>(part, window.gameObject);
+			foreach (string part in new[] { "sub", "add", "max", "runButton" }) TestScene.Make<UIButton>(part, window.gameObject);
+
+			var root = new GameObject("kokugi");
+			root.SetActive(false);
+			foreach (string part in new[] { "mainMyPointValue", "textMypointMain" }) TestScene.Make<SpriteText>(part, root);
+			TestScene.Make<Transform>("myCountry", root);
+			var scene = root.AddComponent<KokugiScene>();
+			root.SetActive(true);
+			Assert.True(Engine.RunUntil(() => UnityEngine.Object.FindObjectsOfType(typeof(KokugiItem)).Cast<KokugiItem>().Count(i => i.Enable) == 2, 100));
+			var items = UnityEngine.Object.FindObjectsOfType(typeof(KokugiItem)).Cast<KokugiItem>().Where(i => i.Enable).ToDictionary(i => i.KokugiId);
+			Assert.Equal("0/3", items["kokugi_001"].transform.Find("skill/LevelValue").GetComponent<SpriteText>().Text);
+			Assert.Equal("Attack in every battle up 3%", items["kokugi_002"].transform.Find("skill/commentText").GetComponent<SpriteText>().Text);
+			Assert.Equal("1000", root.transform.Find("mainMyPointValue").GetComponent<SpriteText>().Text);
+
+			scene.onClick(items["kokugi_001"].Index);
+			root.SendMessage("onDelivery");
+			var dedicate = GameObject.Find("developWindow(Clone)").GetComponent<KokugiDedicateWindow>();
+			Assert.Equal("Sword drill", dedicate.transform.Find("devSkillName").GetComponent<SpriteText>().Text);
+			dedicate.onAdd();
+			dedicate.onAdd();
+			Assert.Equal(800, dedicate.PossessionPoint);
+			dedicate.onDedicate();
+			Assert.True(Engine.RunUntil(() => GameObject.Find("MessageWindow(Clone)") != null, 100));
+			Assert.Equal("kokugi_001", Sent(server, "politic/kokugi/develop")["kokugiId"]);
+			Assert.Equal(200.0, Sent(server, "politic/kokugi/develop")["usePoint"]);
+			Assert.Equal("200 points dedicated: Lv 0 to Lv 1.", GameObject.Find("MessageWindow(Clone)").GetComponent<MessageWindow>().message_g.Text);
+		}
 	}
 }

@@ -84,14 +84,33 @@ static class TestScene
 		}
 	}
 
-	// The global assets that WindowController opens windows with: its camera, the masks, the back button.
+	// The global assets that WindowController opens windows with: its camera (kept by GloabalObjectRead, as its
+	// setupWindowCamera does from the global assets), the masks, the message window, the back button.
 	public static void Windows()
 	{
-		new GameObject("WinCamera").AddComponent<Camera>().transform.parent = ServiceLocator<ServiceLocatorRoot>.Instance.transform;
+		var camera = new GameObject("WinCamera");
+		camera.transform.parent = ServiceLocator<ServiceLocatorRoot>.Instance.transform;
+		camera.AddComponent<Camera>();
+		typeof(GloabalObjectRead).GetField("winCamera_", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance)
+			.SetValue(ServiceLocator<GloabalObjectRead>.Instance, camera.AddComponent<GlobalCamera>());
 		var color = Prefab<WindowMaskColor>("WindowMaskColor");
 		color.fadeObject = Make<SimpleSprite>("fade", color.gameObject).gameObject;
 		var panel = Prefab<WindowMaskPanel>("WindowMaskPanel");
 		panel.panelObject = Make<UIButton>("panel", panel.gameObject).gameObject;
+		var window = Prefab<MessageWindow>("MessageWindow");
+		window.message_g = Make<SpriteText>("message", window.gameObject);
+		foreach (string size in new[] { "s", "m", "l" })
+		{
+			var status = Make<MessageWindowStatus>(size, window.gameObject);
+			Make<Transform>("Button", status.gameObject);
+			status.ok_g = Make<UIButton>("ok", status.gameObject);
+			status.cancel_g = Make<UIButton>("cancel", status.gameObject);
+			status.yes_g = Make<UIButton>("yes", status.gameObject);
+			status.no_g = Make<UIButton>("no", status.gameObject);
+			typeof(MessageWindow).GetField(size + "_g").SetValue(window, status);
+		}
+		var buttons = Prefab<Transform>("globalMessageWindowButton").gameObject;
+		foreach (string name in new[] { "Cancel", "No", "Ok", "Yes" }) Make<UIButton>(name, buttons).methodToInvoke = "on" + name;
 		Prefab<EZScreenPlacement>("globalBackButton").gameObject.AddComponent<UIButton>();
 	}
 }
