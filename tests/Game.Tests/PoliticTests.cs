@@ -325,4 +325,61 @@ public class PoliticTests
 			Assert.Equal("200 points dedicated: Lv 0 to Lv 1.", GameObject.Find("MessageWindow(Clone)").GetComponent<MessageWindow>().message_g.Text);
 		}
 	}
+
+	// The might of nation scene shows the nation's brief; gold dedicated from its dedicate window goes through
+	// DedicateOfMaterials, whose dialog sends it and shows the result; the gold is then paid and the brief updated.
+	[Fact]
+	public void GoldIsDedicatedToTheNation()
+	{
+		using (var server = new StandInServer())
+		{
+			TestScene.LogIn(server);
+			TestScene.AddSceneResources();
+			TestScene.Windows();
+			TestScene.Make<Camera>("MainCamera").tag = "MainCamera";
+			var user = Singleton<UserStatus>.Instance;
+			user.updateDedication(new Hashtable { { "dedication", new Hashtable { { "point", 3.0 }, { "limit", 1200.0 } } } });	// as the status bar does
+			user.setResourceValue(UserStatus.resourcesGoldKeyName_g, 5000);
+			var brief = TestScene.Prefab<MightOfNationDialog>("MightOfNationDialog");
+			foreach (var field in typeof(MightOfNationDialog).GetFields())
+			{
+				if (field.FieldType == typeof(SpriteText)) field.SetValue(brief, TestScene.Make<SpriteText>(field.Name, brief.gameObject));
+				if (field.FieldType == typeof(UIButton)) field.SetValue(brief, TestScene.Make<UIButton>(field.Name, brief.gameObject));
+			}
+			brief.country_ = TestScene.Make<AsyncLoadSprite>("country", brief.gameObject);
+			var window = TestScene.Prefab<MightOfNationDedicate>("dedicate");
+			window.gameObject.AddComponent<EZScreenPlacement>();
+			TestScene.Make<Transform>("bg", window.gameObject);
+			window.goldValueText_ = TestScene.Make<SpriteText>("bg/gold", window.gameObject);
+			window.maxText_ = TestScene.Make<SpriteText>("bg/maxText", window.gameObject);
+			window.addButton_ = TestScene.Make<UIButton>("bg/add", window.gameObject);
+			window.subButton_ = TestScene.Make<UIButton>("bg/sub", window.gameObject);
+			window.maxButton_ = TestScene.Make<UIButton>("bg/max", window.gameObject);
+			window.dedicateButton_ = TestScene.Make<UIButton>("bg/dedicate", window.gameObject);
+			TestScene.Prefab<DedicateOfMaterialsDialog>("DedicateOfMaterialsDialog");
+
+			TestScene.Make<SimpleSprite>("bg");
+			TestScene.Make<MightOfNation>("mightOfNation");
+			Assert.True(Engine.RunUntil(() => GameObject.Find("MightOfNationDialog(Clone)") != null, 100));
+			var dialog = GameObject.Find("MightOfNationDialog(Clone)").GetComponent<MightOfNationDialog>();
+			Assert.Equal("Rank: Retainer", dialog.playerRank_.Text);
+			Assert.Equal("5200", dialog.mightOfNationValue_.Text);
+			Assert.Equal("1200", dialog.maxValue_.Text);
+			dialog.SendMessage("onDedicate");
+			var dedicate = GameObject.Find("dedicate(Clone)").GetComponent<MightOfNationDedicate>();
+			dedicate.addGold(1000);
+			Assert.Equal("2000", dedicate.goldValueText_.Text);
+			dedicate.onDedicate();
+			Assert.True(Engine.RunUntil(() => GameObject.Find("MessageWindow(Clone)") != null, 100));
+			Assert.Equal("gold", Sent(server, "common/dedicate")["category"]);
+			Assert.Equal(new Hashtable { { "item11_0000101", 2000.0 } }, Sent(server, "common/dedicate")["article"]);
+			var result = GameObject.Find("MessageWindow(Clone)");
+			Assert.Equal("2 points dedicated. Your ranking: No. 7. Might: 5202. Country ranking: No. 2.", result.GetComponent<MessageWindow>().message_g.Text);
+			result.SendMessage("onOk");
+			Assert.True(Engine.RunUntil(() => user.getResourceValue(UserStatus.resourcesGoldKeyName_g) == 3000, 100));
+			Assert.Equal(5.0, dialog.table_["dedication"]);
+			Assert.Equal(5202.0, dialog.table_["nationalPower"]);
+			Assert.Equal(5, user.DedicationInfo.point_);
+		}
+	}
 }
