@@ -15,12 +15,18 @@ public class PoliticTests
 		return g;
 	}
 
-	// Logged in, then the politic scene's objects as the scene wires them; its map loaded.
-	static Politic OpenPolitic(StandInServer server, bool ready = false)
+	// Logged in, with the scene's resources and the global window assets.
+	static void LogIn(StandInServer server)
 	{
 		TestScene.LogIn(server);
 		TestScene.AddSceneResources();
 		TestScene.Windows();
+	}
+
+	// Logged in, then the politic scene's objects as the scene wires them; its map loaded.
+	static Politic OpenPolitic(StandInServer server, bool ready = false)
+	{
+		LogIn(server);
 		TestScene.Prefab<TimerIcon>("WaitingIcon");
 		TestScene.Prefab<PoliticProduceTimer>("ProduceTimer");
 		// The buttons that the map's lock (PoliticOperator.lockOperate) hides: the menu and the launcher.
@@ -248,8 +254,7 @@ public class PoliticTests
 				Assert.Equal(new ArrayList { "finished" }, Sent(server, "politic/mission/changeState")["states"]);
 			}
 			Singleton<UserStatus>.clear();	// the player entry set here would let the next tests' screens run on
-		}, "politic/mission/getMissionsInProgress", "{\"missions\":{\"po_mission_00050\":{\"state\":\"accepted\"}}}",
-			"politic/mission/changeState", "{\"mission\":{\"po_mission_00050\":{\"state\":\"finished\",\"reward\":{}}}}");
+		}, "politic/mission/getMissionsInProgress", "{\"missions\":{\"po_mission_00050\":{\"state\":\"accepted\"}}}");
 	}
 
 	// Once the mission list is up and the politic points pass their trigger, an edict is raised: the answer's edict
@@ -278,9 +283,7 @@ public class PoliticTests
 	{
 		using (var server = new StandInServer())
 		{
-			TestScene.LogIn(server);
-			TestScene.AddSceneResources();
-			TestScene.Windows();
+			LogIn(server);
 			TestScene.Make<Camera>("MainCamera").tag = "MainCamera";
 			TestScene.Make<PackedSprite>("MainCamera/bg");
 			var buttons = TestScene.Prefab<Transform>("Buttons").gameObject;	// the kokugi scene's own
@@ -333,9 +336,7 @@ public class PoliticTests
 	{
 		using (var server = new StandInServer())
 		{
-			TestScene.LogIn(server);
-			TestScene.AddSceneResources();
-			TestScene.Windows();
+			LogIn(server);
 			TestScene.Make<Camera>("MainCamera").tag = "MainCamera";
 			var user = Singleton<UserStatus>.Instance;
 			user.updateDedication(new Hashtable { { "dedication", new Hashtable { { "point", 3.0 }, { "limit", 1200.0 } } } });	// as the status bar does
