@@ -37,20 +37,30 @@ public class QuestTests
 		return parser.XmlDoc.OuterXml;
 	}
 
-	// The bundle the asset server sends for a script (the script as the interpreter's XML, and its
-	// message table), put where the stand-in answers the path the Loader asks for (<path>.json).
-	static void AddScriptBundle(string responses, string prefix, string xml)
+	// A bundle as the asset server sends it, put where the stand-in answers the path the Loader asks
+	// for (<path>.json): a zip of the given (name, contents) entries.
+	static void AddBundle(string responses, string bundle, params object[] entries)
 	{
-		string bundle = Script.StanderdLibrary.getScriptFullPathName(prefix);
 		string url = Loader.getHashFilePath(Loader.getBaseUrl(bundle) + bundle);
 		string file = Path.Combine(responses, new Uri(url).AbsolutePath.TrimStart('/') + ".json");
 		Directory.CreateDirectory(Path.GetDirectoryName(file));
 		using (var zip = new ZipArchive(File.Create(file), ZipArchiveMode.Create))
-		{
-			using (var w = new StreamWriter(zip.CreateEntry(prefix + ".xml").Open())) w.Write(xml);
-			using (var w = new StreamWriter(zip.CreateEntry(prefix + "_stringtable.json").Open())) w.Write("{}");
-		}
+			for (int i = 0; i < entries.Length; i += 2)
+				using (var w = zip.CreateEntry((string)entries[i]).Open())
+				{
+					byte[] data = entries[i + 1] as byte[] ?? System.Text.Encoding.UTF8.GetBytes((string)entries[i + 1]);
+					w.Write(data, 0, data.Length);
+				}
 	}
+
+	// A script's bundle: the script as the interpreter's XML, and its message table.
+	static void AddScriptBundle(string responses, string prefix, string xml)
+	{
+		AddBundle(responses, Script.StanderdLibrary.getScriptFullPathName(prefix), prefix + ".xml", xml, prefix + "_stringtable.json", "{}");
+	}
+
+	// A blank picture: a PNG's signature and its 1x1 header.
+	static readonly byte[] BlankPng = { 0x89, 80, 78, 71, 13, 10, 26, 10, 0, 0, 0, 13, 73, 72, 68, 82, 0, 0, 0, 1, 0, 0, 0, 1 };
 
 	// The quest scene: its HUD with the progress bar as the scene wires it, and Quest started on it.
 	static QuestHUDController StartQuest()
@@ -566,33 +576,103 @@ public class QuestTests
 		}
 	}
 
+	// The gigantic raid boss scene's prefabs as its Awake and Start load them: the button groups, the
+	// condition panel (its texts in the order it fills them), the HP bars, the log rows (a name in the
+	// system font, the damage after it), the name plate; and the menu background's bundle.
+	static void GiganticPrefabs(string responses)
+	{
+		TestScene.AddSceneResources();
+		TestScene.Make<Camera>("GigaCamera").tag = "MainCamera";
+		foreach (string name in new[] { "globalBackButton", "globalPoliticButton" })
+			TestScene.Prefab<EZScreenPlacement>(name).gameObject.AddComponent<UIButton>();
+		TestScene.Prefab<UIButton>("toGigaBattle");
+		TestScene.Prefab<Transform>("grpGigaTopRight");
+		var bottomLeft = TestScene.Prefab<Transform>("grpGigaBottomLeft").gameObject;
+		TestScene.Make<UIButton>("getNormReward", bottomLeft);
+		TestScene.Make<UIButton>("rankingButton", bottomLeft);
+		Text("title", TestScene.Prefab<Transform>("grpGigaRanking").gameObject);
+		TestScene.Make<UIButton>("logButton", TestScene.Prefab<Transform>("grpGigaTopLeft").gameObject);
+		var info = TestScene.Prefab<giganticRaidBossInfo>("grpGigaCondition");
+		GameObject panel = info.gameObject;
+		foreach (string n in new[] { "infoRoot", "countryName", "contributionPoint", "point", "nextNormPoint/normValue" })
+			Text(n, panel);
+		info.infoObjs_ = new[] { "phase", "chain", "chainTime", "lucky", "points", "punish", "nextNorm" }.Select(n => Text(n, panel)).ToArray();
+		info.chainObj_ = info.infoObjs_[1];
+		info.timerObj_ = info.infoObjs_[2];
+		info.sysfontChainUserName_ = TestScene.Make<SysFontText>("lucky/name", panel);
+		TestScene.Make<Transform>("lucky/shadow", panel);
+		foreach (string bar in new[] { "HpBar_01", "HpBar_02", "HpBar_03" })
+			TestScene.Prefab<UIProgressBar>(bar).gameObject.AddComponent<ExpObject>();
+		TestScene.Prefab<Transform>("NormCompleteIcon");
+		TestScene.Prefab<MeshRenderer>("giganticNamePlate");
+		TestScene.Prefab<Transform>("gigaLogbg");
+		var row = TestScene.Prefab<Transform>("attackListLog_sp").gameObject;
+		TestScene.Make<SysFontText>("attacker", row).FontSize = 20;
+		Text("damage", row);
+		AddBundle(responses, AssetPathConverter.convertUnity3dUrl("gigaBg_001"), "gigaBg_001_01.png", BlankPng);
+	}
+
+	// The scene's object with its boss status, log, background, norm and name-plate children.
+	static giganticRaidBossScene StartGigantic()
+	{
+		var go = new GameObject("giganticRaidBoss");
+		go.SetActive(false);
+		var scene = go.AddComponent<giganticRaidBossScene>();
+		var status = scene.bossStatus_ = TestScene.Make<giganticRaidBossStatus>("bossStatus", go);
+		TestScene.Make<PackedSprite>("bossStatusBG", status.gameObject);
+		status.hpRoot_ = TestScene.Make<Transform>("hp", status.gameObject);
+		status.needPointText_ = Text("needPoint", status.gameObject);
+		status.timeLeftText_ = Text("timeLeft", status.gameObject);
+		scene.bossLogs_ = TestScene.Make<giganticRaidBossLogs>("bossLogs", go);
+		scene.maskObj_ = go.AddComponent<BoxCollider>();
+		scene.bgObject_ = TestScene.Make<AsyncLoadSprite>("bg", go);
+		scene.bgObject_.gameObject.AddComponent<SimpleSprite>();
+		scene.bgObject_.gameObject.AddComponent<MeshRenderer>();
+		scene.normButtons_ = TestScene.Make<NormRewardButtons>("normButtons", go).gameObject;
+		TestScene.Make<Transform>("nameBG", go);
+		go.SetActive(true);
+		Assert.True(Engine.RunUntil(() => scene.bossStatus_.timeLeftText_.Text != "", 300));
+		return scene;
+	}
+
 	[Fact]
-	public void GiganticRaidBossLogShowsTheLatestAttacks()
+	public void GiganticRaidBossIsEnteredOnceThenFought()
 	{
 		WithServer((server, responses) =>
 		{
-			// The scene's log panel, its background and row prefabs (a name in the system font, the damage after it).
-			TestScene.AddSceneResources();
-			TestScene.Prefab<Transform>("gigaLogbg");
-			var row = TestScene.Prefab<Transform>("attackListLog_sp").gameObject;
-			TestScene.Make<SysFontText>("attacker", row).FontSize = 20;
-			Text("damage", row);
-			var logs = TestScene.Make<giganticRaidBossLogs>("bossLogs");
-			Engine.Step(1);
+			GiganticPrefabs(responses);
+			var scene = StartGigantic();
+			Func<string[]> asked = () => server.Calls.Select(c => c.Key).Where(k => k.StartsWith("giganticRaidBoss/")).ToArray();
 
-			// The attack list as the scene's setup takes it from the boss information.
-			object result = null;
-			ServiceLocator<RpcQueue>.Instance.reliable(sender => ((WebApiClient)sender).getGiganticRaidBossInfo(r => result = r));
-			Assert.True(Engine.RunUntil(() => result != null, 300));
-			logs.setup((Hashtable)((Hashtable)result)["attackList"]);
-			Engine.Step(1);
-
-			var rows = Enumerable.Range(1, 10).Select(i => logs.transform.GetChild(i)).ToArray();
+			// A first entry registers the player before the boss is shown.
+			Assert.Equal(new[] { "giganticRaidBoss/entryGiganticRaidBoss", "giganticRaidBoss/getGiganticRaidBossInformation" }, asked());
+			// Phase, chain, the chain's time left (90 s, counting down), next lucky count, points and rank, points, to the next norm.
+			Assert.Equal(new[] { "1", "12", "1:", "20", "1200 pt (rank 3)", "1,200", "3,800" },
+				scene.infos_.infoObjs_.Select(t => t.Text.StartsWith("1:") ? "1:" : t.Text));
+			Assert.Equal("mo", scene.infos_.sysfontChainUserName_.Text);
+			Assert.StartsWith("3h ", scene.bossStatus_.timeLeftText_.Text);
+			Assert.Equal(0.787f, scene.bossStatus_.hpRoot_.GetComponentInChildren<UIProgressBar>().Value, 3);
+			Assert.NotNull(scene.transform.Find("nameBG").GetComponentInChildren<MeshRenderer>());
+			var rows = Enumerable.Range(1, 10).Select(i => scene.bossLogs_.transform.GetChild(i)).ToArray();
 			Func<Transform, string> shown = r => r.Find("attacker").GetComponent<SysFontText>().Text + " " + r.GetComponentInChildren<SpriteText>().Text;
 			Assert.Equal(new[] { "ko (1 chain) dealt 500 damage", "tester (2 chain) dealt 800 damage", "mo (12 chain) dealt 20000 huge damage!", " " },
 				rows.Take(4).Select(shown));
-			var first = rows[0].Find("attacker").GetComponent<SysFontText>();
-			Assert.Equal(first.TextWidthPixels, rows[0].GetComponentInChildren<SpriteText>().transform.localPosition.x);
+			Assert.Equal(rows[0].Find("attacker").GetComponent<SysFontText>().TextWidthPixels, rows[0].GetComponentInChildren<SpriteText>().transform.localPosition.x);
+
+			// A later visit, the player entered: the boss is shown at once.
+			File.WriteAllText(Path.Combine(responses, "common/getEventStatuses.json"),
+				File.ReadAllText(Path.Combine(responses, "common/getEventStatuses.json")).Replace("\"isEntry\":false,\"status\":\"open\",\"closeTime\":1765681200", "\"isEntry\":true,\"status\":\"open\",\"closeTime\":1765681200"));
+			UnityEngine.Object.Destroy(scene.gameObject);
+			scene = StartGigantic();
+			Assert.Equal(1, asked().Count(k => k.EndsWith("/entryGiganticRaidBoss")));
+			Assert.Equal(2, asked().Count(k => k.EndsWith("/getGiganticRaidBossInformation")));
+
+			// The battle at the chosen difficulty costs that difficulty's points.
+			Singleton<UserStatus>.Instance.setActionPoint(UserStatus.battleActionPointkeyName_g, 25);
+			scene.gotoBattle();
+			Assert.True(Engine.RunUntil(() => Application.loadedLevelName == "vsBattle", 300));
+			Assert.Equal(20, Singleton<BattleGiganticRaidBossCache>.Instance.battlePoint);
+			Assert.Equal(BattleCategory.Category.Gigantic, Singleton<BattleCategory>.Instance.category);
 		});
 	}
 
