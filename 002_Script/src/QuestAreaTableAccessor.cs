@@ -72,8 +72,9 @@ public class QuestAreaTableAccessor
 
 	/// <summary>
 	/// The section holding the area step; step comes back as the step inside that section. A step
-	/// equal to a section's count stays in it (its border), and the last section takes every step
-	/// beyond. 0 when the area has no sections.
+	/// equal to a section's count is the next section's step 0, as QuestScriptCommand.updateStep
+	/// moves on at that step, and the last section takes every step beyond. 0 when the area has no
+	/// sections.
 	/// </summary>
 	public int getSectionId(QuestIndexTableAccessor.Type type, int questId, int chapterId, int areaId, ref int step)
 	{
@@ -81,7 +82,7 @@ public class QuestAreaTableAccessor
 
 		int sectionId = 1;
 		int stepCount = getStepCount(type, questId, chapterId, areaId, sectionId);
-		while (step > stepCount && null != getSection(type, questId, chapterId, areaId, sectionId + 1))
+		while (step >= stepCount && null != getSection(type, questId, chapterId, areaId, sectionId + 1))
 		{
 			step -= stepCount;
 			++sectionId;

@@ -1282,7 +1282,7 @@ public class QuestScriptCommand
 			int incrimentalStep = param.step_ - beforeStep;
 			sectionStep_ += incrimentalStep;
 			// Only one section boundary is crossed per update. If the section has 4 steps and
-			// sectionStep_ reaches 5, it becomes 1 and sectionId_ advances by one. A step count of
+			// sectionStep_ reaches 4, it becomes 0 and sectionId_ advances by one. A step count of
 			// 0 or less never rolls the section over.
 			if (sectionStep_ >= nextSectionStepCount && nextSectionStepCount > 0)
 			{

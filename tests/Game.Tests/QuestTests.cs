@@ -95,26 +95,56 @@ public class QuestTests
 	}
 
 	[Fact]
-	public void QuestScriptStepsTheQuestScene()
+	public void QuestScriptLoopsOverTheQuestScene()
 	{
 		WithServer((server, responses) =>
 		{
-			AddScriptBundle(responses, Quest.scriptName_g, Compile("quest_stepNext(0, 0)\nprint(\"bg \" . quest_getBGImageName())"));
+			AddScriptBundle(responses, Quest.scriptName_g, Compile(string.Join("\n",
+				"n = 0",
+				":again",
+				"quest_stepNext(0, 0)",
+				"n = n + 1",
+				"if n < 3 goto again",
+				"print(\"steps \" . (n * 10 + 1) . \" bg \" . quest_getBGImageName())")));
 			QuestHUDController hud = null;
-			string log = Output(_ =>
+			string log = Output(sofar =>
 			{
 				hud = StartQuest();
-				Engine.RunUntil(() => hud.advanceRatio_.CurrentValue == 3, 300);
+				Engine.RunUntil(() => sofar.ToString().Contains("steps "), 400);
 				Engine.Step(5);
 			});
 
-			var step = (Hashtable)MiniJSON.JsonDecode(server.Calls.Single(c => c.Key == "quest/executeQuestEx").Value);
-			Assert.Equal("story", step["questType"]);
+			var steps = server.Calls.Where(c => c.Key == "quest/executeQuestEx").ToArray();
+			Assert.Equal(3, steps.Length);
+			Assert.Equal("story", ((Hashtable)MiniJSON.JsonDecode(steps[0].Value))["questType"]);
 			Assert.Equal(3, hud.advanceRatio_.CurrentValue);
 			Assert.Equal(3, Singleton<QuestDataCache>.Instance.QuestParameter.step_);
-			Assert.Contains("bg bg_001", log);
+			Assert.Contains("steps 31 bg bg_001", log);
 			Assert.Contains("end", log.Split('\n').Select(l => l.Trim()));
 		});
+	}
+
+	// Area 2 of the first chapter has sections of 2 steps (costs 1, 4, 6; backgrounds bg_003, bg_004, bg_005).
+	[Fact]
+	public void SectionBorderStepBelongsToTheNextSection()
+	{
+		WithServer((server, responses) =>
+		{
+			AddScriptBundle(responses, Quest.scriptName_g, Compile("print(\"at \" . quest_getBGImageName())\nquest_stepNext(0, 0)\nprint(\"bg \" . quest_getBGImageName())"));
+			QuestHUDController hud = null;
+			string log = Output(sofar =>
+			{
+				hud = StartQuest();
+				Engine.RunUntil(() => sofar.ToString().Contains("bg "), 400);
+			});
+
+			// At step 2 the player stands on section 1's last square; after step 3 the HUD and the background are both section 2's.
+			Assert.Contains("at bg_003", log);
+			Assert.Equal(3, hud.advanceRatio_.CurrentValue);
+			Assert.Equal(4, hud.advanceRatio_.CurrentCost);
+			Assert.Contains("bg bg_004", log);
+		}, "quest/getQuestProgress", "{\"story\":{\"last\":{\"quest\":1,\"chapter\":1,\"area\":2,\"step\":2},\"current\":{\"quest\":1,\"chapter\":1,\"area\":2,\"step\":2}}}",
+			"quest/getChapterData", "{\"complete\":0,\"clearCount\":0,\"area1\":{\"complete\":1,\"step\":5,\"maxStep\":5},\"area2\":{\"complete\":0,\"step\":2,\"maxStep\":5}}");
 	}
 
 	// The quest select scene: its frames, navigators and backgrounds as the scene wires them.
