@@ -542,15 +542,21 @@ public class QuestTests
 	}
 
 	[Fact]
-	public void LastStepOfTheAreaCompletesIt()
+	public void LastStepOfTheAreaCompletesItWithItsReward()
 	{
 		WithServer((server, responses) =>
 		{
-			AddScriptBundle(responses, Quest.scriptName_g, Compile("quest_stepNext(0, 0)"));
-			var hud = StartQuest();
+			AddScriptBundle(responses, Quest.scriptName_g, Compile("quest_stepNext(0, 0)\nquest_processQuestResult()\nprint(\"reward \" . quest_hasReward())"));
+			string log = Output(sofar =>
+			{
+				StartQuest();
+				Assert.True(Engine.RunUntil(() => sofar.ToString().Contains("reward "), 300));
+			});
 
-			Assert.True(Engine.RunUntil(() => hud.advanceRatio_.CurrentValue == 5, 300));
 			Assert.Equal(QuestDataCache.CompleteType.area, Singleton<QuestDataCache>.Instance.AreaCompleteType);
+			Assert.Contains(server.Calls, c => c.Key == "quest/checkCompleteQuestEx");
+			Assert.Contains("reward True", log);
+			Assert.Equal(-1, Singleton<QuestDataCache>.Instance.QuestParameter.step_);
 		}, "quest/executeQuestEx", "{\"executeInfo\":{\"step\":5,\"missionPoint\":0,\"now\":0},\"eventInfo\":{\"eventType\":0,\"eventScript\":\"none\"}}");
 	}
 
