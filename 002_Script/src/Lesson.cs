@@ -180,6 +180,7 @@ public class Lesson : MonoBehaviour {
 			scriptPlayer_ = new GameObject("scriptPlayer").AddComponent<LessonScriptPlayer>();
 			scriptPlayer_.gameObject.transform.parent = transform.parent;
 			scriptPlayer_.gameObject.transform.localPosition = Vector3.zero;
+			scriptPlayer_.lesson_ = this;
 		}
 		scriptPlayer_.playScript(mainScriptFilename_g, delegate() {
 			Debug.Log("lesson script end");

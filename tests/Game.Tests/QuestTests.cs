@@ -353,24 +353,44 @@ public class QuestTests
 	}
 
 	[Fact]
-	public void LessonSceneStartsWithItsMenuAndScript()
+	public void LessonSceneStartsThenALessonIsTaken()
 	{
 		WithServer((server, responses) =>
 		{
-			AddScriptBundle(responses, "scr6_main_01", Compile("print(\"lesson begins\")"));
+			AddScriptBundle(responses, "scr6_main_01", Compile(string.Join("\n", "print(\"lesson begins\")", "loadLayout(\"lessonLayout\")",
+				"s = lesson_selectLesson()", "print(\"chose \" . s)", "lesson_getReward()")));
+			// The script's layout and the reward window (its title and first plate).
+			var layout = TestScene.Prefab<Transform>("lessonLayout").gameObject;
+			TestScene.Make<Transform>("messageLayout/characterName", layout);
+			TestScene.Make<Transform>("rewardMenu", layout);
+			GameObject window = TestScene.Prefab<RewardMenu>("RewardMenu").gameObject;
+			foreach (string n in new[] { "BaseMenu/Name/mess", "BaseMenu/01/item", "BaseMenu/01/count" })
+				Text(n, window);
+			TestScene.Make<UIButton>("button", window);
 			Lesson lesson = null;
+			RewardMenu reward = null;
+			string[] shown = null;
 			string log = Output(sofar =>
 			{
 				lesson = StartLesson(3);
-				Engine.RunUntil(() => sofar.ToString().Contains("lesson script end"), 400);
+				Assert.True(Engine.RunUntil(() => sofar.ToString().Contains("lesson begins"), 400));
+				Assert.Equal(new[] { "Quests|Quest|", "Taxes|Politics|new", "" }, Rows(lesson));
+				// The new lesson's row is pressed: it is taken and its reward shown.
+				lesson.buttonReceiver_.SendMessage("onPush2");
+				Assert.True(Engine.RunUntil(() => (reward = (RewardMenu)UnityEngine.Object.FindObjectOfType(typeof(RewardMenu))) != null, 300));
+				Engine.Step(2);
+				shown = new[] { "Name/mess", "01/item", "01/count" }.Select(n => reward.transform.Find("BaseMenu/" + n).GetComponent<SpriteText>().Text).ToArray();
+				reward.eventRewardButton();
+				Engine.RunUntil(() => sofar.ToString().Contains("lesson script end"), 300);
 			});
 
-			Assert.Contains("lesson begins", log);
+			Assert.Contains("chose scr6_lesson_01", log);
+			Assert.Equal("lesson_00001", ((Hashtable)MiniJSON.JsonDecode(server.Calls.Single(c => c.Key == "politic/mypage/takeLesson").Value))["lessonId"]);
+			Assert.Equal(new[] { "Taxes complete", "Gold", "100" }, shown);
 			Assert.Contains("lesson script end", log);
-			Assert.Equal(new[] { "Quests|Quest|", "Taxes|Politics|new", "" }, Rows(lesson));
 			Assert.Same(lesson.missionMenu_.transform.parent, lesson.transform.parent);
 			Assert.Equal(new[] { "returnPrevScene", "toPoliticScene" },
-				lesson.sceneTransitionButtonsParent_.GetComponentsInChildren<UIButton>().Select(b => b.methodToInvoke));
+				lesson.sceneTransitionButtonsParent_.GetComponentsInChildren<UIButton>(true).Select(b => b.methodToInvoke));
 			Assert.Equal(UIButton.CONTROL_STATE.DISABLED, lesson.intermediateButton_.controlState);
 			Assert.Equal(5, Camera.main.depth);
 		});
