@@ -85,7 +85,8 @@ public class ShopTests
 
 	static string Text(GameObject root, string path) { return root.transform.Find(path).GetComponent<SpriteText>().Text; }
 
-	// The reward window lists what it gives; its button, enabled once the list is up, hands it over.
+	// The reward window lists what it gives, a plate each; its button, enabled once the list is up, hands each over
+	// (gold and wood, each paid by its item row's category).
 	[Fact]
 	public void RewardsAreListedAndReceived()
 	{
@@ -94,18 +95,18 @@ public class ShopTests
 			Login(server);
 			RewardPrefab();
 			var user = Singleton<UserStatus>.Instance;
-			int gold = user.getResourceValue(UserStatus.resourcesGoldKeyName_g);
+			int gold = user.getResourceValue(UserStatus.resourcesGoldKeyName_g), wood = user.getResourceValue(UserStatus.resourcesWoodKeyName_g);
 			bool closed = false;
-			var menu = RewardMenu.create("Rewards", new Hashtable { { "item11_0000101", 500.0 } }, () => closed = true);
+			var menu = RewardMenu.create("Rewards", new Hashtable { { "item11_0000101", 500.0 }, { "item11_0000201", 7.0 } }, () => closed = true);
 			var button = menu.GetComponentInChildren<UIButton>();
 			Assert.Equal(UIButton.CONTROL_STATE.DISABLED, button.controlState);
 			Engine.Step(3);
 			Assert.Equal("Rewards", Text(menu, "BaseMenu/Name/mess"));
-			Assert.Equal("Gold", Text(menu, "BaseMenu/01/item"));
-			Assert.Equal("500", Text(menu, "BaseMenu/01/count"));
+			Assert.Equal(new[] { "Gold 500", "Wood 7" }, new[] { "01", "02" }.Select(n => Text(menu, "BaseMenu/" + n + "/item") + " " + Text(menu, "BaseMenu/" + n + "/count")).OrderBy(t => t));
 			Tap(button);
 			Assert.True(closed, Errors());
 			Assert.Equal(gold + 500, user.getResourceValue(UserStatus.resourcesGoldKeyName_g));
+			Assert.Equal(wood + 7, user.getResourceValue(UserStatus.resourcesWoodKeyName_g));
 		}
 	}
 
@@ -568,8 +569,8 @@ public class ShopTests
 		}
 	}
 
-	// A listed item bought with credit: its sale window (count 1) and confirmation, the server told, the stock and the
-	// credit the server answers kept.
+	// A listed item bought with credit: its sale window (count 1) and confirmation (name, credit before and after), the
+	// server told, the stock and the credit the server answers kept.
 	[Fact]
 	public void ItemIsBoughtWithCredit()
 	{
@@ -582,6 +583,7 @@ public class ShopTests
 			Assert.Equal("Potion 2", sale.name_g.Text);
 			Assert.Equal("100", sale.total_g.Text);
 			sale.SendMessage("onBuy");
+			Assert.Equal("Buy Potion 2? Credit 1000 > 900", Dialog().message_g.Text);
 			Dialog().SendMessage("onOk");
 			var user = Singleton<UserStatus>.Instance;
 			Assert.True(Engine.RunUntil(() => user.getResourceValue(UserStatus.resourcesCreditKeyName_g) == 900, 100), Errors());
@@ -642,7 +644,6 @@ public class ShopTests
 				Window().SendMessage("onClose");
 				Assert.True(Engine.RunUntil(() => PoliticMissionIconBase.IsEnable, 100), Errors());
 			}
-		}, "politic/shop/getShopItems", "{\"shopItems\":{\"shop_b1\":{\"state\":\"open\",\"isNewBuyable\":false}},\"recommendedItems\":{}}",
-			"politic/building/getDrafts", "{\"draft_b1\":{\"amount\":2,\"buildCount\":0}}", "politic/shop/buyShopItem", "{\"resources\":{\"gold\":{\"amount\":600}}}");
+		}, "politic/shop/buyShopItem", "{\"resources\":{\"gold\":{\"amount\":600}}}");
 	}
 }
