@@ -646,4 +646,34 @@ public class ShopTests
 			}
 		}, "politic/shop/buyShopItem", "{\"resources\":{\"gold\":{\"amount\":600}}}");
 	}
+
+	// The shop's national power tab lists the buildings the nation offers (its table, the server's stock): one bought
+	// with gold through its sale window, the server told, the gold it answers kept and the draft counted.
+	[Fact]
+	public void NationalPowerBuildingIsBoughtWithGold()
+	{
+		using (var server = new StandInServer())
+		{
+			Login(server);
+			var user = Singleton<UserStatus>.Instance;
+			user.setResourceValue(UserStatus.resourcesGoldKeyName_g, 1000);
+			var map = ShopScene();
+			Wire(TestScene.Prefab<ShopItemNationalPower>("ShopItemNationalPower"), 2);
+			map.FSMUpdater.changeMode(PoliticFSMUpdater.Mode.Shop);
+			Assert.True(Engine.RunUntil(() => Window() != null && Window().GetComponentInChildren<ShopItemBuild>() != null, 100), Errors());
+			Window().SendMessage("changeCategory", ShopCategory.ShopCategoryID.national_power);
+			Assert.True(Engine.RunUntil(() => Window().GetComponentInChildren<ShopItemNationalPower>() != null, 100), Errors());
+			var card = Window().GetComponentInChildren<ShopItemNationalPower>();
+			Assert.Equal("A gold mine from the nation", card.brief_g.Text);
+			Assert.Equal("2", card.posessionNum_g.Text);
+			card.SendMessage("onSelectButtonClicked");
+			var sale = (ShopSaleWindow)UnityEngine.Object.FindObjectOfType(typeof(ShopSaleWindow));
+			Assert.Equal("300", sale.total_g.Text);
+			sale.SendMessage("onBuy");
+			Assert.True(Engine.RunUntil(() => user.getResourceValue(UserStatus.resourcesGoldKeyName_g) == 700, 100), Errors());
+			Assert.Equal("np_b1", Sent(server, "politic/shop/buyShopItemFromNationalPower")["shopItemId"]);
+			Assert.Equal(3, ServiceLocator<BuildingDrafts>.Instance.getDraft("draft_b1").amount);
+			Assert.Equal("3", card.posessionNum_g.Text);
+		}
+	}
 }
