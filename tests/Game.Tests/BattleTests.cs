@@ -229,6 +229,153 @@ public class BattleTests : IDisposable
 		}
 	}
 
+	static SpriteText Text(string path, GameObject root) { return TestScene.Make<SpriteText>(path, root); }
+
+	static void Tap(Component c)
+	{
+		var tap = new POINTER_INFO { evt = POINTER_INFO.INPUT_EVENT.TAP };
+		c.GetComponent<AutoSpriteControlBase>().OnInput(ref tap);
+	}
+
+	// A StatusSprites as the rows and the enemy deck hold it: the name a TextMesh that the deck turns into system-font text.
+	static void Status(GameObject g)
+	{
+		var name = TestScene.Make<TextMesh>("name", g);
+		name.gameObject.AddComponent<MeshRenderer>();
+		var s = g.AddComponent<StatusSprites>();
+		s.name_ = name.gameObject.AddComponent<SysFontText>();
+		s.rank_ = Text("rank", g);
+		s.point_ = Text("point", g);
+	}
+
+	// The vsSetting scene: its prefabs (cards, cost, rows, buttons, ranking and norm panels) and the objects its inspector wires.
+	static vsSetting VsSettingScene()
+	{
+		TestScene.AddSceneResources();
+		new GameObject("MainCamera") { tag = "MainCamera" }.AddComponent<Camera>();
+		TestScene.Make<UIButton>("simpleVsButton", TestScene.Prefab<Transform>("simpleVsButtonLayout").gameObject);
+		var bonus = TestScene.Prefab<DeckBonusIcon>("bonusIcon_sp");
+		Text("politic/font18", bonus.gameObject);
+		bonus.battleBonus_ = TestScene.Make<DeckBonusIconObj>("battle", bonus.gameObject);
+		bonus.politicBonus_ = TestScene.Make<DeckBonusIconObj>("politicBonus", bonus.gameObject);
+		foreach (string name in new[] { "globalBackButton", "globalPoliticButton" })
+			TestScene.Prefab<EZScreenPlacement>(name).gameObject.AddComponent<UIButton>();
+		foreach (string name in new[] { "goToDeckMake", "btnNeighboringInfo", "listUpdate", "btnRanking" })
+			TestScene.Prefab<UIButton>(name).gameObject.AddComponent<BoxCollider>();
+		foreach (string name in new[] { "tacticsTab", "characterTab" })
+			TestScene.Prefab<UIRadioBtn>(name).gameObject.AddComponent<BoxCollider>();
+		var numbers = TestScene.Prefab<Transform>("deckNumber").gameObject;
+		foreach (string name in new[] { "one", "two", "three", "four", "five" })
+			TestScene.Make<UIRadioBtn>(name, numbers).gameObject.AddComponent<BoxCollider>();
+		TestScene.Make<UIButton>("enemyButton", TestScene.Prefab<EZScreenPlacement>("enemyButtonLayout").gameObject);
+		var card = TestScene.Prefab<PackedSprite>("cardObject").gameObject.AddComponent<SettingCardObj>();
+		card.cardObject = TestScene.Make<Transform>("card", card.gameObject).gameObject;
+		card.afterBonusSprite_ = TestScene.Make<PackedSprite>("after", card.gameObject);
+		card.timeBonusSprite_ = TestScene.Make<PackedSprite>("time", card.gameObject);
+		var cost = TestScene.Prefab<Cost>("cost").gameObject;
+		cost.AddComponent<PackedSprite>();
+		cost.AddComponent<SpriteText>();
+		foreach (string name in new[] { "HTMLRankingMenu", "myRecordTitle", "NormCompleteIcon" })
+			TestScene.Prefab<Transform>(name);
+		var neighbor = TestScene.Prefab<PackedSprite>("neighboringCountry").gameObject.AddComponent<NeighboringCountryObj>();
+		neighbor.nameText = Text("name", neighbor.gameObject);
+		neighbor.rankText = Text("rank", neighbor.gameObject);
+		neighbor.recordText = Text("record", neighbor.gameObject);
+		neighbor.winSprite_ = TestScene.Make<PackedSprite>("win", neighbor.gameObject);
+		var norm = TestScene.Prefab<EZScreenPlacement>("normReward").gameObject.AddComponent<NormRewardButtons>();
+		TestScene.Make<UIButton>("normRewardList", norm.gameObject);
+		norm.nextNormPoint_ = Text("next", norm.gameObject);
+		norm.openNormWindowButton_ = TestScene.Make<Transform>("open", norm.gameObject).gameObject;
+		var row = TestScene.Prefab<ColliderCallback>("adversaryListObjSp").gameObject;
+		row.AddComponent<AdversaryListObj>();
+		Status(row);
+
+		var root = new GameObject("root");
+		root.SetActive(false);
+		foreach (string name in new[] { "toPolitic", "bg/playerDeckBg", "bg/selectFont", "bg/GameObject" })
+			TestScene.Make<Transform>(name, root);
+		TestScene.Make<PackedSprite>("bg/enemyDeckBg", root);
+		var vs = TestScene.Make<vsSetting>("vsSetting", root);
+		TestScene.Make<Transform>("own", vs.gameObject);
+		TestScene.Make<PackedSprite>("adversaryList/adversaryFrame", vs.gameObject);
+		vs.listRoot_ = TestScene.Make<Transform>("list", vs.gameObject);
+		vs.selecting_ = TestScene.Make<PackedSprite>("selecting", vs.gameObject);
+		vs.goBattleButton_ = TestScene.Make<UIButton>("goToBattle", vs.gameObject);
+		vs.goBattleButton_.scriptWithMethodToInvoke = vs;
+		vs.goBattleButton_.methodToInvoke = "toVsBattle";
+		vs.maskObj_ = TestScene.Make<BoxCollider>("mask", vs.gameObject);
+		vs.decisiveBattlePanel_ = TestScene.Make<Transform>("decisive", vs.gameObject).gameObject;
+		var player = vs.player_ = TestScene.Make<PlayerDeck>("player", vs.gameObject);
+		player.vsSetting_ = vs;
+		player.characters_ = TestScene.Make<CardSet>("characters", player.gameObject);
+		player.tacticses_ = TestScene.Make<CardSet>("tactics", player.gameObject);
+		player.atkText_ = Text("sumParam/atk", player.gameObject);
+		player.defText_ = Text("sumParam/def", player.gameObject);
+		player.intText_ = Text("sumParam/int", player.gameObject);
+		player.cost_ = TestScene.Make<BattleCost>("cost", player.gameObject);
+		var enemy = vs.enemy_ = TestScene.Make<EnemyDeck>("enemy", vs.gameObject);
+		foreach (string name in new[] { "recordpoint", "type", "characterDeck" })
+			TestScene.Make<Transform>(name, enemy.gameObject);
+		enemy.characters_ = TestScene.Make<CardSet>("cards", enemy.gameObject);
+		Status(enemy.gameObject);
+		var country = TestScene.Make<CountryRanking>("country", vs.gameObject);
+		vs.countryPanel_ = country.gameObject;
+		country.vsSetting_ = vs;
+		country.disableButtons_ = new UIButton[0];
+		country.ownCountry_ = Text("ownCountry", country.gameObject);
+		country.ownCountryRank_ = Text("ownRank", country.gameObject);
+		country.ownCountryAverage_ = Text("ownAverage", country.gameObject);
+		country.myAverage_ = Text("myAverage", country.gameObject);
+		country.myPoint_ = Text("myRecordpoint/pointText", country.gameObject);
+		country.myWeeklyPoint_ = Text("myRecordWeeklypoint/pointText", country.gameObject);
+		foreach (string name in new[] { "myRecord/recordText", "rank", "average", "situationBg" })
+			TestScene.Make<Transform>(name, country.gameObject);
+		country.neighboringPositionRoot_ = TestScene.Make<Transform>("neighbors/GameObject", country.gameObject).parent.gameObject;
+		root.SetActive(true);
+		return vs;
+	}
+
+	// vsSetting from the shipped answers: the player's decks (its battle button saves the asset cache of the attack, defense
+	// and politic decks), the rivals and bots by point, the cost of deck 0. The enemy view's list picks the bot; with the
+	// gold the button goes to the battle with it, short of gold it stays.
+	[Theory]
+	[InlineData(100.0, true)]
+	[InlineData(10.0, false)]
+	public void VsSettingBattleButtonGoesToTheChosenRival(double gold, bool enough)
+	{
+		using (var server = new StandInServer())
+		{
+			TestScene.LogIn(server);
+			Singleton<vsSettingCache>.clear();
+			var cache = Singleton<vsSettingCache>.Instance;
+			var status = Singleton<UserStatus>.Instance;
+			status.updatePlayerEntry(new Hashtable { { "country", "country01" } });
+			status.updateResources(new Hashtable { { "gold", new Hashtable { { "amount", gold }, { "max", 1000.0 } } } });
+			Engine.Exceptions.Clear();
+			var vs = VsSettingScene();
+			Assert.True(Engine.RunUntil(() => vs.player_.IsSetting && vs.IsCountrySettingsReady, 300));
+			Tap(vs.player_.btnDeckEnemy_.transform);
+			Assert.True(Engine.RunUntil(() => vs.enemy_.EnemyData != null, 100));
+			var rows = vs.listRoot_.GetComponentsInChildren<AdversaryListObj>();
+			Assert.Equal(new[] { "rival-3", "rival-2", "bot-1" }, rows.Select(r => r.Data.Id));
+			Assert.Equal("Ashigaru captain", rows[2].Data.Name);
+			rows[2].SendMessage("OnMouseDown");
+			Engine.Step(2);
+			Assert.Empty(Engine.Exceptions);
+
+			Tap(vs.goBattleButton_);
+			Assert.Equal(enough, Engine.RunUntil(() => Application.loadedLevelName == "vsBattle", 100));
+			if (enough)
+			{
+				Assert.Equal(new object[] { "bot-1", true, 30, BattleCategory.Category.VS },
+					new object[] { cache.EnemyToken, cache.IsBot, cache.Cost[UserStatus.resourcesGoldKeyName_g], Singleton<BattleCategory>.Instance.category });
+				Assert.Equal(new[] { "101", "102" }, Singleton<PlayerDeckCache>.Instance.Characters.Keys.Cast<string>().OrderBy(k => k));
+			}
+			else
+				Assert.True(cache.Cost == null && cache.EnemyToken == string.Empty);
+		}
+	}
+
 	[Fact]
 	public void NoBattleModeAsksNothing()
 	{
