@@ -370,8 +370,9 @@ public class DeckPostPanel : MonoBehaviour {
 		return postList;
 	}
 
+	// Cards placed while the saved deck is restored (before alreadyInit_ is set) are no change.
 	protected void isFablicChange() {
-		if(!ChangePanelFablic){
+		if(alreadyInit_ && !ChangePanelFablic){
 			ChangePanelFablic = true;
 		}
 	}
