@@ -6,7 +6,7 @@ using UnityEngine;
 using Xunit;
 
 // The deck part: the deck scene loading and showing the cards, sort and refine, a deck panel taking cards, deck saving,
-// an item used on a card, conflate costs and odds from their tables, the inventory selling and evolving buildings.
+// an item used on a card, conflate materials priced and levelled, the inventory selling and evolving buildings.
 [Collection("engine")]
 public class DeckTests
 {
@@ -219,10 +219,16 @@ public class DeckTests
 			{
 				var deck = OpenDeck(server, true);
 				var make = (DeckMake)deck.mode_.deckMake_;
-				// The quest panel opens first with its saved leader; card 2 goes into its first slot.
+				// The quest panel opens first with its saved leader. Left with nothing edited, nothing is saved.
 				Assert.Equal("1", make.questPanel_.CharacterPosts_[4].PostCharacterList[0].ParentBase.Status.Id);
-				Assert.True(deck.getCharacter("2", false).LastFablic.posting(make.questPanel_.CharacterPosts_[0], false));
 				bool? closed = null;
+				make.endCall(ok => closed = ok);
+				Assert.True(Engine.RunUntil(() => closed != null, 200));
+				Assert.True(closed.Value);
+				Assert.DoesNotContain(server.Calls, c => c.Key == "deck/setDecks");
+				// Card 2 goes into the quest deck's first slot: now the decks are saved.
+				Assert.True(deck.getCharacter("2", false).LastFablic.posting(make.questPanel_.CharacterPosts_[0], false));
+				closed = null;
 				make.endCall(ok => closed = ok);
 				Assert.True(Engine.RunUntil(() => closed != null, 200));
 				Assert.True(closed.Value);
@@ -287,6 +293,7 @@ public class DeckTests
 		tactics.baseType = BaseType.Tactics;
 		panel.TacticsPosts_ = new List<CharacterConflatePost> { tactics };
 		panel.settingPostObject();
+		panel.initPostCard(deck);
 		return panel;
 	}
 
@@ -460,22 +467,87 @@ public class DeckTests
 		}
 	}
 
-	[Fact]
-	public void ConflateCostsAndOddsComeFromTheirTables()
+	// The conflate panel as the deck mode holds it (a frame run, so its Start has made the material name
+	// labels): base and material posts, the shared money and buttons, Deck2Back's conflate backdrop.
+	static DeckConflate_Conflate MakeConflate(DeckScene deck)
 	{
-		using (var server = new StandInServer())
+		var name = TestScene.Prefab<ConflateCharacterName>("characterName");
+		name.number_ = TestScene.Make<SpriteText>("number", name.gameObject);
+		name.level_ = TestScene.Make<SpriteText>("level", name.gameObject);
+		name.name_ = TestScene.Make<SpriteText>("name", name.gameObject);
+		name.type_ = TestScene.Make<PackedSprite>("type", name.gameObject);
+		name.typeBounusSprite_ = TestScene.Make<PackedSprite>("bonus", name.gameObject);
+		name.returnButton_ = TestScene.Make<UIButton>("return", name.gameObject);
+		var back = deck.GetComponentInChildren<Deck2Back>();
+		back.deckConflate_g = TestScene.Make<Deck2Conflate>("conflateBack", back.gameObject);
+		back.deckConflate_g.maskObj_ = TestScene.Make<UIButton>("mask", back.deckConflate_g.gameObject);
+		var root = new GameObject("conflate");
+		root.SetActive(false);
+		root.transform.parent = deck.mode_.transform;
+		var conflate = root.AddComponent<DeckConflate_Conflate>();
+		conflate.rootPost = TestScene.Make<CharacterConflatePost>("root", root);
+		conflate.leafPost = TestScene.Make<CharacterConflatePost>("leaf", root);
+		conflate.rootPost.baseType = conflate.leafPost.baseType = BaseType.Character;
+		conflate.rootPost.OneCharacter = true;
+		conflate.nameRootPos_ = TestScene.Make<Transform>("names", root);
+		conflate.conflateDecision_ = TestScene.Make<UIButton>("decision", root);
+		conflate.prospectiveExpText = TestScene.Make<SpriteText>("level", root);
+		conflate.itemButton_ = Labelled("item", root);
+		conflate.nonItemUseAttention_ = new GameObject("noItem");
+		var common = conflate.common = TestScene.Make<DeckConflateCommon>("common", root);
+		common.deckScene_ = deck;
+		common.commonObjs = new GameObject("commonObjs");
+		common.caneclButton = TestScene.Make<UIButton>("cancel", root);
+		common.maskObj_ = TestScene.Make<UIButton>("mask", root);
+		common.autoSetButton = Labelled("auto", root);
+		common.itemSelect_ = new GameObject("itemSelect");
+		common.itemSelect_.SetActive(false);
+		common.moneyObj = TestScene.Make<MoneyView>("money", root);
+		common.moneyObj.haveMoneyText = TestScene.Make<SpriteText>("have", common.moneyObj.gameObject);
+		common.moneyObj.needMoneyText = TestScene.Make<SpriteText>("need", common.moneyObj.gameObject);
+		deck.mode_.deckConflate_ = conflate;
+		root.SetActive(true);
+		Engine.Step(1);
+		return conflate;
+	}
+
+	static UIButton Labelled(string name, GameObject at)
+	{
+		var button = TestScene.Make<UIButton>(name, at);
+		button.spriteText = TestScene.Make<SpriteText>("label", button.gameObject);
+		return button;
+	}
+
+	[Fact]
+	public void ConflateShowsThePredictedLevelAndCost()
+	{
+		TestScene.WithResponses(responses =>
 		{
-			Login(server);
-			var level = Singleton<CharacterLavelTableAccessor>.Instance;
-			var grade = Singleton<CharacterGradeTableAccessor>.Instance;
-			// Cost and next-level exp by grade and level; odds by base grade and material grade.
-			Assert.Equal(100, level.getCost(1, 5));
-			Assert.Equal(80, level.getNeedLevelUpExp(1, 6));
-			Assert.Equal(40, grade.getSuccessPercentageMin(1, 1));
-			Assert.Equal(70, grade.getSuccessPercentageMax(1, 1));
-			// A level or grade the tables lack answers -1.
-			Assert.Equal(-1, level.getCost(1, 99));
-			Assert.Equal(-1, grade.getSuccessPercentageMin(9, 1));
-		}
+			using (var server = new StandInServer(responses))
+			{
+				var deck = OpenDeck(server, true);
+				var conflate = MakeConflate(deck);
+				Singleton<UserStatus>.Instance.setResourceValue(UserStatus.resourcesGoldKeyName_g, 150);
+				// Card 1 (level 5, 30 exp; the quest deck's leader) is previewed and goes to conflate as the base.
+				deck.ClickCardFablic(deck.getCharacter("1", false).LastFablic);
+				deck.mode_.changeDeckConflate();
+				Assert.Same(conflate, deck.mode_.ModeObj);
+				Assert.Same(conflate.rootPost, deck.getCharacter("1", false).LastFablic.PostObj);
+				Assert.Equal("150", conflate.common.moneyObj.haveMoneyText.Text);
+				var money = conflate.common.moneyObj.needMoneyText;
+				// Card 4, of the same attribute, gives (40 + 10) x 1.5 = 75 exp: 105 reaches level 6, for 100 gold.
+				deck.mode_.ModeObj.doubleClick(deck.getCharacter("4", false).LastFablic, false);
+				Assert.Equal("5>6", conflate.prospectiveExpText.Text);
+				Assert.Equal("100", money.Text);
+				Assert.Equal(UIButton.CONTROL_STATE.NORMAL, conflate.conflateDecision_.controlState);
+				// Card 2 adds 60 + 20 = 80 exp: level 7; two materials cost 200, more than the 150 held.
+				deck.mode_.ModeObj.doubleClick(deck.getCharacter("2", false).LastFablic, false);
+				Assert.Equal(new[] { "4", "2" }, conflate.leafPost.PostCharacterList.Select(f => f.ParentBase.Status.Id));
+				Assert.Equal("5>7", conflate.prospectiveExpText.Text);
+				Assert.Equal("200", money.Text);
+				Assert.Equal(Color.red, money.Color);
+				Assert.Equal(UIButton.CONTROL_STATE.DISABLED, conflate.conflateDecision_.controlState);
+			}
+		}, "deck/getDecks", Decks.Replace("{\"4\":\"4\"}", "{}"));
 	}
 }
