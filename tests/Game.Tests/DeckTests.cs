@@ -450,16 +450,16 @@ public class DeckTests
 		{
 			var deck = OpenDeck(server);
 			var view = MakeItemView();
-			view.PotionHash = new Hashtable { { "potion_deck_atk", new Hashtable { { "amount", 5.0 } } } };
+			view.PotionHash = new Hashtable { { "potion0000401", new Hashtable { { "amount", 5.0 } } } };
 			view.setTypeSelect((CharacterStatus)deck.getCharacter("2", false).Status);
-			view.setConfimation("potion_deck_atk", 2);
+			view.setConfimation("potion0000401", 2);
 			Assert.Equal(DeckUseItem_ItemView.Mode.Confirmation, view.ItemMode);
 			var confirm = (DeckUseItem_confimation)view.confimationObj_;
 			confirm.callUseApi();
 			Assert.Equal(UIButton.CONTROL_STATE.DISABLED, confirm.decisionButton_.controlState);
 			// The server's stock replaces the screen's: 5 held, 2 used. (The result step after it needs the
 			// DeckUseItem mode and the Deck2Item window that Deck2Back builds: not made here.)
-			Assert.True(Engine.RunUntil(() => (double)((Hashtable)view.PotionHash["potion_deck_atk"])["amount"] == 3, 100));
+			Assert.True(Engine.RunUntil(() => (double)((Hashtable)view.PotionHash["potion0000401"])["amount"] == 3, 100));
 			var sent = server.Calls.Single(c => c.Key == "politic/support_item/useDopingItem").Value;
 			Assert.Contains("\"count\":2", sent);
 			Assert.Contains("\"characterId\":\"2\"", sent);
