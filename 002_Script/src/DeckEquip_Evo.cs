@@ -218,14 +218,15 @@ public class DeckEquip_Evo : DeckConflate
 			text = "DECK_MSG_ERROR_EVOMAXLEVEL";
 		}
 		// The checks below are in priority order and only the first failure is reported. Any
-		// failure sends every posted card back to the list, and no request is sent.
+		// failure sends every posted card back to the list without animation, and no request is
+		// sent.
 		if (text.Length > 0)
 		{
 			DeckMode.createClientError(text, delegate
 			{
 				foreach (CharacterConflateFablic postCharacter in leafPost.PostCharacterList)
 				{
-					postCharacter.returnBase(false);
+					postCharacter.returnBase(true);
 				}
 			});
 		}
@@ -536,7 +537,7 @@ public class DeckEquip_Evo : DeckConflate
 		System.Collections.Generic.List<CharacterConflateFablic> list2 = new System.Collections.Generic.List<CharacterConflateFablic>(leafPost.PostCharacterList);
 		foreach (CharacterConflateFablic item in list2)
 		{
-			item.returnBase(true);
+			item.returnBase(false);
 			list.Add(item.ParentBase);
 		}
 		deckScene_.cards_.equips_.deleteCards(list, true);
@@ -570,7 +571,7 @@ public class DeckEquip_Evo : DeckConflate
 		if (leafPost.PostCharacterList.Count > 0)
 		{
 			CharacterConflateFablic characterConflateFablic = leafPost.PostCharacterList[0];
-			characterConflateFablic.returnBase(false);
+			characterConflateFablic.returnBase(true);
 			if (characterConflateFablic == fablicObj)
 			{
 				ServiceLocator<SoundPlayer>.Instance.sePlay("se053");
