@@ -518,6 +518,7 @@ public class DeckTests
 		return button;
 	}
 
+	// The decks of deck making's test, the defence deck left empty so that card 4 is free to be a material.
 	[Fact]
 	public void ConflateShowsThePredictedLevelAndCost()
 	{
