@@ -37,20 +37,30 @@ public class QuestTests
 		return parser.XmlDoc.OuterXml;
 	}
 
-	// The bundle the asset server sends for a script (the script as the interpreter's XML, and its
-	// message table), put where the stand-in answers the path the Loader asks for (<path>.json).
-	static void AddScriptBundle(string responses, string prefix, string xml)
+	// A bundle as the asset server sends it, put where the stand-in answers the path the Loader asks
+	// for (<path>.json): a zip of the given (name, contents) entries.
+	static void AddBundle(string responses, string bundle, params object[] entries)
 	{
-		string bundle = Script.StanderdLibrary.getScriptFullPathName(prefix);
 		string url = Loader.getHashFilePath(Loader.getBaseUrl(bundle) + bundle);
 		string file = Path.Combine(responses, new Uri(url).AbsolutePath.TrimStart('/') + ".json");
 		Directory.CreateDirectory(Path.GetDirectoryName(file));
 		using (var zip = new ZipArchive(File.Create(file), ZipArchiveMode.Create))
-		{
-			using (var w = new StreamWriter(zip.CreateEntry(prefix + ".xml").Open())) w.Write(xml);
-			using (var w = new StreamWriter(zip.CreateEntry(prefix + "_stringtable.json").Open())) w.Write("{}");
-		}
+			for (int i = 0; i < entries.Length; i += 2)
+				using (var w = zip.CreateEntry((string)entries[i]).Open())
+				{
+					byte[] data = entries[i + 1] as byte[] ?? System.Text.Encoding.UTF8.GetBytes((string)entries[i + 1]);
+					w.Write(data, 0, data.Length);
+				}
 	}
+
+	// A script's bundle: the script as the interpreter's XML, and its message table.
+	static void AddScriptBundle(string responses, string prefix, string xml)
+	{
+		AddBundle(responses, Script.StanderdLibrary.getScriptFullPathName(prefix), prefix + ".xml", xml, prefix + "_stringtable.json", "{}");
+	}
+
+	// A blank picture: a PNG's signature and its 1x1 header.
+	static readonly byte[] BlankPng = { 0x89, 80, 78, 71, 13, 10, 26, 10, 0, 0, 0, 13, 73, 72, 68, 82, 0, 0, 0, 1, 0, 0, 0, 1 };
 
 	// The quest scene: its HUD with the progress bar as the scene wires it, and Quest started on it.
 	static QuestHUDController StartQuest()
@@ -85,26 +95,56 @@ public class QuestTests
 	}
 
 	[Fact]
-	public void QuestScriptStepsTheQuestScene()
+	public void QuestScriptLoopsOverTheQuestScene()
 	{
 		WithServer((server, responses) =>
 		{
-			AddScriptBundle(responses, Quest.scriptName_g, Compile("quest_stepNext(0, 0)\nprint(\"bg \" . quest_getBGImageName())"));
+			AddScriptBundle(responses, Quest.scriptName_g, Compile(string.Join("\n",
+				"n = 0",
+				":again",
+				"quest_stepNext(0, 0)",
+				"n = n + 1",
+				"if n < 3 goto again",
+				"print(\"steps \" . (n * 10 + 1) . \" bg \" . quest_getBGImageName())")));
 			QuestHUDController hud = null;
-			string log = Output(_ =>
+			string log = Output(sofar =>
 			{
 				hud = StartQuest();
-				Engine.RunUntil(() => hud.advanceRatio_.CurrentValue == 3, 300);
+				Engine.RunUntil(() => sofar.ToString().Contains("steps "), 400);
 				Engine.Step(5);
 			});
 
-			var step = (Hashtable)MiniJSON.JsonDecode(server.Calls.Single(c => c.Key == "quest/executeQuestEx").Value);
-			Assert.Equal("story", step["questType"]);
+			var steps = server.Calls.Where(c => c.Key == "quest/executeQuestEx").ToArray();
+			Assert.Equal(3, steps.Length);
+			Assert.Equal("story", ((Hashtable)MiniJSON.JsonDecode(steps[0].Value))["questType"]);
 			Assert.Equal(3, hud.advanceRatio_.CurrentValue);
 			Assert.Equal(3, Singleton<QuestDataCache>.Instance.QuestParameter.step_);
-			Assert.Contains("bg bg_001", log);
+			Assert.Contains("steps 31 bg bg_001", log);
 			Assert.Contains("end", log.Split('\n').Select(l => l.Trim()));
 		});
+	}
+
+	// Area 2 of the first chapter has sections of 2 steps (costs 1, 4, 6; backgrounds bg_003, bg_004, bg_005).
+	[Fact]
+	public void SectionBorderStepBelongsToTheNextSection()
+	{
+		WithServer((server, responses) =>
+		{
+			AddScriptBundle(responses, Quest.scriptName_g, Compile("print(\"at \" . quest_getBGImageName())\nquest_stepNext(0, 0)\nprint(\"bg \" . quest_getBGImageName())"));
+			QuestHUDController hud = null;
+			string log = Output(sofar =>
+			{
+				hud = StartQuest();
+				Engine.RunUntil(() => sofar.ToString().Contains("bg "), 400);
+			});
+
+			// At step 2 the player stands on section 1's last square; after step 3 the HUD and the background are both section 2's.
+			Assert.Contains("at bg_003", log);
+			Assert.Equal(3, hud.advanceRatio_.CurrentValue);
+			Assert.Equal(4, hud.advanceRatio_.CurrentCost);
+			Assert.Contains("bg bg_004", log);
+		}, "quest/getQuestProgress", "{\"story\":{\"last\":{\"quest\":1,\"chapter\":1,\"area\":2,\"step\":2},\"current\":{\"quest\":1,\"chapter\":1,\"area\":2,\"step\":2}}}",
+			"quest/getChapterData", "{\"complete\":0,\"clearCount\":0,\"area1\":{\"complete\":1,\"step\":5,\"maxStep\":5},\"area2\":{\"complete\":0,\"step\":2,\"maxStep\":5}}");
 	}
 
 	// The quest select scene: its frames, navigators and backgrounds as the scene wires them.
@@ -313,24 +353,44 @@ public class QuestTests
 	}
 
 	[Fact]
-	public void LessonSceneStartsWithItsMenuAndScript()
+	public void LessonSceneStartsThenALessonIsTaken()
 	{
 		WithServer((server, responses) =>
 		{
-			AddScriptBundle(responses, "scr6_main_01", Compile("print(\"lesson begins\")"));
+			AddScriptBundle(responses, "scr6_main_01", Compile(string.Join("\n", "print(\"lesson begins\")", "loadLayout(\"lessonLayout\")",
+				"s = lesson_selectLesson()", "print(\"chose \" . s)", "lesson_getReward()")));
+			// The script's layout and the reward window (its title and first plate).
+			var layout = TestScene.Prefab<Transform>("lessonLayout").gameObject;
+			TestScene.Make<Transform>("messageLayout/characterName", layout);
+			TestScene.Make<Transform>("rewardMenu", layout);
+			GameObject window = TestScene.Prefab<RewardMenu>("RewardMenu").gameObject;
+			foreach (string n in new[] { "BaseMenu/Name/mess", "BaseMenu/01/item", "BaseMenu/01/count" })
+				Text(n, window);
+			TestScene.Make<UIButton>("button", window);
 			Lesson lesson = null;
+			RewardMenu reward = null;
+			string[] shown = null;
 			string log = Output(sofar =>
 			{
 				lesson = StartLesson(3);
-				Engine.RunUntil(() => sofar.ToString().Contains("lesson script end"), 400);
+				Assert.True(Engine.RunUntil(() => sofar.ToString().Contains("lesson begins"), 400));
+				Assert.Equal(new[] { "Quests|Quest|", "Taxes|Politics|new", "" }, Rows(lesson));
+				// The new lesson's row is pressed: it is taken and its reward shown.
+				lesson.buttonReceiver_.SendMessage("onPush2");
+				Assert.True(Engine.RunUntil(() => (reward = (RewardMenu)UnityEngine.Object.FindObjectOfType(typeof(RewardMenu))) != null, 300));
+				Engine.Step(2);
+				shown = new[] { "Name/mess", "01/item", "01/count" }.Select(n => reward.transform.Find("BaseMenu/" + n).GetComponent<SpriteText>().Text).ToArray();
+				reward.eventRewardButton();
+				Engine.RunUntil(() => sofar.ToString().Contains("lesson script end"), 300);
 			});
 
-			Assert.Contains("lesson begins", log);
+			Assert.Contains("chose scr6_lesson_01", log);
+			Assert.Equal("lesson_00001", ((Hashtable)MiniJSON.JsonDecode(server.Calls.Single(c => c.Key == "politic/mypage/takeLesson").Value))["lessonId"]);
+			Assert.Equal(new[] { "Taxes complete", "Gold", "100" }, shown);
 			Assert.Contains("lesson script end", log);
-			Assert.Equal(new[] { "Quests|Quest|", "Taxes|Politics|new", "" }, Rows(lesson));
 			Assert.Same(lesson.missionMenu_.transform.parent, lesson.transform.parent);
 			Assert.Equal(new[] { "returnPrevScene", "toPoliticScene" },
-				lesson.sceneTransitionButtonsParent_.GetComponentsInChildren<UIButton>().Select(b => b.methodToInvoke));
+				lesson.sceneTransitionButtonsParent_.GetComponentsInChildren<UIButton>(true).Select(b => b.methodToInvoke));
 			Assert.Equal(UIButton.CONTROL_STATE.DISABLED, lesson.intermediateButton_.controlState);
 			Assert.Equal(5, Camera.main.depth);
 		});
@@ -502,15 +562,21 @@ public class QuestTests
 	}
 
 	[Fact]
-	public void LastStepOfTheAreaCompletesIt()
+	public void LastStepOfTheAreaCompletesItWithItsReward()
 	{
 		WithServer((server, responses) =>
 		{
-			AddScriptBundle(responses, Quest.scriptName_g, Compile("quest_stepNext(0, 0)"));
-			var hud = StartQuest();
+			AddScriptBundle(responses, Quest.scriptName_g, Compile("quest_stepNext(0, 0)\nquest_processQuestResult()\nprint(\"reward \" . quest_hasReward())"));
+			string log = Output(sofar =>
+			{
+				StartQuest();
+				Assert.True(Engine.RunUntil(() => sofar.ToString().Contains("reward "), 300));
+			});
 
-			Assert.True(Engine.RunUntil(() => hud.advanceRatio_.CurrentValue == 5, 300));
 			Assert.Equal(QuestDataCache.CompleteType.area, Singleton<QuestDataCache>.Instance.AreaCompleteType);
+			Assert.Contains(server.Calls, c => c.Key == "quest/checkCompleteQuestEx");
+			Assert.Contains("reward True", log);
+			Assert.Equal(-1, Singleton<QuestDataCache>.Instance.QuestParameter.step_);
 		}, "quest/executeQuestEx", "{\"executeInfo\":{\"step\":5,\"missionPoint\":0,\"now\":0},\"eventInfo\":{\"eventType\":0,\"eventScript\":\"none\"}}");
 	}
 
@@ -566,33 +632,103 @@ public class QuestTests
 		}
 	}
 
+	// The gigantic raid boss scene's prefabs as its Awake and Start load them: the button groups, the
+	// condition panel (its texts in the order it fills them), the HP bars, the log rows (a name in the
+	// system font, the damage after it), the name plate; and the menu background's bundle.
+	static void GiganticPrefabs(string responses)
+	{
+		TestScene.AddSceneResources();
+		TestScene.Make<Camera>("GigaCamera").tag = "MainCamera";
+		foreach (string name in new[] { "globalBackButton", "globalPoliticButton" })
+			TestScene.Prefab<EZScreenPlacement>(name).gameObject.AddComponent<UIButton>();
+		TestScene.Prefab<UIButton>("toGigaBattle");
+		TestScene.Prefab<Transform>("grpGigaTopRight");
+		var bottomLeft = TestScene.Prefab<Transform>("grpGigaBottomLeft").gameObject;
+		TestScene.Make<UIButton>("getNormReward", bottomLeft);
+		TestScene.Make<UIButton>("rankingButton", bottomLeft);
+		Text("title", TestScene.Prefab<Transform>("grpGigaRanking").gameObject);
+		TestScene.Make<UIButton>("logButton", TestScene.Prefab<Transform>("grpGigaTopLeft").gameObject);
+		var info = TestScene.Prefab<giganticRaidBossInfo>("grpGigaCondition");
+		GameObject panel = info.gameObject;
+		foreach (string n in new[] { "infoRoot", "countryName", "contributionPoint", "point", "nextNormPoint/normValue" })
+			Text(n, panel);
+		info.infoObjs_ = new[] { "phase", "chain", "chainTime", "lucky", "points", "punish", "nextNorm" }.Select(n => Text(n, panel)).ToArray();
+		info.chainObj_ = info.infoObjs_[1];
+		info.timerObj_ = info.infoObjs_[2];
+		info.sysfontChainUserName_ = TestScene.Make<SysFontText>("lucky/name", panel);
+		TestScene.Make<Transform>("lucky/shadow", panel);
+		foreach (string bar in new[] { "HpBar_01", "HpBar_02", "HpBar_03" })
+			TestScene.Prefab<UIProgressBar>(bar).gameObject.AddComponent<ExpObject>();
+		TestScene.Prefab<Transform>("NormCompleteIcon");
+		TestScene.Prefab<MeshRenderer>("giganticNamePlate");
+		TestScene.Prefab<Transform>("gigaLogbg");
+		var row = TestScene.Prefab<Transform>("attackListLog_sp").gameObject;
+		TestScene.Make<SysFontText>("attacker", row).FontSize = 20;
+		Text("damage", row);
+		AddBundle(responses, AssetPathConverter.convertUnity3dUrl("gigaBg_001"), "gigaBg_001_01.png", BlankPng);
+	}
+
+	// The scene's object with its boss status, log, background, norm and name-plate children.
+	static giganticRaidBossScene StartGigantic()
+	{
+		var go = new GameObject("giganticRaidBoss");
+		go.SetActive(false);
+		var scene = go.AddComponent<giganticRaidBossScene>();
+		var status = scene.bossStatus_ = TestScene.Make<giganticRaidBossStatus>("bossStatus", go);
+		TestScene.Make<PackedSprite>("bossStatusBG", status.gameObject);
+		status.hpRoot_ = TestScene.Make<Transform>("hp", status.gameObject);
+		status.needPointText_ = Text("needPoint", status.gameObject);
+		status.timeLeftText_ = Text("timeLeft", status.gameObject);
+		scene.bossLogs_ = TestScene.Make<giganticRaidBossLogs>("bossLogs", go);
+		scene.maskObj_ = go.AddComponent<BoxCollider>();
+		scene.bgObject_ = TestScene.Make<AsyncLoadSprite>("bg", go);
+		scene.bgObject_.gameObject.AddComponent<SimpleSprite>();
+		scene.bgObject_.gameObject.AddComponent<MeshRenderer>();
+		scene.normButtons_ = TestScene.Make<NormRewardButtons>("normButtons", go).gameObject;
+		TestScene.Make<Transform>("nameBG", go);
+		go.SetActive(true);
+		Assert.True(Engine.RunUntil(() => scene.bossStatus_.timeLeftText_.Text != "", 300));
+		return scene;
+	}
+
 	[Fact]
-	public void GiganticRaidBossLogShowsTheLatestAttacks()
+	public void GiganticRaidBossIsEnteredOnceThenFought()
 	{
 		WithServer((server, responses) =>
 		{
-			// The scene's log panel, its background and row prefabs (a name in the system font, the damage after it).
-			TestScene.AddSceneResources();
-			TestScene.Prefab<Transform>("gigaLogbg");
-			var row = TestScene.Prefab<Transform>("attackListLog_sp").gameObject;
-			TestScene.Make<SysFontText>("attacker", row).FontSize = 20;
-			Text("damage", row);
-			var logs = TestScene.Make<giganticRaidBossLogs>("bossLogs");
-			Engine.Step(1);
+			GiganticPrefabs(responses);
+			var scene = StartGigantic();
+			Func<string[]> asked = () => server.Calls.Select(c => c.Key).Where(k => k.StartsWith("giganticRaidBoss/")).ToArray();
 
-			// The attack list as the scene's setup takes it from the boss information.
-			object result = null;
-			ServiceLocator<RpcQueue>.Instance.reliable(sender => ((WebApiClient)sender).getGiganticRaidBossInfo(r => result = r));
-			Assert.True(Engine.RunUntil(() => result != null, 300));
-			logs.setup((Hashtable)((Hashtable)result)["attackList"]);
-			Engine.Step(1);
-
-			var rows = Enumerable.Range(1, 10).Select(i => logs.transform.GetChild(i)).ToArray();
+			// A first entry registers the player before the boss is shown.
+			Assert.Equal(new[] { "giganticRaidBoss/entryGiganticRaidBoss", "giganticRaidBoss/getGiganticRaidBossInformation" }, asked());
+			// Phase, chain, the chain's time left (90 s, counting down), next lucky count, points and rank, points, to the next norm.
+			Assert.Equal(new[] { "1", "12", "1:", "20", "1200 pt (rank 3)", "1,200", "3,800" },
+				scene.infos_.infoObjs_.Select(t => t.Text.StartsWith("1:") ? "1:" : t.Text));
+			Assert.Equal("mo", scene.infos_.sysfontChainUserName_.Text);
+			Assert.StartsWith("3h ", scene.bossStatus_.timeLeftText_.Text);
+			Assert.Equal(0.787f, scene.bossStatus_.hpRoot_.GetComponentInChildren<UIProgressBar>().Value, 3);
+			Assert.NotNull(scene.transform.Find("nameBG").GetComponentInChildren<MeshRenderer>());
+			var rows = Enumerable.Range(1, 10).Select(i => scene.bossLogs_.transform.GetChild(i)).ToArray();
 			Func<Transform, string> shown = r => r.Find("attacker").GetComponent<SysFontText>().Text + " " + r.GetComponentInChildren<SpriteText>().Text;
 			Assert.Equal(new[] { "ko (1 chain) dealt 500 damage", "tester (2 chain) dealt 800 damage", "mo (12 chain) dealt 20000 huge damage!", " " },
 				rows.Take(4).Select(shown));
-			var first = rows[0].Find("attacker").GetComponent<SysFontText>();
-			Assert.Equal(first.TextWidthPixels, rows[0].GetComponentInChildren<SpriteText>().transform.localPosition.x);
+			Assert.Equal(rows[0].Find("attacker").GetComponent<SysFontText>().TextWidthPixels, rows[0].GetComponentInChildren<SpriteText>().transform.localPosition.x);
+
+			// A later visit, the player entered: the boss is shown at once.
+			File.WriteAllText(Path.Combine(responses, "common/getEventStatuses.json"),
+				File.ReadAllText(Path.Combine(responses, "common/getEventStatuses.json")).Replace("\"isEntry\":false,\"status\":\"open\",\"closeTime\":1765681200", "\"isEntry\":true,\"status\":\"open\",\"closeTime\":1765681200"));
+			UnityEngine.Object.Destroy(scene.gameObject);
+			scene = StartGigantic();
+			Assert.Equal(1, asked().Count(k => k.EndsWith("/entryGiganticRaidBoss")));
+			Assert.Equal(2, asked().Count(k => k.EndsWith("/getGiganticRaidBossInformation")));
+
+			// The battle at the chosen difficulty costs that difficulty's points.
+			Singleton<UserStatus>.Instance.setActionPoint(UserStatus.battleActionPointkeyName_g, 25);
+			scene.gotoBattle();
+			Assert.True(Engine.RunUntil(() => Application.loadedLevelName == "vsBattle", 300));
+			Assert.Equal(20, Singleton<BattleGiganticRaidBossCache>.Instance.battlePoint);
+			Assert.Equal(BattleCategory.Category.Gigantic, Singleton<BattleCategory>.Instance.category);
 		});
 	}
 
