@@ -9,9 +9,9 @@ using Xunit;
 [Collection("engine")]
 public class SocialTests
 {
-	static StandInServer LoggedIn()
+	static StandInServer LoggedIn(string responses = null)
 	{
-		var server = new StandInServer();
+		var server = new StandInServer(responses);
 		Player.Boot(server);
 		Engine.SendMessage("bootup", "slogin", "{\"token\":\"t\",\"host\":\"" + server.Host + "\",\"id\":\"p\"}");
 		Until(() => Application.loadedLevelName == "afterLogin");
@@ -153,24 +153,33 @@ public class SocialTests
 		}
 	}
 
-	// The profile tab of mypage, wired as its prefab would be: the server's profile fills the player's figures.
-	[Fact]
-	public void ProfileShowsThePlayersProfile()
+	// The profile tab of mypage, wired as its prefab would be: the server's profile fills the player's figures and names
+	// the player's country from its row (each country the table holds, of either attribute).
+	[Theory]
+	[InlineData("country01", "Owari (West Aichi)", "Human")]
+	[InlineData("country02", "Mino (South Gifu)", "Oni")]
+	public void ProfileShowsThePlayersProfile(string country, string nation, string attribute)
 	{
-		using (var server = LoggedIn())
+		string answer = System.IO.File.ReadAllText(System.IO.Path.Combine(AppContext.BaseDirectory, "responses/politic/mypage/getPlayerProfile.json"));
+		TestScene.WithResponses(responses =>
 		{
-			var profile = Wired<mypageProfileUpdate>();
-			profile.setup();
-			Until(() => profile.info_g.activeSelf);
+			using (var server = LoggedIn(responses))
+			{
+				var profile = Wired<mypageProfileUpdate>();
+				profile.setup();
+				Until(() => profile.info_g.activeSelf);
 
-			Assert.Contains("12", profile.playerLevelValue_g.Text);
-			Assert.Equal("30", profile.ppValue_g.Text);
-			Assert.Equal("   40", profile.draftsValue_g.Text);
-			Assert.StartsWith("    1", profile.redSoulValue_g.Text);
-			Assert.Equal("hello", profile.getTendency()["message"]);
-			Assert.Equal(2, profile.getTendency()["value2"]);
-			Assert.Equal(500, Singleton<UserStatus>.Instance.getMapEntry(0).kokudaka_);
-		}
+				Assert.True(nation == profile.nationValue_g.Text, Errors());
+				Assert.Equal(attribute, profile.attributeValue_g.Text);
+				Assert.Contains("12", profile.playerLevelValue_g.Text);
+				Assert.Equal("30", profile.ppValue_g.Text);
+				Assert.Equal("   40", profile.draftsValue_g.Text);
+				Assert.StartsWith("    1", profile.redSoulValue_g.Text);
+				Assert.Equal("hello", profile.getTendency()["message"]);
+				Assert.Equal(2, profile.getTendency()["value2"]);
+				Assert.Equal(500, Singleton<UserStatus>.Instance.getMapEntry(0).kokudaka_);
+			}
+		}, "politic/mypage/getPlayerProfile", answer.Replace("\"country01\"", "\"" + country + "\""));
 	}
 
 	// The battle log's reader, as mypageBattleLog starts it: entries in number order, those with details marked, five a page.
@@ -452,6 +461,40 @@ public class SocialTests
 			Assert.Contains(server.Calls, c => c.Key == "invitation/getMyCode");
 			Assert.Equal(UIButton.CONTROL_STATE.NORMAL, invitation.tweetButton.controlState);
 			Assert.False(owner.avatar_g.gameObject.activeSelf, Errors());
+		}
+	}
+
+	// The battle log tab as mypage opens it on the attack logs: one row a log on the first page (its prefab wired), the
+	// replay offered only where the log has details.
+	[Fact]
+	public void BattleLogRowsDrawn()
+	{
+		using (var server = LoggedIn())
+		{
+			TestScene.AddSceneResources();
+			var row = Wire(TestScene.Prefab<mypageBattleLogItem>("mypageBattleLogItem"));
+			TestScene.Make<SpriteText>("text", row.replay_g.gameObject);
+			Wire(row.battleUpdate_);
+			Wire(row.tenkawakemeUpdate_);
+			var page = new GameObject("mypage");
+			page.SetActive(false);
+			var log = Wired<mypageBattleLog>();
+			log.setup(page.AddComponent<mypage>());
+			log.init("vsAttack");
+			Until(() => log.parentItem_g.childCount > 0);
+
+			var rows = log.parentItem_g.GetComponentsInChildren<mypageBattleLogItem>(true);
+			Assert.Equal(5, rows.Length);
+			Assert.True(log.pageText_g.Text == "1/2", Errors());
+			Assert.Equal(new[] { false, true, false, false, false }, rows.Select(r => r.replay_g.controlIsEnabled));
+
+			// Opened on the turf-war attack logs: its rows name their field, and the return report is offered.
+			log.init("turfwarAttack");
+			Until(() => log.turfwarLastlogButton_g.controlState == UIButton.CONTROL_STATE.NORMAL);
+			rows = log.parentItem_g.GetComponentsInChildren<mypageBattleLogItem>(true).Where(r => r != null).ToArray();
+			Assert.True(rows.Length == 5, Errors());
+			Assert.Equal("North Plain", rows[1].tenkawakemeUpdate_.field_g.Text);
+			Assert.Equal(UIButton.CONTROL_STATE.NORMAL, log.turfwarLastlogButton_g.controlState);
 		}
 	}
 }
