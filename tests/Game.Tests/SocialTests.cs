@@ -9,8 +9,11 @@ using Xunit;
 [Collection("engine")]
 public class SocialTests
 {
+	// A fresh player for each boot: the process keeps UserStatus, and with it the status bar callbacks of other tests'
+	// destroyed scenes, which throw when a reward changes the experience.
 	static StandInServer LoggedIn(string responses = null)
 	{
+		Singleton<UserStatus>.clear();
 		var server = new StandInServer(responses);
 		Player.Boot(server);
 		Engine.SendMessage("bootup", "slogin", "{\"token\":\"t\",\"host\":\"" + server.Host + "\",\"id\":\"p\"}");
@@ -72,21 +75,27 @@ public class SocialTests
 		}
 	}
 
-	// Parcels chosen on the page are claimed: the badge count drops by them, the worker closes the inbox and lets go.
+	// Parcels chosen on the page are claimed: the badge count drops by them, their rewards are paid (gold and
+	// experience), the worker closes the inbox and lets go.
 	[Fact]
 	public void InboxClaimsChosenParcels()
 	{
 		using (var server = LoggedIn())
 		{
-			var social = Singleton<UserStatus>.Instance.SocialInfo;
-			int count = social.InboxParcelCount;
+			var status = Singleton<UserStatus>.Instance;
+			int count = status.SocialInfo.InboxParcelCount;
+			int gold = status.getResourceValue(UserStatus.resourcesGoldKeyName_g);
+			double exp = status.Exp.exp_;
 			bool closed = false;
 			new GameObject("inbox").AddComponent<InboxReader>().open("inbox_frame", () => closed = true);
-			Page().CallFromJS("inbox,receive," + Uri.EscapeDataString("{\"function\":\"resolve\",\"argv\":{\"p1\":\"accept\"}}"));
+			Page().CallFromJS("inbox,receive," + Uri.EscapeDataString("{\"function\":\"resolve\",\"argv\":{\"p1\":\"accept\",\"p2\":\"accept\"}}"));
 			Until(() => closed);
 
-			Assert.Equal("accept", ((Hashtable)Params(server, "inbox/resolveParcels")["responses"])["p1"]);
-			Assert.Equal(count - 1, social.InboxParcelCount);
+			var claimed = (Hashtable)Params(server, "inbox/resolveParcels")["responses"];
+			Assert.Equal(new[] { "accept", "accept" }, new[] { claimed["p1"], claimed["p2"] });
+			Assert.Equal(count - 2, status.SocialInfo.InboxParcelCount);
+			Assert.Equal(gold + 5, status.getResourceValue(UserStatus.resourcesGoldKeyName_g));
+			Assert.Equal(exp + 10, status.Exp.exp_);
 			Until(() => !InboxReader.IsOpenInboxReader);
 		}
 	}
@@ -149,6 +158,26 @@ public class SocialTests
 			var answer = (Hashtable)MiniJSON.JsonDecode(Answer(page, "self.postMessage("));
 			Assert.Equal(0.0, Convert.ToDouble(answer["size"]));
 			Assert.DoesNotContain(server.Calls, c => c.Key.StartsWith("ranking/"));
+			Closed();
+		}
+	}
+
+	// A ranker picked on a ranking page: the mediator answers the page with the ranker's profile, its country, rank
+	// and habits named from their tables ("none" left blank).
+	[Fact]
+	public void RankerProfileShown()
+	{
+		using (var server = LoggedIn())
+		{
+			HTMLRanking.callHTML_Battle(HTMLRanking.Region.Prefecture, HTMLRanking.Order.Top, HTMLRanking.Span.daily, null);
+			WebViewObject page = Page();
+			page.CallFromJS("false,__HTMLRankingMediatorObject__,getFriendProfile,showProfile,p9");
+
+			var answer = (Hashtable)MiniJSON.JsonDecode(Answer(page, "self.postMessage("));
+			Assert.Equal("p9", Params(server, "friend/getFriendProfile")["friendPlayerId"]);
+			Assert.Equal(new object[] { "showProfile", "p9", "Mino", "oni", "Retainer" }, new[] { "func", "playerId", "country", "attribute", "rank" }.Select(k => answer[k]));
+			var habits = (Hashtable)answer["habits"];
+			Assert.Equal(new object[] { "Castle town", "", "Cavalry" }, new[] { "habit1", "habit2", "habit3" }.Select(k => habits[k]));
 			Closed();
 		}
 	}
