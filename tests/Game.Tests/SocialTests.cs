@@ -9,9 +9,12 @@ using Xunit;
 [Collection("engine")]
 public class SocialTests
 {
-	static StandInServer LoggedIn()
+	// A fresh player for each boot: the process keeps UserStatus, and with it the status bar callbacks of other tests'
+	// destroyed scenes, which throw when a reward changes the experience.
+	static StandInServer LoggedIn(string responses = null)
 	{
-		var server = new StandInServer();
+		Singleton<UserStatus>.clear();
+		var server = new StandInServer(responses);
 		Player.Boot(server);
 		Engine.SendMessage("bootup", "slogin", "{\"token\":\"t\",\"host\":\"" + server.Host + "\",\"id\":\"p\"}");
 		Until(() => Application.loadedLevelName == "afterLogin");
@@ -72,21 +75,27 @@ public class SocialTests
 		}
 	}
 
-	// Parcels chosen on the page are claimed: the badge count drops by them, the worker closes the inbox and lets go.
+	// Parcels chosen on the page are claimed: the badge count drops by them, their rewards are paid (gold and
+	// experience), the worker closes the inbox and lets go.
 	[Fact]
 	public void InboxClaimsChosenParcels()
 	{
 		using (var server = LoggedIn())
 		{
-			var social = Singleton<UserStatus>.Instance.SocialInfo;
-			int count = social.InboxParcelCount;
+			var status = Singleton<UserStatus>.Instance;
+			int count = status.SocialInfo.InboxParcelCount;
+			int gold = status.getResourceValue(UserStatus.resourcesGoldKeyName_g);
+			double exp = status.Exp.exp_;
 			bool closed = false;
 			new GameObject("inbox").AddComponent<InboxReader>().open("inbox_frame", () => closed = true);
-			Page().CallFromJS("inbox,receive," + Uri.EscapeDataString("{\"function\":\"resolve\",\"argv\":{\"p1\":\"accept\"}}"));
+			Page().CallFromJS("inbox,receive," + Uri.EscapeDataString("{\"function\":\"resolve\",\"argv\":{\"p1\":\"accept\",\"p2\":\"accept\"}}"));
 			Until(() => closed);
 
-			Assert.Equal("accept", ((Hashtable)Params(server, "inbox/resolveParcels")["responses"])["p1"]);
-			Assert.Equal(count - 1, social.InboxParcelCount);
+			var claimed = (Hashtable)Params(server, "inbox/resolveParcels")["responses"];
+			Assert.Equal(new[] { "accept", "accept" }, new[] { claimed["p1"], claimed["p2"] });
+			Assert.Equal(count - 2, status.SocialInfo.InboxParcelCount);
+			Assert.Equal(gold + 5, status.getResourceValue(UserStatus.resourcesGoldKeyName_g));
+			Assert.Equal(exp + 10, status.Exp.exp_);
 			Until(() => !InboxReader.IsOpenInboxReader);
 		}
 	}
@@ -153,24 +162,53 @@ public class SocialTests
 		}
 	}
 
-	// The profile tab of mypage, wired as its prefab would be: the server's profile fills the player's figures.
+	// A ranker picked on a ranking page: the mediator answers the page with the ranker's profile, its country, rank
+	// and habits named from their tables ("none" left blank).
 	[Fact]
-	public void ProfileShowsThePlayersProfile()
+	public void RankerProfileShown()
 	{
 		using (var server = LoggedIn())
 		{
-			var profile = Wired<mypageProfileUpdate>();
-			profile.setup();
-			Until(() => profile.info_g.activeSelf);
+			HTMLRanking.callHTML_Battle(HTMLRanking.Region.Prefecture, HTMLRanking.Order.Top, HTMLRanking.Span.daily, null);
+			WebViewObject page = Page();
+			page.CallFromJS("false,__HTMLRankingMediatorObject__,getFriendProfile,showProfile,p9");
 
-			Assert.Contains("12", profile.playerLevelValue_g.Text);
-			Assert.Equal("30", profile.ppValue_g.Text);
-			Assert.Equal("   40", profile.draftsValue_g.Text);
-			Assert.StartsWith("    1", profile.redSoulValue_g.Text);
-			Assert.Equal("hello", profile.getTendency()["message"]);
-			Assert.Equal(2, profile.getTendency()["value2"]);
-			Assert.Equal(500, Singleton<UserStatus>.Instance.getMapEntry(0).kokudaka_);
+			var answer = (Hashtable)MiniJSON.JsonDecode(Answer(page, "self.postMessage("));
+			Assert.Equal("p9", Params(server, "friend/getFriendProfile")["friendPlayerId"]);
+			Assert.Equal(new object[] { "showProfile", "p9", "Mino", "oni", "Retainer" }, new[] { "func", "playerId", "country", "attribute", "rank" }.Select(k => answer[k]));
+			var habits = (Hashtable)answer["habits"];
+			Assert.Equal(new object[] { "Castle town", "", "Cavalry" }, new[] { "habit1", "habit2", "habit3" }.Select(k => habits[k]));
+			Closed();
 		}
+	}
+
+	// The profile tab of mypage, wired as its prefab would be: the server's profile fills the player's figures and names
+	// the player's country from its row (each country the table holds, of either attribute).
+	[Theory]
+	[InlineData("country01", "Owari (West Aichi)", "Human")]
+	[InlineData("country02", "Mino (South Gifu)", "Oni")]
+	public void ProfileShowsThePlayersProfile(string country, string nation, string attribute)
+	{
+		string answer = System.IO.File.ReadAllText(System.IO.Path.Combine(AppContext.BaseDirectory, "responses/politic/mypage/getPlayerProfile.json"));
+		TestScene.WithResponses(responses =>
+		{
+			using (var server = LoggedIn(responses))
+			{
+				var profile = Wired<mypageProfileUpdate>();
+				profile.setup();
+				Until(() => profile.info_g.activeSelf);
+
+				Assert.True(nation == profile.nationValue_g.Text, Errors());
+				Assert.Equal(attribute, profile.attributeValue_g.Text);
+				Assert.Contains("12", profile.playerLevelValue_g.Text);
+				Assert.Equal("30", profile.ppValue_g.Text);
+				Assert.Equal("   40", profile.draftsValue_g.Text);
+				Assert.StartsWith("    1", profile.redSoulValue_g.Text);
+				Assert.Equal("hello", profile.getTendency()["message"]);
+				Assert.Equal(2, profile.getTendency()["value2"]);
+				Assert.Equal(500, Singleton<UserStatus>.Instance.getMapEntry(0).kokudaka_);
+			}
+		}, "politic/mypage/getPlayerProfile", answer.Replace("\"country01\"", "\"" + country + "\""));
 	}
 
 	// The battle log's reader, as mypageBattleLog starts it: entries in number order, those with details marked, five a page.
@@ -452,6 +490,40 @@ public class SocialTests
 			Assert.Contains(server.Calls, c => c.Key == "invitation/getMyCode");
 			Assert.Equal(UIButton.CONTROL_STATE.NORMAL, invitation.tweetButton.controlState);
 			Assert.False(owner.avatar_g.gameObject.activeSelf, Errors());
+		}
+	}
+
+	// The battle log tab as mypage opens it on the attack logs: one row a log on the first page (its prefab wired), the
+	// replay offered only where the log has details.
+	[Fact]
+	public void BattleLogRowsDrawn()
+	{
+		using (var server = LoggedIn())
+		{
+			TestScene.AddSceneResources();
+			var row = Wire(TestScene.Prefab<mypageBattleLogItem>("mypageBattleLogItem"));
+			TestScene.Make<SpriteText>("text", row.replay_g.gameObject);
+			Wire(row.battleUpdate_);
+			Wire(row.tenkawakemeUpdate_);
+			var page = new GameObject("mypage");
+			page.SetActive(false);
+			var log = Wired<mypageBattleLog>();
+			log.setup(page.AddComponent<mypage>());
+			log.init("vsAttack");
+			Until(() => log.parentItem_g.childCount > 0);
+
+			var rows = log.parentItem_g.GetComponentsInChildren<mypageBattleLogItem>(true);
+			Assert.Equal(5, rows.Length);
+			Assert.True(log.pageText_g.Text == "1/2", Errors());
+			Assert.Equal(new[] { false, true, false, false, false }, rows.Select(r => r.replay_g.controlIsEnabled));
+
+			// Opened on the turf-war attack logs: its rows name their field, and the return report is offered.
+			log.init("turfwarAttack");
+			Until(() => log.turfwarLastlogButton_g.controlState == UIButton.CONTROL_STATE.NORMAL);
+			rows = log.parentItem_g.GetComponentsInChildren<mypageBattleLogItem>(true).Where(r => r != null).ToArray();
+			Assert.True(rows.Length == 5, Errors());
+			Assert.Equal("North Plain", rows[1].tenkawakemeUpdate_.field_g.Text);
+			Assert.Equal(UIButton.CONTROL_STATE.NORMAL, log.turfwarLastlogButton_g.controlState);
 		}
 	}
 }
