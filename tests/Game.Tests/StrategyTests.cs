@@ -58,27 +58,102 @@ public class StrategyTests : IDisposable
 		Assert.True(Engine.RunUntil(() => done, 100));
 	}
 
+	// A prefab that its loader asks for by its component.
+	static T Served<T>(T prefab) where T : Component
+	{
+		Engine.Prefabs[prefab.name] = prefab;
+		return prefab;
+	}
+
+	// The war map's scene: /root/strategy with its cameras, map, state, HUD and people, wired as the scene holds them,
+	// the prefabs its parts build from, and the field's bundle where the server serves it.
+	static Strategy OpenWarMap(string responses)
+	{
+		// The bundle: its ground model is served by name; it holds the units' blank hit mask (no width, no height).
+		string bundle = System.IO.Path.Combine(responses, "client", Configs.Platform, "jp", "assets", "strategyMap", MD5.Compute("strategyMap001") + ".unity3d.json");
+		System.IO.Directory.CreateDirectory(System.IO.Path.GetDirectoryName(bundle));
+		using (var zip = new System.IO.Compression.ZipArchive(System.IO.File.Create(bundle), System.IO.Compression.ZipArchiveMode.Create))
+		using (var mask = zip.CreateEntry("strategy_unit.bin.bytes").Open())
+			mask.Write(new byte[8], 0, 8);
+		var read = new WWW("file://" + bundle);
+		Assert.True(Engine.RunUntil(() => read.isDone, 100));
+		Engine.Prefabs["strategy_unit.bin"] = read.assetBundle.Load("strategy_unit.bin");
+		TestScene.Make<MeshRenderer>("Plane001", TestScene.Prefab<Transform>("bf_001").gameObject).material.mainTexture = new Texture2D(1, 1);
+
+		TestScene.AddSceneResources();
+		Engine.Prefabs["ChatSkin"] = new GUISkin();
+		// The status bar's camera, as GloabalObjectRead.setup makes it from the global assets.
+		var bar = new GameObject("GlobalCamera").AddComponent<GlobalCamera>();
+		foreach (string part in new[] { "UserStatus", "actionpoint" })
+			TestScene.Make<Transform>(part, bar.gameObject);
+		typeof(GloabalObjectRead).GetField("userStatus_", BindingFlags.NonPublic | BindingFlags.Instance).SetValue(ServiceLocator<GloabalObjectRead>.Instance, bar);
+
+		var root = new GameObject("root");
+		root.SetActive(false);
+		var strategy = TestScene.Make<Strategy>("strategy", root);
+		var camera = TestScene.Make<Camera>("mapCamera_", strategy.gameObject);
+		camera.tag = "MainCamera";
+
+		// The cells' models and marks: a tile a kind, the cell's overlay, road, troop and markers.
+		foreach (string tile in new[] { "strategy_tile_plains", "strategy_tile_subcastle", "road", "strategy_player_marker", "eff_Strategy_Map_Battle_01" })
+			TestScene.Prefab<Transform>(tile);
+		TestScene.Prefab<PackedSprite>("map_player_people_a");
+		Wire(TestScene.Prefab<StrategyCellComplexionIcon>("cellComplexionIcon"), 2, strategy);
+		// The HUD's parts: log button and cell log, rules, world information, the command dialog, the back button.
+		Served(TestScene.Prefab<UIButton>("log"));
+		TestScene.Prefab<MeshRenderer>("logText").gameObject.AddComponent<TextMesh>();
+		Wire(TestScene.Make<StrategyCellLog>("cellLogWindow", TestScene.Prefab<Transform>("cellLogWindowRoot").gameObject), 2, strategy);
+		Served(Wire(TestScene.Prefab<StrategyNormViewDialog>("normView"), 2, strategy));
+		var world = TestScene.Prefab<Transform>("worldInformation").gameObject;
+		Wire(TestScene.Make<StrategyWorldInformationUpdater>("leftLayout/worldInformationLeft", world), 2, strategy);
+		TestScene.Make<UIButton>("leftLayout/worldInformationLeft/bg/updateButton", world);
+		TestScene.Make<SpriteText>("centerLayout/worldInformationCentre/mission/font24", world);
+		TestScene.Make<UIButton>("centerLayout/worldInformationCentre/strategizeConditionButton", world);
+		var dialog = Served(TestScene.Prefab<StrategyCommandDialog>("cmdDialog"));
+		dialog.receiver_ = Wire(TestScene.Make<StrategyCommandButtonReceiver>("receiver", dialog.gameObject), StrategyCommandButtonReceiver.cmdNameAry_g.Count, strategy);
+		TestScene.Prefab<UIButton>(GlobalButton.politicButtonName).gameObject.AddComponent<EZScreenPlacement>();
+
+		// The scene: /root/strategy with its map camera, HUD camera, map, state, HUD and people.
+		strategy.mapCamera_ = camera.gameObject.AddComponent<StrategyMapCamera>();
+		Wire(strategy, 2, strategy, dialog, dialog.receiver_, strategy.mapCamera_);
+		foreach (string layout in new[] { "logLayout", "cellLogWindowLayout", "normViewLayout" })
+			TestScene.Make<Transform>(layout, strategy.hudController_.gameObject);
+		root.SetActive(true);
+		return strategy;
+	}
+
 	[Fact]
-	public void WarMapStatusGivesFieldTeamAndCells()
+	public void WarMapOpensFromTheStatus()
 	{
 		TestScene.WithResponses(responses =>
 		{
 			using (LoggedIn(responses))
 			{
 				Loaded(Status());
-				var cache = Singleton<StrategyDataCache>.Instance;
-				Assert.True(cache.IsOpen);
-				Assert.True(cache.IsFirstTime);
+				var strategy = OpenWarMap(responses);
+				var hud = strategy.hudController_;
+				// Set up: the map uncovered, the HUD taking commands.
+				Assert.True(Engine.RunUntil(() => PoliticMapFade.Instance != null && PoliticMapFade.Instance.FadeRate == 1, 100));
+				Assert.True(Engine.RunUntil(() => PoliticMapFade.Instance.FadeRate == 0, 100));
+				Assert.Equal(StrategyHUDController.CommandModeType.input, hud.CommandMode);
 
-				// Strategy.resetAllData: the status answer becomes the cache the map, HUD and people read.
-				cache.UpdateData = Ask((api, r) => api.getStrategyStatus(r));
-				string field = (string)cache.BattlefieldData["id"];
-				Assert.Equal("strategy_layout_001.json", Singleton<StrategyBattleFieldCatalogueTableAccessor>.Instance.getLayoutName(field));
-				Assert.Equal("a", cache.SelfData["team"]);
-				Assert.Equal(new[] { "x1y1", "x2y1" }, cache.MapData.Keys.Cast<string>().OrderBy(k => k));
-				Assert.Equal("Castle Gate", StrategyLogAnalizer.convToTerrainName(field, (string)cache.SelfData["position"]));
+				// Each cell of the status stands where the field's layout puts it; the player's troop on its cell, the camera on the troop.
+				var icons = strategy.map_.buildingIconList_;
+				Assert.Equal(new Vector3(-800, 800, 0), icons.getBuilding("x1y1").transform.localPosition);
+				Assert.Equal(new Vector3(-600, 780, 0), icons.getBuilding("x2y1").transform.localPosition);
+				var troop = icons.getTroop("x1y1");
+				Assert.Equal(new Vector3(-800, 800, StrategyBuildingIconList.TroopZOffset_), troop.transform.localPosition);
+				Assert.Equal(new Vector2(-800, 800), (Vector2)strategy.mapCamera_.transform.localPosition);
+				Assert.Equal("a", strategy.map_.PlayerTeam);
+				// The HUD: no command yet (waiting), the turn and the field's points, the countries of both sides.
+				var world = hud.transform.Find("worldInformation(Clone)/leftLayout/worldInformationLeft").GetComponent<StrategyWorldInformationUpdater>();
+				Assert.Equal("1/10", world.turnValue_.Text);
+				Assert.Equal("30", world.pointA_.Text);
+				Assert.Equal("Rank 2", world.countryRank1_[1].Text);
+				Assert.Equal("Wait", hud.coolTimeDialogUpdater_.cmdTypeValue_.Text);
+				Assert.Equal("300/500", hud.playerInformation_.troopValue_.Text);
 			}
-		}, "common/getEventStatuses", "{\"strategy\":{\"isEntry\":false,\"status\":\"open\",\"closeTime\":4102444800,\"endTime\":4102444800}}");
+		});
 	}
 
 	[Theory]
@@ -164,16 +239,40 @@ public class StrategyTests : IDisposable
 		}
 	}
 
-	// Every text, button and panel a component names, as its scene or prefab wires them: a child each.
-	static T Wire<T>(T c) where T : Component
+	// Every text, button and panel a component names, as its scene or prefab wires them: a child each (an array: `items`
+	// children), the game's own parts wired in turn; a field of a shared object's type gets that object.
+	static T Wire<T>(T c, int items = 2, params UnityEngine.Object[] shared) where T : Component
 	{
-		foreach (FieldInfo f in typeof(T).GetFields().Where(f => typeof(UnityEngine.Object).IsAssignableFrom(f.FieldType)))
+		foreach (FieldInfo f in c.GetType().GetFields().Where(f => f.GetValue(c) == null))
 		{
-			var part = new GameObject(f.Name);
-			part.transform.parent = c.transform;
-			f.SetValue(c, f.FieldType == typeof(GameObject) ? (object)part : part.AddComponent(f.FieldType));
+			Type type = f.FieldType.IsArray ? f.FieldType.GetElementType() : f.FieldType;
+			if (!typeof(UnityEngine.Object).IsAssignableFrom(type))
+				continue;
+			var given = shared.FirstOrDefault(type.IsInstanceOfType);
+			if (given != null)
+			{
+				f.SetValue(c, given);
+				continue;
+			}
+			var parts = Array.CreateInstance(type, f.FieldType.IsArray ? items : 1);
+			for (int i = 0; i < parts.Length; i++)
+			{
+				var part = new GameObject(f.FieldType.IsArray ? f.Name + i : f.Name);
+				part.transform.parent = c.transform;
+				object made = type == typeof(GameObject) ? (object)part : part.AddComponent(type);
+				if (made is MonoBehaviour && type.Assembly == typeof(Strategy).Assembly && !Above(c.transform).Any(t => t.GetComponent(type) != null))
+					Wire((Component)made, items, shared);
+				parts.SetValue(made, i);
+			}
+			f.SetValue(c, f.FieldType.IsArray ? parts : parts.GetValue(0));
 		}
 		return c;
+	}
+
+	static IEnumerable<Transform> Above(Transform t)
+	{
+		for (; t != null; t = t.parent)
+			yield return t;
 	}
 
 	// The log window of a cell, as the war map opens it.
