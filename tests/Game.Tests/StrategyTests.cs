@@ -476,8 +476,10 @@ public class StrategyTests : IDisposable
 		}, "common/getEventStatuses", events);
 	}
 
-	[Fact]
-	public void SiegeBriefingEntersTheSiegeAndGoesToItsBattleSettings()
+	[Theory]
+	[InlineData("101")]
+	[InlineData("empty")]
+	public void SiegeBriefingEntersTheSiegeOrWarnsOfAnEmptyDeck(string secondLeader)
 	{
 		TestScene.WithResponses(responses =>
 		{
@@ -496,6 +498,16 @@ public class StrategyTests : IDisposable
 					TestScene.Prefab<UIButton>(button);
 				TestScene.Prefab<UIButton>("globalBackButton").gameObject.AddComponent<EZScreenPlacement>();
 				TestScene.Prefab<SpriteText>("font18");
+				// The global window camera, masks and message window (its three sizes, each with its buttons).
+				new GameObject("WinCamera").AddComponent<Camera>().transform.parent = ServiceLocator<ServiceLocatorRoot>.Instance.transform;
+				TestScene.Make<SimpleSprite>("fadeObject", Wire(TestScene.Prefab<WindowMaskColor>("WindowMaskColor")).gameObject);
+				TestScene.Make<UIButton>("panelObject", Wire(TestScene.Prefab<WindowMaskPanel>("WindowMaskPanel")).gameObject);
+				var window = Wire(TestScene.Prefab<MessageWindow>("MessageWindow"));
+				foreach (var size in new[] { window.s_g, window.m_g, window.l_g })
+					TestScene.Make<Transform>("Button", size.gameObject);
+				var buttons = TestScene.Prefab<Transform>("globalMessageWindowButton").gameObject;
+				foreach (string name in new[] { "Cancel", "No", "Ok", "Yes" })
+					TestScene.Make<UIButton>(name, buttons).methodToInvoke = "on" + name;
 				// The scene's camera and menu with its backdrop and button root.
 				new GameObject("camera") { tag = "MainCamera" }.AddComponent<Camera>();
 				var root = new GameObject("siegeBrief");
@@ -510,13 +522,25 @@ public class StrategyTests : IDisposable
 				// The player's side (the attacker in the brief) is marked.
 				Assert.False(root.transform.Find("infoAttacker(Clone)/playerSide").GetComponent<PackedSprite>().IsHidden());
 
-				// Decide: the siege decks are checked, the player enters, and the battle settings open.
+				// Decide: the siege decks are checked; with a leader in each the player enters and the battle settings open,
+				// else the deck warning shows and closing it gives the buttons back.
 				Tap(decide());
-				Assert.True(Engine.RunUntil(() => Application.loadedLevelName == "vsSetting_Siege", 300));
-				Assert.Contains(server.Calls, c => c.Key == "siege/enter");
+				if (secondLeader != "empty")
+				{
+					Assert.True(Engine.RunUntil(() => Application.loadedLevelName == "vsSetting_Siege", 300));
+					Assert.Contains(server.Calls, c => c.Key == "siege/enter");
+					return;
+				}
+				MessageWindow shown = null;
+				Assert.True(Engine.RunUntil(() => (shown = (MessageWindow)UnityEngine.Object.FindObjectOfType(typeof(MessageWindow))) != null, 100));
+				Assert.Equal("Both siege decks need a leader before you can enter.", shown.message_g.Text);
+				Assert.False(decide().controlIsEnabled);
+				Tap(shown.s_g.ok_g);
+				Assert.True(Engine.RunUntil(() => decide().controlIsEnabled, 100));
+				Assert.DoesNotContain(server.Calls, c => c.Key == "siege/enter");
 			}
 		}, "common/getEventStatuses", "{\"siege\":{\"isEntry\":false,\"status\":\"open\",\"advantage\":\"attacker\",\"closeTime\":4102444800,\"endTime\":4102444800}}",
-			"deck/getDecks", "{\"siege\":{\"0\":{\"ids\":{\"0\":101}},\"1\":{\"ids\":{\"0\":102}}}}");
+			"deck/getDecks", "{\"siege\":{\"0\":{\"ids\":{\"0\":101}},\"1\":{\"ids\":{\"0\":\"" + secondLeader + "\"}}}}");
 	}
 
 	[Fact]
