@@ -1840,10 +1840,10 @@ public class StrategyHUDController : MonoBehaviour
     {
         none,
         march,
+        exit,
         attack,
         training,
         conscript,
-        exit,
         construction,
         supply,
         view,

@@ -66,7 +66,7 @@ public class StrategyTests : IDisposable
 	}
 
 	// The war map's scene: /root/strategy with its cameras, map, state, HUD and people, wired as the scene holds them,
-	// the prefabs its parts build from, and the field's bundle where the server serves it.
+	// the prefabs its parts build from, and the field's bundle where the server serves it; open once set up.
 	static Strategy OpenWarMap(string responses)
 	{
 		// The bundle: its ground model is served by name; it holds the units' blank hit mask (no width, no height).
@@ -119,6 +119,9 @@ public class StrategyTests : IDisposable
 		foreach (string layout in new[] { "logLayout", "cellLogWindowLayout", "normViewLayout" })
 			TestScene.Make<Transform>(layout, strategy.hudController_.gameObject);
 		root.SetActive(true);
+		// Set up: the map covered, then uncovered once the status is on it.
+		Assert.True(Engine.RunUntil(() => PoliticMapFade.Instance != null && PoliticMapFade.Instance.FadeRate == 1, 100));
+		Assert.True(Engine.RunUntil(() => PoliticMapFade.Instance.FadeRate == 0, 100));
 		return strategy;
 	}
 
@@ -132,9 +135,6 @@ public class StrategyTests : IDisposable
 				Loaded(Status());
 				var strategy = OpenWarMap(responses);
 				var hud = strategy.hudController_;
-				// Set up: the map uncovered, the HUD taking commands.
-				Assert.True(Engine.RunUntil(() => PoliticMapFade.Instance != null && PoliticMapFade.Instance.FadeRate == 1, 100));
-				Assert.True(Engine.RunUntil(() => PoliticMapFade.Instance.FadeRate == 0, 100));
 				Assert.Equal(StrategyHUDController.CommandModeType.input, hud.CommandMode);
 
 				// Each cell of the status stands where the field's layout puts it; the player's troop on its cell, the camera on the troop.
@@ -173,24 +173,75 @@ public class StrategyTests : IDisposable
 		}
 	}
 
-	[Fact]
-	public void TrainingCommandSentAndRefusedKeepsTheTroopState()
+	// The window camera, masks and the message windows (a message window's three sizes, each with its buttons; the war
+	// map's confirmation), as the global and scene assets hold them.
+	static void Windows()
 	{
-		using (var server = LoggedIn())
+		new GameObject("WinCamera").AddComponent<Camera>().transform.parent = ServiceLocator<ServiceLocatorRoot>.Instance.transform;
+		TestScene.Make<SimpleSprite>("fadeObject", Wire(TestScene.Prefab<WindowMaskColor>("WindowMaskColor")).gameObject);
+		TestScene.Make<UIButton>("panelObject", Wire(TestScene.Prefab<WindowMaskPanel>("WindowMaskPanel")).gameObject);
+		var window = Wire(TestScene.Prefab<MessageWindow>("MessageWindow"));
+		foreach (var size in new[] { window.s_g, window.m_g, window.l_g })
+			TestScene.Make<Transform>("Button", size.gameObject);
+		var buttons = TestScene.Prefab<Transform>("globalMessageWindowButton").gameObject;
+		foreach (string name in new[] { "Cancel", "No", "Ok", "Yes" })
+			TestScene.Make<UIButton>(name, buttons).methodToInvoke = "on" + name;
+		TestScene.Make<Transform>("Button", Wire(TestScene.Prefab<StrategyMessageWindow>("StrategyMessageWindow"), 4).s_g.gameObject);
+		foreach (string button in new[] { GlobalButton.yesButtonName, GlobalButton.noButtonName })
+			TestScene.Prefab<UIButton>(button);
+	}
+
+	static T Shown<T>() where T : WindowBase
+	{
+		T shown = null;
+		Assert.True(Engine.RunUntil(() => (shown = (T)UnityEngine.Object.FindObjectOfType(typeof(T))) != null, 100));
+		return shown;
+	}
+
+	[Theory]
+	[InlineData(true)]
+	[InlineData(false)]
+	public void CommandFromTheMapIsConfirmedSentAndApplied(bool executed)
+	{
+		TestScene.WithResponses(responses =>
 		{
-			var cache = Singleton<StrategyDataCache>.Instance;
-			cache.UpdateData = Ask((api, r) => api.getStrategyStatus(r));
+			using (var server = LoggedIn(responses))
+			{
+				Loaded(Status());
+				Windows();
+				foreach (string effect in new[] { "eff_Daikassen_Map_comment_Kyuyo", "eff_Daikassen_Map_Kyuyo_blue_1" })
+					TestScene.Prefab<Transform>(effect);
+				var strategy = OpenWarMap(responses);
+				var hud = strategy.hudController_;
+				Assert.Equal(StrategyHUDController.CommandModeType.input, hud.CommandMode);
+				var cache = Singleton<StrategyDataCache>.Instance;
 
-			// StrategyCommandSelector.training: the command goes to the server and its answer to the processor.
-			var result = Ask((api, r) => api.sendStrategyCommandTraining(r));
-			Assert.False(StrategyCommandResultProcessor.process(null, StrategyCommandButtonReceiver.Command.training, result));
-
-			Assert.Contains(server.Calls, c => c.Key == "strategy/command/training");
-			Assert.Equal(false, cache.SelfData["isExecuted"]);
-			Assert.Equal("none", cache.SelfData["rivalId"]);
-			Assert.Equal("none", cache.SelfData["command"]);
-			Assert.Equal(4.0, ((Hashtable)cache.CellData["playerCounts"])["a"]);
-		}
+				// The training button: its confirmation with what it costs and gives, then yes sends it.
+				Tap(strategy.cmdButtonReceiver_.buttons_[StrategyCommandButtonReceiver.Command.training].buttons_[0]);
+				var confirm = Shown<StrategyMessageWindow>();
+				Assert.Equal("Drill the troop for 5 skill?", confirm.message_g.Text);
+				Assert.Equal("10", confirm.resourceTextContainers_g[1].Text);
+				Tap(confirm.s_g.yes_g);
+				if (executed)
+				{
+					// Carried out: the troop cools down under its new command, its food paid.
+					Assert.True(Engine.RunUntil(() => hud.CommandMode == StrategyHUDController.CommandModeType.wait, 300));
+					Assert.Equal("Training", hud.coolTimeDialogUpdater_.cmdTypeValue_.Text);
+					Assert.Equal("training", cache.SelfData["command"]);
+					Assert.Equal(15.0, cache.SelfData["proficiency"]);
+					Assert.Equal(90, Singleton<UserStatus>.Instance.getResourceValue(UserStatus.resourcesFoodKeyName_g));
+					return;
+				}
+				// Refused: the failure is shown and the troop keeps its state; the cell's counts are the answer's.
+				Assert.Equal("The command could not be carried out.", Shown<MessageWindow>().message_g.Text);
+				Assert.Contains(server.Calls, c => c.Key == "strategy/command/training");
+				Assert.Equal(false, cache.SelfData["isExecuted"]);
+				Assert.Equal("none", cache.SelfData["rivalId"]);
+				Assert.Equal("none", cache.SelfData["command"]);
+				Assert.Equal(4.0, ((Hashtable)cache.CellData["playerCounts"])["a"]);
+			}
+		}, executed ? new[] { "strategy/command/training", "{\"isExecuted\":true,\"isAlive\":true,\"nextOperableTime\":1765671000,\"operatedTime\":1765670400,"
+			+ "\"proficiency\":15,\"currentForceSize\":300,\"aroundEffect\":0,\"resources\":{\"food\":{\"amount\":90}}}" } : new string[0]);
 	}
 
 	[Fact]
@@ -498,16 +549,7 @@ public class StrategyTests : IDisposable
 					TestScene.Prefab<UIButton>(button);
 				TestScene.Prefab<UIButton>("globalBackButton").gameObject.AddComponent<EZScreenPlacement>();
 				TestScene.Prefab<SpriteText>("font18");
-				// The global window camera, masks and message window (its three sizes, each with its buttons).
-				new GameObject("WinCamera").AddComponent<Camera>().transform.parent = ServiceLocator<ServiceLocatorRoot>.Instance.transform;
-				TestScene.Make<SimpleSprite>("fadeObject", Wire(TestScene.Prefab<WindowMaskColor>("WindowMaskColor")).gameObject);
-				TestScene.Make<UIButton>("panelObject", Wire(TestScene.Prefab<WindowMaskPanel>("WindowMaskPanel")).gameObject);
-				var window = Wire(TestScene.Prefab<MessageWindow>("MessageWindow"));
-				foreach (var size in new[] { window.s_g, window.m_g, window.l_g })
-					TestScene.Make<Transform>("Button", size.gameObject);
-				var buttons = TestScene.Prefab<Transform>("globalMessageWindowButton").gameObject;
-				foreach (string name in new[] { "Cancel", "No", "Ok", "Yes" })
-					TestScene.Make<UIButton>(name, buttons).methodToInvoke = "on" + name;
+				Windows();
 				// The scene's camera and menu with its backdrop and button root.
 				new GameObject("camera") { tag = "MainCamera" }.AddComponent<Camera>();
 				var root = new GameObject("siegeBrief");
@@ -531,8 +573,7 @@ public class StrategyTests : IDisposable
 					Assert.Contains(server.Calls, c => c.Key == "siege/enter");
 					return;
 				}
-				MessageWindow shown = null;
-				Assert.True(Engine.RunUntil(() => (shown = (MessageWindow)UnityEngine.Object.FindObjectOfType(typeof(MessageWindow))) != null, 100));
+				var shown = Shown<MessageWindow>();
 				Assert.Equal("Both siege decks need a leader before you can enter.", shown.message_g.Text);
 				Assert.False(decide().controlIsEnabled);
 				Tap(shown.s_g.ok_g);
