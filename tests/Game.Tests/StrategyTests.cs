@@ -584,41 +584,60 @@ public class StrategyTests : IDisposable
 			"deck/getDecks", "{\"siege\":{\"0\":{\"ids\":{\"0\":101}},\"1\":{\"ids\":{\"0\":\"" + secondLeader + "\"}}}}");
 	}
 
-	[Fact]
-	public void SiegeResultShownFormatted()
+	// The result page (the player attacked: two days won, ranked) and the log page (defended: a day lost, unranked).
+	[Theory]
+	[InlineData(false, "siege/lookSiegeResult", "Rank 3<img", 2, "Two days won against Owari")]
+	[InlineData(true, "siege/getSiegeResultLog", "---", 2, "Two days won against Mino")]
+	public void SiegeResultShownFormatted(bool log, string api, string rank, int won, string bonus)
 	{
 		using (var server = LoggedIn())
 		{
 			var page = (SiegeResultRenderer)Engine.Create("siegeResult", "SiegeResultRenderer");
 			Engine.Step(1);
-			page.openResult(() => { });
+			if (log)
+				page.openLog(() => { });
+			else
+				page.openResult(() => { });
 			// The page asks for its data with "load"; the renderer answers with the result made readable.
 			var functions = (Dictionary<string, BrowserProxy.Function>)typeof(BrowserProxy).GetField("functions_", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(page);
 			Hashtable shown = null;
 			functions["load"](new Hashtable(), r => shown = r);
 			Assert.True(Engine.RunUntil(() => shown != null, 100));
 
-			Assert.Contains(server.Calls, c => c.Key == "siege/lookSiegeResult");
+			Assert.Contains(server.Calls, c => c.Key == api);
 			Assert.Equal("1970/01/01 09:00 - 1970/01/02 09:00", shown["schedule"]);
-			Assert.StartsWith("Rank 3<img", (string)((Hashtable)shown["record"])["rank"]);
-			Assert.Equal(new ArrayList { "attacker", "defender", "attacker" }, shown["winner"]);
-			Assert.Equal(2, shown["victoryPoint"]);
-			Assert.Equal("Two days won against Owari", shown["bonus"]);
+			Assert.StartsWith(rank, (string)((Hashtable)shown["record"])["rank"]);
+			Assert.Equal(log ? new ArrayList { "attacker", "defender", "defender" } : new ArrayList { "attacker", "defender", "attacker" }, shown["winner"]);
+			Assert.Equal(won, shown["victoryPoint"]);
+			Assert.Equal(bonus, shown["bonus"]);
 		}
 	}
 
-	[Fact]
-	public void TurfWarResultLogShownFormatted()
+	// The log page, and the result page that pays the reward (a side won: a victory).
+	[Theory]
+	[InlineData(true)]
+	[InlineData(false)]
+	public void TurfWarResultLogShownFormatted(bool log)
 	{
 		using (var server = LoggedIn())
 		{
 			var page = (TurfWarResultRenderer)Engine.Create("turfWarResult", "TurfWarResultRenderer");
 			Engine.Step(1);
-			page.openLog(() => { });
+			if (log)
+				page.openLog(() => { });
+			else
+				page.openResult(() => { });
 			var functions = (Dictionary<string, BrowserProxy.Function>)typeof(BrowserProxy).GetField("functions_", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(page);
 			Hashtable shown = null;
 			functions["load"](new Hashtable(), r => shown = r);
 			Assert.True(Engine.RunUntil(() => shown != null, 100));
+			if (!log)
+			{
+				Assert.Contains(server.Calls, c => c.Key == "turfWar/receiveTurfWarReward");
+				Assert.Equal(new ArrayList { "Field won: 1", "Side won: 1" }, shown["bonuses"]);
+				Assert.Equal(true, shown["victory"]);
+				return;
+			}
 
 			Assert.Contains(server.Calls, c => c.Key == "turfWar/getTurfWarResultLog");
 			Assert.Equal("1970/01/01 09:00 - 1970/01/02 09:00", shown["schedule"]);
