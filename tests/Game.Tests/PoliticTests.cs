@@ -15,22 +15,44 @@ public class PoliticTests
 		return g;
 	}
 
-	// Logged in, then the politic scene's objects as the scene wires them; its map loaded.
-	static Politic OpenPolitic(StandInServer server, bool ready = false)
+	// Logged in, with the scene's resources and the global window assets.
+	static void LogIn(StandInServer server)
 	{
 		TestScene.LogIn(server);
 		TestScene.AddSceneResources();
+		TestScene.Windows();
+	}
+
+	// Logged in, then the politic scene's objects as the scene wires them; its map loaded.
+	static Politic OpenPolitic(StandInServer server, bool ready = false)
+	{
+		LogIn(server);
 		TestScene.Prefab<TimerIcon>("WaitingIcon");
 		TestScene.Prefab<PoliticProduceTimer>("ProduceTimer");
-		TestScene.Prefab<PoliticButton>("Buttons");
+		// The buttons that the map's lock (PoliticOperator.lockOperate) hides: the menu and the launcher.
+		var buttons = TestScene.Prefab<PoliticButton>("Buttons");
+		buttons.menuButton_ = TestScene.Make<UIButton>("menu", buttons.gameObject);
+		buttons.launcherButton_ = TestScene.Make<UIButton>("launcher", buttons.gameObject);
 
 		var root = new GameObject("politic");
 		root.SetActive(false);
-		Child(root, "UICamera").AddComponent<Camera>();
+		var ui = Child(root, "UICamera").AddComponent<Camera>();
+		ui.tag = "MainCamera";	// the global buttons are placed with the main camera
 		Child(root, "MissionCamera").AddComponent<Camera>();
 		var cam = Child(Child(root, "MapCameraRoot"), "MapCamera");
-		cam.AddComponent<Camera>();
+		var camera = cam.AddComponent<Camera>();
 		var mapCam = cam.AddComponent<PoliticMapCamera>();
+		// The produce's icons: made under the map camera, flown to the gold counter, credited when they land.
+		var gain = Child(cam, "GainResource").AddComponent<PoliticGainResourceCreate>();
+		gain.UICamera = ui;
+		gain.MapCamera = camera;
+		gain.PathPoints = new[] { new PathPoint() };
+		var counter = Child(ui.gameObject, "gold").AddComponent<PoliticGainResourceTarget>();
+		counter.type = new[] { ResourceType.Gold };
+		counter.camera_ = ui;
+		var icon = TestScene.Prefab<PoliticGainResourceObject>("ResourceIcon");
+		icon.gameObject.AddComponent<MeshRenderer>();
+		icon.gameObject.AddComponent<PackedSprite>();
 		var bg = new GameObject("bgMap").AddComponent<PoliticBgModel>();
 		var map = Child(root, "map").AddComponent<PoliticMap>();
 		map.mapCamera_ = mapCam;
@@ -110,16 +132,19 @@ public class PoliticTests
 		}
 	}
 
-	// Auto production is collected; the friend who helped has his building's exp set from the answer.
+	// Auto production is collected: its gold is credited once its icon lands, and the friend who helped has his building's exp set from the answer.
 	[Fact]
 	public void AutoProduceIsCollected()
 	{
 		using (var server = new StandInServer())
 		{
 			var building = OpenMap(server, 5).BuildingList.getBuilding("103");
+			var user = Singleton<UserStatus>.Instance;
+			int gold = user.getResourceValue(UserStatus.resourcesGoldKeyName_g);
 			Assert.Equal(PoliticBuilding.ErrorType.Success, building.onClick());
 			Assert.True(Engine.RunUntil(() => building.buildingParameter.exp_ == 7, 200));
 			Assert.False(building.IsComplite);
+			Assert.True(Engine.RunUntil(() => user.getResourceValue(UserStatus.resourcesGoldKeyName_g) == gold + 50, 300));
 			Assert.Equal(3, building.Map.BuildingList.getBuilding("105").buildingParameter.exp_);
 			Assert.Equal(new ArrayList { "103" }, Sent(server, "politic/task/completeTasks")["buildingIds"]);
 		}
@@ -158,36 +183,57 @@ public class PoliticTests
 		}
 	}
 
+	// The trader's menu: the fleet and the friends are fetched, the map locked, and the window shows the fleet's effects.
 	[Fact]
 	public void WaterTradeIsEntered()
 	{
 		using (var server = new StandInServer())
 		{
 			var map = OpenMap(server, 5);
+			var prefab = TestScene.Prefab<PoliticWaterTradeWindow>("PoliticWaterTradeEntryWindow");
+			TestScene.Make<SpriteText>("playerInfo", prefab.gameObject);
+			TestScene.Make<UIScrollList>("bgTape", prefab.gameObject).gameObject.AddComponent<SimpleSprite>();
+			TestScene.Make<Transform>("bgTape/menu0", prefab.gameObject);
+			TestScene.Make<SpriteText>("infoTape/title", prefab.gameObject);
+			var effects = TestScene.Make<SpriteText>("infoTape/fleetInfo0", prefab.gameObject);
 			map.Operator.SelectBuilding = map.BuildingList.getBuilding("106");
 			map.FSMUpdater.changeMode(PoliticFSMUpdater.Mode.WaterTradeEntry);
-			Assert.True(Engine.RunUntil(() => server.Calls.Any(c => c.Key == "politic/waterborneTrade/getFriendTraders"), 100));
+			Assert.True(Engine.RunUntil(() => GameObject.Find("PoliticWaterTradeEntryWindow(Clone)") != null, 100));
+			var window = GameObject.Find("PoliticWaterTradeEntryWindow(Clone)");
+			Assert.Equal("Voyage time down 10%  Gold up 5%\n  Gold cost down 20%", window.transform.Find("infoTape/fleetInfo0").GetComponent<SpriteText>().Text);
+			Assert.False(PoliticMissionIconBase.IsEnable);
 			Assert.Equal(106.0, Sent(server, "politic/waterborneTrade/getFleet")["buildingId"]);
 			Assert.Equal(1.0, Sent(server, "politic/waterborneTrade/getFleet")["mapId"]);
 		}
 	}
 
-	// An accepted mission finishes once its condition (two farms) holds; the list then sends the request.
+	// An accepted mission (two houses) stays accepted while one house stands; once the house being built is done,
+	// the list sends it as finished.
 	[Fact]
 	public void MissionProgressesWhenItsConditionHolds()
 	{
-		Engine.Reset();
-		ServiceLocator<ClockTimer>.Instance.setTime(1765670400);	// the server time, as a scene sets it
-		var user = Singleton<UserStatus>.Instance;
-		user.setBuildingCount("bld_farm", 1);
-		var table = Singleton<PoliticMissionTableAccessor>.Instance.getParam("po_mission_00050");
-		var mission = new PoliticMissionProgressStatus("po_mission_00050", table, new Hashtable { { "state", "accepted" } });
-		Assert.False(mission.update());
-		Assert.False(mission.IsUpdate);
-		user.setBuildingCount("bld_farm", 2);
-		Assert.True(mission.update());
-		Assert.Equal(PoMissionStatus.finished, mission.RequestStatus);
-		Assert.True(mission.IsUpdate);
+		TestScene.WithResponses(dir =>
+		{
+			using (var server = new StandInServer(dir))
+			{
+				var manager = OpenMissions(server);
+				Assert.True(Engine.RunUntil(() => manager.IsReady, 300));
+				Engine.Step(30);
+				var mission = manager.MissionList.getProgressStatus("po_mission_00051");
+				Assert.Equal(PoMissionStatus.accepted, mission.NowStatus);
+				Assert.DoesNotContain(server.Calls, c => c.Key == "politic/mission/changeState");
+				Singleton<UserStatus>.Instance.setActionPoint(UserStatus.politicActionPointkeyName_g, 5);
+				var house = PoliticMap.Instance.BuildingList.getBuilding("102");
+				house.onClick();
+				Assert.True(Engine.RunUntil(() => house.IsComplite && !house.IsFreezing, 200));
+				house.onClick();
+				Assert.True(Engine.RunUntil(() => server.Calls.Any(c => c.Key == "politic/mission/changeState"), 200));
+				Assert.Equal(2, Singleton<UserStatus>.Instance.getBuildingCount("bld_house"));
+				Assert.Equal(new ArrayList { "po_mission_00051" }, Sent(server, "politic/mission/changeState")["missionIds"]);
+				Assert.Equal(new ArrayList { "finished" }, Sent(server, "politic/mission/changeState")["states"]);
+			}
+			Singleton<UserStatus>.clear();
+		}, "politic/mission/getMissionsInProgress", "{\"missions\":{\"po_mission_00051\":{\"state\":\"accepted\"}}}");
 	}
 
 	// The mission list, once the map is ready and the player logged in, loads the missions from the server; the
@@ -208,8 +254,7 @@ public class PoliticTests
 				Assert.Equal(new ArrayList { "finished" }, Sent(server, "politic/mission/changeState")["states"]);
 			}
 			Singleton<UserStatus>.clear();	// the player entry set here would let the next tests' screens run on
-		}, "politic/mission/getMissionsInProgress", "{\"missions\":{\"po_mission_00050\":{\"state\":\"accepted\"}}}",
-			"politic/mission/changeState", "{\"mission\":{\"po_mission_00050\":{\"state\":\"finished\",\"reward\":{}}}}");
+		}, "politic/mission/getMissionsInProgress", "{\"missions\":{\"po_mission_00050\":{\"state\":\"accepted\"}}}");
 	}
 
 	// Once the mission list is up and the politic points pass their trigger, an edict is raised: the answer's edict
@@ -229,5 +274,113 @@ public class PoliticTests
 			Assert.Single(server.Calls, c => c.Key == "politic/edict/raiseMission");
 		}
 		Singleton<UserStatus>.clear();
+	}
+
+	// The kokugi scene lists the battle arts at the levels their points reach; the dedicate window sends the points
+	// chosen for an art, and the scene tells the level it reached.
+	[Fact]
+	public void KokugiIsDedicated()
+	{
+		using (var server = new StandInServer())
+		{
+			LogIn(server);
+			TestScene.Make<Camera>("MainCamera").tag = "MainCamera";
+			TestScene.Make<PackedSprite>("MainCamera/bg");
+			var buttons = TestScene.Prefab<Transform>("Buttons").gameObject;	// the kokugi scene's own
+			foreach (string tab in new[] { "TabButton/InvocationTab", "TabButton/TreasureTab", "delivery", "ExplainLayout/explain" })
+				TestScene.Make<UIButton>(tab, buttons);
+			var plate = TestScene.Prefab<Transform>("kokugiPlate").gameObject;
+			foreach (string part in new[] { "board", "active", "maxlevel", "skill/type/vs", "skill/type/siege", "skill/type/politic" })
+				TestScene.Make<PackedSprite>(part, plate);
+			foreach (string part in new[] { "skill/skillNameText", "skill/LevelValue", "skill/levelTitleText", "skill/commentText", "skill/commentText/textEffect",
+				"nextLevel/nextLvValue", "nextLevel/nextLvCommentText", "nextLevel/nextLvCommentText/textNextLvEffect" })
+				TestScene.Make<SpriteText>(part, plate);
+			TestScene.Make<UIProgressBar>("nextLevel/expBar", plate);
+			var window = TestScene.Prefab<KokugiDedicateWindow>("developWindow");
+			window.maxText_ = TestScene.Make<SpriteText>("max/text", window.gameObject);
+			TestScene.Make<PackedSprite>("develop/boardShadow", window.gameObject);
+			foreach (string part in new[] { "devSkillName", "myPointValue", "value" }) TestScene.Make<SpriteText>(part, window.gameObject);
+			foreach (string part in new[] { "sub", "add", "max", "runButton" }) TestScene.Make<UIButton>(part, window.gameObject);
+
+			var root = new GameObject("kokugi");
+			root.SetActive(false);
+			foreach (string part in new[] { "mainMyPointValue", "textMypointMain" }) TestScene.Make<SpriteText>(part, root);
+			TestScene.Make<Transform>("myCountry", root);
+			var scene = root.AddComponent<KokugiScene>();
+			root.SetActive(true);
+			Assert.True(Engine.RunUntil(() => UnityEngine.Object.FindObjectsOfType(typeof(KokugiItem)).Cast<KokugiItem>().Count(i => i.Enable) == 2, 100));
+			var items = UnityEngine.Object.FindObjectsOfType(typeof(KokugiItem)).Cast<KokugiItem>().Where(i => i.Enable).ToDictionary(i => i.KokugiId);
+			Assert.Equal("0/3", items["kokugi_001"].transform.Find("skill/LevelValue").GetComponent<SpriteText>().Text);
+			Assert.Equal("Attack in every battle up 3%", items["kokugi_002"].transform.Find("skill/commentText").GetComponent<SpriteText>().Text);
+			Assert.Equal("1000", root.transform.Find("mainMyPointValue").GetComponent<SpriteText>().Text);
+
+			scene.onClick(items["kokugi_001"].Index);
+			root.SendMessage("onDelivery");
+			var dedicate = GameObject.Find("developWindow(Clone)").GetComponent<KokugiDedicateWindow>();
+			Assert.Equal("Sword drill", dedicate.transform.Find("devSkillName").GetComponent<SpriteText>().Text);
+			dedicate.onAdd();
+			dedicate.onAdd();
+			Assert.Equal(800, dedicate.PossessionPoint);
+			dedicate.onDedicate();
+			Assert.True(Engine.RunUntil(() => GameObject.Find("MessageWindow(Clone)") != null, 100));
+			Assert.Equal("kokugi_001", Sent(server, "politic/kokugi/develop")["kokugiId"]);
+			Assert.Equal(200.0, Sent(server, "politic/kokugi/develop")["usePoint"]);
+			Assert.Equal("200 points dedicated: Lv 0 to Lv 1.", GameObject.Find("MessageWindow(Clone)").GetComponent<MessageWindow>().message_g.Text);
+		}
+	}
+
+	// The might of nation scene shows the nation's brief; gold dedicated from its dedicate window goes through
+	// DedicateOfMaterials, whose dialog sends it and shows the result; the gold is then paid and the brief updated.
+	[Fact]
+	public void GoldIsDedicatedToTheNation()
+	{
+		using (var server = new StandInServer())
+		{
+			LogIn(server);
+			TestScene.Make<Camera>("MainCamera").tag = "MainCamera";
+			var user = Singleton<UserStatus>.Instance;
+			user.updateDedication(new Hashtable { { "dedication", new Hashtable { { "point", 3.0 }, { "limit", 1200.0 } } } });	// as the status bar does
+			user.setResourceValue(UserStatus.resourcesGoldKeyName_g, 5000);
+			var brief = TestScene.Prefab<MightOfNationDialog>("MightOfNationDialog");
+			foreach (var field in typeof(MightOfNationDialog).GetFields())
+			{
+				if (field.FieldType == typeof(SpriteText)) field.SetValue(brief, TestScene.Make<SpriteText>(field.Name, brief.gameObject));
+				if (field.FieldType == typeof(UIButton)) field.SetValue(brief, TestScene.Make<UIButton>(field.Name, brief.gameObject));
+			}
+			brief.country_ = TestScene.Make<AsyncLoadSprite>("country", brief.gameObject);
+			var window = TestScene.Prefab<MightOfNationDedicate>("dedicate");
+			window.gameObject.AddComponent<EZScreenPlacement>();
+			TestScene.Make<Transform>("bg", window.gameObject);
+			window.goldValueText_ = TestScene.Make<SpriteText>("bg/gold", window.gameObject);
+			window.maxText_ = TestScene.Make<SpriteText>("bg/maxText", window.gameObject);
+			window.addButton_ = TestScene.Make<UIButton>("bg/add", window.gameObject);
+			window.subButton_ = TestScene.Make<UIButton>("bg/sub", window.gameObject);
+			window.maxButton_ = TestScene.Make<UIButton>("bg/max", window.gameObject);
+			window.dedicateButton_ = TestScene.Make<UIButton>("bg/dedicate", window.gameObject);
+			TestScene.Prefab<DedicateOfMaterialsDialog>("DedicateOfMaterialsDialog");
+
+			TestScene.Make<SimpleSprite>("bg");
+			TestScene.Make<MightOfNation>("mightOfNation");
+			Assert.True(Engine.RunUntil(() => GameObject.Find("MightOfNationDialog(Clone)") != null, 100));
+			var dialog = GameObject.Find("MightOfNationDialog(Clone)").GetComponent<MightOfNationDialog>();
+			Assert.Equal("Rank: Retainer", dialog.playerRank_.Text);
+			Assert.Equal("5200", dialog.mightOfNationValue_.Text);
+			Assert.Equal("1200", dialog.maxValue_.Text);
+			dialog.SendMessage("onDedicate");
+			var dedicate = GameObject.Find("dedicate(Clone)").GetComponent<MightOfNationDedicate>();
+			dedicate.addGold(1000);
+			Assert.Equal("2000", dedicate.goldValueText_.Text);
+			dedicate.onDedicate();
+			Assert.True(Engine.RunUntil(() => GameObject.Find("MessageWindow(Clone)") != null, 100));
+			Assert.Equal("gold", Sent(server, "common/dedicate")["category"]);
+			Assert.Equal(new Hashtable { { "item11_0000101", 2000.0 } }, Sent(server, "common/dedicate")["article"]);
+			var result = GameObject.Find("MessageWindow(Clone)");
+			Assert.Equal("2 points dedicated. Your ranking: No. 7. Might: 5202. Country ranking: No. 2.", result.GetComponent<MessageWindow>().message_g.Text);
+			result.SendMessage("onOk");
+			Assert.True(Engine.RunUntil(() => user.getResourceValue(UserStatus.resourcesGoldKeyName_g) == 3000, 100));
+			Assert.Equal(5.0, dialog.table_["dedication"]);
+			Assert.Equal(5202.0, dialog.table_["nationalPower"]);
+			Assert.Equal(5, user.DedicationInfo.point_);
+		}
 	}
 }

@@ -58,27 +58,102 @@ public class StrategyTests : IDisposable
 		Assert.True(Engine.RunUntil(() => done, 100));
 	}
 
+	// A prefab that its loader asks for by its component.
+	static T Served<T>(T prefab) where T : Component
+	{
+		Engine.Prefabs[prefab.name] = prefab;
+		return prefab;
+	}
+
+	// The war map's scene: /root/strategy with its cameras, map, state, HUD and people, wired as the scene holds them,
+	// the prefabs its parts build from, and the field's bundle where the server serves it; open once set up.
+	static Strategy OpenWarMap(string responses)
+	{
+		// The bundle: its ground model is served by name; it holds the units' blank hit mask (no width, no height).
+		string bundle = System.IO.Path.Combine(responses, "client", Configs.Platform, "jp", "assets", "strategyMap", MD5.Compute("strategyMap001") + ".unity3d.json");
+		System.IO.Directory.CreateDirectory(System.IO.Path.GetDirectoryName(bundle));
+		using (var zip = new System.IO.Compression.ZipArchive(System.IO.File.Create(bundle), System.IO.Compression.ZipArchiveMode.Create))
+		using (var mask = zip.CreateEntry("strategy_unit.bin.bytes").Open())
+			mask.Write(new byte[8], 0, 8);
+		var read = new WWW("file://" + bundle);
+		Assert.True(Engine.RunUntil(() => read.isDone, 100));
+		Engine.Prefabs["strategy_unit.bin"] = read.assetBundle.Load("strategy_unit.bin");
+		TestScene.Make<MeshRenderer>("Plane001", TestScene.Prefab<Transform>("bf_001").gameObject).material.mainTexture = new Texture2D(1, 1);
+
+		TestScene.AddSceneResources();
+		Engine.Prefabs["ChatSkin"] = new GUISkin();
+		// The status bar's camera, as GloabalObjectRead.setup makes it from the global assets.
+		var bar = new GameObject("GlobalCamera").AddComponent<GlobalCamera>();
+		foreach (string part in new[] { "UserStatus", "actionpoint" })
+			TestScene.Make<Transform>(part, bar.gameObject);
+		typeof(GloabalObjectRead).GetField("userStatus_", BindingFlags.NonPublic | BindingFlags.Instance).SetValue(ServiceLocator<GloabalObjectRead>.Instance, bar);
+
+		var root = new GameObject("root");
+		root.SetActive(false);
+		var strategy = TestScene.Make<Strategy>("strategy", root);
+		var camera = TestScene.Make<Camera>("mapCamera_", strategy.gameObject);
+		camera.tag = "MainCamera";
+
+		// The cells' models and marks: a tile a kind, the cell's overlay, road, troop and markers.
+		foreach (string tile in new[] { "strategy_tile_plains", "strategy_tile_subcastle", "road", "strategy_player_marker", "eff_Strategy_Map_Battle_01" })
+			TestScene.Prefab<Transform>(tile);
+		TestScene.Prefab<PackedSprite>("map_player_people_a");
+		Wire(TestScene.Prefab<StrategyCellComplexionIcon>("cellComplexionIcon"), 2, strategy);
+		// The HUD's parts: log button and cell log, rules, world information, the command dialog, the back button.
+		Served(TestScene.Prefab<UIButton>("log"));
+		TestScene.Prefab<MeshRenderer>("logText").gameObject.AddComponent<TextMesh>();
+		Wire(TestScene.Make<StrategyCellLog>("cellLogWindow", TestScene.Prefab<Transform>("cellLogWindowRoot").gameObject), 2, strategy);
+		Served(Wire(TestScene.Prefab<StrategyNormViewDialog>("normView"), 2, strategy));
+		var world = TestScene.Prefab<Transform>("worldInformation").gameObject;
+		Wire(TestScene.Make<StrategyWorldInformationUpdater>("leftLayout/worldInformationLeft", world), 2, strategy);
+		TestScene.Make<UIButton>("leftLayout/worldInformationLeft/bg/updateButton", world);
+		TestScene.Make<SpriteText>("centerLayout/worldInformationCentre/mission/font24", world);
+		TestScene.Make<UIButton>("centerLayout/worldInformationCentre/strategizeConditionButton", world);
+		var dialog = Served(TestScene.Prefab<StrategyCommandDialog>("cmdDialog"));
+		dialog.receiver_ = Wire(TestScene.Make<StrategyCommandButtonReceiver>("receiver", dialog.gameObject), StrategyCommandButtonReceiver.cmdNameAry_g.Count, strategy);
+		TestScene.Prefab<UIButton>(GlobalButton.politicButtonName).gameObject.AddComponent<EZScreenPlacement>();
+
+		// The scene: /root/strategy with its map camera, HUD camera, map, state, HUD and people.
+		strategy.mapCamera_ = camera.gameObject.AddComponent<StrategyMapCamera>();
+		Wire(strategy, 2, strategy, dialog, dialog.receiver_, strategy.mapCamera_);
+		foreach (string layout in new[] { "logLayout", "cellLogWindowLayout", "normViewLayout" })
+			TestScene.Make<Transform>(layout, strategy.hudController_.gameObject);
+		root.SetActive(true);
+		// Set up: the map covered, then uncovered once the status is on it.
+		Assert.True(Engine.RunUntil(() => PoliticMapFade.Instance != null && PoliticMapFade.Instance.FadeRate == 1, 100));
+		Assert.True(Engine.RunUntil(() => PoliticMapFade.Instance.FadeRate == 0, 100));
+		return strategy;
+	}
+
 	[Fact]
-	public void WarMapStatusGivesFieldTeamAndCells()
+	public void WarMapOpensFromTheStatus()
 	{
 		TestScene.WithResponses(responses =>
 		{
 			using (LoggedIn(responses))
 			{
 				Loaded(Status());
-				var cache = Singleton<StrategyDataCache>.Instance;
-				Assert.True(cache.IsOpen);
-				Assert.True(cache.IsFirstTime);
+				var strategy = OpenWarMap(responses);
+				var hud = strategy.hudController_;
+				Assert.Equal(StrategyHUDController.CommandModeType.input, hud.CommandMode);
 
-				// Strategy.resetAllData: the status answer becomes the cache the map, HUD and people read.
-				cache.UpdateData = Ask((api, r) => api.getStrategyStatus(r));
-				string field = (string)cache.BattlefieldData["id"];
-				Assert.Equal("strategy_layout_001.json", Singleton<StrategyBattleFieldCatalogueTableAccessor>.Instance.getLayoutName(field));
-				Assert.Equal("a", cache.SelfData["team"]);
-				Assert.Equal(new[] { "x1y1", "x2y1" }, cache.MapData.Keys.Cast<string>().OrderBy(k => k));
-				Assert.Equal("Castle Gate", StrategyLogAnalizer.convToTerrainName(field, (string)cache.SelfData["position"]));
+				// Each cell of the status stands where the field's layout puts it; the player's troop on its cell, the camera on the troop.
+				var icons = strategy.map_.buildingIconList_;
+				Assert.Equal(new Vector3(-800, 800, 0), icons.getBuilding("x1y1").transform.localPosition);
+				Assert.Equal(new Vector3(-600, 780, 0), icons.getBuilding("x2y1").transform.localPosition);
+				var troop = icons.getTroop("x1y1");
+				Assert.Equal(new Vector3(-800, 800, StrategyBuildingIconList.TroopZOffset_), troop.transform.localPosition);
+				Assert.Equal(new Vector2(-800, 800), (Vector2)strategy.mapCamera_.transform.localPosition);
+				Assert.Equal("a", strategy.map_.PlayerTeam);
+				// The HUD: no command yet (waiting), the turn and the field's points, the countries of both sides.
+				var world = hud.transform.Find("worldInformation(Clone)/leftLayout/worldInformationLeft").GetComponent<StrategyWorldInformationUpdater>();
+				Assert.Equal("1/10", world.turnValue_.Text);
+				Assert.Equal("30", world.pointA_.Text);
+				Assert.Equal("Rank 2", world.countryRank1_[1].Text);
+				Assert.Equal("Wait", hud.coolTimeDialogUpdater_.cmdTypeValue_.Text);
+				Assert.Equal("300/500", hud.playerInformation_.troopValue_.Text);
 			}
-		}, "common/getEventStatuses", "{\"strategy\":{\"isEntry\":false,\"status\":\"open\",\"closeTime\":4102444800,\"endTime\":4102444800}}");
+		});
 	}
 
 	[Theory]
@@ -98,24 +173,75 @@ public class StrategyTests : IDisposable
 		}
 	}
 
-	[Fact]
-	public void TrainingCommandSentAndRefusedKeepsTheTroopState()
+	// The window camera, masks and the message windows (a message window's three sizes, each with its buttons; the war
+	// map's confirmation), as the global and scene assets hold them.
+	static void Windows()
 	{
-		using (var server = LoggedIn())
+		new GameObject("WinCamera").AddComponent<Camera>().transform.parent = ServiceLocator<ServiceLocatorRoot>.Instance.transform;
+		TestScene.Make<SimpleSprite>("fadeObject", Wire(TestScene.Prefab<WindowMaskColor>("WindowMaskColor")).gameObject);
+		TestScene.Make<UIButton>("panelObject", Wire(TestScene.Prefab<WindowMaskPanel>("WindowMaskPanel")).gameObject);
+		var window = Wire(TestScene.Prefab<MessageWindow>("MessageWindow"));
+		foreach (var size in new[] { window.s_g, window.m_g, window.l_g })
+			TestScene.Make<Transform>("Button", size.gameObject);
+		var buttons = TestScene.Prefab<Transform>("globalMessageWindowButton").gameObject;
+		foreach (string name in new[] { "Cancel", "No", "Ok", "Yes" })
+			TestScene.Make<UIButton>(name, buttons).methodToInvoke = "on" + name;
+		TestScene.Make<Transform>("Button", Wire(TestScene.Prefab<StrategyMessageWindow>("StrategyMessageWindow"), 4).s_g.gameObject);
+		foreach (string button in new[] { GlobalButton.yesButtonName, GlobalButton.noButtonName })
+			TestScene.Prefab<UIButton>(button);
+	}
+
+	static T Shown<T>() where T : WindowBase
+	{
+		T shown = null;
+		Assert.True(Engine.RunUntil(() => (shown = (T)UnityEngine.Object.FindObjectOfType(typeof(T))) != null, 100));
+		return shown;
+	}
+
+	[Theory]
+	[InlineData(true)]
+	[InlineData(false)]
+	public void CommandFromTheMapIsConfirmedSentAndApplied(bool executed)
+	{
+		TestScene.WithResponses(responses =>
 		{
-			var cache = Singleton<StrategyDataCache>.Instance;
-			cache.UpdateData = Ask((api, r) => api.getStrategyStatus(r));
+			using (var server = LoggedIn(responses))
+			{
+				Loaded(Status());
+				Windows();
+				foreach (string effect in new[] { "eff_Daikassen_Map_comment_Kyuyo", "eff_Daikassen_Map_Kyuyo_blue_1" })
+					TestScene.Prefab<Transform>(effect);
+				var strategy = OpenWarMap(responses);
+				var hud = strategy.hudController_;
+				Assert.Equal(StrategyHUDController.CommandModeType.input, hud.CommandMode);
+				var cache = Singleton<StrategyDataCache>.Instance;
 
-			// StrategyCommandSelector.training: the command goes to the server and its answer to the processor.
-			var result = Ask((api, r) => api.sendStrategyCommandTraining(r));
-			Assert.False(StrategyCommandResultProcessor.process(null, StrategyCommandButtonReceiver.Command.training, result));
-
-			Assert.Contains(server.Calls, c => c.Key == "strategy/command/training");
-			Assert.Equal(false, cache.SelfData["isExecuted"]);
-			Assert.Equal("none", cache.SelfData["rivalId"]);
-			Assert.Equal("none", cache.SelfData["command"]);
-			Assert.Equal(4.0, ((Hashtable)cache.CellData["playerCounts"])["a"]);
-		}
+				// The training button: its confirmation with what it costs and gives, then yes sends it.
+				Tap(strategy.cmdButtonReceiver_.buttons_[StrategyCommandButtonReceiver.Command.training].buttons_[0]);
+				var confirm = Shown<StrategyMessageWindow>();
+				Assert.Equal("Drill the troop for 5 skill?", confirm.message_g.Text);
+				Assert.Equal("10", confirm.resourceTextContainers_g[1].Text);
+				Tap(confirm.s_g.yes_g);
+				if (executed)
+				{
+					// Carried out: the troop cools down under its new command, its food paid.
+					Assert.True(Engine.RunUntil(() => hud.CommandMode == StrategyHUDController.CommandModeType.wait, 300));
+					Assert.Equal("Training", hud.coolTimeDialogUpdater_.cmdTypeValue_.Text);
+					Assert.Equal("training", cache.SelfData["command"]);
+					Assert.Equal(15.0, cache.SelfData["proficiency"]);
+					Assert.Equal(90, Singleton<UserStatus>.Instance.getResourceValue(UserStatus.resourcesFoodKeyName_g));
+					return;
+				}
+				// Refused: the failure is shown and the troop keeps its state; the cell's counts are the answer's.
+				Assert.Equal("The command could not be carried out.", Shown<MessageWindow>().message_g.Text);
+				Assert.Contains(server.Calls, c => c.Key == "strategy/command/training");
+				Assert.Equal(false, cache.SelfData["isExecuted"]);
+				Assert.Equal("none", cache.SelfData["rivalId"]);
+				Assert.Equal("none", cache.SelfData["command"]);
+				Assert.Equal(4.0, ((Hashtable)cache.CellData["playerCounts"])["a"]);
+			}
+		}, executed ? new[] { "strategy/command/training", "{\"isExecuted\":true,\"isAlive\":true,\"nextOperableTime\":1765671000,\"operatedTime\":1765670400,"
+			+ "\"proficiency\":15,\"currentForceSize\":300,\"aroundEffect\":0,\"resources\":{\"food\":{\"amount\":90}}}" } : new string[0]);
 	}
 
 	[Fact]
@@ -164,16 +290,40 @@ public class StrategyTests : IDisposable
 		}
 	}
 
-	// Every text, button and panel a component names, as its scene or prefab wires them: a child each.
-	static T Wire<T>(T c) where T : Component
+	// Every text, button and panel a component names, as its scene or prefab wires them: a child each (an array: `items`
+	// children), the game's own parts wired in turn; a field of a shared object's type gets that object.
+	static T Wire<T>(T c, int items = 2, params UnityEngine.Object[] shared) where T : Component
 	{
-		foreach (FieldInfo f in typeof(T).GetFields().Where(f => typeof(UnityEngine.Object).IsAssignableFrom(f.FieldType)))
+		foreach (FieldInfo f in c.GetType().GetFields().Where(f => f.GetValue(c) == null))
 		{
-			var part = new GameObject(f.Name);
-			part.transform.parent = c.transform;
-			f.SetValue(c, f.FieldType == typeof(GameObject) ? (object)part : part.AddComponent(f.FieldType));
+			Type type = f.FieldType.IsArray ? f.FieldType.GetElementType() : f.FieldType;
+			if (!typeof(UnityEngine.Object).IsAssignableFrom(type))
+				continue;
+			var given = shared.FirstOrDefault(type.IsInstanceOfType);
+			if (given != null)
+			{
+				f.SetValue(c, given);
+				continue;
+			}
+			var parts = Array.CreateInstance(type, f.FieldType.IsArray ? items : 1);
+			for (int i = 0; i < parts.Length; i++)
+			{
+				var part = new GameObject(f.FieldType.IsArray ? f.Name + i : f.Name);
+				part.transform.parent = c.transform;
+				object made = type == typeof(GameObject) ? (object)part : part.AddComponent(type);
+				if (made is MonoBehaviour && type.Assembly == typeof(Strategy).Assembly && !Above(c.transform).Any(t => t.GetComponent(type) != null))
+					Wire((Component)made, items, shared);
+				parts.SetValue(made, i);
+			}
+			f.SetValue(c, f.FieldType.IsArray ? parts : parts.GetValue(0));
 		}
 		return c;
+	}
+
+	static IEnumerable<Transform> Above(Transform t)
+	{
+		for (; t != null; t = t.parent)
+			yield return t;
 	}
 
 	// The log window of a cell, as the war map opens it.
@@ -377,8 +527,10 @@ public class StrategyTests : IDisposable
 		}, "common/getEventStatuses", events);
 	}
 
-	[Fact]
-	public void SiegeBriefingEntersTheSiegeAndGoesToItsBattleSettings()
+	[Theory]
+	[InlineData("101")]
+	[InlineData("empty")]
+	public void SiegeBriefingEntersTheSiegeOrWarnsOfAnEmptyDeck(string secondLeader)
 	{
 		TestScene.WithResponses(responses =>
 		{
@@ -397,6 +549,7 @@ public class StrategyTests : IDisposable
 					TestScene.Prefab<UIButton>(button);
 				TestScene.Prefab<UIButton>("globalBackButton").gameObject.AddComponent<EZScreenPlacement>();
 				TestScene.Prefab<SpriteText>("font18");
+				Windows();
 				// The scene's camera and menu with its backdrop and button root.
 				new GameObject("camera") { tag = "MainCamera" }.AddComponent<Camera>();
 				var root = new GameObject("siegeBrief");
@@ -411,50 +564,80 @@ public class StrategyTests : IDisposable
 				// The player's side (the attacker in the brief) is marked.
 				Assert.False(root.transform.Find("infoAttacker(Clone)/playerSide").GetComponent<PackedSprite>().IsHidden());
 
-				// Decide: the siege decks are checked, the player enters, and the battle settings open.
+				// Decide: the siege decks are checked; with a leader in each the player enters and the battle settings open,
+				// else the deck warning shows and closing it gives the buttons back.
 				Tap(decide());
-				Assert.True(Engine.RunUntil(() => Application.loadedLevelName == "vsSetting_Siege", 300));
-				Assert.Contains(server.Calls, c => c.Key == "siege/enter");
+				if (secondLeader != "empty")
+				{
+					Assert.True(Engine.RunUntil(() => Application.loadedLevelName == "vsSetting_Siege", 300));
+					Assert.Contains(server.Calls, c => c.Key == "siege/enter");
+					return;
+				}
+				var shown = Shown<MessageWindow>();
+				Assert.Equal("Both siege decks need a leader before you can enter.", shown.message_g.Text);
+				Assert.False(decide().controlIsEnabled);
+				Tap(shown.s_g.ok_g);
+				Assert.True(Engine.RunUntil(() => decide().controlIsEnabled, 100));
+				Assert.DoesNotContain(server.Calls, c => c.Key == "siege/enter");
 			}
 		}, "common/getEventStatuses", "{\"siege\":{\"isEntry\":false,\"status\":\"open\",\"advantage\":\"attacker\",\"closeTime\":4102444800,\"endTime\":4102444800}}",
-			"deck/getDecks", "{\"siege\":{\"0\":{\"ids\":{\"0\":101}},\"1\":{\"ids\":{\"0\":102}}}}");
+			"deck/getDecks", "{\"siege\":{\"0\":{\"ids\":{\"0\":101}},\"1\":{\"ids\":{\"0\":\"" + secondLeader + "\"}}}}");
 	}
 
-	[Fact]
-	public void SiegeResultShownFormatted()
+	// The result page (the player attacked: two days won, ranked) and the log page (defended: a day lost, unranked).
+	[Theory]
+	[InlineData(false, "siege/lookSiegeResult", "Rank 3<img", 2, "Two days won against Owari")]
+	[InlineData(true, "siege/getSiegeResultLog", "---", 2, "Two days won against Mino")]
+	public void SiegeResultShownFormatted(bool log, string api, string rank, int won, string bonus)
 	{
 		using (var server = LoggedIn())
 		{
 			var page = (SiegeResultRenderer)Engine.Create("siegeResult", "SiegeResultRenderer");
 			Engine.Step(1);
-			page.openResult(() => { });
+			if (log)
+				page.openLog(() => { });
+			else
+				page.openResult(() => { });
 			// The page asks for its data with "load"; the renderer answers with the result made readable.
 			var functions = (Dictionary<string, BrowserProxy.Function>)typeof(BrowserProxy).GetField("functions_", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(page);
 			Hashtable shown = null;
 			functions["load"](new Hashtable(), r => shown = r);
 			Assert.True(Engine.RunUntil(() => shown != null, 100));
 
-			Assert.Contains(server.Calls, c => c.Key == "siege/lookSiegeResult");
+			Assert.Contains(server.Calls, c => c.Key == api);
 			Assert.Equal("1970/01/01 09:00 - 1970/01/02 09:00", shown["schedule"]);
-			Assert.StartsWith("Rank 3<img", (string)((Hashtable)shown["record"])["rank"]);
-			Assert.Equal(new ArrayList { "attacker", "defender", "attacker" }, shown["winner"]);
-			Assert.Equal(2, shown["victoryPoint"]);
-			Assert.Equal("Two days won against Owari", shown["bonus"]);
+			Assert.StartsWith(rank, (string)((Hashtable)shown["record"])["rank"]);
+			Assert.Equal(log ? new ArrayList { "attacker", "defender", "defender" } : new ArrayList { "attacker", "defender", "attacker" }, shown["winner"]);
+			Assert.Equal(won, shown["victoryPoint"]);
+			Assert.Equal(bonus, shown["bonus"]);
 		}
 	}
 
-	[Fact]
-	public void TurfWarResultLogShownFormatted()
+	// The log page, and the result page that pays the reward (a side won: a victory).
+	[Theory]
+	[InlineData(true)]
+	[InlineData(false)]
+	public void TurfWarResultLogShownFormatted(bool log)
 	{
 		using (var server = LoggedIn())
 		{
 			var page = (TurfWarResultRenderer)Engine.Create("turfWarResult", "TurfWarResultRenderer");
 			Engine.Step(1);
-			page.openLog(() => { });
+			if (log)
+				page.openLog(() => { });
+			else
+				page.openResult(() => { });
 			var functions = (Dictionary<string, BrowserProxy.Function>)typeof(BrowserProxy).GetField("functions_", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(page);
 			Hashtable shown = null;
 			functions["load"](new Hashtable(), r => shown = r);
 			Assert.True(Engine.RunUntil(() => shown != null, 100));
+			if (!log)
+			{
+				Assert.Contains(server.Calls, c => c.Key == "turfWar/receiveTurfWarReward");
+				Assert.Equal(new ArrayList { "Field won: 1", "Side won: 1" }, shown["bonuses"]);
+				Assert.Equal(true, shown["victory"]);
+				return;
+			}
 
 			Assert.Contains(server.Calls, c => c.Key == "turfWar/getTurfWarResultLog");
 			Assert.Equal("1970/01/01 09:00 - 1970/01/02 09:00", shown["schedule"]);
