@@ -391,6 +391,65 @@ public class SocialTests
 		}
 	}
 
+	// The ranking tab of mypage with its item and window prefabs wired as the scene would hold them.
+	static mypageRanking RankingTab()
+	{
+		WindowScene();
+		var item = Wire(TestScene.Prefab<mypageRankingItem>("mypageRankingItem"));
+		item.selectButton_g = new[] { TestScene.Make<UIButton>("plain", item.gameObject), TestScene.Make<UIButton>("reward", item.gameObject) };
+		var window = TestScene.Prefab<mypageRankingWindow>("mypageRankingWindow");
+		TestScene.Make<PackedSprite>("body", window.gameObject);
+		TestScene.Make<EZScreenPlacement>("info/backdescLayout", window.gameObject);
+		Wire(window);
+		Func<string, int, SpriteText[]> texts = (name, count) => Enumerable.Range(0, count).Select(i => TestScene.Make<SpriteText>(name + i + "/text", window.gameObject)).ToArray();
+		window.buttonType1_Texts_g = texts("one", 1);
+		window.buttonType2_Texts_g = texts("two", 2);
+		window.buttonType3_Texts_g = texts("three", 3);
+		foreach (var text in window.GetComponentsInChildren<SpriteText>().Where(t => t.name == "text")) text.transform.parent.gameObject.AddComponent<UIButton>();
+		window.terms_g = texts("term", 4);
+		window.termValues_g = texts("value", 4);
+		var page = new GameObject("mypage");
+		page.SetActive(false);
+		var owner = page.AddComponent<mypage>();
+		owner.avatar_g = TestScene.Make<mypageAvatar>("avatar", page);
+		var ranking = Wired<mypageRanking>();
+		ranking.setup(owner);
+		ranking.init(string.Empty);
+		return ranking;
+	}
+
+	// A ranking picked on the ranking tab opens its window with the player's figures from the ranking's summary, named
+	// from the ranking table; its top-100 button opens the ranking page, which describes the ranking from its row.
+	[Fact]
+	public void RankingWindowShowsTheSummary()
+	{
+		using (var server = LoggedIn())
+		{
+			var ranking = RankingTab();
+			ranking.SendMessage("onVs");
+			Engine.Step(1);
+			var item = ranking.parentItem_g.GetComponentsInChildren<mypageRankingItem>()[1];
+			Assert.Equal("Battle", item.titleText_g.Text);
+			item.SendMessage("onSelect");
+			var window = (mypageRankingWindow)UnityEngine.Object.FindObjectsOfType(typeof(mypageRankingWindow)).Last();
+			Until(() => window.titleText_g.Text != "");
+
+			Assert.Contains(server.Calls, c => c.Key == "ranking/getBriefOfBattle");
+			Assert.Equal("Battle", window.titleText_g.Text);
+			Assert.Equal(new[] { "Battle points", "Rank", "Last rank" }, window.terms_g.Skip(1).Select(t => t.Text));
+			Assert.True(new[] { "1,200", "7", "9" }.SequenceEqual(window.termValues_g.Skip(1).Select(t => t.Text)), Errors());
+			var top = window.buttonType2_Texts_g[0].transform.parent.GetComponent<UIButton>();
+			Assert.Equal(UIButton.CONTROL_STATE.NORMAL, top.controlState);
+
+			window.SendMessage("onButton1");
+			WebViewObject page = Page();
+			page.CallFromJS("true,__HTMLRankingMediatorObject__,getDistibuteMsg," + Uri.EscapeDataString("{\"func\":\"desc\"}"));
+			Assert.Equal("Battle points this term", ((Hashtable)MiniJSON.JsonDecode(Answer(page, "self.postMessage(")))["msg"]);
+			Assert.Equal(UIButton.CONTROL_STATE.DISABLED, top.controlState);
+			Closed();
+		}
+	}
+
 	static string Errors() { return string.Join("\n", Engine.Exceptions.Select(e => e.Message + e.StackTrace.Split('\n')[0]).Distinct()); }
 
 	// The scene's resources and the global assets a window needs: cameras, window masks, the back button, the background tape.
