@@ -335,9 +335,7 @@ public class SocialTests
 			var serial = Wired<mypageSerialCode>();
 			new GameObject("body").AddComponent<UIScrollList>().transform.parent = serial.transform;
 			serial.cautionText_g.gameObject.AddComponent<UIListItemContainer>();
-			var page = new GameObject("mypage");
-			page.SetActive(false);
-			serial.setup(page.AddComponent<mypage>());
+			serial.setup(Mypage());
 			serial.SendMessage("onRecord");
 			Until(() => serial.pageText_g.Text != "0/0");
 
@@ -391,6 +389,36 @@ public class SocialTests
 		}
 	}
 
+	// The mypage that a tab is set up under, as its scene holds it (inactive: its own start builds the whole page): its
+	// avatar, its country picker, and the back button that its start makes.
+	static mypage Mypage()
+	{
+		var page = new GameObject("mypage");
+		page.SetActive(false);
+		var owner = page.AddComponent<mypage>();
+		owner.avatar_g = TestScene.Make<mypageAvatar>("avatar", page);
+		owner.countrySelect_g = TestScene.Make<mypageCountrySelect>("countrySelect/mypageCountrySelect", page).transform.parent.gameObject;
+		typeof(mypage).GetField("backButton_g", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance).SetValue(owner, TestScene.Make<UIButton>("back", page));
+		return owner;
+	}
+
+	// A tab's scene: its resources, the main camera, the global window assets.
+	static void TabScene()
+	{
+		TestScene.AddSceneResources();
+		new GameObject("MainCamera").AddComponent<Camera>().tag = "MainCamera";
+		TestScene.Windows();
+	}
+
+	// A mypage tab as mypage opens it, wired as its prefab would be.
+	static T Opened<T>() where T : mypageTask
+	{
+		var tab = Wired<T>();
+		tab.setup(Mypage());
+		tab.init(string.Empty);
+		return tab;
+	}
+
 	// The ranking tab of mypage with its item and window prefabs wired as the scene would hold them.
 	static mypageRanking RankingTab()
 	{
@@ -408,14 +436,7 @@ public class SocialTests
 		foreach (var text in window.GetComponentsInChildren<SpriteText>().Where(t => t.name == "text")) text.transform.parent.gameObject.AddComponent<UIButton>();
 		window.terms_g = texts("term", 4);
 		window.termValues_g = texts("value", 4);
-		var page = new GameObject("mypage");
-		page.SetActive(false);
-		var owner = page.AddComponent<mypage>();
-		owner.avatar_g = TestScene.Make<mypageAvatar>("avatar", page);
-		var ranking = Wired<mypageRanking>();
-		ranking.setup(owner);
-		ranking.init(string.Empty);
-		return ranking;
+		return Opened<mypageRanking>();
 	}
 
 	// A ranking picked on the ranking tab opens its window with the player's figures from the ranking's summary, named
@@ -447,6 +468,214 @@ public class SocialTests
 			Assert.Equal("Battle points this term", ((Hashtable)MiniJSON.JsonDecode(Answer(page, "self.postMessage(")))["msg"]);
 			Assert.Equal(UIButton.CONTROL_STATE.DISABLED, top.controlState);
 			Closed();
+		}
+	}
+
+	// The collection tab as mypage opens it: a plate for each jewel series, named from its table, with the rewards
+	// waiting (and its reward button) and received; its list shows the artifact series, named with their country.
+	[Fact]
+	public void CollectionListsSeries()
+	{
+		using (var server = LoggedIn())
+		{
+			TabScene();
+			Wire(TestScene.Prefab<mypageCollectionItem>("mypageCollectionItem"));
+			var collection = Opened<mypageCollection>();
+			Func<mypageCollectionItem[]> plates = () => collection.parentItem_g.GetComponentsInChildren<mypageCollectionItem>().OrderBy(p => p.name_g.Text).ToArray();
+			Until(() => plates().Length == 2);
+
+			var series = plates();
+			Assert.True(new[] { "Green and white", "Red and blue" }.SequenceEqual(series.Select(p => p.name_g.Text)), Errors());
+			Assert.Equal(new[] { "", "1 times" }, series.Select(p => p.possession_g.Text));
+			Assert.Equal(new[] { "2 times", "0 times" }, series.Select(p => p.retrive_g.Text));
+			Assert.Equal(new[] { false, true }, series.Select(p => p.rewardButton_g.activeSelf));
+			Assert.Equal("1 / 1", collection.pageText_g.Text);
+
+			collection.SendMessage("onList");
+			Until(() => plates().Select(p => p.name_g.Text).SequenceEqual(new[] { "Treasures of Owari" }));
+			Assert.Contains(server.Calls, c => c.Key == "politic/mypage/getArtifactSeries");
+		}
+	}
+
+	// The records tab as mypage opens it: the visits to the player's domain, a row each in order; its coin tab, each
+	// coin bought or spent told from the table of what it bought.
+	[Fact]
+	public void RecordsListVisitsAndCoins()
+	{
+		using (var server = LoggedIn())
+		{
+			TabScene();
+			Wire(TestScene.Prefab<mypageRecordItem>("mypageRecordItem")).skin_g = new GUISkin();
+			var records = Opened<mypageRecord>();
+			Func<string[]> rows = () => records.parentItem_g.GetComponentsInChildren<mypageRecordItem>().Select(r => r.GetComponentInChildren<SysFontText>().Text).ToArray();
+			Until(() => rows().Length == 2);
+
+			Assert.Equal(new[] { "Kai visited your domain", "Sho visited your domain" }, rows());
+			Assert.Equal("2026/12/13 18:20", records.parentItem_g.GetComponentsInChildren<mypageRecordItem>()[0].dateText_g.Text);
+
+			records.SendMessage("onKoban");
+			Until(() => rows().Length == 3);
+			Assert.True(new[] { "100Coins bought", "Potion 12 bought for 600Coins spent", "Far ground (Snowy peaks) bought for 50Coins spent" }.SequenceEqual(rows()), Errors());
+			Assert.Equal("Coins bought and spent", records.descText_g.Text);
+		}
+	}
+
+	// The raid boss log tab as mypage opens it: a row for each encounter and result, the rescues sent left out.
+	[Fact]
+	public void RaidBossLogListed()
+	{
+		using (var server = LoggedIn())
+		{
+			TabScene();
+			Wire(TestScene.Prefab<mypageRasetsuItem>("mypageRasetsuItem")).skin_g = new GUISkin();
+			var log = Opened<mypageRasetsu>();
+			Until(() => log.parentItem_g.childCount > 0);
+
+			var rows = log.parentItem_g.GetComponentsInChildren<mypageRasetsuItem>();
+			Assert.True(new[] { "Encounter", "Punished" }.SequenceEqual(rows.Select(r => r.resultText_g.Text)), Errors());
+			Assert.Equal(new[] { "Kai met Red Oni", "tester punished Red Oni" }, rows.Select(r => r.GetComponentInChildren<SysFontText>().Text));
+			Assert.Equal("1/1", log.pageText_g.Text);
+		}
+	}
+
+	// The library tab as mypage opens it: the character book from the item table, each character marked owned or not
+	// from the player's collection.
+	[Fact]
+	public void LibraryMarksOwnedCharacters()
+	{
+		using (var server = LoggedIn())
+		{
+			TabScene();
+			Wire(TestScene.Prefab<mypageLibraryListItem>("mypageLibraryListItem"));
+			var library = Opened<mypageLibrary>();
+			Until(() => server.Calls.Any(c => c.Key == "politic/mypage/getCharacterCollection") && library.pageText_g.Text == "1 / 1");
+
+			var shown = library.parentItem_g.GetComponentsInChildren<mypageLibraryListItem>().Where(i => i.name_g.gameObject.activeSelf);
+			Assert.True(new[] { "Nobunaga", "Hideyoshi" }.SequenceEqual(shown.Select(i => i.name_g.Text)), Errors());
+			Assert.Equal("1 / 1", library.pageText_g.Text);
+			Assert.True(library.checkUseCharacter("chara1_00001_01"));
+			Assert.False(library.checkUseCharacter("chara1_00002_01"));
+		}
+	}
+
+	// The self-introduction as the profile's introduction window opens it: the profile's habits shown by their names,
+	// confirmed, saved with their habit ids; the profile then names what was saved.
+	[Fact]
+	public void SelfIntroductionSaved()
+	{
+		using (var server = LoggedIn())
+		{
+			TabScene();
+			foreach (string button in new[] { "globalDecideButton", "globalYesButton", "globalNoButton" }) TestScene.Prefab<UIButton>(button);
+			var window = TestScene.Prefab<mypageSelfIntroduction>("mypageSelfIntroduction");
+			window.skin_g = new GUISkin();
+			TestScene.Make<UIButton>("baseIntro", window.gameObject);
+			Wire(TestScene.Make<CommonItemBase>("body", window.gameObject));
+			window.tendency_g = TestScene.Make<mypageSelfIntroductionTendency>("tendency", window.gameObject);
+			var habits = new[] { "item1", "item2", "item3" }.Select(n => Wire(TestScene.Make<mypageSelfIntroductionTendencyItem>("tendency/" + n, window.gameObject))).ToArray();
+			window.tendency_g.tendencyItem1_g = habits[0];
+			window.tendency_g.tendencyItem2_g = habits[1];
+			window.tendency_g.tendencyItem3_g = habits[2];
+			var confirm = Wire(TestScene.Prefab<mypageSelfIntroductionConfirm>("mypageSelfIntroductionConfirm"));
+			confirm.skin_g = new GUISkin();
+			TestScene.Make<Transform>("body", confirm.gameObject);
+			Wire(TestScene.Make<CommonItemBase>("CommonItemBase", confirm.gameObject));
+			TestScene.Make<Transform>("tendency", confirm.gameObject);
+			var area = Wire(TestScene.Prefab<mypageProfileArea4>("mypageProfileArea4"));
+			area.skin_g = new GUISkin();
+			Wire(TestScene.Make<CommonItemBase>("CommonItemBase", area.gameObject));
+			var profile = Wired<mypageProfileUpdate>();
+			profile.setup();
+			Until(() => profile.info_g.activeSelf);
+			area = ServiceLocator<WindowController>.Instance.create("mypageProfileArea4", profile.name, null, true, false, false, null).GetComponent<mypageProfileArea4>();
+
+			area.SendMessage("onSelfIntroduction");
+			var opened = UnityEngine.Object.FindObjectsOfType(typeof(mypageSelfIntroduction)).Cast<mypageSelfIntroduction>().Last();
+			Engine.Step(1);
+			Assert.Equal("Cavalry", opened.tendency_g.tendencyItem2_g.valueButtonText_g.Text);
+			opened.SendMessage("onDecide");
+			var shown = UnityEngine.Object.FindObjectsOfType(typeof(mypageSelfIntroductionConfirm)).Cast<mypageSelfIntroductionConfirm>().Last();
+			Assert.Equal("Habit 2:Cavalry", shown.tendency2_g.Text);
+			shown.SendMessage("onDecide");
+			Until(() => server.Calls.Any(c => c.Key == "politic/mypage/setSelfIntroduction"));
+
+			var sent = Params(server, "politic/mypage/setSelfIntroduction");
+			Assert.Equal("hello", sent["message"]);
+			Assert.Equal(new[] { "habit0000101", "habit0200201", "habit0000101" }, new[] { "0", "1", "2" }.Select(k => ((Hashtable)sent["habits"])[k]));
+			Until(() => area.tendency2Value_g.Text == "Cavalry" && UnityEngine.Object.FindObjectsOfType(typeof(mypageSelfIntroduction)).Length == 1);
+			Assert.Equal("Castle town", area.tendency1Value_g.Text);
+		}
+	}
+
+	// The background shop: the shop items of the table that the server offers, each with its name and price, bought with
+	// the player's credit after the confirmation; the item bought leaves the list.
+	[Fact]
+	public void BackgroundBought()
+	{
+		using (var server = LoggedIn())
+		{
+			TabScene();
+			Singleton<UserStatus>.Instance.setResourceValue(UserStatus.resourcesCreditKeyName_g, 100);
+			var shop = TestScene.Prefab<mypageShopBgWindow>("mypageShopBgWindow");
+			TestScene.Make<EZScreenPlacement>("descLayout", shop.gameObject);
+			Wire(shop);
+			TestScene.Make<SpriteText>("text", shop.haveZeny_g);
+			shop.items_g = Enumerable.Range(0, 3).Select(i => Wire(TestScene.Make<mypageShopBgItem>("item" + i, shop.gameObject))).ToList();
+			foreach (var item in shop.items_g)
+			{
+				item.parent_g = shop;
+				item.itemIcon_g.AddComponent<AsyncLoadSprite>();
+				item.cost_g.AddComponent<PackedSprite>();
+				TestScene.Make<SpriteText>("price", item.cost_g);
+			}
+			var window = ServiceLocator<WindowController>.Instance.create("mypageShopBgWindow", "mypageShopBgWindow", new Hashtable(), true, false, false, null).GetComponent<mypageShopBgWindow>();
+			Until(() => window.items_g[0].itemName_g.Text != "");
+
+			Assert.Equal(new[] { "Snowy peaks", "Pine hills", "" }, window.items_g.Select(i => i.itemName_g.Text));
+			Assert.Equal(new[] { "50", "80", "-" }, window.items_g.Select(i => i.cost_g.GetComponentInChildren<SpriteText>().Text));
+			window.items_g[0].onBuyItem();
+			Until(() => UnityEngine.Object.FindObjectOfType(typeof(MessageWindow)) != null);
+			var confirm = (MessageWindow)UnityEngine.Object.FindObjectOfType(typeof(MessageWindow));
+			Assert.StartsWith("Buy Snowy peaks?", confirm.message_g.Text);
+			confirm.SendMessage("onOk");
+			Until(() => window.items_g[0].itemName_g.Text == "Pine hills");
+
+			Assert.Equal("shop_bg_far01", Params(server, "politic/shop/buyBackgroundItem")["shopItemId"]);
+			Assert.Equal("far", Params(server, "politic/shop/getBackgroundItems")["category"]);
+			Assert.Equal(50, Singleton<UserStatus>.Instance.getResourceValue(UserStatus.resourcesCreditKeyName_g));
+		}
+	}
+
+	// The background choice: the grounds that the player owns, starting at the map's current one, named from the item
+	// table; the one chosen is saved for the map.
+	[Fact]
+	public void BackgroundChosen()
+	{
+		using (var server = LoggedIn())
+		{
+			TabScene();
+			TestScene.Prefab<UIButton>("globalDecideButton");
+			var select = TestScene.Prefab<mypageBgSelectWindow>("myPageBgSelectWindow");
+			TestScene.Make<EZScreenPlacement>("descLayout", select.gameObject);
+			select.desc_g = TestScene.Make<SpriteText>("descLayout/desc", select.gameObject);
+			select.nearBgItem_g = Wire(TestScene.Make<mypageBgItemSelect>("near", select.gameObject));
+			select.farBgItem_g = Wire(TestScene.Make<mypageBgItemSelect>("far", select.gameObject));
+			Singleton<UserStatus>.Instance.getMapEntry(1).farGround_ = "item12_0000102";
+			bool saved = false;
+			var window = ServiceLocator<WindowController>.Instance.create("myPageBgSelectWindow", "myPageBgSelectWindow", new Hashtable { { "no", 1 } }, true, false, false,
+				r => saved = r.id == WindowController.WindowResultId.ok).GetComponent<mypageBgSelectWindow>();
+			Until(() => window.farBgItem_g.name_.Text != "");
+
+			Assert.Equal("Snowy peaks", window.farBgItem_g.name_.Text);
+			Assert.Equal("Rice fields", window.nearBgItem_g.name_.Text);
+			window.farBgItem_g.gotoPrevItem();
+			Assert.Equal("Pine hills", window.farBgItem_g.name_.Text);
+			window.SendMessage("onOK");
+			Until(() => saved);
+
+			var sent = Params(server, "politic/map/setBackground");
+			Assert.Equal(new object[] { "item12_0000101", "item12_0000201" }, new[] { sent["farGround"], sent["nearGround"] });
+			Assert.Equal("item12_0000101", Singleton<UserStatus>.Instance.getMapEntry(1).farGround_);
 		}
 	}
 
@@ -535,10 +764,7 @@ public class SocialTests
 			TestScene.AddSceneResources();
 			new GameObject("MainCamera").AddComponent<Camera>().tag = "MainCamera";
 			Engine.Prefabs["ChatSkin"] = new GUISkin { customStyles = new[] { new GUIStyle { name = "mypageInvitationCode" } } };
-			var page = new GameObject("mypage");
-			page.SetActive(false);
-			var owner = page.AddComponent<mypage>();
-			owner.avatar_g = TestScene.Make<mypageAvatar>("avatar", page);
+			var owner = Mypage();
 			var invitation = Wired<mypageInvitation>();
 			TestScene.Make<PackedSprite>("body", invitation.gameObject);
 			invitation.setup(owner);
@@ -564,10 +790,8 @@ public class SocialTests
 			TestScene.Make<SpriteText>("text", row.replay_g.gameObject);
 			Wire(row.battleUpdate_);
 			Wire(row.tenkawakemeUpdate_);
-			var page = new GameObject("mypage");
-			page.SetActive(false);
 			var log = Wired<mypageBattleLog>();
-			log.setup(page.AddComponent<mypage>());
+			log.setup(Mypage());
 			log.init("vsAttack");
 			Until(() => log.parentItem_g.childCount > 0);
 
