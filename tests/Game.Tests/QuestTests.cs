@@ -8,9 +8,10 @@ using GameServer;
 using UnityEngine;
 using Xunit;
 
-// The quest part: a quest script run by the script engine on the quest scene, a quest selected and
-// its deck built, lessons showing their missions, a raid-boss battle entered from a quest step;
-// then the rules those rest on.
+// The quest part: a quest script run by the script engine on the quest scene, a quest started where
+// its player left it (at a boss, at an obstacle), a quest selected and its deck built, lessons showing
+// their missions, a raid boss chosen from the list and attacked, a raid-boss battle entered from a
+// quest step; then the rules those rest on.
 [Collection("engine")]
 public class QuestTests
 {
@@ -62,10 +63,31 @@ public class QuestTests
 	// A blank picture: a PNG's signature and its 1x1 header.
 	static readonly byte[] BlankPng = { 0x89, 80, 78, 71, 13, 10, 26, 10, 0, 0, 0, 13, 73, 72, 68, 82, 0, 0, 0, 1, 0, 0, 0, 1 };
 
-	// The quest scene: its HUD with the progress bar as the scene wires it, and Quest started on it.
+	// GlobalButton's back and politic prefabs.
+	static void GlobalButtons()
+	{
+		foreach (string name in new[] { "globalBackButton", "globalPoliticButton" })
+			TestScene.Prefab<EZScreenPlacement>(name).gameObject.AddComponent<UIButton>();
+	}
+
+	// The quest scene: its HUD with the progress bar and shown items as the scene wires it, and Quest started on it;
+	// what the HUD's Start and quest_start load: the back and politic buttons, the two skip toggles, the script's
+	// layout (with its camera) and the letterbox mask.
 	static QuestHUDController StartQuest()
 	{
 		Singleton<QuestDataCache>.clear();
+		TestScene.AddSceneResources();
+		TestScene.Make<Camera>("QuestCamera").tag = "MainCamera";
+		GlobalButtons();
+		foreach (string name in new[] { "autoSkip", "fullAutoSkip" })
+		{
+			var toggle = TestScene.Prefab<ToggleButton>(name);
+			toggle.buttons_ = new[] { TestScene.Make<UIButton>("off", toggle.gameObject), TestScene.Make<UIButton>("on", toggle.gameObject) };
+		}
+		TestScene.Make<Camera>("camera", TestScene.Prefab<Transform>("questLayout").gameObject);
+		var mask = TestScene.Prefab<Transform>("letterBoxMask").gameObject;
+		foreach (string bar in new[] { "upLayout/up", "downLayout/down" })
+			TestScene.Make<PackedSprite>(bar, mask).transform.parent.gameObject.AddComponent<EZScreenPlacement>();
 		var go = new GameObject("hud");
 		go.SetActive(false);
 		var hud = go.AddComponent<QuestHUDController>();
@@ -77,6 +99,8 @@ public class QuestTests
 		TestScene.Make<UIProgressBar>("bar", ratio);
 		foreach (string n in new[] { "ratio", "rule", "cost", "costNum" }) Text(n, ratio);
 		hud.advanceRatio_ = ratio.AddComponent<QuestAdvanceRatio>();
+		hud.advanceRatio_.advanceText_ = Text("advance", ratio);
+		hud.itemBinder_ = TestScene.Make<QuestShowItemBinder>("items", go);
 		go.SetActive(true);
 		var quest = (Quest)Engine.Create("quest", "Quest");
 		quest.hudController_ = hud;
@@ -299,13 +323,10 @@ public class QuestTests
 		}
 	}
 
-	// The lesson scene as Lesson.Start builds it: the missionMenu prefab (grade, slider and filter
-	// buttons, the rows), GlobalButton's back and politic prefabs, the scene's root, background and
-	// cameras, and the status bar's StatusView (left asleep, as its own Awake needs the whole bar).
-	static Lesson StartLesson(int rows)
+	// The status bar's StatusView (left asleep, as its own Awake needs the whole bar) on its camera, and
+	// GlobalButton's prefabs.
+	static void StatusBarAndGlobalButtons()
 	{
-		TestScene.AddSceneResources();
-		TestScene.Make<Camera>("LessonCamera").tag = "MainCamera";
 		var bar = new GameObject("GlobalCamera");
 		bar.SetActive(false);
 		var view = bar.AddComponent<StatusView>();
@@ -315,8 +336,17 @@ public class QuestTests
 		typeof(GloabalObjectRead).GetField("userStatus_", BindingFlags.NonPublic | BindingFlags.Instance)
 			.SetValue(ServiceLocator<GloabalObjectRead>.Instance, bar.AddComponent<GlobalCamera>());
 		typeof(StatusView).GetField("instance_", BindingFlags.NonPublic | BindingFlags.Static).SetValue(null, view);
-		foreach (string name in new[] { "globalBackButton", "globalPoliticButton" })
-			TestScene.Prefab<EZScreenPlacement>(name).gameObject.AddComponent<UIButton>();
+		GlobalButtons();
+	}
+
+	// The lesson scene as Lesson.Start builds it: the missionMenu prefab (grade, slider and filter
+	// buttons, the rows), GlobalButton's back and politic prefabs, the scene's root, background and
+	// cameras, and the status bar's StatusView (left asleep, as its own Awake needs the whole bar).
+	static Lesson StartLesson(int rows)
+	{
+		TestScene.AddSceneResources();
+		TestScene.Make<Camera>("LessonCamera").tag = "MainCamera";
+		StatusBarAndGlobalButtons();
 		// Loaded as the menu's component, so that is what the path serves.
 		var menuPrefab = TestScene.Prefab<LessonMissionMenu>("missionMenu");
 		Engine.Prefabs["missionMenu"] = menuPrefab;
@@ -396,24 +426,17 @@ public class QuestTests
 		});
 	}
 
-	const string RaidBossOwner = "{\"ownerInfo\":{\"playerId\":\"dev-player\",\"name\":\"tester\",\"avatar\":\"chara1_00012_01\",\"grade\":1},";
-	static string RaidBossRow(string owner, int hp, string status, int limit)
+	// The raid boss scene as its Start and its lists' Starts load it: the boss slot (raidBossSelect) and attack row
+	// (raidBossAttack) with their page buttons and HP bars, the boss detail panel (battleMonsterSpec: its texts and
+	// the battle buttons for the own and a friend's boss), the button layout, the norm panel and its reward slots, the
+	// back and politic buttons, the status bar; the scene's background, point texts and lists.
+	static RaidBossScene StartRaidBoss()
 	{
-		return owner + "\"raidBossInfo\":{\"id\":\"raid_001\",\"hp\":" + hp + ",\"maxHp\":5000,\"level\":3,\"status\":\"" + status
-			+ "\",\"limitDate\":" + limit + "},\"entry\":{\"index\":1,\"owner\":\"" + (owner == RaidBossOwner ? "dev-player" : status) + "\"}}";
-	}
-	static string Friend(string name) { return RaidBossOwner.Replace("dev-player", name).Replace("tester", name); }
-	static string Attacker(string name, int count, int damage, int last)
-	{
-		return "\"" + name + "\":{\"name\":\"" + name + "\",\"avatar\":\"chara1_00012_01\",\"grade\":1,\"attackCount\":" + count
-			+ ",\"totalDamage\":" + damage + ",\"lastDate\":" + last + "}";
-	}
-
-	// The raid boss scene's lists: the boss list with its boss slot prefab (raidBossSelect), the
-	// attack log with its row prefab (raidBossAttack), their page buttons and HP bars.
-	static void RaidBossPrefabs()
-	{
+		// The player's entity as the title reads it back, so the scene can tell the own boss by its owner's name.
+		ServiceLocator<TitleRestoreUserData>.Instance.setup();
+		Assert.True(Engine.RunUntil(() => ServiceLocator<TitleRestoreUserData>.Instance.IsComplete, 300));
 		TestScene.AddSceneResources();
+		StatusBarAndGlobalButtons();
 		Engine.Prefabs["ChatSkin"] = new GUISkin();
 		foreach (string bar in new[] { "HpBar_01", "HpBar_02", "HpBar_03" })
 			TestScene.Prefab<UIProgressBar>(bar).gameObject.AddComponent<ExpObject>();
@@ -424,8 +447,7 @@ public class QuestTests
 		GameObject b = boss.gameObject;
 		boss.ornerText = TestScene.Make<TextMesh>("owner", b);
 		boss.timeText = Text("time", b);
-		boss.hpRootObj = new GameObject("hp");
-		boss.hpRootObj.transform.parent = b.transform;
+		boss.hpRootObj = TestScene.Make<Transform>("hp", b).gameObject;
 		boss.ornerAvatar = TestScene.Make<AsyncLoadSprite>("ownerAvatar", b);
 		boss.enemyAvatar = TestScene.Make<AsyncLoadSprite>("enemyAvatar", b);
 		boss.enemyNameText = Text("name", b);
@@ -441,93 +463,143 @@ public class QuestTests
 		row.attackCount = Text("attackCount", row.gameObject);
 		row.damage = Text("damage", row.gameObject);
 		row.lastAttackTime = Text("lastAttackTime", row.gameObject);
+		var info = TestScene.Prefab<RaidBossMonsterInfo>("battleMonsterSpec");
+		TestScene.Make<RaidBossMonsterView>("battleMonster", info.gameObject);
+		info.levelText_ = Text("status/level", info.gameObject);
+		info.timeText_ = Text("status/time", info.gameObject);
+		info.costText_ = Text("status/cost", info.gameObject);
+		info.statusObject_ = info.levelText_.transform.parent.gameObject;
+		foreach (string name in new[] { "toBattle_own", "endBattle_own", "toBattle_friend", "endBattle_friend" })
+			typeof(RaidBossMonsterInfo).GetField(name).SetValue(info, TestScene.Make<UIButton>(name, info.gameObject).gameObject);
+		var layout = TestScene.Prefab<Transform>("ButtonLayout").gameObject;
+		foreach (string name in new[] { "IconLayout/deckButton", "IconLayout/toOnikuji", "IconLayout/ranking", "rewardButtonLayout/rewardButton" })
+			TestScene.Make<UIButton>(name, layout);
+		// Loaded as the panel's component, so that is what the path serves.
+		var norm = TestScene.Prefab<RaidBossNorm>("norm");
+		Engine.Prefabs["norm"] = norm;
+		norm.restPointSprite_ = Text("rest", norm.gameObject);
+		norm.rewardRoot_ = TestScene.Make<Transform>("rewards", norm.gameObject);
+		norm.receiveButton_ = TestScene.Make<UIButton>("receive", norm.gameObject);
+		norm.viewButton_ = TestScene.Make<UIButton>("view", norm.gameObject);
+		norm.base_ = TestScene.Make<Transform>("base", norm.gameObject).gameObject;
+		norm.mask_ = norm.gameObject.AddComponent<BoxCollider>();
+		norm.maskSp_ = TestScene.Make<PackedSprite>("mask", norm.gameObject);
+		var reward = TestScene.Prefab<RaidBossNormReward>("reward");
+		reward.name_ = Text("name", reward.gameObject);
+		reward.amount_ = Text("amount", reward.gameObject);
+		reward.iconSprite_ = TestScene.Make<AsyncLoadSprite>("icon", reward.gameObject);
+
+		var go = new GameObject("RaidBoss");
+		go.SetActive(false);
+		var scene = go.AddComponent<RaidBossScene>();
+		scene.maskObj_ = go.AddComponent<BoxCollider>();
+		TestScene.Make<SimpleSprite>("bg", go);
+		TestScene.Make<Transform>("bg/raidFontLayout/raidFont", go);
+		scene.todayText_ = Text("today", go);
+		scene.sumText_ = Text("sum", go);
+		Text("today/num", go);
+		Text("sum/num", go);
+		var camera = TestScene.Make<Camera>("RaidBossCamera", go).gameObject;
+		camera.tag = "MainCamera";
+		scene.bossList_ = TestScene.Make<RaidBossList>("bossList", camera);
+		scene.bossList_.parent_ = scene;
+		scene.bossList_.ownRoot_ = TestScene.Make<Transform>("ownRoot", camera);
+		scene.battleList_ = TestScene.Make<RaidBossBattleInfoList>("battleList", camera);
+		scene.battleList_.parent_ = scene;
+		scene.battleList_.raidBossRootPosition = new GameObject("rootPosition");
+		go.SetActive(true);
+		Assert.True(Engine.RunUntil(() => Own(scene) != null, 300));
+		return scene;
 	}
 
-	const int RaidBossNow = 1765670400;
-	static readonly string RaidBossEntries = "{\"now\":" + RaidBossNow + ",\"score\":120,\"rank\":4,\"normScore\":900,\"player\":"
-		+ RaidBossRow(RaidBossOwner, 2500, "alive", RaidBossNow + 2400) + ",\"friend\":{\"a\":" + RaidBossRow(Friend("ko"), 1000, "punish", RaidBossNow + 600)
-		+ ",\"b\":" + RaidBossRow(Friend("mo"), 4000, "alive", RaidBossNow + 7200) + "}}";
-
-	// The own boss's detail answer with the given attackers.
-	static string RaidBossDetail(params string[] attackers)
-	{
-		return "{\"now\":" + RaidBossNow + "," + RaidBossRow(RaidBossOwner, 2000, "alive", RaidBossNow + 2400).Substring(1)
-			.Replace("\"entry\":{\"index\":1,\"owner\":\"dev-player\"}", "\"playersInfo\":{" + string.Join(",", attackers) + "}");
-	}
-
-	// The boss list filled as the scene's createList asks for it; the scene (asleep: its Start needs
-	// the scene's prefabs) and the attack log beside it.
-	static RaidBossList ListRaidBosses(out RaidBossScene scene, out RaidBossBattleInfoList log)
-	{
-		RaidBossPrefabs();
-		var sceneObject = new GameObject("RaidBoss");
-		sceneObject.SetActive(false);
-		scene = sceneObject.AddComponent<RaidBossScene>();
-		var camera = TestScene.Make<Camera>("RaidBossCamera").gameObject;
-		var list = TestScene.Make<RaidBossList>("bossList", camera);
-		list.parent_ = scene;
-		list.ownRoot_ = TestScene.Make<Transform>("ownRoot", camera);
-		log = TestScene.Make<RaidBossBattleInfoList>("battleList", camera);
-		log.parent_ = scene;
-		log.raidBossRootPosition = new GameObject("rootPosition");
-		Engine.Step(1);
-		object result = null;
-		ServiceLocator<RpcQueue>.Instance.reliable(sender => ((WebApiClient)sender).getRaidBossEntries(r => result = r));
-		Assert.True(Engine.RunUntil(() => result != null, 300));
-		list.createBossList((Hashtable)result, null);
-		return list;
-	}
-
-	// The own boss chosen, as selectMonster does: its attack log asked for and shown.
-	static RaidBossBattleInfo[] ShowAttackLog(RaidBossList list, RaidBossScene scene, RaidBossBattleInfoList log)
-	{
-		scene.selectingBoss_ = list.ownRoot_.GetComponentInChildren<RaidBoss>();
-		log.setRaidBossHistory(scene.selectingBoss_);
-		Assert.True(Engine.RunUntil(() => log.GetComponentsInChildren<RaidBossBattleInfo>().Length > 0, 300));
-		return log.GetComponentsInChildren<RaidBossBattleInfo>();
-	}
-
-	[Fact]
-	public void RaidBossListAndAttackLogAreShown()
+	// Runs body on the started raid boss scene. The entity that StartRaidBoss restores stays in UserStatus, which outlives
+	// the test, so it goes after: the next test starts as it would alone.
+	static void WithRaidBoss(Action<StandInServer, RaidBossScene> body, params string[] answers)
 	{
 		WithServer((server, responses) =>
 		{
-			RaidBossScene scene;
-			RaidBossBattleInfoList log;
-			var list = ListRaidBosses(out scene, out log);
+			try { body(server, StartRaidBoss()); }
+			finally { Singleton<UserStatus>.clear(); }
+		}, answers);
+	}
 
-			var own = list.ownRoot_.GetComponentInChildren<RaidBoss>();
+	static RaidBoss Own(RaidBossScene scene) { return scene.bossList_.ownRoot_.GetComponentInChildren<RaidBoss>(); }
+
+	// A boss pressed in the list: the scene opens it, and its attack log is asked for and answered.
+	static RaidBossBattleInfo[] Choose(StandInServer server, RaidBossScene scene, RaidBoss boss)
+	{
+		Func<int> asked = () => server.Calls.Count(c => c.Key == "battle/getRaidBossDetail");
+		int before = asked();
+		boss.selectingButton();
+		Assert.Same(boss, scene.selectingBoss_);
+		Assert.True(Engine.RunUntil(() => asked() > before && !ServiceLocator<WebApiClient>.Instance.IsRunning, 300));
+		Engine.Step(1);
+		return scene.battleList_.GetComponentsInChildren<RaidBossBattleInfo>();
+	}
+
+	static Hashtable Entry(StandInServer server, string api)
+	{
+		return (Hashtable)((Hashtable)MiniJSON.JsonDecode(server.Calls.Last(c => c.Key == api).Value))["entry"];
+	}
+
+	[Fact]
+	public void RaidBossIsChosenFromTheListThenAttacked()
+	{
+		WithRaidBoss((server, scene) =>
+		{
+			var own = Own(scene);
 			Assert.True(own.IsOwn);
 			Assert.Equal("Lv3", own.enemyLevelText.Text);
 			Assert.Equal("Red Oni", own.enemyNameText.Text);
 			Assert.StartsWith("45", own.timeText.Text);
 			Assert.Equal(2, own.Cost);
-			var friends = list.GetComponentsInChildren<RaidBoss>().Where(r => r != own).ToArray();
+			var friends = scene.bossList_.GetComponentsInChildren<RaidBoss>().Where(r => r != own).ToArray();
 			Assert.Equal(new[] { "mo", "ko" }, friends.Select(f => f.OwnerName));
 			Assert.Equal(1, friends[0].Cost);
+			Assert.Equal("900", scene.sumText_.transform.Find("num").GetComponent<SpriteText>().Text);
 
-			// The attackers by damage, the owner's row marked.
-			var rows = ShowAttackLog(list, scene, log);
+			// The own boss: its detail, and its attackers by damage, the owner's row marked.
+			var rows = Choose(server, scene, own);
+			Assert.Equal("dev-player", Entry(server, "battle/getRaidBossDetail")["owner"]);
 			Assert.Equal(new[] { "2000", "1500" }, rows.Select(r => r.damage.Text));
 			Assert.Equal(new[] { "friend", "own" }, rows.Select(r => r.GetComponent<PackedSprite>().GetCurAnim().name));
 			Assert.True(rows[0].lastAttackTime.gameObject.active);
 			Assert.False(rows[1].lastAttackTime.gameObject.active);
 			Assert.Equal(2000, own.Hp);
-			var asked = (Hashtable)MiniJSON.JsonDecode(server.Calls.Single(c => c.Key == "battle/getRaidBossDetail").Value);
-			Assert.Equal("dev-player", ((Hashtable)asked["entry"])["owner"]);
-		}, "battle/getRaidBossEntries", RaidBossEntries, "battle/getRaidBossDetail",
-			RaidBossDetail(Attacker("dev-player", 2, 1500, 0), Attacker("ko", 1, 2000, RaidBossNow - 60)));
+			Assert.True(scene.bossInfo_.toBattle_own.active);
+
+			// Back to the list, which is asked for again, and a friend's boss attacked.
+			scene.pushRreturnButton();
+			Assert.True(Engine.RunUntil(() => server.Calls.Count(c => c.Key == "battle/getRaidBossEntries") == 2 && Own(scene) != own, 300));
+			var mo = scene.bossList_.GetComponentsInChildren<RaidBoss>().First(r => r.OwnerName == "mo");
+			// The stand-in answers every detail request with the own boss's: a reply for another boss is dropped.
+			Assert.Empty(Choose(server, scene, mo));
+			Assert.Equal("mo", Entry(server, "battle/getRaidBossDetail")["owner"]);
+			Assert.True(scene.bossInfo_.toBattle_friend.active);
+			Assert.EndsWith(" 1", scene.bossInfo_.costText_.Text);
+			Singleton<UserStatus>.Instance.setActionPoint(UserStatus.battleActionPointkeyName_g, 5);
+			scene.gotoFriendBattle();
+			Assert.True(Engine.RunUntil(() => Application.loadedLevelName == "vsBattle", 300));
+			Assert.Equal("mo", BattleRaidBossCache.getEntry()["owner"]);
+			Assert.Equal(1, BattleRaidBossCache.getBattlePoint());
+			Assert.Same(BattleRaidBossCache.getEntry(), Singleton<RaidBossCache>.Instance.PrevAttackRaidBossData);
+			Assert.Equal(BattleCategory.Category.Akirasetsu, Singleton<BattleCategory>.Instance.category);
+		});
 	}
 
 	[Fact]
 	public void RaidBossAttackLogPagesWhenAttackersOutnumberRows()
 	{
-		WithServer((server, responses) =>
+		// Five attackers for the own boss.
+		var detail = (Hashtable)MiniJSON.JsonDecode(File.ReadAllText(Path.Combine(AppContext.BaseDirectory, "responses/battle/getRaidBossDetail.json")));
+		var attackers = new Hashtable();
+		foreach (int damage in new[] { 100, 300, 500, 200, 400 })
+			attackers["p" + damage] = new Hashtable { { "name", "p" + damage }, { "avatar", "chara1_00012_01" }, { "grade", 1 }, { "attackCount", 1 }, { "totalDamage", damage }, { "lastDate", 0 } };
+		detail["playersInfo"] = attackers;
+		WithRaidBoss((server, scene) =>
 		{
-			RaidBossScene scene;
-			RaidBossBattleInfoList log;
-			var rows = ShowAttackLog(ListRaidBosses(out scene, out log), scene, log);
-			var pages = log.GetComponentInChildren<RaidBossPageButton>();
+			var rows = Choose(server, scene, Own(scene));
+			var pages = scene.battleList_.GetComponentInChildren<RaidBossPageButton>();
 			Engine.Step(1);
 
 			Assert.True(pages.gameObject.active);
@@ -537,8 +609,7 @@ public class QuestTests
 			pages.nextPage();
 			Assert.Equal(new[] { "500", "400", "300", "200", "100" }.Skip(5 - rows.Length), rows.Select(r => r.damage.Text));
 			Assert.Equal(UIButton.CONTROL_STATE.DISABLED, pages.nextButton_.controlState);
-		}, "battle/getRaidBossEntries", RaidBossEntries, "battle/getRaidBossDetail",
-			RaidBossDetail(new[] { 100, 300, 500, 200, 400 }.Select(d => Attacker("p" + d, 1, d, 0)).ToArray()));
+		}, "battle/getRaidBossDetail", MiniJSON.JsonEncode(detail));
 	}
 
 	const string RaidBossStep = "{\"executeInfo\":{\"step\":3,\"missionPoint\":12,\"now\":1765670400},\"eventInfo\":{\"eventType\":8,\"eventScript\":\"none\","
@@ -578,6 +649,56 @@ public class QuestTests
 			Assert.Contains("reward True", log);
 			Assert.Equal(-1, Singleton<QuestDataCache>.Instance.QuestParameter.step_);
 		}, "quest/executeQuestEx", "{\"executeInfo\":{\"step\":5,\"missionPoint\":0,\"now\":0},\"eventInfo\":{\"eventType\":0,\"eventScript\":\"none\"}}");
+	}
+
+	// The script as the quest's main script starts: its layout loaded, quest_start, then what it was given.
+	static string StartQuestScript(string responses, params string[] then)
+	{
+		AddScriptBundle(responses, Quest.scriptName_g, Compile(string.Join("\n", new[] { "loadLayout(\"questLayout\")", "quest_start()",
+			"print(\"event \" . quest_getLastEventId() . \"|\" . quest_getTargetName() . \"|\" . quest_getTargetMessage())" }.Concat(then))));
+		return Output(sofar =>
+		{
+			StartQuest();
+			Assert.True(Engine.RunUntil(() => sofar.ToString().Contains("end\n"), 400));
+		});
+	}
+
+	// Area 1's last section holds its boss: a quest started there asks whether the player was left at the boss, and if so
+	// takes the boss up again instead of asking for a punishment.
+	[Theory]
+	[InlineData(null, "event 0||")]
+	[InlineData("{\"story\":{\"questId\":\"quest_1_0001\",\"chapter\":1,\"area\":1,\"step\":3},\"entry\":{}}", "event 7|Oni Chief|")]
+	public void QuestStartsAtTheBossItWasLeftAt(string left, string shown)
+	{
+		WithServer((server, responses) =>
+		{
+			if (left != null) File.WriteAllText(Path.Combine(responses, "quest/getQuestEncount.json"), left);
+			string log = StartQuestScript(responses);
+
+			Assert.Contains(shown, log);
+			Assert.Contains(server.Calls, c => c.Key == "quest/getQuestEncount");
+			Assert.DoesNotContain(server.Calls, c => c.Key == "quest/getQuestEncountWorks");
+			Assert.Equal(left == null, server.Calls.Any(c => c.Key == "quest/getQuestBossPunish"));
+		}, "quest/getQuestProgress", "{\"story\":{\"last\":{\"quest\":1,\"chapter\":1,\"area\":1,\"step\":3},\"current\":{\"quest\":1,\"chapter\":1,\"area\":1,\"step\":3}}}",
+			"quest/getChapterData", "{\"complete\":0,\"clearCount\":0,\"area1\":{\"complete\":0,\"step\":3,\"maxStep\":5},\"area2\":{\"complete\":0,\"step\":0,\"maxStep\":5}}");
+	}
+
+	// Area 1's first section has an obstacle: the player left before it takes it up again, and clearing it pays its wood.
+	[Fact]
+	public void QuestStartsAtTheObstacleItWasLeftAtThenClearsIt()
+	{
+		WithServer((server, responses) =>
+		{
+			Func<int> wood = () => Singleton<UserStatus>.Instance.getResourceValue(UserStatus.resourcesWoodKeyName_g);
+			int before = wood();
+			string log = StartQuestScript(responses, "cleared = quest_clearObstacle()", "print(\"cleared \" . cleared . \"|\" . quest_getLastEventId())");
+
+			Assert.Contains("event 10||Wood: 20 needed, 5 held", log);
+			Assert.Contains("cleared True|0", log);
+			Assert.Equal(before - 20, wood());
+			Assert.DoesNotContain(server.Calls, c => c.Key == "quest/getQuestEncount");
+		}, "quest/getQuestEncountWorks", "{\"obstacle\":{\"story\":{\"questId\":\"quest_1_0001\",\"chapter\":1,\"area\":1,\"step\":2,"
+			+ "\"amount\":5,\"needAmount\":20,\"category\":\"resource\",\"type\":\"wood\"}}}");
 	}
 
 	[Fact]
@@ -639,8 +760,7 @@ public class QuestTests
 	{
 		TestScene.AddSceneResources();
 		TestScene.Make<Camera>("GigaCamera").tag = "MainCamera";
-		foreach (string name in new[] { "globalBackButton", "globalPoliticButton" })
-			TestScene.Prefab<EZScreenPlacement>(name).gameObject.AddComponent<UIButton>();
+		GlobalButtons();
 		TestScene.Prefab<UIButton>("toGigaBattle");
 		TestScene.Prefab<Transform>("grpGigaTopRight");
 		var bottomLeft = TestScene.Prefab<Transform>("grpGigaBottomLeft").gameObject;
