@@ -29,16 +29,30 @@ public class PoliticTests
 		LogIn(server);
 		TestScene.Prefab<TimerIcon>("WaitingIcon");
 		TestScene.Prefab<PoliticProduceTimer>("ProduceTimer");
-		// The buttons that the map's lock (PoliticOperator.lockOperate) hides: the menu and the launcher.
+		// The button bar that the map's lock (PoliticOperator.lockOperate) hides and its unlock puts back: the menu, its
+		// three slides, the launcher, the actions, the layouts it fills, the decide button it makes.
 		var buttons = TestScene.Prefab<PoliticButton>("Buttons");
 		buttons.menuButton_ = TestScene.Make<UIButton>("menu", buttons.gameObject);
 		buttons.launcherButton_ = TestScene.Make<UIButton>("launcher", buttons.gameObject);
+		buttons.menuHorBase_ = Child(buttons.gameObject, "menuHor");
+		buttons.menuVerBase_ = Child(buttons.gameObject, "menuVer");
+		buttons.menuDiaBase_ = Child(buttons.gameObject, "menuDia");
+		buttons.actionButtons_ = new System.Collections.Generic.List<UIButton>();
+		Child(buttons.gameObject, "MenuLayout");
+		Child(buttons.gameObject, "decideLayout");
+		TestScene.Prefab<EZScreenPlacement>("globalDecideButton").gameObject.AddComponent<UIButton>();
 
 		var root = new GameObject("politic");
 		root.SetActive(false);
 		var ui = Child(root, "UICamera").AddComponent<Camera>();
 		ui.tag = "MainCamera";	// the global buttons are placed with the main camera
-		Child(root, "MissionCamera").AddComponent<Camera>();
+		TestScene.Make<EZScreenPlacement>("eventRoot", ui.gameObject).gameObject.AddComponent<PoliticEventButtonController>();
+		TestScene.Make<SpriteText>("HelpLayout/ActionHelp/count", ui.gameObject);
+		TestScene.Make<PackedSprite>("HelpLayout/ActionHelp/msg", ui.gameObject);
+		TestScene.Make<Transform>("HelpLayout/CropHelp", ui.gameObject);
+		var option = TestScene.Make<PoliticOption>("PoliticOption", ui.gameObject);
+		TestScene.Make<Camera>("MissionCamera", root);
+		TestScene.Make<EZScreenPlacement>("MissionCamera/MissionIconBase", root);
 		var cam = Child(Child(root, "MapCameraRoot"), "MapCamera");
 		var camera = cam.AddComponent<Camera>();
 		var mapCam = cam.AddComponent<PoliticMapCamera>();
@@ -57,6 +71,7 @@ public class PoliticTests
 		var map = Child(root, "map").AddComponent<PoliticMap>();
 		map.mapCamera_ = mapCam;
 		bg.map_ = map;
+		option.map_ = map;
 		var politic = root.AddComponent<Politic>();
 		politic.gridMap_ = map;
 		politic.controllers_ = new MonoBehaviour[] { mapCam };
@@ -77,16 +92,19 @@ public class PoliticTests
 		return politic;
 	}
 
-	// The ready map with the mission manager the MissionCamera carries, its list's prefabs and icon base.
+	// The ready map, entered again after the first time (no startup script), with the mission manager the MissionCamera
+	// carries and its list's prefabs.
 	static PoliticMissionManager OpenMissions(StandInServer server)
 	{
+		PoliticFSMLogin.IsFirst = false;
 		OpenPolitic(server, true);
 		TestScene.Prefab<TrophyWindow>("trophyWindow");
 		TestScene.Prefab<UIButton>("MissionBtnPrev");
 		TestScene.Prefab<UIButton>("MissionBtnNext");
 		var missionCamera = GameObject.Find("MissionCamera");
-		Child(missionCamera, "MissionIconBase");
-		Singleton<UserStatus>.Instance.updatePlayerEntry(new Hashtable { { "playerId", "1" } });	// as the status bar does from the server's entity
+		// as the status bar does from the server's entity and params
+		Singleton<UserStatus>.Instance.updatePlayerEntry(new Hashtable { { "playerId", "1" } });
+		Singleton<UserStatus>.Instance.updateLimits(new Hashtable { { "limits", new Hashtable { { "character", 100.0 } } } });
 		return missionCamera.AddComponent<PoliticMissionManager>();
 	}
 
@@ -100,6 +118,36 @@ public class PoliticTests
 	static Hashtable Sent(StandInServer server, string api)
 	{
 		return (Hashtable)MiniJSON.JsonDecode(server.Calls.Last(c => c.Key == api).Value);
+	}
+
+	// The ready map past its startup (or, first, through it), with what its scripts load: the layout the navigator
+	// speaks in and the reward window.
+	static PoliticFSMUpdater Scripted(StandInServer server, bool first = false)
+	{
+		OpenMissions(server);
+		PoliticFSMLogin.IsFirst = first;
+		var layout = TestScene.Prefab<Transform>("politicLayout").gameObject;
+		TestScene.Make<SpriteText>("messageLayout/message/text", layout);
+		GameObject window = TestScene.Prefab<RewardMenu>("RewardMenu").gameObject;
+		foreach (string n in new[] { "BaseMenu/Name/mess", "BaseMenu/01/item", "BaseMenu/01/count" })
+			TestScene.Make<SpriteText>(n, window);
+		TestScene.Make<UIButton>("button", window);
+		return PoliticMap.Instance.FSMUpdater;
+	}
+
+	// The icon of a trip that is back is tapped once the map is idle: its reward script shows the reward window (title,
+	// first plate), whose button takes it; then the map is handed back.
+	static string[] TakeReward<T>(PoliticFSMUpdater updater) where T : PoliticMissionIconBase
+	{
+		Assert.True(Engine.RunUntil(() => updater.CurrentMode == PoliticFSMUpdater.Mode.Product && UnityEngine.Object.FindObjectOfType(typeof(T)) != null, 300));
+		((T)UnityEngine.Object.FindObjectOfType(typeof(T))).SendMessage("onMouseDown");
+		RewardMenu reward = null;
+		Assert.True(Engine.RunUntil(() => (reward = (RewardMenu)UnityEngine.Object.FindObjectOfType(typeof(RewardMenu))) != null, 300));
+		Engine.Step(2);
+		string[] shown = new[] { "Name/mess", "01/item", "01/count" }.Select(n => reward.transform.Find("BaseMenu/" + n).GetComponent<SpriteText>().Text).ToArray();
+		reward.eventRewardButton();
+		Assert.True(Engine.RunUntil(() => updater.CurrentMode == PoliticFSMUpdater.Mode.Product && UnityEngine.Object.FindObjectOfType(typeof(T)) == null, 100));
+		return shown;
 	}
 
 	[Fact]
@@ -382,5 +430,111 @@ public class PoliticTests
 			Assert.Equal(5202.0, dialog.table_["nationalPower"]);
 			Assert.Equal(5, user.DedicationInfo.point_);
 		}
+	}
+
+	// On the first entry after login the map plays its startup script: the navigator greets the player with the line of
+	// the hour (the server's clock says nine) from its message table, then hands the map over.
+	[Fact]
+	public void NavigatorGreetsOnFirstEntry()
+	{
+		using (var server = new StandInServer())
+		{
+			var updater = Scripted(server, true);
+			SpriteText line = null;
+			Assert.True(Engine.RunUntil(() => GameObject.Find("politicLayout(Clone)") != null
+				&& (line = GameObject.Find("politicLayout(Clone)").transform.Find("messageLayout/message/text").GetComponent<SpriteText>()).Text != "", 300));
+			Assert.Equal("Good morning, my lord. The farmers are already at work.\r", line.Text);
+			Assert.False(PoliticMissionIconBase.IsEnable);
+			Assert.True(Engine.RunUntil(() => updater.CurrentMode == PoliticFSMUpdater.Mode.Product, 100));
+			Assert.Null(GameObject.Find("politicLayout(Clone)"));
+			Assert.True(PoliticMissionIconBase.IsEnable);
+		}
+		Singleton<UserStatus>.clear();
+	}
+
+	// A fleet that is back: its icon's reward script shows the cargo, whose gold is paid once taken; the trader is told.
+	[Fact]
+	public void WaterTradeRewardIsPaid()
+	{
+		TestScene.WithResponses(dir =>
+		{
+			using (var server = new StandInServer(dir))
+			{
+				var updater = Scripted(server);
+				var user = Singleton<UserStatus>.Instance;
+				Assert.Equal(new[] { "The fleet is back with its cargo", "Gold", "500" }, TakeReward<PoliticWaterTradeIcon>(updater));
+				Assert.Equal(500, user.getResourceValue(UserStatus.resourcesGoldKeyName_g));
+				Assert.Equal(106.0, Sent(server, "politic/waterborneTrade/receive")["buildingId"]);
+			}
+			Singleton<UserStatus>.clear();
+		}, "politic/waterborneTrade/getStatus", "{\"1\":{\"trade\":{\"106\":{\"catalog\":\"waterborne_trade\",\"tradeId\":\"trade_001\",\"createdTime\":0,\"dueTime\":0,\"deck\":{}}}}}");
+	}
+
+	// From the castle the journey window lists the destinations of the map's sheet, each with its time and costs, the
+	// one past the deck's wisdom held back; a journey is started: the server told, its food paid, the trip kept.
+	[Fact]
+	public void ErrantryIsSentFromTheCastle()
+	{
+		using (var server = new StandInServer())
+		{
+			var updater = Scripted(server);
+			var window = TestScene.Prefab<PoliticErrantryEntryWindow>("PoliticErrantryEntryWindow").gameObject;
+			foreach (string place in new[] { "place0", "place1" })
+			{
+				var row = TestScene.Make<PoliticErrantryInfo>(place, window);
+				TestScene.Make<SpriteText>("placeTitle", row.gameObject);
+				TestScene.Make<SpriteText>("placeClock", row.gameObject);
+				TestScene.Make<PackedSprite>("smallIcon", row.gameObject);
+				row.icon_ = TestScene.Make<AsyncLoadSprite>("icon", row.gameObject);
+				for (int i = 0; i < 3; i++)
+				{
+					foreach (string part in new[] { "resourceValue", "ppointValue", "konwledgeValue", "remainCount" })
+						TestScene.Make<SpriteText>("info" + i + "/" + part, row.gameObject);
+					foreach (string part in new[] { "startButton", "shortcutButton" }) TestScene.Make<UIButton>("info" + i + "/" + part, row.gameObject);
+					TestScene.Make<UIProgressBar>("info" + i + "/progressBar", row.gameObject);
+				}
+			}
+			var user = Singleton<UserStatus>.Instance;
+			Assert.True(Engine.RunUntil(() => updater.CurrentMode == PoliticFSMUpdater.Mode.Product, 300));
+			user.setResourceValue(UserStatus.resourcesFoodKeyName_g, 500);
+			PoliticMap.Instance.Operator.SelectBuilding = PoliticMap.Instance.BuildingList.getBuilding("107");
+			updater.changeMode(PoliticFSMUpdater.Mode.ErrantryEntry);
+			Assert.True(Engine.RunUntil(() => GameObject.Find("PoliticErrantryEntryWindow(Clone)") != null, 100));
+			var rows = GameObject.Find("PoliticErrantryEntryWindow(Clone)").GetComponentsInChildren<PoliticErrantryInfo>();
+			Func<PoliticErrantryInfo, string, string> text = (row, part) => row.transform.Find(part).GetComponent<SpriteText>().Text;
+			Func<PoliticErrantryInfo, UIButton.CONTROL_STATE> start = row => row.transform.Find("info0/startButton").GetComponent<UIButton>().controlState;
+			Assert.Equal(new[] { "Kyoto", "Sakai" }, rows.Select(r => text(r, "placeTitle")));
+			Assert.Equal("Time: 1 h ", text(rows[0], "placeClock"));
+			Assert.Equal("300", text(rows[1], "info0/resourceValue"));
+			Assert.Equal(UIButton.CONTROL_STATE.NORMAL, start(rows[0]));
+			Assert.Equal(UIButton.CONTROL_STATE.DISABLED, start(rows[1]));
+			rows[0].decideErrantry();
+			Assert.True(Engine.RunUntil(() => updater.CurrentMode == PoliticFSMUpdater.Mode.Product && GameObject.Find("PoliticErrantryEntryWindow(Clone)") == null, 100));
+			Assert.Equal("errantry_001", Sent(server, "politic/errantry/send3")["errantryId"]);
+			Assert.Equal("107", Sent(server, "politic/errantry/send3")["buildingId"]);
+			Assert.Equal(400, user.getResourceValue(UserStatus.resourcesFoodKeyName_g));
+			Assert.Equal("errantry_001", user.getTravel(1).PlaceId);
+		}
+		Singleton<UserStatus>.clear();
+	}
+
+	// A journey that is back: its icon's reward script shows the gifts, which are paid once taken; the trip is over.
+	[Fact]
+	public void ErrantryRewardIsPaid()
+	{
+		TestScene.WithResponses(dir =>
+		{
+			using (var server = new StandInServer(dir))
+			{
+				var updater = Scripted(server);
+				var user = Singleton<UserStatus>.Instance;
+				Assert.Equal("Back from the journey", TakeReward<PoliticErrantryIcon>(updater)[0]);
+				Assert.Equal(300, user.getResourceValue(UserStatus.resourcesGoldKeyName_g));
+				Assert.Equal(50, user.getResourceValue(UserStatus.resourcesWoodKeyName_g));
+				Assert.False(user.getTravel(1).IsTravel);
+				Assert.Equal(1.0, Sent(server, "politic/errantry/receive3")["mapId"]);
+			}
+			Singleton<UserStatus>.clear();
+		}, "politic/errantry/getStatus3", "{\"1\":{\"errantryId\":\"errantry_001\",\"buildingId\":\"107\",\"dueTime\":0,\"politicDeck\":{},\"totalIntelligence\":0}}");
 	}
 }
