@@ -1,11 +1,14 @@
 // Stand-in for the game's API server: an HttpListener on 127.0.0.1 that answers each API the
 // client posts (<ServerBase>/api/<group>/<name>, form field "params" = JSON) with the JSON file
 // responses/<group>/<name>.json (or <name>.msgpack / <name>.igbinary, served first with that
-// content type), and 404 where no file is. It keeps the calls it was sent; a client that hangs up
-// before its answer is written goes unanswered.
+// content type), and 404 where no file is. As every host the game names is pointed here, it also
+// stands in for the asset server: an asset bundle (<path>.unity3d) that no file holds is missing
+// art, answered with a blank bundle (an empty zip archive, holding no assets). It keeps the calls
+// it was sent; a client that hangs up before its answer is written goes unanswered.
 using System;
 using System.Collections.Generic;
 using System.IO;
+using System.IO.Compression;
 using System.Net;
 using System.Net.Sockets;
 using System.Text;
@@ -76,7 +79,14 @@ namespace GameServer
 				}
 			}
 			byte[] answer = file != null ? File.ReadAllBytes (file) : Encoding.UTF8.GetBytes ("not found: " + name);
-			context.Response.StatusCode = file != null ? 200 : 404;
+			bool blankArt = file == null && name.EndsWith (".unity3d", StringComparison.Ordinal);
+			if (blankArt) {
+				MemoryStream zip = new MemoryStream ();
+				new ZipArchive (zip, ZipArchiveMode.Create, true).Dispose ();
+				answer = zip.ToArray ();
+				type = "application/octet-stream";
+			}
+			context.Response.StatusCode = file != null || blankArt ? 200 : 404;
 			context.Response.ContentType = type;
 			context.Response.OutputStream.Write (answer, 0, answer.Length);
 			context.Response.Close ();
