@@ -353,11 +353,14 @@ namespace UnityEngine
 			GameObject g = obj as GameObject;
 			Component comp = obj as Component;
 			if (g != null) {
+				// the tree goes as a whole: every script hears OnDisable while all its parts are still there to be
+				// found, then each hears OnDestroy and goes
 				List<GameObject> tree = g.Tree (true);
-				foreach (GameObject t in tree) {
-					bool on = t.activeInHierarchy;
-					foreach (Component c in t.components.ToArray ()) DestroyComponent (c, on);
-				}
+				List<KeyValuePair<Component, bool>> parts = new List<KeyValuePair<Component, bool>> ();
+				foreach (GameObject t in tree)
+					foreach (Component c in t.components.ToArray ()) parts.Add (new KeyValuePair<Component, bool> (c, t.activeInHierarchy));
+				foreach (KeyValuePair<Component, bool> part in parts) Disable (part.Key, part.Value);
+				foreach (KeyValuePair<Component, bool> part in parts) DestroyComponent (part.Key, false);
 				foreach (GameObject t in tree) {
 					t.destroyed = true;
 					objects.Remove (t);
@@ -376,12 +379,18 @@ namespace UnityEngine
 			}
 		}
 
+		static void Disable (Component c, bool active)
+		{
+			MonoBehaviour b = c as MonoBehaviour;
+			if (b != null && !b.destroyed && active && b.enabled && b.awoken) Call (b, "OnDisable");
+		}
+
 		static void DestroyComponent (Component c, bool active)
 		{
 			if (c.destroyed) return;
+			Disable (c, active);
 			MonoBehaviour b = c as MonoBehaviour;
 			if (b != null) {
-				if (active && b.enabled && b.awoken) Call (b, "OnDisable");
 				if (b.awoken) Call (b, "OnDestroy");
 				StopRoutines (b, null, null);
 				CancelInvoke (b, null);
