@@ -338,7 +338,9 @@ public class ShopTests
 		TestScene.Make<PackedSprite>("band", Wire(pack).gameObject);
 		TestScene.Prefab<PackedSprite>("specIcon");
 		TestScene.Prefab<AsyncLoadSprite>("boosterPackImage");
-		Wire(TestScene.Prefab<boosterPackChara>("eff_BP_2D_if_Chara_01"));
+		var chara = Wire(TestScene.Prefab<boosterPackChara>("eff_BP_2D_if_Chara_01"));
+		chara.image_g.AddComponent<MeshRenderer>();
+		chara.effect_g.AddComponent<MeshRenderer>();
 		Wire(TestScene.Prefab<boosterPackParam>("eff_BP_Busho_Param"));
 		TestScene.Prefab<Transform>("eff_BP_2D_Root");
 		TestScene.Prefab<Transform>("eff_BP_3D_Event_01");
