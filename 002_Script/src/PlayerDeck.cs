@@ -475,10 +475,9 @@ public class PlayerDeck : MonoBehaviour {
                 Hashtable atkDeck = (Hashtable)deckData[DeckMake.atkDeckKey_];
                 // Each entry in the attack deck table becomes one slot in all three lists, so the
                 // lists stay the same length and share indices with the deck number; entries are
-                // taken in Hashtable enumeration order, which is not guaranteed to follow the key
-                // order.
-                foreach (DictionaryEntry order in atkDeck) {
-                    HashAccessor ha = new HashAccessor((Hashtable)order.Value);
+                // taken by their key, "0" to count-1, so slot i holds deck i.
+                for (int i = 0; i < atkDeck.Count; i++) {
+                    HashAccessor ha = new HashAccessor((Hashtable)atkDeck[i.ToString()]);
                     //	キャラクタ
                     characterDeckTable_.Add(ha.getHash(DeckMake.characterKey_));
                     //	戦術
