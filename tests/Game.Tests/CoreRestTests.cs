@@ -13,35 +13,11 @@ using Xunit;
 [Collection("engine")]
 public class CoreRestTests
 {
-	// The window controller's camera and the prefabs a message window is made of (global assets in the game).
+	// The global assets that windows open with, and the decide button the login screens add.
 	static void Windows()
 	{
-		new GameObject("WinCamera").AddComponent<Camera>().transform.parent = ServiceLocator<ServiceLocatorRoot>.Instance.transform;
-		var color = TestScene.Prefab<WindowMaskColor>("WindowMaskColor");
-		color.fadeObject = TestScene.Make<SimpleSprite>("fade", color.gameObject).gameObject;
-		var panel = TestScene.Prefab<WindowMaskPanel>("WindowMaskPanel");
-		panel.panelObject = TestScene.Make<UIButton>("panel", panel.gameObject).gameObject;
-		Build(TestScene.Prefab<MessageWindow>("MessageWindow"));
-		var buttons = TestScene.Prefab<Transform>("globalMessageWindowButton").gameObject;
-		foreach (string name in new[] { "Cancel", "No", "Ok", "Yes" }) TestScene.Make<UIButton>(name, buttons).methodToInvoke = "on" + name;
+		TestScene.Windows();
 		TestScene.Prefab<UIButton>("globalDecideButton");
-	}
-
-	// A message window as its prefab holds it: the message and three sizes, each with its four buttons.
-	static MessageWindow Build(MessageWindow window)
-	{
-		window.message_g = TestScene.Make<SpriteText>("message", window.gameObject);
-		foreach (string size in new[] { "s", "m", "l" })
-		{
-			var status = TestScene.Make<MessageWindowStatus>(size, window.gameObject);
-			TestScene.Make<Transform>("Button", status.gameObject);
-			status.ok_g = TestScene.Make<UIButton>("ok", status.gameObject);
-			status.cancel_g = TestScene.Make<UIButton>("cancel", status.gameObject);
-			status.yes_g = TestScene.Make<UIButton>("yes", status.gameObject);
-			status.no_g = TestScene.Make<UIButton>("no", status.gameObject);
-			typeof(MessageWindow).GetField(size + "_g").SetValue(window, status);
-		}
-		return window;
 	}
 
 	static void Tap(UIButton button)
@@ -108,8 +84,7 @@ public class CoreRestTests
 		string dir = Path.Combine(responses, "client", Configs.Platform, "jp", "assets", Path.GetDirectoryName(path));
 		Directory.CreateDirectory(dir);
 		using (var zip = new System.IO.Compression.ZipArchive(File.Create(Path.Combine(dir, MD5.Compute(Path.GetFileName(path)) + ".unity3d.json")), System.IO.Compression.ZipArchiveMode.Create))
-			if (file != null)
-				using (var w = new StreamWriter(zip.CreateEntry(file).Open())) w.Write(text);
+		using (var w = new StreamWriter(zip.CreateEntry(file).Open())) w.Write(text);
 	}
 
 	// The title scene: opening, start, version check, table load ("end"), as the sequencer's inspector lists them.
@@ -157,7 +132,6 @@ public class CoreRestTests
 	static StandInServer PlayTitle(int revision, string responses)
 	{
 		Bundle(responses, "scene/versionCheckAssets", "appver.json", "{\"revision\":" + revision + ",\"GooglePlayUrl\":\"market://app\"}");
-		Bundle(responses, "scene/tableAssets", null, null);
 		var server = new StandInServer(responses);
 		Engine.RealTime = true;
 		WWW.RedirectHost = server.Host;
@@ -192,7 +166,6 @@ public class CoreRestTests
 		Fresh();
 		string responses = TempDir();
 		Bundle(responses, "scene/versionCheckAssets", "appver.json", "{\"revision\":5579}");
-		Bundle(responses, "scene/tableAssets", null, null);
 		Directory.CreateDirectory(Path.Combine(responses, "client", Configs.Platform, "jp", "music"));
 		File.WriteAllBytes(Path.Combine(responses, "client", Configs.Platform, "jp", "music", "title.wav.json"), Wav(16000));
 		using (var server = new StandInServer(responses))
@@ -433,11 +406,9 @@ public class CoreRestTests
 		confirm.transform.Find("FinalDecideButton").GetComponent<UIButton>().methodToInvoke = "onFinalDecide";
 	}
 
-	// The chosen colour's costume icon, a bundle of its own (an empty zip; the texture is served by name).
-	static Texture2D Costume(string responses)
+	// The chosen colour's costume icon (its bundle comes blank from the stand-in; the texture is served by name).
+	static Texture2D Costume()
 	{
-		Directory.CreateDirectory(Path.Combine(responses, "client", Configs.Platform, "jp"));
-		using (new System.IO.Compression.ZipArchive(File.Create(Path.Combine(responses, "client", Configs.Platform, "jp", MD5.Compute("navi8000201_2") + ".unity3d.json")), System.IO.Compression.ZipArchiveMode.Create)) { }
 		var costume = new Texture2D(128, 128);
 		Engine.Prefabs["navi8000201_2_02"] = costume;
 		return costume;
@@ -464,7 +435,7 @@ public class CoreRestTests
 		{
 			using (var server = LoginScene(responses))
 			{
-				var costume = Costume(responses);
+				var costume = Costume();
 				var env = LoginEnv();
 				TestScene.Make<UIButton>("button", TestScene.Prefab<EZScreenPlacement>("globalBackButton").gameObject);
 				NameScreen(TestScene.Prefab<Transform>("Trans_NameEntry").gameObject);
@@ -605,9 +576,9 @@ public class CoreRestTests
 			final.scriptWithMethodToInvoke = screen;
 			final.methodToInvoke = "onFinalDecide";
 			var window = TestScene.Prefab<MigrateConfirmWindow>("MigrateConfirmWindow");
-			window.messageWindow = Build(TestScene.Make<MessageWindow>("window", window.gameObject));
+			window.messageWindow = TestScene.WindowParts(TestScene.Make<MessageWindow>("window", window.gameObject));
 			var last = TestScene.Prefab<MigrateLastConfirmWindow>("MigrateLastConfirmWindow");
-			last.messageWindow = Build(TestScene.Make<MessageWindow>("window", last.gameObject));
+			last.messageWindow = TestScene.WindowParts(TestScene.Make<MessageWindow>("window", last.gameObject));
 			confirm.SetActive(true);
 			Engine.Step(1);
 			Tap(confirm.transform.Find("FinalDecideButton").GetComponent<UIButton>());
@@ -760,7 +731,7 @@ public class CoreRestTests
 				typeof(NavigatorChangeNVWindow).GetField(part).SetValue(window, TestScene.Make<MeshRenderer>(part, window.gameObject).gameObject);
 			window.settingFont = TestScene.Make<SpriteText>("setting", window.gameObject);
 			window.priceFont = TestScene.Make<SpriteText>("priceFont", window.gameObject);
-			Build(TestScene.Prefab<MessageWindow>("VCMessageWindow"));
+			TestScene.WindowParts(TestScene.Prefab<MessageWindow>("VCMessageWindow"));
 			var env = TestScene.Make<NavigatorChangeEnv>("env");
 			Assert.True(Engine.RunUntil(() => GameObject.Find("btn0") != null, 100), Errors());
 			Engine.Step(1);

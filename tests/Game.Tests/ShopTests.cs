@@ -50,23 +50,8 @@ public class ShopTests
 		user.updateLimits(new Hashtable { { "limits", new Hashtable { { "character", 100.0 } } } });
 		user.setResourceValue(UserStatus.resourcesCreditKeyName_g, credit);
 		TestScene.AddSceneResources();
-		new GameObject("WinCamera").AddComponent<Camera>().transform.parent = ServiceLocator<ServiceLocatorRoot>.Instance.transform;
+		TestScene.Windows();
 		new GameObject("MainCamera").AddComponent<Camera>().tag = "MainCamera";
-		var color = TestScene.Prefab<WindowMaskColor>("WindowMaskColor");
-		color.fadeObject = TestScene.Make<SimpleSprite>("fade", color.gameObject).gameObject;
-		var panel = TestScene.Prefab<WindowMaskPanel>("WindowMaskPanel");
-		panel.panelObject = TestScene.Make<UIButton>("panel", panel.gameObject).gameObject;
-		var window = TestScene.Prefab<MessageWindow>("MessageWindow");
-		window.message_g = TestScene.Make<SpriteText>("message", window.gameObject);
-		foreach (string size in new[] { "s", "m", "l" })
-		{
-			var status = Wire(TestScene.Make<MessageWindowStatus>(size, window.gameObject));
-			TestScene.Make<Transform>("Button", status.gameObject);
-			typeof(MessageWindow).GetField(size + "_g").SetValue(window, status);
-		}
-		var buttons = TestScene.Prefab<Transform>("globalMessageWindowButton").gameObject;
-		foreach (string name in new[] { "Cancel", "No", "Ok", "Yes" }) TestScene.Make<UIButton>(name, buttons);
-		TestScene.Prefab<EZScreenPlacement>("globalBackButton").gameObject.AddComponent<UIButton>();
 		Engine.Exceptions.Clear();
 	}
 

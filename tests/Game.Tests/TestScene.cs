@@ -97,7 +97,15 @@ static class TestScene
 		color.fadeObject = Make<SimpleSprite>("fade", color.gameObject).gameObject;
 		var panel = Prefab<WindowMaskPanel>("WindowMaskPanel");
 		panel.panelObject = Make<UIButton>("panel", panel.gameObject).gameObject;
-		var window = Prefab<MessageWindow>("MessageWindow");
+		WindowParts(Prefab<MessageWindow>("MessageWindow"));
+		var buttons = Prefab<Transform>("globalMessageWindowButton").gameObject;
+		foreach (string name in new[] { "Cancel", "No", "Ok", "Yes" }) Make<UIButton>(name, buttons).methodToInvoke = "on" + name;
+		Prefab<EZScreenPlacement>("globalBackButton").gameObject.AddComponent<UIButton>();
+	}
+
+	// A message window as its prefab holds it: the message and three sizes, each with its four buttons.
+	public static MessageWindow WindowParts(MessageWindow window)
+	{
 		window.message_g = Make<SpriteText>("message", window.gameObject);
 		foreach (string size in new[] { "s", "m", "l" })
 		{
@@ -109,8 +117,6 @@ static class TestScene
 			status.no_g = Make<UIButton>("no", status.gameObject);
 			typeof(MessageWindow).GetField(size + "_g").SetValue(window, status);
 		}
-		var buttons = Prefab<Transform>("globalMessageWindowButton").gameObject;
-		foreach (string name in new[] { "Cancel", "No", "Ok", "Yes" }) Make<UIButton>(name, buttons).methodToInvoke = "on" + name;
-		Prefab<EZScreenPlacement>("globalBackButton").gameObject.AddComponent<UIButton>();
+		return window;
 	}
 }
