@@ -50,23 +50,8 @@ public class ShopTests
 		user.updateLimits(new Hashtable { { "limits", new Hashtable { { "character", 100.0 } } } });
 		user.setResourceValue(UserStatus.resourcesCreditKeyName_g, credit);
 		TestScene.AddSceneResources();
-		new GameObject("WinCamera").AddComponent<Camera>().transform.parent = ServiceLocator<ServiceLocatorRoot>.Instance.transform;
+		TestScene.Windows();
 		new GameObject("MainCamera").AddComponent<Camera>().tag = "MainCamera";
-		var color = TestScene.Prefab<WindowMaskColor>("WindowMaskColor");
-		color.fadeObject = TestScene.Make<SimpleSprite>("fade", color.gameObject).gameObject;
-		var panel = TestScene.Prefab<WindowMaskPanel>("WindowMaskPanel");
-		panel.panelObject = TestScene.Make<UIButton>("panel", panel.gameObject).gameObject;
-		var window = TestScene.Prefab<MessageWindow>("MessageWindow");
-		window.message_g = TestScene.Make<SpriteText>("message", window.gameObject);
-		foreach (string size in new[] { "s", "m", "l" })
-		{
-			var status = Wire(TestScene.Make<MessageWindowStatus>(size, window.gameObject));
-			TestScene.Make<Transform>("Button", status.gameObject);
-			typeof(MessageWindow).GetField(size + "_g").SetValue(window, status);
-		}
-		var buttons = TestScene.Prefab<Transform>("globalMessageWindowButton").gameObject;
-		foreach (string name in new[] { "Cancel", "No", "Ok", "Yes" }) TestScene.Make<UIButton>(name, buttons);
-		TestScene.Prefab<EZScreenPlacement>("globalBackButton").gameObject.AddComponent<UIButton>();
 		Engine.Exceptions.Clear();
 	}
 
@@ -338,7 +323,9 @@ public class ShopTests
 		TestScene.Make<PackedSprite>("band", Wire(pack).gameObject);
 		TestScene.Prefab<PackedSprite>("specIcon");
 		TestScene.Prefab<AsyncLoadSprite>("boosterPackImage");
-		Wire(TestScene.Prefab<boosterPackChara>("eff_BP_2D_if_Chara_01"));
+		var chara = Wire(TestScene.Prefab<boosterPackChara>("eff_BP_2D_if_Chara_01"));
+		chara.image_g.AddComponent<MeshRenderer>();
+		chara.effect_g.AddComponent<MeshRenderer>();
 		Wire(TestScene.Prefab<boosterPackParam>("eff_BP_Busho_Param"));
 		TestScene.Prefab<Transform>("eff_BP_2D_Root");
 		TestScene.Prefab<Transform>("eff_BP_3D_Event_01");
