@@ -310,7 +310,7 @@ public class StrategyTests : IDisposable
 			{
 				var part = new GameObject(f.FieldType.IsArray ? f.Name + i : f.Name);
 				part.transform.parent = c.transform;
-				object made = type == typeof(GameObject) ? (object)part : part.AddComponent(type);
+				object made = type == typeof(GameObject) ? (object)part : type == typeof(Transform) ? part.transform : part.AddComponent(type);
 				if (made is MonoBehaviour && type.Assembly == typeof(Strategy).Assembly && !Above(c.transform).Any(t => t.GetComponent(type) != null))
 					Wire((Component)made, items, shared);
 				parts.SetValue(made, i);
@@ -655,5 +655,145 @@ public class StrategyTests : IDisposable
 			Assert.Equal(new ArrayList { "Field won: 2" }, shown["bonuses"]);
 			Assert.Equal(false, shown["victory"]);
 		}
+	}
+
+	// The siege battle settings scene: /root/bg and /root/vsSetting_Siege with the parts its Awake places, the prefabs it
+	// builds from (buttons, tabs, cards, the field panels, the norm buttons, the resource window) and the main camera.
+	static vsSetting_Siege SiegeSettings()
+	{
+		TestScene.AddSceneResources();
+		Windows();
+		foreach (string name in new[] { "generalLabel_Siege", "playerDeckBg_Siege", "enemyDeckBg_Siege", "nowPowerTitle_Siege", "NormCompleteIcon", "eff_Siege_MatchingB_Root", "eff_Siege_BlackSoul_S" })
+			TestScene.Prefab<Transform>(name);
+		foreach (string name in new[] { "goToBattle_Siege", "gotoDeckMake", "btnBattleLog_Siege", "btnBattleFieldSelect_Siege", GlobalButton.closeButtonName })
+			TestScene.Prefab<UIButton>(name);
+		TestScene.Prefab<UIButton>("btnBattleStart_Siege").methodToInvoke = "attack";
+		foreach (string name in new[] { "characterTab", "tacticsTab" })
+			TestScene.Prefab<UIRadioBtn>(name);
+		foreach (string name in new[] { GlobalButton.backButtonName, GlobalButton.politicButtonName })
+			TestScene.Prefab<UIButton>(name).gameObject.AddComponent<EZScreenPlacement>();
+		TestScene.Prefab<PackedSprite>("situation_Siege");
+		foreach (string name in new[] { "cardObject", "cardObject_icon" })
+			Wire(TestScene.Prefab<PackedSprite>(name).gameObject.AddComponent<SettingCardObj>());
+		var nameplate = TestScene.Prefab<PackedSprite>("playerName").gameObject;
+		TestScene.Make<MeshRenderer>("name", nameplate).gameObject.AddComponent<TextMesh>();
+		var cost = TestScene.Prefab<Cost>("cost").gameObject;
+		cost.AddComponent<PackedSprite>();
+		cost.AddComponent<SpriteText>();
+		foreach (string name in new[] { "siegeFieldSituation", "atkSiegeFieldSituation" })
+		{
+			var field = Wire(TestScene.Prefab<vsSetting_SiegeBattleField>(name));
+			field.decideFieldButon_.scriptWithMethodToInvoke = field;
+			field.decideFieldButon_.methodToInvoke = "decideField";
+		}
+		var norm = Wire(TestScene.Prefab<EZScreenPlacement>(vsSetting.normRewardPrefabName_).gameObject.AddComponent<NormRewardButtons>());
+		TestScene.Make<UIButton>("normRewardList", norm.gameObject);
+		var open = TestScene.Make<UIButton>("open", norm.gameObject);
+		open.scriptWithMethodToInvoke = norm;
+		open.methodToInvoke = "onOpenNormRewardWindowButton";
+		norm.openNormWindowButton_ = open.gameObject;
+		Wire(TestScene.Prefab<NormRewardWindow>("NormRewardWindow"));
+		Wire(TestScene.Prefab<RaidBossNormReward>("RewardNormWindow"));
+		Wire(TestScene.Prefab<InstantWindow>("InstantWindow"));
+		var bet = Wire(TestScene.Prefab<vsSetting_SiegeResouceWindow>("exchangeeResourceWindow_sp"));
+		foreach (var resource in new[] { bet.foodResource_, bet.woodResource_, bet.ironResource_ })
+		{
+			TestScene.Make<UIButton>("maxButton", resource.gameObject);
+			foreach (var button in new[] { resource.addButton_, resource.subButton_ })
+				button.gameObject.AddComponent<vsSetting_SiegeAddButton>().parent_ = resource;
+		}
+		bet.decideButton_.scriptWithMethodToInvoke = bet;
+		bet.decideButton_.methodToInvoke = "decide";
+
+		new GameObject("MainCamera") { tag = "MainCamera" }.AddComponent<Camera>();
+		var root = new GameObject("root");
+		root.SetActive(false);
+		TestScene.Make<PackedSprite>("bg/selectFont", root);
+		var siege = TestScene.Make<vsSetting_Siege>("vsSetting_Siege", root);
+		var go = siege.gameObject;
+		foreach (string part in new[] { "own/GameObject", "own/sumParam", "own/cost", "own/characterDeck", "own/tacticsDeck", "enemy/chara", "enemy/sumParam/atk",
+			"enemy/sumParam/int", "battleField/day", "battleField/fieldName", "battleField/fieldSituationRoot", "attack/nextPowerTitle" })
+			TestScene.Make<Transform>(part, go);
+		foreach (string part in new[] { "log/logTitle", "log/logBg" })
+			TestScene.Make<PackedSprite>(part, go);
+		siege.enemyName_ = TestScene.Make<MeshRenderer>("enemy/name", go).gameObject.AddComponent<TextMesh>();
+		siege.enemyRank_ = TestScene.Make<SpriteText>("enemy/rank", go);
+		siege.enemyRankBonus_ = TestScene.Make<SpriteText>("enemy/rankBonus", go);
+		siege.restTime_ = TestScene.Make<SpriteText>("battleField/time", go);
+		siege.point_ = TestScene.Make<SpriteText>("point", go);
+		siege.record_ = TestScene.Make<SpriteText>("record", go);
+		siege.loseRecord_ = TestScene.Make<SpriteText>("loseRecord", go);
+		siege.nextPowerText_ = TestScene.Make<SpriteText>("attack/nextPower", go);
+		siege.powerText_ = TestScene.Make<SpriteText>("attack/nowPower", go);
+		TestScene.Make<SpriteText>("font18", (siege.wons_ = TestScene.Make<Transform>("wons", go).gameObject));
+		foreach (string param in new[] { "player", "enemy" })
+			foreach (string part in new[] { "atk", "def", "int" })
+				TestScene.Make<SpriteText>(param + "Param/" + part + "/value", go);
+		siege.playerParamObject_ = go.transform.Find("playerParam").gameObject;
+		siege.enemyParamObject_ = go.transform.Find("enemyParam").gameObject;
+		siege.powerColor_ = new[] { Color.white, Color.yellow, Color.red };
+		Wire(siege);
+		root.SetActive(true);
+		return siege;
+	}
+
+	// The siege battle settings from the shipped status: the rival, today's points, the field log. Not yet charged, a field
+	// is chosen and food committed: the bet goes out, the food is paid, the battle opens and the siege norm shows its
+	// reward. Charged after wins, the attack discharges: the black souls gained are shown and the screen is rebuilt.
+	[Theory]
+	[InlineData(false)]
+	[InlineData(true)]
+	public void SiegeSettingsBetOnAFieldOrDischarge(bool charged)
+	{
+		string status = System.IO.File.ReadAllText(System.IO.Path.Combine(AppContext.BaseDirectory, "responses", "siege", "getSiegeStatus.json"));
+		TestScene.WithResponses(responses =>
+		{
+			using (var server = LoggedIn(responses))
+			{
+				Singleton<UserStatus>.Instance.updateResources(new Hashtable { { "food", new Hashtable { { "amount", 3500.0 }, { "max", 10000.0 } } } });
+				var siege = SiegeSettings();
+				Func<List<string>> logs = () => siege.logRoot_.GetComponentsInChildren<SysFontText>().Select(t => t.Text).ToList();
+				Assert.True(Engine.RunUntil(() => logs().Count == 2, 100));
+				Assert.Equal("Goro", siege.SysfontEnemyName_.sysFontText().Text);
+				Assert.Equal("Rank bonus +50%", siege.enemyRankBonus_.Text);
+				Assert.Equal("Today 300 pt / total 1500 pt", siege.point_.Text);
+				Assert.Contains("Kai attacked Main Gate: 120 pt", logs());
+				if (charged)
+				{
+					Tap(siege.attackButton_);
+					Assert.True(Engine.RunUntil(() => logs().Count == 3, 600));
+					Assert.Equal("40 black souls gained", Shown<InstantWindow>().message_g.Text);
+					Assert.Equal("4", siege.record_.Text);
+					Assert.Equal(UIButton.CONTROL_STATE.DISABLED, siege.attackButton_.controlState);
+					return;
+				}
+				Assert.Equal(UIButton.CONTROL_STATE.DISABLED, siege.battleButton_.controlState);
+				Tap(siege.GetComponentsInChildren<UIButton>().Single(b => b.methodToInvoke == "openSelectBattleField"));
+				var field = siege.battleSituationRoot_.GetComponentsInChildren<vsSetting_SiegeBattleField>().Single(f => f.Name == "1_1");
+				Tap(field.decideFieldButon_);
+				var bet = Shown<vsSetting_SiegeResouceWindow>();
+				Engine.Step(1);
+				for (int i = 0; i < 2; i++)
+				{
+					bet.foodResource_.addButton_.SendMessage("OnMouseDown");
+					bet.foodResource_.addButton_.SendMessage("OnMouseUpAsButton");
+				}
+				Assert.Equal("Attack power +2", bet.changePower_.Text);
+				Tap(bet.decideButton_);
+				Assert.True(Engine.RunUntil(() => siege.battleButton_.controlState == UIButton.CONTROL_STATE.NORMAL, 100));
+				Assert.Contains(server.Calls, c => c.Key == "siege/openingBet" && c.Value.Contains("\"food\":2000") && c.Value.Contains("\"spot\":1"));
+				Assert.Equal(1500, Singleton<UserStatus>.Instance.getResourceValue(UserStatus.resourcesFoodKeyName_g));
+				Assert.True(field.entry_.gameObject.activeSelf);
+				Assert.Equal(UIButton.CONTROL_STATE.DISABLED, siege.attackButton_.controlState);
+
+				Tap(siege.normRewardButtons_.GetComponent<NormRewardButtons>().openNormWindowButton_.GetComponent<UIButton>());
+				var norm = Shown<NormRewardWindow>();
+				Assert.True(Engine.RunUntil(() => norm.pointSprite_.Text != "", 100));
+				Assert.Equal("Next reward at 100 wins: 97 to go", norm.pointSprite_.Text);
+				var reward = norm.rewardRoot_.GetComponentsInChildren<RaidBossNormReward>().First();
+				Assert.Equal("Gold x 500", reward.name_.Text + " " + reward.amount_.Text);
+			}
+		}, charged ? new[] { "siege/getSiegeStatus", status.Replace("\"charge\":{\"spot\":-1,\"nextPower\":0,\"power\":0,\"level\":0,\"consecutiveWinCount\":0}",
+			"\"charge\":{\"spot\":1,\"nextPower\":8,\"power\":5,\"level\":1,\"consecutiveWinCount\":2}") } : new string[0]);
 	}
 }
