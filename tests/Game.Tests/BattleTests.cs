@@ -369,7 +369,7 @@ public class BattleTests : IDisposable
 			{
 				Assert.Equal(new object[] { "bot-1", true, 30, BattleCategory.Category.VS },
 					new object[] { cache.EnemyToken, cache.IsBot, cache.Cost[UserStatus.resourcesGoldKeyName_g], Singleton<BattleCategory>.Instance.category });
-				Assert.Equal(new[] { "101", "102" }, Singleton<PlayerDeckCache>.Instance.Characters.Keys.Cast<string>().OrderBy(k => k));
+				Assert.Equal(new[] { "1", "2", "3" }, Singleton<PlayerDeckCache>.Instance.Characters.Keys.Cast<string>().OrderBy(k => k));
 			}
 			else
 				Assert.True(cache.Cost == null && cache.EnemyToken == string.Empty);

@@ -6,7 +6,8 @@ using UnityEngine;
 using Xunit;
 
 // The deck part: the deck scene loading and showing the cards, sort and refine, a deck panel taking cards, deck saving,
-// an item used on a card, conflate materials priced and levelled, the inventory selling and evolving buildings.
+// an item used on a card, conflate materials priced and levelled, the inventory selling and evolving buildings; cards
+// and equipment locked, sold, stored, given a voice, their limits raised, evolved, a skill passed on, equipment conflated.
 [Collection("engine")]
 public class DeckTests
 {
@@ -33,6 +34,7 @@ public class DeckTests
 		fablic.skillRarity_ = TestScene.Make<PackedSprite>("skillRarity", fablic.gameObject);
 		var bg = TestScene.Prefab<Deck2BG>("deckBG");
 		bg.characterSprite_g = TestScene.Make<SimpleSprite>("character", bg.gameObject);
+		bg.attributeSprite_ = TestScene.Make<PackedSprite>("attribute", bg.gameObject);
 		var option = TestScene.Prefab<DeckSortAndRefineButton>("sortButton2");
 		option.spriteText_ = TestScene.Make<SpriteText>("label", option.gameObject);
 		option.spriteText_.gameObject.AddComponent<SpriteTextSetFromMsgTable>();
@@ -55,7 +57,7 @@ public class DeckTests
 	}
 
 	// The deck scene's objects as the scene wires them (deck making's slot panels left out).
-	static DeckScene MakeDeckScene(bool withPanels = false)
+	static DeckScene MakeDeckScene(bool withPanels = false, bool withEquips = false)
 	{
 		CardPrefabs();
 		var root = new GameObject("deck");
@@ -74,6 +76,11 @@ public class DeckTests
 		cards.characters_ = TestScene.Make<DeckConflateCards_Character>("characters", cards.gameObject);
 		cards.tacticses_ = TestScene.Make<DeckConflateCards_Tactics>("tactics", cards.gameObject);
 		cards.storage_ = TestScene.Make<DeckConflateCards_StrageCharacter>("storage", cards.gameObject);
+		if (withEquips)
+		{
+			cards.equips_ = TestScene.Make<DeckConflateCards_Equip>("equips", cards.gameObject);
+			deck.equipButton_ = TestScene.Make<UIRadioBtn>("equipTab", deck.gameObject);
+		}
 		var sorter = TestScene.Make<DeckSortAndRefineCharacter>("characterSort", cards.gameObject);
 		sorter.character = (DeckConflateCards_Character)cards.characters_;
 		cards.characterSortRefine_ = sorter;
@@ -108,13 +115,61 @@ public class DeckTests
 	}
 
 	// The scene loaded up to deck making (whose slot panels are prefabs not built here), then its character tab.
-	static DeckScene OpenDeck(StandInServer server, bool withPanels = false)
+	// For the growth, sale and storage screens: the global windows, the whole character preview, the equipment list.
+	static DeckScene OpenDeck(StandInServer server, bool withPanels = false, bool screens = false)
 	{
 		Login(server);
-		var deck = MakeDeckScene(withPanels);
+		if (screens)
+		{
+			// The player's card limit, as the status answer gives it.
+			Singleton<UserStatus>.Instance.updateLimits(new Hashtable { { "limits", new Hashtable { { "character", 50.0 } } } });
+			TestScene.Windows();
+			var equip = TestScene.Prefab<Deck2EquipBase>("equipBase");
+			equip.baseSprite_ = TestScene.Make<SimpleSprite>("sprite", equip.gameObject);
+			equip.skillRarity_ = TestScene.Make<PackedSprite>("rarity", equip.gameObject);
+		}
+		var deck = MakeDeckScene(withPanels, screens);
+		if (screens) FullPreview(deck);
 		Assert.True(Engine.RunUntil(() => deck.mode_.mode == DeckMode.Mode.Make, 300));
 		deck.cards_.changeCharacter();
 		return deck;
+	}
+
+	// The character preview's buttons, status texts and skill rows.
+	static void FullPreview(DeckScene deck)
+	{
+		var preview = (CharacterConflatePreview_Character)deck.preview_.characterPreview_;
+		var at = preview.gameObject;
+		Wire(preview, "conflate_", "evolution_", "reincarnation_", "skillAccession_", "item_", "voiceChange_", "protect", "protectRelease", "cancel_", "remove_", "previewSprite_");
+		preview.playSampleVoice_ = TestScene.Make<UIButton>("sample", at).gameObject.AddComponent<PlaySampleVoice>();
+		var status = preview.parameterControll_ = TestScene.Make<CharacterStatusSprites>("status", at);
+		status.SkillObjName_ = "skillRow";
+		status.skillPos_ = TestScene.Make<Transform>("status/skills", at).gameObject;
+		SkillRow(TestScene.Prefab<Transform>("skillRow").gameObject);
+	}
+
+	static CharacterConflatePreviewSkill SkillRow(GameObject at)
+	{
+		TestScene.Make<SpriteText>("name", at);
+		return at.GetComponent<CharacterConflatePreviewSkill>() ?? at.AddComponent<CharacterConflatePreviewSkill>();
+	}
+
+	static void CharacterNameRow(string prefab)
+	{
+		var row = NameRow<ConflateCharacterName>(prefab);
+		row.typeBounusSprite_ = TestScene.Make<PackedSprite>("bonus", row.gameObject);
+	}
+
+	// A name row of a screen's post (number, level, name, type, return button).
+	static T NameRow<T>(string prefab) where T : DeckPostCharacterObj
+	{
+		var row = TestScene.Prefab<T>(prefab);
+		row.number_ = TestScene.Make<SpriteText>("number", row.gameObject);
+		row.level_ = TestScene.Make<SpriteText>("level", row.gameObject);
+		row.name_ = TestScene.Make<SpriteText>("name", row.gameObject);
+		row.type_ = TestScene.Make<PackedSprite>("type", row.gameObject);
+		row.returnButton_ = TestScene.Make<UIButton>("return", row.gameObject);
+		return row;
 	}
 
 	// A deck panel as its prefab or the scene holds it: five name marks, a tactics post, no equipment posts.
@@ -148,6 +203,9 @@ public class DeckTests
 	{
 		PostPrefabs();
 		TestScene.Prefab<SpriteText>("politicSkillView");
+		var cost = TestScene.Prefab<Cost>("cost");
+		TestScene.Make<PackedSprite>("icon", cost.gameObject);
+		TestScene.Make<SpriteText>("amount", cost.gameObject);
 		var atk = Fill(TestScene.Prefab<DeckPostPanelAttack>("AtkSlot"), DeckType.AttackDeck);
 		atk.costObj_ = TestScene.Make<BattleCost>("cost", atk.gameObject);
 		atk.attention_ = TestScene.Make<SimpleSprite>("attention", atk.gameObject).gameObject;
@@ -205,11 +263,6 @@ public class DeckTests
 		}
 	}
 
-	// Every deck the slot panels read: leaders card 3 (attack), 4 (defence) and 1 (quest); the others empty.
-	const string Decks = "{\"avatar\":{\"id\":\"3\",\"grade\":1},\"bonus\":{\"2\":{\"atk\":2}},\"isEntrySiege\":false,"
-		+ "\"attack\":{\"0\":{\"ids\":{\"4\":\"3\"}}},\"defense\":{\"0\":{\"ids\":{\"4\":\"4\"}}},\"politic\":{\"0\":{}},\"strategy\":{\"0\":{},\"1\":{}},\"siege\":{\"0\":{},\"1\":{}},"
-		+ "\"quest\":{\"0\":{\"ids\":{\"4\":\"1\"},\"tactics\":{},\"equip\":{}}}}";
-
 	[Fact]
 	public void DeckMakingSavesTheEditedDecks()
 	{
@@ -220,30 +273,34 @@ public class DeckTests
 				var deck = OpenDeck(server, true);
 				var make = (DeckMake)deck.mode_.deckMake_;
 				// The quest panel opens first with its saved leader. Left with nothing edited, nothing is saved.
-				Assert.Equal("1", make.questPanel_.CharacterPosts_[4].PostCharacterList[0].ParentBase.Status.Id);
+				Assert.Equal("2", make.questPanel_.CharacterPosts_[4].PostCharacterList[0].ParentBase.Status.Id);
 				bool? closed = null;
 				make.endCall(ok => closed = ok);
 				Assert.True(Engine.RunUntil(() => closed != null, 200));
 				Assert.True(closed.Value);
 				Assert.DoesNotContain(server.Calls, c => c.Key == "deck/setDecks");
-				// Card 2 goes into the quest deck's first slot: now the decks are saved.
-				Assert.True(deck.getCharacter("2", false).LastFablic.posting(make.questPanel_.CharacterPosts_[0], false));
+				// Every panel now holds its saved cards: the attack deck's leader (grade 1, level 10) costs 30 gold.
+				var cost = make.Panels.OfType<DeckPostPanelAttack>().Single().costObj_.CostList.Single();
+				Assert.Equal(new object[] { "gold", "30" }, new object[] { cost.Type, cost.GetComponentInChildren<SpriteText>().Text });
+				// Card 4 goes into the quest deck's first slot: now the decks are saved.
+				Assert.True(deck.getCharacter("4", false).LastFablic.posting(make.questPanel_.CharacterPosts_[0], false));
 				closed = null;
 				make.endCall(ok => closed = ok);
 				Assert.True(Engine.RunUntil(() => closed != null, 200));
 				Assert.True(closed.Value);
 				var sent = server.Calls.Single(c => c.Key == "deck/setDecks").Value;
-				// Each deck goes back slot by slot: the quest deck with card 2 added, the attack deck as it was.
+				// Each deck goes back slot by slot: the quest deck with card 4 added, the attack and defence decks as they were.
 				var decks = System.Text.Json.JsonDocument.Parse(sent).RootElement.GetProperty("decks");
 				var quest = decks.GetProperty("quest").GetProperty("0").GetProperty("ids");
-				Assert.Equal(2, quest.GetProperty("0").GetInt32());
-				Assert.Equal(1, quest.GetProperty("4").GetInt32());
+				Assert.Equal(4, quest.GetProperty("0").GetInt32());
+				Assert.Equal(2, quest.GetProperty("4").GetInt32());
 				Assert.Equal("empty", quest.GetProperty("1").GetString());
 				Assert.Equal(3, decks.GetProperty("attack").GetProperty("0").GetProperty("ids").GetProperty("4").GetInt32());
+				Assert.Equal(1, decks.GetProperty("defense").GetProperty("0").GetProperty("ids").GetProperty("4").GetInt32());
 				// The server's attack warning code becomes the scene's warning message.
 				Assert.Equal("DECK_MSG_WARNING_TACTICS", deck.mode_.deckWarning);
 			}
-		}, "deck/getDecks", Decks, "deck/setDecks", "{\"attackDeckWarning\":{\"0\":\"slotEmpty\"}}");
+		}, "deck/setDecks", "{\"attackDeckWarning\":{\"0\":\"slotEmpty\"}}");
 	}
 
 	static void Tap(AutoSpriteControlBase control)
@@ -471,13 +528,7 @@ public class DeckTests
 	// labels): base and material posts, the shared money and buttons, Deck2Back's conflate backdrop.
 	static DeckConflate_Conflate MakeConflate(DeckScene deck)
 	{
-		var name = TestScene.Prefab<ConflateCharacterName>("characterName");
-		name.number_ = TestScene.Make<SpriteText>("number", name.gameObject);
-		name.level_ = TestScene.Make<SpriteText>("level", name.gameObject);
-		name.name_ = TestScene.Make<SpriteText>("name", name.gameObject);
-		name.type_ = TestScene.Make<PackedSprite>("type", name.gameObject);
-		name.typeBounusSprite_ = TestScene.Make<PackedSprite>("bonus", name.gameObject);
-		name.returnButton_ = TestScene.Make<UIButton>("return", name.gameObject);
+		CharacterNameRow("characterName");
 		var back = deck.GetComponentInChildren<Deck2Back>();
 		back.deckConflate_g = TestScene.Make<Deck2Conflate>("conflateBack", back.gameObject);
 		back.deckConflate_g.maskObj_ = TestScene.Make<UIButton>("mask", back.deckConflate_g.gameObject);
@@ -518,7 +569,11 @@ public class DeckTests
 		return button;
 	}
 
-	// The decks of deck making's test, the defence deck left empty so that card 4 is free to be a material.
+	// The decks of the conflate test: leaders card 3 (attack) and 1 (quest), the others empty, so that cards 2 and 4 are free.
+	const string Decks = "{\"avatar\":{\"id\":\"3\",\"grade\":1},\"bonus\":{\"2\":{\"atk\":2}},\"isEntrySiege\":false,"
+		+ "\"attack\":{\"0\":{\"ids\":{\"4\":\"3\"}}},\"defense\":{\"0\":{}},\"politic\":{\"0\":{}},\"strategy\":{\"0\":{},\"1\":{}},\"siege\":{\"0\":{},\"1\":{}},"
+		+ "\"quest\":{\"0\":{\"ids\":{\"4\":\"1\"},\"tactics\":{},\"equip\":{}}}}";
+
 	[Fact]
 	public void ConflateShowsThePredictedLevelAndCost()
 	{
@@ -549,6 +604,424 @@ public class DeckTests
 				Assert.Equal(Color.red, money.Color);
 				Assert.Equal(UIButton.CONTROL_STATE.DISABLED, conflate.conflateDecision_.controlState);
 			}
-		}, "deck/getDecks", Decks.Replace("{\"4\":\"4\"}", "{}"));
+		}, "deck/getDecks", Decks);
+	}
+
+	// The message window on top, once it has opened.
+	static MessageWindow Shown()
+	{
+		Engine.Step(3);
+		var shown = UnityEngine.Object.FindObjectsOfType(typeof(MessageWindow)).Cast<MessageWindow>().Last();
+		return shown;
+	}
+
+	// Its OK (or Yes) button, whichever size of window is showing.
+	static void Ok(MessageWindow window)
+	{
+		var status = new[] { window.s_g, window.m_g, window.l_g }.First(w => w.gameObject.activeInHierarchy);
+		Tap(status.ok_g.gameObject.activeInHierarchy ? status.ok_g : status.yes_g);
+	}
+
+	static string Sent(StandInServer server, string api)
+	{
+		Assert.True(Engine.RunUntil(() => server.Calls.Any(c => c.Key == api), 100));
+		return server.Calls.Single(c => c.Key == api).Value;
+	}
+
+	static int Gold { get { return Singleton<UserStatus>.Instance.getResourceValue(UserStatus.resourcesGoldKeyName_g); } }
+
+	static int Credit
+	{
+		get { return Singleton<UserStatus>.Instance.getResourceValue(UserStatus.resourcesCreditKeyName_g); }
+		set { Singleton<UserStatus>.Instance.updateResources(new Hashtable { { "credit", new Hashtable { { "amount", (double)value }, { "max", 100000.0 } } } }); }
+	}
+
+	// Each named field of a screen object gets a child object of the field's type, named after the field.
+	static void Wire(Component screen, params string[] fields)
+	{
+		foreach (string name in fields)
+		{
+			var field = screen.GetType().GetField(name);
+			var child = new GameObject(name);
+			child.transform.parent = screen.transform;
+			field.SetValue(screen, field.FieldType == typeof(GameObject) ? (object)child : child.GetComponent(field.FieldType) ?? child.AddComponent(field.FieldType));
+		}
+	}
+
+	// A mode panel under the deck mode, made inactive so that its fields are set before it wakes.
+	static T ModePanel<T>(DeckScene deck) where T : Component
+	{
+		var root = new GameObject(typeof(T).Name);
+		root.SetActive(false);
+		root.transform.parent = deck.mode_.transform;
+		return root.AddComponent<T>();
+	}
+
+	static DeckConflateCommon Common(DeckScene deck, GameObject at)
+	{
+		var common = TestScene.Make<DeckConflateCommon>("common", at);
+		common.deckScene_ = deck;
+		common.commonObjs = new GameObject("commonObjs");
+		common.autoSetButton = Labelled("auto", at);
+		return common;
+	}
+
+	[Fact]
+	public void CardsAndEquipmentAreLockedAndUnlocked()
+	{
+		using (var server = new StandInServer())
+		{
+			var deck = OpenDeck(server, true, true);
+			var character = (CharacterConflatePreview_Character)deck.preview_.characterPreview_;
+			var equipment = TestScene.Make<CharacterConflatePreview_Equip>("Equipment", deck.preview_.gameObject);
+			Wire(equipment, "protect", "protectRelease");
+			// Card 4 is locked, card 1 (locked from the start) unlocked; then equipment 22 is locked.
+			var four = (CharacterStatus)deck.getCharacter("4", false).Status;
+			var one = (CharacterStatus)deck.getCharacter("1", false).Status;
+			Assert.True(one.Protect);
+			character.Fablic = deck.getCharacter("4", false).LastFablic;
+			character.protectCard();
+			Assert.True(Engine.RunUntil(() => four.Protect && !character.IsChangingProtect, 100));
+			character.Fablic = deck.getCharacter("1", false).LastFablic;
+			character.protectReleaseCard();
+			Assert.True(Engine.RunUntil(() => !one.Protect && !character.IsChangingProtect, 100));
+			var equip = (EquipStatus)deck.getEquip("22", false).Status;
+			equipment.Fablic = deck.getEquip("22", false).LastFablic;
+			equipment.protectCard();
+			Assert.True(Engine.RunUntil(() => equip.Protect && !equipment.IsChangingProtect, 100));
+			Assert.Equal(new[] { "{\"characterIds\":[\"4\"],\"enable\":true}", "{\"characterIds\":[\"1\"],\"enable\":false}" },
+				server.Calls.Where(c => c.Key == "deck/setCharacterProtect").Select(c => Without(c.Value, "token")));
+			Assert.Equal("{\"enable\":true,\"equipIds\":[\"22\"]}", Without(Sent(server, "deck/setEquipProtect"), "token"));
+		}
+	}
+
+	// The request's parameters in name order, one left out.
+	static string Without(string json, string left)
+	{
+		var keys = System.Text.Json.JsonDocument.Parse(json).RootElement.EnumerateObject().Where(p => p.Name != left).OrderBy(p => p.Name);
+		return "{" + string.Join(",", keys.Select(p => "\"" + p.Name + "\":" + p.Value.GetRawText())) + "}";
+	}
+
+	[Fact]
+	public void SaleSellsThePostedCardForGold()
+	{
+		using (var server = new StandInServer())
+		{
+			var deck = OpenDeck(server, true, true);
+			var row = NameRow<DeckSaleFablicObj>("saleCharacterName2");
+			row.price_ = TestScene.Make<SpriteText>("price", row.gameObject);
+			TestScene.Prefab<DeckSaleTacticsObj>("saleTacticsName2");
+			var sale = ModePanel<DeckSale>(deck);
+			var at = sale.gameObject;
+			Wire(sale, "haveMoneyText_", "sumSaleText_", "sumDeliveryText_", "deliveryRankText_", "deliveryObj_", "saleObj_", "deliveryCallButton_",
+				"saleCallButton_", "toDeliveryButton_", "toSaleButton_", "title_", "cancelButton_");
+			var characters = sale.characterSale_ = TestScene.Make<DeckSale_Character>("character", at);
+			characters.common_ = Common(deck, at);
+			characters.salePost_Character = TestScene.Make<CharacterConflatePost>("post", characters.gameObject);
+			characters.salePost_Character.baseType = BaseType.Character;
+			characters.deckScene_ = deck;
+			characters.nameRootPos_ = TestScene.Make<Transform>("names", characters.gameObject);
+			sale.tacticsSale_ = TestScene.Make<DeckSale_Tactics>("tactics", at);
+			sale.tacticsSale_.salePost_Tactics = TestScene.Make<CharacterConflatePost>("post", sale.tacticsSale_.gameObject);
+			// The back panel's decision buttons, which a posted card enables.
+			var back = deck.GetComponentInChildren<Deck2Back>();
+			back.deckSale_g = TestScene.Make<Deck2Sale>("saleBack", back.gameObject);
+			var buttons = back.deckSale_g.deckBackButton_ = TestScene.Make<Deck2BackButton>("buttons", back.deckSale_g.gameObject);
+			buttons.decisionButton_g = TestScene.Make<UIButton>("decision", buttons.gameObject);
+			buttons.clearButton_g = TestScene.Make<UIButton>("clear", buttons.gameObject);
+			deck.mode_.sale_ = sale;
+			at.SetActive(true);
+			Engine.Step(1);
+			deck.mode_.changeMode(DeckMode.Mode.Sale);
+			// Card 4 is free; card 3 leads the attack deck and stays. Card 4 sells for its table price.
+			foreach (string id in new[] { "4", "3" })
+				deck.mode_.ModeObj.doubleClick(deck.getCharacter(id, false).LastFablic, false);
+			Assert.Equal(new[] { "4" }, characters.salePost_Character.PostCharacterList.Select(f => f.ParentBase.Status.Id));
+			Assert.Equal("100", sale.SumPriceText.Text);
+			int gold = Gold;
+			sale.Sale();
+			var confirm = Shown();
+			Assert.Equal("Sell 1 cards? Gold " + gold + " > " + (gold + 100), confirm.message_g.Text);
+			Ok(confirm);
+			Assert.Equal("{\"characterIds\":[4]}", Without(Sent(server, "deck/sellCharacters"), "token"));
+			Assert.True(Engine.RunUntil(() => Gold == gold + 100, 100));
+			Assert.Equal(new[] { "3", "2", "1" }, deck.cards_.characters_.StatusList.Select(c => c.Id));
+		}
+	}
+
+	[Fact]
+	public void StorageTakesCardsInAndGivesThemBack()
+	{
+		using (var server = new StandInServer())
+		{
+			var deck = OpenDeck(server, true, true);
+			CharacterNameRow("characterName");
+			deck.maskObj_ = new GameObject("mask");
+			var storage = ModePanel<DeckStorage>(deck);
+			var at = storage.gameObject;
+			Wire(storage, "movePost_", "nameRootPos_", "vacancySpaceText_", "vacancySpace0Text_", "moveInfo_", "moveButton_", "loadingText_", "viewModeText_", "cancelButton_");
+			storage.movePost_.baseType = BaseType.Character;
+			storage.common_ = Common(deck, at);
+			deck.mode_.storage_ = storage;
+			at.SetActive(true);
+			Engine.Step(1);
+			// Storage opens after a warning of its one-hour wait (the store info's interval), and lists the stored card 5.
+			deck.mode_.changeDeckStorage();
+			var warning = Shown();
+			Assert.Equal("Once opened, storage stays shut for 1 h.", warning.message_g.Text);
+			Ok(warning);
+			Assert.True(Engine.RunUntil(() => deck.mode_.mode == DeckMode.Mode.Storage, 400));
+			Assert.Equal(new[] { "5" }, deck.cards_.storage_.StatusList.Select(c => c.Id));
+			// Card 4 goes in (card 3, a deck leader, stays out), then card 5 comes back.
+			foreach (string id in new[] { "4", "3" })
+				deck.mode_.ModeObj.doubleClick(deck.getCharacter(id, false).LastFablic, false);
+			storage.moveCharacters();
+			deck.changeStorageFromButton();
+			deck.mode_.ModeObj.doubleClick(deck.cards_.storage_.getCard("5", false).LastFablic, false);
+			storage.moveCharacters();
+			Assert.Equal(new[] { "5", "3", "2", "1" }, deck.cards_.characters_.StatusList.Select(c => c.Id));
+			Assert.Equal(new[] { "4" }, deck.cards_.storage_.StatusList.Select(c => c.Id));
+			// Leaving sends both moves once the player agrees to the wait.
+			deck.mode_.changeMode(DeckMode.Mode.Make);
+			Ok(Shown());
+			Assert.Equal("{\"toCharacterIds\":[\"5\"],\"toStoreIds\":[\"4\"]}", Without(Sent(server, "deck/transferStoreCharacters"), "token"));
+			Assert.True(Engine.RunUntil(() => deck.mode_.mode == DeckMode.Mode.Make, 300));
+		}
+	}
+
+	[Fact]
+	public void VoiceIsChangedForCredit()
+	{
+		using (var server = new StandInServer())
+		{
+			var deck = OpenDeck(server, true, true);
+			Credit = 500;
+			var pages = TestScene.Prefab<VoiceSelBg>("VoiceSelBg");
+			pages.NextButton_ = TestScene.Make<UIButton>("next", pages.gameObject);
+			pages.PrevButton_ = TestScene.Make<UIButton>("prev", pages.gameObject);
+			var actor = TestScene.Prefab<DeckChangeVoice_selectingActor>("voiceActor2");
+			Wire(actor, "playVoiceButton", "changeButton", "coinButton", "VoiceDefault", "actorText", "NowSetting", "cost");
+			TestScene.Make<PackedSprite>("cost/icon", actor.gameObject);
+			TestScene.Make<SpriteText>("cost/amount", actor.gameObject);
+			var voice = ModePanel<DeckChangeVoice>(deck);
+			var at = voice.gameObject;
+			Wire(voice, "maskObj_", "characterBustSprite_", "characterNameSprite_", "voiceType_", "rootObj_", "pageButton_", "pageSprite_");
+			deck.mode_.voice_ = voice;
+			at.SetActive(true);
+			Engine.Step(1);
+			// Card 2 speaks with its default voice; the other voice of its category costs 100 credit.
+			deck.ClickCardFablic(deck.getCharacter("2", false).LastFablic);
+			deck.mode_.changeMode(DeckMode.Mode.Voice);
+			Engine.Step(1);
+			var actors = voice.GetComponentsInChildren<DeckChangeVoice_selectingActor>();
+			Assert.Equal(new[] { "Actor A", "Actor B" }, actors.Select(a => a.actorText.Text));
+			Assert.Equal(new[] { DeckChangeVoice_selectingActor.VoiceStatus.Setting, DeckChangeVoice_selectingActor.VoiceStatus.Other }, actors.Select(a => a.VoiceState));
+			Tap(actors[1].changeButton);
+			var confirm = Shown();
+			Assert.Equal("Change the voice from Actor A to Actor B? Credit 500 > 400", confirm.message_g.Text);
+			Ok(confirm);
+			Ok(Shown());
+			Assert.Equal("{\"characterId\":\"2\",\"voiceId\":\"chara_voice_002\"}", Without(Sent(server, "deck/setCharacterVoice"), "token"));
+			// The server's balance and the card's new voice come back.
+			Assert.True(Engine.RunUntil(() => Credit == 400, 100));
+			Assert.Equal("chara_voice_002", ((CharacterStatus)deck.getCharacter("2", false).Status).Voice);
+			Assert.Equal("The voice is now Actor B instead of Actor A. Credit 500 > 400", Shown().message_g.Text);
+		}
+	}
+
+	[Fact]
+	public void CardAndStorageLimitsAreRaisedForCredit()
+	{
+		using (var server = new StandInServer())
+		{
+			var deck = OpenDeck(server, true, true);
+			Credit = 500;
+			deck.GetComponentInChildren<Deck2Back>().deckSelect_g = TestScene.Make<Deck2SelectWindow>("select", deck.gameObject);
+			var window = TestScene.Prefab<DeckAddMaxCharacterWindow>("DeckAddCharacterWindow2");
+			Wire(window, "creditText_", "titleText_", "offsetRB");
+			var row = TestScene.Make<DeckAddMaxCharacterObject>("row", window.gameObject);
+			window.listObject_ = row.gameObject;
+			Wire(row, "cost_", "nameText_");
+			TestScene.Make<PackedSprite>("cost_/icon", row.gameObject);
+			TestScene.Make<SpriteText>("cost_/amount", row.gameObject);
+			row.buyButton_ = Labelled("buy", row.gameObject);
+			TestScene.Prefab<SimpleSprite>("bgTape");
+			var instant = TestScene.Prefab<InstantWindow>("InstantWindow");
+			instant.message_g = TestScene.Make<SpriteText>("message", instant.gameObject);
+			var raise = TestScene.Make<DeckAddMaxCharacter>("raise", deck.gameObject);
+			Wire(raise, "addCharacterLimit_", "addStorageCharacterLimit_");
+			raise.deckScene_ = deck;
+			raise.cards_ = deck.cards_;
+			Engine.Step(1);
+			// Each raise of the table is offered; the card raise is bought, then (its own now running) the storage raise.
+			foreach (string pick in new[] { "10 more cards for 30 days", "10 more stored cards for 30 days" })
+			{
+				raise.createAddCharacterWindow();
+				Engine.Step(2);
+				var rows = UnityEngine.Object.FindObjectsOfType(typeof(DeckAddMaxCharacterObject)).Cast<DeckAddMaxCharacterObject>().Where(r => r.gameObject.activeInHierarchy).ToList();
+				Assert.Equal(new[] { "10 more cards for 30 days", "10 more stored cards for 30 days" }, rows.Select(r => r.nameText_.Text));
+				Assert.Equal(pick.Contains("stored"), rows[0].buyButton_.controlState == UIButton.CONTROL_STATE.DISABLED);
+				rows.Single(r => r.nameText_.Text == pick).pressBuyButton();
+				Ok(Shown());
+				Assert.True(Engine.RunUntil(() => UnityEngine.Object.FindObjectOfType(typeof(InstantWindow)) != null, 100));
+				Engine.Step(10);
+			}
+			Assert.Equal(new[] { "{\"enlargeId\":\"enlarge_001\"}", "{\"enlargeId\":\"enlarge_002\"}" },
+				server.Calls.Where(c => c.Key == "deck/enlargeCharacterLimit" || c.Key == "deck/extendCharacterStore").Select(c => Without(c.Value, "token")));
+			// Each costs its table credit; the card list takes the server's new limit, the storage its new slots.
+			Assert.Equal(300, Credit);
+			Assert.Equal(60, deck.cards_.characters_.ListMaxNum);
+			Assert.Equal(10.0, deck.StorageInfoHash["extendSlot"]);
+			Assert.Equal("Card limit raised until 2023/12/15 07:13.", raise.addCharacterLimit_.Text);
+		}
+	}
+
+	// A growth screen (evolution, skill, equipment conflate) as the deck mode holds it: its posts, odds and
+	// item, the shared money and buttons, and the back panel's close button.
+	static T Growth<T>(DeckScene deck) where T : DeckConflate
+	{
+		var back = deck.GetComponentInChildren<Deck2Back>();
+		back.deckBackButton_g = TestScene.Make<Deck2BackButton>("backButtons", back.gameObject);
+		back.deckBackButton_g.closeButton_g = TestScene.Make<UIButton>("close", back.deckBackButton_g.gameObject);
+		var panel = ModePanel<T>(deck);
+		var at = panel.gameObject;
+		panel.rootPost = TestScene.Make<CharacterConflatePost>("root", at);
+		panel.leafPost = TestScene.Make<CharacterConflatePost>("leaf", at);
+		panel.rootPost.baseType = panel.leafPost.baseType = BaseType.Character;
+		panel.rootPost.OneCharacter = panel.leafPost.OneCharacter = true;
+		panel.itemButton_ = Labelled("item", at);
+		panel.nonItemUseAttention_ = new GameObject("noItem");
+		panel.oddsSprite_ = TestScene.Make<SpriteText>("odds", at);
+		var common = panel.common = Common(deck, at);
+		common.caneclButton = TestScene.Make<UIButton>("cancel", at);
+		common.maskObj_ = TestScene.Make<UIButton>("mask", at);
+		common.effectRoot_ = TestScene.Make<BoxCollider>("effects", at).transform;
+		common.itemSelect_ = new GameObject("itemSelect");
+		common.itemSelect_.SetActive(false);
+		common.moneyObj = TestScene.Make<MoneyView>("money", at);
+		common.moneyObj.haveMoneyText = TestScene.Make<SpriteText>("have", common.moneyObj.gameObject);
+		common.moneyObj.needMoneyText = TestScene.Make<SpriteText>("need", common.moneyObj.gameObject);
+		return panel;
+	}
+
+	// The screen opened on the previewed card, with the materials double-clicked into it.
+	static void Grow(DeckScene deck, DeckModeObject panel, DeckMode.Mode mode, CharacterConflateBase root, params CharacterConflateBase[] materials)
+	{
+		panel.gameObject.SetActive(true);
+		Engine.Step(1);
+		Singleton<UserStatus>.Instance.setResourceValue(UserStatus.resourcesGoldKeyName_g, 1000);
+		deck.ClickCardFablic(root.LastFablic);
+		deck.mode_.changeMode(mode);
+		foreach (var material in materials)
+			deck.mode_.ModeObj.doubleClick(material.LastFablic, false);
+	}
+
+	[Fact]
+	public void EvolutionSendsItsMaterialAndPays()
+	{
+		string cards = System.IO.File.ReadAllText(System.IO.Path.Combine(System.AppContext.BaseDirectory, "responses", "common", "getCharacters.json"));
+		TestScene.WithResponses(responses =>
+		{
+			using (var server = new StandInServer(responses))
+			{
+				var deck = OpenDeck(server, true, true);
+				var evolution = Growth<DeckConflate_Evo>(deck);
+				Wire(evolution, "conflateDecision_", "evoFont_", "success_");
+				deck.mode_.deckEvo_ = evolution;
+				// Card 1 at its grade's level cap takes card 4, the same character, for the grade's 200 gold.
+				Grow(deck, evolution, DeckMode.Mode.Conflate_Evolution, deck.getCharacter("1", false), deck.getCharacter("4", false));
+				Assert.Equal("200", evolution.common.moneyObj.needMoneyText.Text);
+				Assert.Equal(UIButton.CONTROL_STATE.NORMAL, evolution.conflateDecision_.controlState);
+				evolution.evolutionFablicRun();
+				Ok(Shown());
+				Assert.Equal("{\"baseId\":1,\"itemId\":\"empty\",\"materialId\":4}", Without(Sent(server, "deck/gradeUpCharacter"), "token"));
+				Assert.True(Engine.RunUntil(() => Gold == 800, 100));
+				Assert.True(evolution.IsEvolutionEffect);
+			}
+		}, "common/getCharacters", cards.Replace("\"level\":5,\"atk\":100", "\"level\":10,\"atk\":100"));
+	}
+
+	static DeckConflate_Skill_SkillObj SkillColumn(string name, GameObject at, bool root)
+	{
+		var column = TestScene.Make<DeckConflate_Skill_SkillObj>(name, at);
+		column.isRootCharacter_ = root;
+		column.buttons_ = Enumerable.Range(0, 3).Select(i =>
+		{
+			var button = TestScene.Make<UIButton>("slot" + i, column.gameObject);
+			TestScene.Make<PackedSprite>("lock", button.gameObject);
+			button.gameObject.AddComponent<BoxCollider>();
+			return button;
+		}).ToArray();
+		column.selecting = TestScene.Make<PackedSprite>("selecting", column.gameObject);
+		return column;
+	}
+
+	[Fact]
+	public void SkillIsPassedOnForItsCost()
+	{
+		using (var server = new StandInServer())
+		{
+			var deck = OpenDeck(server, true, true);
+			SkillRow(TestScene.Prefab<Transform>("skillConflate_SkillObj").gameObject);
+			var confirm = TestScene.Prefab<SkillConfimationWindow>("skillAccessionConfimationWindow");
+			confirm.confimationText_ = TestScene.Make<SpriteText>("text", confirm.gameObject);
+			confirm.prevSkill_ = Enumerable.Range(0, 3).Select(i => SkillRow(TestScene.Make<Transform>("before" + i, confirm.gameObject).gameObject)).ToArray();
+			confirm.nextSkill_ = Enumerable.Range(0, 3).Select(i => SkillRow(TestScene.Make<Transform>("after" + i, confirm.gameObject).gameObject)).ToArray();
+			var skill = Growth<DeckConflate_Skill>(deck);
+			var at = skill.gameObject;
+			Wire(skill, "conflateDecision_", "skillFont_", "success_");
+			skill.rootSkill_ = SkillColumn("rootSkills", at, true);
+			skill.leafSkill_ = SkillColumn("leafSkills", at, false);
+			skill.accessPointRoot_ = new GameObject("points");
+			TestScene.Make<Transform>("lit", TestScene.Make<PackedSprite>("point", skill.accessPointRoot_).gameObject);
+			deck.mode_.deckSkill_ = skill;
+			// Card 2 (skill_01) takes card 4's skill_02 into the same slot, for the skill's 100 gold.
+			var leaf = deck.getCharacter("4", false);
+			Grow(deck, skill, DeckMode.Mode.Conflate_Skill, deck.getCharacter("2", false), leaf);
+			int slot = System.Array.FindIndex(((CharacterStatus)leaf.Status).Skill, k => k.id_ == "skill_02");
+			Tap(skill.leafSkill_.buttons_[slot]);
+			Assert.Equal("100", skill.common.moneyObj.needMoneyText.Text);
+			Assert.Equal(UIButton.CONTROL_STATE.NORMAL, skill.conflateDecision_.controlState);
+			skill.accessionRun();
+			Engine.Step(2);
+			var window = (SkillConfimationWindow)UnityEngine.Object.FindObjectOfType(typeof(SkillConfimationWindow));
+			Assert.StartsWith("Pass on Volley?", window.confimationText_.Text);
+			window.OkCloseWindow();
+			Assert.Equal("{\"destCharacterId\":2,\"destSkillSlot\":0,\"potionId\":\"empty\",\"srcCharacterId\":4,\"srcSkillSlot\":0}",
+				Without(Sent(server, "deck/inheritCharacterSkill"), "token"));
+			Assert.True(Engine.RunUntil(() => Gold == 900, 100));
+			Assert.True(skill.IsSkillEffect);
+		}
+	}
+
+	[Fact]
+	public void EquipmentIsConflatedForItsCost()
+	{
+		using (var server = new StandInServer())
+		{
+			var deck = OpenDeck(server, true, true);
+			var equipment = TestScene.Make<CharacterConflatePreview_Equip>("Equipment", deck.preview_.gameObject);
+			Wire(equipment, "conflate_", "evolution_", "accession_", "skillAccession_", "protect", "protectRelease", "cancel_", "remove_", "previewSprite_");
+			deck.preview_.equipPreview_ = equipment;
+			var back = deck.GetComponentInChildren<Deck2Back>();
+			back.deckEquipConflate_g = TestScene.Make<Deck2EquipConflate>("equipConflateBack", back.gameObject);
+			back.deckEquipConflate_g.maskObj_ = TestScene.Make<UIButton>("mask", back.deckEquipConflate_g.gameObject);
+			CharacterNameRow("equipmentName");
+			var conflate = Growth<DeckEquip_Conflate>(deck);
+			conflate.rootPost.baseType = conflate.leafPost.baseType = BaseType.Equip;
+			conflate.leafPost.OneCharacter = false;
+			Wire(conflate, "nameRootPos_", "conflateDecision_", "prospectiveExpText");
+			deck.mode_.equipConflate_ = conflate;
+			// Equipment 22 (level 3) takes 21 and 23: level 4 for 120 gold.
+			deck.changeEquipmentFromButton();
+			Grow(deck, conflate, DeckMode.Mode.EquipConflate, deck.getEquip("22", false), deck.getEquip("21", false), deck.getEquip("23", false));
+			Assert.Equal("3>4", conflate.prospectiveExpText.Text);
+			Assert.Equal("120", conflate.common.moneyObj.needMoneyText.Text);
+			conflate.conflateFablicRun();
+			Ok(Shown());
+			Assert.Equal("{\"baseId\":22,\"itemId\":\"empty\",\"materialIds\":[21,23]}", Without(Sent(server, "deck/powerUpEquip"), "token"));
+			Assert.True(Engine.RunUntil(() => Gold == 880, 100));
+			Assert.True(conflate.IsConflateEffect);
+		}
 	}
 }

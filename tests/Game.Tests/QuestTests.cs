@@ -193,10 +193,10 @@ public class QuestTests
 			var stats = new[] { "attack", "defence", "intelligence" }.Select(n => Text(n, deck.gameObject)).ToArray();
 			deck.setup();
 
-			Assert.Equal(new[] { "150", "120", "140" }, stats.Select(t => t.Text));
+			Assert.Equal(new[] { "600", "240", "200" }, stats.Select(t => t.Text));
 			Assert.Equal(2, server.Calls.Count(c => c.Key == "quest/getQuestProgress"));
 			var ids = (ArrayList)((Hashtable)MiniJSON.JsonDecode(server.Calls.Last(c => c.Key == "common/getSelectCharacters").Value))["ids"];
-			Assert.Equal(new[] { 101.0, 102.0 }, ids.Cast<object>().Select(Convert.ToDouble).OrderBy(x => x));
+			Assert.Equal(new[] { 2.0 }, ids.Cast<object>().Select(Convert.ToDouble).OrderBy(x => x));
 		}
 	}
 
