@@ -306,15 +306,14 @@ public class DeckMake : DeckModeObject
         Hashtable strategyTable = (Hashtable)deckTable[bigWarDeckKey_];
         Hashtable siegeTable = (Hashtable)deckTable[siegeDeckKey_];
 
-        // Keys are slot indices stored as strings. The loop breaks at the first index past the
-        // created slots, so this relies on the table enumerating keys in ascending order;
-        // Hashtable does not guarantee that order.
+        // Keys are slot indices stored as strings; an index past the created slots is skipped,
+        // whatever order the table enumerates its keys in.
         foreach (DictionaryEntry item in atkTable)
         {
             int index = int.Parse(item.Key.ToString());
             if (index >= atkPanelList_.Count)
             {
-                break;
+                continue;
             }
             atkPanelList_[index].InitCardData = (Hashtable)item.Value;
         }
@@ -324,7 +323,7 @@ public class DeckMake : DeckModeObject
             int index = int.Parse(item.Key.ToString());
             if (index >= polPanelList_.Count)
             {
-                break;
+                continue;
             }
             polPanelList_[index].InitCardData = (Hashtable)item.Value;
         }

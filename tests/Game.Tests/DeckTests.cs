@@ -279,8 +279,8 @@ public class DeckTests
 				Assert.True(Engine.RunUntil(() => closed != null, 200));
 				Assert.True(closed.Value);
 				Assert.DoesNotContain(server.Calls, c => c.Key == "deck/setDecks");
-				// Every panel now holds its saved cards: the attack deck's leader (grade 1, level 10) costs 30 gold.
-				var cost = make.Panels.OfType<DeckPostPanelAttack>().Single().costObj_.CostList.Single();
+				// Every panel now holds its saved cards: the first attack deck's leader (grade 1, level 10) costs 30 gold.
+				var cost = make.Panels.OfType<DeckPostPanelAttack>().First().costObj_.CostList.Single();
 				Assert.Equal(new object[] { "gold", "30" }, new object[] { cost.Type, cost.GetComponentInChildren<SpriteText>().Text });
 				// Card 4 goes into the quest deck's first slot: now the decks are saved.
 				Assert.True(deck.getCharacter("4", false).LastFablic.posting(make.questPanel_.CharacterPosts_[0], false));
