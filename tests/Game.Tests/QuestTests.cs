@@ -568,12 +568,11 @@ public class QuestTests
 			Assert.Equal(2000, own.Hp);
 			Assert.True(scene.bossInfo_.toBattle_own.active);
 
-			// Back to the list, which is asked for again, and a friend's boss attacked.
+			// Back to the list, which is asked for again, and a friend's boss chosen (its own attack log shown) and attacked.
 			scene.pushRreturnButton();
 			Assert.True(Engine.RunUntil(() => server.Calls.Count(c => c.Key == "battle/getRaidBossEntries") == 2 && Own(scene) != own, 300));
 			var mo = scene.bossList_.GetComponentsInChildren<RaidBoss>().First(r => r.OwnerName == "mo");
-			// The stand-in answers every detail request with the own boss's: a reply for another boss is dropped.
-			Assert.Empty(Choose(server, scene, mo));
+			Assert.Equal(new[] { "1000" }, Choose(server, scene, mo).Select(r => r.damage.Text));
 			Assert.Equal("mo", Entry(server, "battle/getRaidBossDetail")["owner"]);
 			Assert.True(scene.bossInfo_.toBattle_friend.active);
 			Assert.EndsWith(" 1", scene.bossInfo_.costText_.Text);

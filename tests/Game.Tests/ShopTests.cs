@@ -606,32 +606,29 @@ public class ShopTests
 	[Fact]
 	public void BuildingIsBoughtWithGold()
 	{
-		TestScene.WithResponses(responses =>
+		using (var server = new StandInServer())
 		{
-			using (var server = new StandInServer(responses))
-			{
-				Login(server);
-				var user = Singleton<UserStatus>.Instance;
-				user.setResourceValue(UserStatus.resourcesGoldKeyName_g, 1000);
-				ShopScene().FSMUpdater.changeMode(PoliticFSMUpdater.Mode.Shop);
-				Assert.True(Engine.RunUntil(() => Window() != null && Window().GetComponentInChildren<ShopItemBuild>() != null, 100), Errors());
-				var card = Window().GetComponentInChildren<ShopItemBuild>();
-				Assert.Equal("Gold mine", card.shopItemName_g.Text);
-				Assert.Equal("WinCamera", ((MinoOyaji)UnityEngine.Object.FindObjectOfType(typeof(MinoOyaji))).transform.parent.name);
-				Assert.Equal(100, card.GetComponentInChildren<ShopItemPopup>().productSAP_g.GetComponentInChildren<ShopItemResource>().Amount);
-				card.SendMessage("onSelectButtonClicked");
-				var sale = (ShopSaleWindow)UnityEngine.Object.FindObjectOfType(typeof(ShopSaleWindow));
-				Assert.Equal("400", sale.total_g.Text);
-				sale.SendMessage("onBuy");
-				Assert.True(Engine.RunUntil(() => user.getResourceValue(UserStatus.resourcesGoldKeyName_g) == 600, 100), Errors());
-				var sent = Sent(server, "politic/shop/buyShopItem");
-				Assert.Equal("shop_b1", sent["shopItemId"]);
-				Assert.Equal(1.0, sent["quantity"]);
-				Assert.Equal(3, ServiceLocator<BuildingDrafts>.Instance.getDraft("draft_b1").amount);
-				Window().SendMessage("onClose");
-				Assert.True(Engine.RunUntil(() => PoliticMissionIconBase.IsEnable, 100), Errors());
-			}
-		}, "politic/shop/buyShopItem", "{\"resources\":{\"gold\":{\"amount\":600}}}");
+			Login(server);
+			var user = Singleton<UserStatus>.Instance;
+			user.setResourceValue(UserStatus.resourcesGoldKeyName_g, 1000);
+			ShopScene().FSMUpdater.changeMode(PoliticFSMUpdater.Mode.Shop);
+			Assert.True(Engine.RunUntil(() => Window() != null && Window().GetComponentInChildren<ShopItemBuild>() != null, 100), Errors());
+			var card = Window().GetComponentInChildren<ShopItemBuild>();
+			Assert.Equal("Gold mine", card.shopItemName_g.Text);
+			Assert.Equal("WinCamera", ((MinoOyaji)UnityEngine.Object.FindObjectOfType(typeof(MinoOyaji))).transform.parent.name);
+			Assert.Equal(100, card.GetComponentInChildren<ShopItemPopup>().productSAP_g.GetComponentInChildren<ShopItemResource>().Amount);
+			card.SendMessage("onSelectButtonClicked");
+			var sale = (ShopSaleWindow)UnityEngine.Object.FindObjectOfType(typeof(ShopSaleWindow));
+			Assert.Equal("400", sale.total_g.Text);
+			sale.SendMessage("onBuy");
+			Assert.True(Engine.RunUntil(() => user.getResourceValue(UserStatus.resourcesGoldKeyName_g) == 600, 100), Errors());
+			var sent = Sent(server, "politic/shop/buyShopItem");
+			Assert.Equal("shop_b1", sent["shopItemId"]);
+			Assert.Equal(1.0, sent["quantity"]);
+			Assert.Equal(3, ServiceLocator<BuildingDrafts>.Instance.getDraft("draft_b1").amount);
+			Window().SendMessage("onClose");
+			Assert.True(Engine.RunUntil(() => PoliticMissionIconBase.IsEnable, 100), Errors());
+		}
 	}
 
 	// The shop's national power tab lists the buildings the nation offers (its table, the server's stock): one bought

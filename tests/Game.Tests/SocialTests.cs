@@ -800,12 +800,12 @@ public class SocialTests
 			Assert.True(log.pageText_g.Text == "1/2", Errors());
 			Assert.Equal(new[] { false, true, false, false, false }, rows.Select(r => r.replay_g.controlIsEnabled));
 
-			// Opened on the turf-war attack logs: its rows name their field, and the return report is offered.
+			// Opened on the turf-war attack logs: its own rows, each naming its field, and the return report is offered.
 			log.init("turfwarAttack");
 			Until(() => log.turfwarLastlogButton_g.controlState == UIButton.CONTROL_STATE.NORMAL);
 			rows = log.parentItem_g.GetComponentsInChildren<mypageBattleLogItem>(true).Where(r => r != null).ToArray();
-			Assert.True(rows.Length == 5, Errors());
-			Assert.Equal("North Plain", rows[1].tenkawakemeUpdate_.field_g.Text);
+			Assert.True(rows.Length == 2, Errors());
+			Assert.Equal(new[] { "North Plain", "North Plain" }, rows.Select(r => r.tenkawakemeUpdate_.field_g.Text));
 			Assert.Equal(UIButton.CONTROL_STATE.NORMAL, log.turfwarLastlogButton_g.controlState);
 		}
 	}
