@@ -585,6 +585,16 @@ public class StrategyTests : IDisposable
 	}
 
 	// The result page (the player attacked: two days won, ranked) and the log page (defended: a day lost, unranked).
+	// The page asks for its data with "load"; the renderer answers with the result made readable.
+	static Hashtable PageData(BrowserProxy page)
+	{
+		var functions = (Dictionary<string, BrowserProxy.Function>)typeof(BrowserProxy).GetField("functions_", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(page);
+		Hashtable shown = null;
+		functions["load"](new Hashtable(), r => shown = r);
+		Assert.True(Engine.RunUntil(() => shown != null, 100));
+		return shown;
+	}
+
 	[Theory]
 	[InlineData(false, "siege/lookSiegeResult", "Rank 3<img", 2, "Two days won against Owari")]
 	[InlineData(true, "siege/getSiegeResultLog", "---", 2, "Two days won against Mino")]
@@ -598,11 +608,7 @@ public class StrategyTests : IDisposable
 				page.openLog(() => { });
 			else
 				page.openResult(() => { });
-			// The page asks for its data with "load"; the renderer answers with the result made readable.
-			var functions = (Dictionary<string, BrowserProxy.Function>)typeof(BrowserProxy).GetField("functions_", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(page);
-			Hashtable shown = null;
-			functions["load"](new Hashtable(), r => shown = r);
-			Assert.True(Engine.RunUntil(() => shown != null, 100));
+			Hashtable shown = PageData(page);
 
 			Assert.Contains(server.Calls, c => c.Key == api);
 			Assert.Equal("1970/01/01 09:00 - 1970/01/02 09:00", shown["schedule"]);
@@ -627,10 +633,7 @@ public class StrategyTests : IDisposable
 				page.openLog(() => { });
 			else
 				page.openResult(() => { });
-			var functions = (Dictionary<string, BrowserProxy.Function>)typeof(BrowserProxy).GetField("functions_", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(page);
-			Hashtable shown = null;
-			functions["load"](new Hashtable(), r => shown = r);
-			Assert.True(Engine.RunUntil(() => shown != null, 100));
+			Hashtable shown = PageData(page);
 			if (!log)
 			{
 				Assert.Contains(server.Calls, c => c.Key == "turfWar/receiveTurfWarReward");
