@@ -340,15 +340,8 @@ public class DeckTests
 	static DeckPostPanel MakeDefencePanel(DeckScene deck)
 	{
 		PostPrefabs();
-		var panel = TestScene.Make<DeckPostPanelDefence>("defence", deck.mode_.deckMake_.gameObject);
-		panel.deckType = DeckType.DefenceDeck;
+		var panel = Fill(TestScene.Make<DeckPostPanelDefence>("defence", deck.mode_.deckMake_.gameObject), DeckType.DefenceDeck);
 		panel.tacticsMsg = TestScene.Make<SpriteText>("tacticsMsg", panel.gameObject);
-		panel.postNameObj_ = Enumerable.Range(0, 5).Select(i => TestScene.Make<Transform>("name" + i, panel.gameObject).gameObject).ToList();
-		panel.CharacterPosts_ = new List<CharacterConflatePost>();
-		panel.EquipPosts_ = new List<CharacterConflatePost>();
-		var tactics = TestScene.Make<CharacterConflatePost>("tacticsPost", panel.gameObject);
-		tactics.baseType = BaseType.Tactics;
-		panel.TacticsPosts_ = new List<CharacterConflatePost> { tactics };
 		panel.settingPostObject();
 		panel.initPostCard(deck);
 		return panel;
