@@ -513,40 +513,33 @@ namespace UnityEngine
 			return g;
 		}
 
-		// the copy's fields that point into the copied hierarchy point to the copies; arrays and lists are copied
+		// the copy's fields that point into the copied hierarchy point to the copies; arrays and lists, and those they hold, are copied
 		static void Remap (Component c, Dictionary<Object, Object> map)
 		{
 			for (Type t = c.GetType (); t != typeof (Component) && t != typeof (Behaviour) && t != typeof (MonoBehaviour); t = t.BaseType)
 				foreach (FieldInfo f in t.GetFields (BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly)) {
-					object v = f.GetValue (c);
-					if (v == null) continue;
-					Object o = v as Object;
-					Object mapped;
-					if (o != null) {
-						if (map.TryGetValue (o, out mapped)) f.SetValue (c, mapped);
-						continue;
-					}
-					Array a = v as Array;
-					if (a != null) {
-						a = (Array)a.Clone ();
-						if (a.Rank == 1)
-							for (int i = 0; i < a.Length; i++) {
-								o = a.GetValue (i) as Object;
-								if (o != null && map.TryGetValue (o, out mapped)) a.SetValue (mapped, i);
-							}
-						f.SetValue (c, a);
-						continue;
-					}
-					Type vt = v.GetType ();
-					if (vt.IsGenericType && vt.GetGenericTypeDefinition () == typeof (List<>)) {
-						IList list = (IList)Activator.CreateInstance (vt, v);
-						for (int i = 0; i < list.Count; i++) {
-							o = list[i] as Object;
-							if (o != null && map.TryGetValue (o, out mapped)) list[i] = mapped;
-						}
-						f.SetValue (c, list);
-					}
+					object v = f.GetValue (c), w = Own (v, map);
+					if (w != v) f.SetValue (c, w);
 				}
+		}
+
+		// an object of the copied hierarchy gives its copy; an array or list, and those it holds, give copies of their own
+		static object Own (object v, Dictionary<Object, Object> map)
+		{
+			Object o = v as Object, mapped;
+			if (o != null) return map.TryGetValue (o, out mapped) ? mapped : v;
+			Array a = v as Array;
+			if (a != null) {
+				a = (Array)a.Clone ();
+				if (a.Rank == 1 && !a.GetType ().GetElementType ().IsValueType)
+					for (int i = 0; i < a.Length; i++) a.SetValue (Own (a.GetValue (i), map), i);
+				return a;
+			}
+			Type vt = v == null ? null : v.GetType ();
+			if (vt == null || !vt.IsGenericType || vt.GetGenericTypeDefinition () != typeof (List<>)) return v;
+			IList list = (IList)Activator.CreateInstance (vt, v);
+			for (int i = 0; i < list.Count; i++) list[i] = Own (list[i], map);
+			return list;
 		}
 	}
 }
