@@ -821,9 +821,10 @@ public class QuestTests
 
 			// A first entry registers the player before the boss is shown.
 			Assert.Equal(new[] { "giganticRaidBoss/entryGiganticRaidBoss", "giganticRaidBoss/getGiganticRaidBossInformation" }, asked());
-			// Phase, chain, the chain's time left (90 s, counting down), next lucky count, points and rank, points, to the next norm.
+			// Phase, chain, the chain's time left (69 s, counting down: 1:09, 1:08…), next lucky count, points and rank, points, to the next norm.
 			Assert.Equal(new[] { "1", "12", "1:", "20", "1200 pt (rank 3)", "1,200", "3,800" },
 				scene.infos_.infoObjs_.Select(t => t.Text.StartsWith("1:") ? "1:" : t.Text));
+			Assert.Matches(@"^1:0\d$", scene.infos_.timerObj_.Text);
 			Assert.Equal("mo", scene.infos_.sysfontChainUserName_.Text);
 			Assert.StartsWith("3h ", scene.bossStatus_.timeLeftText_.Text);
 			Assert.Equal(0.787f, scene.bossStatus_.hpRoot_.GetComponentInChildren<UIProgressBar>().Value, 3);
