@@ -271,8 +271,8 @@ public class StrategySelect : MonoBehaviour
 		HashAccessor	accessor = new HashAccessor(teamData);
 		List<string>	countrys = new List<string>();
 		Hashtable		companys = accessor.getHash( belongKey_ );
-		foreach ( DictionaryEntry d in companys ) {
-			countrys.Add( d.Value.ToString() );
+		for ( int i = 0; i < companys.Count; ++i ) {
+			countrys.Add( companys[ i.ToString() ].ToString() );
 		}
 
 		team.setting(
