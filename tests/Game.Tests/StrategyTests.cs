@@ -100,7 +100,7 @@ public class StrategyTests : IDisposable
 		TestScene.Prefab<PackedSprite>("map_player_people_a");
 		Wire(TestScene.Prefab<StrategyCellComplexionIcon>("cellComplexionIcon"), 2, strategy);
 		// The HUD's parts: log button and cell log, rules, world information, the command dialog, the back button.
-		Served(TestScene.Prefab<UIButton>("log"));
+		Served(TestScene.Prefab<UIButton>("log")).methodToInvoke = "onPushLogButton";
 		TestScene.Prefab<MeshRenderer>("logText").gameObject.AddComponent<TextMesh>();
 		Wire(TestScene.Make<StrategyCellLog>("cellLogWindow", TestScene.Prefab<Transform>("cellLogWindowRoot").gameObject), 2, strategy);
 		Served(Wire(TestScene.Prefab<StrategyNormViewDialog>("normView"), 2, strategy));
@@ -242,6 +242,149 @@ public class StrategyTests : IDisposable
 			}
 		}, executed ? new[] { "strategy/command/training", "{\"isExecuted\":true,\"isAlive\":true,\"nextOperableTime\":1765671000,\"operatedTime\":1765670400,"
 			+ "\"proficiency\":15,\"currentForceSize\":300,\"aroundEffect\":0,\"resources\":{\"food\":{\"amount\":90}}}" } : new string[0]);
+	}
+
+	// The log button: the troop's cell's report in the log window (place and turn, both sides, each side's rankers); back gives
+	// the map its buttons again, and the window opens again the same.
+	[Fact]
+	public void LogButtonShowsTheTroopsCellReportAndGoesBack()
+	{
+		TestScene.WithResponses(responses =>
+		{
+			using (var server = LoggedIn(responses))
+			{
+				Loaded(Status());
+				TestScene.Windows();
+				var strategy = OpenWarMap(responses);
+				var hud = strategy.hudController_;
+				// The window as its prefab holds it: the two layouts, a console a side of six lines; the log's backdrop.
+				var prefab = Wire(TestScene.Prefab<StrategyResultWindow2>("StrategyResultWindow2"));
+				foreach (string layout in new[] { "matchingListBtnLayout", "battleRankLayout" })
+					TestScene.Make<EZScreenPlacement>(layout, prefab.gameObject);
+				for (int i = 0; i < 6; i++)
+					foreach (var console in new[] { prefab.textConsoleL, prefab.textConsoleR })
+						TestScene.Make<SpriteText>("t" + i, console);
+				TestScene.Prefab<SimpleSprite>("logBg");
+				for (int open = 0; open < 2; open++)
+				{
+					Tap(hud.logButton_);
+					var window = Shown<StrategyResultWindow2>();
+					Assert.True(Engine.RunUntil(() => window.curStatus.Text != "", 100));
+					Assert.Contains(server.Calls, c => c.Key == "strategy/getStrategyPromptReport" && c.Value.Contains("x1y1"));
+					Assert.Equal("Castle Gate  Turn 1/10", window.curField.Text);
+					Assert.Equal("West: 0 players, 0 soldiers, 0 pt  East: 3 players, 300 soldiers, 0 pt", window.curStatus.Text);
+					Assert.EndsWith("East's top players", window.textConsoleR.transform.Find("t0").GetComponent<SpriteText>().Text);
+					Assert.Equal("Kai  20 pt", window.textConsoleR.transform.Find("t1").GetComponentInChildren<SysFontText>().Text);
+					Assert.Equal("Goro  20 pt", window.textConsoleL.transform.Find("t1").GetComponentInChildren<SysFontText>().Text);
+					Assert.False(hud.logButton_.controlIsEnabled);
+
+					Tap(window.GetComponentsInChildren<UIButton>().Single(b => b.methodToInvoke == "onPushBackButton"));
+					Assert.True(Engine.RunUntil(() => hud.logButton_.controlIsEnabled && window == null, 100));
+					Assert.True(hud.backButton_.controlIsEnabled);
+					Assert.Equal(StrategyHUDController.CommandModeType.input, hud.CommandMode);
+				}
+			}
+		});
+	}
+
+	// The war entry as the politic screen opens it: the brief on both teams, soldiers hired in the army panel, the entry
+	// confirmed, sent and paid, then the war map; with an empty war deck the entry is refused and nothing is sent.
+	[Theory]
+	[InlineData(false)]
+	[InlineData(true)]
+	public void WarEntryHiresSoldiersAndEntersOrRefusesAnEmptyDeck(bool emptyDeck)
+	{
+		TestScene.WithResponses(responses =>
+		{
+			using (var server = LoggedIn(responses))
+			{
+				Loaded(Status());
+				Singleton<UserStatus>.Instance.updateResources(new Hashtable { { "gold", new Hashtable { { "amount", 500.0 }, { "max", 10000.0 } } } });
+				TestScene.Windows();
+				Wire(TestScene.Prefab<InstantWindow>("InstantWindow"));
+				// The scene's prefabs: its four buttons, a team's panel, the army panel with its summaries and buttons.
+				TestScene.AddSceneResources();
+				foreach (string[] button in new[] { new[] { "buyButton", "openArmyInfo" }, new[] { "deckMakeButton", "gotoDeck" }, new[] { "entryButton", "entryStrategy" }, new[] { "viewMatching", "openMatchingView" } })
+					TestScene.Prefab<UIButton>(button[0]).methodToInvoke = button[1];
+				foreach (string button in new[] { GlobalButton.decideButtonName, GlobalButton.rejectButtonName })
+					TestScene.Prefab<UIButton>(button);
+				Wire(TestScene.Prefab<StrategySelect_team>("strategySelectTeam"));
+				var employed = TestScene.Prefab<Transform>("employedInfo").gameObject;
+				foreach (string text in new[] { "employ1", "font12" })
+					TestScene.Make<SpriteText>(text, employed);
+				TestScene.Make<SpriteText>("info1", TestScene.Prefab<Transform>("mapInfo").gameObject);
+				TestScene.Prefab<Transform>("employedBase");
+				TestScene.Prefab<SpriteText>("font18");
+				var army = Wire(TestScene.Prefab<StrategySelect_army>("armyInfo"));
+				foreach (string money in new[] { "haveMoney", "needMoney" })
+					TestScene.Make<SpriteText>("buyInfo/money/" + money, army.gameObject);
+				foreach (var button in new[] { army.plus_, army.minus_ })
+					button.gameObject.AddComponent<BoxCollider>();
+				var plus = army.plus_.gameObject.AddComponent<StrategySelect_armCountButton>();
+				plus.parent_ = army;
+				plus.shortCount_ = 1;
+
+				// The scene: its camera, /root/strategySelect with both teams' bases and the situation panel.
+				new GameObject("MainCamera") { tag = "MainCamera" }.AddComponent<Camera>();
+				var root = new GameObject("root");
+				root.SetActive(false);
+				var select = TestScene.Make<StrategySelect>("strategySelect", root);
+				select.aTeamBaseObj_ = TestScene.Make<PackedSprite>("aTeamBase", root).gameObject;
+				select.bTeamBaseObj_ = TestScene.Make<PackedSprite>("bTeamBase", root).gameObject;
+				foreach (var teamBase in new[] { select.aTeamBaseObj_, select.bTeamBaseObj_ })
+					TestScene.Make<SpriteText>("headCount", teamBase);
+				select.fieldInfo_ = Wire(TestScene.Make<StrategySelect_situation>("situation", root));
+				foreach (string part in new[] { "battleSituationGage", "pointInfo_a", "pointInfo_b", "turnInfo" })
+					TestScene.Make<Transform>(part, select.fieldInfo_.gameObject);
+				root.SetActive(true);
+
+				// The brief: each side's force and points, the turn.
+				var field = select.fieldInfo_;
+				Assert.True(Engine.RunUntil(() => field.turnText_.Text != "", 100));
+				Assert.StartsWith("Turn 1/10  next turn in ", field.turnText_.Text);
+				Assert.Equal("30", field.aTeamPointEast_.Text);
+				Assert.Equal("20", field.bTeamPointWest_.Text);
+				Assert.Equal("1,000 men", select.aTeamBaseObj_.GetComponentInChildren<SpriteText>().Text);
+				var own = select.aTeamBaseObj_.GetComponentInChildren<StrategySelect_team>();
+				Assert.True(own.playerTeam_.activeSelf);
+				Assert.Equal("Drop rate 50%", own.rateText_.Text);
+				Assert.False(select.bTeamBaseObj_.GetComponentInChildren<StrategySelect_team>().playerTeam_.activeSelf);
+
+				// The army panel: room for 200 more beside the 300 standing at 10 gold each; three soldiers hired and decided.
+				Tap(root.GetComponentsInChildren<UIButton>().Single(b => b.methodToInvoke == "openArmyInfo"));
+				army = select.armyInfo_;
+				Assert.True(Engine.RunUntil(() => army.armyInfo_.Text != "", 100));
+				Assert.Equal("Yield 1000 koku: force limit 500, standing soldiers 300", army.armyInfo_.Text);
+				Assert.Equal("You can hire up to 200 soldiers", army.employInfo_.Text);
+				Assert.Equal("10 gold a soldier", army.armPrice_.Text);
+				for (int i = 0; i < 3; i++)
+				{
+					army.plus_.SendMessage("OnMouseDown");
+					army.plus_.SendMessage("OnMouseUpAsButton");
+				}
+				Assert.Equal("3", army.buyArmInfo_.Text);
+				Assert.Equal("500", army.nowResource_.Text);
+				Assert.Equal("30", army.needResource_.Text);
+				Tap(army.GetComponentsInChildren<UIButton>().Single(b => b.methodToInvoke == "decideArmyInfo"));
+				Assert.Contains(root.GetComponentsInChildren<SpriteText>(), t => t.Text == "3 soldiers hired");
+
+				// Entry: confirmed, sent with the hired count, paid for, and on to the war map.
+				Tap(root.GetComponentsInChildren<UIButton>().Single(b => b.methodToInvoke == "entryStrategy"));
+				if (emptyDeck)
+				{
+					Assert.Equal("Both war decks need a leader before you can enter.", Shown<InstantWindow>().message_g.Text);
+					Engine.Step(10);
+					Assert.DoesNotContain(server.Calls, c => c.Key == "strategy/entryStrategy");
+					return;
+				}
+				var confirm = Shown<MessageWindow>();
+				Assert.Equal("Enter the war?", confirm.message_g.Text);
+				Tap(confirm.m_g.ok_g);
+				Assert.True(Engine.RunUntil(() => Application.loadedLevelName == "strategy", 300));
+				Assert.Contains(server.Calls, c => c.Key == "strategy/entryStrategy" && c.Value.Contains("\"mercenaryCount\":3"));
+				Assert.Equal(470, Singleton<UserStatus>.Instance.getResourceValue(UserStatus.resourcesGoldKeyName_g));
+			}
+		}, emptyDeck ? new[] { "deck/getDecks", "{\"strategy\":{\"0\":{\"ids\":{\"4\":101}},\"1\":{\"ids\":{\"4\":\"empty\"}}}}" } : new string[0]);
 	}
 
 	[Fact]
