@@ -61,11 +61,12 @@ public class COGPlugin {
 			}
 			if (_controller == null)
 			{
-				// If the object exists but nothing is registered, calling Awake registers the
-				// controller that is found.
+				// If the object exists but nothing is registered, Awake is called and the
+				// controller that is found is registered with this instance.
 				COGPluginController controller = (COGPluginController)GameObject.FindObjectOfType(typeof(COGPluginController));
 				
 				controller.Awake();
+				_controller = controller;
 			}
 			
 			return _controller;
