@@ -39,12 +39,14 @@ public class HGLPlugin
                 UnityEngine.GameObject go = new UnityEngine.GameObject("HGLPlugin");
                 _controller = go.AddComponent<HGLPluginController>();
             }
-            // The object can exist before its Awake has run; calling Awake registers the
-            // controller through the setter.
+            // The object can exist before its Awake has run; Awake is called and the found
+            // controller is kept on this instance.
             if (_controller == null)
             {
                 // Awakeがまだ呼ばれてない場合コールする
-                ((HGLPluginController)UnityEngine.Object.FindObjectOfType(typeof(HGLPluginController))).Awake();
+                HGLPluginController found = (HGLPluginController)UnityEngine.Object.FindObjectOfType(typeof(HGLPluginController));
+                found.Awake();
+                _controller = found;
             }
             return _controller;
         }
