@@ -346,9 +346,9 @@ public class MessageManager : MonoBehaviour {
 		if (thisDisplayClone != null) {
 			thisDisplayClone.displayObject.active = true;
 			thisDisplayClone.displayTransform.position = thisDisplayPosition;
-			// Lines carry their color as a text prefix, so fading rebuilds the string with a new
-			// alpha.
-			thisDisplayClone.display.Text = color + message;
+			// The color is kept on the display, and fading rebuilds the string with it as a text
+			// prefix with a new alpha.
+			thisDisplayClone.display.Text = message;
 			thisDisplayClone.display.Color = color;
 		}else {
 			Debug.Log ("Reached RETURN in iterating the pool. All displays active");
