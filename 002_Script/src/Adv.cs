@@ -395,12 +395,12 @@ public static class AssetPathConverter
 	{
 		string filename = name + ".unity3d";
 
-		// The first prefix that the name starts with wins. Where keys overlap, such as "eff" and
-		// "eff_GiganticRaidBoss", the entry met first in dictionary enumeration decides, and
-		// Dictionary does not promise an order.
+		// The longest prefix that the name starts with wins. Where keys overlap, such as "eff" and
+		// "eff_GiganticRaidBoss", the longer key decides, whatever the dictionary enumeration
+		// order.
 		foreach( var keyValue in prefixNames_g )
 		{
-			if( name.StartsWith( keyValue.Key ) == false )
+			if( name.StartsWith( keyValue.Key ) == false || hasLongerPrefix( name, keyValue.Key ) )
 			{
 				continue;
 			}
@@ -419,6 +419,20 @@ public static class AssetPathConverter
 
 		// With no matching prefix, the bare file name is returned without a folder.
 		return filename;
+	}
+
+
+	private static bool hasLongerPrefix( string name, string key )
+	{
+		foreach( var k in prefixNames_g.Keys )
+		{
+			if( k.Length > key.Length && name.StartsWith( k ) )
+			{
+				return true;
+			}
+		}
+
+		return false;
 	}
 
 
@@ -456,7 +470,7 @@ public static class AssetPathConverter
 
 		foreach( var keyValue in prefixNames_g )
 		{
-			if( name.StartsWith( keyValue.Key ) == false )
+			if( name.StartsWith( keyValue.Key ) == false || hasLongerPrefix( name, keyValue.Key ) )
 			{
 				continue;
 			}

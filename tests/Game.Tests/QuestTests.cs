@@ -752,6 +752,24 @@ public class QuestTests
 		}
 	}
 
+	// Asset names that start with a longer table prefix than another: the oni and emq banners and the gigantic boss's
+	// background go to their own folders, as their callers with a prefix length ask.
+	[Fact]
+	public void BannerAndGiganticBackgroundAssetsGoToTheirOwnFolders()
+	{
+		using (var server = new StandInServer())
+		{
+			TestScene.LogIn(server);
+			foreach (string name in new[] { "oniBanner_001", "emqBanner_001", "eff_GiganticRaidBoss_001" })
+			{
+				int prefix = name.StartsWith("eff") ? "eff_GiganticRaidBoss".Length : "oniBanner".Length;
+				Assert.Equal(AssetPathConverter.convertUnity3dUrl(name, prefix), AssetPathConverter.convertUnity3dUrl(name));
+				Assert.Equal(AssetPathConverter.convertUrl(name, prefix), AssetPathConverter.convertUrl(name));
+			}
+			Assert.Equal("assets/giganticBack/eff_GiganticRaidBoss_001.unity3d", AssetPathConverter.convertUnity3dUrl("eff_GiganticRaidBoss_001"));
+		}
+	}
+
 	// The gigantic raid boss scene's prefabs as its Awake and Start load them: the button groups, the
 	// condition panel (its texts in the order it fills them), the HP bars, the log rows (a name in the
 	// system font, the damage after it), the name plate; and the menu background's bundle.
