@@ -8,7 +8,7 @@ public class AnimationCallback : MonoBehaviour {
     // 関数名。文字列指定箇所をミスするとエラーにならずに動かないバグとなるので、変数として明示しておく。
     // 同じクラスが複数のオブジェクトにアタッチされている場合は、関数名が同じでも区別しないで同じ関数が呼ばれるので、オブジェクトごとに異なる関数名を指定する必要がある。
     private static readonly string callbackFunctionName_g = "callback";
-    private int counter_ = 0;
+    private static int counter_ = 0;
     private Callback callback_ = null;
     private Dictionary<int, Callback> callbacks_ = new Dictionary<int, Callback>();
 
@@ -19,8 +19,8 @@ public class AnimationCallback : MonoBehaviour {
     // callback		コールバック本体
     // 戻り値			キャンセル用のハンドル。負数はエラー
     public static int add(GameObject obj, string clipName, float callbackTime, Callback callback) {
-        // One component per object, so all handles on that object share one counter and
-        // dictionary.
+        // One component per object, so all handles on that object share one dictionary;
+        // the handle counter is shared by all objects.
         AnimationCallback animationCallback = obj.GetComponent<AnimationCallback>();
         if (null == animationCallback) {
             animationCallback = obj.AddComponent<AnimationCallback>();
