@@ -66,9 +66,9 @@ public class AsyncLoadAsset<T>
 				HolderLibrary.add( createKey( this.fileName_, this.assetName_ ), holder );
 				holder.Param = new AsyncLoadAssetHolder.Parameter(this.assetName_, result, typeof(T), isAsync);
 				this.assetLoadHandle_ = holder.Param.addCallback((asset)=>{
-					// asset_ was set by setAssetCallback earlier in the combined callback only
-					// after this lambda finishes, so this check reads the value from before.
-					if ( null != this.asset_ ) {
+					// asset_ is set by setAssetCallback only in callback below, after this check,
+					// so the check reads the delivered asset instead.
+					if ( null != asset ) {
 						AssetLibrary.add( createKey( fileName, assetName ), asset as T );
 					}
 					callback( asset );
@@ -133,6 +133,7 @@ public class AsyncLoadAsset<T>
 
 		var param = assetHoler.Param;
 		this.assetLoadHandle_ = param.addCallback(callback);
+		this.holder_ = new System.WeakReference(assetHoler);
 		return true;
 		
 	}
