@@ -57,7 +57,14 @@ public class AsyncLoadAssetHolder : MonoBehaviour
 		{
 			foreach (var item in this.callbackPool_)
 			{
-				item.Value(asset);
+				try
+				{
+					item.Value(asset);
+				}
+				catch (Exception e)
+				{
+					Debug.LogException(e);
+				}
 			}
 		}
 
@@ -149,9 +156,11 @@ public class AsyncLoadAssetHolder : MonoBehaviour
 		this.IsValid = false;
 
 		try{
-			// Exceptions from any callback are discarded so the holder is always destroyed.
+			// Exceptions reaching here are logged so the holder is always destroyed.
 			parameter_.Callback(asset);
-		}catch{}
+		}catch(Exception e){
+			Debug.LogException(e);
+		}
 
 		Destroy(this.gameObject);
 
