@@ -214,7 +214,8 @@ public class AsyncLoadSprite : MonoBehaviour
         {
             RenderTexture mainTexture = (renderer.material.mainTexture as RenderTexture);
 
-            mainTexture.Release();
+            if (null != mainTexture)
+                mainTexture.Release();
 
             renderer.material.mainTexture = null;
 
@@ -275,12 +276,14 @@ public class AsyncLoadSprite : MonoBehaviour
         mat.name = texture.name;
         // The material library may hand back a shared material with the same name; only a new one
         // is owned here and destroyed in clear.
-        renderer.material = Singleton<MaterialLibrary>.Instance.find(mat);
+        Material found = Singleton<MaterialLibrary>.Instance.find(mat);
+        renderer.material = found;
         if(mat == renderer.material) {
             material_ = mat;
         }
         else {
             Destroy(mat);
+            mat = found;
         }
 
         mat.SetTexture("_MainTex", texture);
