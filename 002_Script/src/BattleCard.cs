@@ -84,7 +84,7 @@ public class BattleCard : MonoBehaviour {
 		Material[] materials = mesh.materials;
 		
 		foreach ( Material material in materials ) {
-			if ( material.name == name ) {
+			if ( material.name == name || material.name == name + " (Instance)" ) {
 				return material;
 			}
 		}
