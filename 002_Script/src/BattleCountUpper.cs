@@ -32,7 +32,7 @@ public class BattleCountUpper : MonoBehaviour
     {
         text = GetComponent<BattleFixedString>();
         state = first;
-        curTargetVal = targetVal;
+        curVal = curTargetVal = targetVal;
         if (text != null)
         {
             // Start writes the raw target, then first rewrites it with the format.
