@@ -14,6 +14,7 @@ public class BattleDebugBossInfo : MonoBehaviour
 	public int atk = 100;
 	public int def = 100;
 	public int intel = 100;
+	[SerializeField]
 	private MonsterId monsterId_;
 	public bool useReward;
 	public RewardId rewardId;
