@@ -45,8 +45,8 @@ public class BattleEffectEvent : MonoBehaviour
 					return;
 				}
 			}
-			// The position index wraps every five, so effect 6 uses position 1.
-			instance( eff[i], eff_pos[i % 5], transform.rotation );		//回転
+			// Each effect uses the position with the same index.
+			instance( eff[i], eff_pos[i], transform.rotation );		//回転
 		}
 	}
 
