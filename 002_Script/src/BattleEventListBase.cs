@@ -647,7 +647,7 @@ public class BattleEventListBase {
             // BattleTextureManager component the task ends without changing the nameplate.
             if(m == null) {
                 GameObject obj = GameObject.Find("BattleTextureManager");
-                m = obj.GetComponent<BattleTextureManager>();
+                m = (obj != null) ? obj.GetComponent<BattleTextureManager>() : null;
                 if(m == null) {
                     return true;
                 }
