@@ -16,7 +16,7 @@ public class BattleEventList_Intro : BattleEventListBase
             BattleDebug.drawLog("Texture Loading Request", 0.4f);
 
             GameObject tme = GameObject.Find("BattleTextureManager");
-            BattleTextureManager textureManager = tme.GetComponent<BattleTextureManager>();
+            BattleTextureManager textureManager = (tme != null) ? tme.GetComponent<BattleTextureManager>() : null;
             // With no texture manager nothing can be stored, so the task completes instead of
             // waiting.
             if (textureManager == null)
@@ -133,7 +133,7 @@ public class BattleEventList_Intro : BattleEventListBase
             BattleDebug.drawLog("Texture Loading Request", 0.4f);
 
             GameObject tme = GameObject.Find("BattleTextureManager");
-            BattleTextureManager textureManager = tme.GetComponent<BattleTextureManager>();
+            BattleTextureManager textureManager = (tme != null) ? tme.GetComponent<BattleTextureManager>() : null;
             if (textureManager == null)
             {
                 return true;
@@ -842,7 +842,7 @@ public class BattleEventList_Intro : BattleEventListBase
             btn.scriptWithMethodToInvoke = script;
             // The button is linked to onStart on the player input; the clip name and button are
             // stored on the input right after.
-            btn.Invoke("onStart", 0);
+            btn.methodToInvoke = "onStart";
 
             script.skipClipName = skipClipName;
             script.button = skb;

@@ -132,6 +132,25 @@ public class BattleTests : IDisposable
 		}
 	}
 
+	// The intro's wait button, when pressed, runs the player input's onStart: the flow moves on and the button goes.
+	[Fact]
+	public void IntroWaitButtonMovesTheFlowOn()
+	{
+		using (var server = new StandInServer())
+		{
+			TestScene.LogIn(server);
+			Singleton<BattleCategory>.Instance.category = BattleCategory.Category.VS;
+			Singleton<QuestDataCache>.Instance.IsPlaying = false;
+			BattleScene();
+			Assert.True(Engine.RunUntil(() => GameObject.Find("IntroSkipButton") != null, 300));
+
+			var tap = new POINTER_INFO { evt = POINTER_INFO.INPUT_EVENT.TAP };
+			GameObject.Find("IntroSkipButton").GetComponent<UIButton>().OnInput(ref tap);
+			Engine.Step(2);
+			Assert.Null(GameObject.Find("IntroSkipButton"));
+		}
+	}
+
 	[Theory]
 	[InlineData("attacker", "A")]
 	[InlineData("defender", "D")]
