@@ -34,9 +34,12 @@ public class BattleEventList_RoundBattleRes : BattleEventListBase {
 			return "error: not msg_roun_end in BattleEventList_OXBattleRes. [" + msg.msg + "]";
 		}
 		
-		// Indexing paramMap throws if "change" is absent; if it is present but null, isAttackerWin
-		// keeps its earlier value and the winner branches below dereference null.
+		// Indexing paramMap throws if "change" is absent; if it is present but null, an error is
+		// returned.
 		ProcMessage.Param change = msg.paramMap["change"];
+		if (change == null) {
+			return "error: change is null in BattleEventList_RoundBattleRes.";
+		}
 		string winner = string.Empty;
 		if (change != null) {
 			winner = HashAccessFuncs.getStr( change.hash, BattleMessages.key_winner, "???" );
