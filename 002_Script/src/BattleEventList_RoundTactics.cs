@@ -269,10 +269,10 @@ public class BattleEventList_RoundTactics : BattleEventListBase
 		{
 			BattleDebug.drawLog("Tactics Texture Loading Request", 0.4f);
 
-			// GameObject.Find returns null when the object is absent, and GetComponent on that
-			// null throws before the bt check.
+			// GameObject.Find returns null when the object is absent, and bt is then left null
+			// for the check below.
 			var manager = GameObject.Find("BattleTextureManager");
-			BattleTextureManager bt =  manager.GetComponent<BattleTextureManager>();
+			BattleTextureManager bt =  manager != null ? manager.GetComponent<BattleTextureManager>() : null;
 
 			if (bt == null)	// テクスチャ読み込みが無理だったらとにかく先に進んじゃう
 			{
