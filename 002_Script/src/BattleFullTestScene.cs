@@ -180,8 +180,11 @@ public class BattleFullTestScene : MonoBehaviour
 	void OnGUI()
 	{
 		// GUI.Button is true only during the event pass in which the click happens, so bDecide is
-		// set and cleared on every OnGUI call and Update acts on whatever the last pass left.
-		bDecide = GUI.Button (new Rect(30, 40, 100, 20), "Start!");
+		// only set here and stays set until Update acts on it.
+		if(GUI.Button (new Rect(30, 40, 100, 20), "Start!"))
+		{
+			bDecide = true;
+		}
 
 		foreach(GUIBase gui in GUIs)
 		{
