@@ -480,8 +480,8 @@ public partial class BattleLogManager
 				}
 				// A "warning" key in the response means the battle did not run. In that case
 				// points are not spent and the feed is not parsed, but the trigger still fires.
-				// feed must not be null here, since ContainsKey is called on it without a check.
-				bWarning = feed.ContainsKey( "warning" ) ? true : false;
+				// A null response is handled the same way as a warning.
+				bWarning = ( feed == null || feed.ContainsKey( "warning" ) ) ? true : false;
 				if ( bWarning == false ) {
 					// In inner replay mode the same battle is being played back, so battle points
 					// are not taken a second time.
@@ -514,7 +514,7 @@ public partial class BattleLogManager
 				} else {
 					feed = (Hashtable)result;
 				}
-				bWarning = feed.ContainsKey( "warning" ) ? true : false;
+				bWarning = ( feed == null || feed.ContainsKey( "warning" ) ) ? true : false;
 				// On a warning the feed is not parsed and no points are spent. The trigger still
 				// fires, so the caller must check isWarning before reading any battle data.
 				if ( bWarning == true ) {
@@ -541,7 +541,7 @@ public partial class BattleLogManager
 							// The second response is attached only when it has entries.
 							// setParametersFromHash then copies it into result["additional"],
 							// which is where isChainBonus reads chainId.
-							if ( feed2.Count > 0 ) {
+							if ( feed2 != null && feed2.Count > 0 ) {
 								feed["additionalResult"] = feed2;
 							}
 							setParametersFromHash( feed );
@@ -794,15 +794,15 @@ public partial class BattleLogManager
 		Hashtable result =		HashAccessFuncs.getHash( feed, "result" );
 		// Optional extra sections are folded into the result hash before result.setup runs, so it
 		// can see them. This writes into the hash returned for "result".
-		if ( feed.ContainsKey( "additionalResult" ) ) {
+		if ( feed != null && feed.ContainsKey( "additionalResult" ) ) {
 			result[ "additional" ] = HashAccessFuncs.getHash( feed, "additionalResult" );
 		}
-		if ( feed.ContainsKey( "commandResult" ) ) {
+		if ( feed != null && feed.ContainsKey( "commandResult" ) ) {
 			result[ "commandResult" ] = HashAccessFuncs.getHash( feed, "commandResult" );
 		}
 		this.result.setup(		result, information );
 		// giganticResult keeps its earlier values when the feed has no "giganticResult" section.
-		if ( feed.ContainsKey( "giganticResult" ) ) {
+		if ( feed != null && feed.ContainsKey( "giganticResult" ) ) {
 			giganticResult.setup(	HashAccessFuncs.getHash( feed, "giganticResult" ) );
 		}
 
