@@ -670,8 +670,8 @@ public partial class BattleLogManager
                 }
 
                 // sideOrder tracks the position in orderStr even when a side's table is missing. A
-                // skipped entry still uses up an index, so later entries keep pairing with the
-                // right attacker character, but the list in orders becomes shorter than orderStr.
+                // missing table gets three default Data entries, so later entries keep pairing with
+                // the right attacker character and orders stays as long as orderStr.
                 int sideOrder = -1;
                 foreach (string order in orderStr)
                 {
@@ -679,6 +679,7 @@ public partial class BattleLogManager
                     Hashtable tbl = HashAccessFuncs.getHash(hash, order);
                     if (tbl == null || tbl.Count == 0)
                     {
+                        orders.Add(new List<Data> { new Data(), new Data(), new Data() });
                         continue;
                     }
                     List<Data> data = new List<Data>();
@@ -729,9 +730,9 @@ public partial class BattleLogManager
 
                 //コンボ系統のボーナスセット。各コンボのスキルが発動した残量
                 tbl = HashAccessFuncs.getHash(hash, "chainBonus");
-                // Four or more chainBonus entries throw IndexOutOfRangeException before any value
+                // More than four chainBonus entries throw IndexOutOfRangeException before any value
                 // is written, so the whole additional block fails to load.
-                if (tbl.Count >= 4)
+                if (tbl.Count > 4)
                 {
                     Debug.Log("*** reward Size Error!!! ***");
                     throw new IndexOutOfRangeException();
@@ -916,12 +917,12 @@ public partial class BattleLogManager
                 return false;
             }
 
-            // The character list is indexed by the same order as skill.orders. This lines up only
-            // when no orderStr entry was skipped in Skill.setup.
+            // The character list is indexed by the same order as skill.orders. Skill.setup keeps
+            // one entry per orderStr position, so the two line up.
             Information.Base.Character charactar = information.attacker.characters[order];
             // A skill whose learning grade is above the character's grade counts as not usable,
             // even if a skill id is set.
-            if (charactar.skills[skillOrder].learning > information.attacker.getGrade(order))
+            if (skillOrder >= charactar.skills.Count || charactar.skills[skillOrder].learning > information.attacker.getGrade(order))
             {
                 return false;
             }

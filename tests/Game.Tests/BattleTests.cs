@@ -478,12 +478,14 @@ public class BattleTests : IDisposable
 		Assert.Equal(new[] { 300, 4 }, new[] { result.strategy.damage, result.strategy.palm });
 	}
 
+	// Four chain bonuses fill the four slots.
 	[Fact]
-	public void FourChainBonusesAreRefused()
+	public void FourChainBonusesAreRead()
 	{
 		var result = new BattleLogManager.Result();
-		Assert.Throws<IndexOutOfRangeException>(() => result.setup(Json("{'additional':{'chainBonus':{'0':1,'1':1,'2':1,'3':1}}}"), Info("{}")));
-		Assert.False(result.addition.isValidate);
+		result.setup(Json("{'additional':{'chainBonus':{'0':1,'1':2,'2':3,'3':4}}}"), Info("{}"));
+		Assert.Equal(new[] { 1, 2, 3, 4 }, result.addition.chainBonus);
+		Assert.True(result.addition.isValidate);
 	}
 
 	// A skill bar shows a skill set in that slot whose learning grade the character has reached.
@@ -496,5 +498,17 @@ public class BattleTests : IDisposable
 		Assert.Equal(new[] { true, false, false, false }, new[] { result.validateSkill(0, 0), result.validateSkill(0, 1), result.validateSkill(0, 2), result.validateSkill(1, 0) });
 		Assert.Equal(new[] { 10, 40, 1 }, new[] { result.getSkillInitRatio(0, 0), result.getSkillAfterRatio(0, 0), result.getSkillLevelUpCount(0, 0) });
 		Assert.Equal("none", result.getEvolvSkillName(0, 0));
+	}
+
+	// A position the skill result leaves out keeps its place, so later positions stay with their own characters;
+	// a result for a position with no character is not usable.
+	[Fact]
+	public void SkillDataKeepsItsPosition()
+	{
+		var info = Info("{'attacker':{'characters':{'2nd':{'grade':2,'skills':{'1':{'id':'skill1','learning':1}}}}}}");
+		var result = new BattleLogManager.Result();
+		result.setup(Json("{'skill':{'2nd':{'1':{'prevRatio':10}},'3rd':{'1':{'prevRatio':5}}}}"), info);
+		Assert.Equal(new[] { 0, 10, 5 }, new[] { result.getSkillInitRatio(0, 0), result.getSkillInitRatio(1, 0), result.getSkillInitRatio(2, 0) });
+		Assert.Equal(new[] { false, true, false }, new[] { result.validateSkill(0, 0), result.validateSkill(1, 0), result.validateSkill(2, 0) });
 	}
 }
