@@ -610,6 +610,7 @@ public partial class BattleLogManager
 
                             enm.next();
                             setupBossRound(enm, hpMng, turn);
+                            enm.pre();
                         }
                         break;
                     // No step back is done here, so the caller's next() moves past endTurn.
@@ -634,8 +635,8 @@ public partial class BattleLogManager
                         setupBossRoundBegin(enm, hpMng, turn);
                         break;
                     default:
-                        // Any event other than beginRound ends the turn's rounds. The caller's
-                        // next() then moves past it.
+                        // Any event other than beginRound ends the turn's rounds. The caller
+                        // steps back first, so its next() stops on that event again.
                         return;
                 }
                 enm.next();

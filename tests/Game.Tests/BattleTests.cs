@@ -511,4 +511,19 @@ public class BattleTests : IDisposable
 		Assert.Equal(new[] { 0, 10, 5 }, new[] { result.getSkillInitRatio(0, 0), result.getSkillInitRatio(1, 0), result.getSkillInitRatio(2, 0) });
 		Assert.Equal(new[] { false, true, false }, new[] { result.validateSkill(0, 0), result.validateSkill(1, 0), result.validateSkill(2, 0) });
 	}
+
+	// A friend's rescue after a boss turn has ended is read: its message carries the hit on the boss.
+	[Fact]
+	public void FriendRescueAfterATurnIsRead()
+	{
+		Singleton<BattleCategory>.Instance.category = BattleCategory.Category.Boss;
+		var process = new BattleLogManager.Process();
+		process.setup(true, new BattleLogManager(), Info("{'attacker':{'maxHp':500},'defender':{'maxHp':1000}}"), Json("{'0':{'event':'beginBattle'},'1':{'event':'beginTurn','value':{'turn':1}},"
+			+ "'2':{'event':'beginRound','value':{'roundNumber':'1st','attacker':'1st'}},'3':{'event':'beginPlayer'},'4':{'event':'playerAttack','value':{'damage':300}},"
+			+ "'5':{'event':'endPlayer'},'6':{'event':'endRound'},'7':{'event':'endTurn'},'8':{'event':'friendRescue','value':{'damage':200,'name':'ally'}},'9':{'event':'endBattle'}}"));
+
+		Hashtable rescue = process.procMessages.Single(m => m.msg == "msg_round_friend").paramMap["change"].hash;
+		Assert.Equal(200L, rescue["damage"]);
+		Assert.Equal(500L, rescue["remainHP"]);
+	}
 }
