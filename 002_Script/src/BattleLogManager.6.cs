@@ -785,6 +785,7 @@ public partial class BattleLogManager
 								// Only a nested execCommonEffect stores the per-turn difference.
 								// The end-marker path leaves changeParamDict null.
 								changeParamDict = hpMng.getDiff( basePos );
+								enm.pre();
 								return true;
 									
 							// 【能力値の変化】

@@ -526,4 +526,18 @@ public class BattleTests : IDisposable
 		Assert.Equal(200L, rescue["damage"]);
 		Assert.Equal(500L, rescue["remainHP"]);
 	}
+
+	// Two passive effects of one owner logged back to back, the first closed by the second: both are read as turns.
+	[Fact]
+	public void BackToBackPassiveEffectsAreBothRead()
+	{
+		Singleton<BattleCategory>.Instance.category = BattleCategory.Category.VS;
+		var process = new BattleLogManager.Process();
+		process.setup(false, new BattleLogManager(), Info("{}"), Json("{'0':{'event':'beginBattle'},'1':{'event':'beginRound','value':{'roundNumber':'1st'}},"
+			+ "'2':{'event':'execCommonEffect','value':{'id':'effA','owner':{'attacker':{'0':'1st'}}}},'3':{'event':'execCommonEffect','value':{'id':'effB','owner':{'attacker':{'0':'1st'}}}},"
+			+ "'4':{'event':'endExecCommonEffect'},'5':{'event':'endRound','value':{'roundNumber':'1st','winner':'attacker'}},'6':{'event':'endBattle'}}"));
+
+		var turns = (System.Collections.Generic.List<BattleLogManager.Process.RoundAttribBlock.Turn>)process.procMessages.Single(m => m.msg == "msg_round_attrib_a").paramMap["param"].hash["turns"];
+		Assert.Equal(new[] { "effA", "effB" }, turns.Select(t => t.getAttribName()));
+	}
 }
