@@ -74,10 +74,9 @@ public class BattleLoopManager : MonoBehaviour
     private Dictionary<string, GameObjectGroup> gameObjects = new Dictionary<string, GameObjectGroup>();
 
     /// <summary>
-    /// Runs on garbage collection, so the destruction of grouped objects is not tied to when the
-    /// component is disabled or destroyed.
+    /// Runs when the component is destroyed, so the grouped objects are destroyed with it.
     /// </summary>
-    ~BattleLoopManager()
+    void OnDestroy()
     {
         foreach (KeyValuePair<string, GameObjectGroup> group in this.gameObjects)
         {
