@@ -76,8 +76,9 @@ public class BattlePrefabManager : MonoBehaviour{
 					++loadingCount;
 					// Effect prefabs are fetched from the parent prefab's bundle, not from one
 					// named after the effect.
-					loader.load(effectTrans.name, prefabName + ".unity3d", string.Empty, delegate(GameObject effPrefab) {
-						prefabs[effectTrans.name] = effPrefab;
+					string	effName = effectTrans.name;
+					loader.load(effName, prefabName + ".unity3d", string.Empty, delegate(GameObject effPrefab) {
+						prefabs[effName] = effPrefab;
 						--loadingCount;
 					} );
 				}
