@@ -142,9 +142,18 @@ public class BattleTextureManager : MonoBehaviour
 						// so keys must be unique across both paths.
 						texManager.texMap_.Add(info.cardKeyName, new TextureCache(tex, useSnapshot));
 					}
+					else
+					{
+						List<Observer> waiting = texManager.observers.FindAll(o => o.cardName == info.cardKeyName);
+						texManager.observers.RemoveAll(o => o.cardName == info.cardKeyName);
+						foreach (Observer o in waiting)
+						{
+							o.callback(null);
+						}
+					}
 					
-					// A null texture still ends the request, so any observer for that key is never
-					// called back.
+					// A null texture still ends the request, and observers waiting for that key are
+					// called back with null.
 					info.isFinishLoading = true;
 					bEnd = true;
 				});
