@@ -895,12 +895,8 @@ public class BoardBody {
                 right = middle - 1;
             }
         }
-        // Drops one character when the last probe overflowed, so the prefix stays within the
-        // height.
-        if ( heightResult > height1lineCapacity ) { //1文字引き算
-            --left;
-        }
-        return left;
+        // The search ends with right at the longest prefix length that stays within the height.
+        return right;
     }
 
     /// <summary>

@@ -809,4 +809,13 @@ public class SocialTests
 			Assert.Equal(UIButton.CONTROL_STATE.NORMAL, log.turfwarLastlogButton_g.controlState);
 		}
 	}
+
+	// A comment typed past the form's ten lines (ten characters a line at this width) is cut to the ten lines that fit.
+	[Fact]
+	public void BoardCommentCutToTheLinesThatFit()
+	{
+		var style = new GUIStyle { fontSize = 20 };
+		string kept = BoardBody.cutLimitInputFormCompareUpdate(new string('a', 102), new System.Text.StringBuilder(), style, 200, 10, 100, false);
+		Assert.Equal(100, kept.Length);
+	}
 }
