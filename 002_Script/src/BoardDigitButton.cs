@@ -167,13 +167,18 @@ public class BoardDigitButton : MonoBehaviour
 					Vector2 touch = t.position;
 					RaycastHit hit = new RaycastHit();
 					Ray ray;
-					// Falls back to Camera.current when no camera is tagged main.
-					if( null ==  Camera.main ) {
-						ray = Camera.current.ScreenPointToRay( touch ); // タッチ位置からRayを作成
+					// Falls back to Camera.current, then to any enabled camera, when no camera is tagged main.
+					Camera cam = Camera.main;
+					if( null == cam ) {
+						cam = Camera.current;
 					}
-					else {
-						ray = Camera.main.ScreenPointToRay( touch ); 
+					if( null == cam && Camera.allCameras.Length > 0 ) {
+						cam = Camera.allCameras[0];
 					}
+					if( null == cam ) {
+						return;
+					}
+					ray = cam.ScreenPointToRay( touch ); // タッチ位置からRayを作成
 					
 					if( true == Physics.Raycast( ray, out hit ) )
 					{ // Rayが衝突する場合
