@@ -156,6 +156,8 @@ public class BoardListButton : MonoBehaviour
 			}
 		}
 		spriteNum_ = 0;
+		selectedIndex_ = 0;
+		buttonStatusIndex_ = -1;
 		bItemInit_ = false;
 	}
 	
