@@ -222,8 +222,8 @@ public class BoardPageBar : MonoBehaviour
                 updateCursor(itemNo%pageDispNum);
             }
             
-            // Only an item change refreshes the display here; a page change alone is reported
-            // without updateObject.
+            // An item change or a page change refreshes the display; each is reported with its
+            // own signal.
             if (backItem != currentItemNo_)
             {
                 updateObject();
@@ -231,6 +231,7 @@ public class BoardPageBar : MonoBehaviour
             }
             else if (backPage != CurrentPage)
             {
+                updateObject();
                 onChangePage(CurrentPage, ChangeItemDesc.OnFirstItem);
             }
         }
@@ -265,6 +266,7 @@ public class BoardPageBar : MonoBehaviour
             }
             else if (backPage != CurrentPage)
             {
+                updateObject();
                 onChangePage(CurrentPage, ChangeItemDesc.OnLastItem);
             }
         }
@@ -300,7 +302,7 @@ public class BoardPageBar : MonoBehaviour
             
             // Steps forward past disabled items until one is accepted, stopping once nothing
             // enabled lies ahead.
-            while (!bSuccess && IsEnableLastButton())
+            while (!bSuccess && IsEnableLastButton() && currentItemNo_+no < searchLastItemNo())
             {
                 no++;
                 bSuccess = jumpItemNo(currentItemNo_+no, bCallback, ChangeItemDesc.OnNextItem);
@@ -319,7 +321,7 @@ public class BoardPageBar : MonoBehaviour
             int no = 0;
             
             // Mirrors nextItemNo, stepping backward past disabled items.
-            while (!bSuccess && IsEnableFirstButton())
+            while (!bSuccess && IsEnableFirstButton() && currentItemNo_+no > searchFirstItemNo())
             {
                 no--;
                 bSuccess = jumpItemNo(currentItemNo_+no, bCallback, ChangeItemDesc.OnPrevItem);
@@ -463,9 +465,12 @@ public class BoardPageBar : MonoBehaviour
             // Item 0 and out-of-range or disabled numbers all fall back to the first enabled item.
             if (0 >= initItemNo || initItemNo >= maxItemNum || !jumpItemNo_(initItemNo))
             {
-                // Offset is set equal to the absolute number, which matches only while the first
-                // enabled item is on page 1.
-                currentItemOffset_ = currentItemNo_ = searchFirstItemNo();
+                // With no enabled item, the offset is set equal to the absolute number.
+                int firstItemNo = searchFirstItemNo();
+                if (!jumpItemNo_(firstItemNo))
+                {
+                    currentItemOffset_ = currentItemNo_ = firstItemNo;
+                }
             }
             
             // The controls are switched on before Visible so a Visible setter with no state change

@@ -818,4 +818,55 @@ public class SocialTests
 		string kept = BoardBody.cutLimitInputFormCompareUpdate(new string('a', 102), new System.Text.StringBuilder(), style, 200, 10, 100, false);
 		Assert.Equal(100, kept.Length);
 	}
+
+	// The board's page bar over 15 items, ten a page, as its prefab holds it: ten number slots, the page buttons, the guide.
+	static BoardPageBar PageBar()
+	{
+		var bar = new GameObject("pagebar").AddComponent<BoardPageBar>();
+		bar.bPageNumObj_ = new bool[0];
+		for (int i = 0; i < BoardPageBar.pageDispNum; i++)
+		{
+			var slot = new GameObject("num" + i);
+			slot.transform.parent = bar.transform;
+			TestScene.Make<PackedSprite>("over/sprite", slot);
+			slot.AddComponent<BoxCollider>();
+			slot.AddComponent<SpriteText>();
+			slot.AddComponent<BoardDigitButton>().ObjectId = i;
+			bar.pageNumObj_[i] = slot;
+		}
+		bar.nextPageObj_ = new GameObject("next");
+		bar.prevPageObj_ = new GameObject("prev");
+		bar.firstPageObj_ = new GameObject("first");
+		bar.lastPageObj_ = new GameObject("last");
+		bar.pageCurrentNumObj_ = TestScene.Make<SpriteText>("guide", bar.gameObject).gameObject;
+		return bar;
+	}
+
+	// Items enabled on one page only: the bar opens on the first enabled one (on page 2 if it lies there); next and
+	// previous with nothing enabled ahead refuse at once. With the cursor kept off (as the comment view sets it), First
+	// from another page brings back and redraws page 1.
+	[Fact]
+	public void BoardPageBarPagesOverDisabledItems()
+	{
+		var bar = PageBar();
+		bar.init(15, -1, Enumerable.Range(0, 15).Select(i => i >= 12).ToArray());
+		Assert.Equal(new[] { 12, 2, 2 }, new[] { bar.CurrentItem, bar.CurrentOffsetItem, bar.CurrentPage });
+
+		bar.init(15, 4, Enumerable.Range(0, 15).Select(i => i < 5).ToArray());
+		var next = System.Threading.Tasks.Task.Run(() => bar.nextItemNo());
+		Assert.True(next.Wait(5000));
+		Assert.False(next.Result);
+		bar.init(15, 10, Enumerable.Range(0, 15).Select(i => i >= 10).ToArray());
+		var prev = System.Threading.Tasks.Task.Run(() => bar.prevItemNo());
+		Assert.True(prev.Wait(5000));
+		Assert.False(prev.Result);
+
+		bar.init(15, 0);
+		bar.ClickCursorUpdateAtPageButton = false;
+		bar.onNextButton();
+		Assert.Equal("011", bar.pageNumObj_[0].GetComponent<SpriteText>().Text);
+		bar.onFirstButton();
+		Assert.Equal(1, bar.CurrentPage);
+		Assert.Equal("001", bar.pageNumObj_[0].GetComponent<SpriteText>().Text);
+	}
 }
