@@ -120,9 +120,9 @@ public class BoardTextField : MonoBehaviour {
             if (isMultiLine_) {
                 // Max length is one over the limit so an overflow can be detected and trimmed
                 // below.
-                BoardInput = GUI.TextField(inputRect_, BoardInput, (boardInputMax + 1), TextFieldStyle);
-            } else {
                 BoardInput = GUI.TextArea (inputRect_, BoardInput, (boardInputMax + 1), TextFieldStyle);
+            } else {
+                BoardInput = GUI.TextField(inputRect_, BoardInput, (boardInputMax + 1), TextFieldStyle);
             }
             TextFieldStyle.normal.textColor = tmpColor;
 
@@ -262,7 +262,7 @@ public class BoardTextField : MonoBehaviour {
             screenPos.x += baseObject.transform.position.x - this.gameObject.transform.position.x;
             screenPos.y -= baseObject.transform.position.y - this.gameObject.transform.position.y;
         } else if (isBaseObject == false) {
-            screenPos.x += this.gameObject.transform.position.x;
+            screenPos.x -= this.gameObject.transform.position.x;
             screenPos.y -= this.gameObject.transform.position.y;
         }
         fontObject_.transform.localPosition = new Vector3(screenPos.x, screenPos.y, -0.01f);
