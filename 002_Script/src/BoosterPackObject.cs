@@ -576,6 +576,7 @@ public class BoosterPackObject : MonoBehaviour
 			return;
 		}
 
+		string shownId = nowBoosterPackId_;
 		foreach(string key in delete)
 		{
 			boosters_[key].delete();
@@ -607,9 +608,16 @@ public class BoosterPackObject : MonoBehaviour
 			return;
 		}
 
-		if (nowIdIndex_ > ids_.Count - 1)
+		int shownIndex = ids_.IndexOf(shownId);
+		if (shownIndex >= 0)
 		{
-			nowIdIndex_ = 0;
+			nowIdIndex_ = shownIndex;
+		} else
+		{
+			if (nowIdIndex_ > ids_.Count - 1)
+			{
+				nowIdIndex_ = 0;
+			}
 			setUp();
 		}
 	}

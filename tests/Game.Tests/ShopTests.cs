@@ -380,6 +380,53 @@ public class ShopTests
 		}
 	}
 
+	// Four packs listed before the table's own, the first two ending 10 and 11 hours on (their periods): when the shown
+	// pack ends the next one is shown; when a pack listed before the shown one ends, the next button still goes on to
+	// the pack after it, which is the one bought.
+	[Fact]
+	public void ShownBoosterPackFollowsEndedPacks()
+	{
+		using (var server = new StandInServer())
+		{
+			Login(server, 1000);
+			var clock = ServiceLocator<ClockTimer>.Instance;
+			long start = clock.Sec;
+			var packs = (Hashtable)Singleton<TableAccessor>.Instance.load("booster_packs.json", false)["booster_packs"];
+			string[] ids = { "bp_a", "bp_b", "bp_c", "bp_d" };
+			for (int i = 0; i < ids.Length; i++)
+			{
+				var pack = new Hashtable((Hashtable)packs["bp_001"]);
+				pack["sortNo"] = 10.0 - i;
+				if (i < 2) pack["endPeriod"] = clock.Date.AddHours(10 + i).ToString("yyyy-MM-dd HH:mm");
+				packs[ids[i]] = pack;
+			}
+			try
+			{
+				Singleton<BoosterPackTableAccessor>.Instance.setup();
+				var booster = BoosterScene().character_;
+				Assert.Equal("bp_a", booster.BoosterPackId);
+				clock.setTime(start + 10 * 3600 + 60);
+				Engine.Step(2);
+				Assert.Equal("bp_b", booster.BoosterPackId);
+				booster.nextPack();
+				clock.setTime(start + 11 * 3600 + 60);
+				Engine.Step(2);
+				Assert.Equal("bp_c", booster.BoosterPackId);
+				booster.nextPack();
+				Assert.Equal("bp_d", booster.BoosterPackId);
+				booster.buttonOne_.buyExcute();
+				Dialog().SendMessage("onYes");
+				Assert.True(Engine.RunUntil(() => server.Calls.Any(c => c.Key == "politic/boosterPack/buy"), 100), Errors());
+				Assert.Equal("bp_d", Sent(server, "politic/boosterPack/buy")["boosterPackId"]);
+			}
+			finally
+			{
+				foreach (string id in ids) packs.Remove(id);
+				Singleton<BoosterPackTableAccessor>.Instance.setup();
+			}
+		}
+	}
+
 	// A real-money purchase: the store is asked, its answer (the billing plug-in's message, sent by the test) is checked
 	// with the server, which grants nothing: no credit, the purchase menu stays open.
 	[Fact]
