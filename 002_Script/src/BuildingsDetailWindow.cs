@@ -403,6 +403,7 @@ public class BuildingsDetailWindow : WindowBase {
             iconKey = "item04_0200002";
             break;
         }
+        iconKey = accessor.getIconName(iconKey);
         loadIcon(b3_house_g.transform.FindChild("dst").FindChild("01_parts").FindChild("icon").GetComponent<AsyncLoadSprite>(), iconKey, 1); 
         
         enableSmallB4(false);
