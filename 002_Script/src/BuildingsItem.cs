@@ -19,7 +19,7 @@ public class BuildingsItem : ShopItem
 	
     public override void init(Int32 no,ShopItemObject itemObj, Boolean isBottomLine, Boolean recommendedFlag)
     {
-		base.init(no, itemObj, isBottomLine,IsRecommended);
+		base.init(no, itemObj, isBottomLine,recommendedFlag);
 
         // 価格タイトル
 		if (priceTitle2_) {
