@@ -321,11 +321,11 @@ public class CharacterConflateFablic : MonoBehaviour {
             {
                 // Equip cards that match checkWildCard are accepted in both evolution and
                 // reincarnation modes.
-                isMax = canMoveMode(DeckMode.Mode.Conflate_Evolution, DeckMode.Mode.Conflate_Reincarnation);
+                isMax = canMoveMode(DeckMode.Mode.EquipConflate_Evolution, DeckMode.Mode.Conflate_Reincarnation);
             }
             else if(DeckScene.checkPowerUpCard(targetsta))
             {
-                isMax = canMoveMode(DeckMode.Mode.Conflate);
+                isMax = canMoveMode(DeckMode.Mode.EquipConflate);
             }
             else if(DeckScene.checkSkilInheritancelCard(targetsta))
             {
