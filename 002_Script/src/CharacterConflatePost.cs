@@ -101,6 +101,7 @@ public class CharacterConflatePost : MonoBehaviour {
 			else
 			{
 				GameObject ins = (GameObject)Object.Instantiate(settingObj_);
+				ins.SetActiveRecursively(true);
 				setObj = ins;
 				postSettingObject po = ins.GetComponent<postSettingObject>();
 				if(po != null)
