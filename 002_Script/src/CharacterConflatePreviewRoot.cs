@@ -30,8 +30,9 @@ public abstract class CharacterConflatePreviewRoot : MonoBehaviour {
 	{
 		if(null == fablicObj)
 		{
-			// A null card is hidden here, but the calls below still dereference it.
+			// A null card hides the panel.
 			gameObject.SetActiveRecursively(false);
+			return;
 		}
 		changeRemove( fablicObj );
 		// The base preview is drawn before fablic_ is updated, so overrides see the previous card
