@@ -260,7 +260,10 @@ public class CharacterConflatePreview_Character : CharacterConflatePreviewRoot
                                     mode != DeckMode.Mode.Storage;
 
         //ボイスのスイッチ
-        setVoiceButton(isConflate, (CharacterStatus)fablic_.ParentBase.Status);
+        if (fablic_ != null)
+        {
+            setVoiceButton(isConflate, (CharacterStatus)fablic_.ParentBase.Status);
+        }
         changeProtectButton(fablic_);
 
         if (fablic_ != null)

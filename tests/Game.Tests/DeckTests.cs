@@ -600,6 +600,21 @@ public class DeckTests
 		}, "deck/getDecks", Decks);
 	}
 
+	[Fact]
+	public void ConflateOpensBeforeAnyCardIsTapped()
+	{
+		using (var server = new StandInServer())
+		{
+			// The character tab shows the preview with no card of its own yet; conflate opens on the first card.
+			var deck = OpenDeck(server, true, true);
+			deck.changeCharacter();
+			var conflate = MakeConflate(deck);
+			deck.mode_.changeDeckConflate();
+			Assert.Same(conflate, deck.mode_.ModeObj);
+			Assert.Same(deck.nowPreviewFablic, deck.preview_.characterPreview_.Fablic);
+		}
+	}
+
 	// The message window on top, once it has opened.
 	static MessageWindow Shown()
 	{
