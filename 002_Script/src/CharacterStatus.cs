@@ -121,6 +121,7 @@ public class CharacterStatus : CardStatus {
 				skills_.Add(skill);
 			}
 		}
+		skills_.Sort((a, b) => a.index_.CompareTo(b.index_));
 		// Protect always starts false here; the server hash is never read for it.
 		Protect = false;
 	}
