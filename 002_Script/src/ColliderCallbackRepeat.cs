@@ -38,7 +38,7 @@ public class ColliderCallbackRepeat : MonoBehaviour {
 	{
 		Vector2 touchPos = touch.position;
 
-		Ray ray_ = (RayCamera==null) ? Camera.current.ScreenPointToRay(touchPos) : RayCamera.ScreenPointToRay(touchPos);
+		Ray ray_ = (RayCamera==null) ? Camera.main.ScreenPointToRay(touchPos) : RayCamera.ScreenPointToRay(touchPos);
 
 		return ray_;
 	}
