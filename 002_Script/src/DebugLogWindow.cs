@@ -37,6 +37,16 @@ public class DebugLogWindow : MonoBehaviour
 		windowRect_.y = lastPosition_g.y;
 	}
 
+	void OnEnable()
+	{
+		Application.RegisterLogCallback( HandleLog );
+	}
+
+	void OnDisable()
+	{
+		Application.RegisterLogCallback( null );
+	}
+
 	/// <summary>
 	/// Plain logs and warnings are ignored, so only errors, asserts and exceptions reach the
 	/// window.

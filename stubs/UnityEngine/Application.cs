@@ -41,5 +41,10 @@ namespace UnityEngine
 		public static void ExternalEval (string script) { Console.WriteLine ("external eval: " + script); }
 		public static void CaptureScreenshot (string filename) { }
 		public static void Quit () { Engine.Quit (); }
+
+		public delegate void LogCallback (string condition, string stackTrace, LogType type);
+		internal static LogCallback logCallback;
+		// one callback at a time; null removes it
+		public static void RegisterLogCallback (LogCallback handler) { logCallback = handler; }
 	}
 }

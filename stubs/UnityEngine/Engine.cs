@@ -61,6 +61,7 @@ namespace UnityEngine
 			QuitRequested = false;
 			pendingLevel = null;
 			Application.loadedLevelName = "";
+			Application.logCallback = null;
 			Time.Reset ();
 		}
 
