@@ -300,8 +300,8 @@ public class Deck2Conflate : MonoBehaviour {
 				SetPostFablicPosition();
 			}
 			else if( deckBack_.Mode == Deck2Back.DECK_MODE.DECK_MODE_CONFLATE_LEAF_STOCK ) {
-				// Reached only when PostCharacterList is not null, or this throws.
-				deckBack_.deckBackButton_g.CharacterConflateButton( ( post.PostCharacterList.Count > 0 ) );
+				// A null PostCharacterList counts as no materials.
+				deckBack_.deckBackButton_g.CharacterConflateButton( ( post.PostCharacterList != null && post.PostCharacterList.Count > 0 ) );
 			}
 		}
 	}
@@ -320,6 +320,10 @@ public class Deck2Conflate : MonoBehaviour {
 	/// </summary>
 	private void RegistPostFablicPosition( CharacterConflatePost post ) {
 		List<CharacterConflateFablic> postFablicList = post.PostCharacterList; 
+
+		if( postFablicList == null ) {
+			return;
+		}
 
 		for( int count = 0 ; count < postFablicList.Count ; count++ ) {
 			GameObject fablicObj = postFablicList[ count ].ParentBase.StockBaseObj;
