@@ -175,28 +175,34 @@ public class Deck2EquipEvolution : MonoBehaviour {
 			conflateLeafFablic_ = null;
 		}
 
-		conflateEvo_g.transform.position = conflateEvoReturnPos_;
-
-		conflateEvo_g.evoFont_.gameObject.active = false;
-		buf = conflateEvo_g.success_.gameObject.transform.localPosition;
-		buf.x += 35.0f;
-		buf.y += 20.0f;
-		conflateEvo_g.success_.gameObject.transform.localPosition = buf;
-		buf = conflateEvo_g.oddsSprite_.gameObject.transform.localPosition;
-		buf.x += 35.0f;
-		buf.y += 20.0f;
-		conflateEvo_g.oddsSprite_.gameObject.transform.localPosition = buf;
-
-		buf = conflateEvo_g.itemButton_.gameObject.transform.localPosition;
-		if ( evolutionBack_.resoMode_ == 0 ) {
-			buf.y += 18.0f;
+		if ( openmaskon_ ) {
+			// The evolve panel layout was never applied by Update, so there is nothing to put back.
+			openmaskon_ = false;
 		}
 		else {
-			buf.y += 28.0f;
-		}
-		conflateEvo_g.itemButton_.gameObject.transform.localPosition = buf;
+			conflateEvo_g.transform.position = conflateEvoReturnPos_;
 
-		conflateEvo_g.conflateDecision_.transform.localPosition = conflateDecisionReturnPos_;
+			conflateEvo_g.evoFont_.gameObject.active = true;
+			buf = conflateEvo_g.success_.gameObject.transform.localPosition;
+			buf.x += 35.0f;
+			buf.y += 20.0f;
+			conflateEvo_g.success_.gameObject.transform.localPosition = buf;
+			buf = conflateEvo_g.oddsSprite_.gameObject.transform.localPosition;
+			buf.x += 35.0f;
+			buf.y += 20.0f;
+			conflateEvo_g.oddsSprite_.gameObject.transform.localPosition = buf;
+
+			buf = conflateEvo_g.itemButton_.gameObject.transform.localPosition;
+			if ( evolutionBack_.resoMode_ == 0 ) {
+				buf.y += 18.0f;
+			}
+			else {
+				buf.y += 28.0f;
+			}
+			conflateEvo_g.itemButton_.gameObject.transform.localPosition = buf;
+
+			conflateEvo_g.conflateDecision_.transform.localPosition = conflateDecisionReturnPos_;
+		}
 		
 		conflateCommon_g.gameObject.transform.position = conflateCommonReturnPos_;
 		conflateCommon_g.caneclButton.gameObject.transform.localPosition = conflateCommonCancelReturnPos_;
