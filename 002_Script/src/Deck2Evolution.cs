@@ -223,33 +223,38 @@ public class Deck2Evolution : MonoBehaviour {
 			conflateLeafFablic_.transform.localRotation = rootLeafRot_;
 			conflateLeafFablic_ = null;
 		}
-		//座標返す
-		conflateEvo_g.transform.position = conflateEvoReturnPos_;
-		
-		//「超必死合成」画像戻す
-		conflateEvo_g.evoFont_.gameObject.active = false;
-		pos	= conflateEvo_g.success_.gameObject.transform.localPosition;
-		pos.x	+= 35.0f;
-		pos.y +=20.0f;
-		conflateEvo_g.success_.gameObject.transform.localPosition = pos;
-		
-		//操作説明画像下移動
-		pos	= conflateEvo_g.oddsSprite_.gameObject.transform.localPosition;
-		pos.x += 35.0f;
-		pos.y +=20.0f;
-		conflateEvo_g.oddsSprite_.gameObject.transform.localPosition = pos;
-		
-		//ｱｲﾃﾑ射出ボタン
-		pos = conflateEvo_g.itemButton_.gameObject.transform.localPosition;
-		if(evolutionBack_.resoMode_ == 0){	//640x480以下
-			pos.y	+= 18;
+		if(openmaskon_ == true){
+			// Update never applied the layout, so there is nothing to put back.
+			openmaskon_ = false;
 		}else{
-			pos.y	+= 28;
-		}
-		conflateEvo_g.itemButton_.gameObject.transform.localPosition = pos;
+			//座標返す
+			conflateEvo_g.transform.position = conflateEvoReturnPos_;
 		
-		//超必死合成ボタン
-		conflateEvo_g.conflateDecision_.transform.localPosition = conflateDecisionReturnPos_;
+			//「超必死合成」画像戻す
+			conflateEvo_g.evoFont_.gameObject.active = true;
+			pos	= conflateEvo_g.success_.gameObject.transform.localPosition;
+			pos.x	+= 35.0f;
+			pos.y +=20.0f;
+			conflateEvo_g.success_.gameObject.transform.localPosition = pos;
+		
+			//操作説明画像下移動
+			pos	= conflateEvo_g.oddsSprite_.gameObject.transform.localPosition;
+			pos.x += 35.0f;
+			pos.y +=20.0f;
+			conflateEvo_g.oddsSprite_.gameObject.transform.localPosition = pos;
+		
+			//ｱｲﾃﾑ射出ボタン
+			pos = conflateEvo_g.itemButton_.gameObject.transform.localPosition;
+			if(evolutionBack_.resoMode_ == 0){	//640x480以下
+				pos.y	+= 18;
+			}else{
+				pos.y	+= 28;
+			}
+			conflateEvo_g.itemButton_.gameObject.transform.localPosition = pos;
+		
+			//超必死合成ボタン
+			conflateEvo_g.conflateDecision_.transform.localPosition = conflateDecisionReturnPos_;
+		}
 
 		conflateCommon_g.gameObject.transform.position = conflateCommonReturnPos_;
 		conflateCommon_g.caneclButton.gameObject.transform.localPosition = conflateCommonCancelReturnPos_;
