@@ -91,10 +91,13 @@ public class DeckCards : MonoBehaviour
 		{
 			sortEndCallback();
 		});
-		equipSortRefine_.setSortEndCall(delegate
+		if (null != equipSortRefine_)
 		{
-			sortEndCallback();
-		});
+			equipSortRefine_.setSortEndCall(delegate
+			{
+				sortEndCallback();
+			});
+		}
 	}
 	private void Start()
 	{
