@@ -197,6 +197,7 @@ public class DeckChangeVoice : DeckModeObject
 			for( int i=0; i<this.actors_.Count; i++ ){
 				Destroy(actors_[i].gameObject);
 			}
+			this.actors_ = null;
 		}
 		
 		if( callback != null ){
