@@ -228,9 +228,8 @@ public abstract class DeckConflateCards : MonoBehaviour
         if (startNum + maxCount > RefinedList_.Count)
             maxCount = RefinedList_.Count - startNum;
 
-        // Past the end, maxCount is zero or negative. Only zero returns here, so a page beyond the
-        // last one needs the caller to stay within PageNum.
-        if (maxCount == 0)
+        // Past the end, maxCount is zero or negative, and an empty list is returned.
+        if (maxCount <= 0)
             return new List<CharacterConflateBase>();
 
         List<CharacterConflateBase> list = new List<CharacterConflateBase>();
@@ -486,8 +485,6 @@ public abstract class DeckConflateCards : MonoBehaviour
                     // texture load, even if the card object is rebuilt.
                     deckScene_.mode_.deckMake_.GetComponent<DeckMake>().setInitPost(baseObj);
                 }
-
-                afterCreateFunc(status, obj);
             }
         });
         baseObj.setFablic(fablic, this);     // ベースクラスにファブリックを保持させる
@@ -520,10 +517,10 @@ public abstract class DeckConflateCards : MonoBehaviour
     {
         Callback eventFunc = delegate(CharacterConflateFablic obj)
         {
-            afterCreateFunc(status, obj);
+            if (obj != null)
+                afterCreateFunc(status, obj);
         };
-        // afterCreateFunc is chained onto the callback. Through createCard it runs twice per
-        // successful load, and once more even when obj is null.
+        // afterCreateFunc is chained onto the callback and runs once per successful load.
         callback += eventFunc;
 
         CharacterConflateFablic fablicObj = ((GameObject)GameObject.Instantiate(fablicResource_)).GetComponent<CharacterConflateFablic>();
