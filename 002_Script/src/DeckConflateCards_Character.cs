@@ -129,6 +129,8 @@ public class DeckConflateCards_Character : DeckConflateCards
 				// A null result leaves the table null, so the setup coroutine keeps waiting
 				// instead of building from nothing.
 				charactersTable_ = result1 == null ? null : (Hashtable)result1;
+				if (result1 == null)
+					isRequestGetCharacters_ = false;
 			});
 		});
 	}
@@ -420,6 +422,12 @@ public class DeckConflateCards_Character : DeckConflateCards
 									delegate(Texture2D texture)
 		{
 			//ここでの texture はキャラクターの PNG
+			if (null == texture)
+			{
+				cardTexCreated = true;
+				Debug.Log( assetName + " : " + cardImage + "is not found texture" );
+				return;
+			}
 
 			if (null == characterRootResource_)
 			{
@@ -436,7 +444,7 @@ public class DeckConflateCards_Character : DeckConflateCards
 			{
 				Compatibility.setActive(characterSoul.gameObject, 0 < status.ReincarnationCount);
 			}
-			if (fablic.reincarSoul_ != null)
+			if (fablic != null && fablic.reincarSoul_ != null)
 			{
 				Compatibility.setActive(fablic.reincarSoul_.gameObject, 0 < status.ReincarnationCount);
 			}
