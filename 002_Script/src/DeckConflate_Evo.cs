@@ -276,9 +276,9 @@ public class DeckConflate_Evo : DeckConflate
             // Confirm, cancel and close are disabled together with the request, so the player
             // can't send a second one.
             conflateDecision_.SetControlState(UIButton.CONTROL_STATE.DISABLED);
-            evolutionFablicConnection();
             common.caneclButton.SetControlState(UIButton.CONTROL_STATE.DISABLED);
             closeButton_.SetControlState(UIButton.CONTROL_STATE.DISABLED);
+            evolutionFablicConnection();
         };
     }
 
@@ -321,6 +321,11 @@ public class DeckConflate_Evo : DeckConflate
                     characterFablic.returnBase(false);
                 }
             });
+            if (closeButton_ != null)
+            {
+                closeButton_.SetControlState(UIButton.CONTROL_STATE.NORMAL);
+            }
+
             return;
         }
 
