@@ -834,7 +834,7 @@ public class DeckConflate_Skill : DeckConflate
 	/// <param name="root">Root.</param>
 	/// <param name="splits">Splits.</param>
 	private int calcOddsCondition(CharacterStatus root, string[] splits) {
-		if (conditionList.ContainsKey(splits[0]) == false) {
+		if (conditionList.ContainsKey(splits[0]) == false || judgeList.ContainsKey(splits[1])) {
 			return 0;
 		}
 		string judgeCondition = conditionList[splits[0]](root.BaseCardId);
