@@ -247,7 +247,9 @@ public class DeckPostPanel : MonoBehaviour {
 				int postCountNum = int.Parse(entry.Key.ToString());
 				string id = entry.Value.ToString();
 				if(id == empty_) continue;//id がEmptyなら置かない
-				CharacterConflateFablic fablic = deck.getTactics(id, false).LastFablic;
+				CharacterConflateBase tacticsBase = deck.getTactics(id, false);
+				if(tacticsBase == null) continue;
+				CharacterConflateFablic fablic = tacticsBase.LastFablic;
 				fablic.createCopy();
 				fablic.posting(TacticsPosts_[postCountNum], false);
 				fablic.ParentBase.Status.isInitPostSearch = true;

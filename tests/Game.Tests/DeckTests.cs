@@ -303,6 +303,24 @@ public class DeckTests
 		}, "deck/setDecks", "{\"attackDeckWarning\":{\"0\":\"slotEmpty\"}}");
 	}
 
+	[Fact]
+	public void SavedDeckWithATacticsNoLongerHeldStillOpens()
+	{
+		TestScene.WithResponses(responses =>
+		{
+			using (var server = new StandInServer(responses))
+			{
+				var deck = OpenDeck(server, true);
+				var make = (DeckMake)deck.mode_.deckMake_;
+				// The saved defence deck names tactics 900, which the player no longer holds: restored as its tab
+				// opens, its slot stays empty.
+				make.defPanel_.initPostCard(deck);
+				Assert.Equal("2", make.defPanel_.CharacterPosts_[4].PostCharacterList[0].ParentBase.Status.Id);
+				Assert.Empty(make.defPanel_.TacticsPosts_[0].PostCharacterList);
+			}
+		}, "deck/getDecks", Decks.Replace("\"defense\":{\"0\":{}}", "\"defense\":{\"0\":{\"ids\":{\"4\":\"2\"},\"tactics\":{\"0\":\"900\"},\"equip\":{}}}"));
+	}
+
 	static void Tap(AutoSpriteControlBase control)
 	{
 		var tap = new POINTER_INFO { evt = POINTER_INFO.INPUT_EVENT.TAP };
