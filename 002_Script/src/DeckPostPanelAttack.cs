@@ -79,10 +79,10 @@ public class DeckPostPanelAttack : DeckPostPanel
 											setDeckCharacterStatusParam();
 											isFablicChange();
 											// Slots with no recorded after-bonus base skip the
-											// bonus bookkeeping below, and so also skip
+											// bonus bookkeeping below, but still run
 											// updateEquipDisabled.
-											if(afterBonusBases_ == null || afterBonusBases_.Count == 0)	return;
-											if (afterBonusBases_.ContainsKey(changeingPost) == false)		return;
+											if(afterBonusBases_ == null || afterBonusBases_.Count == 0)	{ updateEquipDisabled(); return; }
+											if (afterBonusBases_.ContainsKey(changeingPost) == false)		{ updateEquipDisabled(); return; }
 
 											// The bonus belongs to one particular base; if the
 											// slot is emptied or holds another base, the bonus is
