@@ -146,9 +146,9 @@ public class DeckSale_Tactics : MonoBehaviour
 						// Points already earned plus the points in the current selection, compared
 						// with the limit passed back as kokudaka.
 						int num2 = (int)deliveryPoint_ + deckSale_.NowDeriveryPoint;
-						// The shortfall is divided before CeilToInt sees it, so this is floor
-						// division on ints; OnePrice must be non-zero. Example: total 130, limit
-						// 100, one price 20 gives 30/20 = 1, so the row drops by one card.
+						// The shortfall is divided as a float and rounded up by CeilToInt;
+						// OnePrice must be non-zero. Example: total 130, limit 100, one price 20
+						// gives 30/20 = 1.5, rounded up to 2, so the row drops by two cards.
 						int num3 = Mathf.CeilToInt((num2 - kokudaka) / nameList_[saleTacticsIndex_[baseObj]].OnePrice);
 						nameList_[saleTacticsIndex_[baseObj]].addAmount(-1 * num3);
 						calcPrice();
@@ -494,12 +494,11 @@ public class DeckSale_Tactics : MonoBehaviour
 							HashAccessor hashAccessor2 = new HashAccessor(hash);
 							foreach (CharacterConflateBase item2 in tacticsList)
 							{
-								// A kind missing from the reply stops the stock update at that
-								// point, and the later refresh, gold and result steps do not run
-								// either.
+								// A kind missing from the reply is skipped; the other kinds and
+								// the later refresh, gold and result steps still run.
 								if (!hash.ContainsKey(item2.Status.Id))
 								{
-									return;
+									continue;
 								}
 								int num3 = hashAccessor2.getInt(item2.Status.Id);
 								TacticsStatus tacticsStatus = new TacticsStatus((TacticsStatus)item2.Status);
