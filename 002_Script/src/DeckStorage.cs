@@ -223,9 +223,9 @@ public class DeckStorage : DeckModeObject
 			// Display a confirmation dialog
 			System.DateTime dtime= new System.DateTime(1970,1,1,0,0,0,0);
 			dtime = dtime.AddSeconds((double)deckScene_.StorageInfoHash["now"] + deckScene_.StorageInterval);
-			// Uses an eight-hour shift where the view-mode text uses nine; the base time here is
+			// Uses the same nine-hour shift as the view-mode text; the base time here is
 			// the server's "now".
-			dtime = dtime.AddHours(8d);
+			dtime = dtime.AddHours(9d);
 			string	message = string.Format(
 				Singleton<MessageTableAccessor>.Instance.getMessage("DECK_MSG_STORAGEWAIT_ATTENTION_END"),
 				dtime.ToString("M/d HH:mm")
