@@ -244,7 +244,7 @@ public class DeckUseItem_ItemView : MonoBehaviour
 			selectingType_ = itemType;
 		}
 
-		if (itemType == ConflateItemType.ItemType.RELEASE)
+		if (selectingType_ == ConflateItemType.ItemType.RELEASE)
 		{
 			changeMode(Mode.SelectReleaseItem);
 			// The message key is built from the enum name, so renaming an ItemType member needs a
