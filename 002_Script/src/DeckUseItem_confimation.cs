@@ -195,8 +195,8 @@ public class DeckUseItem_confimation : DeckUseItem_itemViewMode
 	private void skillSelect()
 	{
 		decisionButton_.SetControlState(UIButton.CONTROL_STATE.NORMAL);
-		// Strips the prompt only if the text is longer than it, to avoid removing past the end.
-		if(useItem.text.Length > skillAttentionMsg_.Length) {
+		// Strips the prompt only if the text still begins with it.
+		if(useItem.text.StartsWith(skillAttentionMsg_, System.StringComparison.Ordinal)) {
 			useItem.Text = useItem.text.Remove(0, skillAttentionMsg_.Length);
 		}
 	}
