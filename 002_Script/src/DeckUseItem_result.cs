@@ -74,6 +74,7 @@ public class DeckUseItem_result : DeckUseItem_itemViewMode
 				effectList_.Add(effName, SceneResources.load<GameObject>(effName));
 			}
 			
+			if (eff_ != null) resumeRenderingSetting();
 			// Stops unused-asset unloading while the effect is alive. The previous setting is
 			// saved so resumeRenderingSetting can restore it.
 			bRenderDisable_ = ServiceLocator<RegularGarbageCollector>.Instance.disableUnloadUnusedAssets(true);
@@ -132,6 +133,7 @@ public class DeckUseItem_result : DeckUseItem_itemViewMode
 		if (!effectList_.ContainsKey(skillEffName)) {
 			effectList_.Add(skillEffName, SceneResources.load<GameObject>(skillEffName));
 		}
+		if (eff_ != null) resumeRenderingSetting();
 		
 		bRenderDisable_ = ServiceLocator<RegularGarbageCollector>.Instance.disableUnloadUnusedAssets(true);
 		
@@ -171,11 +173,12 @@ public class DeckUseItem_result : DeckUseItem_itemViewMode
 	/// unload setting is restored.
 	/// </summary>
 	IEnumerator toSelectItem(){
+		GameObject eff = eff_;
 		yield return new WaitForSeconds(2.0f);
 		itemView_.setItemSelect(ConflateItemType.ItemType.NONE);
 		yield return new WaitForSeconds(3.0f);
 		
-		resumeRenderingSetting();
+		if (eff_ == eff) resumeRenderingSetting();
 	}
 	
 	public void resultRelease(Hashtable potionTable){
@@ -211,6 +214,7 @@ public class DeckUseItem_result : DeckUseItem_itemViewMode
 			effectList_.Add(releaseEffName_g, SceneResources.load<GameObject>(releaseEffName_g));
 		}
 		
+		if (eff_ != null) resumeRenderingSetting();
 		bRenderDisable_ = ServiceLocator<RegularGarbageCollector>.Instance.disableUnloadUnusedAssets(true);
 		eff_ = (GameObject)Instantiate(effectList_[releaseEffName_g], effectBase_.position, Quaternion.identity);
 		
@@ -218,11 +222,12 @@ public class DeckUseItem_result : DeckUseItem_itemViewMode
 	}
 	
 	IEnumerator toSelectType(){
+		GameObject eff = eff_;
 		yield return new WaitForSeconds(2.0f);
 		itemView_.setTypeSelect(null);
 		yield return new WaitForSeconds(3.0f);
 		
-		resumeRenderingSetting();
+		if (eff_ == eff) resumeRenderingSetting();
 	}
 	
 	void resumeRenderingSetting(){
