@@ -176,7 +176,7 @@ public class DirectLoader : MonoBehaviour {
 					errorNotifer_(string.Empty,www.error);
 				}
 			}
-			else
+			else if (www.isDone)
 			{
 				break;
 			}
@@ -217,7 +217,7 @@ public class DirectLoader : MonoBehaviour {
 				}
 			}
 		}
-		else
+		else if (www.isDone)
 		{
 			context.progress_ =1f;
 			context.www_ = www;
