@@ -11,6 +11,7 @@ public class DrumPickerMake
 		// Create Object
 		Transform childTransform;
 		GameObject drumMenuGroup = new GameObject(objName);
+		drumMenuGroup.active = false;
 		
 		drumMenuGroup.AddComponent<DrumPicker>();
 		drumMenuGroup.transform.parent = parent_;
@@ -72,6 +73,7 @@ public class DrumPickerMake
 			meshRenderer.receiveShadows = false;
 		}
 		
+		drumMenuGroup.active = true;
 		return drumMenuGroup;
 	}
 }
