@@ -16,11 +16,15 @@ public class EffectiveEntity : MonoBehaviour {
 	private Interface entity_;
 	private int anchor_;
 	private bool isVisible_;
+	private bool isCleared_;
 
 	public void load(string name, string groupName, int anchor, Transform root) {
 		anchor_ = anchor;
 		ServiceLocator<AsyncAssetLoader>.Instance.loadObject(
 			Script.StanderdLibrary.getFullPathName(name), name, groupName, delegate(Object obj) {
+				if (isCleared_ || this == null) {
+					return;
+				}
 				setup(obj, root, groupName);
 			}
 		);
@@ -37,6 +41,7 @@ public class EffectiveEntity : MonoBehaviour {
 		}
 		DestroyObject(gameObject);
 		isVisible_ = false;
+		isCleared_ = true;
 	}
 
 	public void play(int id, float sec) {
@@ -537,8 +542,8 @@ public class EffectiveSpriteRef : MonoBehaviour {
 	}
 
 	/// <summary>
-	/// The count goes up only when the exact group and asset key exists; if the asset was found
-	/// under another group, that entry is shared under the new key without adding a count.
+	/// The count goes up whenever the asset is found; if it was found under another group, that
+	/// entry is shared under the new key and its count is raised as well.
 	/// </summary>
 	private bool addRef(string groupName, string assetName) {
 		bool isAllSearch = false;
@@ -547,9 +552,7 @@ public class EffectiveSpriteRef : MonoBehaviour {
 			return false;
 		}
 
-		if (!isAllSearch) {
-			cache.addRef();
-		}
+		cache.addRef();
 
 		string keyName = getKeyName(groupName, assetName);
 		if (cache_.ContainsKey(keyName)) {
