@@ -114,6 +114,10 @@ public class EnemyDeck : MonoBehaviour
 		component.Setup(486f, 134f);
 		// Replaces the reference found in Awake with a fresh prefab instance. Its button targets
 		// the vsSetting component.
+		if (this.btnListUpdate_ != null)
+		{
+			this.btnListUpdate_.active = false;
+		}
 		this.btnListUpdate_ = (GameObject)UnityEngine.Object.Instantiate(SceneResources.load<GameObject>("listUpdate"));
 		this.btnListUpdate_.transform.parent = base.transform;
 		this.btnListUpdate_.GetComponent<UIButton>().scriptWithMethodToInvoke = this.vsSetting_.GetComponent<vsSetting>();
