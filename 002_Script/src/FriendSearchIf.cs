@@ -303,8 +303,8 @@ public class FriendSearchIf : MonoBehaviour {
 
 						setRegion((string) id);
 
-						// 最初の国のIDを代表として登録
-						controller_.SearchCondition.country_ = regionTable_.getCountryIds((string) id)[0].ToString();
+						// 表示中の国のIDを登録（地域が変わった場合は最初の国）
+						controller_.SearchCondition.country_ = countryId_;
 					});
 		}
 
@@ -504,10 +504,10 @@ public class FriendSearchIf : MonoBehaviour {
 
 						// ボタンを押すと帯が設定され、指定プレイは一番初めのプレイを表示
 						setPlayCategory((HabitTableAccessor.Category) id);
-						// Picking a category saves its first habit, which matches the entry that
-						// createPlayHabitButton just marked as selected. The category must have at
-						// least one habit.
-						controller_.SearchCondition.habitId_ = habitTable_.getCategoryArray((HabitTableAccessor.Category) id)[0].ToString();
+						// Picking a category saves the shown habit. For a new category that is the
+						// first entry, which createPlayHabitButton just marked as selected. The
+						// category must have at least one habit.
+						controller_.SearchCondition.habitId_ = habitId_;
 					});
 		}
 
