@@ -214,13 +214,14 @@ public class FriendWindowControll : MonoBehaviour
 	}
 
     /// <summary>
-    /// Drops every window and the history, then builds a fresh friend list. createWindow pushes the
-    /// old nowWindow_ first, so the stack may hold one stale entry.
+    /// Drops every window and the history, then builds a fresh friend list. nowWindow_ is cleared
+    /// first, so createWindow leaves the stack empty.
     /// </summary>
     public void refreshFirstWindow()
     {
         controller_.removeAll();
         stack_.Clear();
+        nowWindow_ = null;
 
         firstBase_ = createWindow( "FriendWindow", "friend_ok", null );
     }
