@@ -207,8 +207,8 @@ public class GUISysfontReplacer {
 		Vector2 offset = new Vector2(camera.pixelWidth*scaler/2, 
 		                             camera.pixelHeight*scaler/2); 
 		
-		float posX = inputRectGUI_.x/scaler + offset.x;
-		float posY = inputRectGUI_.y/scaler + offset.y;
+		float posX = inputRectGUI_.x + offset.x;
+		float posY = inputRectGUI_.y + offset.y;
 		
 		Vector2 vector = new Vector2 (posX, posY);
 		return vector;
