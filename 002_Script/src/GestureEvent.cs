@@ -75,6 +75,7 @@ public class GestureEvent : MonoBehaviour
 			// frame where pinching stops.
 			pinchDeltaOld_ = pinchDelta_;
 			rayCameraHit_ = -1;
+			hitCollider_ = null;
 			flickDeltaX_ = flickDeltaY_ = 0;
 
 			if( Input.touchCount > 0 )
