@@ -83,17 +83,21 @@ public class GiganticLuckyCountTableAccessor : TableAccessorCore
         // is skipped.
         int st = 0;
         int ed = dataList.Count - 1;
+        if (ed == st && dataList[st].count <= curCount)
+        {
+            st = ed + 1;
+        }
 
         if (ed > st)
         {
             while (true)
             {
                 int i = st + (ed - st) / 2;
-                // Reaching index 0 means every tier lies above curCount, so listing starts at the
-                // first.
+                // Reaching index 0 means only the first two tiers remain, so they are compared
+                // directly.
                 if (i == 0)
                 {
-                    st = 0;
+                    st = dataList[0].count > curCount ? 0 : (dataList[1].count > curCount ? 1 : 2);
                     break;
                 }
                 else if (i >= ed)
