@@ -57,8 +57,8 @@ public class GiganticParticipationRewardTableAccessor : TableAccessorCore
                 // range holds two numbers; a missing key makes getRange null and this throws.
                 data.min = int.Parse(list[0].ToString());
                 data.max = int.Parse(list[1].ToString());
-                // A min of -1 means open start; a max of -1 marks the last tier, covering only
-                // min. Otherwise max is exclusive, so [10,20] becomes 10..19.
+                // A min of -1 means open start; a max of -1 marks the last tier, covering min
+                // and above. Otherwise max is exclusive, so [10,20] becomes 10..19.
                 if (data.min == -1) { data.min = 0; }
                 if (data.max == -1) { data.max = data.min; data.bLast = true; }
                 else { data.max--; }
@@ -81,12 +81,11 @@ public class GiganticParticipationRewardTableAccessor : TableAccessorCore
         }
 
         int ix = 0;
-        // With no tier containing curCount, ix ends at Count and an empty list results; a count
-        // above the last tier's min falls there too.
+        // With no tier containing curCount, ix ends at Count and an empty list results.
         foreach (Data data in dataList)
         {
             if (data.min <= curCount &&
-                curCount <= data.max)
+                (data.bLast || curCount <= data.max))
             {
                 break;
             }
