@@ -58,7 +58,7 @@ public class HTMLMailCore {
 						// When any recipient fails, the failure count and the failure table are
 						// returned along with the mail result.
 						if(failHash.Count != 0) {
-							outHash["outHash"] = "send_faild";
+							outHash["error"] = "send_faild";
 							outHash["sendFailedUserCount"] = failHash.Count;
 
 							outHash["fails"] = failHash;
