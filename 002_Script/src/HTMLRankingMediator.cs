@@ -390,7 +390,7 @@ public abstract class HTMLRankingMediator : HTMLCore
 	/// </summary>
 	protected virtual void send( object result, Hashtable inHash )
 	{
-		string kakuninStr = MiniJSON.JsonEncode((Hashtable)result);
+		string kakuninStr = MiniJSON.JsonEncode(result as Hashtable);
 		Debug.Log( kakuninStr );
 
 		Hashtable outHash = new Hashtable();
