@@ -372,7 +372,7 @@ public class HTMLRewardMediator : HTMLRewardMediatorBase
 
 	/// <summary>
 	/// Builds a brief of rank -1 and score 0, taken from myRecord when it is present. The summary
-	/// is local and is not stored back into hash.
+	/// is local; the brief is stored back into hash under "brief".
 	/// </summary>
 	private void getRankingInfoFromRankers(Hashtable hash)
 	{
@@ -389,9 +389,10 @@ public class HTMLRewardMediator : HTMLRewardMediatorBase
 		if (hash.ContainsKey("myRecord"))
 		{
 			var myRecord = HashAccessFuncs.getHash(hash, "myRecord");
-			briefInfo["rank"] = HashAccessFuncs.getHash(myRecord, "rank");
+			briefInfo["rank"] = HashAccessFuncs.getInt(myRecord, "rank");
 			briefInfo["score"] = HashAccessFuncs.getInt(myRecord, "score");
 		}
+		hash["brief"] = briefInfo;
 	}
 
 	/// <summary>

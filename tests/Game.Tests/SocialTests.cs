@@ -869,4 +869,25 @@ public class SocialTests
 		Assert.Equal(1, bar.CurrentPage);
 		Assert.Equal("001", bar.pageNumObj_[0].GetComponent<SpriteText>().Text);
 	}
+
+	// The reward page of a ranking that the server answers with its rankers (the gigantic raid's): the page is answered
+	// with the player's rank from the player's record.
+	[Fact]
+	public void RewardPageNamesTheRankFromTheRecord()
+	{
+		TestScene.WithResponses(responses =>
+		{
+			using (var server = LoggedIn(responses))
+			{
+				HTMLReward.callHTML(RankingRewardTableAccessor.Category.GiganticRaidBoss_personal, e => { });
+				WebViewObject page = Page();
+				page.CallFromJS("false,__HTMLRewardMediatorObject__,request,showReward");
+
+				var answer = (Hashtable)MiniJSON.JsonDecode(Answer(page, "self.postMessage("));
+				Assert.True("showReward" == (string)answer["func"], Errors());
+				Assert.Equal(3.0, Convert.ToDouble(answer["myrank"]));
+				Assert.Contains(server.Calls, c => c.Key == "ranking/getRankersOfCountriesInGiganticRaidBoss");
+			}
+		}, "ranking/getRankersOfCountriesInGiganticRaidBoss", "{\"entries\":0,\"myRecord\":{\"rank\":3,\"score\":120},\"rankers\":{}}");
+	}
 }
