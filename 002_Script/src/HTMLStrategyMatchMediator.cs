@@ -138,9 +138,9 @@ public class HTMLStrategyMatchMediator : HTMLStrategyMatchMediatorBase
 
 		var meCountryId = Singleton<UserStatus>.Instance.Entry.country_;
 		var countrySavedData = Singleton<CountrySettingAccessor>.Instance;
-		// If result is not a Hashtable, hash is null and the ContainsKey call below throws, so no
-		// reply is sent.
-		Hashtable hash = result as Hashtable;
+		// If result is not a Hashtable, an empty table is used, so a reply with no pairs is
+		// sent.
+		Hashtable hash = result as Hashtable ?? new Hashtable();
 		int i = 1;
 		// Matches are read in order from match_01 and stop at the first missing key. If match_03
 		// is missing, match_04 and later are never read.
