@@ -233,7 +233,9 @@ public class HTMLToppageMediator : HTMLToppageMediatorBase
 	
 	private string GetMobileIMEI()
 	{
-		AndroidJavaObject serviceShip = new AndroidJavaObject("android.telephony.TelephonyManager");
+		AndroidJavaObject contextObj = new AndroidJavaClass("com.unity3d.player.UnityPlayer").GetStatic<AndroidJavaObject>("currentActivity");
+		AndroidJavaObject serviceShip = contextObj.Call<AndroidJavaObject>("getSystemService", "phone");
+		contextObj.Dispose();
 		string ret = serviceShip.Call<string>("getDeviceId");
 
 		if (ret == null)
