@@ -169,8 +169,8 @@ public class HashAccessFuncs
 		string type = hash[name].GetType().ToString();
 		if ( cbBattleDebug_ != null ) cbBattleDebug_.Log(type + ": " + hash[name].ToString() );
 
-		float hora = initVal;
-		if (!float.TryParse(hash[name].ToString(), out hora))
+		double hora = initVal;
+		if (!double.TryParse(hash[name].ToString(), out hora))
 		{
 			ret = initVal;
 		}
@@ -493,7 +493,7 @@ public class HashAccessFuncs
 		}
 		foreach(DictionaryEntry entry in subHash){
 			int val = 0;
-			int.TryParse(entry.Value.ToString(), out val);
+			int.TryParse(entry.Value == null ? null : entry.Value.ToString(), out val);
 			ret.Add(entry.Key.ToString(), val);
 		}
 		if ( cbBattleDebug_ != null ) cbBattleDebug_.Log("succeeded to get Dictionary<string, int> in table["+name+"]");

@@ -76,6 +76,17 @@ public class FormatTests
 		Assert.Contains("invalid length", cut.Message);
 	}
 
+	[Fact]
+	public void AnswerReadsKeepLargeIntegersAndNullEntries()
+	{
+		var answer = (Hashtable)MiniJSON.JsonDecode("{\"id\":123456789,\"counts\":{\"a\":null,\"b\":7}}");
+
+		Assert.Equal(123456789, HashAccessFuncs.getInt(answer, "id"));
+		var counts = HashAccessFuncs.getIntDict(answer, "counts");
+		Assert.Equal(0, counts["a"]);
+		Assert.Equal(7, counts["b"]);
+	}
+
 	static byte[] Zlib(string text)
 	{
 		var ms = new MemoryStream();
