@@ -211,7 +211,9 @@ public class InboxReader : BrowserProxy
 		// caller's callback exactly once.
 		BrowserProxy.EndCallback endCallback = this.endCallback_;
 		worker.resolve(args, () => {
-			endCallback.Invoke();
+			if (endCallback != null) {
+				endCallback.Invoke();
+			}
 			return;
 		});
 		this.endCallback_ = null;
