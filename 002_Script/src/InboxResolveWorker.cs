@@ -76,7 +76,7 @@ public class InboxResolveWorker : MonoBehaviour
 		int receiveCount = 0;
 
 		Hashtable table = new Hashtable();
-		foreach (DictionaryEntry it in args) {
+		foreach (DictionaryEntry it in (args ?? new Hashtable())) {
 			table.Add(it.Key, it.Value);
 
 			if (PER_REQUEST_PARCEL_COUNT <= table.Count) {
