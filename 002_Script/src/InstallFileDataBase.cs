@@ -53,7 +53,6 @@ public class InstallFileDataBase : JsonTableAccessorCore
 
 					if ( null != jsonAssetName)
 					{
-						jsonAssetName	= InstallFileDataBase.tableFilename_g;
 						setup( (TextAsset)asset.Load( jsonAssetName, typeof(TextAsset) ) );
 					}
 				}
@@ -86,6 +85,7 @@ public class InstallFileDataBase : JsonTableAccessorCore
 	public void	clear()
 	{
 		reset( null );
+		bValid_		= false;
 		// Force-unloads the version bundle, so a later setup(bool) has to load it again.
 		ServiceLocator<AssetCache>.Instance.unloadFlushForce( groupName_g, assetName_g,true,true );
 	}
