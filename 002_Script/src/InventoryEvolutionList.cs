@@ -205,9 +205,8 @@ public class InventoryEvolutionList : MonoBehaviour
         // イケニエ
         //----------------------------
         if(1 < list_.Count) {
-            // The second entry reuses slot 1, so it is placed at the same spot as the cancel
-            // button created just above it.
-            create(1, prefabItem, list_[1], InventoryEvolutionItem.InventoryEvolutionItemType.dst);
+            // The second entry goes in slot 2, after the cancel button created just above it.
+            create(2, prefabItem, list_[1], InventoryEvolutionItem.InventoryEvolutionItemType.dst);
         }
 
         // リストに登録されているアイテム数 + キャンセルボタン分
@@ -221,7 +220,7 @@ public class InventoryEvolutionList : MonoBehaviour
     {
         bool bottom = false;
 
-        // Only slots 2 and higher are flagged as bottom; update only uses 0 and 1, so neither is.
+        // Only slots 2 and higher are flagged as bottom; update uses slot 2 for the second entry.
         if (2 <= no) {
             bottom = true;
         }
@@ -325,7 +324,9 @@ public class InventoryEvolutionList : MonoBehaviour
                         effDstTexture_ = dstTexture;
 
                         // コルーチン開始
-                        StartCoroutine("checkAnimation");
+                        if (effObj_ != null) {
+                            StartCoroutine("checkAnimation");
+                        }
                     });
                 });
             });
