@@ -38,8 +38,8 @@ public class InventorySubCategory : MonoBehaviour
 
         sortList_ = new List<InventorySort>();
         sortList_.Add( transform.FindChild("01_build/Sort").gameObject.GetComponent<InventorySort>() );
-        // Only build and item have a sort bar, so enableSort while etc is selected indexes past
-        // this list.
+        // Only build and item have a sort bar, so enableSort does nothing while etc is
+        // selected.
         sortList_.Add( transform.FindChild("02_item/Sort").gameObject.GetComponent<InventorySort>() );
 
         bodyList_ = new List<GameObject>();
@@ -173,7 +173,11 @@ public class InventorySubCategory : MonoBehaviour
     }
 
     public bool enableSort() {
-        InventorySort sort = sortList_[ selectId_.GetHashCode() ];
+        int index = selectId_.GetHashCode();
+        if( index >= sortList_.Count ) {
+            return false;
+        }
+        InventorySort sort = sortList_[ index ];
         sort.gameObject.SetActiveRecursively(true);
         sort.init();
 
