@@ -65,7 +65,8 @@ public class InventoryUpdateInventoryItem : InventoryUpdate
     /// </summary>
     public override void init( PageObject pageObj, int filterIndex )
 	{
-        // filterIndex is ignored; the filter stays at its current value, potion at first.
+        // The filter is taken from filterIndex.
+        filterType_ = filterTable_[filterIndex];
         string[] list = ServiceLocator<PoliticItemInventory>.Instance.getItemIds();
         setInventoryList( pageObj, list, itemDispUpperLimit_g );
 	}
