@@ -247,7 +247,7 @@ public class InventoryUpdateSaleBuild : InventoryUpdate
     bool checkSelected(string buildId)
     {
         // ８個まで
-        if (sellList_.Count < 8)
+        if (sellList_.Count <= 8)
         {
             for (int i = 0; i < sellList_.Count; i++)
             {
