@@ -10,7 +10,8 @@ public class JPGScreenShot : MonoBehaviour {
 		
 	}
 	/// <summary>
-	/// Static, so it is shared by every instance; Awake resets it, and only WriteFile sets it true.
+	/// Static, so it is shared by every instance; Awake resets it, and WriteFile or the end of the
+	/// capture sets it true.
 	/// </summary>
 	static private bool isFinish_ = false; 
 	public static GameObject create()
@@ -37,6 +38,7 @@ public class JPGScreenShot : MonoBehaviour {
 	}
 	IEnumerator ScreenShot(){
 		
+		yield return new WaitForEndOfFrame();
 		Texture2D tex = new Texture2D(Screen.width, Screen.height, TextureFormat.RGB24, false);
         // ReadPixels copies from the active render target into the texture, and Apply uploads the
         // copied pixels.
@@ -60,6 +62,7 @@ public class JPGScreenShot : MonoBehaviour {
 		string _data= System.Convert.ToBase64String(encoder.GetBytes());
 		// The whole JPEG travels as a base64 data URL, about 4/3 of the byte size.
 		Application.ExternalEval("document.location.href='data:octet-stream;base64,"+_data+"'");
+		isFinish_ = true;
 	}
 	
 	static void WriteFile(string fileName , byte[] bytes ) {
