@@ -22,6 +22,7 @@ public class KokugiDedicateWindow : WindowBase
 	/// </summary>
 	private readonly long varyPoint = 100;
 	private long varyScale = 1;
+	private bool dedicating = false;
 
 	public string KokugiId { get; set; }
 	public long VaryScale {
@@ -222,6 +223,10 @@ public class KokugiDedicateWindow : WindowBase
 	public void onDedicate()
 	{
 		// The sound plays immediately, before the server confirms the dedication.
+		if (dedicating) {
+			return;
+		}
+		dedicating = true;
 		StartCoroutine("doDedicate");
 		var soundPlayer = ServiceLocator<SoundPlayer>.Instance;
 		soundPlayer.sePlay ("se224");

@@ -324,6 +324,38 @@ public class PoliticTests
 		Singleton<UserStatus>.clear();
 	}
 
+	// Logged in, the kokugi scene as the scene wires it, with its plates and the dedicate window; its enabled arts by id.
+	static System.Collections.Generic.Dictionary<string, KokugiItem> OpenKokugi(StandInServer server)
+	{
+		LogIn(server);
+		TestScene.Make<Camera>("MainCamera").tag = "MainCamera";
+		TestScene.Make<PackedSprite>("MainCamera/bg");
+		var buttons = TestScene.Prefab<Transform>("Buttons").gameObject;	// the kokugi scene's own
+		foreach (string tab in new[] { "TabButton/InvocationTab", "TabButton/TreasureTab", "delivery", "ExplainLayout/explain" })
+			TestScene.Make<UIButton>(tab, buttons);
+		var plate = TestScene.Prefab<Transform>("kokugiPlate").gameObject;
+		foreach (string part in new[] { "board", "active", "maxlevel", "skill/type/vs", "skill/type/siege", "skill/type/politic" })
+			TestScene.Make<PackedSprite>(part, plate);
+		foreach (string part in new[] { "skill/skillNameText", "skill/LevelValue", "skill/levelTitleText", "skill/commentText", "skill/commentText/textEffect",
+			"nextLevel/nextLvValue", "nextLevel/nextLvCommentText", "nextLevel/nextLvCommentText/textNextLvEffect" })
+			TestScene.Make<SpriteText>(part, plate);
+		TestScene.Make<UIProgressBar>("nextLevel/expBar", plate);
+		var window = TestScene.Prefab<KokugiDedicateWindow>("developWindow");
+		window.maxText_ = TestScene.Make<SpriteText>("max/text", window.gameObject);
+		TestScene.Make<PackedSprite>("develop/boardShadow", window.gameObject);
+		foreach (string part in new[] { "devSkillName", "myPointValue", "value" }) TestScene.Make<SpriteText>(part, window.gameObject);
+		foreach (string part in new[] { "sub", "add", "max", "runButton" }) TestScene.Make<UIButton>(part, window.gameObject);
+
+		var root = new GameObject("kokugi");
+		root.SetActive(false);
+		foreach (string part in new[] { "mainMyPointValue", "textMypointMain" }) TestScene.Make<SpriteText>(part, root);
+		TestScene.Make<Transform>("myCountry", root);
+		root.AddComponent<KokugiScene>();
+		root.SetActive(true);
+		Assert.True(Engine.RunUntil(() => UnityEngine.Object.FindObjectsOfType(typeof(KokugiItem)).Cast<KokugiItem>().Count(i => i.Enable) == 2, 100));
+		return UnityEngine.Object.FindObjectsOfType(typeof(KokugiItem)).Cast<KokugiItem>().Where(i => i.Enable).ToDictionary(i => i.KokugiId);
+	}
+
 	// The kokugi scene lists the battle arts at the levels their points reach; the dedicate window sends the points
 	// chosen for an art, and the scene tells the level it reached.
 	[Fact]
@@ -331,33 +363,9 @@ public class PoliticTests
 	{
 		using (var server = new StandInServer())
 		{
-			LogIn(server);
-			TestScene.Make<Camera>("MainCamera").tag = "MainCamera";
-			TestScene.Make<PackedSprite>("MainCamera/bg");
-			var buttons = TestScene.Prefab<Transform>("Buttons").gameObject;	// the kokugi scene's own
-			foreach (string tab in new[] { "TabButton/InvocationTab", "TabButton/TreasureTab", "delivery", "ExplainLayout/explain" })
-				TestScene.Make<UIButton>(tab, buttons);
-			var plate = TestScene.Prefab<Transform>("kokugiPlate").gameObject;
-			foreach (string part in new[] { "board", "active", "maxlevel", "skill/type/vs", "skill/type/siege", "skill/type/politic" })
-				TestScene.Make<PackedSprite>(part, plate);
-			foreach (string part in new[] { "skill/skillNameText", "skill/LevelValue", "skill/levelTitleText", "skill/commentText", "skill/commentText/textEffect",
-				"nextLevel/nextLvValue", "nextLevel/nextLvCommentText", "nextLevel/nextLvCommentText/textNextLvEffect" })
-				TestScene.Make<SpriteText>(part, plate);
-			TestScene.Make<UIProgressBar>("nextLevel/expBar", plate);
-			var window = TestScene.Prefab<KokugiDedicateWindow>("developWindow");
-			window.maxText_ = TestScene.Make<SpriteText>("max/text", window.gameObject);
-			TestScene.Make<PackedSprite>("develop/boardShadow", window.gameObject);
-			foreach (string part in new[] { "devSkillName", "myPointValue", "value" }) TestScene.Make<SpriteText>(part, window.gameObject);
-			foreach (string part in new[] { "sub", "add", "max", "runButton" }) TestScene.Make<UIButton>(part, window.gameObject);
-
-			var root = new GameObject("kokugi");
-			root.SetActive(false);
-			foreach (string part in new[] { "mainMyPointValue", "textMypointMain" }) TestScene.Make<SpriteText>(part, root);
-			TestScene.Make<Transform>("myCountry", root);
-			var scene = root.AddComponent<KokugiScene>();
-			root.SetActive(true);
-			Assert.True(Engine.RunUntil(() => UnityEngine.Object.FindObjectsOfType(typeof(KokugiItem)).Cast<KokugiItem>().Count(i => i.Enable) == 2, 100));
-			var items = UnityEngine.Object.FindObjectsOfType(typeof(KokugiItem)).Cast<KokugiItem>().Where(i => i.Enable).ToDictionary(i => i.KokugiId);
+			var items = OpenKokugi(server);
+			var root = GameObject.Find("kokugi");
+			var scene = root.GetComponent<KokugiScene>();
 			Assert.Equal("0/3", items["kokugi_001"].transform.Find("skill/LevelValue").GetComponent<SpriteText>().Text);
 			Assert.Equal("Attack in every battle up 3%", items["kokugi_002"].transform.Find("skill/commentText").GetComponent<SpriteText>().Text);
 			Assert.Equal("1000", root.transform.Find("mainMyPointValue").GetComponent<SpriteText>().Text);
@@ -374,6 +382,26 @@ public class PoliticTests
 			Assert.Equal("kokugi_001", Sent(server, "politic/kokugi/develop")["kokugiId"]);
 			Assert.Equal(200.0, Sent(server, "politic/kokugi/develop")["usePoint"]);
 			Assert.Equal("200 points dedicated: Lv 0 to Lv 1.", GameObject.Find("MessageWindow(Clone)").GetComponent<MessageWindow>().message_g.Text);
+		}
+	}
+
+	// A second tap on dedicate before the answer sends no second request: the points are dedicated once.
+	[Fact]
+	public void KokugiIsDedicatedOnce()
+	{
+		using (var server = new StandInServer())
+		{
+			var items = OpenKokugi(server);
+			var root = GameObject.Find("kokugi");
+			root.GetComponent<KokugiScene>().onClick(items["kokugi_001"].Index);
+			root.SendMessage("onDelivery");
+			var dedicate = GameObject.Find("developWindow(Clone)").GetComponent<KokugiDedicateWindow>();
+			dedicate.onAdd();
+			dedicate.onDedicate();
+			dedicate.onDedicate();
+			Assert.True(Engine.RunUntil(() => GameObject.Find("MessageWindow(Clone)") != null, 100));
+			Engine.Step(10);
+			Assert.Single(server.Calls, c => c.Key == "politic/kokugi/develop");
 		}
 	}
 
