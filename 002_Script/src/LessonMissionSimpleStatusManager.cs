@@ -413,10 +413,11 @@ public class LessonMissionSimpleStatusManager : MonoBehaviour
 			return;
 		}
 		
-		// The current filters are read from the old grade before the switch and carried over to
-		// the new grade.
-		string category = this.gradeStatusList_[this.selectedGrade_].CurrentCategory;
-		string arrival = this.gradeStatusList_[this.selectedGrade_].CurrentArrival;
+		// The current filters are read from the old grade (or the new one when the old grade has
+		// no missions) before the switch and carried over to the new grade.
+		string sourceGrade = this.gradeStatusList_.ContainsKey( this.selectedGrade_ ) ? this.selectedGrade_ : newGrade;
+		string category = this.gradeStatusList_[sourceGrade].CurrentCategory;
+		string arrival = this.gradeStatusList_[sourceGrade].CurrentArrival;
 		
 		this.selectedGrade_ = newGrade;
 		this.gradeStatusList_[this.selectedGrade_].sortAndFilterByCategoryAndArrival( category, arrival );

@@ -323,6 +323,23 @@ public class QuestTests
 		}
 	}
 
+	// Only an advanced lesson: the default beginner grade has no missions, and the advanced grade is chosen.
+	[Fact]
+	public void LessonGradeIsChosenWhenTheBeginnerHasNoMissions()
+	{
+		TestScene.WithResponses(responses =>
+		{
+			using (var server = new StandInServer(responses))
+			{
+				var lesson = ShowLessons(server);
+				Assert.Equal(UIButton.CONTROL_STATE.DISABLED, lesson.beginnerButton_.controlState);
+				lesson.lessonMissionSimpleStatusManager_.advancedButton();
+
+				Assert.Equal(new[] { "Bosses|Quest|", "", "" }, Rows(lesson));
+			}
+		}, "politic/mypage/getLessonStates", "{\"states\":{\"4\":\"C\"}}");
+	}
+
 	// The status bar's StatusView (left asleep, as its own Awake needs the whole bar) on its camera, and
 	// GlobalButton's prefabs.
 	static void StatusBarAndGlobalButtons()
