@@ -224,8 +224,10 @@ public class LessonScriptCommand {
 			// ミッションが完了だったら報酬が無い時があるので、
 			// そのときは、リワード画面を処理を飛ばす
 			if( 0 == reward.Count ) {
-				// Leaving here skips clearing the new icon and hiding the characters at the end of
-				// the method.
+				// Leaving here clears the new icon and hides the characters as the end of the
+				// method does.
+				this.selectLessonMissionSimpleStatus_.OurNewIconStatus = LessonMissionSimpleStatus.NewIconStatus.disable;
+				this.VisibleChara( false );
 				yield break;
 			}
 
