@@ -382,6 +382,7 @@ public class Loader : MonoBehaviour
                     {
                         yield return null;
                     }
+                    yield return null;
                 }
             }
             if (www != null)
@@ -487,6 +488,7 @@ public class Loader : MonoBehaviour
             {
                 yield return null;
             }
+            yield return null;
             isDisconnect = Application.internetReachability == NetworkReachability.NotReachable
                 || ServiceLocator<Configs>.Instance.isForceDisconnect_;
         }
@@ -758,7 +760,6 @@ public class Loader : MonoBehaviour
 				continue;
 			
 			queue.isValid_ = false;
-			return;
 		}
 
 		string loadingTableKey = getLoadingTableKey( groupName, String.Empty );
@@ -776,7 +777,7 @@ public class Loader : MonoBehaviour
     {
         queue_.Clear();
         isDispose_ = true;
-        if (0 < loadCount_)
+        while (0 < loadCount_)
         {
             yield return null;
         }
@@ -788,6 +789,9 @@ public class Loader : MonoBehaviour
         StopAllCoroutines();
 		queue_.Clear();
         loadCount_ = 0;
+        loadingTable_.Clear();
+        bLoadAssetBundle_ = false;
+        StartCoroutine( "processCancelRequest" );
     }
 
 	private string getLoadingTableKey( string groupName, string name )
