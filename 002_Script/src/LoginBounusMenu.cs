@@ -302,7 +302,7 @@ public class LoginBounusMenu : MonoBehaviour
 			// The stamp phases find today's cell by this name, Menu + (count−1) in two digits.
 			goNew.name = "Menu" + i.ToString("D2");
 
-			System.Collections.Hashtable dayData = sheet;
+			System.Collections.Hashtable dayData = null;
 			string dayKey = "day" + (i + 1).ToString();
 			if (null != sheet && sheet.ContainsKey(dayKey))
 			{
