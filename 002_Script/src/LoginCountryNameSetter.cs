@@ -251,7 +251,7 @@ public class LoginCountryNameSetter : LoginObserver {
 		TextAsset xxxTexture = null;  // 理不尽な文字が表示される対策
 		for(int i = 0; i < countryNum_g; i++) {
 			SpriteText tex = nameDrum_.menuList_[i].transform.FindChild("name").gameObject.GetComponent<SpriteText>();
-			if(!tex.renderer.material.mainTexture || !tex.renderer.material) {
+			if(!tex.renderer.material || !tex.renderer.material.mainTexture) {
 				if(dumyMaterial == null) {
 					MakeMiscComponent.changeSpriteTextTo18(tex, false);
 				}
