@@ -134,8 +134,13 @@ public class LoginJapanMapObserver : LoginObserver
 		// centred world position; Y is flipped because the image's top grows downward.
 		SelectTask task = new SelectTask( go, worldX-width/2+left+tex.width/2, worldY+height/2-top-tex.height/2 );
 
-		// Add throws if this key already has a task, so a second hit before the old highlight is
-		// removed fails.
+		// Any earlier task for this key is finished and its highlight destroyed before the new one
+		// is added.
+		if( tasks.ContainsKey(key) ) {
+			tasks[ key ].setFinish();
+			tasks[ key ].update();
+			tasks.Remove( key );
+		}
 		tasks.Add( key, task );
 	}
 
