@@ -34,7 +34,9 @@ public class LoginTextArea : UnityEngine.MonoBehaviour {
 	// initialize data and UI state
 	private void Start(){
 		// initText is cleared here too, so any value set in the inspector never shows.
-		initText = curText_ = preText_ = string.Empty;
+		if( !isFirstTouch_ ) {
+			initText = curText_ = preText_ = string.Empty;
+		}
 		surrogateReplace_ = Singleton<MessageTableAccessor>.Instance.getMessage("SP_MSG_REPLACE_CHAR") ;
 		
 		// UIButton
