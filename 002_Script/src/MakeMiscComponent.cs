@@ -574,7 +574,7 @@ public class MakeMiscComponent
 						{
 							sb.Append(strOne);
 							index++;
-							CharacterByteSize = 0;
+							strOne = strData.Substring(IndexData + 1, 1);
 						}
 					}
 

@@ -87,6 +87,14 @@ public class FormatTests
 		Assert.Equal(7, counts["b"]);
 	}
 
+	[Fact]
+	public void LineBreakKeepsTheCharacterAfterAPulledInMark()
+	{
+		// 9 units hold 4 characters; the mark that may not begin a line stays on the first, and the
+		// line after it starts with the next character.
+		Assert.Equal("ああああ。" + Environment.NewLine + "あいう", MakeMiscComponent.InsertCrLf("ああああ。あいう", 9));
+	}
+
 	static byte[] Zlib(string text)
 	{
 		var ms = new MemoryStream();
