@@ -73,10 +73,7 @@ public class MightOfNationAchievementDialog : WindowBase
         {
             upButton_.controlIsEnabled = false;
         }
-        else
-        {
-            downButton_.controlIsEnabled = true;
-        }
+        downButton_.controlIsEnabled = cursorPos_ < getTotalCount() - posNodes_.Length;
 
         updateAchievement(currentPower_);
     }
