@@ -24,6 +24,7 @@ public class MightOfNationDedicate : WindowBase
         addButton_.controlIsEnabled = flag;
         subButton_.controlIsEnabled = flag;
         dedicateButton_.controlIsEnabled = flag;
+        maxButton_.controlIsEnabled = flag;
     }
 
     /// <summary>
