@@ -40,9 +40,8 @@ public class MightOfNationSiegeResult : MonoBehaviour {
 
 			this.text_.Text = siegeResultText;
 
-			// Sizes the plate 200 units narrower than the text; text narrower than 200 gives a
-			// negative width.
-			var textWidth = this.text_.GetWidth( siegeResultText ) - 200f;
+			// Sizes the plate 200 units wider than the text so it backs the whole message.
+			var textWidth = this.text_.GetWidth( siegeResultText ) + 200f;
 
 			this.plate_.SetSize( textWidth, 24f );
 			this.plate_.CalcSize();
