@@ -90,9 +90,9 @@ public class MinoOyaji : MonoBehaviour
     private void calc()
     {
         Vector3     pos = new Vector3( basePos_.x, basePos_.y, basePos_.z );
-        // Sin(π/2) is 1, so every frame places the object 1 unit above basePos_, and ang_ does not
-        // change the position.
-        pos.y    += Mathf.Sin( Mathf.PI / 2 ) * 1.0f;
+        // The height above basePos_ follows Sin(ang_.y) scaled by dist_, so each phase drops and
+        // bounces the object.
+        pos.y    += Mathf.Sin( ang_.y * Mathf.Deg2Rad ) * dist_;
         float     r   =  Mathf.Sin( ang_.x * Mathf.Deg2Rad ) * 1.0f;
         Vector3 rtnPos = new Vector3( 0, 0, r );
 
