@@ -606,6 +606,7 @@ public class NavigatorChangeSelect : MonoBehaviour {
 			delegate(Hashtable hash) {
 				backButton_.controlIsEnabled = false;
 				this.createNavigatorDetails(hash, false);
+				this.detailList.RemoveAll(d => d.window == null);
 				this.resettingNavigatorWindow(false);
 			}
 		);
