@@ -341,7 +341,10 @@ public class NavigatorChangeSelectType : MonoBehaviour
 		{
 			ServiceLocator<StreamingSceneChanger>.Instance.process("politic", string.Empty);
 		}
-		ServiceLocator<StreamingSceneChanger>.Instance.process(prevSceneName, string.Empty);
+		else
+		{
+			ServiceLocator<StreamingSceneChanger>.Instance.process(prevSceneName, string.Empty);
+		}
 		firstSetup_g = false;
 	}
 
