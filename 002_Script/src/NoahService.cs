@@ -199,6 +199,7 @@ public class NoahService : MonoBehaviour
 	void closeBanner()
 	{
 		NoahHandlerObject.closeBanner();
+		bShowBanner_ = false;
 	}
 
 	// バナー表示制御
