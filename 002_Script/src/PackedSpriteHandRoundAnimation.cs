@@ -120,7 +120,7 @@ public class PackedSpriteHandRoundAnimation : MonoBehaviour {
     /// </summary>
 	void OnEnable() {
         // 再生中なら再生開始
-        if (IsPlay) {
+        if (IsPlay && !isAnimEndChange_) {
             // Resumes from the current index after the object is re-enabled.
             StartCoroutine(playAnimation());
         }
