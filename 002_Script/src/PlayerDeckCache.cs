@@ -63,6 +63,10 @@ public class PlayerDeckCache
 		}
 
 		callback_ = callback;
+		if (!isCacheAllCharactor_)
+		{
+			Characters = null;
+		}
 		// Set before the coroutine starts so process picks the full-character request.
 		isCacheAllCharactor_ = true;
 
@@ -107,13 +111,12 @@ public class PlayerDeckCache
 		}
 
 		Hashtable characters = Characters;
-		// Characters is only null-checked here, so a deck-only cache left in place is not replaced
-		// by the full list.
+		// Characters is only null-checked here; a deck-only cache is cleared before a full request
+		// starts.
 		if (null == characters && !isCacheAllCharactor_)
 		{
 			ArrayList ids = getDeckAllCharactorIds();
-			// With no deck ids nothing is requested, Characters stays null and the loop below
-			// keeps waiting.
+			// With no deck ids nothing is requested and an empty table is cached instead.
 			if (ids.Count > 0)
 			{
 				ServiceLocator<RpcQueue>.Instance.reliable(delegate(object sender) {
@@ -122,6 +125,10 @@ public class PlayerDeckCache
 						Characters = (Hashtable)result;
 					});
 				});
+			}
+			else
+			{
+				Characters = new Hashtable();
 			}
 		}
 		else if (null == characters && isCacheAllCharactor_)
@@ -224,6 +231,10 @@ public class PlayerDeckCache
 		List<string> list = getAllAssetNames();
 		foreach (string assetName in list)
 		{
+			if (assetCache_.ContainsKey(assetName))
+			{
+				continue;
+			}
 			bool isAlreadyBooked = false;
 			AssetCache.Cache c = cache.findCache(string.Empty, assetName, ref isAlreadyBooked);
 			if (null == c)
@@ -236,7 +247,7 @@ public class PlayerDeckCache
 			{
 				c.addRef();
 			}
-			// Add throws if two deck slots map to the same asset name.
+			// Each asset name is stored once; repeated names are skipped above.
 			assetCache_.Add(assetName, c);
 		}
 	}
