@@ -663,8 +663,8 @@ public class Politic : MonoBehaviour
 
 		if (result.ContainsKey("nextTriggerMissionPoint"))
 		{
-			// When both keys are present the next-trigger value overwrites the mission point.
-			mpPoint.totalPoint_ = (double)result["nextTriggerMissionPoint"];
+			// The next-trigger value is the threshold, kept apart from the mission point.
+			mpPoint.triggerPoint_ = (double)result["nextTriggerMissionPoint"];
 		}
 
 		// RPCで取れたイベントビルディングの情報を画面に反映する

@@ -1,5 +1,6 @@
 using System;
 using System.Collections;
+using System.IO;
 using System.Linq;
 using GameServer;
 using UnityEngine;
@@ -196,6 +197,27 @@ public class PoliticTests
 			Assert.Equal(3, building.Map.BuildingList.getBuilding("105").buildingParameter.exp_);
 			Assert.Equal(new ArrayList { "103" }, Sent(server, "politic/task/completeTasks")["buildingIds"]);
 		}
+	}
+
+	// A battle event due on entry is raised before the map is built; its answer's mission point is the player's total
+	// and its next trigger the threshold.
+	[Fact]
+	public void BattleEventSetsTheMissionPoints()
+	{
+		TestScene.WithResponses(dir =>
+		{
+			string map = Path.Combine(dir, "politic", "map", "getMapData.json");
+			File.WriteAllText(map, File.ReadAllText(map).Replace("{\"currentMapId\"", "{\"buildingEventOfBattleTime\":1,\"currentMapId\""));
+			using (var server = new StandInServer(dir))
+			{
+				OpenPolitic(server);
+				var point = Singleton<UserStatus>.Instance.getActionPoint(UserStatus.missionActionPointkeyName_g);
+				Assert.Single(server.Calls, c => c.Key == "politic/building/raiseBuildingEventOfBattle");
+				Assert.Equal(30.0, point.totalPoint_);
+				Assert.Equal(100.0, point.triggerPoint_);
+			}
+			Singleton<UserStatus>.clear();
+		}, "politic/building/raiseBuildingEventOfBattle", "{\"missionPoint\":30,\"nextTriggerMissionPoint\":100,\"buildingEvents\":{}}");
 	}
 
 	[Fact]
