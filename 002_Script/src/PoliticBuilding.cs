@@ -625,10 +625,10 @@ public class PoliticBuilding : MonoBehaviour
                            					var hash = (Hashtable)result;
 							UserStatus.updateKokudaka(hash);
 							// With no "building" in the reply, the level-up was refused and this
-							// object is destroyed.
+							// building keeps its current state.
 							if(!hash.ContainsKey("building")) {
 								Debug.LogWarning("error: " + (string)hash["errorReason"]);
-								Destroy(gameObject);
+								calcNowIcon();
 								return;
 							}
 							
@@ -2338,9 +2338,8 @@ public class PoliticBuilding : MonoBehaviour
 		{
 			const float epsilon = 0.00001f;
 			
-			// Compares the sum of the x and y differences, so moves where the two cancel, such as
-			// (+1, -1), are not applied.
-			if(epsilon <= Mathf.Abs((gridPosition_.x - value.x) + (gridPosition_.y - value.y)))
+			// Compares the x and y differences separately, so any move on either axis is applied.
+			if(epsilon <= Mathf.Abs(gridPosition_.x - value.x) || epsilon <= Mathf.Abs(gridPosition_.y - value.y))
 			{
 				name = getGridPositionString(value);
 				transform.position = Map.Fields.getGridToWorldPosition(value);
