@@ -189,7 +189,11 @@ public class PoliticBuildingList : MonoBehaviour
 		
 		//配置失敗
 		if (!map_.Fields.setChip(building, gridPos, building.GridSize, isRefresh))
+		{
+			if (null == in_building)
+				Destroy(building.gameObject);
 			return null;
+		}
 		
 		//建物リストに登録
 		uint hash = CRC32.Compute(buildingParameter.id_);
@@ -456,7 +460,15 @@ public class PoliticBuildingList : MonoBehaviour
 		int count = 0;
 		foreach (PoliticBuilding building in buildingPool_.Values)
 		{
-			if (level != -1 && level > building.Level)
+			if (grade != -1)
+			{
+				if (grade > building.Grade)
+					continue;
+				
+				if (grade == building.Grade && level != -1 && level > building.Level)
+					continue;
+			}
+			else if (level != -1 && level > building.Level)
 				continue;
 			
 			//建物が建造中か調べる
