@@ -98,7 +98,7 @@ public class PoliticBuildingModel : IndirectModel {
 		}
 		string fileGroup = Singleton<BuildingModelsTableAccessor>.Instance.getFileGroup(resourceName);
 		// Asking again for the model already held or being loaded does nothing.
-		if (fileGroup == fileGroup_ && resourceName == resourceName_) {
+		if (fileGroup == fileGroup_ && resourceName == resourceName_ && !isDestroy_) {
 			return;
 		}
 		// An unknown resource falls back to a default building so something is still shown.
@@ -167,8 +167,9 @@ public class PoliticBuildingModel : IndirectModel {
 
 	public void setupDirect(UnityEngine.GameObject prefab, BitsTexture bitsTexture) {
 		// Destroys the previous instance first, so a reload never leaves two copies. clear also
-		// sets isDestroy_, which is set back to false by the next load.
+		// sets isDestroy_, which is set back to false right after.
 		clear();
+		isDestroy_ = false;
 		UnityEngine.GameObject go = (UnityEngine.GameObject)UnityEngine.Object.Instantiate(prefab);
 		UnityEngine.GameObject activeCollider = setCollidersTag(go);
 		UnityEngine.GameObject activeAnim = setAnimationEffector(go, activeCollider);
