@@ -22,6 +22,8 @@ public class PoliticBuildingPicker {
 	/// </summary>
 	private WeakReference targetCache_ = new WeakReference(null);
 	private WeakReference targetCache2_ = new WeakReference(null);
+	private int lastFrameCount3_ = -1;
+	private WeakReference targetCache3_ = new WeakReference(null);
 
 	public PoliticBuildingPicker() {
 	}
@@ -223,8 +225,8 @@ public class PoliticBuildingPicker {
 	}
 
 	public bool checkPick(Vector2 cursorPos, RaycastHit[] hits, PoliticBuilding selectBuilding) {
-		// Returns true if any pick already ran in this frame, whichever building it found.
-		if (lastFrameCount_ == Time.frameCount) {
+		// Returns true if a pick in this frame already found selectBuilding.
+		if (lastFrameCount_ == Time.frameCount && (PoliticBuilding)targetCache_.Target == selectBuilding) {
 			return true;
 		}
 		
@@ -248,9 +250,11 @@ public class PoliticBuildingPicker {
 			
 			if (building.isHit(hit.textureCoord)) {
 				// The cache is filled by the first masked hit even when it is not selectBuilding,
-				// so later calls in the same frame return true.
-				targetCache_.Target = building;
-				lastFrameCount_ = Time.frameCount;
+				// the same building pickNear would return.
+				if (lastFrameCount_ != Time.frameCount) {
+					targetCache_.Target = building;
+					lastFrameCount_ = Time.frameCount;
+				}
 				if (building == selectBuilding) {
 					return true;
 				}
@@ -261,7 +265,7 @@ public class PoliticBuildingPicker {
 	}
 	
 	public bool checkPick2(Vector2 cursorPos, RaycastHit[] hits, PoliticBuilding selectBuilding) {
-		if (lastFrameCount_ == Time.frameCount) {
+		if (lastFrameCount3_ == Time.frameCount && (PoliticBuilding)targetCache3_.Target == selectBuilding) {
 			return true;
 		}
 		
@@ -285,8 +289,10 @@ public class PoliticBuildingPicker {
 			
 			// isHit2 ignores the force-hit flag and collision validity, so only the mask decides.
 			if (building.isHit2(hit.textureCoord)) {
-				targetCache_.Target = building;
-				lastFrameCount_ = Time.frameCount;
+				if (lastFrameCount3_ != Time.frameCount) {
+					targetCache3_.Target = building;
+					lastFrameCount3_ = Time.frameCount;
+				}
 				if (building == selectBuilding) {
 					return true;
 				}
