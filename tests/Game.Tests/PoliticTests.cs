@@ -199,6 +199,27 @@ public class PoliticTests
 		}
 	}
 
+	// Auto harvest over the map whose answer renews no task of the house: its gold is paid once.
+	[Fact]
+	public void AutoHarvestPaysOnce()
+	{
+		TestScene.WithResponses(dir =>
+		{
+			using (var server = new StandInServer(dir))
+			{
+				var map = OpenMap(server, 5);
+				var user = Singleton<UserStatus>.Instance;
+				int gold = user.getResourceValue(UserStatus.resourcesGoldKeyName_g);
+				map.FSMUpdater.changeMode(PoliticFSMUpdater.Mode.AutoHarvest);
+				Assert.True(Engine.RunUntil(() => user.getResourceValue(UserStatus.resourcesGoldKeyName_g) == gold + 50, 300));
+				Engine.Step(100);
+				Assert.Equal(gold + 50, user.getResourceValue(UserStatus.resourcesGoldKeyName_g));
+				Assert.Equal(new ArrayList { "103" }, Sent(server, "politic/task/completeTasks")["buildingIds"]);
+			}
+			Singleton<UserStatus>.clear();	// the gold paid here would count in the next tests' rewards
+		}, "politic/task/completeTasks", "{\"autoProducings\":{},\"producings\":{\"103\":{\"reward\":{\"item11_0000101\":50},\"building\":{\"exp\":7},\"collaborator\":{}}}}");
+	}
+
 	// A battle event due on entry is raised before the map is built; its answer's mission point is the player's total
 	// and its next trigger the threshold.
 	[Fact]

@@ -336,7 +336,9 @@ namespace PoliticBuildingState
 					// This only fires if endWaitingIcon ran the callback at once; otherwise it is
 					// tried again on a later execute signal.
 					if (isHarvestFinish_) {
-						onComplite(harvestResult_);
+						var completedResult = harvestResult_;
+						harvestResult_ = null;
+						onComplite(completedResult);
 					}
 				}
 				break;
