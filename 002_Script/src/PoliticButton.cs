@@ -839,7 +839,10 @@ public class PoliticButton : MonoBehaviour
 					delegate(object sender) {
 						WebApiClient api = (WebApiClient)sender;
 						api.getStrategyReward(delegate(object result) {
-							if ( null == result ) return;
+							if ( null == result ) {
+								isStrategyResultRequest_ = false;
+								return;
+							}
 
 							WindowController windowController = ServiceLocator<WindowController>.Instance;
 
