@@ -62,6 +62,8 @@ public class PoliticCropHelp : MonoBehaviour
             text = transform.GetComponentInChildren<SpriteText>();
             if (i < costAmount) {
                 string costKey = (string)produce.Value.costType[i];
+                sprite.renderer.enabled = true;
+                text.renderer.enabled = true;
                 sprite.PlayAnim(costKey);
                 int cost = (int)(Double)produce.Value.costAmount[i];
                 text.Text = cost.ToString();
