@@ -55,6 +55,7 @@ public class PoliticErrantryInfo : MonoBehaviour {
 		if (errantryTable_ == null) {
 			return false;
 		}
+		deckTable_		= Singleton<PoliticDeckTableAccessor>.Instance;
 		PoliticMessageTableAccessor message = Singleton<PoliticMessageTableAccessor>.Instance;
 		if (message == null) {
 			return false;
@@ -80,17 +81,18 @@ public class PoliticErrantryInfo : MonoBehaviour {
 		string iconKey = null;
 		int resourceCost = 0;
 		int consume_pp = 0;
-		// The loop stops at the first resource cost, so only one resource is shown and any
-		// action-point cost listed after it is never read. Amounts arrive boxed as double and are
-		// unboxed before truncating to int.
+		// Only the first resource cost is shown; the loop goes on so an action-point cost listed
+		// after it is still read. Amounts arrive boxed as double and are unboxed before truncating
+		// to int.
 		for(int i = 0; i < costTypes.Count; ++i) {
 			string cost_type = (string)costTypes[i];
 			string id_r = userStatus_.convItemIdToResourceKey(cost_type);
 			string id_a = userStatus_.convItemIdToActionKey(cost_type);
 			if(id_r != "none") 	{
-				iconKey = id_r;
-				resourceCost = (int)(double)costAmounts[i];
-				break;
+				if(iconKey == null) {
+					iconKey = id_r;
+					resourceCost = (int)(double)costAmounts[i];
+				}
 			} else if(id_a != "none") {
 				consume_pp = (int)(double)costAmounts[i];
 			}
