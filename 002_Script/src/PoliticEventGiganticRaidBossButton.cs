@@ -59,7 +59,16 @@ public class PoliticEventGiganticRaidBossButton : PoliticEventButton {
 		setAllDisable();
 		
 		if(!flag || isEndTime_)
+		{
+			if(!flag)
+			{
+				StopCoroutine("checkEndTime");
+				StopCoroutine("checkCloseTime");
+				StopCoroutine("checkIconCloseTime");
+				isValid_ = false;
+			}
 			return;
+		}
 		
 		// イベント情報が取得できているか		
 		if(!Singleton<GiganticRaidBossDataCache>.Valid)
