@@ -52,6 +52,14 @@ public class PoliticEventSiegeButton : PoliticEventButton {
 	{	
 		setAllDisable();
 		
+		if(!flag)
+		{
+			StopCoroutine("checkEndTime");
+			StopCoroutine("checkCloseTime");
+			StopCoroutine("checkIconCloseTime");
+			isValid_ = false;
+		}
+		
 		if(!flag || isEndTime_)
 			return;
 		
