@@ -120,7 +120,11 @@ public class PoliticFSMConstruction : PoliticFSMBase
 					// for the next one when plans remain.
 					lastBuilding_ = selectBuilding_;
 					selectBuilding_.detachCursorModel();
+					errorSource_ = string.Empty;
 					setSelectBuilding( draftTypeId_, buildingTypeId_, lastBuilding_.GridPosition, string.Empty );
+					if ( !string.IsNullOrEmpty( errorSource_ ) ) {
+						break;
+					}
 					if ( Map.DraftTable.isContinueBuild( draftTypeId_ ) ) {
 						createSelectBuilding( draftTypeId_, buildingTypeId_ );
 					}
@@ -224,6 +228,9 @@ public class PoliticFSMConstruction : PoliticFSMBase
 				} );
 
 			}
+			else if ( isTraceCategory() ) {
+				transition( traceExecute );
+			}
 			else {
 				transition( execute );
 			}
@@ -240,6 +247,9 @@ public class PoliticFSMConstruction : PoliticFSMBase
 			if ( userStatus_.getActionPointValue( UserStatus.politicActionPointkeyName_g ) == 0 ) {
 				cancelNowMode();
 				Map.FSMUpdater.changeMode( PoliticFSMUpdater.Mode.Product );
+			}
+			else if ( isTraceCategory() ) {
+				transition( traceExecute );
 			}
 			else {
 				transition( execute );
@@ -293,6 +303,12 @@ public class PoliticFSMConstruction : PoliticFSMBase
 	private void errMenuCallback( WindowController.WindowResult result )
 	{
 		isResult_ = true;
+	}
+
+	private bool isTraceCategory()
+	{
+		BuildingCategory categoryType = Map.BuildingTable.getCategoryType( buildingTypeId_ );
+		return ( categoryType == BuildingCategory.road ) || ( categoryType == BuildingCategory.moat );
 	}
 
 	/// <summary>
