@@ -235,6 +235,10 @@ public class PoliticFSMFriendMap : PoliticFSMBase
 		string playerId = this.Map.UserInfo.PlayerId;
 		if (string.Empty == playerId)
 		{
+			if (signal == -2)
+			{
+				base.transition(new FSMBase.State(this.idle));
+			}
 			return 0;
 		}
 		switch (signal)
