@@ -1226,6 +1226,7 @@ public class PoliticFSMProduct : PoliticFSMBase
 		{
 		case	FSMBase.Signal.Enter:
 			operator_.lockOperate();
+			isResult_	= false;
 			PoliticCostEmptyMsg.costEmptyWindowFromResourceName( errorSource_, errMess_,
 				(result) =>
 				{
