@@ -35,7 +35,7 @@ public class PoliticFSMRelocate : PoliticFSMBase
 		camera_ = map.RenderCamera.GetComponent< PoliticMapCamera >();
 		list_ = new ArrayList();
 		dragBuilding_ = false;
-		// Field drawing is forced for the whole mode and turned off only when the layout is sent.
+		// Field drawing is forced for the whole mode and turned off when the mode changes.
 		fields_.IsForceDraw = true;
 		isRelocate_ = false;
 		transition( new FSMBase.State( start ) );
@@ -77,18 +77,17 @@ public class PoliticFSMRelocate : PoliticFSMBase
 			// move. Frozen buildings are ignored.
 			if( operator_.IsGridInTap && !operator_.IsGridOverDrag && ( lastSelectBuilding_ ) && ( !lastSelectBuilding_.IsFreezing ))
 			{
-				lastSelectBuilding_.Model.IsForceHit = true;
-				lastSelectBuilding_.changeColor( selectColor_, 0.0F );
-				// The model is lifted to z 200 while it moves, and the value returned here is
-				// restored when the move ends.
-				backupZ_ = lastSelectBuilding_.Model.SetPosZ( 200F );
-								
 				if(lastSelectBuilding_.IsWaterTrading)
 				{
 					transition( new FSMBase.State( menuWaterTradeWarning ) );
 				}
 				else if ( !lastSelectBuilding_.IsEvent )
 				{
+					lastSelectBuilding_.Model.IsForceHit = true;
+					lastSelectBuilding_.changeColor( selectColor_, 0.0F );
+					// The model is lifted to z 200 while it moves, and the value returned here is
+					// restored when the move ends.
+					backupZ_ = lastSelectBuilding_.Model.SetPosZ( 200F );
 					transition( new FSMBase.State( relocate ) );
 				}
 			}
@@ -148,6 +147,8 @@ public class PoliticFSMRelocate : PoliticFSMBase
 			else if( operator_.IsGridOverClickUp )
 			{
 				if( waitTimer_ < 0.5F) break;
+				camera_.CanSwipe = true;
+				dragBuilding_ = false;
 				ServiceLocator< SoundPlayer >.Instance.sePlay( "se005" );
 				transition( new FSMBase.State( start ) );
 			}
@@ -215,12 +216,16 @@ public class PoliticFSMRelocate : PoliticFSMBase
 	{
 		bool result = checkChangeMode();
 
+		if( result )
+		{
+			fields_.IsForceDraw = false;
+		}
+
 		if( isRelocate_ )
 		{
 			// ビルディング移動して、モードが変わるなら建物情報をサーバに送る
 			if( result )
 			{
-				fields_.IsForceDraw = false;
 				// Built now, before the queued call runs, so the layout sent is the one at the
 				// moment of the mode change.
 				Hashtable v = buildingList_.getBuildingPositionHashtable4Relocate();
@@ -266,7 +271,7 @@ public class PoliticFSMRelocate : PoliticFSMBase
 
 
 			case ( int )FSMBase.Signal.Execute:
-			if( checkChangeMode() ) break;
+			if( checkChangeMode2() ) break;
 			if( isResult_ )
 			{
                 isResult_ = false;
