@@ -285,6 +285,12 @@ public class PoliticFriendBoard : MonoBehaviour
 			return;
 		}
 		ServiceLocator<SoundPlayer>.Instance.sePlay("se005");
+		if(PoliticOperator.IsOperated) {
+			return;
+		}
+		if(null != PoliticMap.Instance && PoliticMap.Instance.BuildingList.getFreezingBuildingCount() != 0) {
+			return;
+		}
 		// Board scene keeps the BGM playing, unlike the other scene changes here.
 		endScene("board", string.Empty, false);
 
