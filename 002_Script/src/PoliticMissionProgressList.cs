@@ -376,9 +376,11 @@ public class PoliticMissionProgressList :
 			// Its icon is looked up by code here.
 			if ( one.IsComplete ) {
 				statusList_[ one.MissionCode ] = PoMissionStatus.closed;
-				GameObject	obj	= iconList_[ one.MissionCode ].gameObject;
-				iconList_.Remove( one.MissionCode );
-				Destroy( obj );
+				GameObject	obj;
+				if ( iconList_.TryGetValue( one.MissionCode, out obj ) ) {
+					iconList_.Remove( one.MissionCode );
+					Destroy( obj );
+				}
 				checkList_.Remove( one );
 				isSort_ = true;
 			}
@@ -753,6 +755,9 @@ public class PoliticMissionProgressList :
 	void clearList() {
 		statusList_.Clear();
 		checkList_.Clear();
+		foreach( GameObject mission in iconList_.Values ) {
+			Destroy( mission );
+		}
 		iconList_.Clear();
 	}
 
@@ -769,8 +774,8 @@ public class PoliticMissionProgressList :
 
 	public PoliticMissionProgressStatus getProgressStatus( string missionCode ) {
 		// A cache of one entry for repeated lookups of the same code. Removing a mission from
-		// checkList_ does not clear it.
-		if ( null != lastStatus_ && lastStatus_.MissionCode == missionCode ) {
+		// checkList_ does not clear it, so it is used only while checkList_ still holds it.
+		if ( null != lastStatus_ && lastStatus_.MissionCode == missionCode && checkList_.Contains( lastStatus_ ) ) {
 			return lastStatus_;
 		}
 
@@ -1367,9 +1372,11 @@ public class PoliticMissionProgressList :
 			ServiceLocator<SoundPlayer>.Instance.sePlay( "se025" );
 		}
 
+		ArrayList	sendMissions = new ArrayList( missionList3_ );
+		ArrayList	sendStatuses = new ArrayList( statusList3_ );
 		ServiceLocator<RpcQueue>.Instance.reliable(( object sender ) => {
 			var api = (WebApiClient)sender;
-			api.changeEdictMissionState( missionList3_, statusList3_, delegate( object result ) {
+			api.changeEdictMissionState( sendMissions, sendStatuses, delegate( object result ) {
 				Hashtable	hash = (Hashtable)result;
 
 				Hashtable	missions = (Hashtable)hash[ "mission" ];
@@ -1406,9 +1413,12 @@ public class PoliticMissionProgressList :
 	}
 
 	/// <summary>
-	/// Each new decree icon replaces edictIcon_ without destroying the previous object.
+	/// Each new decree icon replaces edictIcon_ and destroys the previous object.
 	/// </summary>
 	GameObject	createEdictIcon( PoliticEdictProgressStatus status ) {
+		if ( null != edictIcon_ ) {
+			Destroy( edictIcon_ );
+		}
 		GameObject	missionObj = new GameObject( status.MissionCode );
 		PoliticEdictIcon	missionIcon = missionObj.AddComponent<PoliticEdictIcon>();
 		missionIcon.setupFile( status );
