@@ -631,9 +631,9 @@ public class PoliticMissionProgressStatus : PoliticMissionProgressStatusBase
 			if (!condition_[i].IsClear)
 				continue;
 			
-			// This guard is checked before the increment. With NeedClearCount 1, conditions can
-			// still be charged while doneCount is 0 or 1, which is two in total.
-			if (doneCount > needCount)
+			// This guard is checked before the increment. With NeedClearCount 1, a condition can
+			// be charged only while doneCount is 0, which is one in total.
+			if (doneCount >= needCount)
 				continue;
 			
 			// The table is 1-based, so condition_[i] maps to table index i+1. types, targets and
