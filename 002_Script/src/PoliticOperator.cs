@@ -240,7 +240,13 @@ public class PoliticOperator : MonoBehaviour
 		mouseInfo_.update();
 
 		// カメラが操作中 か UIに被っていたらmouseClickの更新を止める
-		if (camera_.IsSwipe || checkHitMenuObject()) { return; }
+		// Only the one-frame events are dropped; drag and touch keep their state while the
+		// camera swipes.
+		if (camera_.IsSwipe || checkHitMenuObject())
+		{
+			isGridInClick_ = isGridInClickUp_ = isGridOutClick_ = isGridOutClickUp_ = isGridInClickSp_ = isGridInClickUpSp_ = isGridInTap_ = isGridInTap2_ = isGridInHold_ = isDecide_ = false;
+			return;
+		}
 
 		// マウスの状態をリセット
 		isGridInClick_ = isGridInClickUp_ = isGridOutClick_ = isGridOutClickUp_ = false;
@@ -455,7 +461,7 @@ public class PoliticOperator : MonoBehaviour
 
 	public void UpdateLockScrollMap()
 	{
-		if (gestureEvent_.IsTouchCurrent() == false)
+		if (gestureEvent_.IsTouchCurrent() == false && gestureEvent_.IsTouchTrigger() == false)
 		{
 			m_bDraging = false;
 		}
@@ -463,7 +469,7 @@ public class PoliticOperator : MonoBehaviour
 		{ 
 			// Whether the map may scroll is decided once, at touch start: a touch that begins on a
 			// building freezes scrolling until release.
-			if (m_bDraging == false)
+			if (gestureEvent_.IsTouchTrigger())
 			{
 				Vector2 cursorPos = new Vector2(Input.mousePosition.x, Input.mousePosition.y);
 				RaycastHit[] hits = buildingPicker_.calcRayCast(cursorPos);
