@@ -7,7 +7,7 @@ public class PoliticProduceTimer : MonoBehaviour
     private Timer timer_; // 生産タイマー
 
     /// <summary>
-    /// A weak reference, so that removing the building can be detected through IsAlive.
+    /// A weak reference to the building; its removal is detected by comparing the target with null.
     /// </summary>
     private System.WeakReference building_ = new System.WeakReference(null);
 
@@ -50,7 +50,7 @@ public class PoliticProduceTimer : MonoBehaviour
 	    }
 
         // The building is gone, so the model and the timer's object are destroyed together.
-        if(!building_.IsAlive) //建物がなくなった時にモデルを破壊
+        if((PoliticBuilding)building_.Target == null) //建物がなくなった時にモデルを破壊
 	    {            
 		    Object.DestroyObject(gameObject);
             Object.DestroyObject(timer_.gameObject);
