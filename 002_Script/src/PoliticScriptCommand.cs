@@ -1489,6 +1489,7 @@ public class PoliticScriptCommand
 			if(resultTable == null)
 			{
 				Debug.LogError("WaterBorneTradeResultTableAccessor init error!! " + tradeId);
+				return string.Empty;
 			}
 			messageId = resultTable.getMessageId(resultId);
 		}
