@@ -112,7 +112,7 @@ public class PoliticShopSaleManager : MonoBehaviour
 			long CloseGap = CloseTime - now;
 	
 			//already in sale time
-			if(StartGap < 0 && CloseGap > 0){
+			if(StartGap <= 0 && CloseGap > 0){
 				InSaleStateNow = true;
 				useStoreTable = nextStoreTable;
 				nextStoreTable = string.Empty;
