@@ -82,9 +82,8 @@ public class PoliticTimeCrunchInstantWindow : PoliticTimeCrunchWindow
 		GameObject background = (GameObject)Instantiate(SceneResources.load<GameObject>("bgTape"));
 		background.transform.parent = transform;
 		background.transform.localPosition = Vector3.forward * 2.0f;
-		// Stretches the tape across the screen width; the y and z scale are zero from
-		// Vector3.right.
-		background.transform.localScale = Vector3.right * Screen.width;
+		// Stretches the tape across the screen width; the y and z scale stay at one.
+		background.transform.localScale = new Vector3(Screen.width, 1.0f, 1.0f);
 
 		/* neccessary parameter.. */
 		selectBuilding_ = (PoliticBuilding)parameter.hash[buildingKey_g];
