@@ -165,19 +165,19 @@ public class PoliticWaterTradeInfo : MonoBehaviour
 		string resourceKey = null;
 		int resourceValue = 0;
 		int needPpoint = 0;
-		// Only the first cost entry that maps to a resource is kept; the loop stops there, so an
-		// action-point cost listed after it is never read and needPpoint stays 0.
+		// Only the first cost entry that maps to a resource is kept; the loop goes on so an
+		// action-point cost listed after it is still read into needPpoint.
 		for (int costIt = 0; costIt < costTypes.Count; ++costIt) {
 			string itemId		= (string)costTypes[costIt];
 			string resource		= userStatus_.convItemIdToResourceKey(itemId);
 			string actionKey	= userStatus_.convItemIdToActionKey(itemId);
 
-			if (resource != "none") {
+			if (resource != "none" && resourceKey == null) {
 				resourceKey		= resource;
 				// Amounts arrive boxed as double, so they must be unboxed as double before the int
 				// cast.
 				resourceValue	= (int)(double)costValues[costIt];
-				break;
+				continue;
 			}
 			if( actionKey != "none" ) {
 				needPpoint = (int)(double)costValues[costIt];
@@ -240,7 +240,7 @@ public class PoliticWaterTradeInfo : MonoBehaviour
 						infoTexts[textIt].Text = errantryMessageTable.getMessage(errantryMsgNeedResource_g);
 						break;
 				case "resourceValue":
-						infoTexts[textIt].Text = PoliticWaterTradeWindow.calcGold(resourceValue, goldSavingRate_).ToString();
+						infoTexts[textIt].Text = PoliticWaterTradeWindow.calcGold(resourceValue, (resourceKey == UserStatus.resourcesGoldKeyName_g) ? goldSavingRate_ : 0.0).ToString();
 						// Value labels are kept per panel so checkCosts can recolour them later.
 						resource_[infoIt] = infoTexts[textIt];
 						break;
@@ -533,7 +533,7 @@ public class PoliticWaterTradeInfo : MonoBehaviour
 				} else if (resourceKey != "none") {
 					// Gold is compared after the saving rate is applied, the same amount shown in
 					// startup.
-					int costGold = PoliticWaterTradeWindow.calcGold((double)costValues[needIt], goldSavingRate_);
+					int costGold = PoliticWaterTradeWindow.calcGold((double)costValues[needIt], (resourceKey == UserStatus.resourcesGoldKeyName_g) ? goldSavingRate_ : 0.0);
 					if (costGold > userStatus_.getResourceValue(resourceKey)) {
 						resource_[(int)InfoType.start].Color = Color.red;
 						enable = false;
