@@ -235,6 +235,7 @@ public class PoliticWaterTradePlayerWindow : WindowBase
 		for (int i = 0; i < 4; i++) {
 			GameObject obj = Instantiate (PlayerInfoBase_) as GameObject;
 			obj.name = "FriendProfile" + (i + 1).ToString ();
+			obj.SetActiveRecursively (true);
 			PoliticWaterTradePlayerInfo script = obj.GetComponent<PoliticWaterTradePlayerInfo> ();
 			if (null == script) {
 				continue;
@@ -308,7 +309,7 @@ public class PoliticWaterTradePlayerWindow : WindowBase
 
 			} else if (resKey != "none") {
 				// Example: a cost of 1000 at a 12.5% rate costs 875.
-				int cost = PoliticWaterTradeWindow.calcGold ((double)amounts [i], goldSavingRate_);	//ゴールドの場合は軽減機能対応
+				int cost = PoliticWaterTradeWindow.calcGold ((double)amounts [i], (type == "item11_0000101") ? goldSavingRate_ : 0.0);	//ゴールドの場合は軽減機能対応
 				userStatus_.addResourceValue (resKey, -cost);
 				
 			} else {
