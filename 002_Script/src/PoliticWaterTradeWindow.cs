@@ -411,7 +411,7 @@ public class PoliticWaterTradeWindow : WindowBase
 			} else if (resKey != "none") {
 
 				//金塊軽減率に適用するのはゴールドだけ
-				int cost = PoliticWaterTradeWindow.calcGold ((double)amounts [i], goldSavingRate_);
+				int cost = PoliticWaterTradeWindow.calcGold ((double)amounts [i], (type == "item11_0000101") ? goldSavingRate_ : 0.0);
 				userStatus_.addResourceValue (resKey, -cost);
 			} else {
 				Debug.LogError ("water borne table error! :" + type);
