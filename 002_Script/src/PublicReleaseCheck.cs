@@ -92,7 +92,7 @@ public class PublicReleaseCheck : MonoBehaviour
 
 		release(true);
 
-		while (assets_ == null)
+		if (assets_ == null)
 		{
 			DirectLoader.Context context = ServiceLocator<DirectLoader>.Instance.load(Configs.PublicDownloadsAssetsServer, filename);
 			while (context.progress_ < 1f)
