@@ -251,8 +251,8 @@ public class QuestDataCache
 	public int lastStepCount { get; set; }
 
 	/// <summary>
-	/// Changing the type also swaps QuestParameter to the stored progress for that type, which is
-	/// null when none was loaded.
+	/// Changing the type also swaps QuestParameter to the stored progress for that type, or to an
+	/// invalid parameter when none was loaded.
 	/// </summary>
 	public QuestIndexTableAccessor.Type CurrentQuestType
 	{
@@ -260,7 +260,7 @@ public class QuestDataCache
 		set
 		{
 			currentQuestType_ = value;
-			QuestParameter = QuestProgressParameter;
+			QuestParameter = QuestProgressParameter ?? new ProgressParameter();
 		}
 	}
 
@@ -1038,7 +1038,7 @@ public class QuestDataCache
 		ProgressParameter curParam = QuestParameter;
 		if (!curParam.IsValid)
 		{
-			QuestParameter = QuestProgressParameter;
+			QuestParameter = QuestProgressParameter ?? new ProgressParameter();
 		}
 	}
 

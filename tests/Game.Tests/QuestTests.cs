@@ -746,6 +746,22 @@ public class QuestTests
 		}, "quest/getQuestProgress", "{\"story\":{\"last\":{\"quest\":7,\"chapter\":2,\"area\":3,\"step\":4},\"current\":{\"quest\":1,\"chapter\":1,\"area\":1,\"step\":2}}}");
 	}
 
+	// The server keeps only story progress: the event type is chosen, it has no chapter, and loading leaves it without progress.
+	[Fact]
+	public void QuestTypeWithoutProgressIsChosenThenLoaded()
+	{
+		WithServer((server, responses) =>
+		{
+			var cache = SetupQuestData();
+			cache.CurrentQuestType = QuestIndexTableAccessor.Type.Event;
+			Assert.Null(cache.ChapterData);
+			SetupQuestData(false);
+
+			Assert.False(cache.QuestParameter.IsValid);
+			Assert.Equal(2, server.Calls.Count(c => c.Key == "quest/getQuestProgress"));
+		}, "quest/getQuestProgress", "{\"story\":{\"last\":{\"quest\":1,\"chapter\":1,\"area\":1,\"step\":2},\"current\":{\"quest\":1,\"chapter\":1,\"area\":1,\"step\":2}}}");
+	}
+
 	[Fact]
 	public void GiganticRaidBossIsOpenUntilTheLastSeconds()
 	{
