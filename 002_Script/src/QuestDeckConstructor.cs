@@ -23,14 +23,20 @@ public class QuestDeckConstructor : MonoBehaviour
   {
     QuestDataCache cache = Singleton<QuestDataCache>.Instance;
     Hashtable charas = cache.Characters;
-    // The trigger is sized to every cached character, not to the deck's slots, so loadedSprites
-    // runs only if that many load callbacks arrive.
-    CounterTrigger trigger = new CounterTrigger(charas.Count, loadedSprites);
     int index = 0;
     // Only deck "0" of the active deck entry is read; a missing entry makes the cast yield null
     // and the next line throws.
     Hashtable deck = (Hashtable)((Hashtable)cache.Decks[QuestDataCache.activeDeckName_g])[index.ToString()];
     Hashtable ids = (Hashtable)deck["ids"];
+    // The trigger is sized to the deck slots that will start a load, so loadedSprites runs once
+    // every one of their callbacks arrives.
+    int loadCount = 0;
+    foreach (DictionaryEntry id in ids)
+    {
+      if (typeof(double) == id.Value.GetType() && charas.ContainsKey(((int)(double)id.Value).ToString()) && null != this.transform.FindChild((string)id.Key))
+        loadCount++;
+    }
+    CounterTrigger trigger = new CounterTrigger(loadCount, loadedSprites);
     foreach (DictionaryEntry id in ids)
     {
       // JSON numbers arrive as double; slots holding anything else are treated as empty and

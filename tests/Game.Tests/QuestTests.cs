@@ -224,6 +224,26 @@ public class QuestTests
 		}
 	}
 
+	// The quest deck holds one character of the three cached: its portrait loads, then the panel is snapshotted.
+	[Fact]
+	public void QuestDeckPortraitLoadsThenThePanelIsSnapshotted()
+	{
+		WithServer((server, responses) =>
+		{
+			var charas = Singleton<CharacterTableAccessor>.Instance;
+			AddBundle(responses, charas.getAssetName("chara02", 1), charas.getImageName("chara02", 1, "_1_01") + ".png", BlankPng);
+			SetupQuestData();
+			var deck = TestScene.Make<QuestDeckConstructor>("deck", new GameObject("panel"));
+			var slot = TestScene.Make<MeshRenderer>("4", deck.gameObject).gameObject;
+			slot.AddComponent<SimpleSprite>();
+			slot.AddComponent<AsyncLoadSprite>();
+			deck.setup();
+
+			// The snapshot of the panel stands in its place under its name.
+			Assert.True(Engine.RunUntil(() => UnityEngine.Object.FindObjectsOfType(typeof(AsyncLoadSprite)).Any(o => o.name == "deck"), 300));
+		});
+	}
+
 	// The lesson scene's objects, as Lesson.SetupSp takes them from its missionMenu prefab and
 	// GlobalButton's prefabs (the back and politic buttons, private fields).
 	static Lesson MakeLesson(int rows)
