@@ -1766,7 +1766,7 @@ public class QuestScriptCommand
 			}
 		}
 		else if(("story" == param.getType())
-		&& (0 == param.questId_)
+		&& (1 == param.questId_)
 		&& (1 == param.chapterId_)
 		&& (1 == param.areaId_))
 		{
@@ -1931,9 +1931,9 @@ public class QuestScriptCommand
 			}
 		}
 
-		if(null != bonusToInboxHash_)
+		if(null != completeRewardInfo_)
 		{
-			foreach(DictionaryEntry i in bonusToInboxHash_)
+			foreach(DictionaryEntry i in completeRewardInfo_)
 			{
 				rewardItem += (int)(double)i.Value;
 			}

@@ -687,6 +687,25 @@ public class QuestTests
 		}, "quest/executeQuestEx", "{\"executeInfo\":{\"step\":5,\"missionPoint\":0,\"now\":0},\"eventInfo\":{\"eventType\":0,\"eventScript\":\"none\"}}");
 	}
 
+	// A step of story 1-1-1 that pays only a completion bonus: the quest has a reward, and clearing 1-1-1 opens the event quests.
+	[Fact]
+	public void FirstAreaStepWithOnlyABonusHasARewardAndOpensTheEventQuests()
+	{
+		WithServer((server, responses) =>
+		{
+			AddScriptBundle(responses, Quest.scriptName_g, Compile("quest_stepNext(0, 0)\nprint(\"reward \" . quest_hasReward())\nquest_processOpenQuest()"));
+			string log = Output(sofar =>
+			{
+				StartQuest();
+				Assert.True(Engine.RunUntil(() => server.Calls.Any(c => c.Key == "quest/openQuest"), 300));
+			});
+
+			Assert.Contains("reward True", log);
+			Assert.Equal("event", ((Hashtable)MiniJSON.JsonDecode(server.Calls.First(c => c.Key == "quest/openQuest").Value))["questType"]);
+		}, "quest/executeQuestEx", "{\"executeInfo\":{\"step\":3,\"missionPoint\":0,\"now\":0},\"eventInfo\":{\"eventType\":0,\"eventScript\":\"none\"},"
+			+ "\"rewardInfo\":{},\"bonusInfo\":{\"item11_0000101\":1}}");
+	}
+
 	// The script as the quest's main script starts: its layout loaded, quest_start, then what it was given.
 	static string StartQuestScript(string responses, params string[] then)
 	{
