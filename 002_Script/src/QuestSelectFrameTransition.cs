@@ -204,7 +204,8 @@ public class QuestSelectFrameTransition : MonoBehaviour
 			"y",         goal.y,
 			"time",        sec,
 			"easetype",    eraseType,
-			"oncomplete",  "onComplite"
+			"oncomplete",  "onComplete",
+			"oncompletetarget", gameObject
 			);
 		
 		targetObject.transform.position = start;
@@ -221,7 +222,8 @@ public class QuestSelectFrameTransition : MonoBehaviour
 		Hashtable param = iTween.Hash(
 			"a",    target,
 			"time",  sec,
-			"oncomplete",  "onComplite"
+			"oncomplete",  "onComplete",
+			"oncompletetarget", gameObject
 			);
 		
 		iTween.ColorTo(targetObject, param);

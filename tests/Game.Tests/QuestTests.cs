@@ -224,6 +224,24 @@ public class QuestTests
 		}
 	}
 
+	// A slide from the type choice to the story choice ends: its callback runs and only the story's background is left.
+	[Fact]
+	public void QuestSelectSlidesToTheStoryAndItsBackground()
+	{
+		using (var server = new StandInServer())
+		{
+			TestScene.LogIn(server);
+			SetupQuestData();
+			var transition = MakeQuestSelect().Transition;
+			transition.setup(QuestSelectFrameTransition.Type.typeSelect);
+			bool done = false;
+			transition.playNext(() => done = true);
+
+			Assert.True(Engine.RunUntil(() => done, 300));
+			Assert.Equal(new[] { false, true }, transition.bgImage_.Select(b => b.active));
+		}
+	}
+
 	// The quest deck holds one character of the three cached: its portrait loads, then the panel is snapshotted.
 	[Fact]
 	public void QuestDeckPortraitLoadsThenThePanelIsSnapshotted()
