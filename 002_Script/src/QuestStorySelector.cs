@@ -146,6 +146,9 @@ public class QuestStorySelector : MonoBehaviour {
         }
 
         System.Array.Sort(questIdList);
+        if (questIdList.Length == 0) {
+            return;
+        }
 
         int currentIndex = System.Array.IndexOf(questIdList, progressParam.questId_);
         // If the current quest is not in the list, paging starts as if it were the first. For
@@ -156,8 +159,8 @@ public class QuestStorySelector : MonoBehaviour {
             next_.controlIsEnabled = true;
         }
 
-        // The skip target is the last quest. With an empty list this index is -1, and so is
-        // questIdList[0] below.
+        // The skip target is the last quest. An empty list has returned above, leaving every
+        // target at -1.
         if (currentIndex != (questIdList.Length - 1)) {
             nextSkipQuestId_ = questIdList[questIdList.Length - 1];
         }
