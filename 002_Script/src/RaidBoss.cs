@@ -232,6 +232,10 @@ public class RaidBoss : MonoBehaviour
 		enemyNameText.Text = tableAccessor.getName( monsterId_ );
         enemyAvatar.load( AssetPathConverter.convertUnity3dUrl( tableAccessor.getIcomImageName( monsterId_ ) ) , 1 );
 		status_ = accessor.getString( "status");
+		if( hpBar_ != null )
+		{
+			GameObject.Destroy( hpBar_.gameObject );
+		}
 		hpBar_ = createHpBar( hp_ , maxHp_ );
 		hpBar_.transform.parent = hpRootObj.transform;
 		hpBar_.transform.localPosition = Vector3.zero;
