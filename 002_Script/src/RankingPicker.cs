@@ -167,10 +167,9 @@ public abstract class RankingPicker : MonoBehaviour
 		if (rhs != null)
 		{
 			int order = 0;
-			foreach (DictionaryEntry entry in rhs)
+			foreach (DictionaryEntry entry in sortByRank(rhs))
 			{
-				// Fills rows in the table's enumeration order and stops once every row is used.
-				// Hashtable order is not sorted by rank.
+				// Fills rows in ascending rank order and stops once every row is used.
 				if (order > Ranking.Count - 1)
 				{
 					break;
@@ -221,6 +220,21 @@ public abstract class RankingPicker : MonoBehaviour
 				}
 			}
 		}
+	}
+
+	private static List<DictionaryEntry> sortByRank(Hashtable rhs)
+	{
+		List<DictionaryEntry> sorted = new List<DictionaryEntry>();
+		foreach (DictionaryEntry entry in rhs)
+		{
+			if (entry.Value is Hashtable)
+			{
+				sorted.Add(entry);
+			}
+		}
+		sorted.Sort((a, b) => ((double)((Hashtable)a.Value)[ "rank" ]).CompareTo(
+			(double)((Hashtable)b.Value)[ "rank" ]));
+		return sorted;
 	}
 
 	protected void onReceive(object res)

@@ -980,7 +980,7 @@ public class QuestTests
 			var picker = new GameObject("raidBossRanking").AddComponent<RaidBossRankingPicker>();
 			Assert.Equal(UIButton.CONTROL_STATE.DISABLED, picker.Button.controlState);
 			Assert.True(Engine.RunUntil(() => picker.Button.controlState == UIButton.CONTROL_STATE.NORMAL, 300));
-			// Rows follow the answer's table order, not the rank.
+			// The rows are compared in name order.
 			Func<string[]> names = () => picker.Ranking.Select(r => r.Name.text + ":" + r.Value.Text).OrderBy(n => n).ToArray();
 
 			Assert.Equal(2, server.Calls.Count(c => c.Key == "ranking/getRankersInRaidBoss"));

@@ -890,4 +890,32 @@ public class SocialTests
 			}
 		}, "ranking/getRankersOfCountriesInGiganticRaidBoss", "{\"entries\":0,\"myRecord\":{\"rank\":3,\"score\":120},\"rankers\":{}}");
 	}
+
+	// The raid boss picker as its scene makes it: three rows filled from the top of the rankers, in rank order.
+	[Fact]
+	public void RankingPickerRowsInRankOrder()
+	{
+		string rankers = string.Join(",", Enumerable.Range(1, 8).Select(r => "\"" + (8 - r) + "\":{\"rank\":" + r + ",\"score\":" + (100 - r) + ",\"username\":\"r" + r + "\"}"));
+		TestScene.WithResponses(responses =>
+		{
+			using (var server = LoggedIn(responses))
+			{
+				TestScene.AddSceneResources();
+				var template = TestScene.Prefab<Transform>("rankingPicker").gameObject;
+				TestScene.Make<SpriteText>("title", template);
+				TestScene.Make<SpriteText>("font12", TestScene.Make<UIButton>("button", template).gameObject);
+				foreach (string row in new[] { "rank1", "rank2", "rank3" })
+				{
+					TestScene.Make<SpriteText>(row + "/ranking", template);
+					TestScene.Make<TextMesh>(row + "/name", template);
+					TestScene.Make<SpriteText>(row + "/value", template);
+				}
+				var picker = new GameObject("raidBossRanking").AddComponent<RaidBossRankingPicker>();
+				Until(() => picker.Button.controlState == UIButton.CONTROL_STATE.NORMAL);
+
+				Assert.Equal(new[] { "r1", "r2", "r3" }, picker.Ranking.Select(r => r.Name.text));
+				Assert.Equal(new[] { "99", "98", "97" }, picker.Ranking.Select(r => r.Value.Text));
+			}
+		}, "ranking/getRankersInRaidBoss", "{\"entries\":8,\"myRecord\":{\"rank\":2,\"score\":98},\"rankers\":{" + rankers + "}}");
+	}
 }
