@@ -64,6 +64,8 @@ public class RenderedFriendListObj : MonoBehaviour
         sysfontLevel_  .sysFontText().FontColor = Color.white;
 
         // 近代史顔情報をスプライトに適応させる
+        typeSprite_.gameObject.active = true;
+        avatarSprite_.gameObject.active = true;
         typeSprite_.PlayAnim( countryAccessor.getEthnicType( data.country_ ).ToString() );
 
         // プレイヤ画像を読み込む
