@@ -53,6 +53,7 @@ public class RetryErrorNotifier : Notifications
 		Configs configs = ServiceLocator<Configs>.Instance;
         // The dialog prefab path depends on the language setting, so the prefab must exist for
         // each language.
+        if (null != dialog_) { Destroy(dialog_); }
         dialog_ = Instantiate(Resources.Load(configs.Language + "/ErrorDialog/ErrorRestartGameDialog")) as GameObject;
         dialog_.GetComponent<GameRestarterDialog>().show(msg, onClick, string.Empty);
     }
