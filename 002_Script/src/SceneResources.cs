@@ -453,8 +453,11 @@ public class SceneResources : MonoBehaviour {
 	//! 主にスクリプトからの呼び出して階層を意識したくない物に使用.
 	static public UnityEngine.Object load(string bundleName, string filename, System.Type type) {
 		
-		// Scene assets come first and global assets are the fallback. This call assumes
-		// localAsset_ has been set.
+		// Scene assets come first and global assets are the fallback. Without localAsset_ only
+		// the global assets are searched.
+		if (null == localAsset_) {
+			return (null != globalAsset_) ? globalAsset_.load(bundleName, filename, type) : null;
+		}
 		UnityEngine.Object o = localAsset_.load(bundleName, filename, type);		
 		if ( (null == o) && (null != globalAsset_)) {
 			o = globalAsset_.load(bundleName, filename, type);
