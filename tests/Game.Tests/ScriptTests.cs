@@ -35,4 +35,11 @@ public class ScriptTests
 		Assert.Equal(-1, Calc.operation(Calc.OperationType.Mod, -7, 3));
 		Assert.Equal(-4.5f, Calc.operation(Calc.OperationType.Neg, 4.5f, 0));
 	}
+
+	[Fact]
+	public void UnsignedRightOperandIsComputed()
+	{
+		Assert.Equal(5, Calc.operation(Calc.OperationType.Add, 2, 3u));
+		Assert.Equal(3.5, Calc.operation(Calc.OperationType.Add, "0.5", 3u));
+	}
 }

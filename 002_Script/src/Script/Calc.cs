@@ -44,8 +44,7 @@ public static class Calc
 
 	/// <summary>
 	/// This table is keyed by lhs type and then by rhs type, and it yields the domain to compute
-	/// in. uint has a row but no column, so a uint rhs makes the indexer throw
-	/// KeyNotFoundException.
+	/// in. uint has both a row and a column.
 	/// </summary>
 	static private			Dictionary<Type, Dictionary<Type, TypeId>>	calcMatrix_;
 	
@@ -79,6 +78,7 @@ public static class Calc
 		calcMatrix_[typeof(bool)].Add(	typeof(bool),	TypeId.Integer );
 		// bool counts as 0 or 1 here, so true + 2 gives int 3.
 		calcMatrix_[typeof(bool)].Add(	typeof(int),	TypeId.Integer );
+		calcMatrix_[typeof(bool)].Add(	typeof(uint),	TypeId.Integer );
 		calcMatrix_[typeof(bool)].Add(	typeof(float),	TypeId.Float );
 		calcMatrix_[typeof(bool)].Add(	typeof(double),	TypeId.Number );
 		// When a string is involved the math is done in double. For example, 2 + "1.5" gives 3.5.
@@ -87,6 +87,7 @@ public static class Calc
 		// Integer と (Boolean, Integer, Float, Number, String)
 		calcMatrix_[typeof(int)].Add(	typeof(bool),	TypeId.Integer );
 		calcMatrix_[typeof(int)].Add(	typeof(int),	TypeId.Integer );
+		calcMatrix_[typeof(int)].Add(	typeof(uint),	TypeId.Integer );
 		calcMatrix_[typeof(int)].Add(	typeof(float),	TypeId.Float );
 		calcMatrix_[typeof(int)].Add(	typeof(double),	TypeId.Number );
 		calcMatrix_[typeof(int)].Add(	typeof(string),	TypeId.Number );
@@ -94,6 +95,7 @@ public static class Calc
 		// UInteger と (Boolean, Integer, Float, Number, String)
 		calcMatrix_[typeof(uint)].Add(	typeof(bool),	TypeId.Integer );
 		calcMatrix_[typeof(uint)].Add(	typeof(int),	TypeId.Integer );
+		calcMatrix_[typeof(uint)].Add(	typeof(uint),	TypeId.Integer );
 		calcMatrix_[typeof(uint)].Add(	typeof(float),	TypeId.Float );
 		calcMatrix_[typeof(uint)].Add(	typeof(double),	TypeId.Number );
 		calcMatrix_[typeof(uint)].Add(	typeof(string),	TypeId.Number );
@@ -101,6 +103,7 @@ public static class Calc
 		// Float と (Boolean, Integer, Float, Number, String)
 		calcMatrix_[typeof(float)].Add(	typeof(bool),	TypeId.Float );
 		calcMatrix_[typeof(float)].Add(	typeof(int),	TypeId.Float );
+		calcMatrix_[typeof(float)].Add(	typeof(uint),	TypeId.Float );
 		calcMatrix_[typeof(float)].Add(	typeof(float),	TypeId.Float );
 		calcMatrix_[typeof(float)].Add(	typeof(double),	TypeId.Number );
 		calcMatrix_[typeof(float)].Add(	typeof(string),	TypeId.Number );
@@ -108,6 +111,7 @@ public static class Calc
 		// Number と (Boolean, Integer, Float, Number, String)
 		calcMatrix_[typeof(double)].Add(	typeof(bool),	TypeId.Number );
 		calcMatrix_[typeof(double)].Add(	typeof(int),	TypeId.Number );
+		calcMatrix_[typeof(double)].Add(	typeof(uint),	TypeId.Number );
 		calcMatrix_[typeof(double)].Add(	typeof(float),	TypeId.Number );
 		calcMatrix_[typeof(double)].Add(	typeof(double),	TypeId.Number );
 		calcMatrix_[typeof(double)].Add(	typeof(string),	TypeId.Number );
@@ -117,6 +121,7 @@ public static class Calc
 		// A string operand is parsed as a number, never joined as text. So "a" + "b" gives 0.0,
 		// because a failed parse yields 0.
 		calcMatrix_[typeof(string)].Add(	typeof(int),	TypeId.Number );
+		calcMatrix_[typeof(string)].Add(	typeof(uint),	TypeId.Number );
 		calcMatrix_[typeof(string)].Add(	typeof(float),	TypeId.Number );
 		calcMatrix_[typeof(string)].Add(	typeof(double),	TypeId.Number );
 		calcMatrix_[typeof(string)].Add(	typeof(string),	TypeId.Number );
@@ -218,7 +223,7 @@ public static class Calc
 	static private	TypeId	calcType( object lhs, object rhs ) {
 		if( !calcMatrix_.ContainsKey( (Type)lhs.GetType() ) )	return	TypeId.Number;
 		if( !calcMatrix_.ContainsKey( (Type)rhs.GetType() ) )	return	TypeId.Number;
-		// A listed lhs type combined with a uint rhs has no entry here and throws.
+		// Both types are listed, so the inner table has an entry for the pair.
 		return	calcMatrix_[ lhs.GetType() ][ rhs.GetType() ];
 	}
 }		//	Calc
