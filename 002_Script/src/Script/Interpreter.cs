@@ -752,7 +752,7 @@ namespace Script {
 			// Else runs its child only when the last if in this frame evaluated to false.
 			if (!state.CompareFlag) {
 				try {
-					IEnumerator e = evalExpr(lhs, true);
+					IEnumerator e = evalStatement(lhs);
 					while (e.MoveNext()) {
 						yield return null;
 					}
@@ -1736,7 +1736,7 @@ namespace Script {
 		}
 
 		private IEnumerator getBoolean(XmlNode node, bool needRreturnValue) {
-			// Parse throws on malformed text. float and double parsing follow the current
+			// Parse throws on malformed text. float and double parsing use the invariant
 			// culture's number format.
 			evalResult_ = bool.Parse(node.InnerText);
 			yield break;
@@ -1748,12 +1748,12 @@ namespace Script {
 		}
 
 		private IEnumerator getFloat(XmlNode node, bool needRreturnValue) {
-			evalResult_ = float.Parse(node.InnerText);
+			evalResult_ = float.Parse(node.InnerText, System.Globalization.CultureInfo.InvariantCulture);
 			yield break;
 		}
 
 		private IEnumerator getNumber(XmlNode node, bool needRreturnValue) {
-			evalResult_ = double.Parse(node.InnerText);
+			evalResult_ = double.Parse(node.InnerText, System.Globalization.CultureInfo.InvariantCulture);
 			yield break;
 		}
 
