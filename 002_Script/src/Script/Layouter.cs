@@ -893,6 +893,8 @@ namespace Script
 		//-----------------------------------------------------------------
 		public void closeCommand()
 		{
+			if (null == commandSelector_)
+				return;
 			commandSelector_.close ();
 		}
 
