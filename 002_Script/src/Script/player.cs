@@ -58,8 +58,13 @@ namespace Script {
     }
 
     System.Collections.IEnumerator loadAndPlay() {
-      System.Collections.IEnumerator e = interpreter_.load(prefix_);
+      Interpreter interpreter = interpreter_;
+      System.Collections.IEnumerator e = interpreter.load(prefix_);
       while (e.MoveNext()) yield return 0;
+
+      if (interpreter_ != interpreter) {
+        yield break;
+      }
 
       if (interpreter_.IsError) {
         Debug.LogError("file load error:"+prefix_);
@@ -67,10 +72,12 @@ namespace Script {
       }
 
       // The end callback runs before stop, so it can still read CurrentInterpreter and Layouter;
-      // stop then clears both.
+      // stop then clears both, unless the callback has already started another script.
       interpreter_.play(new Interpreter.Callback(() => {
         endCallback_();
-        stop();
+        if (interpreter_ == interpreter) {
+          stop();
+        }
       }));
     }
 
