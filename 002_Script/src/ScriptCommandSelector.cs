@@ -82,9 +82,9 @@ public class ScriptCommandSelector : MonoBehaviour {
 		message.SetActiveRecursively(false);
 		
 		// The backdrop is shown only for a visible, non-empty title, whatever was set above.
-		if (title_.gameObject.active && (title_.Text != string.Empty)) {
+		if (null != title_ && title_.gameObject.active && (title_.Text != string.Empty)) {
 			base_.active = true;
-		} else {
+		} else if (null != base_) {
 			base_.active = false;
 		}
 	}
@@ -110,9 +110,9 @@ public class ScriptCommandSelector : MonoBehaviour {
 		message.SetActiveRecursively(true);
 		
 		// The title was cleared just above, so this leaves base_ hidden.
-		if (title_.gameObject.active && (title_.Text != string.Empty)) {
+		if (null != title_ && title_.gameObject.active && (title_.Text != string.Empty)) {
 			base_.active = true;
-		} else {
+		} else if (null != base_) {
 			base_.active = false;
 		}
 	}
