@@ -294,7 +294,7 @@ public class SessionKeeper : MonoBehaviour {
         }
         
         // 時間
-        long nowtime = DateTime.Now.Second;
+        long nowtime = (long)( DateTime.UtcNow - new DateTime( 1970, 1, 1, 0, 0, 0, DateTimeKind.Utc ) ).TotalSeconds;
         if ( res.ContainsKey("now") ) {
             // JSON numbers arrive boxed as double, so they are unboxed to double before narrowing
             // to long.
