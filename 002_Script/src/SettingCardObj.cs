@@ -140,8 +140,9 @@ public class SettingCardObj : MonoBehaviour
 			}
 		}
 
-		// Same asset name as last time means the current texture is kept and no reload is started.
-		if (this.fileName_ == assetName)
+		// Same asset name as last time, with no load pending, means the current texture is kept
+		// and no reload is started.
+		if (this.fileName_ == assetName && !this.changing)
 		{
 			return;
 		}
@@ -166,6 +167,11 @@ public class SettingCardObj : MonoBehaviour
 				bSetCard_	=	true;
 			}
 			else {
+				if (texture == null)
+				{
+					this.changing = false;
+					return;
+				}
 				// Offsets by half the texture size, e.g. a 256x512 texture is placed at (-128,
 				// 256, 0), so the snapshot is taken over the whole image.
 				GameObject gameObject = UnityEngine.Object.Instantiate(this.characterRootResource_, new Vector3((float)(-(texture.width >> 1)), (float)(texture.height >> 1), 0f), Quaternion.identity) as GameObject;
@@ -217,7 +223,7 @@ public class SettingCardObj : MonoBehaviour
 
 		// The comparison uses the bundle URL, not the asset name, so two ids sharing an image do
 		// not reload.
-		if (this.fileName_ == uRL)
+		if (this.fileName_ == uRL && !this.changing)
 		{
 			return;
 		}
@@ -260,8 +266,8 @@ public class SettingCardObj : MonoBehaviour
 	}
 
 	/// <summary>
-	/// Unlike the other setters this one has no same-asset check and never sets changing to true,
-	/// so every call starts a new load.
+	/// Unlike the other setters this one has no same-asset check, so every call starts a new
+	/// load.
 	/// </summary>
 	public void setCardEquip(string baseId, int grade)
 	{
@@ -282,6 +288,7 @@ public class SettingCardObj : MonoBehaviour
 			string imageName = equipTable.getImageName(baseId, grade);
 
 			this.cardObject.renderer.material.mainTexture = SceneResources.load<Texture2D>(this.loadingSpriteName_);
+			this.changing = true;
 			this.hashkey = ServiceLocator<AsyncAssetLoader>.Instance.load(assetName, imageName, string.Empty, delegate(Texture2D texture)
 			{
 				if (texture != null)
