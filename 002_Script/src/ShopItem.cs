@@ -440,8 +440,8 @@ public class ShopItem : MonoBehaviour
 
     private void Update()
     {
-        // Returns only when both sale sprites are missing; otherwise shopsale_g is used.
-        if(shopsale_g == null && shopsaleBg_g == null) return;
+        // Returns when the sale image is missing; otherwise shopsale_g is used.
+        if(shopsale_g == null) return;
 
         if (Compatibility.isActive(shopsale_g.gameObject)) {
             // Fades the sale image with the alpha from PoliticMissionManager's BringRate, every
