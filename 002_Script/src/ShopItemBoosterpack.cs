@@ -6,9 +6,8 @@ public class ShopItemBoosterpack : ShopItem
 
     public override void init(int no, ShopItemObject itemObj, bool isBottomLine, bool isRecommendedFlag)
     {
-        // Passes the current IsRecommended, not the argument, so the flag given to init is
-        // ignored.
-        base.init(no, itemObj, isBottomLine, this.IsRecommended);
+        // Passes the recommended flag given to init on to the base.
+        base.init(no, itemObj, isBottomLine, isRecommendedFlag);
     }
 
     private void onIconClicked()
