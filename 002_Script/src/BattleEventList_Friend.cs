@@ -168,9 +168,9 @@ public class BattleEventList_Friend : BattleEventListBase {
 			BattleDebug.drawLog("BustUp Texture Change", 0.4f);
 
 			GameObject texManagerObject = GameObject.Find("BattleTextureManager");
-			// Find returns null when BattleTextureManager is absent, so this line throws before
-			// the null check on m.
-			BattleTextureManager m = texManagerObject.GetComponent<BattleTextureManager>();
+			// Find returns null when BattleTextureManager is absent, and m is then left null for
+			// the check below.
+			BattleTextureManager m = (texManagerObject != null) ? texManagerObject.GetComponent<BattleTextureManager>() : null;
 			if (m == null) {
 				// play例外的に終了させる
 				return true;
@@ -310,7 +310,7 @@ public class BattleEventList_Friend : BattleEventListBase {
 			// The texture manager is looked up once and cached across retries of the state.
 			if (m == null) {
 				GameObject texManagerObject = GameObject.Find("BattleTextureManager");
-				m = texManagerObject.GetComponent<BattleTextureManager>();
+				m = (texManagerObject != null) ? texManagerObject.GetComponent<BattleTextureManager>() : null;
 				if (m == null) {
 					// play例外的に終了させる
 					return true;
