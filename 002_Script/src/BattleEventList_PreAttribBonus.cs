@@ -106,10 +106,8 @@ public class BattleEventList_PreAttribBonus : BattleEventListBase
 		protected override bool innerExecute()
 		{
 			BattleDebug.drawLog("AttribBonus Texture Loading Request",0.4f);
-			// Throws if no BattleTextureManager object exists in the scene, since obj is used
-			// before any null check.
 			GameObject obj = GameObject.Find("BattleTextureManager");
-			BattleTextureManager btm = obj.GetComponent<BattleTextureManager>();
+			BattleTextureManager btm = (obj != null) ? obj.GetComponent<BattleTextureManager>() : null;
 			
 			if( btm==null ){
 				return true;
