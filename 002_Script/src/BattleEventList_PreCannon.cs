@@ -121,7 +121,7 @@ public class BattleEventList_PreCannon : BattleEventListBase
 		{
 			BattleDebug.drawLog("Cannon Texture Loading Request",0.4f);
 			GameObject obj = GameObject.Find("BattleTextureManager");
-			BattleTextureManager btm = obj.GetComponent<BattleTextureManager>();
+			BattleTextureManager btm = (obj != null) ? obj.GetComponent<BattleTextureManager>() : null;
 			
 			if( btm==null ){
 				return true;
