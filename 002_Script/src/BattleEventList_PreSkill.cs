@@ -255,7 +255,7 @@ public class BattleEventList_PreSkill : BattleEventListBase
 		{
 			BattleDebug.drawLog("Skill Texture Loading Request",0.4f);
 			GameObject obj = GameObject.Find("BattleTextureManager");
-			BattleTextureManager btm = obj.GetComponent<BattleTextureManager>();
+			BattleTextureManager btm = (obj != null) ? obj.GetComponent<BattleTextureManager>() : null;
 
 			if( btm==null ){
 				return true;
