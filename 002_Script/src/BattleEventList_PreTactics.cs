@@ -207,7 +207,7 @@ public class BattleEventList_PreTactics : BattleEventListBase
 			BattleDebug.drawLog("Skill Texture Loading Request", 0.4f);
 			
 			GameObject obj = GameObject.Find("BattleTextureManager");
-			BattleTextureManager manager = obj.GetComponent<BattleTextureManager>();
+			BattleTextureManager manager = (obj != null) ? obj.GetComponent<BattleTextureManager>() : null;
 			if(manager == null)
 			{
 				return true;
@@ -261,7 +261,7 @@ public class BattleEventList_PreTactics : BattleEventListBase
 			BattleDebug.drawLog("Tactics Texture Loading Request", 0.4f);
 			
 			GameObject obj = GameObject.Find("BattleTextureManager");
-			BattleTextureManager manager = obj.GetComponent<BattleTextureManager>();
+			BattleTextureManager manager = (obj != null) ? obj.GetComponent<BattleTextureManager>() : null;
 			if(manager == null)
 			{
 				return true;
