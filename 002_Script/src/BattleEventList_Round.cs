@@ -302,7 +302,7 @@ public class BattleEventList_Round : BattleEventListBase
 			BattleDebug.drawLog("BustUp Texture Change", 0.4f);
 
 			GameObject obj = GameObject.Find("BattleTextureManager");
-			BattleTextureManager manager = obj.GetComponent<BattleTextureManager>();
+			BattleTextureManager manager = (obj != null) ? obj.GetComponent<BattleTextureManager>() : null;
 			if(manager == null)
 			{
 				return true;
