@@ -75,7 +75,7 @@ public class BattleEventList_RoundAttrib : BattleEventListBase {
 			BattleDebug.drawLog( "Attrib Texture Loading Request", 0.4f );
 			
 			GameObject obj = GameObject.Find( "BattleTextureManager" );
-			BattleTextureManager texManager = obj.GetComponent<BattleTextureManager>();
+			BattleTextureManager texManager = (obj != null) ? obj.GetComponent<BattleTextureManager>() : null;
 			
 			if (texManager == null) {
 				return true;
