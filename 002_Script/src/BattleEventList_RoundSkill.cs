@@ -213,7 +213,7 @@ public class BattleEventList_RoundSkill : BattleEventListBase {
 			BattleDebug.drawLog( "Skill Texture Loading Request", 0.4f );
 			
 			GameObject obj = GameObject.Find( "BattleTextureManager" );
-			BattleTextureManager texManager = obj.GetComponent<BattleTextureManager>();
+			BattleTextureManager texManager = (obj != null) ? obj.GetComponent<BattleTextureManager>() : null;
 			
 			if (texManager == null) {
 				return true;
