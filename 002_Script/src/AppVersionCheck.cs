@@ -89,8 +89,8 @@ public class AppVersionCheck : MonoBehaviour
 		// Any earlier bundle is fully unloaded before the reload.
 		release(true);
 		
-		// A failed load yields a null bundle, and the loop then retries with no limit.
-		while (assets_ == null)
+		// A failed load leaves the bundle null, which checkAppVersion then reports.
+		if (assets_ == null)
 		{
 			// AssetBundleの読み込み.
 			DirectLoader.Context context = ServiceLocator<DirectLoader>.Instance.load(filename, false, 0);
