@@ -165,7 +165,7 @@ public class MigrateCountryNameSetter : LoginObserver
 		Material mater = null;
 		for( int i = 0; i < 47; i++ ){
 			SpriteText spText = nameDrum_.menuList_[i].transform.FindChild("name").GetComponent<SpriteText>();
-			if( !spText.renderer.material.mainTexture || !spText.renderer.material ) {
+			if( !spText.renderer.material || !spText.renderer.material.mainTexture ) {
 				if( mater == null ) {
 					MakeMiscComponent.changeSpriteTextTo18( spText, false );
 				}
