@@ -89,4 +89,20 @@ public class ScriptTests
 	{
 		Assert.Equal(new[] { "else" }, Run("x = 1\nif (x == 2) say(\"then\")\nelse x = 3\nif (x == 3) say(\"else\")"));
 	}
+
+	[Fact]
+	public void DecimalsReadTheSameUnderACommaLocale()
+	{
+		var saved = CultureInfo.CurrentCulture;
+		CultureInfo.CurrentCulture = new CultureInfo("de-DE");
+		try
+		{
+			Assert.Equal(new[] { "x 2.5" }, Run("say(\"x \" . 2.5)"));
+			Assert.Equal(3.5, Calc.operation(Calc.OperationType.Add, 2, "1.5"));
+		}
+		finally
+		{
+			CultureInfo.CurrentCulture = saved;
+		}
+	}
 }

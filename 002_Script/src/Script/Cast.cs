@@ -144,21 +144,20 @@ public static class Cast
 	}
 	static private	object	floatParse( object value )	{
 		float a;
-		float.TryParse((string)value, out a);
-		// The parse uses the current culture, so "1.5" may fail and become 0 under a locale that
-		// uses a comma as the decimal separator.
+		// The parse uses the invariant culture, so "1.5" reads the same under every locale.
+		float.TryParse((string)value, System.Globalization.NumberStyles.Float | System.Globalization.NumberStyles.AllowThousands, System.Globalization.CultureInfo.InvariantCulture, out a);
 		return	a;
 	}
 	static private	object	numberParse( object value )	{
 		double a;
-		double.TryParse((string)value, out a);
+		double.TryParse((string)value, System.Globalization.NumberStyles.Float | System.Globalization.NumberStyles.AllowThousands, System.Globalization.CultureInfo.InvariantCulture, out a);
 		return	a;
 	}
 
 	//	それ以外 -> XXXX;
 	static private	object	toString( object value )	{
-		// The current culture also applies here, so the decimal separator depends on the locale.
-		return	value.ToString();
+		// The invariant culture also applies here, so numbers read back by the parsers above.
+		return	Convert.ToString( value, System.Globalization.CultureInfo.InvariantCulture );
 	}
 	
 	static private	object	nop( object value )			{ return	value; }
