@@ -150,7 +150,7 @@ public class HTMLRankingMediator_NationalPower : HTMLRankingMediator
 	protected override void send(object result, Hashtable inHash)
 	{
 		// The raw API result is logged before any conversion.
-		string strA = MiniJSON.JsonEncode((Hashtable)result);
+		string strA = MiniJSON.JsonEncode(result as Hashtable);
 		Debug.Log(strA);
 		
 		Hashtable outHash = new Hashtable();
