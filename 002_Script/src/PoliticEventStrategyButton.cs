@@ -57,6 +57,14 @@ public class PoliticEventStrategyButton : PoliticEventButton {
 	{	
 		setAllDisable();
 		
+		if(!flag)
+		{
+			StopCoroutine("checkEndTime");
+			StopCoroutine("checkCloseTime");
+			StopCoroutine("checkIconCloseTime");
+			isValid_ = false;
+		}
+		
 		if(!flag || isEndTime_)
 			return;
 		
