@@ -126,6 +126,10 @@ public class PoliticEventTurfWarButton : PoliticEventButton
 		
 		if(!flag)
 		{
+			StopCoroutine("checkEndTime");
+			StopCoroutine("checkCloseTime");
+			StopCoroutine("checkIconCloseTime");
+			isValid_ = false;
 			return;
 		}
 		
