@@ -78,6 +78,7 @@ public class NavigatorChangeSelectRental : NavigatorChangeSelect
 		this.getNavigatorDetails(
 			delegate(Hashtable hash) {
 				this.createNavigatorDetails(hash, false);
+				this.detailList.RemoveAll(d => d.window == null);
 				this.resettingNavigatorWindow(false);
 				this.changeNaviInformation(id);
 			}
