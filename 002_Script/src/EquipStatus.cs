@@ -85,6 +85,7 @@ public class EquipStatus : CardStatus {
 				skills_.Add(skill);
 			}
 		}
+		skills_.Sort((a, b) => a.index_.CompareTo(b.index_));
 
 		equipCode = equipAccessor.getEquipCode( BaseCardId );
 		// The name is looked up by both base card and grade, so it can differ between grades of
