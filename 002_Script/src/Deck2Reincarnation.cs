@@ -177,16 +177,24 @@ public class Deck2Reincarnation : MonoBehaviour
 			conflateLeafFablic_ = null;
 		}
 
-		// conflateEvo_g の戻し座標
-		conflateEvo_g.transform.position = conflateEvoReturnPos_;
+		if (openmaskon_)
+		{
+			// Update never applied the layout, so there is nothing to put back.
+			openmaskon_ = false;
+		}
+		else
+		{
+			// conflateEvo_g の戻し座標
+			conflateEvo_g.transform.position = conflateEvoReturnPos_;
 
-		conflateEvo_g.evoFont_.gameObject.active = false;
-		pos = conflateEvo_g.success_.gameObject.transform.localPosition;	pos.x += 35; pos.y += 20;	conflateEvo_g.success_.gameObject.transform.localPosition = pos;
-		pos = conflateEvo_g.oddsSprite_.gameObject.transform.localPosition;	pos.x += 35; pos.y += 20;	conflateEvo_g.oddsSprite_.gameObject.transform.localPosition = pos;
+			conflateEvo_g.evoFont_.gameObject.active = true;
+			pos = conflateEvo_g.success_.gameObject.transform.localPosition;	pos.x += 35; pos.y += 20;	conflateEvo_g.success_.gameObject.transform.localPosition = pos;
+			pos = conflateEvo_g.oddsSprite_.gameObject.transform.localPosition;	pos.x += 35; pos.y += 20;	conflateEvo_g.oddsSprite_.gameObject.transform.localPosition = pos;
 		
-		pos = conflateEvo_g.itemButton_.gameObject.transform.localPosition;	if (evolutionBack_.resoMode_ == 0) { pos.y += 18;	} else { pos.y += 28;	} conflateEvo_g.itemButton_.gameObject.transform.localPosition = pos;
+			pos = conflateEvo_g.itemButton_.gameObject.transform.localPosition;	if (evolutionBack_.resoMode_ == 0) { pos.y += 18;	} else { pos.y += 28;	} conflateEvo_g.itemButton_.gameObject.transform.localPosition = pos;
 
-		conflateEvo_g.conflateDecision_.transform.localPosition = conflateDecisionReturnPos_;
+			conflateEvo_g.conflateDecision_.transform.localPosition = conflateDecisionReturnPos_;
+		}
 
 		// conflateCommon_g の戻し座標
 		conflateCommon_g.gameObject.transform.position = conflateCommonReturnPos_;
