@@ -132,6 +132,25 @@ public class BattleTests : IDisposable
 		}
 	}
 
+	// The intro's wait button, when pressed, runs the player input's onStart: the flow moves on and the button goes.
+	[Fact]
+	public void IntroWaitButtonMovesTheFlowOn()
+	{
+		using (var server = new StandInServer())
+		{
+			TestScene.LogIn(server);
+			Singleton<BattleCategory>.Instance.category = BattleCategory.Category.VS;
+			Singleton<QuestDataCache>.Instance.IsPlaying = false;
+			BattleScene();
+			Assert.True(Engine.RunUntil(() => GameObject.Find("IntroSkipButton") != null, 300));
+
+			var tap = new POINTER_INFO { evt = POINTER_INFO.INPUT_EVENT.TAP };
+			GameObject.Find("IntroSkipButton").GetComponent<UIButton>().OnInput(ref tap);
+			Engine.Step(2);
+			Assert.Null(GameObject.Find("IntroSkipButton"));
+		}
+	}
+
 	[Theory]
 	[InlineData("attacker", "A")]
 	[InlineData("defender", "D")]
@@ -459,12 +478,14 @@ public class BattleTests : IDisposable
 		Assert.Equal(new[] { 300, 4 }, new[] { result.strategy.damage, result.strategy.palm });
 	}
 
+	// Four chain bonuses fill the four slots.
 	[Fact]
-	public void FourChainBonusesAreRefused()
+	public void FourChainBonusesAreRead()
 	{
 		var result = new BattleLogManager.Result();
-		Assert.Throws<IndexOutOfRangeException>(() => result.setup(Json("{'additional':{'chainBonus':{'0':1,'1':1,'2':1,'3':1}}}"), Info("{}")));
-		Assert.False(result.addition.isValidate);
+		result.setup(Json("{'additional':{'chainBonus':{'0':1,'1':2,'2':3,'3':4}}}"), Info("{}"));
+		Assert.Equal(new[] { 1, 2, 3, 4 }, result.addition.chainBonus);
+		Assert.True(result.addition.isValidate);
 	}
 
 	// A skill bar shows a skill set in that slot whose learning grade the character has reached.
@@ -477,5 +498,46 @@ public class BattleTests : IDisposable
 		Assert.Equal(new[] { true, false, false, false }, new[] { result.validateSkill(0, 0), result.validateSkill(0, 1), result.validateSkill(0, 2), result.validateSkill(1, 0) });
 		Assert.Equal(new[] { 10, 40, 1 }, new[] { result.getSkillInitRatio(0, 0), result.getSkillAfterRatio(0, 0), result.getSkillLevelUpCount(0, 0) });
 		Assert.Equal("none", result.getEvolvSkillName(0, 0));
+	}
+
+	// A position the skill result leaves out keeps its place, so later positions stay with their own characters;
+	// a result for a position with no character is not usable.
+	[Fact]
+	public void SkillDataKeepsItsPosition()
+	{
+		var info = Info("{'attacker':{'characters':{'2nd':{'grade':2,'skills':{'1':{'id':'skill1','learning':1}}}}}}");
+		var result = new BattleLogManager.Result();
+		result.setup(Json("{'skill':{'2nd':{'1':{'prevRatio':10}},'3rd':{'1':{'prevRatio':5}}}}"), info);
+		Assert.Equal(new[] { 0, 10, 5 }, new[] { result.getSkillInitRatio(0, 0), result.getSkillInitRatio(1, 0), result.getSkillInitRatio(2, 0) });
+		Assert.Equal(new[] { false, true, false }, new[] { result.validateSkill(0, 0), result.validateSkill(1, 0), result.validateSkill(2, 0) });
+	}
+
+	// A friend's rescue after a boss turn has ended is read: its message carries the hit on the boss.
+	[Fact]
+	public void FriendRescueAfterATurnIsRead()
+	{
+		Singleton<BattleCategory>.Instance.category = BattleCategory.Category.Boss;
+		var process = new BattleLogManager.Process();
+		process.setup(true, new BattleLogManager(), Info("{'attacker':{'maxHp':500},'defender':{'maxHp':1000}}"), Json("{'0':{'event':'beginBattle'},'1':{'event':'beginTurn','value':{'turn':1}},"
+			+ "'2':{'event':'beginRound','value':{'roundNumber':'1st','attacker':'1st'}},'3':{'event':'beginPlayer'},'4':{'event':'playerAttack','value':{'damage':300}},"
+			+ "'5':{'event':'endPlayer'},'6':{'event':'endRound'},'7':{'event':'endTurn'},'8':{'event':'friendRescue','value':{'damage':200,'name':'ally'}},'9':{'event':'endBattle'}}"));
+
+		Hashtable rescue = process.procMessages.Single(m => m.msg == "msg_round_friend").paramMap["change"].hash;
+		Assert.Equal(200L, rescue["damage"]);
+		Assert.Equal(500L, rescue["remainHP"]);
+	}
+
+	// Two passive effects of one owner logged back to back, the first closed by the second: both are read as turns.
+	[Fact]
+	public void BackToBackPassiveEffectsAreBothRead()
+	{
+		Singleton<BattleCategory>.Instance.category = BattleCategory.Category.VS;
+		var process = new BattleLogManager.Process();
+		process.setup(false, new BattleLogManager(), Info("{}"), Json("{'0':{'event':'beginBattle'},'1':{'event':'beginRound','value':{'roundNumber':'1st'}},"
+			+ "'2':{'event':'execCommonEffect','value':{'id':'effA','owner':{'attacker':{'0':'1st'}}}},'3':{'event':'execCommonEffect','value':{'id':'effB','owner':{'attacker':{'0':'1st'}}}},"
+			+ "'4':{'event':'endExecCommonEffect'},'5':{'event':'endRound','value':{'roundNumber':'1st','winner':'attacker'}},'6':{'event':'endBattle'}}"));
+
+		var turns = (System.Collections.Generic.List<BattleLogManager.Process.RoundAttribBlock.Turn>)process.procMessages.Single(m => m.msg == "msg_round_attrib_a").paramMap["param"].hash["turns"];
+		Assert.Equal(new[] { "effA", "effB" }, turns.Select(t => t.getAttribName()));
 	}
 }

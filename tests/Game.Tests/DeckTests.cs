@@ -303,6 +303,24 @@ public class DeckTests
 		}, "deck/setDecks", "{\"attackDeckWarning\":{\"0\":\"slotEmpty\"}}");
 	}
 
+	[Fact]
+	public void SavedDeckWithATacticsNoLongerHeldStillOpens()
+	{
+		TestScene.WithResponses(responses =>
+		{
+			using (var server = new StandInServer(responses))
+			{
+				var deck = OpenDeck(server, true);
+				var make = (DeckMake)deck.mode_.deckMake_;
+				// The saved defence deck names tactics 900, which the player no longer holds: restored as its tab
+				// opens, its slot stays empty.
+				make.defPanel_.initPostCard(deck);
+				Assert.Equal("2", make.defPanel_.CharacterPosts_[4].PostCharacterList[0].ParentBase.Status.Id);
+				Assert.Empty(make.defPanel_.TacticsPosts_[0].PostCharacterList);
+			}
+		}, "deck/getDecks", Decks.Replace("\"defense\":{\"0\":{}}", "\"defense\":{\"0\":{\"ids\":{\"4\":\"2\"},\"tactics\":{\"0\":\"900\"},\"equip\":{}}}"));
+	}
+
 	static void Tap(AutoSpriteControlBase control)
 	{
 		var tap = new POINTER_INFO { evt = POINTER_INFO.INPUT_EVENT.TAP };
@@ -598,6 +616,21 @@ public class DeckTests
 				Assert.Equal(UIButton.CONTROL_STATE.DISABLED, conflate.conflateDecision_.controlState);
 			}
 		}, "deck/getDecks", Decks);
+	}
+
+	[Fact]
+	public void ConflateOpensBeforeAnyCardIsTapped()
+	{
+		using (var server = new StandInServer())
+		{
+			// The character tab shows the preview with no card of its own yet; conflate opens on the first card.
+			var deck = OpenDeck(server, true, true);
+			deck.changeCharacter();
+			var conflate = MakeConflate(deck);
+			deck.mode_.changeDeckConflate();
+			Assert.Same(conflate, deck.mode_.ModeObj);
+			Assert.Same(deck.nowPreviewFablic, deck.preview_.characterPreview_.Fablic);
+		}
 	}
 
 	// The message window on top, once it has opened.

@@ -76,6 +76,25 @@ public class FormatTests
 		Assert.Contains("invalid length", cut.Message);
 	}
 
+	[Fact]
+	public void AnswerReadsKeepLargeIntegersAndNullEntries()
+	{
+		var answer = (Hashtable)MiniJSON.JsonDecode("{\"id\":123456789,\"counts\":{\"a\":null,\"b\":7}}");
+
+		Assert.Equal(123456789, HashAccessFuncs.getInt(answer, "id"));
+		var counts = HashAccessFuncs.getIntDict(answer, "counts");
+		Assert.Equal(0, counts["a"]);
+		Assert.Equal(7, counts["b"]);
+	}
+
+	[Fact]
+	public void LineBreakKeepsTheCharacterAfterAPulledInMark()
+	{
+		// 9 units hold 4 characters; the mark that may not begin a line stays on the first, and the
+		// line after it starts with the next character.
+		Assert.Equal("ああああ。" + Environment.NewLine + "あいう", MakeMiscComponent.InsertCrLf("ああああ。あいう", 9));
+	}
+
 	static byte[] Zlib(string text)
 	{
 		var ms = new MemoryStream();

@@ -224,6 +224,44 @@ public class QuestTests
 		}
 	}
 
+	// A slide from the type choice to the story choice ends: its callback runs and only the story's background is left.
+	[Fact]
+	public void QuestSelectSlidesToTheStoryAndItsBackground()
+	{
+		using (var server = new StandInServer())
+		{
+			TestScene.LogIn(server);
+			SetupQuestData();
+			var transition = MakeQuestSelect().Transition;
+			transition.setup(QuestSelectFrameTransition.Type.typeSelect);
+			bool done = false;
+			transition.playNext(() => done = true);
+
+			Assert.True(Engine.RunUntil(() => done, 300));
+			Assert.Equal(new[] { false, true }, transition.bgImage_.Select(b => b.active));
+		}
+	}
+
+	// The quest deck holds one character of the three cached: its portrait loads, then the panel is snapshotted.
+	[Fact]
+	public void QuestDeckPortraitLoadsThenThePanelIsSnapshotted()
+	{
+		WithServer((server, responses) =>
+		{
+			var charas = Singleton<CharacterTableAccessor>.Instance;
+			AddBundle(responses, charas.getAssetName("chara02", 1), charas.getImageName("chara02", 1, "_1_01") + ".png", BlankPng);
+			SetupQuestData();
+			var deck = TestScene.Make<QuestDeckConstructor>("deck", new GameObject("panel"));
+			var slot = TestScene.Make<MeshRenderer>("4", deck.gameObject).gameObject;
+			slot.AddComponent<SimpleSprite>();
+			slot.AddComponent<AsyncLoadSprite>();
+			deck.setup();
+
+			// The snapshot of the panel stands in its place under its name.
+			Assert.True(Engine.RunUntil(() => UnityEngine.Object.FindObjectsOfType(typeof(AsyncLoadSprite)).Any(o => o.name == "deck"), 300));
+		});
+	}
+
 	// The lesson scene's objects, as Lesson.SetupSp takes them from its missionMenu prefab and
 	// GlobalButton's prefabs (the back and politic buttons, private fields).
 	static Lesson MakeLesson(int rows)
@@ -321,6 +359,23 @@ public class QuestTests
 			manager.filterActiveGradeByArrival("allasc");
 			Assert.Equal("Bosses|Quest|", Rows(lesson)[0]);
 		}
+	}
+
+	// Only an advanced lesson: the default beginner grade has no missions, and the advanced grade is chosen.
+	[Fact]
+	public void LessonGradeIsChosenWhenTheBeginnerHasNoMissions()
+	{
+		TestScene.WithResponses(responses =>
+		{
+			using (var server = new StandInServer(responses))
+			{
+				var lesson = ShowLessons(server);
+				Assert.Equal(UIButton.CONTROL_STATE.DISABLED, lesson.beginnerButton_.controlState);
+				lesson.lessonMissionSimpleStatusManager_.advancedButton();
+
+				Assert.Equal(new[] { "Bosses|Quest|", "", "" }, Rows(lesson));
+			}
+		}, "politic/mypage/getLessonStates", "{\"states\":{\"4\":\"C\"}}");
 	}
 
 	// The status bar's StatusView (left asleep, as its own Awake needs the whole bar) on its camera, and
@@ -650,6 +705,25 @@ public class QuestTests
 		}, "quest/executeQuestEx", "{\"executeInfo\":{\"step\":5,\"missionPoint\":0,\"now\":0},\"eventInfo\":{\"eventType\":0,\"eventScript\":\"none\"}}");
 	}
 
+	// A step of story 1-1-1 that pays only a completion bonus: the quest has a reward, and clearing 1-1-1 opens the event quests.
+	[Fact]
+	public void FirstAreaStepWithOnlyABonusHasARewardAndOpensTheEventQuests()
+	{
+		WithServer((server, responses) =>
+		{
+			AddScriptBundle(responses, Quest.scriptName_g, Compile("quest_stepNext(0, 0)\nprint(\"reward \" . quest_hasReward())\nquest_processOpenQuest()"));
+			string log = Output(sofar =>
+			{
+				StartQuest();
+				Assert.True(Engine.RunUntil(() => server.Calls.Any(c => c.Key == "quest/openQuest"), 300));
+			});
+
+			Assert.Contains("reward True", log);
+			Assert.Equal("event", ((Hashtable)MiniJSON.JsonDecode(server.Calls.First(c => c.Key == "quest/openQuest").Value))["questType"]);
+		}, "quest/executeQuestEx", "{\"executeInfo\":{\"step\":3,\"missionPoint\":0,\"now\":0},\"eventInfo\":{\"eventType\":0,\"eventScript\":\"none\"},"
+			+ "\"rewardInfo\":{},\"bonusInfo\":{\"item11_0000101\":1}}");
+	}
+
 	// The script as the quest's main script starts: its layout loaded, quest_start, then what it was given.
 	static string StartQuestScript(string responses, params string[] then)
 	{
@@ -729,6 +803,22 @@ public class QuestTests
 		}, "quest/getQuestProgress", "{\"story\":{\"last\":{\"quest\":7,\"chapter\":2,\"area\":3,\"step\":4},\"current\":{\"quest\":1,\"chapter\":1,\"area\":1,\"step\":2}}}");
 	}
 
+	// The server keeps only story progress: the event type is chosen, it has no chapter, and loading leaves it without progress.
+	[Fact]
+	public void QuestTypeWithoutProgressIsChosenThenLoaded()
+	{
+		WithServer((server, responses) =>
+		{
+			var cache = SetupQuestData();
+			cache.CurrentQuestType = QuestIndexTableAccessor.Type.Event;
+			Assert.Null(cache.ChapterData);
+			SetupQuestData(false);
+
+			Assert.False(cache.QuestParameter.IsValid);
+			Assert.Equal(2, server.Calls.Count(c => c.Key == "quest/getQuestProgress"));
+		}, "quest/getQuestProgress", "{\"story\":{\"last\":{\"quest\":1,\"chapter\":1,\"area\":1,\"step\":2},\"current\":{\"quest\":1,\"chapter\":1,\"area\":1,\"step\":2}}}");
+	}
+
 	[Fact]
 	public void GiganticRaidBossIsOpenUntilTheLastSeconds()
 	{
@@ -749,6 +839,24 @@ public class QuestTests
 			Assert.False(set("close", now + 100).IsOpen);
 			Assert.True(set("open", now + 10).IsEndOfWar);
 			Assert.False(cache.IsOpen);
+		}
+	}
+
+	// Asset names that start with a longer table prefix than another: the oni and emq banners and the gigantic boss's
+	// background go to their own folders, as their callers with a prefix length ask.
+	[Fact]
+	public void BannerAndGiganticBackgroundAssetsGoToTheirOwnFolders()
+	{
+		using (var server = new StandInServer())
+		{
+			TestScene.LogIn(server);
+			foreach (string name in new[] { "oniBanner_001", "emqBanner_001", "eff_GiganticRaidBoss_001" })
+			{
+				int prefix = name.StartsWith("eff") ? "eff_GiganticRaidBoss".Length : "oniBanner".Length;
+				Assert.Equal(AssetPathConverter.convertUnity3dUrl(name, prefix), AssetPathConverter.convertUnity3dUrl(name));
+				Assert.Equal(AssetPathConverter.convertUrl(name, prefix), AssetPathConverter.convertUrl(name));
+			}
+			Assert.Equal("assets/giganticBack/eff_GiganticRaidBoss_001.unity3d", AssetPathConverter.convertUnity3dUrl("eff_GiganticRaidBoss_001"));
 		}
 	}
 
@@ -872,7 +980,7 @@ public class QuestTests
 			var picker = new GameObject("raidBossRanking").AddComponent<RaidBossRankingPicker>();
 			Assert.Equal(UIButton.CONTROL_STATE.DISABLED, picker.Button.controlState);
 			Assert.True(Engine.RunUntil(() => picker.Button.controlState == UIButton.CONTROL_STATE.NORMAL, 300));
-			// Rows follow the answer's table order, not the rank.
+			// The rows are compared in name order.
 			Func<string[]> names = () => picker.Ranking.Select(r => r.Name.text + ":" + r.Value.Text).OrderBy(n => n).ToArray();
 
 			Assert.Equal(2, server.Calls.Count(c => c.Key == "ranking/getRankersInRaidBoss"));

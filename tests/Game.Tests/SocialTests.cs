@@ -809,4 +809,113 @@ public class SocialTests
 			Assert.Equal(UIButton.CONTROL_STATE.NORMAL, log.turfwarLastlogButton_g.controlState);
 		}
 	}
+
+	// A comment typed past the form's ten lines (ten characters a line at this width) is cut to the ten lines that fit.
+	[Fact]
+	public void BoardCommentCutToTheLinesThatFit()
+	{
+		var style = new GUIStyle { fontSize = 20 };
+		string kept = BoardBody.cutLimitInputFormCompareUpdate(new string('a', 102), new System.Text.StringBuilder(), style, 200, 10, 100, false);
+		Assert.Equal(100, kept.Length);
+	}
+
+	// The board's page bar over 15 items, ten a page, as its prefab holds it: ten number slots, the page buttons, the guide.
+	static BoardPageBar PageBar()
+	{
+		var bar = new GameObject("pagebar").AddComponent<BoardPageBar>();
+		bar.bPageNumObj_ = new bool[0];
+		for (int i = 0; i < BoardPageBar.pageDispNum; i++)
+		{
+			var slot = new GameObject("num" + i);
+			slot.transform.parent = bar.transform;
+			TestScene.Make<PackedSprite>("over/sprite", slot);
+			slot.AddComponent<BoxCollider>();
+			slot.AddComponent<SpriteText>();
+			slot.AddComponent<BoardDigitButton>().ObjectId = i;
+			bar.pageNumObj_[i] = slot;
+		}
+		bar.nextPageObj_ = new GameObject("next");
+		bar.prevPageObj_ = new GameObject("prev");
+		bar.firstPageObj_ = new GameObject("first");
+		bar.lastPageObj_ = new GameObject("last");
+		bar.pageCurrentNumObj_ = TestScene.Make<SpriteText>("guide", bar.gameObject).gameObject;
+		return bar;
+	}
+
+	// Items enabled on one page only: the bar opens on the first enabled one (on page 2 if it lies there); next and
+	// previous with nothing enabled ahead refuse at once. With the cursor kept off (as the comment view sets it), First
+	// from another page brings back and redraws page 1.
+	[Fact]
+	public void BoardPageBarPagesOverDisabledItems()
+	{
+		var bar = PageBar();
+		bar.init(15, -1, Enumerable.Range(0, 15).Select(i => i >= 12).ToArray());
+		Assert.Equal(new[] { 12, 2, 2 }, new[] { bar.CurrentItem, bar.CurrentOffsetItem, bar.CurrentPage });
+
+		bar.init(15, 4, Enumerable.Range(0, 15).Select(i => i < 5).ToArray());
+		var next = System.Threading.Tasks.Task.Run(() => bar.nextItemNo());
+		Assert.True(next.Wait(5000));
+		Assert.False(next.Result);
+		bar.init(15, 10, Enumerable.Range(0, 15).Select(i => i >= 10).ToArray());
+		var prev = System.Threading.Tasks.Task.Run(() => bar.prevItemNo());
+		Assert.True(prev.Wait(5000));
+		Assert.False(prev.Result);
+
+		bar.init(15, 0);
+		bar.ClickCursorUpdateAtPageButton = false;
+		bar.onNextButton();
+		Assert.Equal("011", bar.pageNumObj_[0].GetComponent<SpriteText>().Text);
+		bar.onFirstButton();
+		Assert.Equal(1, bar.CurrentPage);
+		Assert.Equal("001", bar.pageNumObj_[0].GetComponent<SpriteText>().Text);
+	}
+
+	// The reward page of a ranking that the server answers with its rankers (the gigantic raid's): the page is answered
+	// with the player's rank from the player's record.
+	[Fact]
+	public void RewardPageNamesTheRankFromTheRecord()
+	{
+		TestScene.WithResponses(responses =>
+		{
+			using (var server = LoggedIn(responses))
+			{
+				HTMLReward.callHTML(RankingRewardTableAccessor.Category.GiganticRaidBoss_personal, e => { });
+				WebViewObject page = Page();
+				page.CallFromJS("false,__HTMLRewardMediatorObject__,request,showReward");
+
+				var answer = (Hashtable)MiniJSON.JsonDecode(Answer(page, "self.postMessage("));
+				Assert.True("showReward" == (string)answer["func"], Errors());
+				Assert.Equal(3.0, Convert.ToDouble(answer["myrank"]));
+				Assert.Contains(server.Calls, c => c.Key == "ranking/getRankersOfCountriesInGiganticRaidBoss");
+			}
+		}, "ranking/getRankersOfCountriesInGiganticRaidBoss", "{\"entries\":0,\"myRecord\":{\"rank\":3,\"score\":120},\"rankers\":{}}");
+	}
+
+	// The raid boss picker as its scene makes it: three rows filled from the top of the rankers, in rank order.
+	[Fact]
+	public void RankingPickerRowsInRankOrder()
+	{
+		string rankers = string.Join(",", Enumerable.Range(1, 8).Select(r => "\"" + (8 - r) + "\":{\"rank\":" + r + ",\"score\":" + (100 - r) + ",\"username\":\"r" + r + "\"}"));
+		TestScene.WithResponses(responses =>
+		{
+			using (var server = LoggedIn(responses))
+			{
+				TestScene.AddSceneResources();
+				var template = TestScene.Prefab<Transform>("rankingPicker").gameObject;
+				TestScene.Make<SpriteText>("title", template);
+				TestScene.Make<SpriteText>("font12", TestScene.Make<UIButton>("button", template).gameObject);
+				foreach (string row in new[] { "rank1", "rank2", "rank3" })
+				{
+					TestScene.Make<SpriteText>(row + "/ranking", template);
+					TestScene.Make<TextMesh>(row + "/name", template);
+					TestScene.Make<SpriteText>(row + "/value", template);
+				}
+				var picker = new GameObject("raidBossRanking").AddComponent<RaidBossRankingPicker>();
+				Until(() => picker.Button.controlState == UIButton.CONTROL_STATE.NORMAL);
+
+				Assert.Equal(new[] { "r1", "r2", "r3" }, picker.Ranking.Select(r => r.Name.text));
+				Assert.Equal(new[] { "99", "98", "97" }, picker.Ranking.Select(r => r.Value.Text));
+			}
+		}, "ranking/getRankersInRaidBoss", "{\"entries\":8,\"myRecord\":{\"rank\":2,\"score\":98},\"rankers\":{" + rankers + "}}");
+	}
 }
