@@ -460,15 +460,7 @@ public class PoliticBuildingList : MonoBehaviour
 		int count = 0;
 		foreach (PoliticBuilding building in buildingPool_.Values)
 		{
-			if (grade != -1)
-			{
-				if (grade > building.Grade)
-					continue;
-				
-				if (grade == building.Grade && level != -1 && level > building.Level)
-					continue;
-			}
-			else if (level != -1 && level > building.Level)
+			if (!reaches(building, grade, level))
 				continue;
 			
 			//建物が建造中か調べる
@@ -483,6 +475,26 @@ public class PoliticBuildingList : MonoBehaviour
 		}
 	
 		return count;
+	}
+	
+	/// <summary>
+	/// Whether the building is at the grade and level or above; -1 leaves either unchecked. A
+	/// higher grade counts whatever its level. Shared by both building counts.
+	/// </summary>
+	private static bool reaches(PoliticBuilding building, int grade, int level)
+	{
+		if (grade != -1)
+		{
+			if (grade > building.Grade)
+				return false;
+			
+			if (grade == building.Grade && level != -1 && level > building.Level)
+				return false;
+		}
+		else if (level != -1 && level > building.Level)
+			return false;
+		
+		return true;
 	}
 	
 	/// <summary>
@@ -509,15 +521,7 @@ public class PoliticBuildingList : MonoBehaviour
 				continue;
 			
 			//比較
-			if (grade != -1)
-			{
-				if (grade > building.Grade)
-					continue;
-				
-				if (grade == building.Grade && level != -1 && level > building.Level)
-					continue;
-			}
-			else if (level != -1 && level > building.Level)
+			if (!reaches(building, grade, level))
 				continue;
 			
 			++count;
