@@ -100,12 +100,11 @@ public class ShopItemSupportDetailWindow : WindowBase
     }
 
     /// <summary>
-    /// The argument is used as an item id for another icon lookup, so the value passed from disp is
-    /// looked up again in the items table.
+    /// The argument is the icon name already resolved in disp and is loaded as given.
     /// </summary>
     private void loadIcon(string itemId)
     {
-        string iconName = Singleton<ItemsTableAccessor>.Instance.getIconName(itemId);
+        string iconName = itemId;
         if (iconName == null)
         {
             Debug.LogError("error: icon name not found " + itemId);
