@@ -46,6 +46,7 @@ public class ShopItemResource : MonoBehaviour {
 		if (string.Empty == key) {
 			return;
 		}
+		key_ = key;
 		try {
 			icon_g.PlayAnim(key);
 		} catch {
@@ -56,7 +57,7 @@ public class ShopItemResource : MonoBehaviour {
 	public bool isResource()
 	{
 		bool flg = true;
-		// key_ is never assigned here, so it stays empty and the check returns true.
+		// key_ stays empty until setIcon is given a key; while empty, the check returns true.
 		if (key_ != string.Empty) {
 			UserStatus.Resource resource = StatusView.Status.getResource(key_);
 			if (resource.amount_ < amount_) {
