@@ -113,10 +113,10 @@ public class ShopSaleSetSupportWindow : WindowBase
 		itemPrice_ = itemObj_.Price;
 
 		// アイテムごとの上限を適用
-		checkPosessionNum(1);
+		int buyItem = checkPosessionNum(1);
 
 		// 値段設定
-		setPriceText(1);
+		setPriceText(buyItem);
 		// アイテムの画像の描画
 		loadIcon(itemsTableAccessor, itemObj_);
 		return true;
@@ -207,9 +207,9 @@ public class ShopSaleSetSupportWindow : WindowBase
 		MessageTableAccessor messageTableAccessor = Singleton<MessageTableAccessor>.Instance;
 		ShopItemTableAccessor shopItemTableAccessor = Singleton<ShopItemTableAccessor>.Instance;
 		string itemName = shopItemTableAccessor.getName(itemObj_.ShopItemId);
-		// The remaining balance is figured from one unit's price, not price times count. With 500
-		// credit and a price of 120 it shows 380 even when 3 are chosen.
-		string mes = string.Format(messageTableAccessor.getMessage("SHOP_MSG_USE_CREDIT"), itemName, (int)bval, (int)(bval - pval));
+		// The remaining balance is figured from the price times the chosen count. With 500
+		// credit, a price of 120 and 3 chosen it shows 140.
+		string mes = string.Format(messageTableAccessor.getMessage("SHOP_MSG_USE_CREDIT"), itemName, (int)bval, (int)(bval - pval * int.Parse(num_g.Text)));
 
 		Hashtable hash = new Hashtable() { { "DirectMessage", mes} };
 
@@ -292,7 +292,7 @@ public class ShopSaleSetSupportWindow : WindowBase
 		// is blocked.
 		int total = no * itemPrice_;
 		int amount = resource.amount_;
-		if (total > amount)
+		if (total > amount || no < min_buyItem_)
 		{
 			total_g.Color = colOver_;
 			isBuy_ = false;
