@@ -236,7 +236,7 @@ public class SimpleInventoryDialog : WindowBase
 
             // Only the first target item and the first quantity are read. Offers with a quantity
             // other than one are dropped.
-            if ( ( 0 < itemIds.Count ) && ( 1 != targetItemIds.Count ) && ( itemIds.IndexOf( itemId ) < 0 ) ) {
+            if ( ( 0 < itemIds.Count ) && ( itemIds.IndexOf( itemId ) < 0 ) ) {
                 continue;
             }
 
