@@ -125,7 +125,7 @@ public class SimpleInventoryItem : MonoBehaviour
 
         bool validZeny = true;
 
-        if ( 0 == this.desc_.shopParam.Count ) {
+        if ( ( 0 == this.desc_.shopParam.Count ) || ( string.Empty == this.desc_.shopItemId ) ) {
             priceCount_.Text = "-";
         } else {
 
