@@ -193,7 +193,10 @@ public class SnapshotUploadDialog : WindowBase
 
 	public override bool setup(WindowController.WindowParameter parameter)
 	{
-		SetupSp();
+		if ( conceptButtons_ == null )
+		{
+			SetupSp();
+		}
 		concept_ = string.Empty;
 
 		MessageTableAccessor messageAcc = Singleton<MessageTableAccessor>.Instance;
