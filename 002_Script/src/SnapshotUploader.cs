@@ -315,9 +315,8 @@ public class SnapshotUploader : MonoBehaviour {
             }
         } // for
         
-        // If WWW fails, text can still be empty rather than null, and then the empty text is
-        // decoded.
-        if (www.text == null) {
+        // If WWW fails, text can be empty rather than null, so both are treated as no response.
+        if (string.IsNullOrEmpty(www.text)) {
             // 11 is a local code for no response text, shown as a generic error.
             yield return new Hashtable { {"result", false}, {"error", 11d} };
             yield break;
