@@ -50,6 +50,8 @@ public class SoundPlayer : MonoBehaviour
 
 	private bool isBgmReady_;
 
+	private int bgmRequestCount_;
+
 	private float bgmLengthTime_;
 
 	private bool isBgmLoop_;
@@ -374,6 +376,7 @@ public class SoundPlayer : MonoBehaviour
 		this.bgmSource_.Stop();
 		this.isBgmPlaying_ = false;
 		this.bgmId_ = string.Empty;
+		this.isBgmStop_ = false;
 		yield break;
 	}
 
@@ -531,6 +534,7 @@ public class SoundPlayer : MonoBehaviour
 		// bgmId_ is set before the download finishes, so a repeat request for this id during
 		// loading is ignored.
 		this.bgmId_ = musicId;
+		this.bgmRequestCount_++;
 		base.StartCoroutine(this.bgmPreLoadStart(url, fileName, sec, isLoop, callback));
 	}
 
@@ -594,6 +598,7 @@ public class SoundPlayer : MonoBehaviour
 
 	public IEnumerator bgmPreLoadStart(string url, string resourceName, float sec, bool isLoop, SoundPlayer.Callback callback)
 	{
+		int request = this.bgmRequestCount_;
 		Configs configs = ServiceLocator<Configs>.Instance;
 		WWW www = null;
 		if (!configs.Cache.IsValid)
@@ -618,6 +623,10 @@ public class SoundPlayer : MonoBehaviour
 		// The callback runs once the download finishes, even when the clip is null or a stop was
 		// requested.
 		callback();
+		if (request != this.bgmRequestCount_)
+		{
+			yield break;
+		}
 		if (newBgm == null || this.isBgmStop_)
 		{
 			this.bgmSource_.volume = 0f;
@@ -859,8 +868,8 @@ public class SoundPlayer : MonoBehaviour
 		// The faded-in source replaces the BGM source; isBgmLoop_ takes the true loop flag just
 		// before that flag is cleared.
 		this.bgmSource_ = this.newAudioSource_;
-		this.bgmSource_.loop = false;
 		this.isBgmLoop_ = this.newAudioSource_.loop;
+		this.bgmSource_.loop = false;
 		this.newAudioSource_ = null;
 		while (this.isBgmPlaying_)
 		{
@@ -897,6 +906,10 @@ public class SoundPlayer : MonoBehaviour
 		{
 			this.bgmFadeRatio_ = 1f - newAudioVolume;
 			yield return null;
+			if (this.isBgmStop_ || null == this.newAudioSource_)
+			{
+				yield break;
+			}
 			newAudioVolume = percentOut * (Time.realtimeSinceStartup - startTime);
 			this.newAudioSource_.volume = this.BGMVolume * newAudioVolume * targetBaseVolume;
 		}
@@ -906,8 +919,8 @@ public class SoundPlayer : MonoBehaviour
 		this.bgmSource_.Stop();
 		UnityEngine.Object.DestroyObject(this.bgmSource_.gameObject);
 		this.bgmSource_ = this.newAudioSource_;
-		this.bgmSource_.loop = false;
 		this.isBgmLoop_ = this.newAudioSource_.loop;
+		this.bgmSource_.loop = false;
 		this.newAudioSource_ = null;
 		while (this.isBgmPlaying_)
 		{
@@ -996,7 +1009,9 @@ public class SoundPlayer : MonoBehaviour
 			"time",
 			sec,
 			"onupdate",
-			"seFadeUpdateHandler"
+			"seFadeUpdateHandler",
+			"onupdatetarget",
+			base.gameObject
 		});
 		AudioSource[] array = this.seSource_;
 		for (int i = 0; i < array.Length; i++)
@@ -1049,7 +1064,9 @@ public class SoundPlayer : MonoBehaviour
 			"time",
 			sec,
 			"onupdate",
-			"voiceFadeUpdateHandler"
+			"voiceFadeUpdateHandler",
+			"onupdatetarget",
+			base.gameObject
 		});
 		// Only the first voice source carries the tween, and voiceFadeStop looks for it there too.
 		iTween.ValueTo(this.voiceSource_[0].gameObject, args);
