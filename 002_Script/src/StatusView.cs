@@ -805,7 +805,7 @@ public class StatusView : MonoBehaviour
 
         if(null != attentionMsg_)
         {
-		    attentionMsg_.Text = string.Empty;
+		    attentionMsg_.Text = msg;
         }
 	}
 
