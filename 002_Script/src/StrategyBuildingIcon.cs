@@ -188,6 +188,22 @@ public class StrategyBuildingIcon : UnityEngine.MonoBehaviour
 		setModelCoordinate();
 		this.GridPosition = gridPos;
 
+		if (complexionIcon_ != null)
+		{
+			UnityEngine.Object.Destroy(complexionIcon_.gameObject);
+			complexionIcon_ = null;
+		}
+		if (battleEffect_ != null)
+		{
+			UnityEngine.Object.Destroy(battleEffect_);
+			battleEffect_ = null;
+		}
+		if (diffEffectIcon_ != null)
+		{
+			UnityEngine.Object.Destroy(diffEffectIcon_.gameObject);
+			diffEffectIcon_ = null;
+		}
+
 		createCellComplexionIcon();
 
 		createBattleEffect();
@@ -373,6 +389,7 @@ public class StrategyBuildingIcon : UnityEngine.MonoBehaviour
 	}
 
 	private static readonly string battleEffectPrefabName_g = @"eff_Strategy_Map_Battle_01";
+	private UnityEngine.GameObject battleEffect_;
 
 	/// <summary>
 	/// バトルエフェクト再生
@@ -417,6 +434,7 @@ public class StrategyBuildingIcon : UnityEngine.MonoBehaviour
 		UnityEngine.GameObject inst = UnityEngine.Object.Instantiate(SceneResources.load<UnityEngine.GameObject>(battleEffectPrefabName_g)) as UnityEngine.GameObject;
 		inst.transform.parent = base.transform;
 		inst.transform.localPosition = new UnityEngine.Vector3(0, 0, -2);
+		battleEffect_ = inst;
 	}
 
 	const float battleEffectDelay_g = 500f;
@@ -494,6 +512,7 @@ public class StrategyBuildingIcon : UnityEngine.MonoBehaviour
 		iTween.Stop(this.gameObject);
 		this.flashRatio_ = 1.0f;
 		this.isFlashAnimation_ = false;
+		setModelColor(colorChanger_.IsOriginal, colorChanger_.NowColor);
 	}
 
 	private void onUpdateFlashEffect(float value)
