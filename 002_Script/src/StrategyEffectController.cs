@@ -418,9 +418,13 @@ public class StrategyEffectController : MonoBehaviour
         }
 	}
     /// <summary>
-    /// Destroying this object also removes any icons still held.
+    /// Destroying this object also removes any icons still held, for commands that clear them.
     /// </summary>
     private void OnDestroy() {
+        if (!isClear_)
+        {
+            return;
+        }
         if (null != waitingEffIcon_)
         {
             GameObject.Destroy(waitingEffIcon_);
