@@ -995,6 +995,10 @@ public class StrategyHUDController : MonoBehaviour
             switch (value)
             {
             case CommandModeType.none:
+                if (CommandModeType.wait == commandMode_)
+                {
+                    SetPosY(playerInformation_.transform, playerInfoY_);
+                }
                 commandDialog_.gameObject.SetActiveRecursively(false);
                 coolTimeDialogUpdater_.gameObject.SetActiveRecursively(false);
                 commandDialog_.receiver_.setEnableStrategizeConditionButton(false);
@@ -1014,9 +1018,12 @@ public class StrategyHUDController : MonoBehaviour
                 commandDialog_.receiver_.setEnableStrategizeConditionButton(true);
                 normView_.IsValid = true;
                 // In wait mode the current Y is saved before the player info is moved, and
-                // transitionLogWindowUpdate restores it. Setting wait twice without that restore
-                // would save the moved position.
-                playerInfoY_ = playerInformation_.transform.localPosition.y;
+                // leaving wait for none restores it. The Y is saved only when entering wait from
+                // another mode.
+                if (CommandModeType.wait != commandMode_)
+                {
+                    playerInfoY_ = playerInformation_.transform.localPosition.y;
+                }
                 SetPosY(playerInformation_.transform, commandDialog_.receiver_.PlayerInfoOffset);
                 break;
             }
