@@ -186,7 +186,7 @@ public class StrategyIconField : UnityEngine.MonoBehaviour
         if (id != "fort" && id != "castle") {
             return true;
         }
-        return true;
+        return false;
     }
 
     /// <summary>
