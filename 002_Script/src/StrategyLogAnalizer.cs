@@ -2419,10 +2419,12 @@ public class StrategyLogAnalizer {
 								attack.damage = HashAccessFuncs.getInt(typeHash, typeKey);
 								attackOrders.Add( attack );
 								
-								// Dictionary.Add throws when the same team and party type appear
-								// twice, including aliases that map to one type such as "bow" and
-								// "forwardArrow".
-								contDict.Add( getContributeDictKey(attack.team, attack.type), new List<Contributor>() );
+								// The same team and party type may appear twice, including aliases
+								// that map to one type such as "bow" and "forwardArrow". They share
+								// one list.
+								if( !contDict.ContainsKey( getContributeDictKey(attack.team, attack.type) ) ){
+									contDict.Add( getContributeDictKey(attack.team, attack.type), new List<Contributor>() );
+								}
 							}
 						}
 					}
