@@ -236,7 +236,7 @@ public class StrategyMoveableRegionSelector : StrategyFSMBase
 		StrategyLayoutMessageTableAccessor strategyDestinationMessageTable = Singleton<StrategyLayoutMessageTableAccessor>.Instance;
 		string destinationMessageId = strategyDestinationMessageTable[key];
 
-		string message = string.Format(messageTable[getMarchMessageId()], routeLength, destinationMessageId, minutes, seconds);
+		string message = string.Format(messageTable[getMarchMessageId()], routeLength, destinationMessageId, 60 * hour + minutes, seconds);
 		// Unreachable routes show a fixed message; the confirm dialog also disables Yes for them.
 		if(!reachable)
 		{
