@@ -133,7 +133,8 @@ public class StrategyPeople : MonoBehaviour
 		case FadeState.Moving : // 移動中
 			{
 				Vector3 exitToTarget = enterPos - exitPos;
-				Vector3 distanceToExit = transform.position - exitPos;
+				Vector3 distanceToExit = transform.position - (exitPos + baseTileOffset_ + individualTileOffset_);
+				distanceToExit.z = 0.0f;
 				// Fading starts 20 units before the walker has covered the full
 				// building-to-building distance.
 				if ( distanceToExit.magnitude > exitToTarget.magnitude - beginAlphaFadePriorDistance_ ) {
