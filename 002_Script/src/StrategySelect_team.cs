@@ -47,9 +47,10 @@ public class StrategySelect_team : MonoBehaviour
         if(countryIds.Count > 1)
         {
             int main = countryIds.IndexOf(mainCountryId);
-            // XOR with 1 pairs index 0 with 1 and 2 with 3. This assumes the team has at most two
-            // countries, or that the main one sits in an even/odd pair.
-            subCountryId = countryIds[main ^ 1];
+            // XOR with 1 pairs index 0 with 1 and 2 with 3. When the pair partner is past the list
+            // end, the preceding country is used instead.
+            int sub = main ^ 1;
+            subCountryId = countryIds[sub < countryIds.Count ? sub : main - 1];
         }
 
         // 国名設定
