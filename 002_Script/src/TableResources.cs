@@ -153,9 +153,18 @@ public class TableResources : MonoBehaviour
 		else
 		{
 			TextAsset asset = loadFileFormAssets(name);
-			// Throws when the name is missing from the bundle or no bundle is loaded, because
-			// asset will then be null.
-			bytes = asset.bytes;
+			// When the name is missing from the bundle or no bundle is loaded, the JSON table
+			// in Resources is used instead.
+			if (asset != null) {
+				bytes = asset.bytes;
+			} else {
+				TextAsset resource = Resources.Load("tables/" + name) as TextAsset;
+				if (resource == null) {
+					Debug.LogError("error: found not table file:" + name);
+					return null;
+				}
+				bytes = convertJsonToMessagePack(resource.text);
+			}
 		}
 		
 		var packer = new MsgPack.JsonTablePacker();
