@@ -179,7 +179,6 @@ public class TrophyWindow : MonoBehaviour
 							ServiceLocator<LauncherManager>.Instance.SetShortCut(LauncherManager.ShortCut.mypage);
 							endScene("mypage", "profile", "04_trophy", false);
 							
-							isWindowStatus = Status.scene;
 						}
 					});
 
@@ -207,6 +206,10 @@ public class TrophyWindow : MonoBehaviour
 				if ( isWindowStatus != Status.scene)
 				{
 					isWindowStatus = Status.close;
+				}
+				else
+				{
+					yield break;
 				}
 			}
 
@@ -264,6 +267,7 @@ public class TrophyWindow : MonoBehaviour
 		foreach(PoliticGainResourceObject obj in gainResourceObjects) Destroy(obj.gameObject);
 		
 		if(stopBGM) ServiceLocator<SoundPlayer>.Instance.bgmStopWWW(0.25f);
+		isWindowStatus = Status.scene;
 		ServiceLocator<StreamingSceneChanger>.Instance.process(nextSceneName, subSceneName, categoryName, 0.25f);
 	}
 
