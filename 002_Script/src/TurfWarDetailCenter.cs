@@ -380,7 +380,7 @@ public class TurfWarDetailCenter
 	private GameObject explainRoot_;
 
 	/// <summary>
-	/// A negative bonus endTime leaves rescueAll_ in its current state. Otherwise it is shown only
+	/// A negative bonus endTime hides rescueAll_. Otherwise it is shown only
 	/// when both team and battlefield are "none".
 	/// </summary>
 	private void setRescue()
@@ -388,6 +388,7 @@ public class TurfWarDetailCenter
 		TurfWarBriefCache briefCache = Singleton<TurfWarBriefCache>.Instance;
 		Hashtable bonus = (Hashtable)briefCache.WarSituation["bonus"];
 		if (0.0 > (double)bonus["endTime"]) {
+			GameObjectUtil.SetActiveRecursively(rescueAll_.gameObject, false);
 			return;
 		}
 
