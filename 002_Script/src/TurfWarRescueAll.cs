@@ -69,9 +69,9 @@ public class TurfWarRescueAll : MonoBehaviour
 		long seconds = getTime();
 		string timeString = getTimeString(seconds);
 		time_.Text = timeString;
-		// With zero time left the banner shows "0" and stays visible without ever calling the
-		// callback.
-		if(0 < getTime())
+		// With zero time left the timer still runs once, calling the callback and hiding the
+		// banner.
+		if(0 <= getTime())
 		{
 			StartCoroutine("updateTimer");
 		}
