@@ -761,7 +761,7 @@ public class WebPageControl : MonoBehaviour
 			createPage("toppage_frame", baseUrl +"idlink3.html", cbCallApp, initialScript);
 		} else if (type == "innerInfo2") {
 			string	initialScript = jsbgColor();
-			createPage("toppage_frame", proxyFennefenUrl_.getInfoUrl () +"?in_game_flg=1?campaign_flg=1", cbCallApp, initialScript);
+			createPage("toppage_frame", proxyFennefenUrl_.getInfoUrl () +"?in_game_flg=1&campaign_flg=1", cbCallApp, initialScript);
 		} else if (type == "present") {
 			string	initialScript = jsbgColor();
 			createPage("toppage_frame", baseUrl +"present.html", cbCallApp, initialScript);
@@ -1009,6 +1009,7 @@ public class WebPageControl : MonoBehaviour
 			while (dialogMove.MoveNext())		{
 				yield return	null;
 			}
+			yield return	null;
 		}
 
 		loadURL (Url);
@@ -1092,6 +1093,7 @@ public class WebPageControl : MonoBehaviour
 						yield return	null;
 					}
 
+					yield return	null;
 					isTimeOut = false;
 					isDisconnect = (Application.internetReachability == NetworkReachability.NotReachable || ServiceLocator<Configs>.Instance.isForceDisconnect_);
 				}
@@ -1117,7 +1119,7 @@ public class WebPageControl : MonoBehaviour
 
 		string strUrl;
 		if (Url.StartsWith ("http://") || Url.StartsWith ("https://")) {
-			strUrl = Url + "?t=" + datetime;
+			strUrl = Url + (Url.IndexOf ("?") != -1 ? "&t=" : "?t=") + datetime;
 		} else if (Url.IndexOf ("login2.html") != -1 || Url.IndexOf ("iaplogin.html") != -1) {
 			strUrl = getBaseUrl () + Url + "?t=" + datetime;
 		}else{
