@@ -390,6 +390,7 @@ public class WindowController : MonoBehaviour {
 			}else if(!windowBase.IsOnly){
 				windowBase.gameObject.SetActiveRecursively(true);
 			}else{
+				windowBase.gameObject.SetActiveRecursively(true);
 				isFindOnly = windowBase.IsOnly;
 			}
 		}
