@@ -142,7 +142,7 @@ public class mypageBattleLogUpdateStrategy : mypageBattleLogUpdate
             // any ids enumerated after it are dropped. Hashtable order is not defined.
             foreach (DictionaryEntry detailInfo in details)
             {
-                if (detailInfo.Value == "null")
+                if (detailInfo.Value == null || "null".Equals(detailInfo.Value))
                 {
                     break;
                 }
@@ -271,7 +271,7 @@ public class mypageBattleLogUpdateTurfWar : mypageBattleLogUpdate
         {
             foreach (DictionaryEntry detailInfo in details)
             {
-                if (detailInfo.Value == "null")
+                if (detailInfo.Value == null || "null".Equals(detailInfo.Value))
                 {
                     break;
                 }
@@ -391,7 +391,7 @@ public class mypageBattleLogUpdateVs : mypageBattleLogUpdate
         {
             foreach (DictionaryEntry detailInfo in details)
             {
-                if (detailInfo.Value == "null")
+                if (detailInfo.Value == null || "null".Equals(detailInfo.Value))
                 {
                     break;
                 }
