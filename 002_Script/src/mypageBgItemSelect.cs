@@ -52,8 +52,8 @@ public class mypageBgItemSelect : MonoBehaviour
     {
         get
         {
-            // Throws if the list is empty, since index 0 does not exist.
-            return (itemList_ != null) ? itemList_[SelectItemNo] : null;
+            // An empty list gives null, as no item is selected.
+            return (itemList_ != null && itemList_.Count > 0) ? itemList_[SelectItemNo] : null;
         }
     }
 
@@ -98,7 +98,7 @@ public class mypageBgItemSelect : MonoBehaviour
     /// </summary>
     private void changeMessage()
     {
-        if (this.itemList_ == null)
+        if (this.itemList_ == null || this.itemList_.Count == 0)
         {
             this.name_.Text = string.Empty;
             this.comments_.Text = string.Empty;
