@@ -198,8 +198,8 @@ public class mypageBgSelectWindow : WindowBase
     /// </summary>
     private void phaseBgItemdecide()
     {
-        // The save always goes to map 1, even though the selectors were set up with no_.
-        int mapId = 1;
+        // The save goes to the same map the selectors were set up with.
+        int mapId = this.no_;
         this.isDone_ = false;
         ServiceLocator<RpcQueue>.Instance.reliable((sender) =>
         {
