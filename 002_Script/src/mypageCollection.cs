@@ -352,6 +352,7 @@ public class mypageCollection : mypageTask {
 	private void enableCategoryAll( bool flg ) {
 		jewel_g.gameObject.SetActiveRecursively( flg );
 		artifact_g.gameObject.SetActiveRecursively( flg );
+		list_g.gameObject.SetActiveRecursively( flg );
 	}
 	// カテゴリ有効化設定
 	private void enableCategory( GameObject obj, bool flg ) {
@@ -361,6 +362,7 @@ public class mypageCollection : mypageTask {
 	private void enableCategoryButtonAll( bool flg ) {
 		jewelButton_g.gameObject.active = flg;
 		artifactButton_g.gameObject.active = flg;
+		listButton_g.gameObject.active = flg;
 	}
 	// ボタン有効化設定
 	private void enableCategoryButton( UIButton button, bool flg ) {
@@ -422,7 +424,7 @@ public class mypageCollection : mypageTask {
 		IsLoading = true;
 		// Caller must set countryNo_ first; term removes the current items while the load is
 		// pending.
-		ServiceLocator<mypageCollectionController>.Instance.load( CollectionType.artifact, countryNo_, 1, 16, new mypageCollectionController.mypageCollectionControllerCallback( loadedCallback ) );
+		ServiceLocator<mypageCollectionController>.Instance.load( CollectionType.artifact, countryNo_, 1, 256, new mypageCollectionController.mypageCollectionControllerCallback( loadedCallback ) );
 		term();
 		// 国名
 		CountrySettingAccessor csa = Singleton<CountrySettingAccessor>.Instance;
