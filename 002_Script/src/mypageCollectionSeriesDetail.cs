@@ -202,7 +202,7 @@ public class mypageCollectionSeriesDetail : WindowBase {
     }
 
     // ページ送りボタンの表示・非表示
-    if ( i < rewardItemDispRow_g * rewardItemDispColum_g ) {
+    if ( pageObjReward_.MaxPageNum <= 1 ) {
       pageReward_g.SetActiveRecursively( false );
     } else {
       pageReward_g.SetActiveRecursively(true);
@@ -298,7 +298,7 @@ public class mypageCollectionSeriesDetail : WindowBase {
     // types center the page's items.
     int posOffset = ( ( int )itemType_ == 0 ) ? 0 : ( end - start );
     
-    if ( posOffset > 1 ) {
+    if ( posOffset >= 0 ) {
       startoffsetx_g = -offsetx_g / 2.0f * posOffset;
     }
 
@@ -335,8 +335,8 @@ public class mypageCollectionSeriesDetail : WindowBase {
       i++;
     }
 
-    // The item paging parts show only when the page holds 10 items.
-    if ( i < itemDispUpper_g ) {
+    // The item paging parts show only when the series has more than one page.
+    if ( pageObj_.MaxPageNum <= 1 ) {
       page_g.SetActiveRecursively( false );
     } else {
       page_g.SetActiveRecursively( true );
@@ -493,11 +493,12 @@ public class mypageCollectionSeriesDetail : WindowBase {
   }
 
   /// <summary>
-  /// Paging the items also clears the reward icons but does not rebuild them.
+  /// Paging the items also clears the reward icons and rebuilds them.
   /// </summary>
   private void deleteItemAll() {
     clearItem();
     clearRewardIcon();
+    updateReward();
   }
   
   private void clearItem() {
