@@ -64,6 +64,7 @@ public class mypageColorMask : MonoBehaviour {
 
 	// Update is called once per frame
 	void Update () {
+		checkRegion();
 	}
 
 	private void checkRegion() {
@@ -73,6 +74,16 @@ public class mypageColorMask : MonoBehaviour {
 
 		if( !Physics.Raycast(ray, out hit) ) {
 			bCollide = false;
+			if( curHitBlock != null ) {
+				Hashtable hashOut = new Hashtable();
+				hashOut["region_left"]		 = curHitBlock.left;
+				hashOut["region_top"]		 = curHitBlock.top;
+
+				foreach( LoginObserver observer in observers ) {
+					observer.handler("unfocuscolor", curHitBlock.r, curHitBlock.g, curHitBlock.b, hashOut);
+				}
+			}
+			curHitBlock = null;
 			return;
 		}
 
