@@ -22,7 +22,7 @@ public class mypageMenu : mypageTask {
 	};
 	
 	/// <summary>
-	/// The grid holds at most 4 x 3 = 12 items; createMenu stops adding after the twelfth.
+	/// The grid is 4 wide and at least 3 high; createMenu adds rows as the entries need them.
 	/// </summary>
 	private const int widthNum_g = 4;
 	private const int heightNum_g = 3;
@@ -97,8 +97,8 @@ public class mypageMenu : mypageTask {
 		Vector3 pos = new Vector3(0.0f, 0.0f);
 		int no_x = 0;
 		int no_y = 0;
-		// With 13 entries, as initTable builds, the loop stops after 12, so lesson, the last
-		// entry, is never placed.
+		// With 13 entries, as initTable builds, a fourth row is used so lesson, the last
+		// entry, is placed too.
 		for(int i = 0; i < infoList_.Count; ++i) {
 			GameObject go = (GameObject)Object.Instantiate(prefab);
 			go.transform.parent = parentItem_g;
@@ -133,7 +133,7 @@ public class mypageMenu : mypageTask {
 			no_x++;
 			if(no_x >= widthNum_g) {
 				no_y++;
-				if(no_y >= heightNum_g) {
+				if(no_y >= Mathf.Max(heightNum_g, (infoList_.Count + widthNum_g - 1) / widthNum_g)) {
 					break;
 				}
 				else {
