@@ -458,6 +458,17 @@ public class mypageProfileUpdate : mypageUpdate
 
 		// history.で戻ってきたときの情報を生成
 		bkupTendencyData(msg,(string)hash["0"],(string)hash["1"],(string)hash["2"]);
+
+		// 再表示時に編集内容が残るよう、保持しているプロフィールにも反映する
+		if (hash_ != null && hash_.ContainsKey("selfIntroduction")) {
+			Hashtable selfIntroduction = (Hashtable)hash_["selfIntroduction"];
+			selfIntroduction["message"] = msg;
+			Hashtable habits = new Hashtable();
+			habits["0"] = (string)hash["0"];
+			habits["1"] = (string)hash["1"];
+			habits["2"] = (string)hash["2"];
+			selfIntroduction["habits"] = habits;
+		}
 	}
 
 	/// <summary>
