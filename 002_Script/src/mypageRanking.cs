@@ -413,16 +413,16 @@ public class mypageRanking : mypageTask
 		onNormal();
 	}
 	void onRanking2(){
-		// The second tab group opens only if at least one of siege, gigantic or turfwar is
+		// The second tab group opens only if at least one of siege, strategy or gigantic is
 		// enabled; otherwise the call does nothing.
 		if (Singleton<OnOffTableAccessor>.Instance.checkEnable("siege", false) != true &&
 			Singleton<OnOffTableAccessor>.Instance.checkEnable("gigantic", false) != true &&
-			Singleton<OnOffTableAccessor>.Instance.checkEnable("turfwar", false) != true )
+			Singleton<OnOffTableAccessor>.Instance.checkEnable("strategy", false) != true )
 		{
 			return;
 		}
 		// The first enabled category among siege, strategy and gigantic is selected, in that
-		// order. If only turfwar is enabled, the group is shown but no category is selected.
+		// order.
 		SwitchRanking( false );
 		if(Singleton<OnOffTableAccessor>.Instance.checkEnable("siege", false) == true){
 			onSiege();
