@@ -261,6 +261,7 @@ public class mypageSelfIntroduction : WindowBase {
 					        }
                             else // 文章がNGになったら警告ダイアログ出す
                             {
+                                result_.id = WindowController.WindowResultId.close;
                                 StartCoroutine(BadWordDialog());
                             }
                         }
@@ -275,6 +276,7 @@ public class mypageSelfIntroduction : WindowBase {
                         closeWindow();
 					});
 				} else {
+					result_.id = WindowController.WindowResultId.close;
 					StartCoroutine(BadWordDialog());
 					closeWindow();
 				}
