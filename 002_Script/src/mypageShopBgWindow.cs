@@ -246,6 +246,7 @@ public class mypageShopBgWindow : WindowBase {
 	private void phaseStartup() {
 		// Every startup, including the one after a purchase, goes back to the first page.
 		startIndex_ = 0;
+		checkButtonStatus();
 		startupItems(startIndex_);
 		phase_ = Phase.main;
 	}
