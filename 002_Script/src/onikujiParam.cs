@@ -51,13 +51,13 @@ public class onikujiParam : MonoBehaviour {
         def_g.changeStr( data_.def_.ToString() );
         int_g.changeStr( data_.int_.ToString() );
 
-        skillCnt_ = data_.skillcount_;
+        skillCnt_ = Mathf.Min( data_.skillcount_, 3 );
         
         validSkillCount_ = 0;
         isLoadSkill_ = true;
 
         SkillTableAccessor accessor = Singleton<SkillTableAccessor>.Instance;
-        // Only the first three skills have slots; higher indices are skipped but still counted in
+        // Only the first three skills have slots; higher indices are skipped and not counted in
         // skillCnt_.
         for( int i = 0; data_.skillcount_ > i; ++i ) {
 
