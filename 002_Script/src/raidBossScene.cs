@@ -454,12 +454,13 @@ using System.Collections.Generic;
 	}
 	
 	/// <summary>
-	/// BP is checked against the normal cost even for a hard attack. With under 60 seconds left on
+	/// BP is checked against the cost of the chosen attack level. With under 60 seconds left on
 	/// the boss, it returns to the list instead of battling.
 	/// </summary>
 	public void goToBattle()
 	{
-		if(Singleton<UserStatus>.Instance.getActionPointValue(UserStatus.battleActionPointkeyName_g) < selectingBoss_.Cost)
+		int needCost = (atkLevel == RaidBoss.AttackLevel.hard) ? Singleton<RaidBossTableAccessor>.Instance.getPlayerPointCostHard(selectingBoss_.MonsterId) : selectingBoss_.Cost;
+		if(Singleton<UserStatus>.Instance.getActionPointValue(UserStatus.battleActionPointkeyName_g) < needCost)
 		{
 			appearPotionWindow();
 		}
