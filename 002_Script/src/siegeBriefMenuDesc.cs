@@ -61,8 +61,8 @@ public class siegeBriefMenuDesc {
 
 		// 日程に合わせて SiegeCategory を設定
 		BattleCategory battle = Singleton<BattleCategory>.Instance;
-		// Stages outside 0..2 fall back to the first siege category.
-		switch (Stage)
+		// Days outside 0..2 fall back to the first siege category.
+		switch (Day)
 		{
 		case 0:
 			battle.siegeCategory = BattleCategory.SiegeCategory.One;
