@@ -218,8 +218,8 @@ public class vsSetting : UnityEngine.MonoBehaviour {
         UnityEngine.Transform transform = gameObject.transform;
         transform.parent = this.transform;
         transform = transform.FindChild("simpleVsButton");
-        // The quick battle button is optional in the layout. Update and builderHierarchy still use
-        // goSimpleVsButton_, and builderHierarchy checks it for null.
+        // The quick battle button is optional in the layout. Update and builderHierarchy check
+        // goSimpleVsButton_ for null.
         if (!(transform == null)) {
             UIButton uIButton = this.goSimpleVsButton_ = transform.GetComponent<UIButton>();
             uIButton.scriptWithMethodToInvoke = this;
@@ -285,10 +285,14 @@ public class vsSetting : UnityEngine.MonoBehaviour {
         if (this.goBattleButton_.active) {
             if (this.enemy_.EnemyData == null || this.initFlag || !this.player_.getEnableDeck() || this.skipBattleFlag || !this.player_.IsSetting) {
                 this.goBattleButton_.SetControlState(UIButton.CONTROL_STATE.DISABLED);
-                this.goSimpleVsButton_.SetControlState(UIButton.CONTROL_STATE.DISABLED);
+                if (this.goSimpleVsButton_ != null) {
+                    this.goSimpleVsButton_.SetControlState(UIButton.CONTROL_STATE.DISABLED);
+                }
             } else if (this.goBattleButton_.controlState == UIButton.CONTROL_STATE.DISABLED) {
                 this.goBattleButton_.SetControlState(UIButton.CONTROL_STATE.NORMAL);
-                this.goSimpleVsButton_.SetControlState(UIButton.CONTROL_STATE.NORMAL);
+                if (this.goSimpleVsButton_ != null) {
+                    this.goSimpleVsButton_.SetControlState(UIButton.CONTROL_STATE.NORMAL);
+                }
             }
         }
     }
@@ -1070,6 +1074,11 @@ public class vsSetting : UnityEngine.MonoBehaviour {
         while (!isCompleteExecBattle) {
             yield return null;
         }
+        if (feed == null) {
+            this.skipBattleFlag = false;
+            this.visibleRanking(false);
+            yield break;
+        }
         bool isCompleteGetBonus = false;
         ServiceLocator<RpcQueue>.Instance.reliable(delegate(object sender) {
             WebApiClient client = (WebApiClient)sender;
@@ -1113,7 +1122,7 @@ public class vsSetting : UnityEngine.MonoBehaviour {
             UnityEngine.Debug.Log("skipBattle:setup information finidh");
         }
         System.Collections.Hashtable resultHash = HashAccessFuncs.getHash(feed, "result");
-        // feed is read directly here, so a null result from the server throws at this point.
+        // feed is read directly here. A null result from the server has already ended the coroutine above.
         if (feed.ContainsKey("additionalResult")) {
             resultHash["additional"] = HashAccessFuncs.getHash(feed, "additionalResult");
         }
