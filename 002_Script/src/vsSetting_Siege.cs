@@ -830,6 +830,7 @@ public class vsSetting_Siege : MonoBehaviour {
         
         // The rival card object is created before the null check, so an empty rival still leaves a
         // blank card in place.
+        enemyEmpty = false;
         if (enemyTable == null) {
             enemyEmpty = true;
             return;
