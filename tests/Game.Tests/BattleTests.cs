@@ -268,11 +268,14 @@ public class BattleTests : IDisposable
 	}
 
 	// The vsSetting scene: its prefabs (cards, cost, rows, buttons, ranking and norm panels) and the objects its inspector wires.
-	static vsSetting VsSettingScene()
+	static vsSetting VsSettingScene(bool quickBattleButton = true)
 	{
 		TestScene.AddSceneResources();
 		new GameObject("MainCamera") { tag = "MainCamera" }.AddComponent<Camera>();
-		TestScene.Make<UIButton>("simpleVsButton", TestScene.Prefab<Transform>("simpleVsButtonLayout").gameObject);
+		var layout = TestScene.Prefab<Transform>("simpleVsButtonLayout").gameObject;
+		if (quickBattleButton)
+			TestScene.Make<UIButton>("simpleVsButton", layout);
+		TestScene.Prefab<MeshRenderer>("eff_Round_SkipBattle");
 		var bonus = TestScene.Prefab<DeckBonusIcon>("bonusIcon_sp");
 		Text("politic/font18", bonus.gameObject);
 		bonus.battleBonus_ = TestScene.Make<DeckBonusIconObj>("battle", bonus.gameObject);
@@ -392,6 +395,61 @@ public class BattleTests : IDisposable
 			}
 			else
 				Assert.True(cache.Cost == null && cache.EnemyToken == string.Empty);
+		}
+	}
+
+	// vsSetting from the shipped answers, logged in with gold, the bot chosen from the enemy view's list.
+	static vsSetting VsSettingWithRival(StandInServer server, bool quickBattleButton)
+	{
+		TestScene.LogIn(server);
+		Singleton<vsSettingCache>.clear();
+		var status = Singleton<UserStatus>.Instance;
+		status.updatePlayerEntry(new Hashtable { { "country", "country01" } });
+		status.updateResources(new Hashtable { { "gold", new Hashtable { { "amount", 100.0 }, { "max", 1000.0 } } } });
+		Engine.Exceptions.Clear();
+		var vs = VsSettingScene(quickBattleButton);
+		Assert.True(Engine.RunUntil(() => vs.player_.IsSetting && vs.IsCountrySettingsReady, 300));
+		Tap(vs.player_.btnDeckEnemy_.transform);
+		Assert.True(Engine.RunUntil(() => vs.enemy_.EnemyData != null, 100));
+		vs.listRoot_.GetComponentsInChildren<AdversaryListObj>()[2].SendMessage("OnMouseDown");
+		Engine.Step(2);
+		return vs;
+	}
+
+	// A layout without the optional quick battle button: the screen runs without throwing and its battle button opens.
+	[Fact]
+	public void VsSettingRunsWithoutTheQuickBattleButton()
+	{
+		using (var server = new StandInServer())
+		{
+			var vs = VsSettingWithRival(server, false);
+			Assert.Null(vs.goSimpleVsButton_);
+			Assert.Equal(UIButton.CONTROL_STATE.NORMAL, vs.goBattleButton_.controlState);
+			Assert.Empty(Engine.Exceptions);
+		}
+	}
+
+	// A quick battle answered with no feed (replay mode holding no log) ends without a result: the mask is lifted
+	// and the battle buttons open again.
+	[Fact]
+	public void QuickBattleWithNoFeedFreesTheScreen()
+	{
+		using (var server = new StandInServer())
+		{
+			var vs = VsSettingWithRival(server, true);
+			vs.goSimpleVsButton_.methodToInvoke = "toSimpleVs";
+			Singleton<BattleReplayData>.Instance.setReplayMode(new BattleLogManager());
+			try
+			{
+				Tap(vs.goSimpleVsButton_);
+				Assert.True(vs.maskObj_.enabled);
+				Engine.RunUntil(() => !vs.maskObj_.enabled, 300);
+				Engine.Step(2);
+			}
+			finally { Singleton<BattleReplayData>.Instance.clear(); }
+			Assert.False(vs.maskObj_.enabled);
+			Assert.Equal(UIButton.CONTROL_STATE.NORMAL, vs.goSimpleVsButton_.controlState);
+			Assert.Empty(Engine.Exceptions);
 		}
 	}
 
