@@ -753,4 +753,58 @@ public class CoreRestTests
 			Assert.Empty(Engine.Exceptions);
 		}
 	}
+
+	// Two exclusive windows: the lower one is hidden under the top one and shows again once the top one is closed.
+	[Fact]
+	public void LowerExclusiveWindowShowsAgainWhenTheTopOneCloses()
+	{
+		Fresh();
+		SceneAssets();
+		Windows();
+		WindowController windows = ServiceLocator<WindowController>.Instance;
+		GameObject lower = windows.createMessageWindowAS("lower", true, false, true, r => { });
+		Engine.Step(2);
+		GameObject top = windows.createMessageWindowAS("top", true, false, true, r => { });
+		Engine.Step(2);
+		Assert.False(lower.activeSelf);
+		Tap(top.GetComponent<MessageWindow>().s_g.ok_g);
+		Assert.True(Engine.RunUntil(() => top == null, 30), Errors());
+		Assert.True(lower.activeSelf);
+	}
+
+	// A fade of the sound effects (as the battle skip button asks for) brings their ratio down to its target.
+	[Fact]
+	public void SeFadeLowersTheEffectsToItsTarget()
+	{
+		Fresh();
+		SoundPlayer sound = ServiceLocator<SoundPlayer>.Instance;
+		sound.seFadeStart(0, 0.5f);
+		Engine.Step(30);
+		Assert.Equal(0f, sound.SeFadeRatio);
+	}
+
+	// A page opened while the network is unreachable and no disconnect notifier is set waits frame by frame,
+	// then loads once the network is back.
+	[Fact]
+	public void PageOpenedOfflineWaitsForTheNetwork()
+	{
+		Fresh();
+		Engine.Reachability = NetworkReachability.NotReachable;
+		try
+		{
+			WebPageControl page = ServiceLocator<WebPageControl>.Instance;
+			// Opened on a thread so that a loop which never yields is seen; the network coming back ends it.
+			var frames = new Thread(() => { page.startToppage("top"); Engine.Step(3); }) { IsBackground = true };
+			frames.Start();
+			bool stepped = frames.Join(5000);
+			string offline = page.getWebViewObject().Url;
+			Engine.Reachability = NetworkReachability.ReachableViaLocalAreaNetwork;
+			frames.Join();
+			Assert.True(stepped, "opening the page hangs while the network is unreachable");
+			Assert.Null(offline);
+			Engine.Step(2);
+			Assert.Matches(@"/client/sp/login/android/top\.html\?t=\d{14}$", page.getWebViewObject().Url);
+		}
+		finally { Engine.Reachability = NetworkReachability.ReachableViaLocalAreaNetwork; }
+	}
 }
