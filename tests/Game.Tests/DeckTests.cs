@@ -1050,4 +1050,31 @@ public class DeckTests
 			Assert.True(conflate.IsConflateEffect);
 		}
 	}
+
+	// The status bar's card warning: none after the player's params (4 of 50 cards); cards gained up to 3 short of the
+	// limit show how many still fit.
+	[Fact]
+	public void StatusBarWarnsAsCardsNearTheirLimit()
+	{
+		using (var server = new StandInServer())
+		{
+			Login(server);
+			var go = new GameObject("status");
+			go.SetActive(false);
+			var view = go.AddComponent<StatusView>();
+			view.maskLayer_ = new GameObject("mask").AddComponent<ScreenOverlayLayer>();
+			var entry = view.playerEntryView_ = go.AddComponent<StatusPlayerEntryView>();
+			entry.levelText_ = TestScene.Make<SpriteText>("level", go);
+			entry.exp_ = TestScene.Make<UIProgressBar>("exp", go).gameObject.AddComponent<ExpObject>();
+			TestScene.Make<SpriteText>("expPercentBase/expText", entry.exp_.gameObject);
+			view.attentionMsg_ = TestScene.Make<SpriteText>("attention", go);
+			go.SetActive(true);
+			Engine.Step(1);
+			view.updateStatus();
+			Assert.True(Engine.RunUntil(() => !string.IsNullOrEmpty(entry.levelText_.Text), 100));
+			Assert.Equal("", view.attentionMsg_.Text);
+			Singleton<UserStatus>.Instance.addCharacterCount(43);
+			Assert.Equal("Room for 3 more cards", view.attentionMsg_.Text);
+		}
+	}
 }
