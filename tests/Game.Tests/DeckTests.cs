@@ -1077,4 +1077,25 @@ public class DeckTests
 			Assert.Equal("Room for 3 more cards", view.attentionMsg_.Text);
 		}
 	}
+
+	// Two trophies earned on the map: confirming the first notice goes to the trophy page, and no further notice opens.
+	[Fact]
+	public void TrophyNoticeConfirmedGoesToTheTrophyPage()
+	{
+		TestScene.WithResponses(responses =>
+		{
+			using (var server = new StandInServer(responses))
+			{
+				PoliticTests.OpenPolitic(server, true);
+				var trophy = new GameObject("trophyWindow").AddComponent<TrophyWindow>();
+				Engine.Step(1);
+				trophy.load();
+				Assert.True(Engine.RunUntil(() => UnityEngine.Object.FindObjectsOfType(typeof(MessageWindow)).Length > 0, 100));
+				Ok(Shown());
+				Engine.Step(5);
+				Assert.Equal(TrophyWindow.Status.scene, trophy.IsWindowStatus);
+				Assert.Single(server.Calls, c => c.Key == "trophy/messageWindowTrophy");
+			}
+		}, "trophy/getTrophyProgress", "{\"raidBossPoint\":{\"level\":1,\"status\":\"complete\",\"window\":1},\"vsBattlePoint\":{\"level\":1,\"status\":\"complete\",\"window\":1}}");
+	}
 }

@@ -25,7 +25,7 @@ public class PoliticTests
 	}
 
 	// Logged in, then the politic scene's objects as the scene wires them; its map loaded.
-	static Politic OpenPolitic(StandInServer server, bool ready = false)
+	internal static Politic OpenPolitic(StandInServer server, bool ready = false)
 	{
 		LogIn(server);
 		TestScene.Prefab<TimerIcon>("WaitingIcon");
