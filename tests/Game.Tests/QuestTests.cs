@@ -642,6 +642,22 @@ public class QuestTests
 	}
 
 	[Fact]
+	public void HardAttackWithBpForOnlyTheNormalCostOpensThePotionWindow()
+	{
+		WithRaidBoss((server, scene) =>
+		{
+			TestScene.Windows();
+			Choose(server, scene, Own(scene));
+			// The own boss costs 2 BP, 5 for a hard attack.
+			Singleton<UserStatus>.Instance.setActionPoint(UserStatus.battleActionPointkeyName_g, 3);
+			scene.gotoHardAttack();
+			Assert.True(Engine.RunUntil(() => GameObject.Find("MessageWindow(Clone)") != null, 100));
+			Assert.Equal("Not enough BP", GameObject.Find("MessageWindow(Clone)").GetComponent<MessageWindow>().message_g.Text);
+			Assert.NotEqual("vsBattle", Application.loadedLevelName);
+		});
+	}
+
+	[Fact]
 	public void RaidBossAttackLogPagesWhenAttackersOutnumberRows()
 	{
 		// Five attackers for the own boss.
