@@ -91,10 +91,10 @@ public class ShopSaleSupportWindow : WindowBase
 		itemPrice_ = itemObj_.Price;
 
 		// アイテムごとの上限を適用
-		checkPosessionNum(1);
+		int buyItem = checkPosessionNum(1);
 
 		// 値段設定
-		setPriceText(1);
+		setPriceText(buyItem);
 		// アイテムの画像の描画
 		loadIcon(itemsTableAccessor, itemObj_.ShopItemId);
 		// Runs last, after the labels are filled; it also hands gesture ray casting over to the
@@ -201,8 +201,8 @@ public class ShopSaleSupportWindow : WindowBase
 		int pval = itemObj_.Price; // 商品の値段
 		// 確認メッセージ
 		MessageTableAccessor messageTableAccessor = Singleton<MessageTableAccessor>.Instance;
-		// The remaining balance uses one unit's price, whatever count is chosen.
-		string mes = string.Format(messageTableAccessor.getMessage("SHOP_MSG_USE_CREDIT"), name_g.Text, (int)bval, (int)(bval - pval));
+		// The remaining balance uses the price times the chosen count.
+		string mes = string.Format(messageTableAccessor.getMessage("SHOP_MSG_USE_CREDIT"), name_g.Text, (int)bval, (int)(bval - pval * int.Parse(num_g.Text)));
 		Hashtable hash = new Hashtable() { { "DirectMessage", mes} };
 
 		GameObject go = ServiceLocator<WindowController>.Instance.createMessageWindow(MessageWindow.MessageWindowSize.s, MessageWindow.MessageWindowType.a, hash, true, false, false,
@@ -273,7 +273,7 @@ public class ShopSaleSupportWindow : WindowBase
 		UserStatus.Resource resource = StatusView.Status.getResource("credit");
 		int total = no * itemPrice_;
 		int amount = resource.amount_;
-		if (total > amount)
+		if (total > amount || no < min_buyItem_)
 		{
 			total_g.Color = colOver_;
 			isBuy_ = false;
