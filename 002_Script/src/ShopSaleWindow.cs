@@ -103,10 +103,10 @@ public class ShopSaleWindow : WindowBase
 		itemPrice_ = itemObj_.Price;
 
 		// アイテムごとの上限を適用
-		checkPosessionNum(1);
+		int buyItem = checkPosessionNum(1);
 
 		// 値段設定
-		setPriceText(1);
+		setPriceText(buyItem);
 		// アイテムの画像の描画
 		loadIcon(itemsTableAccessor, itemObj_.ItemId);
 		// 所持数の描画
@@ -263,7 +263,7 @@ public class ShopSaleWindow : WindowBase
 		UserStatus.Resource resource = StatusView.Status.getResource("gold");
 		int total = no * itemPrice_;
 		int amount = resource.amount_;
-		if (total > amount)
+		if (total > amount || no < min_buyItem_)
 		{
 			total_g.Color = colOver_;
 			isBuy_ = false;
