@@ -707,4 +707,69 @@ public class ShopTests
 			Assert.Equal("3", card.posessionNum_g.Text);
 		}
 	}
+
+	// A support item's detail window shows its name and the icon its shop entry names (the bundle serving it).
+	[Fact]
+	public void ItemDetailWindowShowsItsIcon()
+	{
+		using (var server = new StandInServer())
+		{
+			Login(server, 1000);
+			var window = OpenShop();
+			var icon = new Texture2D(1, 1);
+			Engine.Prefabs["icon_p2_01"] = icon;
+			Wire(TestScene.Prefab<ShopItemSupportDetailWindow>("ShopItemSupportDetailWIndow")).itemIcon_g.gameObject.AddComponent<MeshRenderer>();
+			window.GetComponentsInChildren<ShopItemSupport>()[1].SendMessage("onDetailButtonClicked");
+			var detail = (ShopItemSupportDetailWindow)UnityEngine.Object.FindObjectOfType(typeof(ShopItemSupportDetailWindow));
+			Assert.Equal("Potion 2", detail.name_g.Text);
+			Assert.True(Engine.RunUntil(() => detail.itemIcon_g.IsValid, 100), Errors());
+			Assert.Same(icon, detail.itemIcon_g.GetComponent<MeshRenderer>().sharedMaterial.mainTexture);
+		}
+	}
+
+	// A set of items bought three at once: its sale window totals the three, and the confirmation tells the credit left
+	// after all three.
+	[Fact]
+	public void ItemSetConfirmationCountsEachChosen()
+	{
+		TestScene.WithResponses(responses =>
+		{
+			using (var server = new StandInServer(responses))
+			{
+				Login(server, 500);
+				var prefab = Wire(TestScene.Prefab<ShopSaleSetSupportWindow>("ShopSaleSetSupportWindow"));
+				prefab.frame_g = new[] { TestScene.Make<Transform>("frame1", prefab.gameObject).gameObject, TestScene.Make<Transform>("frame2", prefab.gameObject).gameObject };
+				prefab.name_g = prefab.frame_g.Select(f => TestScene.Make<SpriteText>("name", f)).ToArray();
+				prefab.amount_g = prefab.frame_g.Select(f => TestScene.Make<SpriteText>("amount", f)).ToArray();
+				prefab.useText_g = prefab.frame_g.Select(f => TestScene.Make<SpriteText>("use", f)).ToArray();
+				prefab.itemIcon_g = prefab.frame_g.Select(f => TestScene.Make<AsyncLoadSprite>("icon", f)).ToArray();
+				var window = OpenShop();
+				Assert.Equal("Potion set", Shown(window)[0]);
+				window.GetComponentsInChildren<ShopItemSupport>()[0].SendMessage("onBuyButtonClicked");
+				var sale = (ShopSaleSetSupportWindow)UnityEngine.Object.FindObjectOfType(typeof(ShopSaleSetSupportWindow));
+				sale.SendMessage("onUp");
+				sale.SendMessage("onUp");
+				Assert.Equal("360", sale.total_g.Text);
+				sale.SendMessage("onBuy");
+				Assert.Equal("Buy Potion set? Credit 500 > 140", Dialog().message_g.Text);
+			}
+		}, "politic/shop/getShopItems", "{\"shopItems\":{\"shop_s1\":{\"state\":\"open\",\"isNewBuyable\":false},\"shop_p1\":{\"state\":\"open\",\"isNewBuyable\":false},\"shop_p2\":{\"state\":\"open\",\"isNewBuyable\":false}},\"recommendedItems\":{}}");
+	}
+
+	// A building that costs more gold than the player holds: its cost is shown in red and its card opens no sale window.
+	[Fact]
+	public void BuildingBeyondTheGoldHeldIsNotOffered()
+	{
+		using (var server = new StandInServer())
+		{
+			Login(server);
+			Singleton<UserStatus>.Instance.setResourceValue(UserStatus.resourcesGoldKeyName_g, 300);
+			ShopScene().FSMUpdater.changeMode(PoliticFSMUpdater.Mode.Shop);
+			Assert.True(Engine.RunUntil(() => Window() != null && Window().GetComponentInChildren<ShopItemBuild>() != null, 100), Errors());
+			var card = Window().GetComponentInChildren<ShopItemBuild>();
+			Assert.Equal(new Color(1f, 0f, 0f, 1f), card.resource_g.res1_g.cost_g.color);
+			card.SendMessage("onSelectButtonClicked");
+			Assert.Null(UnityEngine.Object.FindObjectOfType(typeof(ShopSaleWindow)));
+		}
+	}
 }
