@@ -918,4 +918,81 @@ public class SocialTests
 			}
 		}, "ranking/getRankersInRaidBoss", "{\"entries\":8,\"myRecord\":{\"rank\":2,\"score\":98},\"rankers\":{" + rankers + "}}");
 	}
+
+	// The battle log's reader when the server answers a log's detail with null: the entries still load, none marked.
+	[Fact]
+	public void BattleLogLoadedWithANullDetail()
+	{
+		string answer = System.IO.File.ReadAllText(System.IO.Path.Combine(AppContext.BaseDirectory, "responses/battle/getVsBattleLogs.json"));
+		TestScene.WithResponses(responses =>
+		{
+			using (var server = LoggedIn(responses))
+			{
+				var log = new GameObject("mypageBattleLog").AddComponent<mypageBattleLog>();
+				var defense = new mypageBattleLogUpdateVs(mypageBattleLog.BattleLogCategory.battleDefense);
+				bool loaded = false;
+				defense.init(log, ok => loaded = ok);
+				Until(() => loaded);
+
+				Assert.Equal(6, defense.GetList.Count);
+				Assert.DoesNotContain(defense.GetList, o => o.bDetails);
+			}
+		}, "battle/getVsBattleLogs", answer.Replace("\"details\":{\"0\":2}", "\"details\":{\"0\":null}"));
+	}
+
+	// The profile tab shown again after the introduction was edited: it shows the edit, not the introduction first loaded.
+	[Fact]
+	public void ProfileShownAgainKeepsTheEditedIntroduction()
+	{
+		using (var server = LoggedIn())
+		{
+			var profile = Wired<mypageProfileUpdate>();
+			profile.setup();
+			Until(() => profile.info_g.activeSelf);
+			profile.update(new Hashtable { { "text", "edited" }, { "0", "habit0000201" }, { "1", "none" }, { "2", "habit0000101" } });
+			profile.setup();
+
+			Assert.Equal("edited", profile.selfIntroductionValue_g.text);
+			Assert.Equal(new[] { "Cavalry", "Castle town", "Castle town" }, new[] { profile.tendency1Value_g, profile.tendency2Value_g, profile.tendency3Value_g }.Select(t => t.Text));
+			Assert.Equal("edited", profile.getTendency()["message"]);
+		}
+	}
+
+	// The mypage menu as mypage sets it up: every entry of its table is placed, the lesson last.
+	[Fact]
+	public void MenuPlacesEveryEntry()
+	{
+		using (var server = LoggedIn())
+		{
+			TabScene();
+			Wire(TestScene.Prefab<mypageMenuItem>("mypageMenuItem"));
+			var menu = Wired<mypageMenu>();
+			menu.setup(Mypage());
+
+			var items = menu.parentItem_g.GetComponentsInChildren<mypageMenuItem>();
+			Assert.Equal(13, items.Length);
+			Assert.Equal(((int)mypageMenu.Menu.lesson - 1).ToString(), items.Last().title_g.GetCurAnim().name);
+		}
+	}
+
+	// The collection's categories: after the list, the jewels; the list is hidden and its button can be pressed again.
+	[Fact]
+	public void CollectionListLeftForJewels()
+	{
+		using (var server = LoggedIn())
+		{
+			TabScene();
+			Wire(TestScene.Prefab<mypageCollectionItem>("mypageCollectionItem"));
+			var collection = Opened<mypageCollection>();
+			Func<string[]> plates = () => collection.parentItem_g.GetComponentsInChildren<mypageCollectionItem>().Select(p => p.name_g.Text).ToArray();
+			Until(() => plates().Length == 2);
+			collection.SendMessage("onList");
+			Until(() => plates().SequenceEqual(new[] { "Treasures of Owari" }));
+			collection.SendMessage("onJewel");
+
+			Assert.False(collection.list_g.activeSelf);
+			Assert.True(collection.listButton_g.gameObject.activeSelf);
+			Assert.False(collection.jewelButton_g.gameObject.activeSelf);
+		}
+	}
 }
