@@ -93,9 +93,8 @@ public class TurfWarRescue : MonoBehaviour
 		timePlate_.SetSize(buttonWidth + commonMargin, 34);
 		timePlate_.CalcSize();
 
-		// If the bonus has already ended, the timer text stays hidden and the panel is not
-		// destroyed.
-		if(0 < getTime())
+		// If the bonus has already ended, the timer still runs once and destroys the panel.
+		if(0 <= getTime())
 		{
 			Time.timeScale = 1.0f;
 			StartCoroutine("updateTimer");
