@@ -942,4 +942,37 @@ public class StrategyTests : IDisposable
 		}, charged ? new[] { "siege/getSiegeStatus", status.Replace("\"charge\":{\"spot\":-1,\"nextPower\":0,\"power\":0,\"level\":0,\"consecutiveWinCount\":0}",
 			"\"charge\":{\"spot\":1,\"nextPower\":8,\"power\":5,\"level\":1,\"consecutiveWinCount\":2}") } : new string[0]);
 	}
+
+	// Charged with no rival at hand, the attack discharges and brings a rival: the next bet opens the battle against him.
+	[Fact]
+	public void SiegeRivalBroughtByADischargeCanBeFought()
+	{
+		string status = System.IO.File.ReadAllText(System.IO.Path.Combine(AppContext.BaseDirectory, "responses", "siege", "getSiegeStatus.json"));
+		TestScene.WithResponses(responses =>
+		{
+			using (var server = LoggedIn(responses))
+			{
+				Singleton<UserStatus>.Instance.updateResources(new Hashtable { { "food", new Hashtable { { "amount", 3500.0 }, { "max", 10000.0 } } } });
+				var siege = SiegeSettings();
+				Func<int> logs = () => siege.logRoot_.GetComponentsInChildren<SysFontText>().Length;
+				Assert.True(Engine.RunUntil(() => logs() == 2, 100));
+				Assert.Equal(UIButton.CONTROL_STATE.DISABLED, siege.battleButton_.controlState);
+				Tap(siege.attackButton_);
+				Assert.True(Engine.RunUntil(() => logs() == 3, 600));
+				Assert.Equal("Goro", siege.SysfontEnemyName_.sysFontText().Text);
+
+				Tap(siege.GetComponentsInChildren<UIButton>().Single(b => b.methodToInvoke == "openSelectBattleField"));
+				Tap(siege.battleSituationRoot_.GetComponentsInChildren<vsSetting_SiegeBattleField>().Single(f => f.Name == "1_1").decideFieldButon_);
+				var bet = Shown<vsSetting_SiegeResouceWindow>();
+				Engine.Step(1);
+				bet.foodResource_.addButton_.SendMessage("OnMouseDown");
+				bet.foodResource_.addButton_.SendMessage("OnMouseUpAsButton");
+				Tap(bet.decideButton_);
+				Assert.True(Engine.RunUntil(() => server.Calls.Any(c => c.Key == "siege/openingBet"), 100));
+				Assert.True(Engine.RunUntil(() => siege.battleButton_.controlState == UIButton.CONTROL_STATE.NORMAL, 100));
+			}
+		}, "siege/getSiegeStatus", status.Replace("\"rival\":{\"playerId\":\"p9\",\"username\":\"Goro\",\"baseId\":\"chara02\",\"grade\":1,\"level\":4,\"rank\":\"r2\",\"atk\":300,\"def\":70,\"int\":90}",
+			"\"rival\":{\"playerId\":\"none\",\"username\":\"empty\"}").Replace("\"charge\":{\"spot\":-1,\"nextPower\":0,\"power\":0,\"level\":0,\"consecutiveWinCount\":0}",
+			"\"charge\":{\"spot\":1,\"nextPower\":8,\"power\":5,\"level\":1,\"consecutiveWinCount\":2}"));
+	}
 }
