@@ -72,26 +72,15 @@ public class mypageColorMask : MonoBehaviour {
 		Ray ray = targetCamera.ScreenPointToRay( cursorPos );
 		RaycastHit hit = new RaycastHit();
 
-		if( !Physics.Raycast(ray, out hit) ) {
-			bCollide = false;
-			if( curHitBlock != null ) {
-				Hashtable hashOut = new Hashtable();
-				hashOut["region_left"]		 = curHitBlock.left;
-				hashOut["region_top"]		 = curHitBlock.top;
-
-				foreach( LoginObserver observer in observers ) {
-					observer.handler("unfocuscolor", curHitBlock.r, curHitBlock.g, curHitBlock.b, hashOut);
-				}
-			}
-			curHitBlock = null;
-			return;
+		// A ray that misses the map hits no block, so a hovered region is unfocused below.
+		bCollide = Physics.Raycast(ray, out hit);
+		Block hitBlock = null;
+		if( bCollide ) {
+			int x = (int)(maskInfo.srcWidth * hit.textureCoord.x);
+			// Texture v grows upward while mask rows grow downward, so y is flipped.
+			int y = (int)(maskInfo.srcHeight * (1.0f - hit.textureCoord.y));
+			hitBlock = maskInfo.getCollideBlock(x, y);
 		}
-
-		bCollide = true;
-		int x = (int)(maskInfo.srcWidth * hit.textureCoord.x);
-		// Texture v grows upward while mask rows grow downward, so y is flipped.
-		int y = (int)(maskInfo.srcHeight * (1.0f - hit.textureCoord.y));
-		Block hitBlock = maskInfo.getCollideBlock(x, y);
 		if( null != hitBlock ) {
 			// Leaving a region sends unfocus for the old one before hit for the new one; a click
 			// only counts on a region already hovered.
