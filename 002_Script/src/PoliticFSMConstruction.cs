@@ -60,7 +60,7 @@ public class PoliticFSMConstruction : PoliticFSMBase
 		}
 		
 		// Roads and moats are laid along a path, so they go to traceExecute instead of execute.
-		if ( ( categoryType == BuildingCategory.road ) || ( categoryType == BuildingCategory.moat ) ) 
+		if ( isTraceCategory() ) 
 		{
 			transition( traceExecute );
 		}
