@@ -36,10 +36,10 @@ public partial class BattleLogManager
 						// hash lacks that side, the entry is left for another reader.
 						if( owner.ContainsKey( target ) )
 						{
-							Hashtable target1 = HashAccessFuncs.getHash( owner, target );
+							Hashtable ownerSide = HashAccessFuncs.getHash( owner, target );
 							// The owner's order is read from index 0 of the side's hash, so the
 							// first listed slot decides which order this turn is grouped under.
-							string orderStr = HashAccessFuncs.getStr( target1, 0 );
+							string orderStr = HashAccessFuncs.getStr( ownerSide, 0 );
 							this.ownerOrder = BattleLogManager.convOrderStrToNumber( orderStr );
 							this.attribBonusName = HashAccessFuncs.getStr( value, "id" );
 							
@@ -93,8 +93,8 @@ public partial class BattleLogManager
 										// A one-item enumerator is built around the made-up entry
 										// so the main enumerator does not move while it is
 										// processed.
-										ProcessEnumerator enm1 = new ProcessEnumerator( procInfoArr );
-										this.addTotalParam( enm1, hpMng );
+										ProcessEnumerator totalParamEnm = new ProcessEnumerator( procInfoArr );
+										this.addTotalParam( totalParamEnm, hpMng );
 									}
 									
 									return true;
@@ -205,8 +205,8 @@ public partial class BattleLogManager
 						// other side ends this block instead of being added to it.
 						if( owner.ContainsKey( this.target ) )
 						{
-							Hashtable target1 = HashAccessFuncs.getHash( owner, this.target );
-							string orderStr = HashAccessFuncs.getStr( target1, 0 );
+							Hashtable ownerSide = HashAccessFuncs.getHash( owner, this.target );
+							string orderStr = HashAccessFuncs.getStr( ownerSide, 0 );
 							// The order read from the log replaces the one given to the
 							// constructor, and that value is the grouping key in the block's turns
 							// dictionary.
@@ -254,8 +254,8 @@ public partial class BattleLogManager
 										};
 										List<ProcInfo> procInfoArr = new List<ProcInfo>();
 										procInfoArr.Add( pi );
-										ProcessEnumerator enm1 = new ProcessEnumerator( procInfoArr );
-										this.addTotalParam( enm1, hpMng );
+										ProcessEnumerator totalParamEnm = new ProcessEnumerator( procInfoArr );
+										this.addTotalParam( totalParamEnm, hpMng );
 									}
 									
 									// The end marker is not consumed here. The outer loop's next()
@@ -477,8 +477,8 @@ public partial class BattleLogManager
 						Hashtable owner = HashAccessFuncs.getHash( value, "owner" );
 						
 						if( owner.ContainsKey( this.target ) ){
-							Hashtable target1 = HashAccessFuncs.getHash( owner, this.target );
-							string orderStr = HashAccessFuncs.getStr( target1, 0 );
+							Hashtable ownerSide = HashAccessFuncs.getHash( owner, this.target );
+							string orderStr = HashAccessFuncs.getStr( ownerSide, 0 );
 							this.ownerOrder = BattleLogManager.convOrderStrToNumber( orderStr );
 							this.tacticsName = HashAccessFuncs.getStr( value, "id" );
 							
@@ -517,8 +517,8 @@ public partial class BattleLogManager
 										};
 										List<ProcInfo> procInfoArr = new List<ProcInfo>();
 										procInfoArr.Add( pi );
-										ProcessEnumerator enm1 = new ProcessEnumerator( procInfoArr );
-										this.addTotalParam( enm1, hpMng );
+										ProcessEnumerator totalParamEnm = new ProcessEnumerator( procInfoArr );
+										this.addTotalParam( totalParamEnm, hpMng );
 									}
 									
 									return true;
@@ -722,8 +722,8 @@ public partial class BattleLogManager
 							return false;
 						}
 						
-						Hashtable target1 = HashAccessFuncs.getHash( owner, this.target );
-						string orderStr = HashAccessFuncs.getStr( target1, 0 );
+						Hashtable ownerSide = HashAccessFuncs.getHash( owner, this.target );
+						string orderStr = HashAccessFuncs.getStr( ownerSide, 0 );
 						int od = BattleLogManager.convOrderStrToNumber( orderStr );
 						// An effect from another order ends this block. The rewind lets the caller
 						// start a new block for that owner.
@@ -774,8 +774,8 @@ public partial class BattleLogManager
 									};
 									List<ProcInfo> procInfoArr = new List<ProcInfo>();
 									procInfoArr.Add( pi );
-									ProcessEnumerator enm1 = new ProcessEnumerator( procInfoArr );
-									this.addTotalParam( enm1, hpMng );
+									ProcessEnumerator totalParamEnm = new ProcessEnumerator( procInfoArr );
+									this.addTotalParam( totalParamEnm, hpMng );
 								}
 								
 								return true;
@@ -958,8 +958,8 @@ public partial class BattleLogManager
 							return false;
 						}
 						
-						Hashtable target1 = HashAccessFuncs.getHash( owner, this.target );
-						string orderStr = HashAccessFuncs.getStr( target1, 0 );
+						Hashtable ownerSide = HashAccessFuncs.getHash( owner, this.target );
+						string orderStr = HashAccessFuncs.getStr( ownerSide, 0 );
 						int od = BattleLogManager.convOrderStrToNumber( orderStr );
 						if( this.ownerOrder != od )
 						{
