@@ -672,14 +672,14 @@ public partial class BattleLogManager
                 long intel = HashAccessFuncs.getLong(ap, "int");
 
                 Hashtable dp = HashAccessFuncs.getHash(hash, "defenderParam");
-                long atk2 = HashAccessFuncs.getLong(dp, "atk");
-                long def2 = HashAccessFuncs.getLong(dp, "def");
-                long intel2 = HashAccessFuncs.getLong(dp, "int");
+                long defenderAtk = HashAccessFuncs.getLong(dp, "atk");
+                long defenderDef = HashAccessFuncs.getLong(dp, "def");
+                long defenderIntel = HashAccessFuncs.getLong(dp, "int");
 
                 // The round number is used as the slot index, so each round's attack, defence and
                 // intelligence values are written to that slot for both sides.
                 hpMng.updateADI((int)Target.Attacker, round, atk, def, intel);
-                hpMng.updateADI((int)Target.Defender, round, atk2, def2, intel2);
+                hpMng.updateADI((int)Target.Defender, round, defenderAtk, defenderDef, defenderIntel);
             }
 
             while (enm.cur() != null)
