@@ -531,18 +531,18 @@ public partial class BattleLogManager
 				// The result call is queued only after the battle call has succeeded and points
 				// have been spent. The trigger fires once, after both responses are in, so
 				// playback never starts with half the data.
-				ServiceLocator<RpcQueue>.Instance.reliable( delegate( object sender2 ) {
+				ServiceLocator<RpcQueue>.Instance.reliable( delegate( object resultSender ) {
 					//エクストリームクエスト専用APIをここで呼び出す（ VS Battle API for Gigantic Raidboss ）
-					BattleApiClient client2 = new BattleApiClient();
-					WebApiClient webClient2 = sender2 as WebApiClient;
-					client2.getGiganticRaidBossBattleResult( webClient2,
-						delegate( object result2 ) {
-							Hashtable feed2 = result2 as Hashtable;
+					BattleApiClient resultClient = new BattleApiClient();
+					WebApiClient resultWebClient = resultSender as WebApiClient;
+					resultClient.getGiganticRaidBossBattleResult( resultWebClient,
+						delegate( object resultResponse ) {
+							Hashtable additionalFeed = resultResponse as Hashtable;
 							// The second response is attached only when it has entries.
 							// setParametersFromHash then copies it into result["additional"],
 							// which is where isChainBonus reads chainId.
-							if ( feed2 != null && feed2.Count > 0 ) {
-								feed["additionalResult"] = feed2;
+							if ( additionalFeed != null && additionalFeed.Count > 0 ) {
+								feed["additionalResult"] = additionalFeed;
 							}
 							setParametersFromHash( feed );
 							trigger.callback();
