@@ -758,12 +758,12 @@ public partial class BattleLogManager
 		// remainder. For example, a 25000-character string gives 25000 / 10000 + 1 = 3 chunks of
 		// 10000, 10000 and 5000 characters. A length that is an exact multiple, such as 20000,
 		// still gives 3 chunks, the last one an empty string.
-		int elementNum = (int)( str.Length / rowEachElement ) + 1;
+		int elementNum = ( str.Length / rowEachElement ) + 1;
 		string[] logs = new string[ elementNum ];
 
 		for ( int i=0; i<elementNum; i++ ) {
 			if ( i+1 < elementNum ) {
-				logs[ i ] = str.Substring( i * rowEachElement, (int)rowEachElement );
+				logs[ i ] = str.Substring( i * rowEachElement, rowEachElement );
 			} else {
 				logs[ i ] = str.Substring( i * rowEachElement );
 			}
