@@ -318,7 +318,7 @@ public partial class BattleLogManager
                 hpManager.updateADI((int)Target.Attacker,i, fc.atk,fc.def,fc.intel);
 
                 // 本家は、ボス戦で 4 番目のパラメータはボス
-                if (bBoss && i == 4)
+                if (bBoss && i == (int)BIT_USER.BOSS)
                 {
                     Information.Base.Parameter bc = information.defender.defaultTotal;
                     hpManager.updateADI((int)Target.Defender, i, bc.atk, bc.def, bc.intel);
