@@ -54,7 +54,7 @@ public class BattleCostTableAccessor : TableAccessorCore
 		}
 		
 		// Orders keys by ascending index.
-		retKeys.Sort( ( string str1 , string str2 ) => { return ( getIndex( str1 ) - getIndex( str2 ) ); } );
+		retKeys.Sort( ( string leftKey , string rightKey ) => { return ( getIndex( leftKey ) - getIndex( rightKey ) ); } );
 		
 		UnityEngine.Debug.Log( retKeys.ToString() );
 		return retKeys;
