@@ -74,18 +74,18 @@ public class BattleFixedString : MonoBehaviour
 
 		// 子供たちのリストを取得
 		BattleFixedChar[] tmpChars = transform.GetComponentsInChildren<BattleFixedChar>();
-		List<BattleFixedChar> tmp2 = new List<BattleFixedChar>();
+		List<BattleFixedChar> sortedChars = new List<BattleFixedChar>();
 
 		foreach( BattleFixedChar f in tmpChars ){
-			tmp2.Add( f );
+			sortedChars.Add( f );
 		}
 
-		tmp2.Sort((BattleFixedChar x, BattleFixedChar y)=>{
+		sortedChars.Sort((BattleFixedChar x, BattleFixedChar y)=>{
 			return x.gameObject.name.CompareTo(y.gameObject.name);
 		});
 
 		// 子供ごとに情報を渡して登録
-		foreach( BattleFixedChar fixedChar in tmp2 ){
+		foreach( BattleFixedChar fixedChar in sortedChars ){
 			fixedChar.setup( fixedFontTexture, separableMode, tmpStrMap );
 			chars.Add( fixedChar );
 		}
