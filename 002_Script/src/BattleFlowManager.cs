@@ -1104,10 +1104,10 @@ public class BattleFlowManager : MonoBehaviour
             // cliip names
             foreach (string clipName in eventName.clipNames)
             {
-                BattleEventTimeline timeline2 = loadEventTimeline(clipName);
-                if (timeline2 != null)
+                BattleEventTimeline clipTimeline = loadEventTimeline(clipName);
+                if (clipTimeline != null)
                 {
-                    createPrefabsInTimeline(timeline2);
+                    createPrefabsInTimeline(clipTimeline);
                 }
                 else if (clipName.StartsWith("eff_GiganticRaidBoss"))
                 {
