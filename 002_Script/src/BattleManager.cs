@@ -361,12 +361,12 @@ public class BattleManager
                 return false;
             }
 
-            BattleVoiceManager battleVoiceManager2 = battleVoiceManager.GetComponent<BattleVoiceManager>();
-            if (battleVoiceManager2 != null)
+            BattleVoiceManager voiceManager = battleVoiceManager.GetComponent<BattleVoiceManager>();
+            if (voiceManager != null)
             {
                 // logManagerから情報をリクエスト
                 List<BattleVoiceInfo> infos = logManager.getLodingVoiceInfoList();
-                battleVoiceManager2.load(infos);
+                voiceManager.load(infos);
             }
 
             return true;
