@@ -84,12 +84,12 @@ public class BattleEventList_RoundBattleRes : BattleEventListBase {
 		
 		clips.Add( clip );
 		
-		BattleFlowList.Clips clip2 = new BattleFlowList.Clips( "Round_Result_Start_0001", new string[] { "Round_Result_Start_0001_Chara_L", "Round_Result_Start_0001_Chara_R" } );
+		BattleFlowList.Clips resultStartClip = new BattleFlowList.Clips( "Round_Result_Start_0001", new string[] { "Round_Result_Start_0001_Chara_L", "Round_Result_Start_0001_Chara_R" } );
 		if (!info.isBoss && isAttackerWin && info.logManager.isValidateCharacter(0, info.round)) {
-			clip2.add( new string[] { "Round_Result_Start_0001_Heishi_00" + info.attackerTroop + "_L" } );
+			resultStartClip.add( new string[] { "Round_Result_Start_0001_Heishi_00" + info.attackerTroop + "_L" } );
 		}
 		
-		clips.Add( clip2 );
+		clips.Add( resultStartClip );
 	}
 	
 	private void attributeBonus( Info info, int order, ref List<BattleFlowList.Clips> clips) {
@@ -198,14 +198,14 @@ public class BattleEventList_RoundBattleRes : BattleEventListBase {
 			// Each extra hit gets its own result clip; the clip is added before its tasks are
 			// attached, which still works because it is held by reference.
 			for (int i=0; i<size; ++i) {
-				BattleFlowList.Clips clip2 = new BattleFlowList.Clips( "Round_Result_Win_A0001", new string[] { "Round_Result_Win_A_DDamge", "Round_Result_Win_White", "Round_Result_Win_Fade", "effect_99_R_0021", "Round_Result_Chara_Damage_R" } );
+				BattleFlowList.Clips additionalHitClip = new BattleFlowList.Clips( "Round_Result_Win_A0001", new string[] { "Round_Result_Win_A_DDamge", "Round_Result_Win_White", "Round_Result_Win_Fade", "effect_99_R_0021", "Round_Result_Chara_Damage_R" } );
 
 				// ボスの攻撃時火花追加
 				if (Singleton<BattleCategory>.Instance.category == BattleCategory.Category.Gigantic) {
-					clip2.add( new string[] { "Round_Result_Win_ChainBonus" } );
+					additionalHitClip.add( new string[] { "Round_Result_Win_ChainBonus" } );
 				}
 
-				clips.Add( clip2 );
+				clips.Add( additionalHitClip );
 				
 				// Extra hits are looked up by integer index 0..Count-1, so the table must use
 				// those keys.
@@ -227,24 +227,24 @@ public class BattleEventList_RoundBattleRes : BattleEventListBase {
 				}
 
 				if (!info.overkill) {
-					clip2.addTask( new ChangeValue( ChangeValue.Target.DamageParam, "DAMAGE", dmg, true, true ) );
-					clip2.addTask( new ChangeHP( 1, remain ) );
+					additionalHitClip.addTask( new ChangeValue( ChangeValue.Target.DamageParam, "DAMAGE", dmg, true, true ) );
+					additionalHitClip.addTask( new ChangeHP( 1, remain ) );
 				} else if (info.completedOverKill) {
 					// 終わったので終了演出
-					BattleFlowList.Clips over2 = new BattleFlowList.Clips( "Round_OverKill_End", new string[] { "Round_OverKill_End_EffectEmit" } );
-					clips.Add(over2);
+					BattleFlowList.Clips additionalOver = new BattleFlowList.Clips( "Round_OverKill_End", new string[] { "Round_OverKill_End_EffectEmit" } );
+					clips.Add(additionalOver);
 				} else if (!info.hadSetupOverKill) {
 					// 始まったばかりなのでセットアップ
-					BattleFlowList.Clips over2 = new BattleFlowList.Clips( "Round_OverKill_Start", new string[] { "Round_OverKill_Start_EffectEmit" } );
+					BattleFlowList.Clips additionalOver = new BattleFlowList.Clips( "Round_OverKill_Start", new string[] { "Round_OverKill_Start_EffectEmit" } );
 					initHP = HashAccessFuncs.getLong( add, BattleMessages.key_initHP );
 
-					clip2.addTask( new ChangeValue( ChangeValue.Target.DamageParam, "DAMAGE", dmg, true, true ) );
-					clip2.addTask( new ChangeHP( 1, overkillRemainHP, initHP) );
-					clip2.addTask( new ChangeHPColor( 1, new Color(0.5f, 0.0f, 0.0f, 1) ) );
-					clips.Add(over2);
+					additionalHitClip.addTask( new ChangeValue( ChangeValue.Target.DamageParam, "DAMAGE", dmg, true, true ) );
+					additionalHitClip.addTask( new ChangeHP( 1, overkillRemainHP, initHP) );
+					additionalHitClip.addTask( new ChangeHPColor( 1, new Color(0.5f, 0.0f, 0.0f, 1) ) );
+					clips.Add(additionalOver);
 				} else {
-					clip2.addTask( new ChangeValue( ChangeValue.Target.DamageParam, "DAMAGE", dmg, true, true ) );
-					clip2.addTask( new ChangeHP( 1, overkillRemainHP ) );
+					additionalHitClip.addTask( new ChangeValue( ChangeValue.Target.DamageParam, "DAMAGE", dmg, true, true ) );
+					additionalHitClip.addTask( new ChangeHP( 1, overkillRemainHP ) );
 				}
 				
 				if (info.overkill) {
@@ -257,25 +257,25 @@ public class BattleEventList_RoundBattleRes : BattleEventListBase {
 		// Picks the card number clip from the slot, e.g. order 2 gives
 		// "Round_After_0001_Card_L_003".
 		string damageNumber = string.Format( "Round_After_0001_Card_L_00" + (5-order).ToString() );
-		BattleFlowList.Clips clip3 = new BattleFlowList.Clips( "Round_After_Win_A0001", new string[] { "Round_After_Win_A_Chara_L", damageNumber } );
+		BattleFlowList.Clips afterClip = new BattleFlowList.Clips( "Round_After_Win_A0001", new string[] { "Round_After_Win_A_Chara_L", damageNumber } );
 		if (overkillState == OverkillState.Not) {
-			clip3.add( new string[] { "Round_After_Fade" } );
+			afterClip.add( new string[] { "Round_After_Fade" } );
 		} else {
-			clip3.add( new string[] { "Round_After_Fade_OverKill" } );
+			afterClip.add( new string[] { "Round_After_Fade_OverKill" } );
 		}
 
 		if (info.logManager.isValidateCharacter(0, order)) {
-			clip3.add( new string[] { "Round_After_Param_Busho_L" } );
+			afterClip.add( new string[] { "Round_After_Param_Busho_L" } );
 			if (!info.isBoss) {
-				clip3.add( new string[] { "Round_After_Heishi_00" + info.attackerTroop + "_L" } );
+				afterClip.add( new string[] { "Round_After_Heishi_00" + info.attackerTroop + "_L" } );
 			}
 		}
 		
-		clip3.add( new string[] { "Round_After_Param_Busho_R" } );
+		afterClip.add( new string[] { "Round_After_Param_Busho_R" } );
 		// The after-round clip is built every time but added only during overkill or when the log
 		// marks the round as separate.
 		if (info.overkill || info.logManager.isSeparateRound(info.roundId)) {
-			clips.Add( clip3 );
+			clips.Add( afterClip );
 		}
 	}
 	
@@ -289,8 +289,8 @@ public class BattleEventList_RoundBattleRes : BattleEventListBase {
 		bool critical = HashAccessFuncs.getBool(hash, BattleMessages.key_critical);
 		// non change
 		if (critical) {
-			BattleFlowList.Clips clip2 = new BattleFlowList.Clips( "Round_Critical_D0001", new string[] { "Round_Critical_D0001_EffectEmit" } );
-			clips.Add( clip2 );
+			BattleFlowList.Clips criticalClip = new BattleFlowList.Clips( "Round_Critical_D0001", new string[] { "Round_Critical_D0001_EffectEmit" } );
+			clips.Add( criticalClip );
 		}
 		
 		BattleFlowList.Clips clip = new BattleFlowList.Clips( "Round_Result_Win_D0001", new string[] { "Round_Result_Win_D_ADamge", "Round_Result_Win_White", "Round_Result_Win_Fade", "Round_Result_Chara_Damage_L" } );
@@ -329,16 +329,16 @@ public class BattleEventList_RoundBattleRes : BattleEventListBase {
 		
 		//皿数字
 		string damageNumber = string.Format( "Round_After_0001_Card_L_00" + (5-order).ToString() );
-		BattleFlowList.Clips clip3 = new BattleFlowList.Clips( "Round_After_Win_D0001", new string[] { "Round_After_Fade", "Round_After_Win_A_Chara_L", damageNumber } );
+		BattleFlowList.Clips afterClip = new BattleFlowList.Clips( "Round_After_Win_D0001", new string[] { "Round_After_Fade", "Round_After_Win_A_Chara_L", damageNumber } );
 		if (info.logManager.isValidateCharacter(0, order)) {
-			clip3.add( new string[] { "Round_After_Param_Busho_L" } );
+			afterClip.add( new string[] { "Round_After_Param_Busho_L" } );
 			if (!info.isBoss) {
-				clip3.add( new string[] { "Round_After_Heishi_00" + info.attackerTroop + "_L" });
+				afterClip.add( new string[] { "Round_After_Heishi_00" + info.attackerTroop + "_L" });
 			}
 		}
-		clip3.add( new string[] { "Round_After_Param_Busho_R" } );
+		afterClip.add( new string[] { "Round_After_Param_Busho_R" } );
 		if (info.logManager.isSeparateRound(info.roundId)) {
-			clips.Add( clip3 );
+			clips.Add( afterClip );
 		}
 	}
 }
