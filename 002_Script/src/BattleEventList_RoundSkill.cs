@@ -123,30 +123,30 @@ public class BattleEventList_RoundSkill : BattleEventListBase {
 
 			clips.Add( c );
 			
-			BattleFlowList.Clips clip2 = new BattleFlowList.Clips( "Skill_After_" + TB + "_ParamEffect", new string[] { "Skill_After_"+TB+"_ParamEffect_WhiteFlash_0001" } );
-			addParamUpDownClipName( info, ref clip2, list[i] );
-			addHpRepairClipName( info, ref clip2, list[i] );
+			BattleFlowList.Clips paramEffectClip = new BattleFlowList.Clips( "Skill_After_" + TB + "_ParamEffect", new string[] { "Skill_After_"+TB+"_ParamEffect_WhiteFlash_0001" } );
+			addParamUpDownClipName( info, ref paramEffectClip, list[i] );
+			addHpRepairClipName( info, ref paramEffectClip, list[i] );
 
-			clips.Add( clip2 );
+			clips.Add( paramEffectClip );
 			
 		}
 		// 終了演出
-		BattleFlowList.Clips clip3 = null;
+		BattleFlowList.Clips endClip = null;
 		// Only effectEnd gets the full closing; otherwise an empty end clip keeps the sequence
 		// shape.
 		if (info.effectEnd) {
-			clip3 = new BattleFlowList.Clips( "Skill_After_"+TB+"_End", new string[] { "Skill_After_"+TB+"_End_Fade_0001", "Skill_After_"+TB+"_End_Chara_0001_L", "Skill_After_"+TB+"_End_Chara_0001_R" } );
+			endClip = new BattleFlowList.Clips( "Skill_After_"+TB+"_End", new string[] { "Skill_After_"+TB+"_End_Fade_0001", "Skill_After_"+TB+"_End_Chara_0001_L", "Skill_After_"+TB+"_End_Chara_0001_R" } );
 	
 			// 黄布の背後
 			if (!info.isBoss) {
-				addHeikaEnd( info, ref clip3 );
+				addHeikaEnd( info, ref endClip );
 			}
 
 		} else {
-			clip3 = new BattleFlowList.Clips( "Skill_After_"+TB+"_End", new string[] {} );
+			endClip = new BattleFlowList.Clips( "Skill_After_"+TB+"_End", new string[] {} );
 		}
 		
-		clips.Add( clip3 );
+		clips.Add( endClip );
 	}
 
 	/// <summary>
@@ -155,31 +155,31 @@ public class BattleEventList_RoundSkill : BattleEventListBase {
 	/// </summary>
 	private void addHeikaStart( Info info, ref BattleFlowList.Clips clip ) {
 		string TB = target==attacker ? "A" : "D";
-		string val = "Skill_After_" + TB + "_Start_Heishi_00" + info.attackerTroop + "_L";
-		string val2 = "Skill_After_" + TB + "_Start_Heishi_00" + info.defenderTroop + "_R";
+		string attackerTroopClip = "Skill_After_" + TB + "_Start_Heishi_00" + info.attackerTroop + "_L";
+		string defenderTroopClip = "Skill_After_" + TB + "_Start_Heishi_00" + info.defenderTroop + "_R";
 
 		if (info.logManager.isValidateCharacter(0, info.round)) {
-			clip.add( new string[] { val } );
+			clip.add( new string[] { attackerTroopClip } );
 		}
 		
 		// ボスの場合、防御側の表示はない
 		if (!info.isBoss && info.logManager.isValidateCharacter(1, info.round)) {
-			clip.add( new string[] { val2 } );
+			clip.add( new string[] { defenderTroopClip } );
 		}
 	}
 
 	private void addHeikaEnd( Info info, ref BattleFlowList.Clips clip ) {
 		string TB = target==attacker ? "A" : "D";
-		string val = "Skill_After_" + TB + "_End_Heishi_00" + info.attackerTroop + "_L";
-		string val2 = "Skill_After_" + TB + "_End_Heishi_00" + info.defenderTroop + "_R";
+		string attackerTroopClip = "Skill_After_" + TB + "_End_Heishi_00" + info.attackerTroop + "_L";
+		string defenderTroopClip = "Skill_After_" + TB + "_End_Heishi_00" + info.defenderTroop + "_R";
 
 		if (info.logManager.isValidateCharacter(0, info.round)) {
-			clip.add( new string[] { val } );
+			clip.add( new string[] { attackerTroopClip } );
 		}
 
 		// ボスの場合、防御側の表示はない
 		if (!info.isBoss && info.logManager.isValidateCharacter(1, info.round)) {
-			clip.add( new string[] { val2 } );
+			clip.add( new string[] { defenderTroopClip } );
 		}
 	}
 
