@@ -134,38 +134,38 @@ public class BattleFullTest
 		}
 		
 		
-		Hashtable itemSet01;
+		Hashtable paymentItems;
 		{
 			Hashtable payment = new Hashtable();
 			payment.Add("item09_0300104",10);
 			payment.Add("item11_0000601",20);
 			payment.Add("item11_0000501",30);
-			itemSet01 = payment;
+			paymentItems = payment;
 		}
 		
-		Hashtable itemSet02;
+		Hashtable bonusItems;
 		{
 			Hashtable bonus = new Hashtable();
 			bonus.Add("item09_0300108",99);
 			bonus.Add("item11_0000601",25);
 			bonus.Add("item11_0000501",35);
-			itemSet02 = bonus;
+			bonusItems = bonus;
 		}
 		
-		Hashtable itemSet03;
+		Hashtable rewardItems;
 		{
 			Hashtable reward = new Hashtable();
 			reward.Add("item09_0300108",199);
 			reward.Add("item11_0000601",125);
 			reward.Add("item11_0000501",135);
-			itemSet03 = reward;
+			rewardItems = reward;
 		}
 		
 		Hashtable result;
 		{
 			Hashtable data_result = new Hashtable();
-			data_result.Add("payment",itemSet01);
-			data_result.Add("bonus",itemSet02);
+			data_result.Add("payment",paymentItems);
+			data_result.Add("bonus",bonusItems);
 			data_result.Add("record",resultRecord);
 			data_result.Add("skill",createResultSkill());
 			result = data_result;
@@ -178,7 +178,7 @@ public class BattleFullTest
 			data_additionalResult.Add("contributePoint",1234);
 			data_additionalResult.Add("punishPoint",543);
 			data_additionalResult.Add("chainId","chain_100");
-			data_additionalResult.Add("reward",itemSet03);
+			data_additionalResult.Add("reward",rewardItems);
 			additionalResult = data_additionalResult;
 		}
 		
