@@ -124,7 +124,7 @@ public class BattleNums : MonoBehaviour
         // 12345 into "12A", while 9999 stays as is.
         if (val >= (fiString.Threshold * 10))
         {
-            val /= (long)fiString.Threshold;
+            val /= fiString.Threshold;
             appendStr = "A";
         }
 
@@ -171,7 +171,7 @@ public class BattleNums : MonoBehaviour
         String appendStr = string.Empty;
         if (val >= (fiString.Threshold * 10))
         {
-            val /= (long)fiString.Threshold;
+            val /= fiString.Threshold;
             appendStr = "A";
         }
 
