@@ -1312,8 +1312,7 @@ public class BattleEventList_Intro : BattleEventListBase
         /// </summary>
         SysFontText changeTextMeshtoSysFontText(int target, GameObject gm, int length)
         {
-            SysFontText result = MakeMiscComponent.changeTextMeshToSysFontText(gm, 20, target == (int)BattleLogManager.Target.Attacker ? SysFontText.PivotAlignment.TopLeft : SysFontText.PivotAlignment.TopRight, SysFont.Alignment.Left, 1, length);
-            return result;
+            return MakeMiscComponent.changeTextMeshToSysFontText(gm, 20, target == (int)BattleLogManager.Target.Attacker ? SysFontText.PivotAlignment.TopLeft : SysFontText.PivotAlignment.TopRight, SysFont.Alignment.Left, 1, length);
         }
 
         protected override bool innerExecute()
