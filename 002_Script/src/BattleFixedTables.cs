@@ -141,8 +141,7 @@ public class BattleFixedTables : object
 	{
 		string lr = (target == BattleLogManager.Target.Attacker
 					 ? "L_" : "R_");
-		string entryname = "Param_Busho_" + lr + "Name_001";
-		return entryname;
+		return "Param_Busho_" + lr + "Name_001";
 	}
 
 	/// <summary>
@@ -151,8 +150,7 @@ public class BattleFixedTables : object
 	/// <returns>ゲームオブジェクト名</returns>
 	public static string getFriendNameplateGameObjectName()
 	{
-		string entryname = "Param_Friend_L_Name_001";
-		return entryname;
+		return "Param_Friend_L_Name_001";
 	}
 	
 	/// <summary>
