@@ -24,8 +24,7 @@ public class ComboTableAccessor : TableAccessorCore
         if (returnValue == null) {
             return string.Empty;
         }
-        string value = returnValue["name"].ToString();
-        return value;
+        return returnValue["name"].ToString();
     }
 
     public string getMainCharacterCode( string key )
@@ -36,8 +35,7 @@ public class ComboTableAccessor : TableAccessorCore
         }
         // The column name "mainCcharacterCode" is spelled this way and must match the JSON key
         // exactly.
-        string value = returnValue["mainCcharacterCode"].ToString();
-        return value;
+        return returnValue["mainCcharacterCode"].ToString();
     }
 
     public ArrayList getSubCharacterCode(string key)
@@ -47,8 +45,7 @@ public class ComboTableAccessor : TableAccessorCore
             // A missing row gives a new empty list, but a missing column gives null.
             return new ArrayList();
         }
-        ArrayList value = (ArrayList)returnValue["subCharacterCodes"];
-        return value;
+        return (ArrayList)returnValue["subCharacterCodes"];
     }
 
     // コンボ詳細
@@ -58,7 +55,6 @@ public class ComboTableAccessor : TableAccessorCore
         if (returnValue == null) {
             return string.Empty;
         }
-        string value = returnValue["desc"].ToString();
-        return value;
+        return returnValue["desc"].ToString();
     }
 }
