@@ -304,8 +304,7 @@ public class vsSetting : UnityEngine.MonoBehaviour {
     private void Sort(System.Collections.Generic.List<AdversaryData> sortList) {
         int levelValue = Singleton<UserStatus>.Instance.getLevelValue();
         sortList.Sort(delegate(AdversaryData x, AdversaryData y) {
-            int point = y.Point - x.Point;
-            return point;
+            return y.Point - x.Point;
         });
     }
     
