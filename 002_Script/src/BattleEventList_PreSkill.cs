@@ -138,14 +138,14 @@ public class BattleEventList_PreSkill : BattleEventListBase
 		Dictionary< int , List<Turn> > turns = param.hash["turns"] as Dictionary< int , List<Turn> >;
 		int skCount = turns.Count;
 		
-		bool flag = false;
-		// flag is set after the first inner iteration, so only the first skill of the lowest turn
+		bool firstSkillShown = false;
+		// firstSkillShown is set after the first inner iteration, so only the first skill of the lowest turn
 		// that exists (0 to 4) is shown.
-		for(int i = 0;i < 5 && !flag;i ++){
+		for(int i = 0;i < 5 && !firstSkillShown;i ++){
 			if(!turns.ContainsKey(i))continue;
 			
 			List<Turn> sames = turns[i];
-			for(int j=0;j<sames.Count && !flag;flag=true,j++){
+			for(int j=0;j<sames.Count && !firstSkillShown;firstSkillShown=true,j++){
 				string skillName = sames[j].getSkillName();
 				string effCategory = Singleton<MonsterSkillTableAccessor>.Instance.getEffectCategory( skillName );
 				// The effect category must parse as an integer; it is zero-padded to four digits,
