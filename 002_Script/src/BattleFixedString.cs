@@ -44,20 +44,20 @@ public class BattleFixedString : MonoBehaviour
 	// 子供のリストを初期化
 	void Start ()
 	{
-		List<Transform> tmp = new List<Transform>();
+		List<Transform> sortedChildren = new List<Transform>();
 
 		// BattleFixedCharが張り付けてあるEnvironmentオブジェクトの子供目線で見ていく
 		digitNum = transform.GetChildCount();
 		for( int i=0; i<digitNum; ++i ){
 			Transform child = transform.GetChild(i);
-			tmp.Add( child );
+			sortedChildren.Add( child );
 		}
 
 		// Children are sorted by name, so digit order depends on object naming.
-		tmp.Sort((Transform x, Transform y)=>{
+		sortedChildren.Sort((Transform x, Transform y)=>{
 			return x.name.CompareTo(y.name); 
 		});
-		foreach( var v in tmp )
+		foreach( var v in sortedChildren )
 		{
 			children.Add( v );
 		}
@@ -115,10 +115,10 @@ public class BattleFixedString : MonoBehaviour
 			chars[i].setVisibility(true); 
 		}
 
-		// Surplus chars are hidden. When the string is longer than the number of chars, num is
+		// Surplus chars are hidden. When the string is longer than the number of chars, surplusCount is
 		// negative and the loop does not run.
-		var num = chars.Count - str.Length;
-		for(int i=langth; i<langth +num; i++ ){
+		var surplusCount = chars.Count - str.Length;
+		for(int i=langth; i<langth +surplusCount; i++ ){
 			chars[i].setVisibility(false); // 最大1文字分非表示にして始める
 		}
 
