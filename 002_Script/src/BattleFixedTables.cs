@@ -166,15 +166,15 @@ public class BattleFixedTables : object
 		string lr = (target == BattleLogManager.Target.Attacker ? "L_" : "R_");
 		// Order is counted in reverse from 5 and padded to three digits, so order 1 gives "004"
 		// and order 0 gives "005". An order above 5 gives a negative number.
-		string num = string.Format("{0:000}", 5-order);
+		string slotNumber = string.Format("{0:000}", 5-order);
 
 		if(type == "_3_01"){
-			return "chara_" + lr + num;
+			return "chara_" + lr + slotNumber;
 		}else if(type == "_1_03"){
-			return "Card_image_" + lr + num;
+			return "Card_image_" + lr + slotNumber;
 		}
 		// Every type other than "_3_01" and "_1_03" falls through to the small-card name.
-		return "Card_image_sm_" + lr + num;
+		return "Card_image_sm_" + lr + slotNumber;
 	}
 
 	/// <summary>
@@ -188,11 +188,11 @@ public class BattleFixedTables : object
 		BattleLogManager.Target target, int order, string type )
 	{
 		string lr = ( target == BattleLogManager.Target.Attacker ? "L_" : "R_" );
-		string num = string.Format("{0:000}", 5-order);
+		string slotNumber = string.Format("{0:000}", 5-order);
 		
 		if( type == "_3_01" )
 		{
-			string entryname = "chara_" + lr + num;
+			string entryname = "chara_" + lr + slotNumber;
 			// Bust-ups also include the _D1 and _D2 objects; GameObject.Find returns null for any
 			// that are missing, so entries can be null.
 			return new List<GameObject>(){
@@ -204,7 +204,7 @@ public class BattleFixedTables : object
 		{
 			// The large-card object uses the "btl_Card_" prefix, not the "Card_image_" name that
 			// getTexChangeGameObjectName returns.
-			string entryname = "btl_Card_" + lr + num;
+			string entryname = "btl_Card_" + lr + slotNumber;
 			return new List<GameObject>(){ GameObject.Find( entryname ) };
 		}
 		
