@@ -924,7 +924,7 @@ public class BattleEventListBase {
             bool isDown  = false;
             // For the boss side outside a round, the "_B" infix writes totals to the
             // R_B_ATK/R_B_DEF/R_B_INT labels instead of R_ATK/R_DEF/R_INT.
-            string temp = (info.isBoss && targetStr == "R" && !info.isRound) ? "_B" : String.Empty;
+            string bossInfix = (info.isBoss && targetStr == "R" && !info.isRound) ? "_B" : String.Empty;
             //槍戦交戦などで交戦別時のパラが必要な場合、target==1(シールド)の値をパラに反映する.
 
             if(ev.def_total_atk != 0){
@@ -936,7 +936,7 @@ public class BattleEventListBase {
                 clip.add((ev.def_total_atk > 0) ? ("Param_Change_" + targetStr + "_ATK_UP_001") : ("Param_Change_" + targetStr + "_ATK_Down_001"));
                 clip.addTask(new ChangeValue(ChangeValue.Target.Other, 
                     (ev.def_total_atk > 0 ) ? (targetStr + "_ATK_DEF_UP") : (targetStr + "_ATK_DEF_DW"), ev.def_total_atk, true, true));
-                clip.addTask(new ChangeValue(ChangeValue.Target.PlayerParam, targetStr + temp + "_ATK", ev.total_atk, false, offsetTime));
+                clip.addTask(new ChangeValue(ChangeValue.Target.PlayerParam, targetStr + bossInfix + "_ATK", ev.total_atk, false, offsetTime));
             }
             if(ev.def_total_def != 0){
                 isUp   = ev.def_total_def > 0;
@@ -944,7 +944,7 @@ public class BattleEventListBase {
                 clip.add((ev.def_total_def > 0) ? ("Param_Change_" + targetStr + "_DEF_UP_001") : ("Param_Change_" + targetStr + "_DEF_Down_001"));
                 clip.addTask(new ChangeValue(ChangeValue.Target.Other, 
                     (ev.def_total_def > 0) ? (targetStr + "_DEF_DEF_UP") : (targetStr + "_DEF_DEF_DW"), ev.def_total_def, true, true));
-                clip.addTask(new ChangeValue(ChangeValue.Target.PlayerParam, targetStr + temp + "_DEF", ev.total_def, false, offsetTime));
+                clip.addTask(new ChangeValue(ChangeValue.Target.PlayerParam, targetStr + bossInfix + "_DEF", ev.total_def, false, offsetTime));
             }
             if(ev.def_total_intel != 0){
                 isUp   = ev.def_total_intel > 0;
@@ -952,7 +952,7 @@ public class BattleEventListBase {
                 clip.add((ev.def_total_intel > 0) ? ("Param_Change_" + targetStr + "_INT_UP_001") : ("Param_Change_" + targetStr + "_INT_Down_001"));
                 clip.addTask(new ChangeValue(ChangeValue.Target.Other, 
                     (ev.def_total_intel > 0) ? (targetStr + "_INT_DEF_UP") : (targetStr + "_INT_DEF_DW"), ev.def_total_intel, true, true));
-                clip.addTask(new ChangeValue(ChangeValue.Target.PlayerParam, targetStr + temp + "_INT", ev.total_intel, false, offsetTime));                                
+                clip.addTask(new ChangeValue(ChangeValue.Target.PlayerParam, targetStr + bossInfix + "_INT", ev.total_intel, false, offsetTime));                                
             }
             
             if(isUp && !isDown){
