@@ -566,11 +566,11 @@ public partial class BattleLogManager
                 foreach (DictionaryEntry slot in hash)
                 {
                     string key = slot.Key.ToString();
-                    int num = 0;
-                    int.TryParse(slot.Value.ToString(), out num);
+                    int amount = 0;
+                    int.TryParse(slot.Value.ToString(), out amount);
                     // Dictionary.Add throws on a duplicate key. A value that cannot be parsed is
                     // stored as 0.
-                    items.Add(key, num);
+                    items.Add(key, amount);
                 }
             }
         }
@@ -687,9 +687,9 @@ public partial class BattleLogManager
                     // example, server slot 3 becomes orders[n][2].
                     for (int i = 0; i < 3; i++)
                     {
-                        Hashtable tmp = HashAccessFuncs.getHash(tbl, i + 1);
+                        Hashtable slotHash = HashAccessFuncs.getHash(tbl, i + 1);
                         Data d = new Data();
-                        d.setup(tmp);
+                        d.setup(slotHash);
                         // The valid flag is reset after setup so that it depends only on the
                         // attacker's configured skill, never on the progress data.
                         d.bValidate = false;
@@ -743,10 +743,10 @@ public partial class BattleLogManager
                     // other text, and an index outside that range throws when the array is
                     // written.
                     int index = int.Parse(slot.Key.ToString());
-                    int num = 0;
-                    // A value that cannot be parsed leaves num at 0 instead of throwing.
-                    int.TryParse(slot.Value.ToString(), out num);
-                    chainBonus[index] = num;
+                    int bonusValue = 0;
+                    // A value that cannot be parsed leaves bonusValue at 0 instead of throwing.
+                    int.TryParse(slot.Value.ToString(), out bonusValue);
+                    chainBonus[index] = bonusValue;
                 }
 
                 contributePoint = HashAccessFuncs.getInt(hash, "contributePoint");
@@ -767,9 +767,9 @@ public partial class BattleLogManager
                 foreach (DictionaryEntry slot in tbl)
                 {
                     int index = int.Parse(slot.Key.ToString());
-                    int num = 0;
-                    int.TryParse(slot.Value.ToString(), out num);
-                    bonusContributePoint[index] = num;
+                    int point = 0;
+                    int.TryParse(slot.Value.ToString(), out point);
+                    bonusContributePoint[index] = point;
                 }
 
                 rewardHash = HashAccessFuncs.getHash(hash, "reward");
@@ -777,9 +777,9 @@ public partial class BattleLogManager
                 foreach (DictionaryEntry slot in rewardHash)
                 {
                     string key = slot.Key.ToString();
-                    int num = 0;
-                    int.TryParse(slot.Value.ToString(), out num);
-                    items.Add(key, num);
+                    int amount = 0;
+                    int.TryParse(slot.Value.ToString(), out amount);
+                    items.Add(key, amount);
                 }
 
                 // This flag is set only when every step above finishes. If any earlier step
@@ -889,16 +889,16 @@ public partial class BattleLogManager
             
             foreach (string key in hash.Keys)
             {
-                int num = HashAccessFuncs.getInt(hash, key);
+                int amount = HashAccessFuncs.getInt(hash, key);
                 if (payment.items.ContainsKey(key))
                 {
                     // Adding to an existing key sums the amounts. For example, a payment of 100
                     // plus a command reward of 50 for the same key gives 150.
-                    payment.items[key] += num;
+                    payment.items[key] += amount;
                 }
                 else
                 {
-                    payment.items[key] = num;
+                    payment.items[key] = amount;
                 }
             }
         }
