@@ -518,8 +518,7 @@ public partial class BattleLogManager
                 string[] keys = new string[] { "1st", "2nd", "3rd", "4th", "5th" };
                 foreach (string key in keys)
                 {
-                    string str = HashAccessFuncs.getStr(rd, key);
-                    roundDecisions.Add(str);
+                    roundDecisions.Add(HashAccessFuncs.getStr(rd, key));
                 }
             }
 
