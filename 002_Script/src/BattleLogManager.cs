@@ -58,7 +58,7 @@ public partial class BattleLogManager
 		// assignment pulls "monster" back onto slot 4.
 		if (orderName == "monster")
 		{
-			order = 4;
+			order = (int)BIT_USER.BOSS;
 		}
 		return order;
 	}
@@ -457,7 +457,7 @@ public partial class BattleLogManager
 			}
 			// The boss takes defender slot 4, the same value convOrderStrToNumber returns for
 			// "monster".
-			order = 4;
+			order = (int)BIT_USER.BOSS;
 			if (Singleton<BattleCategory>.Instance.category == BattleCategory.Category.Gigantic)
 			{
 				BattleLogManager.Information.Base.Monster monster = this.information.defender.monster.monster;
@@ -727,7 +727,7 @@ public partial class BattleLogManager
 				order++;
 			}
 			// The boss voices use defender slot 4, matching its texture key.
-			order = 4;
+			order = (int)BIT_USER.BOSS;
 			BattleVoiceInfo monsterBeforeInfo = new BattleVoiceInfo();
 			monsterBeforeInfo.voiceId = this.information.defender.monster.monster.voice;
 			monsterBeforeInfo.type = VoiceTableAccessor.VoiceScene.BeforeBattle;
