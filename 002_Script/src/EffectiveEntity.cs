@@ -386,7 +386,7 @@ public class EffectiveSprite : EffectiveEntity.Interface {
 
 		Vector2 actualSize = Vector2.zero;
 		Vector2 baseInfo = dim;
-		Vector2 baseInfo2 = dim;
+		Vector2 pixelDimensions = dim;
 
 		// The first three characters of the texture name choose the sizing, so a name shorter than
 		// three characters throws here.
@@ -396,14 +396,14 @@ public class EffectiveSprite : EffectiveEntity.Interface {
 			baseInfo.x = texture.width;
 			baseInfo.y = texture.height;
 
-			actualSize.x = dim.x = baseInfo2.x = texture.width;
-			actualSize.y = dim.y = baseInfo2.y = texture.height;
+			actualSize.x = dim.x = pixelDimensions.x = texture.width;
+			actualSize.y = dim.y = pixelDimensions.y = texture.height;
 			texture.filterMode = FilterMode.Point;
 		} else if (isFullScreenAnchor) {
 			// A full-screen image is treated as a 512 by 512 source stretched to fill the screen,
 			// except "qbg", which is stretched to a fixed 1280 by 720.
-			dim.x = baseInfo2.x = baseInfo.x = 512.0f;
-			dim.y = baseInfo2.y = baseInfo.y = 512.0f;
+			dim.x = pixelDimensions.x = baseInfo.x = 512.0f;
+			dim.y = pixelDimensions.y = baseInfo.y = 512.0f;
 			if (filename == "qbg") {
 				actualSize.x = 1280.0f;
 				actualSize.y = 720.0f;
@@ -417,9 +417,9 @@ public class EffectiveSprite : EffectiveEntity.Interface {
 
 			// Other images assume a 1024 by 1024 texture and show its top 896 rows; at a scale of
 			// 1.5 they are 1536 wide and 1344 high on screen.
-			actualSize.x = dim.x = baseInfo2.x = baseInfo.x = 1024 * scale;
+			actualSize.x = dim.x = pixelDimensions.x = baseInfo.x = 1024 * scale;
 			dim.y = baseInfo.y = 1024 * scale;
-			actualSize.y = baseInfo2.y = 896 * scale;
+			actualSize.y = pixelDimensions.y = 896 * scale;
 
 			// The parent of the given transform must hold an EZScreenPlacement, or this throws.
 			EZScreenPlacement ezscreen = transform.parent.GetComponent<EZScreenPlacement>();
@@ -427,7 +427,7 @@ public class EffectiveSprite : EffectiveEntity.Interface {
 		}
 		
 		sprite_.supposedTextureSize = baseInfo;
-		sprite_.Setup(actualSize.x, actualSize.y, new Vector2(0.0f, dim.y), new Vector2(baseInfo2.x, baseInfo2.y), renderer.material);
+		sprite_.Setup(actualSize.x, actualSize.y, new Vector2(0.0f, dim.y), new Vector2(pixelDimensions.x, pixelDimensions.y), renderer.material);
 
 		sprite_.transform.parent = transform;
 		sprite_.transform.localPosition = Vector3.zero;
