@@ -70,9 +70,9 @@ public class BattleEventList_PreSkill : BattleEventListBase
 			return;
 		}
 		
-		int list = ((target==0)?(attacker):(defender));		//0:atk 1:def
-		string teireiName = ((list==0)?("A"):("D"));
-		string LR = ((list==0)?("L"):("R"));
+		int side = ((target==0)?(attacker):(defender));		//0:atk 1:def
+		string teireiName = ((side==0)?("A"):("D"));
+		string LR = ((side==0)?("L"):("R"));
 		
 		//-----------
 		//Phase1:イントロ
@@ -191,8 +191,8 @@ public class BattleEventList_PreSkill : BattleEventListBase
 	//--------------------------------------------------------------------------
 	private BattleFlowList.Clips addSkillNames( Info info , ProcMessage.Param param )
 	{
-		int list = ((target==0)?(attacker):(defender));		//0:atk 1:def
-		string teireiName = ((list==0)?("A"):("D"));
+		int side = ((target==0)?(attacker):(defender));		//0:atk 1:def
+		string teireiName = ((side==0)?("A"):("D"));
 
 		Dictionary< int , List<Turn> > turns = param.hash["turns"] as Dictionary< int , List<Turn> >;
 		int skCount = turns.Count;
@@ -221,7 +221,7 @@ public class BattleEventList_PreSkill : BattleEventListBase
 			//同じ技が発動したときカウンタを増やしてはいけない
 			if(skrs.Count!=0){
 				flowClips.add( new string[]{ "Skill_Pre_"+teireiName+"_Effect_00"+(counter+1).ToString()+"_01" } );
-				flowClips.addTask( new ChangeSkillTexture( list , i , counter , skrs ) );
+				flowClips.addTask( new ChangeSkillTexture( side , i , counter , skrs ) );
 				counter ++;
 			}
 		}
