@@ -455,12 +455,11 @@ public class BattleEventList_Friend : BattleEventListBase {
 		}
 
 		private SysFontText changeTextMeshtoSysFontText(GameObject gm, int length) {
-			SysFontText component = MakeMiscComponent.changeTextMeshToSysFontText(gm,
+			return MakeMiscComponent.changeTextMeshToSysFontText(gm,
 			                                                       				20, 
 			                                                       				SysFontText.PivotAlignment.Center, 
 			                                                       				SysFont.Alignment.Left,
 			                                                       				1, length);
-			return component;
 		}
 		
 		protected override bool innerExecute() {
