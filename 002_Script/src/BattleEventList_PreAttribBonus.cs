@@ -66,7 +66,7 @@ public class BattleEventList_PreAttribBonus : BattleEventListBase
 	//--------------------------------------------------------------------------
 	private void attribBonusEffect( Info info, ref List<BattleFlowList.Clips> clips, ProcMessage.Param param )
 	{
-		string teireiName = ((target==0)?("A"):("D"));
+		string teireiName = ((target==attacker)?("A"):("D"));
 		
 		// turns must be present in the param hash; a missing entry leaves it null and turns.Count
 		// throws.
