@@ -52,7 +52,7 @@ public class BattleEventList_PreCannon : BattleEventListBase
 	//--------------------------------------------------------------------------
 	private void cannonEffect( Info info, ref List<BattleFlowList.Clips> clips, ProcMessage.Param param )
 	{
-		string teireiName = ((target==0)?("A"):("D"));		//0:atk 1:def
+		string teireiName = ((target==attacker)?("A"):("D"));		//0:atk 1:def
 		
 		//-----------
 		//Phase2
