@@ -70,9 +70,9 @@ public class BattleEventList_PreSkill : BattleEventListBase
 			return;
 		}
 		
-		int side = ((target==0)?(attacker):(defender));		//0:atk 1:def
-		string teireiName = ((side==0)?("A"):("D"));
-		string LR = ((side==0)?("L"):("R"));
+		int side = ((target==attacker)?(attacker):(defender));		//0:atk 1:def
+		string teireiName = ((side==attacker)?("A"):("D"));
+		string LR = ((side==attacker)?("L"):("R"));
 		
 		//-----------
 		//Phase1:イントロ
@@ -191,8 +191,8 @@ public class BattleEventList_PreSkill : BattleEventListBase
 	//--------------------------------------------------------------------------
 	private BattleFlowList.Clips addSkillNames( Info info , ProcMessage.Param param )
 	{
-		int side = ((target==0)?(attacker):(defender));		//0:atk 1:def
-		string teireiName = ((side==0)?("A"):("D"));
+		int side = ((target==attacker)?(attacker):(defender));		//0:atk 1:def
+		string teireiName = ((side==attacker)?("A"):("D"));
 
 		Dictionary< int , List<Turn> > turns = param.hash["turns"] as Dictionary< int , List<Turn> >;
 		int skCount = turns.Count;
@@ -292,8 +292,8 @@ public class BattleEventList_PreSkill : BattleEventListBase
 				);
 			}
 	
-			BattleLogManager.Target target = ((this.target==0)?(BattleLogManager.Target.Attacker):(BattleLogManager.Target.Defender));
-			string LR = ((this.target==0)?("L"):("R"));
+			BattleLogManager.Target target = ((this.target==attacker)?(BattleLogManager.Target.Attacker):(BattleLogManager.Target.Defender));
+			string LR = ((this.target==attacker)?("L"):("R"));
 			
 			//-----------------------
 			//ブルアッパーテクスチャ変更
