@@ -80,7 +80,7 @@ public class BattleEventList_RoundTactics : BattleEventListBase
 	/// </summary>
 	private void roundTacticsEffect( Info info, ref List<BattleFlowList.Clips> clips, BattleLogManager.Process.ProcMessage.Param turnsParam )
 	{
-		string tgt = target == 0 ? "A" : "D";
+		string tgt = target == attacker ? "A" : "D";
 
 		// 新方式(今回使ってる方)
 		var turns = turnsParam.hash["turns"] as List<BattleLogManager.Process.RoundTacticsBlock.Turn>;
@@ -159,7 +159,7 @@ public class BattleEventList_RoundTactics : BattleEventListBase
 
 	private void addHeikaStart( Info info, ref BattleFlowList.Clips clip )
 	{
-		string tgt = target == 0 ? "A" : "D";
+		string tgt = target == attacker ? "A" : "D";
 		// Both names carry tgt, but the left one always uses the attacker troop and the right one
 		// the defender troop. For troop 2 this gives "_Heishi_002_L".
 		string left  = "Skill_After_" + tgt + "_Start_Heishi_00" + info.attackerTroop +  "_L";
@@ -175,7 +175,7 @@ public class BattleEventList_RoundTactics : BattleEventListBase
 
 	private void addHeikaEnd( Info info, ref BattleFlowList.Clips clip )
 	{
-		string tgt = target == 0 ? "A" : "D";
+		string tgt = target == attacker ? "A" : "D";
 		string left  = "Skill_After_" + tgt + "_End_Heishi_00" + info.attackerTroop +  "_L";
 		string right = "Skill_After_" + tgt + "_End_Heishi_00" + info.defenderTroop +  "_R";
 		if( info.logManager.isValidateCharacter( 0, info.round ) ){
@@ -189,7 +189,7 @@ public class BattleEventList_RoundTactics : BattleEventListBase
 	// 作戦名テクスチャを作戦実行時に張り付けるタスクをクリップに追加
 	private void addTacticsNames( Info info, BattleLogManager.Process.RoundTacticsBlock.Turn turn, ref BattleFlowList.Clips clip )
 	{
-		int side = target == 0 ? 0 : 1;
+		int side = target == attacker ? 0 : 1;
 		var list = new List<string>();
 		list.Add(turn.getTacticsName());
 
@@ -199,7 +199,7 @@ public class BattleEventList_RoundTactics : BattleEventListBase
 	// 作戦名テクスチャを作戦実行時に張り付けるタスクをクリップに追加
 	private void addTacticsNames_Old( Info info, BattleLogManager.Process.ProcMessage.Param change, ref BattleFlowList.Clips clip )
 	{
-		int side = target == 0 ? 0 : 1;
+		int side = target == attacker ? 0 : 1;
 		var list = change.hash["ids"] as List<string>;
 		if (list != null)
 		{
