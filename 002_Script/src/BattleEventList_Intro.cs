@@ -620,11 +620,11 @@ public class BattleEventList_Intro : BattleEventListBase
         {
             int Attcaker = 0;
             int Defencer = 1;
-            var a = adic[BattleLogManager.Process.HPManager.Ev.key(Attcaker, -1)];
-            startC.addTask(new BattleEventListBase.ChangeValue(BattleEventListBase.ChangeValue.Target.PlayerParam, "L_ATK", a.total_atk, true));
-            startC.addTask(new BattleEventListBase.ChangeValue(BattleEventListBase.ChangeValue.Target.PlayerParam, "L_DEF", a.total_def, true));
-            startC.addTask(new BattleEventListBase.ChangeValue(BattleEventListBase.ChangeValue.Target.PlayerParam, "L_INT", a.total_intel, true));
-            var b = adic[BattleLogManager.Process.HPManager.Ev.key(Defencer, -1)];
+            var attackerTotal = adic[BattleLogManager.Process.HPManager.Ev.key(Attcaker, -1)];
+            startC.addTask(new BattleEventListBase.ChangeValue(BattleEventListBase.ChangeValue.Target.PlayerParam, "L_ATK", attackerTotal.total_atk, true));
+            startC.addTask(new BattleEventListBase.ChangeValue(BattleEventListBase.ChangeValue.Target.PlayerParam, "L_DEF", attackerTotal.total_def, true));
+            startC.addTask(new BattleEventListBase.ChangeValue(BattleEventListBase.ChangeValue.Target.PlayerParam, "L_INT", attackerTotal.total_intel, true));
+            var defenderTotal = adic[BattleLogManager.Process.HPManager.Ev.key(Defencer, -1)];
             if (info.isBoss)
             {
                 var hdic = pm.paramMap["param"].hash["HP"] as Dictionary<string, BattleLogManager.Process.HPManager.EvHP>;
@@ -649,23 +649,23 @@ public class BattleEventList_Intro : BattleEventListBase
                     startC.addTask(new BattleEventListBase.ChangeHP(0, maxHp, maxHp));
                     startC.addTask(new BattleEventListBase.ChangeHP(1, ihp, hp));
                 }
-                if (b != null)
+                if (defenderTotal != null)
                 {
                     // ボス戦はR側のステータス表示が異なる
-                    startC.addTask(new BattleEventListBase.ChangeValue(BattleEventListBase.ChangeValue.Target.BushoParam, "R_B_ATK", b.total_atk, true));
-                    startC.addTask(new BattleEventListBase.ChangeValue(BattleEventListBase.ChangeValue.Target.BushoParam, "R_B_DEF", b.total_def, true));
-                    startC.addTask(new BattleEventListBase.ChangeValue(BattleEventListBase.ChangeValue.Target.BushoParam, "R_B_INT", b.total_intel, true));
+                    startC.addTask(new BattleEventListBase.ChangeValue(BattleEventListBase.ChangeValue.Target.BushoParam, "R_B_ATK", defenderTotal.total_atk, true));
+                    startC.addTask(new BattleEventListBase.ChangeValue(BattleEventListBase.ChangeValue.Target.BushoParam, "R_B_DEF", defenderTotal.total_def, true));
+                    startC.addTask(new BattleEventListBase.ChangeValue(BattleEventListBase.ChangeValue.Target.BushoParam, "R_B_INT", defenderTotal.total_intel, true));
                 }
                 startC.addTask(new BattleEventListBase.SetAttribute("R_B_SP", info.logManager.getMonsterAttributeInitial()));
                 startC.addTask(new BattleEventListBase.ChangeValue("R_B_RND", "d", false));
                 startC.addTask(new BattleEventListBase.SetGrade("R_B_GRD", 1));
             }
-            else if (b != null)
+            else if (defenderTotal != null)
             {
                 // The trailing false is passed only for the defender's stats in a normal battle.
-                startC.addTask(new BattleEventListBase.ChangeValue(BattleEventListBase.ChangeValue.Target.PlayerParam, "R_ATK", b.total_atk, false));
-                startC.addTask(new BattleEventListBase.ChangeValue(BattleEventListBase.ChangeValue.Target.PlayerParam, "R_DEF", b.total_def, false));
-                startC.addTask(new BattleEventListBase.ChangeValue(BattleEventListBase.ChangeValue.Target.PlayerParam, "R_INT", b.total_intel, false));
+                startC.addTask(new BattleEventListBase.ChangeValue(BattleEventListBase.ChangeValue.Target.PlayerParam, "R_ATK", defenderTotal.total_atk, false));
+                startC.addTask(new BattleEventListBase.ChangeValue(BattleEventListBase.ChangeValue.Target.PlayerParam, "R_DEF", defenderTotal.total_def, false));
+                startC.addTask(new BattleEventListBase.ChangeValue(BattleEventListBase.ChangeValue.Target.PlayerParam, "R_INT", defenderTotal.total_intel, false));
             }
         }
         startC.addTask(new BattleEventListBase.SetAttribute("L_B_SP", "H"));
