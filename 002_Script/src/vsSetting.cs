@@ -221,8 +221,8 @@ public class vsSetting : UnityEngine.MonoBehaviour {
         // The quick battle button is optional in the layout. Update and builderHierarchy check
         // goSimpleVsButton_ for null.
         if (!(transform == null)) {
-            UIButton uIButton = this.goSimpleVsButton_ = transform.GetComponent<UIButton>();
-            uIButton.scriptWithMethodToInvoke = this;
+            UIButton simpleVsButton = this.goSimpleVsButton_ = transform.GetComponent<UIButton>();
+            simpleVsButton.scriptWithMethodToInvoke = this;
         }
         this.effScalingShaderAdditive_ = UnityEngine.Shader.Find("Particles With Scaling/Additive");
         this.effScalingShaderAlphaBlended_ = UnityEngine.Shader.Find("Particles With Scaling/Alpha Blended");
