@@ -125,24 +125,24 @@ public class vsSetting : UnityEngine.MonoBehaviour {
             client.getDeckBonus(delegate(object result) {
                 HashAccessor h = new HashAccessor((System.Collections.Hashtable)result);
                 UnityEngine.GameObject original = SceneResources.load<UnityEngine.GameObject>("bonusIcon_sp");
-                UnityEngine.GameObject obj = (UnityEngine.GameObject)UnityEngine.Object.Instantiate(original, new UnityEngine.Vector3(-330f, 280f, -1f), UnityEngine.Quaternion.identity);
+                UnityEngine.GameObject bonusIcon = (UnityEngine.GameObject)UnityEngine.Object.Instantiate(original, new UnityEngine.Vector3(-330f, 280f, -1f), UnityEngine.Quaternion.identity);
                 Configs.LayoutType layout = ServiceLocator<Configs>.Instance.Layout;
                 // The icon and its label get separate offsets for the Low layout and for every
                 // other layout.
                 if (layout == Configs.LayoutType.Low) {
-                    obj.transform.localPosition = new UnityEngine.Vector3(204f, 174f, -1f);
-                    obj.transform.FindChild("politic/font18").localPosition = new UnityEngine.Vector3(-24f, -22f, -1f);
+                    bonusIcon.transform.localPosition = new UnityEngine.Vector3(204f, 174f, -1f);
+                    bonusIcon.transform.FindChild("politic/font18").localPosition = new UnityEngine.Vector3(-24f, -22f, -1f);
                 } else {
-                    obj.transform.localPosition = new UnityEngine.Vector3(300f, 234f, -1f);
-                    obj.transform.FindChild("politic/font18").localPosition = new UnityEngine.Vector3(-56f, -40f, -1f);
+                    bonusIcon.transform.localPosition = new UnityEngine.Vector3(300f, 234f, -1f);
+                    bonusIcon.transform.FindChild("politic/font18").localPosition = new UnityEngine.Vector3(-56f, -40f, -1f);
                 }
                 UnityEngine.Camera cam = this.transform.FindChild("/MainCamera").GetComponent<UnityEngine.Camera>();
                 // Each repeat-collider in the icon is given the main camera for its ray tests,
                 // otherwise it cannot hit-test on this screen.
-                MakeMiscComponent.SetColliderCallbackRepeatRecursiveDelegate(obj.transform, delegate(ColliderCallbackRepeat child) {
+                MakeMiscComponent.SetColliderCallbackRepeatRecursiveDelegate(bonusIcon.transform, delegate(ColliderCallbackRepeat child) {
                     child.RayCamera = cam;
                 }, true);
-                obj.GetComponent<DeckBonusIcon>().setUp(result);
+                bonusIcon.GetComponent<DeckBonusIcon>().setUp(result);
                 System.Collections.Hashtable hash = h.getHash("deck");
                 this.deckBonus_ = new System.Collections.Generic.Dictionary<string, System.Collections.Hashtable>();
                 // Flattens deck, then slot, into slot id to bonus table. Slots with the id "empty"
@@ -154,11 +154,11 @@ public class vsSetting : UnityEngine.MonoBehaviour {
                     foreach (System.Collections.DictionaryEntry slotEntry in deckHash)
                     {
                         System.Collections.Hashtable slotHash = (System.Collections.Hashtable)slotEntry.Value;
-                        string text = slotHash["id"].ToString();
-                        if (text != "empty") {
+                        string slotId = slotHash["id"].ToString();
+                        if (slotId != "empty") {
                             System.Collections.Hashtable bonusHash = (System.Collections.Hashtable)slotHash["bonus"];
                             if (bonusHash != null && bonusHash.Count > 0) {
-                                this.deckBonus_.Add(text, bonusHash);
+                                this.deckBonus_.Add(slotId, bonusHash);
                             }
                         }
                     }
@@ -189,9 +189,9 @@ public class vsSetting : UnityEngine.MonoBehaviour {
         this.userStatus_ = Singleton<UserStatus>.Instance;
         GlobalCamera gmObject = ServiceLocator<GloabalObjectRead>.Instance.StatusObject;
         if (gmObject != null) {
-            StatusView component = gmObject.GetComponent<StatusView>();
-            component.enableGotoMypage(false);
-            component.setTimerView(false);
+            StatusView statusView = gmObject.GetComponent<StatusView>();
+            statusView.enableGotoMypage(false);
+            statusView.setTimerView(false);
         }
         this.effResource = SceneResources.load<UnityEngine.GameObject>("eff_Round_SkipBattle");
         this.setUp();
@@ -336,9 +336,9 @@ public class vsSetting : UnityEngine.MonoBehaviour {
             this.countryPanel_.SetActiveRecursively(false);
             this.decisiveBattlePanel_.transform.localPosition = MakeMiscComponent.invisibleScreenPos_;
             if (this.toLog_ == null) {
-                UnityEngine.GameObject obj = this.toLog_ = (UnityEngine.GameObject)UnityEngine.Object.Instantiate(SceneResources.load<UnityEngine.GameObject>("toLog"));
-                obj.GetComponent<UIButton>().scriptWithMethodToInvoke = this;
-                UnityEngine.Transform transform = obj.transform;
+                UnityEngine.GameObject toLogButton = this.toLog_ = (UnityEngine.GameObject)UnityEngine.Object.Instantiate(SceneResources.load<UnityEngine.GameObject>("toLog"));
+                toLogButton.GetComponent<UIButton>().scriptWithMethodToInvoke = this;
+                UnityEngine.Transform transform = toLogButton.transform;
                 transform.parent = this.decisiveBattlePanel_.transform;
                 transform.localPosition = new UnityEngine.Vector3(22f, -190f, 0f);
             }
@@ -992,8 +992,8 @@ public class vsSetting : UnityEngine.MonoBehaviour {
     /// </summary>
     private System.Collections.IEnumerator executeSkipBattle() {
         this.visibleRanking(true);
-        UnityEngine.AsyncOperation ret = ServiceLocator<RegularGarbageCollector>.Instance.unloadUnusedAssets(true);
-        while (!ret.isDone) {
+        UnityEngine.AsyncOperation unloadOperation = ServiceLocator<RegularGarbageCollector>.Instance.unloadUnusedAssets(true);
+        while (!unloadOperation.isDone) {
             yield return null;
         }
         this.soundPlayer_.sePlay("se067");
@@ -1091,11 +1091,11 @@ public class vsSetting : UnityEngine.MonoBehaviour {
                     foreach (System.Collections.DictionaryEntry slotEntry in deckHash)
                     {
                         System.Collections.Hashtable slotHash = (System.Collections.Hashtable)slotEntry.Value;
-                        string text = slotHash["id"].ToString();
-                        if (text != "empty") {
+                        string slotId = slotHash["id"].ToString();
+                        if (slotId != "empty") {
                             System.Collections.Hashtable bonusHash = (System.Collections.Hashtable)slotHash["bonus"];
                             if (bonusHash != null && bonusHash.Count > 0) {
-                                this.deckBonus_.Add(text, bonusHash);
+                                this.deckBonus_.Add(slotId, bonusHash);
                             }
                         }
                     }
@@ -1188,9 +1188,9 @@ public class vsSetting : UnityEngine.MonoBehaviour {
             if (null != rewardMenuWindow) {
                 UnityEngine.Transform transform = rewardMenuWindow.transform;
                 transform.localPosition = new UnityEngine.Vector3(0f, 0f, transform.localPosition.z);
-                SkipBattleRewardMenuWindow component = rewardMenuWindow.GetComponent<SkipBattleRewardMenuWindow>();
-                if (null != component) {
-                    component.setReward(mergedRewardHash);
+                SkipBattleRewardMenuWindow rewardMenu = rewardMenuWindow.GetComponent<SkipBattleRewardMenuWindow>();
+                if (null != rewardMenu) {
+                    rewardMenu.setReward(mergedRewardHash);
                 }
             }
         });
