@@ -595,22 +595,22 @@ public class vsSetting : UnityEngine.MonoBehaviour {
         if (this.skipBattleFlag) {
             return;
         }
-        string text = string.Empty;
-        System.Collections.Generic.Dictionary<string, int> dictionary = new System.Collections.Generic.Dictionary<string, int>();
+        string shortCostType = string.Empty;
+        System.Collections.Generic.Dictionary<string, int> costAmounts = new System.Collections.Generic.Dictionary<string, int>();
         foreach (Cost cost in this.player_.cost_.CostList) {
             if (this.userStatus_.getResourceValue(cost.ResourceName) < cost.Amount) {
-                text = cost.Type;
+                shortCostType = cost.Type;
                 break;
             }
             // Dictionary.Add throws if two costs name the same resource.
-            dictionary.Add(cost.ResourceName, cost.Amount);
+            costAmounts.Add(cost.ResourceName, cost.Amount);
         }
-        if (text.Length > 0) {
-            PoliticCostEmptyMsg.costEmptyWindowFromResourceName(text, "VS_MSG_COSTEMPTY", delegate(WindowController.WindowResult result) {
+        if (shortCostType.Length > 0) {
+            PoliticCostEmptyMsg.costEmptyWindowFromResourceName(shortCostType, "VS_MSG_COSTEMPTY", delegate(WindowController.WindowResult result) {
             });
             return;
         }
-        this.cache_.Cost = dictionary;
+        this.cache_.Cost = costAmounts;
         // An empty tactics deck still lets the player go ahead, but only after confirming a
         // warning.
         if (this.player_.IsTacticsEmpty) {
@@ -640,21 +640,21 @@ public class vsSetting : UnityEngine.MonoBehaviour {
         if (this.skipBattleFlag) {
             return;
         }
-        string text = string.Empty;
-        System.Collections.Generic.Dictionary<string, int> dictionary = new System.Collections.Generic.Dictionary<string, int>();
+        string shortCostType = string.Empty;
+        System.Collections.Generic.Dictionary<string, int> costAmounts = new System.Collections.Generic.Dictionary<string, int>();
         foreach (Cost cost in this.player_.cost_.CostList) {
             if (this.userStatus_.getResourceValue(cost.ResourceName) < cost.Amount) {
-                text = cost.Type;
+                shortCostType = cost.Type;
                 break;
             }
-            dictionary.Add(cost.ResourceName, cost.Amount);
+            costAmounts.Add(cost.ResourceName, cost.Amount);
         }
-        if (text.Length > 0) {
-            PoliticCostEmptyMsg.costEmptyWindowFromResourceName(text, "VS_MSG_COSTEMPTY", delegate(WindowController.WindowResult result) {
+        if (shortCostType.Length > 0) {
+            PoliticCostEmptyMsg.costEmptyWindowFromResourceName(shortCostType, "VS_MSG_COSTEMPTY", delegate(WindowController.WindowResult result) {
             });
             return;
         }
-        this.cache_.Cost = dictionary;
+        this.cache_.Cost = costAmounts;
         this.lockAdversaryObj(true);
         if (this.player_.IsTacticsEmpty) {
             System.Collections.Hashtable @params = new System.Collections.Hashtable
@@ -972,9 +972,9 @@ public class vsSetting : UnityEngine.MonoBehaviour {
     /// Then it calls ret.
     /// </summary>
     private void checkUserLevelUp(vsSetting.CheckDelegate ret) {
-        StatusView instance = StatusView.Instance;
-        if (instance != null && instance.canLevelup) {
-            instance.startLevelup(false, delegate {
+        StatusView statusView = StatusView.Instance;
+        if (statusView != null && statusView.canLevelup) {
+            statusView.startLevelup(false, delegate {
                 this.checkUserLevelUp(ret);
             });
         } else {
@@ -1027,13 +1027,13 @@ public class vsSetting : UnityEngine.MonoBehaviour {
             }
         };
         UnityEngine.Debug.Log("------Battle VS/Tenkawakeme/Siege Mode-------");
-        vsSettingCache instance = Singleton<vsSettingCache>.Instance;
+        vsSettingCache cache = Singleton<vsSettingCache>.Instance;
         // Read back from the cache that was just written, so the server request uses this battle's
         // enemy and item.
-        string raivalId = instance.EnemyToken;
-        string itemId = instance.ArtifactName;
+        string raivalId = cache.EnemyToken;
+        string itemId = cache.ArtifactName;
         bool isTenkawakeme = Singleton<vsSettingCache>.Instance.IsDecisiveBattle;
-        bool isBot = instance.IsBot;
+        bool isBot = cache.IsBot;
         System.Collections.Hashtable feed = null;
         ServiceLocator<RpcQueue>.Instance.reliable(delegate(object sender) {
             BattleApiClient battleApiClient = new BattleApiClient();
