@@ -77,53 +77,53 @@ public class DeckSale_Tactics : MonoBehaviour
 		{
 			postCallback();
 		});
-		GameObject gameObject = SceneResources.load<GameObject>("saleTacticsName2");
+		GameObject rowPrefab = SceneResources.load<GameObject>("saleTacticsName2");
 		if (deckBack_ == null)
 		{
 			deckBack_ = Deck2Back.Instance;
 		}
 		for (int i = 0; i < 8; i++)
 		{
-			GameObject gameObject2 = (GameObject)UnityEngine.Object.Instantiate(gameObject, Vector3.zero, Quaternion.identity);
-			DeckSaleTacticsObj component = gameObject2.GetComponent<DeckSaleTacticsObj>();
-			float num = 0f;
+			GameObject rowObject = (GameObject)UnityEngine.Object.Instantiate(rowPrefab, Vector3.zero, Quaternion.identity);
+			DeckSaleTacticsObj component = rowObject.GetComponent<DeckSaleTacticsObj>();
+			float buttonSign = 0f;
 			// The first four rows put their buttons on the negative side and the last four on the
 			// positive side, so the buttons of the lower rows stay inside the panel.
-			num = ((i >= 4) ? 1 : (-1));
+			buttonSign = ((i >= 4) ? 1 : (-1));
 			resoMode_ = component.resoMode_;
 			// The two layout modes differ only in row spacing and button offset: 42 and 85 in mode
 			// 0, 62 and 95 otherwise.
 			if (component.resoMode_ == 0)
 			{
-				gameObject2.transform.position = nameRootPos_.position + new Vector3(-50f, i * -42, 20f);
+				rowObject.transform.position = nameRootPos_.position + new Vector3(-50f, i * -42, 20f);
 				Vector3 localPosition = component.addButton_.transform.localPosition;
-				localPosition.y = 85f * num;
+				localPosition.y = 85f * buttonSign;
 				component.addButton_.transform.localPosition = localPosition;
 				localPosition = component.subButton_.transform.localPosition;
-				localPosition.y = 85f * num;
+				localPosition.y = 85f * buttonSign;
 				component.subButton_.transform.localPosition = localPosition;
 				localPosition = component.maxButton_.transform.localPosition;
-				localPosition.y = 85f * num;
+				localPosition.y = 85f * buttonSign;
 				component.maxButton_.transform.localPosition = localPosition;
 				localPosition = component.minButton_.transform.localPosition;
-				localPosition.y = 85f * num;
+				localPosition.y = 85f * buttonSign;
 				component.minButton_.transform.localPosition = localPosition;
 			}
 			else
 			{
-				gameObject2.transform.position = nameRootPos_.position + new Vector3(-70f, i * -62, 20f);
-				Vector3 localPosition2 = component.addButton_.transform.localPosition;
-				localPosition2.y = 95f * num;
-				component.addButton_.transform.localPosition = localPosition2;
-				localPosition2 = component.subButton_.transform.localPosition;
-				localPosition2.y = 95f * num;
-				component.subButton_.transform.localPosition = localPosition2;
-				localPosition2 = component.maxButton_.transform.localPosition;
-				localPosition2.y = 95f * num;
-				component.maxButton_.transform.localPosition = localPosition2;
-				localPosition2 = component.minButton_.transform.localPosition;
-				localPosition2.y = 95f * num;
-				component.minButton_.transform.localPosition = localPosition2;
+				rowObject.transform.position = nameRootPos_.position + new Vector3(-70f, i * -62, 20f);
+				Vector3 localPosition = component.addButton_.transform.localPosition;
+				localPosition.y = 95f * buttonSign;
+				component.addButton_.transform.localPosition = localPosition;
+				localPosition = component.subButton_.transform.localPosition;
+				localPosition.y = 95f * buttonSign;
+				component.subButton_.transform.localPosition = localPosition;
+				localPosition = component.maxButton_.transform.localPosition;
+				localPosition.y = 95f * buttonSign;
+				component.maxButton_.transform.localPosition = localPosition;
+				localPosition = component.minButton_.transform.localPosition;
+				localPosition.y = 95f * buttonSign;
+				component.minButton_.transform.localPosition = localPosition;
 			}
 			component.setIndex(i + 1);
 			component.setRemoveCallback(delegate(CharacterConflateFablic fablic, bool fast)
@@ -145,12 +145,12 @@ public class DeckSale_Tactics : MonoBehaviour
 					{
 						// Points already earned plus the points in the current selection, compared
 						// with the limit passed back as kokudaka.
-						int num2 = (int)deliveryPoint_ + deckSale_.NowDeriveryPoint;
+						int totalPoint = (int)deliveryPoint_ + deckSale_.NowDeriveryPoint;
 						// The shortfall is divided as a float and rounded up by CeilToInt;
 						// OnePrice must be non-zero. Example: total 130, limit 100, one price 20
 						// gives 30/20 = 1.5, rounded up to 2, so the row drops by two cards.
-						int num3 = Mathf.CeilToInt((num2 - kokudaka) / nameList_[saleTacticsIndex_[baseObj]].OnePrice);
-						nameList_[saleTacticsIndex_[baseObj]].addAmount(-1 * num3);
+						int overCount = Mathf.CeilToInt((totalPoint - kokudaka) / nameList_[saleTacticsIndex_[baseObj]].OnePrice);
+						nameList_[saleTacticsIndex_[baseObj]].addAmount(-1 * overCount);
 						calcPrice();
 					});
 				}
@@ -179,8 +179,8 @@ public class DeckSale_Tactics : MonoBehaviour
 			});
 			nameList_.Add(component);
 			// Rows start hidden and are shown only when a card is dropped into that slot.
-			gameObject2.SetActiveRecursively(false);
-			gameObject2.transform.parent = nameRootPos_;
+			rowObject.SetActiveRecursively(false);
+			rowObject.transform.parent = nameRootPos_;
 		}
 	}
 
@@ -236,30 +236,30 @@ public class DeckSale_Tactics : MonoBehaviour
 			}
 			else
 			{
-				TacticsStatus tacticsStatus2 = (TacticsStatus)characterConflateFablic.ParentBase.Status;
+				TacticsStatus tacticsStatus = (TacticsStatus)characterConflateFablic.ParentBase.Status;
 				// A kind with no stock left cannot be listed at all.
-				if (tacticsStatus2.Amount == 0)
+				if (tacticsStatus.Amount == 0)
 				{
 					characterConflateFablic.returnBase(false);
 					isOverAmount();
 					return;
 				}
-				int num;
+				int freeRow;
 				// Finds the first inactive row; rows fill from the top, so the first gap is the
 				// next free slot.
-				for (num = 0; nameList_[num].gameObject.active; num++)
+				for (freeRow = 0; nameList_[freeRow].gameObject.active; freeRow++)
 				{
 				}
 				// Every row is taken; the card goes back without being listed.
-				if (num >= nameList_.Count)
+				if (freeRow >= nameList_.Count)
 				{
 					characterConflateFablic.returnBase(false);
 					return;
 				}
-				nameList_[num].gameObject.SetActiveRecursively(true);
-				nameList_[num].closeChangeAmountButton();
-				nameList_[num].setText(characterConflateFablic, 1, isSale_);
-				saleTacticsIndex_.Add(characterConflateFablic.ParentBase, num);
+				nameList_[freeRow].gameObject.SetActiveRecursively(true);
+				nameList_[freeRow].closeChangeAmountButton();
+				nameList_[freeRow].setText(characterConflateFablic, 1, isSale_);
+				saleTacticsIndex_.Add(characterConflateFablic.ParentBase, freeRow);
 			}
 			calcPrice();
 			if (!isSale_)
@@ -296,12 +296,12 @@ public class DeckSale_Tactics : MonoBehaviour
 			{
 				nameList_[i].gameObject.SetActiveRecursively(true);
 				nameList_[i].closeChangeAmountButton();
-				int index2 = list[i].index_;
-				if (i != index2)
+				int oldIndex = list[i].index_;
+				if (i != oldIndex)
 				{
 					// The row content is copied down from its old slot; rows already in place are
 					// left as they are.
-					nameList_[i].setText(nameList_[index2], isSale_);
+					nameList_[i].setText(nameList_[oldIndex], isSale_);
 					saleTacticsIndex_[list[i].baseObj_] = i;
 				}
 			}
@@ -362,8 +362,8 @@ public class DeckSale_Tactics : MonoBehaviour
 		Hashtable hashtable = new Hashtable();
 		hashtable.Add("DialogCode", "DECK_MSG_WARNING_MAXCOUNT_SALETACTICSCOUNT");
 		Hashtable hashtable2 = hashtable;
-		GameObject gameObject = ServiceLocator<WindowController>.Instance.createMessageWindow(MessageWindow.MessageWindowSize.s, MessageWindow.MessageWindowType.c, hashtable2, true, false, true, null);
-		gameObject.GetComponentInChildren<SpriteText>().Text = Singleton<MessageTableAccessor>.Instance.getMessage("DECK_MSG_WARNING_MAXCOUNT_SALETACTICSCOUNT");
+		GameObject messageWindow = ServiceLocator<WindowController>.Instance.createMessageWindow(MessageWindow.MessageWindowSize.s, MessageWindow.MessageWindowType.c, hashtable2, true, false, true, null);
+		messageWindow.GetComponentInChildren<SpriteText>().Text = Singleton<MessageTableAccessor>.Instance.getMessage("DECK_MSG_WARNING_MAXCOUNT_SALETACTICSCOUNT");
 	}
 
 	private void createPostMark()
@@ -429,9 +429,9 @@ public class DeckSale_Tactics : MonoBehaviour
 		ServiceLocator<SoundPlayer>.Instance.sePlay("se053");
 		// Rows are removed from the last one up, so each removal's re-layout does not shift rows
 		// that have not been visited yet.
-		for (int num = nameList_.Count - 1; num > -1; num--)
+		for (int rowIndex = nameList_.Count - 1; rowIndex > -1; rowIndex--)
 		{
-			nameList_[num].removeTactics(false);
+			nameList_[rowIndex].removeTactics(false);
 		}
 	}
 
@@ -480,32 +480,32 @@ public class DeckSale_Tactics : MonoBehaviour
 				ServiceLocator<RpcQueue>.Instance.reliable(delegate(object sender)
 				{
 					WebApiClient webApiClient = (WebApiClient)sender;
-					webApiClient.sellTactics(sendTable, delegate(object result1)
+					webApiClient.sellTactics(sendTable, delegate(object reply)
 					{
-						if (result1 != null)
+						if (reply != null)
 						{
-							HashAccessor hashAccessor = new HashAccessor((Hashtable)result1);
-							int num = hashAccessor.getInt("sellPrice");
-							Hashtable hash = hashAccessor.getHash("tactics");
-							for (int num2 = nameList_.Count - 1; num2 > -1; num2--)
+							HashAccessor hashAccessor = new HashAccessor((Hashtable)reply);
+							int sellPrice = hashAccessor.getInt("sellPrice");
+							Hashtable soldTactics = hashAccessor.getHash("tactics");
+							for (int rowIndex = nameList_.Count - 1; rowIndex > -1; rowIndex--)
 							{
-								nameList_[num2].removeTactics(true);
+								nameList_[rowIndex].removeTactics(true);
 							}
-							HashAccessor hashAccessor2 = new HashAccessor(hash);
-							foreach (CharacterConflateBase item2 in tacticsList)
+							HashAccessor soldTacticsAccessor = new HashAccessor(soldTactics);
+							foreach (CharacterConflateBase tacticsBase in tacticsList)
 							{
 								// A kind missing from the reply is skipped; the other kinds and
 								// the later refresh, gold and result steps still run.
-								if (!hash.ContainsKey(item2.Status.Id))
+								if (!soldTactics.ContainsKey(tacticsBase.Status.Id))
 								{
 									continue;
 								}
-								int num3 = hashAccessor2.getInt(item2.Status.Id);
-								TacticsStatus tacticsStatus = new TacticsStatus((TacticsStatus)item2.Status);
+								int soldAmount = soldTacticsAccessor.getInt(tacticsBase.Status.Id);
+								TacticsStatus tacticsStatus = new TacticsStatus((TacticsStatus)tacticsBase.Status);
 								// Stock is reduced by the count the server reports, not by the
 								// amount that was requested.
-								tacticsStatus.Amount -= num3;
-								item2.refresh(tacticsStatus);
+								tacticsStatus.Amount -= soldAmount;
+								tacticsBase.refresh(tacticsStatus);
 							}
 							deckScene_.cards_.renewView();
 							if (deckBack_ != null)
@@ -514,7 +514,7 @@ public class DeckSale_Tactics : MonoBehaviour
 							}
 							calcPrice();
 							// Gold is added using the sellPrice returned by the server.
-							Singleton<UserStatus>.Instance.addResourceValue(UserStatus.resourcesGoldKeyName_g, num);
+							Singleton<UserStatus>.Instance.addResourceValue(UserStatus.resourcesGoldKeyName_g, sellPrice);
 							deckSale_.changeHaveMoney();
 							ServiceLocator<WindowController>.Instance.createMessageWindowCM(string.Format(msgTable.getMessage("DECK_MSG_SALETACTICS_RESULT"), count, prevMoney, deckSale_.haveMoney), true, false, true, null);
 						}
@@ -550,41 +550,41 @@ public class DeckSale_Tactics : MonoBehaviour
 					tacticsList.Add(item.Key);
 				}
 				DedicateOfMaterials dedicateOfMaterials = new GameObject().AddComponent<DedicateOfMaterials>();
-				dedicateOfMaterials.dedicateTactics(hashtable, delegate(bool isSucceed, Hashtable result1)
+				dedicateOfMaterials.dedicateTactics(hashtable, delegate(bool isSucceed, Hashtable reply)
 				{
 					UnityEngine.Debug.Log("dedicate is " + isSucceed);
-					if (result1 != null && isSucceed)
+					if (reply != null && isSucceed)
 					{
 						// Amounts are copied out before the rows are cleared, because removing the
 						// rows resets them.
 						Dictionary<CharacterConflateBase, int> dictionary = new Dictionary<CharacterConflateBase, int>();
 						onDeliveryDeleting_ = true;
 						UnityEngine.Debug.Log("onDeliveryDeliting true");
-						foreach (CharacterConflateBase item2 in tacticsList)
+						foreach (CharacterConflateBase tacticsBase in tacticsList)
 						{
-							int value = nameList_[saleTacticsIndex_[item2]].Amount;
-							dictionary.Add(item2, value);
+							int amount = nameList_[saleTacticsIndex_[tacticsBase]].Amount;
+							dictionary.Add(tacticsBase, amount);
 						}
-						for (int num = nameList_.Count - 1; num > -1; num--)
+						for (int rowIndex = nameList_.Count - 1; rowIndex > -1; rowIndex--)
 						{
-							nameList_[num].removeTactics(true);
+							nameList_[rowIndex].removeTactics(true);
 						}
-						foreach (KeyValuePair<CharacterConflateBase, int> item3 in dictionary)
+						foreach (KeyValuePair<CharacterConflateBase, int> deliveredEntry in dictionary)
 						{
-							TacticsStatus tacticsStatus = new TacticsStatus((TacticsStatus)item3.Key.Status);
-							tacticsStatus.Amount -= item3.Value;
-							item3.Key.refresh(tacticsStatus);
+							TacticsStatus tacticsStatus = new TacticsStatus((TacticsStatus)deliveredEntry.Key.Status);
+							tacticsStatus.Amount -= deliveredEntry.Value;
+							deliveredEntry.Key.refresh(tacticsStatus);
 						}
 						deckScene_.cards_.renewView();
 						if (deckBack_ != null)
 						{
 							deckBack_.SetMode(Deck2Back.DECK_MODE.DECK_MODE_TACTICS_DELIVERY_STOCK);
 						}
-						HashAccessor hashAccessor = new HashAccessor(result1);
-						Hashtable hash = hashAccessor.getHash("myRank");
-						Hashtable hash2 = hashAccessor.getHash("dedication");
+						HashAccessor hashAccessor = new HashAccessor(reply);
+						Hashtable myRankHash = hashAccessor.getHash("myRank");
+						Hashtable dedicationHash = hashAccessor.getHash("dedication");
 						// The reply numbers arrive as doubles and are cast down to int.
-						deckSale_.setDeliveryRank((int)(double)hash["rank"], (int)(double)hash2["point"], (int)(double)hash2["limit"]);
+						deckSale_.setDeliveryRank((int)(double)myRankHash["rank"], (int)(double)dedicationHash["point"], (int)(double)dedicationHash["limit"]);
 					}
 				});
 			}
