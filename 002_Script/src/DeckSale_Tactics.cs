@@ -82,7 +82,7 @@ public class DeckSale_Tactics : MonoBehaviour
 		{
 			deckBack_ = Deck2Back.Instance;
 		}
-		for (int i = 0; i < 8; i++)
+		for (int i = 0; i < maxCount_; i++)
 		{
 			GameObject rowObject = (GameObject)UnityEngine.Object.Instantiate(rowPrefab, Vector3.zero, Quaternion.identity);
 			DeckSaleTacticsObj component = rowObject.GetComponent<DeckSaleTacticsObj>();
@@ -208,10 +208,10 @@ public class DeckSale_Tactics : MonoBehaviour
 		CharacterConflateFablic characterConflateFablic = salePost_Tactics.PostCharacterList[count - 1];
 		// A new kind may only join while fewer than eight kinds are listed; an extra drop is sent
 		// back and the limit dialog is shown.
-		if (!saleTacticsIndex_.ContainsKey(characterConflateFablic.ParentBase) && saleTacticsIndex_.Count >= 8)
+		if (!saleTacticsIndex_.ContainsKey(characterConflateFablic.ParentBase) && saleTacticsIndex_.Count >= maxCount_)
 		{
 			characterConflateFablic.returnBase(false);
-			deckSale_.maxCountDialog(8);
+			deckSale_.maxCountDialog(maxCount_);
 			return;
 		}
 		// A full-size card is a fresh drop; it is shrunk to 0.95 so that later callbacks, which
@@ -361,8 +361,7 @@ public class DeckSale_Tactics : MonoBehaviour
 	{
 		Hashtable hashtable = new Hashtable();
 		hashtable.Add("DialogCode", "DECK_MSG_WARNING_MAXCOUNT_SALETACTICSCOUNT");
-		Hashtable hashtable2 = hashtable;
-		GameObject messageWindow = ServiceLocator<WindowController>.Instance.createMessageWindow(MessageWindow.MessageWindowSize.s, MessageWindow.MessageWindowType.c, hashtable2, true, false, true, null);
+		GameObject messageWindow = ServiceLocator<WindowController>.Instance.createMessageWindow(MessageWindow.MessageWindowSize.s, MessageWindow.MessageWindowType.c, hashtable, true, false, true, null);
 		messageWindow.GetComponentInChildren<SpriteText>().Text = Singleton<MessageTableAccessor>.Instance.getMessage("DECK_MSG_WARNING_MAXCOUNT_SALETACTICSCOUNT");
 	}
 
