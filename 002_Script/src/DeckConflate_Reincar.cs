@@ -176,9 +176,9 @@ public class DeckConflate_Reincar : DeckConflate {
 			"\n",
 			this.msgTable_.getMessage("DECK_MSG_CONFLATE_RIGHT")
 		});
-		GameObject gameObject = ServiceLocator<WindowController>.Instance.createMessageWindowBM(msg, true, false, true, null);
-		MessageWindow component = gameObject.GetComponent<MessageWindow>();
-		component.OkButtonCallback = new MessageWindow.MessageWindowCallback(delegate {
+		GameObject windowObject = ServiceLocator<WindowController>.Instance.createMessageWindowBM(msg, true, false, true, null);
+		MessageWindow messageWindow = windowObject.GetComponent<MessageWindow>();
+		messageWindow.OkButtonCallback = new MessageWindow.MessageWindowCallback(delegate {
 			// The buttons are disabled on confirm so the request cannot be sent twice or the
 			// screen closed mid-request.
 			this.conflateDecision_.SetControlState(UIButton.CONTROL_STATE.DISABLED);
@@ -200,75 +200,75 @@ public class DeckConflate_Reincar : DeckConflate {
 				oldList.Add(reincarId, reincarSkillTable.getParam(reincarId, index));
 			}
 		}
-		List<string> list = new List<string>();
-		List<string> list2 = new List<string>();
-		foreach(string current in reincarSkillTable.Keys) {
-			int index2 = reincarSkillTable.indexOf(current, newGrade);
-			if(index2 != -1) {
+		List<string> grownSkills = new List<string>();
+		List<string> newSkills = new List<string>();
+		foreach(string skillId in reincarSkillTable.Keys) {
+			int newIndex = reincarSkillTable.indexOf(skillId, newGrade);
+			if(newIndex != -1) {
 				// A skill present at both grades is listed as grown only when its parameter
 				// changed. A skill present only at the new grade is listed as newly learned.
-				if(oldList.ContainsKey(current)) {
-					if(oldList[current] != reincarSkillTable.getParam(current, index2)) {
-						list.Add(current);
+				if(oldList.ContainsKey(skillId)) {
+					if(oldList[skillId] != reincarSkillTable.getParam(skillId, newIndex)) {
+						grownSkills.Add(skillId);
 					}
 				}
 				else {
-					list2.Add(current);
+					newSkills.Add(skillId);
 				}
 			}
 		}
-		if(0 < list.Count || 0 < list2.Count) {
+		if(0 < grownSkills.Count || 0 < newSkills.Count) {
 			MessageTableAccessor messageTable = Singleton<MessageTableAccessor>.Instance;
-			string empty = string.Empty;
-			if(0 < list2.Count) {
-				string m = messageTable.getMessage("DECK_MSG_CONFLATE_NEWREINCARSKILL_PRE");
-				string m2 = messageTable.getMessage("DECK_MSG_CONFLATE_NEWREINCARSKILL_POST");
-				List<string> list3 = new List<string>();
+			string message = string.Empty;
+			if(0 < newSkills.Count) {
+				string newSkillPrefix = messageTable.getMessage("DECK_MSG_CONFLATE_NEWREINCARSKILL_PRE");
+				string newSkillSuffix = messageTable.getMessage("DECK_MSG_CONFLATE_NEWREINCARSKILL_POST");
+				List<string> newSkillNames = new List<string>();
 				// Color strings wrap the skill names so they show yellow, then reset to white.
-				list3.Add(Color.yellow.ToString());
-				foreach(string current2 in list2) {
-					list3.Add(messageTable.getMessage(reincarSkillTable.getNameId(current2)));
-					list3.Add(" ");
+				newSkillNames.Add(Color.yellow.ToString());
+				foreach(string newSkillId in newSkills) {
+					newSkillNames.Add(messageTable.getMessage(reincarSkillTable.getNameId(newSkillId)));
+					newSkillNames.Add(" ");
 				}
-				list3.Add(Color.white.ToString());
-				empty = DeckConflate.buildString(new object[]
+				newSkillNames.Add(Color.white.ToString());
+				message = DeckConflate.buildString(new object[]
 				                                 {
-					m,
+					newSkillPrefix,
 					" ",
-					DeckConflate.buildString(list3.ToArray()),
-					m2,
+					DeckConflate.buildString(newSkillNames.ToArray()),
+					newSkillSuffix,
 					"\n"
 				});
 			}
-			if(0 < list.Count) {
-				string m3 = messageTable.getMessage("DECK_MSG_CONFLATE_GROWREINCARSKILL_PRE");
-				string m4 = messageTable.getMessage("DECK_MSG_CONFLATE_GROWREINCARSKILL_POST");
-				List<string> list4 = new List<string>();
-				list4.Add(Color.yellow.ToString());
-				foreach(string current3 in list) {
-					list4.Add(messageTable.getMessage(reincarSkillTable.getNameId(current3)));
-					list4.Add(" ");
+			if(0 < grownSkills.Count) {
+				string grownSkillPrefix = messageTable.getMessage("DECK_MSG_CONFLATE_GROWREINCARSKILL_PRE");
+				string grownSkillSuffix = messageTable.getMessage("DECK_MSG_CONFLATE_GROWREINCARSKILL_POST");
+				List<string> grownSkillNames = new List<string>();
+				grownSkillNames.Add(Color.yellow.ToString());
+				foreach(string grownSkillId in grownSkills) {
+					grownSkillNames.Add(messageTable.getMessage(reincarSkillTable.getNameId(grownSkillId)));
+					grownSkillNames.Add(" ");
 				}
-				list4.Add(Color.white.ToString());
-				empty = DeckConflate.buildString(new object[]
+				grownSkillNames.Add(Color.white.ToString());
+				message = DeckConflate.buildString(new object[]
 				                                 {
-					empty,
-					m3,
+					message,
+					grownSkillPrefix,
 					" ",
-					DeckConflate.buildString(list4.ToArray()),
-					m4
+					DeckConflate.buildString(grownSkillNames.ToArray()),
+					grownSkillSuffix
 				});
 			}
-			empty = DeckConflate.buildString(new object[]
+			message = DeckConflate.buildString(new object[]
 			                                 {
-				empty,
+				message,
 				"\n",
 				messageTable.getMessage("SP_MSG_DECK_MSG_CONFLATE_REINCARSKILL_DETAIL")
 			});
 			Hashtable ht = new Hashtable {
 				{
 					"DirectMessage",
-					empty
+					message
 				}
 			};
 			ServiceLocator<WindowController>.Instance.createMessageWindow(MessageWindow.MessageWindowSize.s, MessageWindow.MessageWindowType.c, ht, true, false, false, callback);
@@ -285,20 +285,20 @@ public class DeckConflate_Reincar : DeckConflate {
 		}
 		CharacterStatus baseStatus = (CharacterStatus)this.rootFablic_.ParentBase.Status;
 		CharacterStatus leafStatus = (CharacterStatus)this.leafPost.PostCharacterList[0].ParentBase.Status;
-		string text = string.Empty;
+		string errorMessageId = string.Empty;
 		// These checks repeat the filter client-side before calling the server. On any error, the
 		// leaf cards return to the list.
 		if(baseStatus.BaseCardId != leafStatus.BaseCardId && !DeckScene.checkWildCard(leafStatus)) {
-			text = "DECK_MSG_ERROR_EVOBASEID";
+			errorMessageId = "DECK_MSG_ERROR_EVOBASEID";
 		}
 		else if(baseStatus.Id == leafStatus.Id) {
-			text = "DECK_MSG_ERROR_REINCARID";
+			errorMessageId = "DECK_MSG_ERROR_REINCARID";
 		}
 		else if(baseStatus.Level < baseStatus.MaxLevel) {
-			text = "DECK_MSG_ERROR_REINCARMAXLEVEL";
+			errorMessageId = "DECK_MSG_ERROR_REINCARMAXLEVEL";
 		}
-		if(text.Length != 0) {
-			DeckMode.createClientError(text, delegate {
+		if(errorMessageId.Length != 0) {
+			DeckMode.createClientError(errorMessageId, delegate {
 				foreach(CharacterConflateFablic current in this.leafPost.PostCharacterList) {
 					current.returnBase(false);
 				}
@@ -311,7 +311,7 @@ public class DeckConflate_Reincar : DeckConflate {
 		this.deckScene_.preview_.setPreview(this.rootFablic_, DeckMode.Mode.Conflate_Reincarnation);
 		this.isEvolutionEffect_ = true;
 		ServiceLocator<RpcQueue>.Instance.predicable(delegate(object sender) {
-			CharacterConflatePreview_Character component = ((GameObject)((Component)this.transform.parent.parent.FindChild("preview").FindChild("Character")).gameObject).GetComponent<CharacterConflatePreview_Character>();
+			CharacterConflatePreview_Character component = ((Component)this.transform.parent.parent.FindChild("preview").FindChild("Character")).gameObject.GetComponent<CharacterConflatePreview_Character>();
 			component.protect.SetControlState(UIButton.CONTROL_STATE.DISABLED);
 			component.protectRelease.SetControlState(UIButton.CONTROL_STATE.DISABLED);
 			int baseId = int.Parse(baseStatus.Id);
@@ -344,10 +344,10 @@ public class DeckConflate_Reincar : DeckConflate {
 					}
 					return;
 				}
-				Hashtable hash = hashAccessor.getHash("usedResources");
+				Hashtable usedResources = hashAccessor.getHash("usedResources");
 				// Gold and items are spent locally only when the server's usedResources applies.
 				// If that fails, the effect is skipped and the close button is re-enabled.
-				if(!this.useResources(hash)) {
+				if(!this.useResources(usedResources)) {
 					this.isEvolutionEffect_ = false;
 					if(null != this.closeButton_) {
 						this.closeButton_.SetControlState(UIButton.CONTROL_STATE.NORMAL);
@@ -355,10 +355,10 @@ public class DeckConflate_Reincar : DeckConflate {
 					return;
 				}
 				int grade = hashAccessor.getInt("grade");
-				Hashtable hash2 = hashAccessor.getHash("learningSkills");
+				Hashtable learningSkills = hashAccessor.getHash("learningSkills");
 				// An empty learningSkills table means no skill was learned. That selects the plain
 				// success effect instead of the skill effect.
-				base.StartCoroutine(this.Effect(grade, result, (hash2.Count == 0) ? false : true, delegate {
+				base.StartCoroutine(this.Effect(grade, result, (learningSkills.Count == 0) ? false : true, delegate {
 					this.deleteLeafCards();
 					this.common.moneyObj.setHaveMoney(StatusView.Status.getResourceValue(UserStatus.resourcesGoldKeyName_g));
 				    if (result) {
@@ -377,49 +377,48 @@ public class DeckConflate_Reincar : DeckConflate {
 				            // is (-256, 512, 0).
 				            var rendering = Instantiate(this.characterRootResource_, new Vector3(-(texture.width >> 1), (texture.height >> 1), 0), Quaternion.identity) as GameObject;
 				            rendering.renderer.material.mainTexture = texture;
-							PackedSprite component2 = rendering.GetComponentInChildren<PackedSprite>();
-							if(null != component2) {
+							PackedSprite reincarMark = rendering.GetComponentInChildren<PackedSprite>();
+							if(null != reincarMark) {
 								// The child sprite is shown only once the character has
 								// reincarnated at least once.
-								Compatibility.setActive(component2.gameObject, 0 < status.ReincarnationCount);
+								Compatibility.setActive(reincarMark.gameObject, 0 < status.ReincarnationCount);
 							}
 				            var rs = new RenderingSnapshot();
 				            // Only one snapshot is kept. The previous render texture is released
 				            // before the new one replaces it.
 				            this.deleteRenderTexture();
 				            this.renderingSnapshot_ = rs;
-							rs.process(rendering, texture.width, texture.height, RenderTextureFormat.ARGB32, delegate(Texture texture1) {
-				                successWin.NewTexture = texture1 as RenderTexture;
+							rs.process(rendering, texture.width, texture.height, RenderTextureFormat.ARGB32, delegate(Texture snapshotTexture) {
+				                successWin.NewTexture = snapshotTexture as RenderTexture;
 							}, 0f);
 						});
-						string msg1 = this.msgTable_.getMessage("DECK_MSG_GRADE");
-						string msg2 = this.msgTable_.getMessage("DECK_MSG_LEVEL");
+						string gradeLabel = this.msgTable_.getMessage("DECK_MSG_GRADE");
+						string levelLabel = this.msgTable_.getMessage("DECK_MSG_LEVEL");
 						string resultText = DeckConflate.buildString(new object[]
 						                                       {
-							msg1,
+							gradeLabel,
 							baseStatus.ReincarnationGrade,
 							" ",
-							msg2,
+							levelLabel,
 							" ",
 							baseStatus.Level,
 							" ",
 							this.msgTable_.getMessage("DECK_MSG_ARROW"),
 							" ",
-							msg1,
+							gradeLabel,
 							CharacterStatus.toReincarnationGrade(grade),
 							"  ",
-							msg2,
+							levelLabel,
 							" ",
 							status.Level,
 							"\n",
 							this.msgTable_.getMessage("DECK_MSG_CONFLATE_GROWCHARACTER")
 						});
-						if(hash2.Count != 0) {
+						if(learningSkills.Count != 0) {
 							resultText = resultText + "\n\n" + this.msgTable_.getMessage("DECK_MSG_EVOLUTION_NEWSKILL");
-							foreach(DictionaryEntry dictionaryEntry in hash2) {
-								Hashtable hashtable = (Hashtable)dictionaryEntry.Value;
-								string previous = resultText;
-								resultText = previous + "\n" + this.msgTable_.getMessage(this.skillTable_.getName(hashtable["id"].ToString())) + " " + this.msgTable_.getMessage("DECK_MSG_EVO_NEWSKILL_LEARN");
+							foreach(DictionaryEntry dictionaryEntry in learningSkills) {
+								Hashtable learnedSkill = (Hashtable)dictionaryEntry.Value;
+								resultText = resultText + "\n" + this.msgTable_.getMessage(this.skillTable_.getName(learnedSkill["id"].ToString())) + " " + this.msgTable_.getMessage("DECK_MSG_EVO_NEWSKILL_LEARN");
 							}
 						}
 						resultText = resultText + "\n" + this.msgTable_.getMessage("DECK_MSG_REINCARNATION_LOST_POTION") + "\n";
@@ -444,9 +443,9 @@ public class DeckConflate_Reincar : DeckConflate {
 								"DECK_MSG_CONFLATE_RESULT"
 							}
 						};
-						GameObject gameObject = ServiceLocator<WindowController>.Instance.createMessageWindow(MessageWindow.MessageWindowSize.s, MessageWindow.MessageWindowType.c, ht, true, false, true, null);
-						SpriteText component2 = gameObject.GetComponentInChildren<SpriteText>();
-						component2.Text = this.msgTable_.getMessage("DECK_MSG_REINCARNATION_FAILD");
+						GameObject windowObject = ServiceLocator<WindowController>.Instance.createMessageWindow(MessageWindow.MessageWindowSize.s, MessageWindow.MessageWindowType.c, ht, true, false, true, null);
+						SpriteText messageText = windowObject.GetComponentInChildren<SpriteText>();
+						messageText.Text = this.msgTable_.getMessage("DECK_MSG_REINCARNATION_FAILD");
 						ServiceLocator<SoundPlayer>.Instance.sePlay("se064");
 					}
 				}));
@@ -609,14 +608,14 @@ public class DeckConflate_Reincar : DeckConflate {
 
 	private int getSuccessOdds(CharacterStatus root, CharacterStatus food)
 	{
-		int num = food.Grade;
+		int gradeKey = food.Grade;
 		if(DeckScene.checkWildCard(food)) {
 			// A wildcard's grade is not used for the lookup. Its CharacterCode is mapped to a
 			// grade-like key counting down from 65536, so code 65535 becomes 2 and code 65536
 			// becomes 1.
-			num = 65536 - food.CharacterCode + 1;
+			gradeKey = 65536 - food.CharacterCode + 1;
 		}
-		return Singleton<CharacterGradeTableAccessor>.Instance.getSuccessPercentageMin(root.Grade, num);
+		return Singleton<CharacterGradeTableAccessor>.Instance.getSuccessPercentageMin(root.Grade, gradeKey);
 	}
 
 	public override void doubleClick(CharacterConflateFablic fablicObj, bool se)
