@@ -171,19 +171,19 @@ public class DeckEquip_Evo : DeckConflate
 	public void evolutionFablicRun()
 	{
 		ServiceLocator<SoundPlayer>.Instance.sePlay("se062");
-		string text = string.Empty;
+		string confirmText = string.Empty;
 		if (useItemId_.Length == 0)
 		{
-			text = msgTable_.getMessage("DECK_MSG_EQUIP_EVOLUTION_CONFIRMATION");
+			confirmText = msgTable_.getMessage("DECK_MSG_EQUIP_EVOLUTION_CONFIRMATION");
 		}
 		else
 		{
 			ItemsTableAccessor items = Singleton<ItemsTableAccessor>.Instance;
 			string itemId = Singleton<PotionTableAccessor>.Instance.getItemId(useItemId_);
-			text = string.Format(msgTable_.getMessage("DECK_MSG_EQUIP_EVOLUTION_CONFIRMATIONITEM"), items.getName(itemId), items.getDesc(itemId));
+			confirmText = string.Format(msgTable_.getMessage("DECK_MSG_EQUIP_EVOLUTION_CONFIRMATIONITEM"), items.getName(itemId), items.getDesc(itemId));
 		}
 		// The confirmation shows current gold and gold after the cost is paid.
-		string message = DeckConflate.buildString(text, "\n", msgTable_.getMessage("SYSTEM_MSG_GOLD"), common.moneyObj.HaveMoney, msgTable_.getMessage("DECK_MSG_ARROW"), common.moneyObj.HaveMoney - moneyCost_, "\n", msgTable_.getMessage("DECK_MSG_CONFLATE_RIGHT"));
+		string message = DeckConflate.buildString(confirmText, "\n", msgTable_.getMessage("SYSTEM_MSG_GOLD"), common.moneyObj.HaveMoney, msgTable_.getMessage("DECK_MSG_ARROW"), common.moneyObj.HaveMoney - moneyCost_, "\n", msgTable_.getMessage("DECK_MSG_CONFLATE_RIGHT"));
 		UnityEngine.GameObject window = ServiceLocator<WindowController>.Instance.createMessageWindowBM(message, true, false, true, null);
 		window.GetComponent<MessageWindow>().OkButtonCallback = delegate
 		{
@@ -204,25 +204,25 @@ public class DeckEquip_Evo : DeckConflate
 		}
 		EquipStatus baseStatus = (EquipStatus)rootFablic_.ParentBase.Status;
 		EquipStatus equipStatus = (EquipStatus)leafPost.PostCharacterList[0].ParentBase.Status;
-		string text = string.Empty;
+		string errorMessageId = string.Empty;
 		if (baseStatus.BaseCardId != equipStatus.BaseCardId && !DeckScene.checkWildCard(equipStatus))
 		{
-			text = "DECK_MSG_ERROR_EVOBASEID";
+			errorMessageId = "DECK_MSG_ERROR_EVOBASEID";
 		}
 		else if (baseStatus.Id == equipStatus.Id)
 		{
-			text = "DECK_MSG_ERROR_EVOID";
+			errorMessageId = "DECK_MSG_ERROR_EVOID";
 		}
 		else if (baseStatus.Level < baseStatus.MaxLevel)
 		{
-			text = "DECK_MSG_ERROR_EVOMAXLEVEL";
+			errorMessageId = "DECK_MSG_ERROR_EVOMAXLEVEL";
 		}
 		// The checks below are in priority order and only the first failure is reported. Any
 		// failure sends every posted card back to the list without animation, and no request is
 		// sent.
-		if (text.Length > 0)
+		if (errorMessageId.Length > 0)
 		{
-			DeckMode.createClientError(text, delegate
+			DeckMode.createClientError(errorMessageId, delegate
 			{
 				foreach (CharacterConflateFablic postCharacter in leafPost.PostCharacterList)
 				{
@@ -292,8 +292,8 @@ public class DeckEquip_Evo : DeckConflate
 						}
 						else
 						{
-							System.Collections.Hashtable hash = hashAccessor.getHash("usedResources");
-							if (!useResources(hash))
+							System.Collections.Hashtable usedResources = hashAccessor.getHash("usedResources");
+							if (!useResources(usedResources))
 							{
 								isEvolutionEffect_ = false;
 								if (closeButton_ != null)
@@ -304,48 +304,48 @@ public class DeckEquip_Evo : DeckConflate
 							else
 							{
 								int newgrade = hashAccessor.getInt("grade");
-								System.Collections.Hashtable hash2 = hashAccessor.getHash("learningSkills");
+								System.Collections.Hashtable learningSkills = hashAccessor.getHash("learningSkills");
 								// The callback runs only after the effect has ended or been
 								// skipped. That is when the material is removed, gold refreshed
 								// and the result window shown.
-								StartCoroutine(Effect(newgrade, result, hash2.Count > 0, delegate
+								StartCoroutine(Effect(newgrade, result, learningSkills.Count > 0, delegate
 								{
 									deleteLeafCards();
 									common.moneyObj.setHaveMoney(StatusView.Status.getResourceValue(UserStatus.resourcesGoldKeyName_g));
 									if (result)
 									{
-										UnityEngine.GameObject gameObject = ServiceLocator<WindowController>.Instance.create("evoSuccessWindow", "DeckEvo", null, true, false, true, null);
-										EvoSuccessWindow component2 = gameObject.GetComponent<EvoSuccessWindow>();
-										EquipStatus equipStatus2 = (EquipStatus)setNewStatus(hashAccessor.getHash("equipData"));
-										component2.OldEquipTexture = rootCard;
-										GameObjectUtil.SetActiveRecursively(component2.oldCardObj_.gameObject, false);
-										component2.oldCardObj_.active = false;
-										string imageName = equipTable_.getImageName(equipStatus2.BaseCardId, equipStatus2.Grade);
-										string assetName = equipTable_.getAssetName(equipStatus2.BaseCardId, equipStatus2.Grade);
+										UnityEngine.GameObject windowObject = ServiceLocator<WindowController>.Instance.create("evoSuccessWindow", "DeckEvo", null, true, false, true, null);
+										EvoSuccessWindow successWindow = windowObject.GetComponent<EvoSuccessWindow>();
+										EquipStatus newStatus = (EquipStatus)setNewStatus(hashAccessor.getHash("equipData"));
+										successWindow.OldEquipTexture = rootCard;
+										GameObjectUtil.SetActiveRecursively(successWindow.oldCardObj_.gameObject, false);
+										successWindow.oldCardObj_.active = false;
+										string imageName = equipTable_.getImageName(newStatus.BaseCardId, newStatus.Grade);
+										string assetName = equipTable_.getAssetName(newStatus.BaseCardId, newStatus.Grade);
 										ServiceLocator<AsyncAssetLoader>.Instance.load(assetName, imageName, string.Empty, delegate(UnityEngine.Texture2D texture)
 										{
-											component2.NewEquipTexture = texture;
-											GameObjectUtil.SetActiveRecursively(component2.newCardObj_.gameObject, false);
+											successWindow.NewEquipTexture = texture;
+											GameObjectUtil.SetActiveRecursively(successWindow.newCardObj_.gameObject, false);
 										});
-										string @string = msgTable_.getMessage("DECK_MSG_GRADE");
-										string string2 = msgTable_.getMessage("DECK_MSG_LEVEL");
+										string gradeLabel = msgTable_.getMessage("DECK_MSG_GRADE");
+										string levelLabel = msgTable_.getMessage("DECK_MSG_LEVEL");
 										// Old grade and level come from the status captured before
 										// the request. New grade and level come from the server
 										// reply.
-										string message = DeckConflate.buildString(@string, baseStatus.Grade, " ", string2, " ", baseStatus.Level, " ", msgTable_.getMessage("DECK_MSG_ARROW"), " ", @string, newgrade, "  ", string2, " ", equipStatus2.Level, "\n", msgTable_.getMessage("DECK_MSG_CONFLATE_GROWEQUIPMENT"));
+										string message = DeckConflate.buildString(gradeLabel, baseStatus.Grade, " ", levelLabel, " ", baseStatus.Level, " ", msgTable_.getMessage("DECK_MSG_ARROW"), " ", gradeLabel, newgrade, "  ", levelLabel, " ", newStatus.Level, "\n", msgTable_.getMessage("DECK_MSG_CONFLATE_GROWEQUIPMENT"));
 										// Each learned skill adds one line, looked up by its "id"
 										// entry.
-										if (hash2.Count > 0)
+										if (learningSkills.Count > 0)
 										{
 											message = message + "\n\n" + msgTable_.getMessage("DECK_MSG_EVOLUTION_NEWSKILL");
-											foreach (System.Collections.DictionaryEntry item in hash2)
+											foreach (System.Collections.DictionaryEntry item in learningSkills)
 											{
-												System.Collections.Hashtable hashtable2 = (System.Collections.Hashtable)item.Value;
-												message = message + "\n" + msgTable_.getMessage(skillTable_.getName(hashtable2["id"].ToString())) + " " + msgTable_.getMessage("DECK_MSG_EVO_NEWSKILL_LEARN");
+												System.Collections.Hashtable learnedSkill = (System.Collections.Hashtable)item.Value;
+												message = message + "\n" + msgTable_.getMessage(skillTable_.getName(learnedSkill["id"].ToString())) + " " + msgTable_.getMessage("DECK_MSG_EVO_NEWSKILL_LEARN");
 											}
 										}
-										component2.msgText_.Text = message;
-										component2.callback_ = delegate
+										successWindow.msgText_.Text = message;
+										successWindow.callback_ = delegate
 										{
 											deckScene_.mode_.changeMode(DeckMode.Mode.Make);
 											if (DeckConflate.deckBack_.Mode == Deck2Back.DECK_MODE.DECK_MODE_EQUIP_EVOLUTION)
@@ -357,11 +357,10 @@ public class DeckEquip_Evo : DeckConflate
 									}
 									else
 									{
-										System.Collections.Hashtable hashtable3 = new System.Collections.Hashtable();
-										hashtable3.Add("DialogCode", "DECK_MSG_CONFLATE_RESULT");
-										System.Collections.Hashtable param = hashtable3;
-										UnityEngine.GameObject gameObject2 = ServiceLocator<WindowController>.Instance.createMessageWindow(MessageWindow.MessageWindowSize.s, MessageWindow.MessageWindowType.c, param, true, false, true, null);
-										gameObject2.GetComponentInChildren<SpriteText>().Text = msgTable_.getMessage("DECK_MSG_EVOLUTION_FAILD");
+										System.Collections.Hashtable param = new System.Collections.Hashtable();
+										param.Add("DialogCode", "DECK_MSG_CONFLATE_RESULT");
+										UnityEngine.GameObject windowObject = ServiceLocator<WindowController>.Instance.createMessageWindow(MessageWindow.MessageWindowSize.s, MessageWindow.MessageWindowType.c, param, true, false, true, null);
+										windowObject.GetComponentInChildren<SpriteText>().Text = msgTable_.getMessage("DECK_MSG_EVOLUTION_FAILD");
 										ServiceLocator<SoundPlayer>.Instance.sePlay("se064");
 									}
 								}));
@@ -532,19 +531,19 @@ public class DeckEquip_Evo : DeckConflate
 
 	protected override void deleteLeafCards()
 	{
-		System.Collections.Generic.List<CharacterConflateBase> list = new System.Collections.Generic.List<CharacterConflateBase>();
+		System.Collections.Generic.List<CharacterConflateBase> deletedBases = new System.Collections.Generic.List<CharacterConflateBase>();
 		// The loop runs over a copy, so it is unaffected if returnBase alters the post list.
-		System.Collections.Generic.List<CharacterConflateFablic> list2 = new System.Collections.Generic.List<CharacterConflateFablic>(leafPost.PostCharacterList);
-		foreach (CharacterConflateFablic item in list2)
+		System.Collections.Generic.List<CharacterConflateFablic> leafFablics = new System.Collections.Generic.List<CharacterConflateFablic>(leafPost.PostCharacterList);
+		foreach (CharacterConflateFablic item in leafFablics)
 		{
 			item.returnBase(false);
-			list.Add(item.ParentBase);
+			deletedBases.Add(item.ParentBase);
 		}
-		deckScene_.cards_.equips_.deleteCards(list, true);
+		deckScene_.cards_.equips_.deleteCards(deletedBases, true);
 		deckScene_.cards_.renewView();
 		// The owned-equipment count drops by the number of cards removed, for example -1 for a
 		// single material.
-		Singleton<UserStatus>.Instance.addEquipCount(-1 * list.Count);
+		Singleton<UserStatus>.Instance.addEquipCount(-1 * deletedBases.Count);
 	}
 
 	private int getCost()
