@@ -286,54 +286,54 @@ public class InventoryItemPopup : MonoBehaviour
 
 		enableParam(costS_g, true);
         
-        SpriteText num = costS_g.transform.Find("key").gameObject.GetComponent<SpriteText>();
-		num.Text = text;
+        SpriteText keyText = costS_g.transform.Find("key").gameObject.GetComponent<SpriteText>();
+		keyText.Text = text;
 	}
 
 	private void costSAS(string text){
 		enableParam(costSAS_g, true);
 
-        SpriteText num = costSAS_g.transform.Find("value").gameObject.GetComponent<SpriteText>();
-		num.Text = text;
+        SpriteText valueText = costSAS_g.transform.Find("value").gameObject.GetComponent<SpriteText>();
+		valueText.Text = text;
 	}
 	
 	private void costSAP(int amount){
 		enableParam(costSAP_g, true);
 		
-		ShopItemResource num = costSAP_g.transform.Find("resource").GetComponent<ShopItemResource>();
-		num.Amount = amount;
+		ShopItemResource resourceObj = costSAP_g.transform.Find("resource").GetComponent<ShopItemResource>();
+		resourceObj.Amount = amount;
 	}
 	
 	private void costSAP(string type, int amount){
 		enableParam(costSAP_g, true);
 		
-		ShopItemResource num = costSAP_g.transform.Find("resource").GetComponent<ShopItemResource>();
-		num.Amount = amount;
-		num.setIcon(type);
+		ShopItemResource resourceObj = costSAP_g.transform.Find("resource").GetComponent<ShopItemResource>();
+		resourceObj.Amount = amount;
+		resourceObj.setIcon(type);
 	}
 	
 	private void costSAII(string res1, string res2){
 		enableParam(costSAII_g, true);
 		
-		ShopItemResource num1 = costSAII_g.transform.Find("resource1").GetComponent<ShopItemResource>();
-		num1.setIcon(res1);
+		ShopItemResource firstResourceObj = costSAII_g.transform.Find("resource1").GetComponent<ShopItemResource>();
+		firstResourceObj.setIcon(res1);
 		
-		ShopItemResource num2 = costSAII_g.transform.Find("resource2").GetComponent<ShopItemResource>();
-		num2.setIcon(res2);
+		ShopItemResource secondResourceObj = costSAII_g.transform.Find("resource2").GetComponent<ShopItemResource>();
+		secondResourceObj.setIcon(res2);
 	}
 	
 	private void costSAIS(string text){
 		enableParam(costSAIS_g, true);
         
-        SpriteText num = costSAIS_g.transform.Find("value").gameObject.GetComponent<SpriteText>();
-		num.Text = text;
+        SpriteText valueText = costSAIS_g.transform.Find("value").gameObject.GetComponent<SpriteText>();
+		valueText.Text = text;
 	}
 	
 	private void productAS(string text){
 		enableParam(productAS_g, true);
         
-        SpriteText num = productAS_g.transform.Find("value").gameObject.GetComponent<SpriteText>();
-		num.Text = text;
+        SpriteText valueText = productAS_g.transform.Find("value").gameObject.GetComponent<SpriteText>();
+		valueText.Text = text;
 	}
 	
 	private void productSAI(string key){
@@ -351,16 +351,16 @@ public class InventoryItemPopup : MonoBehaviour
         
         ShopItemResource iconObj = productSAP_g.transform.Find("resource").GetComponent<ShopItemResource>();
 		iconObj.setIcon(key);
-		ShopItemResource num = productSAP_g.transform.Find("resource").GetComponent<ShopItemResource>();
-        num.setIcon(key);
-		num.Amount = amount;
+		ShopItemResource amountObj = productSAP_g.transform.Find("resource").GetComponent<ShopItemResource>();
+        amountObj.setIcon(key);
+		amountObj.Amount = amount;
 	}
 	
 	private void productSAS(string text){
 		enableParam(productSAS_g, true);
         
-        SpriteText num = productSAS_g.transform.Find("value").gameObject.GetComponent<SpriteText>();
-		num.Text = text;
+        SpriteText valueText = productSAS_g.transform.Find("value").gameObject.GetComponent<SpriteText>();
+		valueText.Text = text;
 	}
     
     private void commonBuildingSize(string buildingTypeId) {
