@@ -57,22 +57,21 @@ public class PotionTableAccessor : TableAccessorCore
 		{
 			return ItemCategory.none;
 		}
-		var hashtable2 = new Hashtable();
-		hashtable2.Add("potion", ItemCategory.potion);
-		hashtable2.Add("doping", ItemCategory.doping);
-		hashtable2.Add("skill", ItemCategory.skill);
-		hashtable2.Add("gradeup", ItemCategory.gradeup);
-		hashtable2.Add("inheritskill", ItemCategory.inheritskill);
-		hashtable2.Add("ticket", ItemCategory.ticket);
-		hashtable2.Add("key", ItemCategory.key);
-		hashtable2.Add("dopingRemove", ItemCategory.dopingRemove);
-		hashtable2.Add("buildingFabric", ItemCategory.buildingFabric);
-		var hashtable3 = hashtable2;
-		if (!hashtable3.ContainsKey(hashtable["category"].ToString()))
+		var categoryMap = new Hashtable();
+		categoryMap.Add("potion", ItemCategory.potion);
+		categoryMap.Add("doping", ItemCategory.doping);
+		categoryMap.Add("skill", ItemCategory.skill);
+		categoryMap.Add("gradeup", ItemCategory.gradeup);
+		categoryMap.Add("inheritskill", ItemCategory.inheritskill);
+		categoryMap.Add("ticket", ItemCategory.ticket);
+		categoryMap.Add("key", ItemCategory.key);
+		categoryMap.Add("dopingRemove", ItemCategory.dopingRemove);
+		categoryMap.Add("buildingFabric", ItemCategory.buildingFabric);
+		if (!categoryMap.ContainsKey(hashtable["category"].ToString()))
 		{
 			return ItemCategory.none;
 		}
-		return (ItemCategory)hashtable3[hashtable["category"].ToString()];
+		return (ItemCategory)categoryMap[hashtable["category"].ToString()];
 	}
 
 	public ArrayList getUses(string key)
