@@ -343,9 +343,9 @@ public class DeckSortAndRefineCharacter : DeckSortAndRefine
 			// string compare acts like a numeric compare, e.g. "9" vs "12" becomes "09" vs "12".
 			// Descending: base2 is compared against base1.
 			int totalWidth = Mathf.Max(base1.Id.Length, base2.Id.Length);
-			string text = base1.Id.PadLeft(totalWidth, '0');
-			string text2 = base2.Id.PadLeft(totalWidth, '0');
-			return text2.CompareTo(text);
+			string lhs = base1.Id.PadLeft(totalWidth, '0');
+			string rhs = base2.Id.PadLeft(totalWidth, '0');
+			return rhs.CompareTo(lhs);
 		};
 	}
 	public void setRefineAll(DeckSortAndRefineParentButton parentButton)
