@@ -157,11 +157,11 @@ public class DeckChangeVoice : DeckModeObject
 		// 声優名を表示
 		voiceType_.Text = Singleton<MessageTableAccessor>.Instance.getMessage( "VOICE_ACTOR_MSG_CATEGORY_" + voiceTable_.getCategory(this.voiceId_).ToString("D2") );
 	
-		if(this.changeVoiceLineUp_.Count > 4){	// ﾍﾟｰｼﾞ追加時の対応
+		if(this.changeVoiceLineUp_.Count > voiceActorViewMax_){	// ﾍﾟｰｼﾞ追加時の対応
 			pageButton_.SetActiveRecursively( true );
 			// TotalPage holds the last zero-based page index, not a page count: 5 to 8 voices give
 			// 1, 9 to 12 give 2, and setPageNumber adds one for display.
-			TotalPage = (this.changeVoiceLineUp_.Count - 1)/4;
+			TotalPage = (this.changeVoiceLineUp_.Count - 1)/voiceActorViewMax_;
 			voiceChang_.PrevButton_.SetControlState( UIButton.CONTROL_STATE.DISABLED );
 		}
 		else{
@@ -280,8 +280,8 @@ public class DeckChangeVoice : DeckModeObject
 		// At most four entries are ever created. changePage reuses them by swapping VoiceId and
 		// hiding the spare ones, so actors_ never holds more than four.
 		int max = changeVoiceLineUp_.Count;
-		if(max > 4){
-			max = 4;
+		if(max > voiceActorViewMax_){
+			max = voiceActorViewMax_;
 		}
 
 		switch(ServiceLocator<Configs>.Instance.Layout){
@@ -372,8 +372,8 @@ public class DeckChangeVoice : DeckModeObject
 	{
 		// Example: with 6 voices on page 1, start is 4 and end is clamped from 8 to 6, so two
 		// entries show and two are hidden.
-		int start = NowPage * 4;
-		int end = (NowPage + 1) * 4;
+		int start = NowPage * voiceActorViewMax_;
+		int end = (NowPage + 1) * voiceActorViewMax_;
 		if( end > this.changeVoiceLineUp_.Count ){
 			end = this.changeVoiceLineUp_.Count;
 		}
@@ -381,7 +381,7 @@ public class DeckChangeVoice : DeckModeObject
 		CharacterStatus rootStatus = (CharacterStatus)fablic_.ParentBase.Status;
 		
 		setPageNumber();
-		for( int i=0; i<4; i++ )
+		for( int i=0; i<voiceActorViewMax_; i++ )
 		{
 			if( i < end - start ){
 				actors_[i].gameObject.SetActiveRecursively(true);
