@@ -314,8 +314,8 @@ public class DeckEquip_Conflate : DeckConflate
         spriteText.Text = message + "\n" + msgTable_.getMessage("SYSTEM_MSG_GOLD") + common.moneyObj.HaveMoney.ToString()
                                 + msgTable_.getMessage("DECK_MSG_ARROW") + (common.moneyObj.HaveMoney - moneyCost_).ToString();
 
-        SpriteText spriteText2 = panel.GetComponentInChildren<SpriteText>();
-        spriteText2.Text = spriteText2.Text + "\n" + msgTable_.getMessage("DECK_MSG_CONFLATE_RIGHT");
+        SpriteText messageText = panel.GetComponentInChildren<SpriteText>();
+        messageText.Text = messageText.Text + "\n" + msgTable_.getMessage("DECK_MSG_CONFLATE_RIGHT");
 
         panel.GetComponent<MessageWindow>().OkButtonCallback = delegate()
         {
@@ -337,9 +337,9 @@ public class DeckEquip_Conflate : DeckConflate
         EquipStatus baseStatus = (EquipStatus)rootFablic_.ParentBase.Status;
         int id = int.Parse(baseStatus.Id);
         ArrayList materials = new ArrayList();
-        foreach (CharacterConflateFablic obj in leafPost.PostCharacterList)
+        foreach (CharacterConflateFablic leafFablic in leafPost.PostCharacterList)
         {
-            materials.Add(int.Parse(obj.ParentBase.Status.Id));
+            materials.Add(int.Parse(leafFablic.ParentBase.Status.Id));
         }
 
         string messageCode = string.Empty;
@@ -358,9 +358,9 @@ public class DeckEquip_Conflate : DeckConflate
             DeckMode.createClientError(messageCode,
                 delegate()
                 {
-                    foreach (CharacterConflateFablic obj in leafPost.PostCharacterList)
+                    foreach (CharacterConflateFablic leafFablic in leafPost.PostCharacterList)
                     {
-                        obj.returnBase(false);
+                        leafFablic.returnBase(false);
                     }
                 }
             );
@@ -401,17 +401,17 @@ public class DeckEquip_Conflate : DeckConflate
 
                     List<int> deletes = new List<int>();
 
-                    foreach (DictionaryEntry obj in hash.getHash(useEquipIdsKey_))
+                    foreach (DictionaryEntry usedEquip in hash.getHash(useEquipIdsKey_))
                     {
-                        deletes.Add((int)(double)obj.Value);
+                        deletes.Add((int)(double)usedEquip.Value);
                     }
 
                     // Every material sent must appear in the server's used-id list. If one is
                     // missing, local cards are not deleted, which keeps the client from diverging
                     // from the server.
-                    foreach (int obj in materials)
+                    foreach (int materialId in materials)
                     {
-                        if (deletes.Contains(obj) == false)
+                        if (deletes.Contains(materialId) == false)
                         {
                             isConflateEffect_ = false;
                             return;
@@ -454,9 +454,9 @@ public class DeckEquip_Conflate : DeckConflate
 
                             GameObject panel;
 
-                            GameObject obj = (GameObject)GameObject.Instantiate(conflateRankObj_);
+                            GameObject rankObj = (GameObject)GameObject.Instantiate(conflateRankObj_);
                             // Rank animations are zero-based, while successRank starts at 1.
-                            obj.GetComponent<PackedSprite>().PlayAnim(successRank - 1);
+                            rankObj.GetComponent<PackedSprite>().PlayAnim(successRank - 1);
 
                             //レベルアップしている時はレベルが上がるエフェクト
                             if (addLevel > 0)
@@ -473,8 +473,8 @@ public class DeckEquip_Conflate : DeckConflate
                                         {
                                             panel = ServiceLocator<WindowController>.Instance.createMessageWindow(
                                                 MessageWindow.MessageWindowSize.m, MessageWindow.MessageWindowType.c, data, true, false, true, null);
-                                            obj.transform.parent = panel.transform;
-                                            obj.transform.localPosition = Vector3.up * 72.0f + Vector3.back;
+                                            rankObj.transform.parent = panel.transform;
+                                            rankObj.transform.localPosition = Vector3.up * 72.0f + Vector3.back;
 
                                             spriteText = panel.GetComponentInChildren<SpriteText>();
                                         }
@@ -483,8 +483,8 @@ public class DeckEquip_Conflate : DeckConflate
                                         {
                                             panel = ServiceLocator<WindowController>.Instance.createMessageWindow(
                                                 MessageWindow.MessageWindowSize.l, MessageWindow.MessageWindowType.c, data, true, false, true, null);
-                                            obj.transform.parent = panel.transform;
-                                            obj.transform.localPosition = Vector3.up * 92.0f + Vector3.back;
+                                            rankObj.transform.parent = panel.transform;
+                                            rankObj.transform.localPosition = Vector3.up * 92.0f + Vector3.back;
 
                                             spriteText = panel.GetComponentInChildren<SpriteText>();
                                             Vector3 pos = spriteText.transform.localPosition;
@@ -497,20 +497,20 @@ public class DeckEquip_Conflate : DeckConflate
                                 
 
                                 //現時点のステータスと変化後のステータスを↓で表現
-                                string atk1 = buildString(baseStatus.Atk ,
+                                string atkChange = buildString(baseStatus.Atk ,
                                                 msgTable_.getMessage("DECK_MSG_ARROW"),
                                                 newStatus.Atk);
                                 string atkUp = buildString(
                                                     (int)(double)param[atkKey_],
                                                     msgTable_.getMessage("DECK_MSG_UP"));
-                                string def1 = buildString(
+                                string defChange = buildString(
                                                     baseStatus.Def,
                                                     msgTable_.getMessage("DECK_MSG_ARROW"),
                                                     newStatus.Def);
                                 string defUp = buildString(
                                                     (int)(double)param[defKey_],
                                                     msgTable_.getMessage("DECK_MSG_UP"));
-                                string int1 = buildString(
+                                string intChange = buildString(
                                                     baseStatus.Int,
                                                     msgTable_.getMessage("DECK_MSG_ARROW"),
                                                     newStatus.Int);
@@ -522,9 +522,9 @@ public class DeckEquip_Conflate : DeckConflate
                                     buildString("\n",
                                         addLevel,
                                         msgTable_.getMessage("DECK_MSG_CONFLATE_LEVELUP_RESULT"), "\n",
-                                        msgTable_.getMessage("DECK_TACTICS_TYPE_ATK").PadRight(4), atk1.PadRight(12), atkUp.PadRight(10), "\n",
-                                        msgTable_.getMessage("DECK_TACTICS_TYPE_DEF").PadRight(4), def1.PadRight(12), defUp.PadRight(10), "\n",
-                                        msgTable_.getMessage("DECK_TACTICS_TYPE_INT").PadRight(4), int1.PadRight(12), intUp.PadRight(10));
+                                        msgTable_.getMessage("DECK_TACTICS_TYPE_ATK").PadRight(4), atkChange.PadRight(12), atkUp.PadRight(10), "\n",
+                                        msgTable_.getMessage("DECK_TACTICS_TYPE_DEF").PadRight(4), defChange.PadRight(12), defUp.PadRight(10), "\n",
+                                        msgTable_.getMessage("DECK_TACTICS_TYPE_INT").PadRight(4), intChange.PadRight(12), intUp.PadRight(10));
 
                                 // Reaching max level ends merging for this item. Confirming the
                                 // dialog leaves to Make mode.
@@ -555,8 +555,8 @@ public class DeckEquip_Conflate : DeckConflate
                                         {
                                             panel = ServiceLocator<WindowController>.Instance.createMessageWindow(
                                                 MessageWindow.MessageWindowSize.s, MessageWindow.MessageWindowType.c, data, true, false, true, null);
-                                            obj.transform.parent = panel.transform;
-                                            obj.transform.localPosition = Vector3.up * 50.0f + Vector3.back;
+                                            rankObj.transform.parent = panel.transform;
+                                            rankObj.transform.localPosition = Vector3.up * 50.0f + Vector3.back;
 
                                             spriteText = panel.GetComponentInChildren<SpriteText>();
                                         }
@@ -565,8 +565,8 @@ public class DeckEquip_Conflate : DeckConflate
                                         {
                                             panel = ServiceLocator<WindowController>.Instance.createMessageWindow(
                                                 MessageWindow.MessageWindowSize.m, MessageWindow.MessageWindowType.c, data, true, false, true, null);
-                                            obj.transform.parent = panel.transform;
-                                            obj.transform.localPosition = Vector3.up * 65.0f + Vector3.back;
+                                            rankObj.transform.parent = panel.transform;
+                                            rankObj.transform.localPosition = Vector3.up * 65.0f + Vector3.back;
 
                                             spriteText = panel.GetComponentInChildren<SpriteText>();
                                             Vector3 pos = spriteText.transform.localPosition;
@@ -641,10 +641,10 @@ public class DeckEquip_Conflate : DeckConflate
         // Iterates over a copy because returnBase removes the card from
         // leafPost.PostCharacterList.
         var list = new List<CharacterConflateFablic>(leafPost.PostCharacterList);
-        foreach (CharacterConflateFablic obj in list)
+        foreach (CharacterConflateFablic leafFablic in list)
         {
-            obj.returnBase(true);
-            deleteList.Add(obj.ParentBase);
+            leafFablic.returnBase(true);
+            deleteList.Add(leafFablic.ParentBase);
         }
         deckScene_.cards_.equips_.deleteCards(deleteList, true);
         deckScene_.cards_.renewView();
@@ -681,9 +681,9 @@ public class DeckEquip_Conflate : DeckConflate
         CharacterStatus baseStatus = (CharacterStatus)rootFablic_.ParentBase.Status;
         int id = int.Parse(baseStatus.Id);
         ArrayList materials = new ArrayList();
-        foreach (CharacterConflateFablic obj in leafPost.PostCharacterList)
+        foreach (CharacterConflateFablic leafFablic in leafPost.PostCharacterList)
         {
-            materials.Add(int.Parse(obj.ParentBase.Status.Id));
+            materials.Add(int.Parse(leafFablic.ParentBase.Status.Id));
         }
 
         string messageCode = string.Empty;
@@ -700,9 +700,9 @@ public class DeckEquip_Conflate : DeckConflate
             DeckMode.createClientError(messageCode,
                 delegate()
                 {
-                    foreach (CharacterConflateFablic obj in leafPost.PostCharacterList)
+                    foreach (CharacterConflateFablic leafFablic in leafPost.PostCharacterList)
                     {
-                        obj.returnBase(false);
+                        leafFablic.returnBase(false);
                     }
                 }
             );
@@ -730,14 +730,14 @@ public class DeckEquip_Conflate : DeckConflate
 
                     List<int> deletes = new List<int>();
 
-                    foreach (DictionaryEntry obj in hash.getHash(useEquipIdsKey_))
+                    foreach (DictionaryEntry usedEquip in hash.getHash(useEquipIdsKey_))
                     {
-                        deletes.Add((int)(double)obj.Value);
+                        deletes.Add((int)(double)usedEquip.Value);
                     }
 
-                    foreach (int obj in materials)
+                    foreach (int materialId in materials)
                     {
-                        if (deletes.Contains(obj) == false)
+                        if (deletes.Contains(materialId) == false)
                         {
                             return;
                         }
