@@ -82,26 +82,26 @@ public class DeckSortAndRefineCharacter : DeckSortAndRefine
 	protected override void sort()
 	{
 		// Comparators are chained in slot order: the first non-null slot that returns nonzero
-		// decides, so later slots only break ties. A null slot leaves num at its last value (0
+		// decides, so later slots only break ties. A null slot leaves order at its last value (0
 		// here, since a nonzero value already broke out). All slots null or equal gives 0 for the
 		// pair.
 		this.character.Sort(delegate(CardStatus x, CardStatus y)
 		{
-			int num = 0;
+			int order = 0;
 			int i = 0;
 			while (i < this.sortFunc_.Length)
 			{
 				if (this.sortFunc_[i] != null)
 				{
-					num = this.sortFunc_[i](x, y);
+					order = this.sortFunc_[i](x, y);
 				}
-				if (num != 0)
+				if (order != 0)
 				{
 					break;
 				}
 				i++;
 			}
-			return num;
+			return order;
 		});
 	}
 	protected override void refine()
@@ -110,17 +110,17 @@ public class DeckSortAndRefineCharacter : DeckSortAndRefine
 		// Null slots impose nothing, so with all slots null every card passes.
 		this.character.Refine(delegate(CardStatus x)
 		{
-			bool flag = true;
+			bool passes = true;
 			int i = 0;
 			while (i < this.refineFunc_.Length)
 			{
 				if (this.refineFunc_[i] != null)
 				{
-					flag &= this.refineFunc_[i](x);
+					passes &= this.refineFunc_[i](x);
 				}
 				i++;
 			}
-			return flag;
+			return passes;
 		});
 	}
 	public void setSortAtkDec(DeckSortAndRefineParentButton parentButton)
@@ -132,13 +132,13 @@ public class DeckSortAndRefineCharacter : DeckSortAndRefine
 		{
 			// Stats are widened to long before subtracting so the difference cannot overflow int,
 			// then folded to -1/0/1. Base2 minus base1 puts the larger value first.
-			long num = (long)((CharacterStatus)((object)base2)).Atk - (long)((CharacterStatus)((object)base1)).Atk;
+			long diff = (long)((CharacterStatus)((object)base2)).Atk - (long)((CharacterStatus)((object)base1)).Atk;
 			int result = 0;
-			if (num < 0L)
+			if (diff < 0L)
 			{
 				result = -1;
 			}
-			else if (num > 0L)
+			else if (diff > 0L)
 			{
 				result = 1;
 			}
@@ -150,13 +150,13 @@ public class DeckSortAndRefineCharacter : DeckSortAndRefine
 		this.sortFunc_[this.sortParentList_.IndexOf(parentButton)] = delegate(CardStatus base1, CardStatus base2)
 		{
 			// Same as the descending form but base1 minus base2, giving smallest first.
-			long num = (long)((CharacterStatus)((object)base1)).Atk - (long)((CharacterStatus)((object)base2)).Atk;
+			long diff = (long)((CharacterStatus)((object)base1)).Atk - (long)((CharacterStatus)((object)base2)).Atk;
 			int result = 0;
-			if (num < 0L)
+			if (diff < 0L)
 			{
 				result = -1;
 			}
-			else if (num > 0L)
+			else if (diff > 0L)
 			{
 				result = 1;
 			}
@@ -167,13 +167,13 @@ public class DeckSortAndRefineCharacter : DeckSortAndRefine
 	{
 		this.sortFunc_[this.sortParentList_.IndexOf(parentButton)] = delegate(CardStatus base1, CardStatus base2)
 		{
-			long num = (long)((CharacterStatus)((object)base2)).Def - (long)((CharacterStatus)((object)base1)).Def;
+			long diff = (long)((CharacterStatus)((object)base2)).Def - (long)((CharacterStatus)((object)base1)).Def;
 			int result = 0;
-			if (num < 0L)
+			if (diff < 0L)
 			{
 				result = -1;
 			}
-			else if (num > 0L)
+			else if (diff > 0L)
 			{
 				result = 1;
 			}
@@ -184,13 +184,13 @@ public class DeckSortAndRefineCharacter : DeckSortAndRefine
 	{
 		this.sortFunc_[this.sortParentList_.IndexOf(parentButton)] = delegate(CardStatus base1, CardStatus base2)
 		{
-			long num = (long)((CharacterStatus)((object)base1)).Def - (long)((CharacterStatus)((object)base2)).Def;
+			long diff = (long)((CharacterStatus)((object)base1)).Def - (long)((CharacterStatus)((object)base2)).Def;
 			int result = 0;
-			if (num < 0L)
+			if (diff < 0L)
 			{
 				result = -1;
 			}
-			else if (num > 0L)
+			else if (diff > 0L)
 			{
 				result = 1;
 			}
@@ -201,13 +201,13 @@ public class DeckSortAndRefineCharacter : DeckSortAndRefine
 	{
 		this.sortFunc_[this.sortParentList_.IndexOf(parentButton)] = delegate(CardStatus base1, CardStatus base2)
 		{
-			long num = (long)((CharacterStatus)((object)base2)).Int - (long)((CharacterStatus)((object)base1)).Int;
+			long diff = (long)((CharacterStatus)((object)base2)).Int - (long)((CharacterStatus)((object)base1)).Int;
 			int result = 0;
-			if (num < 0L)
+			if (diff < 0L)
 			{
 				result = -1;
 			}
-			else if (num > 0L)
+			else if (diff > 0L)
 			{
 				result = 1;
 			}
@@ -218,13 +218,13 @@ public class DeckSortAndRefineCharacter : DeckSortAndRefine
 	{
 		this.sortFunc_[this.sortParentList_.IndexOf(parentButton)] = delegate(CardStatus base1, CardStatus base2)
 		{
-			long num = (long)((CharacterStatus)((object)base1)).Int - (long)((CharacterStatus)((object)base2)).Int;
+			long diff = (long)((CharacterStatus)((object)base1)).Int - (long)((CharacterStatus)((object)base2)).Int;
 			int result = 0;
-			if (num < 0L)
+			if (diff < 0L)
 			{
 				result = -1;
 			}
-			else if (num > 0L)
+			else if (diff > 0L)
 			{
 				result = 1;
 			}
@@ -235,17 +235,17 @@ public class DeckSortAndRefineCharacter : DeckSortAndRefine
 	{
 		this.sortFunc_[this.sortParentList_.IndexOf(parentButton)] = delegate(CardStatus base1, CardStatus base2)
 		{
-			CharacterStatus characterStatus = (CharacterStatus)((object)base1);
-			CharacterStatus characterStatus2 = (CharacterStatus)((object)base2);
+			CharacterStatus status1 = (CharacterStatus)((object)base1);
+			CharacterStatus status2 = (CharacterStatus)((object)base2);
 			// Sum of Atk, Def and Int, computed in long so three large ints cannot overflow. E.g.
 			// 100+50+30=180 vs 90+90+10=190 gives 10, so the 190 card sorts first.
-			long num = (long)characterStatus2.Atk + (long)characterStatus2.Def + (long)characterStatus2.Int - ((long)characterStatus.Atk + (long)characterStatus.Def + (long)characterStatus.Int);
+			long diff = (long)status2.Atk + (long)status2.Def + (long)status2.Int - ((long)status1.Atk + (long)status1.Def + (long)status1.Int);
 			int result = 0;
-			if (num < 0L)
+			if (diff < 0L)
 			{
 				result = -1;
 			}
-			else if (num > 0L)
+			else if (diff > 0L)
 			{
 				result = 1;
 			}
@@ -256,16 +256,16 @@ public class DeckSortAndRefineCharacter : DeckSortAndRefine
 	{
 		this.sortFunc_[this.sortParentList_.IndexOf(parentButton)] = delegate(CardStatus base1, CardStatus base2)
 		{
-			CharacterStatus characterStatus = (CharacterStatus)((object)base1);
-			CharacterStatus characterStatus2 = (CharacterStatus)((object)base2);
+			CharacterStatus status1 = (CharacterStatus)((object)base1);
+			CharacterStatus status2 = (CharacterStatus)((object)base2);
 			// Ascending total: base1's sum minus base2's sum.
-			long num = (long)characterStatus.Atk + (long)characterStatus.Def + (long)characterStatus.Int - ((long)characterStatus2.Atk + (long)characterStatus2.Def + (long)characterStatus2.Int);
+			long diff = (long)status1.Atk + (long)status1.Def + (long)status1.Int - ((long)status2.Atk + (long)status2.Def + (long)status2.Int);
 			int result = 0;
-			if (num < 0L)
+			if (diff < 0L)
 			{
 				result = -1;
 			}
-			else if (num > 0L)
+			else if (diff > 0L)
 			{
 				result = 1;
 			}
