@@ -106,12 +106,12 @@ public class InventoryUpdateDeliverBuild : InventoryUpdate
 	/// </summary>
 	public override int update( PageObject pageObj )
 	{
-        int num = 0;
+        int dispCount = 0;
 
         // 表示範囲外は更新しない
-        num = updateItem( pageObj.BeginItemNo, pageObj.EndItemNo );
+        dispCount = updateItem( pageObj.BeginItemNo, pageObj.EndItemNo );
 
-		return num;
+		return dispCount;
 	}
     #endregion
 
@@ -125,7 +125,7 @@ public class InventoryUpdateDeliverBuild : InventoryUpdate
         sellList_ = win_.DeliverList;
 
         dispItem_.Clear();
-        int num = 0;
+        int dispCount = 0;
         int itemCount = 0;
         int itemLine = 0;
         bool unselectable = false;
@@ -166,10 +166,10 @@ public class InventoryUpdateDeliverBuild : InventoryUpdate
                 }
             }
             // Number of objects created this pass, returned to the caller.
-            num++;
+            dispCount++;
         }
 
-        return num;
+        return dispCount;
     }
 
     /// <summary>

@@ -101,12 +101,12 @@ public class InventoryUpdateInventoryBuild : InventoryUpdate
 	/// </summary>
 	public override int update( PageObject pageObj )
 	{
-        int num = 0;
+        int dispCount = 0;
 
         // 表示範囲外は更新しない
-        num = updateItem( pageObj.BeginItemNo, pageObj.EndItemNo );
+        dispCount = updateItem( pageObj.BeginItemNo, pageObj.EndItemNo );
 
-		return num;
+		return dispCount;
 	}
     #endregion
 
@@ -117,7 +117,7 @@ public class InventoryUpdateInventoryBuild : InventoryUpdate
     int updateItem(int startNo, int endNo)
     {
         dispItem_.Clear();
-        int num = 0;
+        int dispCount = 0;
         int itemCount = 0;
         int itemLine = 0;
         bool unselectable = false;
@@ -151,10 +151,10 @@ public class InventoryUpdateInventoryBuild : InventoryUpdate
                     unselectable = true;
                 }
             }
-            num++;
+            dispCount++;
         }
 
-        return num;
+        return dispCount;
     }
 
     /// <summary>

@@ -90,12 +90,12 @@ public class InventoryUpdateInventoryItem : InventoryUpdate
 	/// </summary>
 	public override int update( PageObject pageObj )
 	{
-        int num = 0;
+        int dispCount = 0;
 
         // 表示範囲外は更新しない
-        num = updateItem( pageObj.BeginItemNo, pageObj.EndItemNo );
+        dispCount = updateItem( pageObj.BeginItemNo, pageObj.EndItemNo );
 
-		return num;
+		return dispCount;
 	}
     #endregion
 
@@ -106,7 +106,7 @@ public class InventoryUpdateInventoryItem : InventoryUpdate
     int updateItem(int startNo, int endNo)
     {
         dispItem_.Clear();
-        int num = 0;
+        int dispCount = 0;
         int itemCount = 0;
         int itemLine = 0;
         bool unselectable = false;
@@ -141,10 +141,10 @@ public class InventoryUpdateInventoryItem : InventoryUpdate
                     unselectable = true;
                 }
             }
-            num++;
+            dispCount++;
         }
 
-        return num;
+        return dispCount;
     }
 
     /// <summary>

@@ -99,12 +99,12 @@ public class InventoryUpdateSaleBuild : InventoryUpdate
 	/// </summary>
 	public override int update( PageObject pageObj )
 	{
-        int num = 0;
+        int dispCount = 0;
 
         // 表示範囲外は更新しない
-        num = updateItem( pageObj.BeginItemNo, pageObj.EndItemNo );
+        dispCount = updateItem( pageObj.BeginItemNo, pageObj.EndItemNo );
 
-		return num;
+		return dispCount;
 	}
     #endregion
 
@@ -118,7 +118,7 @@ public class InventoryUpdateSaleBuild : InventoryUpdate
         sellList_ = win_.SellList;
 
         dispItem_.Clear();
-        int num = 0;
+        int dispCount = 0;
         int itemCount = 0;
         int itemLine = 0;
         bool unselectable = false;
@@ -154,10 +154,10 @@ public class InventoryUpdateSaleBuild : InventoryUpdate
                     unselectable = true;
                 }
             }
-            num++;
+            dispCount++;
         }
 
-        return num;
+        return dispCount;
     }
 
     /// <summary>
