@@ -65,17 +65,17 @@ public class CardSet : MonoBehaviour {
         {
             // Deck keys are slot index strings; a key that is not a number throws and one outside
             // 0 to 4 throws.
-            int num = int.Parse(deckTable.Key.ToString());
+            int slotIndex = int.Parse(deckTable.Key.ToString());
             string characherId = deckTable.Value.ToString();
             Hashtable characterHash = characterAccess.getHash(characherId);
 
             if (null == characterHash)
             {
-                cards_[num].setCardCharacter(string.Empty, 0);
-                cards_[num].afterBonusSprite_.gameObject.active = false;
+                cards_[slotIndex].setCardCharacter(string.Empty, 0);
+                cards_[slotIndex].afterBonusSprite_.gameObject.active = false;
                 // Only empty slots touch the time bonus sprite; filled slots keep whatever state
                 // it already had.
-                cards_[num].timeBonusSprite_.gameObject.active = false;
+                cards_[slotIndex].timeBonusSprite_.gameObject.active = false;
                 continue;
             }
 
@@ -84,20 +84,20 @@ public class CardSet : MonoBehaviour {
             string id = charPlayerHash.getString("baseId");
             int grade = charPlayerHash.getInt("grade");
 
-            cards_[num].setCardCharacter(id, grade);
+            cards_[slotIndex].setCardCharacter(id, grade);
 
             string bunCharId = charPlayerHash.getInt("id").ToString();
             if (null != afteBonusList && afteBonusList.ContainsKey(bunCharId))
             {
-                cards_[num].afterBonusSprite_.gameObject.active = true;
+                cards_[slotIndex].afterBonusSprite_.gameObject.active = true;
                 Hashtable bunAfterBonusHash = afteBonusList[bunCharId];
                 // The animation name is "bonus" followed by the atk value, so every atk value
                 // needs a matching animation.
-                cards_[num].afterBonusSprite_.PlayAnim("bonus" + bunAfterBonusHash["atk"].ToString());
+                cards_[slotIndex].afterBonusSprite_.PlayAnim("bonus" + bunAfterBonusHash["atk"].ToString());
             }
             else
             {
-                cards_[num].afterBonusSprite_.gameObject.active = false;
+                cards_[slotIndex].afterBonusSprite_.gameObject.active = false;
             }
             
             param.gradeList_.Add(grade);
@@ -120,12 +120,12 @@ public class CardSet : MonoBehaviour {
     {
         foreach (DictionaryEntry deckTable in deckData)
         {
-            int num = int.Parse(deckTable.Key.ToString());
+            int slotIndex = int.Parse(deckTable.Key.ToString());
             Hashtable charDeckHash = (Hashtable)deckTable.Value;
 
             string id = charDeckHash["baseId"].ToString();
 
-            cards_[num].setCardCharacter(id, (int)(double)charDeckHash["grade"]);
+            cards_[slotIndex].setCardCharacter(id, (int)(double)charDeckHash["grade"]);
         }
     }
 
@@ -139,11 +139,11 @@ public class CardSet : MonoBehaviour {
 
         foreach (DictionaryEntry deckTable in deckTacticsTable)
         {
-            int num = int.Parse(deckTable.Key.ToString());
+            int slotIndex = int.Parse(deckTable.Key.ToString());
             string tacticsId=deckTable.Value.ToString();
             if (tacticsId.Length == 0 || tacticsId == "empty")
             {
-                cards_[num].setCardTactics(tacticsId, 0);
+                cards_[slotIndex].setCardTactics(tacticsId, 0);
             }
             else
             {
@@ -157,9 +157,9 @@ public class CardSet : MonoBehaviour {
                     isEmptyTactics=true;
                 }
 
-                cards_[num].setCardTactics(tacticsId, amount);
+                cards_[slotIndex].setCardTactics(tacticsId, amount);
             }
-            cards_[num].transform.localScale = Vector3.one * 0.75f;
+            cards_[slotIndex].transform.localScale = Vector3.one * 0.75f;
         }
 
         return isEmptyTactics;
@@ -174,11 +174,11 @@ public class CardSet : MonoBehaviour {
 
         foreach (DictionaryEntry deckTable in deckTacticsTable)
         {
-            int num = int.Parse(deckTable.Key.ToString());
+            int slotIndex = int.Parse(deckTable.Key.ToString());
             string tacticsId=deckTable.Value.ToString();
             if (tacticsId.Length == 0 || tacticsId == "empty")
             {
-                cards_[num].resetCardTactics(tacticsId, 0);
+                cards_[slotIndex].resetCardTactics(tacticsId, 0);
             }
             else
             {
@@ -190,9 +190,9 @@ public class CardSet : MonoBehaviour {
                     isEmptyTactics=true;
                 }
 
-                cards_[num].resetCardTactics(tacticsId, amount);
+                cards_[slotIndex].resetCardTactics(tacticsId, amount);
             }
-            cards_[num].transform.localScale = Vector3.one * 0.75f;
+            cards_[slotIndex].transform.localScale = Vector3.one * 0.75f;
         }
 
         return isEmptyTactics;
@@ -209,13 +209,13 @@ public class CardSet : MonoBehaviour {
         HashAccessor equipAccess = new HashAccessor(equipTable);
         foreach (DictionaryEntry deckTable in deckEquipTable)
         {
-            int num = int.Parse(deckTable.Key.ToString());
+            int slotIndex = int.Parse(deckTable.Key.ToString());
             string equipId = deckTable.Value.ToString();
             Hashtable equipHash = equipAccess.getHash(equipId);
 
             if (null == equipHash)
             {
-                cards_[num].setCardEquip(string.Empty, 0);
+                cards_[slotIndex].setCardEquip(string.Empty, 0);
             }
             else
             {
@@ -224,10 +224,10 @@ public class CardSet : MonoBehaviour {
                 string id = equipPlayerHash.getString("baseId");
                 int grade = equipPlayerHash.getInt("grade");
 
-                cards_[num].setCardEquip(id, grade);
+                cards_[slotIndex].setCardEquip(id, grade);
             }
 
-            cards_[num].transform.localScale = Vector3.one * 0.75f;
+            cards_[slotIndex].transform.localScale = Vector3.one * 0.75f;
         }
     }
 
