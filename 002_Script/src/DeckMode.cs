@@ -423,17 +423,17 @@ public class DeckMode : MonoBehaviour
 				// Only hours and minutes are shown: an interval of 5400 seconds reads as 1 hour 30
 				// minutes; days and seconds are dropped.
 				TimeSpan timeSpan = TimeSpan.FromSeconds((double)this.deckScene_.StorageInterval);
-				MessageTableAccessor instance = Singleton<MessageTableAccessor>.Instance;
-				string text = string.Empty;
+				MessageTableAccessor msgTable = Singleton<MessageTableAccessor>.Instance;
+				string intervalText = string.Empty;
 				if (timeSpan.Hours > 0)
 				{
-					text = text + timeSpan.Hours + instance.getMessage("SYSTEM_MSG_HOURS");
+					intervalText = intervalText + timeSpan.Hours + msgTable.getMessage("SYSTEM_MSG_HOURS");
 				}
 				if (timeSpan.Minutes > 0)
 				{
-					text = text + timeSpan.Minutes + instance.getMessage("SYSTEM_MSG_MINUTES");
+					intervalText = intervalText + timeSpan.Minutes + msgTable.getMessage("SYSTEM_MSG_MINUTES");
 				}
-				string message = string.Format(instance.getMessage("DECK_MSG_STORAGEWAIT_ATTENTION_START"), text);
+				string message = string.Format(msgTable.getMessage("DECK_MSG_STORAGEWAIT_ATTENTION_START"), intervalText);
 				this.confimationStorageOpen(message);
 			}
 			else
@@ -545,13 +545,13 @@ public class DeckMode : MonoBehaviour
 				this.deckWarning
 			}
 		};
-		GameObject gameObject = ServiceLocator<WindowController>.Instance.createMessageWindow(MessageWindow.MessageWindowSize.s, MessageWindow.MessageWindowType.a, codeDictionary, true, false, true, null);
-		gameObject.GetComponent<MessageWindow>().YesButtonCallback = delegate
+		GameObject windowObject = ServiceLocator<WindowController>.Instance.createMessageWindow(MessageWindow.MessageWindowSize.s, MessageWindow.MessageWindowType.a, codeDictionary, true, false, true, null);
+		windowObject.GetComponent<MessageWindow>().YesButtonCallback = delegate
 		{
 			// The short delay lets the dialog close before callback runs.
 			base.StartCoroutine(this.wait(0.3f, callback));
 		};
-		gameObject.GetComponent<MessageWindow>().NoButtonCallback = delegate
+		windowObject.GetComponent<MessageWindow>().NoButtonCallback = delegate
 		{
 			// No aborts the exit and clears the launcher's OnSub flag.
 			ServiceLocator<LauncherManager>.Instance.Launcher.OnSub = false;
@@ -577,9 +577,9 @@ public class DeckMode : MonoBehaviour
 				error
 			}
 		};
-		GameObject gameObject = ServiceLocator<WindowController>.Instance.createMessageWindow(MessageWindow.MessageWindowSize.s, MessageWindow.MessageWindowType.c, codeDictionary, true, false, true, null);
+		GameObject windowObject = ServiceLocator<WindowController>.Instance.createMessageWindow(MessageWindow.MessageWindowSize.s, MessageWindow.MessageWindowType.c, codeDictionary, true, false, true, null);
 		Debug.Log("error : " + error);
-		gameObject.GetComponent<MessageWindow>().OkButtonCallback = delegate
+		windowObject.GetComponent<MessageWindow>().OkButtonCallback = delegate
 		{
 			if (callback != null)
 			{
