@@ -107,9 +107,9 @@ public class DeckCards : MonoBehaviour
 		{
 			for (int j = 0; j < 3; j++)
 			{
-				GameObject gameObject = (GameObject)UnityEngine.Object.Instantiate(SceneResources.load<GameObject>("base"));
-				gameObject.transform.parent = bgBase_.transform;
-				gameObject.transform.localPosition = new Vector3(130 * i + -195, 170 * (j - 1), -1f);
+				GameObject baseBg = (GameObject)UnityEngine.Object.Instantiate(SceneResources.load<GameObject>("base"));
+				baseBg.transform.parent = bgBase_.transform;
+				baseBg.transform.localPosition = new Vector3(130 * i + -195, 170 * (j - 1), -1f);
 			}
 		}
 	}
