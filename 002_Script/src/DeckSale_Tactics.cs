@@ -369,13 +369,13 @@ public class DeckSale_Tactics : MonoBehaviour
 	{
 		if (!markCreated)
 		{
-			GameObject gameObject = SceneResources.load<GameObject>("settingBase2");
-			saleMark = (GameObject)UnityEngine.Object.Instantiate(gameObject);
+			GameObject markPrefab = SceneResources.load<GameObject>("settingBase2");
+			saleMark = (GameObject)UnityEngine.Object.Instantiate(markPrefab);
 			saleMark.transform.parent = base.transform;
 			// Both markers are parked far off screen until the post places them.
 			saleMark.transform.position = Vector3.one * 1000f;
 			saleMark.GetComponent<postSettingObject>().initSale(true, new Color32(124, 135, 80, byte.MaxValue));
-			deliveryMark = (GameObject)UnityEngine.Object.Instantiate(gameObject);
+			deliveryMark = (GameObject)UnityEngine.Object.Instantiate(markPrefab);
 			deliveryMark.transform.parent = base.transform;
 			deliveryMark.transform.position = Vector3.one * 1000f;
 			deliveryMark.GetComponent<postSettingObject>().initSale(false, new Color32(214, 152, 25, byte.MaxValue));
