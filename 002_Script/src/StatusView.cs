@@ -349,12 +349,12 @@ public class StatusView : MonoBehaviour
                 UserStatus.updateErrantryTimes(hash);
 
 				//サーバー時間をClockTimerに設定
-				client.getServerTime((object result2) => {
-					Hashtable hash2 = (Hashtable)result2;
+				client.getServerTime((object timeResult) => {
+					Hashtable timeHash = (Hashtable)timeResult;
 					// The JSON decoder gives numbers back as double, so the value is unboxed as
 					// double first and then narrowed. Casting the object straight to long would
 					// throw.
-					long now = (long)(double)hash2["now"];
+					long now = (long)(double)timeHash["now"];
 					ServiceLocator<ClockTimer>.Instance.Sec = now;
 
 	                // exp
@@ -779,8 +779,8 @@ public class StatusView : MonoBehaviour
 	private void setCharacterCountAttention(int nowCount, int maxCount)
 	{
 		int restCount = maxCount - nowCount;
-		UserStatus instance = Singleton<UserStatus>.Instance;
-		int restEquipCount = instance.MaxEquipCount - instance.NowEquipCount;
+		UserStatus userStatus = Singleton<UserStatus>.Instance;
+		int restEquipCount = userStatus.MaxEquipCount - userStatus.NowEquipCount;
 
 		string msg = "";
 
@@ -816,8 +816,8 @@ public class StatusView : MonoBehaviour
 	private void setEquipCountAttention(int nowCount, int maxCount)
 	{
 		int restCount = maxCount - nowCount;
-		UserStatus instance = Singleton<UserStatus>.Instance;
-		int restCharacterCount = instance.MaxCharacterCount - instance.NowCharacterCount;
+		UserStatus userStatus = Singleton<UserStatus>.Instance;
+		int restCharacterCount = userStatus.MaxCharacterCount - userStatus.NowCharacterCount;
 
 		string msg = "";
 
