@@ -43,8 +43,7 @@ public class PotionTableAccessor : TableAccessorCore
 			return string.Empty;
 		}
 		string messageId = (string)hashtable["name"];
-		MessageTableAccessor instance = Singleton<MessageTableAccessor>.Instance;
-		return instance.getMessage(messageId);
+		return Singleton<MessageTableAccessor>.Instance.getMessage(messageId);
 	}
 
 	/// <summary>
