@@ -120,16 +120,16 @@ public class DeckConflateCards_Character : DeckConflateCards
 
 		isRequestGetCharacters_ = true;
 
-		ServiceLocator<RpcQueue>.Instance.reliable(delegate(object sender1)
+		ServiceLocator<RpcQueue>.Instance.reliable(delegate(object sender)
 		{
-			((WebApiClient)sender1).getCharacters(delegate(object result1)
+			((WebApiClient)sender).getCharacters(delegate(object result)
 			{
 				Debug.Log("character List get!!");
 
 				// A null result leaves the table null, so the setup coroutine keeps waiting
 				// instead of building from nothing.
-				charactersTable_ = result1 == null ? null : (Hashtable)result1;
-				if (result1 == null)
+				charactersTable_ = result == null ? null : (Hashtable)result;
+				if (result == null)
 					isRequestGetCharacters_ = false;
 			});
 		});
@@ -292,19 +292,19 @@ public class DeckConflateCards_Character : DeckConflateCards
         GameObject tempStockBase = fablic.ParentBase.StockBaseObj;
         if (tempStockBase != null)
         {
-            Deck2StockBase base2 = tempStockBase.GetComponent<Deck2StockBase>();
-            if (base2 != null && base2.tropClass_ != null)
+            Deck2StockBase stockBase = tempStockBase.GetComponent<Deck2StockBase>();
+            if (stockBase != null && stockBase.tropClass_ != null)
             {
-                base2.tropClass_.gameObject.active = false;
+                stockBase.tropClass_.gameObject.active = false;
 
                 if (viewTropClass)
                 {
-                    base2.tropClass_.gameObject.active = true;
-                    base2.tropClass_.PlayAnim(characterTable_.getTroopClass(status.BaseCardId));
+                    stockBase.tropClass_.gameObject.active = true;
+                    stockBase.tropClass_.PlayAnim(characterTable_.getTroopClass(status.BaseCardId));
                 }
                 else
                 {
-                    base2.tropClass_.gameObject.active = false;
+                    stockBase.tropClass_.gameObject.active = false;
                 }
             }
         }
@@ -374,11 +374,11 @@ public class DeckConflateCards_Character : DeckConflateCards
 
 
 		//ステータスの情報
-		GameObject	root0 = (GameObject)Instantiate(infoCardResource_, new Vector3(-sizew * 0.5f, sizeh * 0.5f, 0.0f), Quaternion.identity);
-		root0.GetComponent<CharacterStatusSprites>().createSkillObj();
-		root0.GetComponent<CharacterStatusSprites>().setCharacterStatusSprite(status, characterTable_);
+		GameObject	statusRoot = (GameObject)Instantiate(infoCardResource_, new Vector3(-sizew * 0.5f, sizeh * 0.5f, 0.0f), Quaternion.identity);
+		statusRoot.GetComponent<CharacterStatusSprites>().createSkillObj();
+		statusRoot.GetComponent<CharacterStatusSprites>().setCharacterStatusSprite(status, characterTable_);
 		
-		snapshot.process(root0, sizew, sizeh, RenderTextureFormat.ARGB32, delegate(Texture texture)
+		snapshot.process(statusRoot, sizew, sizeh, RenderTextureFormat.ARGB32, delegate(Texture texture)
 		                 {
 		                 	// If the card is gone, the captured texture and snapshot are freed
 		                 	// here, because nothing else holds them.
@@ -416,7 +416,7 @@ public class DeckConflateCards_Character : DeckConflateCards
 		
 		//キャラクター画像
 		AsyncAssetLoader _loader = ServiceLocator<AsyncAssetLoader>.Instance;
-		uint handle1 = _loader.load(assetName,
+		uint characterHandle = _loader.load(assetName,
 									cardImage,
 									string.Empty,
 									delegate(Texture2D texture)
@@ -435,11 +435,11 @@ public class DeckConflateCards_Character : DeckConflateCards
 			}
 			// The root is centred on the origin by offsetting it by half the texture size, for
 			// example (-64, 128) for a 128 by 256 image.
-			GameObject root1 = Instantiate(characterRootResource_, new Vector3(-(texture.width >> 1), texture.height >> 1, 0.0f), Quaternion.identity) as GameObject;
+			GameObject characterRoot = Instantiate(characterRootResource_, new Vector3(-(texture.width >> 1), texture.height >> 1, 0.0f), Quaternion.identity) as GameObject;
 			
-			root1.renderer.material.mainTexture = texture;
+			characterRoot.renderer.material.mainTexture = texture;
 
-			PackedSprite characterSoul = root1.GetComponentInChildren<PackedSprite>();
+			PackedSprite characterSoul = characterRoot.GetComponentInChildren<PackedSprite>();
 			if (null != characterSoul)
 			{
 				Compatibility.setActive(characterSoul.gameObject, 0 < status.ReincarnationCount);
@@ -449,52 +449,52 @@ public class DeckConflateCards_Character : DeckConflateCards
 				Compatibility.setActive(fablic.reincarSoul_.gameObject, 0 < status.ReincarnationCount);
 			}
 			
-			RenderingSnapshot snapshot1 = new RenderingSnapshot();
+			RenderingSnapshot characterSnapshot = new RenderingSnapshot();
 			
 			if (fablic != null)
 			{
 				if (fablic.IsRendererTex_Foward != null)
 					fablic.IsRendererTex_Foward.release();
-				fablic.IsRendererTex_Foward = snapshot1;
+				fablic.IsRendererTex_Foward = characterSnapshot;
 			}
 			
-			snapshot1.process(root1, texture.width, texture.height, RenderTextureFormat.ARGB32, delegate(Texture texture1)
+			characterSnapshot.process(characterRoot, texture.width, texture.height, RenderTextureFormat.ARGB32, delegate(Texture composedTexture)
 			                  {
-			                  	//ここでの texture1 はキャラクターと枠にエフェクトとかなどを合成したもの
+			                  	//ここでの composedTexture はキャラクターと枠にエフェクトとかなどを合成したもの
 
-			                  	if (null != fablic && null != texture1)
+			                  	if (null != fablic && null != composedTexture)
 			                  	{
-			                  		fablic.fowardSprite_.renderer.material.mainTexture = texture1;
+			                  		fablic.fowardSprite_.renderer.material.mainTexture = composedTexture;
 			                  	}
 			                  	else
 			                  	{
-			                  		if (null != texture1)
-			                  			((RenderTexture)texture1).Release();
-			                  		snapshot1.release();
+			                  		if (null != composedTexture)
+			                  			((RenderTexture)composedTexture).Release();
+			                  		characterSnapshot.release();
 			                  	}
                                 
-                                // This is set even when texture1 is null, so a missing image only
+                                // This is set even when composedTexture is null, so a missing image only
                                 // logs a message and does not stall the coroutine.
                                 cardTexCreated = true;
-                                if( texture1 == null ){
+                                if( composedTexture == null ){
                                     Debug.Log( assetName + " : " + cardImage + "is not found texture" );
                                 }
 							}, 0.0f);
 		});
-		loadhandles_.Add(handle1);
+		loadhandles_.Add(characterHandle);
 
 
 
-        string assetName2 = characterTable_.getAssetName(status.BaseCardId, status.Grade);
-        string cardImage2 = characterTable_.getImageName(status.BaseCardId, status.Grade, "_1_01");
-        if (cardImage2.Length == 0 || assetName2.Length == 0)
+        string stockAssetName = characterTable_.getAssetName(status.BaseCardId, status.Grade);
+        string stockCardImage = characterTable_.getImageName(status.BaseCardId, status.Grade, "_1_01");
+        if (stockCardImage.Length == 0 || stockAssetName.Length == 0)
         {
-            assetName2 = AssetPathConverter.convertUnity3dUrl("chara1_00001_01");
-            cardImage2 = "chara1_00001_01_1_01";
+            stockAssetName = AssetPathConverter.convertUnity3dUrl("chara1_00001_01");
+            stockCardImage = "chara1_00001_01_1_01";
         }
-        bool cardTex2Created = false;
-        uint handle2 = _loader.load(assetName2,
-									cardImage2,
+        bool stockTexCreated = false;
+        uint stockHandle = _loader.load(stockAssetName,
+									stockCardImage,
 									string.Empty,
 									delegate(Texture2D texture)
             {
@@ -506,10 +506,10 @@ public class DeckConflateCards_Character : DeckConflateCards
                         Deck2BG bgscript = fablic.ExtendObj.GetComponent<Deck2BG>();
                         bgscript.characterSprite_g.renderer.material.mainTexture = texture;
 
-                        SimpleSprite sprite1 = bgscript.characterSprite_g.GetComponent<SimpleSprite>();
-                        Vector2 scale1 = new Vector2(0, 100);
-                        Vector2 scalemax1 = new Vector2(75, 100);
-                        sprite1.Setup(75, 100, scale1, scalemax1);
+                        SimpleSprite extendSprite = bgscript.characterSprite_g.GetComponent<SimpleSprite>();
+                        Vector2 extendScale = new Vector2(0, 100);
+                        Vector2 extendScaleMax = new Vector2(75, 100);
+                        extendSprite.Setup(75, 100, extendScale, extendScaleMax);
 
                         switch (ServiceLocator<Configs>.Instance.Layout)
                         {
@@ -540,22 +540,22 @@ public class DeckConflateCards_Character : DeckConflateCards
 
                 }
                 // This is set whether or not the texture loaded, so the wait below can still end.
-                cardTex2Created = true;
+                stockTexCreated = true;
                 if (texture == null)
                 {
-                    Debug.Log(assetName2 + " : " + cardImage2 + "is not found texture");
+                    Debug.Log(stockAssetName + " : " + stockCardImage + "is not found texture");
                 }
 
             });
-        loadhandles_.Add(handle2);
+        loadhandles_.Add(stockHandle);
 
 
 		//全ての画像の生成が終わるまで待つ
-        while (!infoCardTexCreated || !cardTexCreated || !cardTex2Created)
+        while (!infoCardTexCreated || !cardTexCreated || !stockTexCreated)
             yield return null;
 
-		loadhandles_.Remove(handle1);
-		loadhandles_.Remove(handle2);
+		loadhandles_.Remove(characterHandle);
+		loadhandles_.Remove(stockHandle);
 
 		if (callback != null)
 			callback.Invoke(fablic);
@@ -614,19 +614,19 @@ public class DeckConflateCards_Character : DeckConflateCards
 			GameObject tempStockBase = keyValue.Value.LastFablic.ParentBase.StockBaseObj;
 			if (tempStockBase != null)
 			{
-				Deck2StockBase base2 = tempStockBase.GetComponent<Deck2StockBase>();
-				if (base2 != null && base2.tropClass_ != null)
+				Deck2StockBase stockBase = tempStockBase.GetComponent<Deck2StockBase>();
+				if (stockBase != null && stockBase.tropClass_ != null)
 				{
-					base2.tropClass_.gameObject.active = false;
+					stockBase.tropClass_.gameObject.active = false;
 					
 					if (viewTropClass)
 					{
-						base2.tropClass_.gameObject.active = true;
-						base2.tropClass_.PlayAnim(characterTable_.getTroopClass(((CharacterStatus)keyValue.Key).BaseCardId));
+						stockBase.tropClass_.gameObject.active = true;
+						stockBase.tropClass_.PlayAnim(characterTable_.getTroopClass(((CharacterStatus)keyValue.Key).BaseCardId));
 					}
 					else
 					{
-						base2.tropClass_.gameObject.active = false;
+						stockBase.tropClass_.gameObject.active = false;
 					}
 				}
 			}
