@@ -196,7 +196,7 @@ public class DeckConflateCards_Equip : DeckConflateCards
 
 		bool	endFlag	= false;
 		AsyncAssetLoader _loader = ServiceLocator<AsyncAssetLoader>.Instance;
-		uint handle1 = _loader.load(fileName,
+		uint handle = _loader.load(fileName,
 									pictureName,
 									string.Empty,
 		                            delegate(Texture2D texture)
@@ -217,19 +217,19 @@ public class DeckConflateCards_Equip : DeckConflateCards
 				fablic.IsRendererTex_Foward = snapshot;
 			}
 			
-			snapshot.process(root, 128, 256, RenderTextureFormat.ARGB32, delegate(Texture texture1)
+			snapshot.process(root, 128, 256, RenderTextureFormat.ARGB32, delegate(Texture renderTexture)
 			                 {
 				                 // The flag is set before the null check, so the coroutine ends
 				                 // even when the card was destroyed.
 				                 endFlag = true;
 				                 if (null == fablic)
 				                 {
-				                 	((RenderTexture)texture1).Release();
+				                 	((RenderTexture)renderTexture).Release();
 				                 	snapshot.release();
 				                 }
 				                 else
 				                 {
-				                 	fablic.fowardSprite_.renderer.material.mainTexture = texture1;
+				                 	fablic.fowardSprite_.renderer.material.mainTexture = renderTexture;
 
 									
 
@@ -240,7 +240,7 @@ public class DeckConflateCards_Equip : DeckConflateCards
 									SimpleSprite	sprite		= script.baseSprite_;
 									if (null != sprite)
 									{
-										sprite.gameObject.renderer.material.mainTexture = texture1;
+										sprite.gameObject.renderer.material.mainTexture = renderTexture;
 										
 										Vector2			scale = new Vector2(0,160);
 										Vector2			scalemax = new Vector2(120,160);
@@ -253,12 +253,12 @@ public class DeckConflateCards_Equip : DeckConflateCards
 				                 }
 			                 }, 0.0f);
 		});
-		loadhandles_.Add(handle1);
+		loadhandles_.Add(handle);
 
 		while (!endFlag)
 			yield return null;
 
-		loadhandles_.Remove(handle1);
+		loadhandles_.Remove(handle);
 
 		if (callback != null)
 			callback.Invoke(fablic);

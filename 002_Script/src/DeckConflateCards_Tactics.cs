@@ -178,13 +178,13 @@ public class DeckConflateCards_Tactics: DeckConflateCards
         bool endFlag = false;
         AsyncAssetLoader loader = ServiceLocator<AsyncAssetLoader>.Instance;
         //                                          urlÇÕUnity.CreateáÃï˚éÆÇ≈
-        uint handle1 = loader.load(fileName, pictureName, string.Empty, (Texture2D texture) =>
+        uint handle = loader.load(fileName, pictureName, string.Empty, (Texture2D texture) =>
         {
             // A temporary object carries the card art and an amount label such as "x3". The
             // snapshot then turns it into one texture.
-            GameObject textureRoot1 = (GameObject)Instantiate(tacticsRootResource_, new Vector3(-64.0f, 128.0f, 0), Quaternion.identity);
-            textureRoot1.renderer.material.mainTexture = texture;
-            textureRoot1.GetComponentInChildren<SpriteText>().Text = "x" + status.Amount;
+            GameObject textureRoot = (GameObject)Instantiate(tacticsRootResource_, new Vector3(-64.0f, 128.0f, 0), Quaternion.identity);
+            textureRoot.renderer.material.mainTexture = texture;
+            textureRoot.GetComponentInChildren<SpriteText>().Text = "x" + status.Amount;
 
             RenderingSnapshot snapshot = new RenderingSnapshot();
             if (fablic != null)
@@ -198,7 +198,7 @@ public class DeckConflateCards_Tactics: DeckConflateCards
 
             }
 
-            snapshot.process(textureRoot1, 128, 256, RenderTextureFormat.ARGB32, (renderTexture) =>
+            snapshot.process(textureRoot, 128, 256, RenderTextureFormat.ARGB32, (renderTexture) =>
             {
                 endFlag = true;
                 // If there is no fablic to show the result, the render texture and the snapshot
@@ -231,22 +231,22 @@ public class DeckConflateCards_Tactics: DeckConflateCards
                     }
                     baseSprite.gameObject.renderer.material.mainTexture = renderTexture;
                     
-                    Vector2 anchorOffset1 = new Vector2(0.0f, 160.0f);
-                    Vector2 anchorOffset2 = new Vector2(120.0f, 160.0f);
-                    baseSprite.Setup(baseSprite.width, baseSprite.height, anchorOffset1, anchorOffset2);
+                    Vector2 lowerLeftPixel = new Vector2(0.0f, 160.0f);
+                    Vector2 pixelDimensions = new Vector2(120.0f, 160.0f);
+                    baseSprite.Setup(baseSprite.width, baseSprite.height, lowerLeftPixel, pixelDimensions);
                 }
             }, 0f);
         });
 
         // The handle stays in loadhandles_ only while the load and render are pending.
-        loadhandles_.Add(handle1);
+        loadhandles_.Add(handle);
 
         while (!endFlag)
         {
             yield return null;
         }
 
-        loadhandles_.Remove(handle1);
+        loadhandles_.Remove(handle);
 
         // èàóùèIóπ Ç≤Ç∆Ç…åƒÇ—èoÇ∑
         if (callback != null)
