@@ -303,18 +303,18 @@ public abstract class DeckConflate : DeckModeObject
 		Color	green = new Color32(124, 135, 080, 255);
 
 		GameObject	src = SceneResources.load<GameObject>("settingBase2");
-		GameObject	mark1 = (GameObject)GameObject.Instantiate(src);
-		mark1.transform.parent = transform;
+		GameObject	rootMark = (GameObject)GameObject.Instantiate(src);
+		rootMark.transform.parent = transform;
 		// Placed far out of view until the post puts it in place.
-		mark1.transform.position = Vector3.one * 1000;
-		mark1.GetComponent<postSettingObject>().initConflate(PostType.CharacterConflateBase, mode, red);
-		this.rootPost.settingObj_ = mark1;
+		rootMark.transform.position = Vector3.one * 1000;
+		rootMark.GetComponent<postSettingObject>().initConflate(PostType.CharacterConflateBase, mode, red);
+		this.rootPost.settingObj_ = rootMark;
 
-		GameObject	mark2 = (GameObject)GameObject.Instantiate(src);
-		mark2.transform.parent = transform;
-		mark2.transform.position = Vector3.one * 1000;
-		mark2.GetComponent<postSettingObject>().initConflate(PostType.CharacterConflateLeaf, mode, green);
-		this.leafPost.settingObj_ = mark2;
+		GameObject	leafMark = (GameObject)GameObject.Instantiate(src);
+		leafMark.transform.parent = transform;
+		leafMark.transform.position = Vector3.one * 1000;
+		leafMark.GetComponent<postSettingObject>().initConflate(PostType.CharacterConflateLeaf, mode, green);
+		this.leafPost.settingObj_ = leafMark;
 	}
 
     protected void enableItemSelect(bool enable)
@@ -344,15 +344,15 @@ public abstract class DeckConflate : DeckModeObject
         string msg = string.Empty;
         if (itemWindowMsgId_.Length > 0)
             msg = Singleton<MessageTableAccessor>.Instance.getMessage(itemWindowMsgId_);
-        inventory.setup(msg, itemList, delegate(string itemId, bool isUse, Hashtable itemList2)
+        inventory.setup(msg, itemList, delegate(string itemId, bool isUse, Hashtable itemCounts)
         {
             if (!isUse) return;
             if (null == itemId || 0 == itemId.Length) return;
-            if (null == itemList2 || !itemList2.ContainsKey(itemId)) return;
+            if (null == itemCounts || !itemCounts.ContainsKey(itemId)) return;
 
             // One is added back to the count from the window, which the shown code treats as the
             // amount held before use.
-            int currentHave = (int)((double)itemList2[itemId] + 1);
+            int currentHave = (int)((double)itemCounts[itemId] + 1);
 
             string parameterId = Singleton<ItemsTableAccessor>.Instance.getParameterId(itemId);
 
