@@ -274,8 +274,8 @@ public class DeckSale_Character : MonoBehaviour {
                         ServiceLocator<RpcQueue>.Instance.
                 reliable((sender) => {
                     WebApiClient webApiClient = (WebApiClient)sender;
-                    webApiClient.sellCharacters(characterIdArray, (result1) =>{
-                        var hashAccessor = new HashAccessor ((Hashtable)result1);
+                    webApiClient.sellCharacters(characterIdArray, (reply) =>{
+                        var hashAccessor = new HashAccessor ((Hashtable)reply);
                         // Gold is added as soon as the response arrives, before the returned ids
                         // are checked.
                         Singleton<UserStatus>.Instance.addResourceValue(UserStatus.resourcesGoldKeyName_g, hashAccessor.getInt ("sellPrice"));
@@ -349,10 +349,10 @@ public class DeckSale_Character : MonoBehaviour {
                     }
                     // A new GameObject is created to host the request component on each call.
                     DedicateOfMaterials deMaterial = new GameObject().AddComponent<DedicateOfMaterials>();
-                    deMaterial.dedicateCharacter(idList, itemList, (isSucceed, result1) => {
+                    deMaterial.dedicateCharacter(idList, itemList, (isSucceed, reply) => {
                         Debug.Log(("dedicate is " + isSucceed));
                         // A null result leaves the post and the collection unchanged.
-                        if (result1 == null) {
+                        if (reply == null) {
                             return;
                         }
                         if (isSucceed) {
@@ -371,7 +371,7 @@ public class DeckSale_Character : MonoBehaviour {
                                 deckBack_.SetMode(Deck2Back.DECK_MODE.DECK_MODE_CHARACTER_DELIVERY_STOCK);
                             }
 
-                            var hashAccessor = new HashAccessor (result1);
+                            var hashAccessor = new HashAccessor (reply);
                             Hashtable rank = hashAccessor.getHash("myRank");
                             Hashtable dedication = hashAccessor.getHash("dedication");
                             // The rank, point and limit values arrive as doubles and are cast to
@@ -433,8 +433,8 @@ public class DeckSale_Character : MonoBehaviour {
         ServiceLocator<RpcQueue>.Instance.
             reliable((sender) => {
                 WebApiClient webApiClient = (WebApiClient)sender;
-                webApiClient.sellCharacters(characterIdArray, (result1) =>{
-                    var hashAccessor = new HashAccessor ((Hashtable)result1);
+                webApiClient.sellCharacters(characterIdArray, (reply) =>{
+                    var hashAccessor = new HashAccessor ((Hashtable)reply);
                     Singleton<UserStatus>.Instance.addResourceValue(UserStatus.resourcesGoldKeyName_g, hashAccessor.getInt ("sellPrice"));
                     deckSale_.changeHaveMoney ();
 
@@ -479,9 +479,9 @@ public class DeckSale_Character : MonoBehaviour {
             itemList.Add(Singleton<ItemsTableAccessor>.Instance.getChara2ItemId(status.BaseCardId));
         }
         DedicateOfMaterials deMaterial = new GameObject().AddComponent<DedicateOfMaterials>();
-        deMaterial.dedicateCharacter(idList, itemList, (isSucceed, result1) => {
+        deMaterial.dedicateCharacter(idList, itemList, (isSucceed, reply) => {
             Debug.Log(("dedicate is " + isSucceed));
-            if (result1 == null) {
+            if (reply == null) {
                 return;
             }
             if (isSucceed) {
@@ -497,7 +497,7 @@ public class DeckSale_Character : MonoBehaviour {
                 deckScene_.cards_.characters_.deleteCards(removeCharacterList, true);
                 deckScene_.cards_.renewView();
 
-                var hashAccessor = new HashAccessor (result1);
+                var hashAccessor = new HashAccessor (reply);
                 Hashtable rank = hashAccessor.getHash("myRank");
                 Hashtable dedication = hashAccessor.getHash("dedication");
                 deckSale_.setDeliveryRank((int)(double)rank["rank"], (int)(double)dedication["point"], (int)(double)dedication["limit"]);

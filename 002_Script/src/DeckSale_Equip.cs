@@ -440,9 +440,9 @@ public class DeckSale_Equip : MonoBehaviour
 
 							api.sellEquips(
 								equipIdArray,
-								delegate(object result1)
+								delegate(object reply)
 							{
-								HashAccessor hash = new HashAccessor((Hashtable)result1);
+								HashAccessor hash = new HashAccessor((Hashtable)reply);
 
 								// お金を増加
 								UserStatus us = Singleton<UserStatus>.Instance;
@@ -545,12 +545,12 @@ public class DeckSale_Equip : MonoBehaviour
 					DedicateOfMaterials deliveryEquipment = new GameObject().AddComponent<DedicateOfMaterials>();
 
 					deliveryEquipment.dedicateEquip(equipIdArray,
-					delegate(bool isSucceed, Hashtable result1)
+					delegate(bool isSucceed, Hashtable reply)
 					{
 						Debug.Log("dedicate is " + isSucceed);
 						// If the result is null, nothing changes locally. A result with isSucceed
 						// false also leaves everything in place.
-						if (result1 == null)
+						if (reply == null)
 						{
 							return;
 						}
@@ -582,7 +582,7 @@ public class DeckSale_Equip : MonoBehaviour
 								deckBack_.SetMode(Deck2Back.DECK_MODE.DECK_MODE_EQUIP_DELIVERY_STOCK);
 							}
 
-							HashAccessor hash = new HashAccessor(result1);
+							HashAccessor hash = new HashAccessor(reply);
 							Hashtable myRank = hash.getHash("myRank");
 							Hashtable dedication = hash.getHash("dedication");
 

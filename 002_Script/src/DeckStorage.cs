@@ -254,12 +254,12 @@ public class DeckStorage : DeckModeObject
 								client.moveStorageCharacter(
 									toStorageList_,
 									toMakeList_,
-									delegate(System.Object  result1) {
+									delegate(System.Object  reply) {
 										endSceneProcess();
 
 										// The server reply replaces the storage info, so later
 										// limit checks read fresh values.
-										deckScene_.StorageInfoHash = (System.Collections.Hashtable)result1;
+										deckScene_.StorageInfoHash = (System.Collections.Hashtable)reply;
 										// The loading text stays up for two seconds before input
 										// is unblocked and the mode closes.
 										StartCoroutine(wait(2f,(bool tmp)=>{
