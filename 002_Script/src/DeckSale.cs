@@ -651,36 +651,36 @@ public class DeckSale : DeckModeObject
 	
 	public void maxCountDialog( int maxCount )
 	{
-		string type0 = string.Empty;
-		string type1 = string.Empty;
+		string priceLabel = string.Empty;
+		string unitLabel = string.Empty;
 		
 		MessageTableAccessor messageTable = Singleton<MessageTableAccessor>.Instance;
 		
 		if(isSale_)
 		{
-			type0 = messageTable.getMessage( "DECK_MSG_SALEPRICE" );
+			priceLabel = messageTable.getMessage( "DECK_MSG_SALEPRICE" );
 		}
 		else
 		{
-			type0 = messageTable.getMessage( "DECK_MSG_PRICE" );
+			priceLabel = messageTable.getMessage( "DECK_MSG_PRICE" );
 		}
 		
 		// Equipment and tactics both use the DECK_MSG_TYPE unit; characters use SYSTEM_MSG_HUMAN.
 		if( isEquip )
 		{
-			type1 = messageTable.getMessage( "DECK_MSG_TYPE" );
+			unitLabel = messageTable.getMessage( "DECK_MSG_TYPE" );
 		}
 		else if(isTactics)
 		{
-			type1 = messageTable.getMessage( "DECK_MSG_TYPE" );
+			unitLabel = messageTable.getMessage( "DECK_MSG_TYPE" );
 		}
 		else
 		{			
-			type1 = messageTable.getMessage( "SYSTEM_MSG_HUMAN" );
+			unitLabel = messageTable.getMessage( "SYSTEM_MSG_HUMAN" );
 
 		}
 		ServiceLocator<WindowController>.Instance.createMessageWindowCS( 
-		string.Format( messageTable.getMessage("DECK_MSG_WARNING_MAXCOUNT"),type0,maxCount, type1) 
+		string.Format( messageTable.getMessage("DECK_MSG_WARNING_MAXCOUNT"),priceLabel,maxCount, unitLabel) 
 		,true,false,true,null
 		);
 	}
