@@ -1003,10 +1003,10 @@ public class DeckMake : DeckModeObject
             {"0" , defPanel_.getDeckData()}
         };
         Hashtable polTable = new Hashtable();
-        int i2;
-        for (i2 = 0; i2 < polPanelList_.Count; i2++)
+        int polIndex;
+        for (polIndex = 0; polIndex < polPanelList_.Count; polIndex++)
         {
-            polTable.Add(i2.ToString(), polPanelList_[i2].getDeckData());
+            polTable.Add(polIndex.ToString(), polPanelList_[polIndex].getDeckData());
         }
         Hashtable questTable = new Hashtable()
         {
