@@ -159,24 +159,24 @@ public class CharacterConflatePreviewEquipSkill : MonoBehaviour {
 		}
 
 		#region 名前、説明文の色を変える
-		Color32 textColor,textColor2;
+		Color32 nameColor,detailColor;
 		if(useNormalColor)
 		{
-			textColor = nameNormal_;
+			nameColor = nameNormal_;
 			if( CharacterConflateFablic.isSkillRare(rarity) )
 			{
-				textColor = skillNormalRareColor_;
+				nameColor = skillNormalRareColor_;
 			}
-			textColor2 = normal_;
+			detailColor = normal_;
 		}
 		else
 		{
-			textColor = gray_;
+			nameColor = gray_;
 			if( CharacterConflateFablic.isSkillRare(rarity) )
 			{
-				textColor = skillRareColor_;
+				nameColor = skillRareColor_;
 			}
-			textColor2 = gray_;
+			detailColor = gray_;
 		}
 
 
@@ -200,15 +200,15 @@ public class CharacterConflatePreviewEquipSkill : MonoBehaviour {
 		}
 		
 		MessageTableAccessor messageAccessor = Singleton<MessageTableAccessor>.Instance;
-		CharacterStatusSprites.setSpriteText(name_ , name , textColor);
-		CharacterStatusSprites.setSpriteText(desc_ , desc , textColor2);
+		CharacterStatusSprites.setSpriteText(name_ , name , nameColor);
+		CharacterStatusSprites.setSpriteText(desc_ , desc , detailColor);
 	
 		// Timing text comes from a message key built from the upper-cased timing, e.g. "start"
 		// reads DECK_MSG_SKILL_TIMING_START; "none" or empty clears it.
 		if( timing.Length > 0 && timing != "none" ) {
-			CharacterStatusSprites.setSpriteText( timing_ , messageAccessor.getMessage( "DECK_MSG_SKILL_TIMING_" + timing.ToUpper() ) , textColor2 );
+			CharacterStatusSprites.setSpriteText( timing_ , messageAccessor.getMessage( "DECK_MSG_SKILL_TIMING_" + timing.ToUpper() ) , detailColor );
 		} else {
-			CharacterStatusSprites.setSpriteText( timing_ , string.Empty , textColor2 );
+			CharacterStatusSprites.setSpriteText( timing_ , string.Empty , detailColor );
 		}
 		
 		#endregion

@@ -234,22 +234,22 @@ public class CharacterConflatePreviewSkill : MonoBehaviour {
 		}
 
 		#region 名前、説明文の色を変える
-		Color32 textColor,textColor2;
+		Color32 nameColor,detailColor;
 		if(useNormalColor)
 		{
-			textColor = nameNormal_;
+			nameColor = nameNormal_;
 			if( CharacterConflateFablic.isSkillRare(rarity) ){
-				textColor = skillNormalRareColor_;
+				nameColor = skillNormalRareColor_;
 			}
-			textColor2 = normal_;
+			detailColor = normal_;
 		}
 		else
 		{
-			textColor = gray_;
+			nameColor = gray_;
 			if( CharacterConflateFablic.isSkillRare(rarity) ){
-				textColor = skillRareColor_;
+				nameColor = skillRareColor_;
 			}
-			textColor2 = gray_;
+			detailColor = gray_;
 		}
 		#endregion
 
@@ -273,23 +273,23 @@ public class CharacterConflatePreviewSkill : MonoBehaviour {
 		// Level -1 marks an unlearned skill and shows "-"; otherwise "level/max", e.g. "3/10".
 		if(level < 0)
 		{
-			CharacterStatusSprites.setSpriteText(level_ , "-" , textColor2);
+			CharacterStatusSprites.setSpriteText(level_ , "-" , detailColor);
 		}
 		else
 		{
-			CharacterStatusSprites.setSpriteText(level_ , level.ToString() + "/" + maxLevel.ToString() , textColor2);
+			CharacterStatusSprites.setSpriteText(level_ , level.ToString() + "/" + maxLevel.ToString() , detailColor);
 		}
 		
 		MessageTableAccessor messageAccessor = Singleton<MessageTableAccessor>.Instance;
-		CharacterStatusSprites.setSpriteText(name_ , name , textColor);
-		CharacterStatusSprites.setSpriteText(desc_ , desc , textColor2);
+		CharacterStatusSprites.setSpriteText(name_ , name , nameColor);
+		CharacterStatusSprites.setSpriteText(desc_ , desc , detailColor);
 		// The message must hold a {0} slot for the learn grade, or string.Format throws.
-		CharacterStatusSprites.setSpriteText(learnGrade_ , string.Format( messageAccessor.getMessage("DECK_MSG_SKILL_LEARN_1") , learning) , textColor2);
+		CharacterStatusSprites.setSpriteText(learnGrade_ , string.Format( messageAccessor.getMessage("DECK_MSG_SKILL_LEARN_1") , learning) , detailColor);
 		
 		if( timing.Length > 0 && timing != "none" ) {
-			CharacterStatusSprites.setSpriteText( timing_ , messageAccessor.getMessage( "DECK_MSG_SKILL_TIMING_" + timing.ToUpper() ) , textColor2 );
+			CharacterStatusSprites.setSpriteText( timing_ , messageAccessor.getMessage( "DECK_MSG_SKILL_TIMING_" + timing.ToUpper() ) , detailColor );
 		} else {
-			CharacterStatusSprites.setSpriteText( timing_ , string.Empty , textColor2 );
+			CharacterStatusSprites.setSpriteText( timing_ , string.Empty , detailColor );
 		}
 		
 		if(exp_ != null)
