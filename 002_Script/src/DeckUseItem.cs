@@ -45,8 +45,8 @@ public class DeckUseItem : DeckModeObject
 		characterBustSprite_.gameObject.active	= false;
 		characterNameSprite_.gameObject.active	= false;
 
-		string fileName1 = characterTable_.getImageName(targetStatus_.BaseCardId, targetStatus_.Grade, "_3_01");
-		string fileName2 = characterTable_.getImageName(targetStatus_.BaseCardId, targetStatus_.Grade, "_5_01");
+		string bustImageName = characterTable_.getImageName(targetStatus_.BaseCardId, targetStatus_.Grade, "_3_01");
+		string nameImageName = characterTable_.getImageName(targetStatus_.BaseCardId, targetStatus_.Grade, "_5_01");
 		string assetName = characterTable_.getAssetName(targetStatus_.BaseCardId, targetStatus_.Grade);
 
 		// Only the first load is started, yet its callback fills both sprites from the same
@@ -54,7 +54,7 @@ public class DeckUseItem : DeckModeObject
 		isLoading1_ = true;
 		this.handle1_ = ServiceLocator<AsyncAssetLoader>.Instance.load(
 			assetName,
-			fileName1,
+			bustImageName,
 			string.Empty,
 			delegate(Texture2D texture)
 			{
