@@ -217,15 +217,15 @@ public class ConflateItem : MonoBehaviour {
 	/// </summary>
 	private string inUseRange( long cap , long now){
 
-		bool regionFlag1 = now >= min_ ? true : false;
-		bool regionFlag2;
+		bool aboveMin = now >= min_ ? true : false;
+		bool belowMax;
 		if(max_ == -1){
-			regionFlag2 = true;
+			belowMax = true;
 		}else{
-			regionFlag2 = now < max_ ? true : false;
+			belowMax = now < max_ ? true : false;
 		}
 
-		if(regionFlag1 && regionFlag2){
+		if(aboveMin && belowMax){
 			if(now >= cap){
 				return limit_;
 			}else{
