@@ -228,11 +228,11 @@ public class InventoryDeliverList : WindowBase {
 
         UserStatus userStatus = Singleton<UserStatus>.Instance;
 
-        UserStatus.Dedication dedication2 = userStatus.DedicationInfo;
+        UserStatus.Dedication dedicationInfo = userStatus.DedicationInfo;
         // Offering is blocked when nothing is listed or when point plus total would pass the
         // limit, for example point 900, total 200, limit 1000.
         if (sellList_.Count == 0 ||
-            dedication2.limit_ < total + dedication2.point_) {
+            dedicationInfo.limit_ < total + dedicationInfo.point_) {
             sellButton_g.SetControlState(UIButton.CONTROL_STATE.DISABLED);
         } else {
             sellButton_g.SetControlState(UIButton.CONTROL_STATE.NORMAL);
