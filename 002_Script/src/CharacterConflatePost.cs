@@ -111,12 +111,12 @@ public class CharacterConflatePost : MonoBehaviour {
 					// order.
 					for(int i=0;i<settingObj_.transform.childCount;++i)
 					{
-						PackedSprite sp1 , sp2;
-						sp1 = ins.transform.GetChild(i).GetComponent<PackedSprite>();
-						sp2 = settingObj_.transform.GetChild(i).GetComponent<PackedSprite>();
-						if(sp1 != null && sp2 != null)
+						PackedSprite cloneSprite , templateSprite;
+						cloneSprite = ins.transform.GetChild(i).GetComponent<PackedSprite>();
+						templateSprite = settingObj_.transform.GetChild(i).GetComponent<PackedSprite>();
+						if(cloneSprite != null && templateSprite != null)
 						{
-							sp1.PlayAnim( sp2.GetCurAnim() );
+							cloneSprite.PlayAnim( templateSprite.GetCurAnim() );
 						}
 					}
 				}
