@@ -130,9 +130,9 @@ public class DeckSortAndRefineCharacter : DeckSortAndRefine
 		// throws.
 		this.sortFunc_[this.sortParentList_.IndexOf(parentButton)] = delegate(CardStatus base1, CardStatus base2)
 		{
-			// Stats are widened to long before subtracting so the difference cannot overflow int,
+			// Stats are long, so subtracting cannot overflow int, and the difference is
 			// then folded to -1/0/1. Base2 minus base1 puts the larger value first.
-			long diff = (long)((CharacterStatus)((object)base2)).Atk - (long)((CharacterStatus)((object)base1)).Atk;
+			long diff = ((CharacterStatus)((object)base2)).Atk - ((CharacterStatus)((object)base1)).Atk;
 			int result = 0;
 			if (diff < 0L)
 			{
@@ -150,7 +150,7 @@ public class DeckSortAndRefineCharacter : DeckSortAndRefine
 		this.sortFunc_[this.sortParentList_.IndexOf(parentButton)] = delegate(CardStatus base1, CardStatus base2)
 		{
 			// Same as the descending form but base1 minus base2, giving smallest first.
-			long diff = (long)((CharacterStatus)((object)base1)).Atk - (long)((CharacterStatus)((object)base2)).Atk;
+			long diff = ((CharacterStatus)((object)base1)).Atk - ((CharacterStatus)((object)base2)).Atk;
 			int result = 0;
 			if (diff < 0L)
 			{
@@ -167,7 +167,7 @@ public class DeckSortAndRefineCharacter : DeckSortAndRefine
 	{
 		this.sortFunc_[this.sortParentList_.IndexOf(parentButton)] = delegate(CardStatus base1, CardStatus base2)
 		{
-			long diff = (long)((CharacterStatus)((object)base2)).Def - (long)((CharacterStatus)((object)base1)).Def;
+			long diff = ((CharacterStatus)((object)base2)).Def - ((CharacterStatus)((object)base1)).Def;
 			int result = 0;
 			if (diff < 0L)
 			{
@@ -184,7 +184,7 @@ public class DeckSortAndRefineCharacter : DeckSortAndRefine
 	{
 		this.sortFunc_[this.sortParentList_.IndexOf(parentButton)] = delegate(CardStatus base1, CardStatus base2)
 		{
-			long diff = (long)((CharacterStatus)((object)base1)).Def - (long)((CharacterStatus)((object)base2)).Def;
+			long diff = ((CharacterStatus)((object)base1)).Def - ((CharacterStatus)((object)base2)).Def;
 			int result = 0;
 			if (diff < 0L)
 			{
@@ -201,7 +201,7 @@ public class DeckSortAndRefineCharacter : DeckSortAndRefine
 	{
 		this.sortFunc_[this.sortParentList_.IndexOf(parentButton)] = delegate(CardStatus base1, CardStatus base2)
 		{
-			long diff = (long)((CharacterStatus)((object)base2)).Int - (long)((CharacterStatus)((object)base1)).Int;
+			long diff = ((CharacterStatus)((object)base2)).Int - ((CharacterStatus)((object)base1)).Int;
 			int result = 0;
 			if (diff < 0L)
 			{
@@ -218,7 +218,7 @@ public class DeckSortAndRefineCharacter : DeckSortAndRefine
 	{
 		this.sortFunc_[this.sortParentList_.IndexOf(parentButton)] = delegate(CardStatus base1, CardStatus base2)
 		{
-			long diff = (long)((CharacterStatus)((object)base1)).Int - (long)((CharacterStatus)((object)base2)).Int;
+			long diff = ((CharacterStatus)((object)base1)).Int - ((CharacterStatus)((object)base2)).Int;
 			int result = 0;
 			if (diff < 0L)
 			{
@@ -237,9 +237,9 @@ public class DeckSortAndRefineCharacter : DeckSortAndRefine
 		{
 			CharacterStatus status1 = (CharacterStatus)((object)base1);
 			CharacterStatus status2 = (CharacterStatus)((object)base2);
-			// Sum of Atk, Def and Int, computed in long so three large ints cannot overflow. E.g.
+			// Sum of Atk, Def and Int, all long, so three large values cannot overflow int. E.g.
 			// 100+50+30=180 vs 90+90+10=190 gives 10, so the 190 card sorts first.
-			long diff = (long)status2.Atk + (long)status2.Def + (long)status2.Int - ((long)status1.Atk + (long)status1.Def + (long)status1.Int);
+			long diff = status2.Atk + status2.Def + status2.Int - (status1.Atk + status1.Def + status1.Int);
 			int result = 0;
 			if (diff < 0L)
 			{
@@ -259,7 +259,7 @@ public class DeckSortAndRefineCharacter : DeckSortAndRefine
 			CharacterStatus status1 = (CharacterStatus)((object)base1);
 			CharacterStatus status2 = (CharacterStatus)((object)base2);
 			// Ascending total: base1's sum minus base2's sum.
-			long diff = (long)status1.Atk + (long)status1.Def + (long)status1.Int - ((long)status2.Atk + (long)status2.Def + (long)status2.Int);
+			long diff = status1.Atk + status1.Def + status1.Int - (status2.Atk + status2.Def + status2.Int);
 			int result = 0;
 			if (diff < 0L)
 			{
@@ -278,28 +278,28 @@ public class DeckSortAndRefineCharacter : DeckSortAndRefine
 		{
 			// Plain subtraction is used here without widening, so it relies on Grade values
 			// staying small enough not to overflow int.
-			return (int)((CharacterStatus)((object)base2)).Grade - (int)((CharacterStatus)((object)base1)).Grade;
+			return ((CharacterStatus)((object)base2)).Grade - ((CharacterStatus)((object)base1)).Grade;
 		};
 	}
 	public void setSortGradeAcc(DeckSortAndRefineParentButton parentButton)
 	{
 		this.sortFunc_[this.sortParentList_.IndexOf(parentButton)] = delegate(CardStatus base1, CardStatus base2)
 		{
-			return (int)((CharacterStatus)((object)base1)).Grade - (int)((CharacterStatus)((object)base2)).Grade;
+			return ((CharacterStatus)((object)base1)).Grade - ((CharacterStatus)((object)base2)).Grade;
 		};
 	}
 	public void setSortLevelDec(DeckSortAndRefineParentButton parentButton)
 	{
 		this.sortFunc_[this.sortParentList_.IndexOf(parentButton)] = delegate(CardStatus base1, CardStatus base2)
 		{
-			return (int)((CharacterStatus)((object)base2)).Level - (int)((CharacterStatus)((object)base1)).Level;
+			return ((CharacterStatus)((object)base2)).Level - ((CharacterStatus)((object)base1)).Level;
 		};
 	}
 	public void setSortLevelAcc(DeckSortAndRefineParentButton parentButton)
 	{
 		this.sortFunc_[this.sortParentList_.IndexOf(parentButton)] = delegate(CardStatus base1, CardStatus base2)
 		{
-			return (int)((CharacterStatus)((object)base1)).Level - (int)((CharacterStatus)((object)base2)).Level;
+			return ((CharacterStatus)((object)base1)).Level - ((CharacterStatus)((object)base2)).Level;
 		};
 	}
 	public void setSortNameDec(DeckSortAndRefineParentButton parentButton)
@@ -308,14 +308,14 @@ public class DeckSortAndRefineCharacter : DeckSortAndRefine
 		{
 			// YomiSortId holds the precomputed name order, so comparing it sorts by name without
 			// any string comparison.
-			return (int)((CharacterStatus)((object)base2)).YomiSortId - (int)((CharacterStatus)((object)base1)).YomiSortId;
+			return ((CharacterStatus)((object)base2)).YomiSortId - ((CharacterStatus)((object)base1)).YomiSortId;
 		};
 	}
 	public void setSortNameAcc(DeckSortAndRefineParentButton parentButton)
 	{
 		this.sortFunc_[this.sortParentList_.IndexOf(parentButton)] = delegate(CardStatus base1, CardStatus base2)
 		{
-			return (int)((CharacterStatus)((object)base1)).YomiSortId - (int)((CharacterStatus)((object)base2)).YomiSortId;
+			return ((CharacterStatus)((object)base1)).YomiSortId - ((CharacterStatus)((object)base2)).YomiSortId;
 		};
 	}
 	public void setSortNumberAcc(DeckSortAndRefineParentButton parentButton)
