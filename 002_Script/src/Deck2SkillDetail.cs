@@ -78,7 +78,7 @@ public class Deck2SkillDetail : MonoBehaviour
 			// A skill number past the end leaves the previous skill on show instead of throwing.
 			if (status.Skill.Length > skillNo)
 			{
-				Skill skill = (Skill)status.Skill[skillNo];
+				Skill skill = status.Skill[skillNo];
 				skillObj_.setSkill(skill, status.Grade);
 			}      
 		}

@@ -260,7 +260,7 @@ public class DeckConflate_Conflate : DeckConflate
 		}
 		// The experience is scaled by the event coefficient and truncated. 100 base, 250 from
 		// materials and a coefficient of 1.5 give 100 + 375 = 475.
-		int expSum = ((CharacterStatus)parentStatus).Exp + (int)(totalExp * coefTable_.getValue("power_up_exp_coef"));
+		int expSum = parentStatus.Exp + (int)(totalExp * coefTable_.getValue("power_up_exp_coef"));
 			
 		// レベルアップのために必要な経験値を算出する
 		int needExp = levelTable_.getNeedLevelUpExp(parentStatus.Grade, parentStatus.Level + 1);
@@ -556,7 +556,7 @@ public class DeckConflate_Conflate : DeckConflate
 							nip.Add("DialogCode", "DECK_MSG_CONFLATE_RESULT");
 							
 							GameObject successObject = (GameObject)Instantiate(conflateRankObj_);
-							((PackedSprite)successObject.GetComponent<PackedSprite>()).PlayAnim(successRank - 1);
+							successObject.GetComponent<PackedSprite>().PlayAnim(successRank - 1);
 							
 							// 必要経験値をいれる
 							if( addLevel > 0)

@@ -466,7 +466,7 @@ public class DeckConflate_Skill : DeckConflate
 	/// ネット結合：承継
 	/// </summary>
 	private void skillAccessionConnection() {
-		CharacterConflateFablic leaf = (CharacterConflateFablic)leafPost.PostCharacterList[0];
+		CharacterConflateFablic leaf = leafPost.PostCharacterList[0];
 		CharacterStatus status = (CharacterStatus)rootFablic_.ParentBase.Status;
 		CharacterStatus leafStatus = (CharacterStatus)leaf.ParentBase.Status;
 
@@ -641,7 +641,7 @@ public class DeckConflate_Skill : DeckConflate
 
 		Boolean result = ((res & successNumber) == successNumber);
 		Boolean destroy = ((res & destoroyNumber) == destoroyNumber);
-		CharacterConflateFablic leaf = (CharacterConflateFablic)leafPost.PostCharacterList[0];
+		CharacterConflateFablic leaf = leafPost.PostCharacterList[0];
 		CharacterStatus status = (CharacterStatus)rootFablic_.ParentBase.Status;
 		CharacterStatus leafStatus = (CharacterStatus)leaf.ParentBase.Status;
 		// 絵柄取得

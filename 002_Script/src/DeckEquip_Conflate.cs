@@ -431,7 +431,7 @@ public class DeckEquip_Conflate : DeckConflate
                     int addLevel = hash.getInt(addLevelKey_);
                     Hashtable param = hash.getHash(addParamKey_);
 
-                    int successRank = (int)hash.getInt("powerUpRank");
+                    int successRank = hash.getInt("powerUpRank");
                     // The result UI is built only in the Effect callback, after the animations end
                     // or are skipped.
                     StartCoroutine(Effect(successRank, addLevel > 0 ? true : false,

@@ -1023,7 +1023,7 @@ public class DeckMake : DeckModeObject
             {"1",siegeDef_.getDeckData()}
         };
 
-        ((UIManager)UIManager.instance).enabled = false;
+        UIManager.instance.enabled = false;
         ServiceLocator<RpcQueue>.Instance.reliable((sender) =>
         {
             WebApiClient client = (WebApiClient)sender;
@@ -1031,7 +1031,7 @@ public class DeckMake : DeckModeObject
             atkTable, defTable, polTable, questTable, strategyTable, siegeTable,
             (result) =>
             {
-                ((UIManager)UIManager.instance).enabled = true;
+                UIManager.instance.enabled = true;
 
                 // Only the attack, defence and political decks are written to the deck cache.
                 Singleton<PlayerDeckCache>.Instance.clearParameter();

@@ -274,7 +274,7 @@ public class DeckUseItem_confimation : DeckUseItem_itemViewMode
 		if(closeButton_ != null) {
 			closeButton_.SetControlState(UIButton.CONTROL_STATE.NORMAL);
 		}
-		var response = new HashAccessor((Hashtable)result);
+		var response = new HashAccessor(result);
 		Hashtable potions = response.getHash("potion");
 		Hashtable useItem = (Hashtable)itemView_.PotionHash[potionId_];
 		// Amounts arrive as doubles from the parsed reply; the used count is old stock minus the

@@ -123,7 +123,7 @@ public class EquipStatusSprites : MonoBehaviour {
                 // Lays the six rows out in two columns: even indices at x 0, odd at
                 // addSkillPos_.x, and each pair one addSkillPos_.y lower; index 3 sits at (x, -y),
                 // index 5 at (x, -2y).
-                skillObj.transform.localPosition = (Vector3.right * addSkillPos_.x) * (i % 2) + (Vector3.down * addSkillPos_.y) * (int)(i / 2);
+                skillObj.transform.localPosition = (Vector3.right * addSkillPos_.x) * (i % 2) + (Vector3.down * addSkillPos_.y) * (i / 2);
 
                 CharacterConflatePreviewEquipSkill skillSprite = skillObj.GetComponent<CharacterConflatePreviewEquipSkill>();
                 if (null != skillSprite) {

@@ -109,7 +109,7 @@ public class InventoryItemPopup : MonoBehaviour
         if (keys.Count > 1) {
             costSAII(keys[0], keys[1]);
         } else {
-            costSAP(keys[0], (int)values[0]);
+            costSAP(keys[0], values[0]);
         }
     }
     
@@ -213,7 +213,7 @@ public class InventoryItemPopup : MonoBehaviour
         if (keys.Count > 1) {
             costSAII(keys[0], keys[1]);
         } else {
-            costSAP(keys[0], (int)values[0]);
+            costSAP(keys[0], values[0]);
         }
         
         // 獲得

@@ -234,7 +234,7 @@ public class SkillTableAccessor : TableAccessorCore
 			return "1";
 		}
 
-		return (string)table["effectCategory"].ToString();
+		return table["effectCategory"].ToString();
 	}
 
 	public int getInheritCost(string key)
