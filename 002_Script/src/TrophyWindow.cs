@@ -118,7 +118,7 @@ public class TrophyWindow : MonoBehaviour
 
 				if ( trophy.status != "complete" && trophy.status != "lock" )
 				{
-					// #5603 クリア済み(コンプリートとロック状態)以外は表示しない
+					// クリア済み(コンプリートとロック状態)以外は表示しない
 					continue;
 				}
 
