@@ -188,13 +188,12 @@ public class DeckStorage : DeckModeObject
 		{
 			// Check up over storage limit 
 			int storedCount	= (int)(double)deckScene_.StorageInfoHash[DeckScene.storageCountKey_g];		// Existing cards
-			// This local shadows the maxCount constant; here it is the storage capacity, extended
-			// slots plus the initial count.
-			int maxCount	= (int)(double)deckScene_.StorageInfoHash[DeckScene.storageExtendSlotKey_g];	// Extended slots
-			maxCount += Singleton<DefinesTableAccessor>.Instance.getStorageInitCount();				// Initial value of cards
+			// The storage capacity is the extended slots plus the initial count.
+			int storageCapacity	= (int)(double)deckScene_.StorageInfoHash[DeckScene.storageExtendSlotKey_g];	// Extended slots
+			storageCapacity += Singleton<DefinesTableAccessor>.Instance.getStorageInitCount();				// Initial value of cards
 
 			// Not enough free storage slots for the cards to store
-			if(toStorageList_.Count != 0 && maxCount - storedCount < toStorageList_.Count - toMakeList_.Count)
+			if(toStorageList_.Count != 0 && storageCapacity - storedCount < toStorageList_.Count - toMakeList_.Count)
 			{	// Confirmation error    Can Buy more times?  
 				if(isExtend)
 				{
