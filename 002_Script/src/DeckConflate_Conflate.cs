@@ -78,7 +78,7 @@ public class DeckConflate_Conflate : DeckConflate
 	{
 		get
 		{
-			return 8;
+			return maxCount;
 		}
 	}
 	
@@ -348,7 +348,7 @@ public class DeckConflate_Conflate : DeckConflate
 	{	
 		common.autoSetButton.gameObject.SetActiveRecursively(true);
 		// Matches MaxCount. The post is empty when this mode starts.
-		common.AutoSetPostRestCount = 8;
+		common.AutoSetPostRestCount = maxCount;
 		common.setAutoSetButtonPopup( "DECK_MSG_AUTO_DROP_CONFLATE_DESC" );
 		
 		enableItemSelect( false );

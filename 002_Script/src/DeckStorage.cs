@@ -111,7 +111,7 @@ public class DeckStorage : DeckModeObject
 	public override void startCall ()
 	{
 		common_.autoSetButton.gameObject.SetActiveRecursively(true);
-		common_.AutoSetPostRestCount	= 8;
+		common_.AutoSetPostRestCount	= maxCount;
 		common_.setAutoSetButtonPopup("DECK_MSG_AUTO_DROP_STORAGE_DESC");
 
 		loadingText_.gameObject.active	= false;
@@ -322,7 +322,7 @@ public class DeckStorage : DeckModeObject
 		vacancySpaceText_.Text	=  string.Format(Singleton<MessageTableAccessor>.Instance.getMessage("DECK_MSG_STORAGE_MOVECOUNT"),vacancySpace_);
 
 		// The auto-set limit never goes above the post size of 8.
-		common_.AutoSetPostRestCount	= vacancySpace_ < 8 ? vacancySpace_ : 8;
+		common_.AutoSetPostRestCount	= vacancySpace_ < maxCount ? vacancySpace_ : maxCount;
 	
 		if(vacancySpace_ != 0)
 		{
@@ -343,12 +343,12 @@ public class DeckStorage : DeckModeObject
 
 		// On overflow only the first extra card is sent back; this relies on returnBase firing
 		// postCallBack again, which redraws the rows.
-		if(postCount > 8 || postCount > vacancySpace_)
+		if(postCount > maxCount || postCount > vacancySpace_)
 		{
 			string message = string.Empty;
 			// When space is 8 or less, the card at index vacancySpace_ is the first one that does
 			// not fit.
-			if(vacancySpace_ <= 8)	// cancel character to max value 
+			if(vacancySpace_ <= maxCount)	// cancel character to max value 
 			{
 				movePost_.PostCharacterList[vacancySpace_].returnBase(false);
 				if(vacancySpace_ == 0)
@@ -360,14 +360,14 @@ public class DeckStorage : DeckModeObject
 			{
 				// When space is over 8, the post size is the limit instead, so the ninth card is
 				// sent back.
-				movePost_.PostCharacterList[8].returnBase(false);
-				message = string.Format(Singleton<MessageTableAccessor>.Instance.getMessage("DECK_MSG_STORAGE_MOVEMAXAMOUNT"), 8);
+				movePost_.PostCharacterList[maxCount].returnBase(false);
+				message = string.Format(Singleton<MessageTableAccessor>.Instance.getMessage("DECK_MSG_STORAGE_MOVEMAXAMOUNT"), maxCount);
 			}
 			ServiceLocator<WindowController>.Instance.createMessageWindowCS(message, true, false, true, null);
 			return;
 		}
 
-		int limitCount	= vacancySpace_ < 8 ? vacancySpace_ : 8;
+		int limitCount	= vacancySpace_ < maxCount ? vacancySpace_ : maxCount;
 		common_.AutoSetPostRestCount = limitCount - postCount;
 
 		for(int count=0;count<maxCount;count++)
