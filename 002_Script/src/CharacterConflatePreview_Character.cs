@@ -122,10 +122,10 @@ public class CharacterConflatePreview_Character : CharacterConflatePreviewRoot
                 // render texture is held at a time.
                 deleteRenderTexture();
                 this.renderingSnapshot_ = snapshot;
-                snapshot.process(renderingTarget, texture.width, texture.height, RenderTextureFormat.ARGB32, (texture1) =>
+                snapshot.process(renderingTarget, texture.width, texture.height, RenderTextureFormat.ARGB32, (renderTexture) =>
                 {
                         this.isLoading_ = false;
-                        this.previewSprite_.renderer.material.mainTexture = texture1;
+                        this.previewSprite_.renderer.material.mainTexture = renderTexture;
                 }, 0f);
             });
     }
