@@ -35,14 +35,14 @@ public class DeckConflateCards_StrageCharacter : DeckConflateCards_Character
         {
             WebApiClient webApi = (WebApiClient)sender;
 
-            webApi.getStorageCharacters((object result1) =>{
+            webApi.getStorageCharacters((object result) =>{
                 UnityEngine.Debug.Log("character List get!! DeckConflateCards_StorageCharacter");
 
                 // A null reply is passed on as a null table, unlike the tactics list, which uses
                 // an empty table instead.
-                Hashtable charalist = result1 == null
+                Hashtable charalist = result == null
                                 ? null
-                                : (Hashtable)result1;
+                                : (Hashtable)result;
                 // The stored extendSlot value arrives as a double, so it is unboxed as double
                 // before the int cast. Capacity is the extra slots plus the initial storage count,
                 // e.g. 5 + 20 = 25.
