@@ -19,7 +19,7 @@ public class DeckMake_DeckChanger : MonoBehaviour
 		{
 			// Copied per iteration so each closure keeps its own index instead of sharing the loop
 			// variable.
-			int num = i;
+			int buttonIndex = i;
 			this.deckButtons_[i].SetInputDelegate(delegate(ref POINTER_INFO ptr)
 			{
 				if (ptr.evt == POINTER_INFO.INPUT_EVENT.PRESS)
@@ -31,9 +31,9 @@ public class DeckMake_DeckChanger : MonoBehaviour
 			{
 				// Value-changed also fires when a radio button is switched off, so only the button
 				// turning on reports its index.
-				if (this.deckButtons_[num].Value)
+				if (this.deckButtons_[buttonIndex].Value)
 				{
-					this.callback_(num);
+					this.callback_(buttonIndex);
 				}
 			});
 		}
