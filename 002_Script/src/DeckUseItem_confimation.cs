@@ -158,13 +158,13 @@ public class DeckUseItem_confimation : DeckUseItem_itemViewMode
 		// Sorted largest effect first so the greedy pass uses the biggest items before smaller
 		// ones.
 		sortedItems.Sort((x, y) => {
-			long num = (long)(double)potionTable_.getEffects(y)[0] - (long)(double)potionTable_.getEffects(x)[0];
+			long diff = (long)(double)potionTable_.getEffects(y)[0] - (long)(double)potionTable_.getEffects(x)[0];
 			int returnValue = 0;
-			if (num < 0)
+			if (diff < 0)
 			{
 				returnValue = -1;
 			}
-			else if (num > 0)
+			else if (diff > 0)
 			{
 				returnValue = 1;
 			}
