@@ -36,8 +36,8 @@ public class DeckUseItem_typeSelect : DeckUseItem_itemViewMode
 		itemView_ = transform.parent.GetComponent<DeckUseItem_ItemView>();
 		frameObj_ = transform.FindChild ("frame").gameObject;
 
-		GameObject resource1 = SceneResources.load<GameObject> ("conflateItemType2");
-		GameObject resource2 = SceneResources.load<GameObject> ("conflateItemRenderType2");
+		GameObject typeResource = SceneResources.load<GameObject> ("conflateItemType2");
+		GameObject renderTypeResource = SceneResources.load<GameObject> ("conflateItemRenderType2");
 
 		renderSnapshot_ = null;
 
@@ -47,7 +47,7 @@ public class DeckUseItem_typeSelect : DeckUseItem_itemViewMode
 		// Types 1 to 6 form a 3×2 grid. For example, i 5 gives now 4, so x = (-1 + 1) * 146 = 0
 		// and y = (0.5 - 1) * 116 = -58.
 		for (int i = 1, max = 7; i < max; i++) {
-			ConflateItemType item = ((GameObject)Instantiate (resource1)).GetComponent<ConflateItemType> ();
+			ConflateItemType item = ((GameObject)Instantiate (typeResource)).GetComponent<ConflateItemType> ();
 			item.setUp ((ConflateItemType.ItemType)i, delegate (ConflateItemType.ItemType type) {
 				ServiceLocator<SoundPlayer>.Instance.sePlay ("se005");
 				itemView_.setItemSelect (type);
@@ -62,7 +62,7 @@ public class DeckUseItem_typeSelect : DeckUseItem_itemViewMode
 
 			item.frameObj_ = frameObj_;
 
-			ConflateItemType_Rendered renderItem = ((GameObject)Instantiate (resource2)).GetComponent<ConflateItemType_Rendered> ();
+			ConflateItemType_Rendered renderItem = ((GameObject)Instantiate (renderTypeResource)).GetComponent<ConflateItemType_Rendered> ();
 			renderItem.setUp ((ConflateItemType.ItemType)i);
 			renderItem.transform.parent = root.transform;
 			renderItem.transform.localPosition = pos;
