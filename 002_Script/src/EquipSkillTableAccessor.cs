@@ -338,8 +338,8 @@ public class EquipSkillTableAccessor : TableAccessorCore
 			return (false);
 		}
 		
-		bool flag = (bool)data["inheritFlag"];
-		return (flag);
+		bool inheritFlag = (bool)data["inheritFlag"];
+		return (inheritFlag);
 	}
 	
 	/*--------------------------------------------------------------------------------*/
