@@ -328,8 +328,8 @@ public class EquipTableAccessor : TableAccessorCore
 		}
 		
 		// Delivery price comes from the dedication column.
-		int salePrice = (int)((double)data["dedication"]);
-		return (salePrice);
+		int deliveryPrice = (int)((double)data["dedication"]);
+		return (deliveryPrice);
 	}
 
 	/*--------------------------------------------------------------------------------*/
