@@ -150,8 +150,8 @@ public class InventoryItemDeliverBuild : InventoryItem
         ServiceLocator<SoundPlayer>.Instance.sePlay("se005");
 
         // Exec is true only when the item is not yet selected.
-        bool flag = itemObj_.Selected ? false : true;
-        Hashtable data = new Hashtable() { { "ItemObj", itemObj_ }, { "Exec", flag } };
+        bool exec = itemObj_.Selected ? false : true;
+        Hashtable data = new Hashtable() { { "ItemObj", itemObj_ }, { "Exec", exec } };
         ServiceLocator<WindowController>.Instance.create("InventoryBuildDetailWindow", "deriver", data, true, false, false, detailWindowCallback);
     }
 
