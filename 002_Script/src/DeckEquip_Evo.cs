@@ -241,9 +241,9 @@ public class DeckEquip_Evo : DeckConflate
 			// sending so the base card's lock state cannot change mid-request.
 			ServiceLocator<RpcQueue>.Instance.predicable(delegate(object sender)
 			{
-				CharacterConflatePreview_Equip component = base.transform.parent.parent.FindChild("preview").FindChild("Equipment").GetComponent<CharacterConflatePreview_Equip>();
-				component.protect.SetControlState(UIButton.CONTROL_STATE.DISABLED);
-				component.protectRelease.SetControlState(UIButton.CONTROL_STATE.DISABLED);
+				CharacterConflatePreview_Equip equipPreview = base.transform.parent.parent.FindChild("preview").FindChild("Equipment").GetComponent<CharacterConflatePreview_Equip>();
+				equipPreview.protect.SetControlState(UIButton.CONTROL_STATE.DISABLED);
+				equipPreview.protectRelease.SetControlState(UIButton.CONTROL_STATE.DISABLED);
 				int baseCharacterId = int.Parse(baseStatus.Id);
 				int materialCharacterId = int.Parse(equipStatus.Id);
 				UnityEngine.Debug.Log(baseCharacterId.ToString() + "&" + materialCharacterId.ToString());
@@ -256,11 +256,11 @@ public class DeckEquip_Evo : DeckConflate
 				}
 				((WebApiClient)sender).equipGradeUp(baseCharacterId, materialCharacterId, itemId, delegate(object res)
 				{
-					System.Collections.Hashtable hashtable = (System.Collections.Hashtable)res;
+					System.Collections.Hashtable reply = (System.Collections.Hashtable)res;
 					// On every abort path (server error, mismatched id, failed resource update)
 					// the effect flag is cleared and the close button re-enabled. Otherwise the
 					// screen would stay locked.
-					if (hashtable.ContainsKey("errorReason"))
+					if (reply.ContainsKey("errorReason"))
 					{
 						isEvolutionEffect_ = false;
 						if (closeButton_ != null)
@@ -270,7 +270,7 @@ public class DeckEquip_Evo : DeckConflate
 					}
 					else
 					{
-						HashAccessor hashAccessor = new HashAccessor(hashtable);
+						HashAccessor hashAccessor = new HashAccessor(reply);
 						bool result = false;
 						// Only the exact string "succeeded" counts as success. Any other value, or
 						// a missing key, plays the failure result.
@@ -278,11 +278,11 @@ public class DeckEquip_Evo : DeckConflate
 						{
 							result = true;
 						}
-						int @int = hashAccessor.getInt("usedId");
-						UnityEngine.Debug.Log("use equip id : " + @int);
+						int usedId = hashAccessor.getInt("usedId");
+						UnityEngine.Debug.Log("use equip id : " + usedId);
 						// The server must report the same material id that was sent. Otherwise
 						// nothing is consumed locally and no effect plays.
-						if (@int.ToString() != equipStatus.Id)
+						if (usedId.ToString() != equipStatus.Id)
 						{
 							isEvolutionEffect_ = false;
 							if (closeButton_ != null)
