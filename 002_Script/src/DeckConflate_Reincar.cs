@@ -311,9 +311,9 @@ public class DeckConflate_Reincar : DeckConflate {
 		this.deckScene_.preview_.setPreview(this.rootFablic_, DeckMode.Mode.Conflate_Reincarnation);
 		this.isEvolutionEffect_ = true;
 		ServiceLocator<RpcQueue>.Instance.predicable(delegate(object sender) {
-			CharacterConflatePreview_Character component = ((Component)this.transform.parent.parent.FindChild("preview").FindChild("Character")).gameObject.GetComponent<CharacterConflatePreview_Character>();
-			component.protect.SetControlState(UIButton.CONTROL_STATE.DISABLED);
-			component.protectRelease.SetControlState(UIButton.CONTROL_STATE.DISABLED);
+			CharacterConflatePreview_Character characterPreview = ((Component)this.transform.parent.parent.FindChild("preview").FindChild("Character")).gameObject.GetComponent<CharacterConflatePreview_Character>();
+			characterPreview.protect.SetControlState(UIButton.CONTROL_STATE.DISABLED);
+			characterPreview.protectRelease.SetControlState(UIButton.CONTROL_STATE.DISABLED);
 			int baseId = int.Parse(baseStatus.Id);
 			int leafId = int.Parse(leafStatus.Id);
 			Debug.Log(baseId + "&" + leafId);
