@@ -37,12 +37,12 @@ public class PotionTableAccessor : TableAccessorCore
 
 	public string getName(string key)
 	{
-		Hashtable hashtable = this.get(key);
-		if (hashtable == null)
+		Hashtable data = this.get(key);
+		if (data == null)
 		{
 			return string.Empty;
 		}
-		string messageId = (string)hashtable["name"];
+		string messageId = (string)data["name"];
 		return Singleton<MessageTableAccessor>.Instance.getMessage(messageId);
 	}
 
@@ -51,8 +51,8 @@ public class PotionTableAccessor : TableAccessorCore
 	/// </summary>
 	public ItemCategory getCategory(string key)
 	{
-		Hashtable hashtable = this.get(key);
-		if (hashtable == null)
+		Hashtable data = this.get(key);
+		if (data == null)
 		{
 			return ItemCategory.none;
 		}
@@ -66,31 +66,31 @@ public class PotionTableAccessor : TableAccessorCore
 		categoryMap.Add("key", ItemCategory.key);
 		categoryMap.Add("dopingRemove", ItemCategory.dopingRemove);
 		categoryMap.Add("buildingFabric", ItemCategory.buildingFabric);
-		if (!categoryMap.ContainsKey(hashtable["category"].ToString()))
+		if (!categoryMap.ContainsKey(data["category"].ToString()))
 		{
 			return ItemCategory.none;
 		}
-		return (ItemCategory)categoryMap[hashtable["category"].ToString()];
+		return (ItemCategory)categoryMap[data["category"].ToString()];
 	}
 
 	public ArrayList getUses(string key)
 	{
-		Hashtable hashtable = this.get(key);
-		if (hashtable == null)
+		Hashtable data = this.get(key);
+		if (data == null)
 		{
 			return null;
 		}
-		return (ArrayList)hashtable["uses"];
+		return (ArrayList)data["uses"];
 	}
 
 	public ArrayList getEffects(string key)
 	{
-		Hashtable hashtable = this.get(key);
-		if (hashtable == null)
+		Hashtable data = this.get(key);
+		if (data == null)
 		{
 			return null;
 		}
-		return (ArrayList)hashtable["effects"];
+		return (ArrayList)data["effects"];
 	}
 
 	/// <summary>
@@ -98,23 +98,23 @@ public class PotionTableAccessor : TableAccessorCore
 	/// </summary>
 	public int getInitialAmount(string key)
 	{
-		Hashtable hashtable = this.get(key);
-		if (hashtable == null)
+		Hashtable data = this.get(key);
+		if (data == null)
 		{
 			return 0;
 		}
-		return (int)((double)hashtable["initialAmount"]);
+		return (int)((double)data["initialAmount"]);
 	}
 
 	public string getItemId(string key)
 	{
-		Hashtable hashtable = this.get(key);
-		if (hashtable == null)
+		Hashtable data = this.get(key);
+		if (data == null)
 		{
 			return string.Empty;
 		}
 		// This field is read under the key itemID, spelled differently from the struct field.
-		return (string)hashtable["itemID"];
+		return (string)data["itemID"];
 	}
 
 	public PotionTableAccessor.PotionTableObject getPotionObject(string key)
@@ -136,21 +136,21 @@ public class PotionTableAccessor : TableAccessorCore
 	/// </summary>
 	public int getSortNo(string key)
 	{
-		Hashtable hashtable = this.get(key);
-		if (hashtable == null)
+		Hashtable data = this.get(key);
+		if (data == null)
 		{
 			return -1;
 		}
-		return (int)((double)hashtable["sortno"]);
+		return (int)((double)data["sortno"]);
 	}
 
 	public ArrayList getRange(string key)
 	{
-		Hashtable hashtable = this.get(key);
-		if (hashtable == null)
+		Hashtable data = this.get(key);
+		if (data == null)
 		{
 			return null;
 		}
-		return (ArrayList)hashtable["range"];
+		return (ArrayList)data["range"];
 	}
 }
