@@ -104,8 +104,8 @@ public class NormRewardButtons : MonoBehaviour
 		if(null == this.completeIcon_) {
 			// 前のシーンで未生成の場合、生成
 			string prefabName = "NormCompleteIcon";
-			GameObject instance = SceneResources.load<GameObject>(prefabName);
-			this.completeIcon_ = (GameObject)UnityEngine.Object.Instantiate(instance);
+			GameObject iconPrefab = SceneResources.load<GameObject>(prefabName);
+			this.completeIcon_ = (GameObject)UnityEngine.Object.Instantiate(iconPrefab);
 			this.completeIcon_.transform.parent = this.openNormWindowButton_.gameObject.transform;
 			this.completeIcon_.transform.localPosition = this.completeIconPositio_;
 
