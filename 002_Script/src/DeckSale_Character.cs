@@ -167,14 +167,14 @@ public class DeckSale_Character : MonoBehaviour {
         if (markCreated) {
             return;
         }
-        GameObject obj_ = SceneResources.load<GameObject>("settingBase2");
-        saleMark = (GameObject)Instantiate(obj_);
+        GameObject markPrefab = SceneResources.load<GameObject>("settingBase2");
+        saleMark = (GameObject)Instantiate(markPrefab);
         saleMark.transform.parent = transform;
         // Both marks start at (1000, 1000, 1000) until the post uses one of them.
         saleMark.transform.position = Vector3.one * 1000;
         saleMark.GetComponent<postSettingObject>().initSale(true, new Color32(124, 135, 80, 255));
 
-        deliveryMark = (GameObject)Instantiate(obj_);
+        deliveryMark = (GameObject)Instantiate(markPrefab);
         deliveryMark.transform.parent = transform;
         deliveryMark.transform.position = Vector3.one * 1000;
         deliveryMark.GetComponent<postSettingObject>().initSale(false, new Color32(214, 152, 25, 255));
