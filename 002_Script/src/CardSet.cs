@@ -66,8 +66,8 @@ public class CardSet : MonoBehaviour {
             // Deck keys are slot index strings; a key that is not a number throws and one outside
             // 0 to 4 throws.
             int slotIndex = int.Parse(deckTable.Key.ToString());
-            string characherId = deckTable.Value.ToString();
-            Hashtable characterHash = characterAccess.getHash(characherId);
+            string characterId = deckTable.Value.ToString();
+            Hashtable characterHash = characterAccess.getHash(characterId);
 
             if (null == characterHash)
             {
@@ -79,7 +79,7 @@ public class CardSet : MonoBehaviour {
                 continue;
             }
 
-            HashAccessor charPlayerHash = new HashAccessor(characterAccess.getHash(characherId));
+            HashAccessor charPlayerHash = new HashAccessor(characterAccess.getHash(characterId));
 
             string id = charPlayerHash.getString("baseId");
             int grade = charPlayerHash.getInt("grade");
