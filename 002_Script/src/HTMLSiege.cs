@@ -11,13 +11,13 @@ public class HTMLSiege
 
     public static void callHTML(Callback callback)
     {
-        GameObject obj = new GameObject("HTMLOpener");
-        HTMLOpener opener = obj.AddComponent<HTMLOpener>();
+        GameObject openerObject = new GameObject("HTMLOpener");
+        HTMLOpener opener = openerObject.AddComponent<HTMLOpener>();
         opener.setCallback(delegate ()
             {
                 // close looks this name up, so both must match.
-                GameObject obj2 = new GameObject("__HTMLSiegeMediatorObject__");
-                HTMLSiegeMediator siege = obj2.AddComponent<HTMLSiegeMediator>();
+                GameObject mediatorObject = new GameObject("__HTMLSiegeMediatorObject__");
+                HTMLSiegeMediator siege = mediatorObject.AddComponent<HTMLSiegeMediator>();
                 siege.register(callback);
                 // Applied after register, so it affects only what the mediator does after the page
                 // is told to start.

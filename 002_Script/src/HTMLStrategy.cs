@@ -16,13 +16,13 @@ public class HTMLStrategy : MonoBehaviour
     /// </summary>
     public static void callHTML_Field(bool isCallFromStrategy, string positionStr, string battlefieldcatalogId, Callback callback)
     {
-        GameObject obj = new GameObject("HTMLOpener");
-        HTMLOpener opener = obj.AddComponent<HTMLOpener>();
+        GameObject openerObject = new GameObject("HTMLOpener");
+        HTMLOpener opener = openerObject.AddComponent<HTMLOpener>();
         opener.setCallback(delegate () 
             {
                 // close looks up this name, so every entry point must use it.
-                GameObject obj2 = new GameObject("__HTMLStrategyMediatorObject__");
-                HTMLStrategyMediator2 strategy = obj2.AddComponent<HTMLStrategyMediator2>();
+                GameObject mediatorObject = new GameObject("__HTMLStrategyMediatorObject__");
+                HTMLStrategyMediator2 strategy = mediatorObject.AddComponent<HTMLStrategyMediator2>();
                 strategy.register(isCallFromStrategy, false, StrategyLogAnalizer.LogType.Field, positionStr, battlefieldcatalogId, callback);
             }
         );
@@ -40,24 +40,24 @@ public class HTMLStrategy : MonoBehaviour
     /// </summary>
     public static void callHTML_Player(string battlefieldcatalogId, Callback callback)
     {
-        GameObject obj = new GameObject("HTMLOpener");
-        HTMLOpener opener = obj.AddComponent<HTMLOpener>();
+        GameObject openerObject = new GameObject("HTMLOpener");
+        HTMLOpener opener = openerObject.AddComponent<HTMLOpener>();
         opener.setCallback(delegate () 
             {
-                GameObject obj2 = new GameObject("__HTMLStrategyMediatorObject__");
-                HTMLStrategyMediatorPlayer strategy = obj2.AddComponent<HTMLStrategyMediatorPlayer>();
+                GameObject mediatorObject = new GameObject("__HTMLStrategyMediatorObject__");
+                HTMLStrategyMediatorPlayer strategy = mediatorObject.AddComponent<HTMLStrategyMediatorPlayer>();
                 strategy.register(false, StrategyLogAnalizer.LogType.Player, battlefieldcatalogId, callback);
             }
         );
     }
     public static void callHTML_Player2(bool isCallFromStrategy, Callback callback)
     {
-        GameObject obj = new GameObject("HTMLOpener");
-        HTMLOpener opener = obj.AddComponent<HTMLOpener>();
+        GameObject openerObject = new GameObject("HTMLOpener");
+        HTMLOpener opener = openerObject.AddComponent<HTMLOpener>();
         opener.setCallback(delegate () 
             {
-                GameObject obj2 = new GameObject("__HTMLStrategyMediatorObject__");
-                HTMLStrategyMediatorPlayer2 strategy = obj2.AddComponent<HTMLStrategyMediatorPlayer2>();
+                GameObject mediatorObject = new GameObject("__HTMLStrategyMediatorObject__");
+                HTMLStrategyMediatorPlayer2 strategy = mediatorObject.AddComponent<HTMLStrategyMediatorPlayer2>();
                 strategy.register(isCallFromStrategy, false, StrategyLogAnalizer.LogType.Player2, callback);
             }
         );
@@ -68,12 +68,12 @@ public class HTMLStrategy : MonoBehaviour
     }
     public static void callHTML_PlayerBattle(bool isCallFromStrategy, Callback callback)
     {
-        GameObject obj = new GameObject("HTMLOpener");
-        HTMLOpener opener = obj.AddComponent<HTMLOpener>();
+        GameObject openerObject = new GameObject("HTMLOpener");
+        HTMLOpener opener = openerObject.AddComponent<HTMLOpener>();
         opener.setCallback(delegate () 
             {
-                GameObject obj2 = new GameObject("__HTMLStrategyMediatorObject__");
-                HTMLStrategyMediatorPlayerBattle strategy = obj2.AddComponent<HTMLStrategyMediatorPlayerBattle>();
+                GameObject mediatorObject = new GameObject("__HTMLStrategyMediatorObject__");
+                HTMLStrategyMediatorPlayerBattle strategy = mediatorObject.AddComponent<HTMLStrategyMediatorPlayerBattle>();
                 strategy.register(isCallFromStrategy, false, StrategyLogAnalizer.LogType.PlayerBattle, callback);
             }
         );
@@ -89,12 +89,12 @@ public class HTMLStrategy : MonoBehaviour
     /// </summary>
     public static void callHTML_Debug(Callback callback)
     {
-        GameObject obj = new GameObject("HTMLOpener");
-        HTMLOpener opener = obj.AddComponent<HTMLOpener>();
+        GameObject openerObject = new GameObject("HTMLOpener");
+        HTMLOpener opener = openerObject.AddComponent<HTMLOpener>();
         opener.setCallback(delegate () 
             {
-                GameObject obj2 = new GameObject("__HTMLStrategyMediatorObject__");
-                HTMLStrategyMediator strategy = obj2.AddComponent<HTMLStrategyMediator>();
+                GameObject mediatorObject = new GameObject("__HTMLStrategyMediatorObject__");
+                HTMLStrategyMediator strategy = mediatorObject.AddComponent<HTMLStrategyMediator>();
                 strategy.register(true, StrategyLogAnalizer.LogType.Field, string.Empty, string.Empty, callback);
             }
         );
@@ -104,12 +104,12 @@ public class HTMLStrategy : MonoBehaviour
     /// </summary>
     public static void callHTML_PlayerDebug(Callback callback)
     {
-        GameObject obj = new GameObject("HTMLOpener");
-        HTMLOpener opener = obj.AddComponent<HTMLOpener>();
+        GameObject openerObject = new GameObject("HTMLOpener");
+        HTMLOpener opener = openerObject.AddComponent<HTMLOpener>();
         opener.setCallback(delegate () 
             {
-                GameObject obj2 = new GameObject("__HTMLStrategyMediatorObject__");
-                HTMLStrategyMediatorPlayer strategy = obj2.AddComponent<HTMLStrategyMediatorPlayer>();
+                GameObject mediatorObject = new GameObject("__HTMLStrategyMediatorObject__");
+                HTMLStrategyMediatorPlayer strategy = mediatorObject.AddComponent<HTMLStrategyMediatorPlayer>();
                 strategy.register(true, StrategyLogAnalizer.LogType.Player, string.Empty, callback);
             }
         );
@@ -120,12 +120,12 @@ public class HTMLStrategy : MonoBehaviour
     /// </summary>
     public static void callHTML_Player2Debug(Callback callback)
     {
-        GameObject obj = new GameObject("HTMLOpener");
-        HTMLOpener opener = obj.AddComponent<HTMLOpener>();
+        GameObject openerObject = new GameObject("HTMLOpener");
+        HTMLOpener opener = openerObject.AddComponent<HTMLOpener>();
         opener.setCallback(delegate () 
             {
-                GameObject obj2 = new GameObject("__HTMLStrategyMediatorObject__");
-                HTMLStrategyMediatorPlayer2 strategy = obj2.AddComponent<HTMLStrategyMediatorPlayer2>();
+                GameObject mediatorObject = new GameObject("__HTMLStrategyMediatorObject__");
+                HTMLStrategyMediatorPlayer2 strategy = mediatorObject.AddComponent<HTMLStrategyMediatorPlayer2>();
                 strategy.register(true, true, StrategyLogAnalizer.LogType.Player2, callback);
             }
         );
@@ -135,12 +135,12 @@ public class HTMLStrategy : MonoBehaviour
     /// </summary>
     public static void callHTML_PlayerBattleDebug(Callback callback)
     {
-        GameObject obj = new GameObject("HTMLOpener");
-        HTMLOpener opener = obj.AddComponent<HTMLOpener>();
+        GameObject openerObject = new GameObject("HTMLOpener");
+        HTMLOpener opener = openerObject.AddComponent<HTMLOpener>();
         opener.setCallback(delegate () 
             {
-                GameObject obj2 = new GameObject("__HTMLStrategyMediatorObject__");
-                HTMLStrategyMediatorPlayerBattle strategy = obj2.AddComponent<HTMLStrategyMediatorPlayerBattle>();
+                GameObject mediatorObject = new GameObject("__HTMLStrategyMediatorObject__");
+                HTMLStrategyMediatorPlayerBattle strategy = mediatorObject.AddComponent<HTMLStrategyMediatorPlayerBattle>();
                 strategy.register(true, true, StrategyLogAnalizer.LogType.PlayerBattle, callback);
             }
         );
