@@ -61,45 +61,41 @@ public class HTMLStrategyMatchMediator : HTMLStrategyMatchMediatorBase
 	{
 		Hashtable h = new Hashtable();
 		for (int i = 0; i < 22; i++){
-			Hashtable hash1 = new Hashtable { {"0", 
+			Hashtable defenderHash = new Hashtable { {"0", 
 					new Hashtable {
 						{"countryId", string.Format("country{0:00}", (2*i)+1)},
 						{"rate", 100+(i*10)}
 					}}
 			};
-			var a = hash1;
 
 			
-			Hashtable hash2 = new Hashtable { {"0", 
+			Hashtable attackerHash = new Hashtable { {"0", 
 					new Hashtable {
 						{"countryId", string.Format("country{0:00}", (2*i)+2)},
 						{"rate", 100+(i*10)}
 					}}
 			};
-			var b = hash2;
 
-			Hashtable hash3 = new Hashtable {
-				{"a", a},
-				{"b", b},
+			Hashtable matchHash = new Hashtable {
+				{"a", defenderHash},
+				{"b", attackerHash},
 				{"winReward", "reward13_01_00001"},
 				{"loseReward", "reward13_01_00001"}
 			};
-			var r = hash3;
 
-			h[string.Format("match_{0:00}", i+1)] = r;
+			h[string.Format("match_{0:00}", i+1)] = matchHash;
 		}
 
 		{
-			Hashtable hash1 = new Hashtable { {"0", 
+			Hashtable defenderHash = new Hashtable { {"0", 
 					new Hashtable {
 						{"countryId", "country45"},
 						{"rate", 320}
 					}}
 			};
-			var a = hash1;
 
 			
-			Hashtable hash2 = new Hashtable { {"0", 
+			Hashtable attackerHash = new Hashtable { {"0", 
 					new Hashtable {
 						{"countryId", "country46"},
 						{"rate", 342}
@@ -110,17 +106,15 @@ public class HTMLStrategyMatchMediator : HTMLStrategyMatchMediatorBase
 						{"rate", 364}
 					}}
 			};
-			var b = hash2;
 
-			Hashtable hash3 = new Hashtable {
-				{"a", a},
-				{"b", b},
+			Hashtable matchHash = new Hashtable {
+				{"a", defenderHash},
+				{"b", attackerHash},
 				{"winReward", "reward13_01_00001"},
 				{"loseReward", "reward13_01_00001"}
 			};
-			var r = hash3;
 
-			h["match_23"] = r;
+			h["match_23"] = matchHash;
 		}
 		return h;
 	}
