@@ -410,8 +410,8 @@ public class mypageSelfIntroductionTendencyItem : MonoBehaviour
 		createButtonList( this.KeyIndex, this.keyButton_g.transform.localPosition, this.tendencyKeyMax_, true, onKeyListButtonClicked, parentObj.transform ) ;
 		
 		// 入力キーを無効にする
-		mypageSelfIntroduction parentObj2 = this.tendency_.transform.parent.GetComponent<mypageSelfIntroduction>() ;
-		parentObj2.EnableKeyInput = false ;
+		mypageSelfIntroduction selfIntroduction = this.tendency_.transform.parent.GetComponent<mypageSelfIntroduction>() ;
+		selfIntroduction.EnableKeyInput = false ;
 	}
 
 	// 値のあるボタンを押した
@@ -425,8 +425,8 @@ public class mypageSelfIntroductionTendencyItem : MonoBehaviour
 		createButtonList( this.ValueIndex, this.valueButton_g.transform.localPosition, this.tendencyMaxValueTbl[this.KeyIndex], false, onValueListButtonClicked, parentObj.transform ) ;
 		
 		// 入力キーを無効にする
-		mypageSelfIntroduction parentObj2 = this.tendency_.transform.parent.GetComponent<mypageSelfIntroduction>() ;
-		parentObj2.EnableKeyInput = false ;
+		mypageSelfIntroduction selfIntroduction = this.tendency_.transform.parent.GetComponent<mypageSelfIntroduction>() ;
+		selfIntroduction.EnableKeyInput = false ;
 	}
 
 	// 生成したアイテムリストを削除する
@@ -439,7 +439,7 @@ public class mypageSelfIntroductionTendencyItem : MonoBehaviour
 		
 		// 入力キーを有効
 		this.on_ = false ;
-		mypageSelfIntroduction parentObj2 = this.tendency_.transform.parent.GetComponent<mypageSelfIntroduction>() ;
-		parentObj2.EnableKeyInput = true ;
+		mypageSelfIntroduction selfIntroduction = this.tendency_.transform.parent.GetComponent<mypageSelfIntroduction>() ;
+		selfIntroduction.EnableKeyInput = true ;
 	}
 }
