@@ -99,8 +99,8 @@ public class HTMLRanking
         opener.setCallback(() => {
             // The name must stay the same as the one close looks up, or close would leave the
             // mediator in place.
-            GameObject obj = new GameObject("__HTMLRankingMediatorObject__");
-            HTMLRankingMediator_Debug medi = obj.AddComponent<HTMLRankingMediator_Debug>();
+            GameObject mediatorObject = new GameObject("__HTMLRankingMediatorObject__");
+            HTMLRankingMediator_Debug medi = mediatorObject.AddComponent<HTMLRankingMediator_Debug>();
             // Always uses Region.Prefecture, Order.Top and noSpan, whatever the caller wants.
             medi.register(HTMLRanking.Region.Prefecture, HTMLRanking.Order.Top, HTMLRanking.Span.noSpan, callback);
             medi.setDebug(bDebug);
@@ -112,8 +112,8 @@ public class HTMLRanking
 	{
         HTMLOpener opener = new GameObject("HTMLOpener").AddComponent<HTMLOpener>();
         opener.setCallback(() => {
-            GameObject obj = new GameObject("__HTMLRankingMediatorObject__");
-            HTMLRankingMediator_Tenka medi = obj.AddComponent<HTMLRankingMediator_Tenka>();
+            GameObject mediatorObject = new GameObject("__HTMLRankingMediatorObject__");
+            HTMLRankingMediator_Tenka medi = mediatorObject.AddComponent<HTMLRankingMediator_Tenka>();
             medi.register(battlefieldid, team, order, span, callback);
             medi.setDebug(bDebug);
         });
@@ -125,8 +125,8 @@ public class HTMLRanking
 	{
         HTMLOpener opener = new GameObject("HTMLOpener").AddComponent<HTMLOpener>();
         opener.setCallback(() => {
-            GameObject obj = new GameObject("__HTMLRankingMediatorObject__");
-            HTMLRankingMediator_Country medi = obj.AddComponent<HTMLRankingMediator_Country>();
+            GameObject mediatorObject = new GameObject("__HTMLRankingMediatorObject__");
+            HTMLRankingMediator_Country medi = mediatorObject.AddComponent<HTMLRankingMediator_Country>();
             medi.register(callback);
             medi.setDebug(bDebug);
         });
@@ -137,8 +137,8 @@ public class HTMLRanking
 	{
         HTMLOpener opener = new GameObject("HTMLOpener").AddComponent<HTMLOpener>();
         opener.setCallback(() => {
-            GameObject obj = new GameObject("__HTMLRankingMediatorObject__");
-            HTMLRankingMediator_Battle medi = obj.AddComponent<HTMLRankingMediator_Battle>();
+            GameObject mediatorObject = new GameObject("__HTMLRankingMediatorObject__");
+            HTMLRankingMediator_Battle medi = mediatorObject.AddComponent<HTMLRankingMediator_Battle>();
             medi.register(region, order, span, callback);
             medi.setDebug(bDebug);
         });
@@ -149,8 +149,8 @@ public class HTMLRanking
 	{
         HTMLOpener opener = new GameObject("HTMLOpener").AddComponent<HTMLOpener>();
         opener.setCallback(() => {
-            GameObject obj = new GameObject("__HTMLRankingMediatorObject__");
-            HTMLRankingMediator_RaidBoss medi = obj.AddComponent<HTMLRankingMediator_RaidBoss>();
+            GameObject mediatorObject = new GameObject("__HTMLRankingMediatorObject__");
+            HTMLRankingMediator_RaidBoss medi = mediatorObject.AddComponent<HTMLRankingMediator_RaidBoss>();
             medi.register(region, order, span, callback);
             medi.setDebug(bDebug);
         });
@@ -161,8 +161,8 @@ public class HTMLRanking
     {
         HTMLOpener opener = new GameObject("HTMLOpener").AddComponent<HTMLOpener>();
         opener.setCallback(() => {
-            GameObject obj = new GameObject("__HTMLRankingMediatorObject__");
-            HTMLRankingMediator_RaidBossNational medi = obj.AddComponent<HTMLRankingMediator_RaidBossNational>();
+            GameObject mediatorObject = new GameObject("__HTMLRankingMediatorObject__");
+            HTMLRankingMediator_RaidBossNational medi = mediatorObject.AddComponent<HTMLRankingMediator_RaidBossNational>();
             medi.register(region, order, span, callback);
             medi.setDebug(bDebug);
         });
@@ -173,10 +173,10 @@ public class HTMLRanking
     {
         HTMLOpener opener = new GameObject("HTMLOpener").AddComponent<HTMLOpener>();
         opener.setCallback(() => {
-            GameObject obj = new  GameObject("__HTMLRankingMediatorObject__");
+            GameObject mediatorObject = new  GameObject("__HTMLRankingMediatorObject__");
             // AddComponent runs Awake at once, but Start runs later, so register is called before
             // Start has set the category and group.
-            T medi = obj.AddComponent<T>();
+            T medi = mediatorObject.AddComponent<T>();
             medi.register(region, order, span, callback);
             medi.setDebug(bDebug);
         });
@@ -187,8 +187,8 @@ public class HTMLRanking
     {
         HTMLOpener opener = new GameObject("HTMLOpener").AddComponent<HTMLOpener>();
         opener.setCallback(() => {
-            GameObject obj = new GameObject("__HTMLRankingMediatorObject__");
-            HTMLRankingMediator_Kokudaka medi = obj.AddComponent<HTMLRankingMediator_Kokudaka>();
+            GameObject mediatorObject = new GameObject("__HTMLRankingMediatorObject__");
+            HTMLRankingMediator_Kokudaka medi = mediatorObject.AddComponent<HTMLRankingMediator_Kokudaka>();
             medi.register(region, order, span, callback);
             medi.setDebug(bDebug);
         });
@@ -198,8 +198,8 @@ public class HTMLRanking
     {
         HTMLOpener opener = new GameObject("HTMLOpener").AddComponent<HTMLOpener>();
         opener.setCallback(() => {
-            GameObject obj = new GameObject("__HTMLRankingMediatorObject__");
-            HTMLRankingMediator_Saga medi = obj.AddComponent<HTMLRankingMediator_Saga>();
+            GameObject mediatorObject = new GameObject("__HTMLRankingMediatorObject__");
+            HTMLRankingMediator_Saga medi = mediatorObject.AddComponent<HTMLRankingMediator_Saga>();
             medi.register(region, order, span, callback);
             medi.setDebug(bDebug);
         });
@@ -210,8 +210,8 @@ public class HTMLRanking
     {
         HTMLOpener opener = new GameObject("HTMLOpener").AddComponent<HTMLOpener>();
         opener.setCallback(() => {
-            GameObject obj = new GameObject("__HTMLRankingMediatorObject__");
-            HTMLRankingMediator_Delivery medi = obj.AddComponent<HTMLRankingMediator_Delivery>();
+            GameObject mediatorObject = new GameObject("__HTMLRankingMediatorObject__");
+            HTMLRankingMediator_Delivery medi = mediatorObject.AddComponent<HTMLRankingMediator_Delivery>();
             medi.register(region, order, span, callback);
             medi.setDebug(bDebug);
         });
@@ -222,8 +222,8 @@ public class HTMLRanking
     {
         HTMLOpener opener = new GameObject("HTMLOpener").AddComponent<HTMLOpener>();
         opener.setCallback(() => {
-            GameObject obj = new GameObject("__HTMLRankingMediatorObject__");
-            HTMLRankingMediator_GenmuStep medi = obj.AddComponent<HTMLRankingMediator_GenmuStep>();
+            GameObject mediatorObject = new GameObject("__HTMLRankingMediatorObject__");
+            HTMLRankingMediator_GenmuStep medi = mediatorObject.AddComponent<HTMLRankingMediator_GenmuStep>();
             medi.register(region, order, span, callback);
             medi.setDebug(bDebug);
         });
@@ -234,8 +234,8 @@ public class HTMLRanking
 	{
         HTMLOpener opener = new GameObject("HTMLOpener").AddComponent<HTMLOpener>();
         opener.setCallback(() => {
-            GameObject obj = new GameObject("__HTMLRankingMediatorObject__");
-            HTMLRankingMediator_NationalPower medi = obj.AddComponent<HTMLRankingMediator_NationalPower>();
+            GameObject mediatorObject = new GameObject("__HTMLRankingMediatorObject__");
+            HTMLRankingMediator_NationalPower medi = mediatorObject.AddComponent<HTMLRankingMediator_NationalPower>();
             medi.register(callback);
             medi.setDebug(bDebug);
         });
@@ -246,8 +246,8 @@ public class HTMLRanking
 	{
         HTMLOpener opener = new GameObject("HTMLOpener").AddComponent<HTMLOpener>();
         opener.setCallback(() => {
-            GameObject obj = new GameObject("__HTMLRankingMediatorObject__");
-            HTMLRankingMediator_Siege medi = obj.AddComponent<HTMLRankingMediator_Siege>();
+            GameObject mediatorObject = new GameObject("__HTMLRankingMediatorObject__");
+            HTMLRankingMediator_Siege medi = mediatorObject.AddComponent<HTMLRankingMediator_Siege>();
             medi.register(siege, callback);
             medi.setDebug(bDebug);
         });
@@ -265,8 +265,8 @@ public class HTMLRanking
     {
         HTMLOpener opener = new GameObject("HTMLOpener").AddComponent<HTMLOpener>();
         opener.setCallback(() => {
-            GameObject obj = new GameObject("__HTMLRankingMediatorObject__");
-            HTMLRankingMediator_Strategy medi = obj.AddComponent<HTMLRankingMediator_Strategy>();
+            GameObject mediatorObject = new GameObject("__HTMLRankingMediatorObject__");
+            HTMLRankingMediator_Strategy medi = mediatorObject.AddComponent<HTMLRankingMediator_Strategy>();
             // An empty battlefield id is passed when the caller gives none.
             medi.register("", category, team, callback);
             medi.setDebug(bDebug);
@@ -277,8 +277,8 @@ public class HTMLRanking
     {
         HTMLOpener opener = new GameObject("HTMLOpener").AddComponent<HTMLOpener>();
         opener.setCallback(() => {
-            GameObject obj = new GameObject("__HTMLRankingMediatorObject__");
-            HTMLRankingMediator_Strategy medi = obj.AddComponent<HTMLRankingMediator_Strategy>();
+            GameObject mediatorObject = new GameObject("__HTMLRankingMediatorObject__");
+            HTMLRankingMediator_Strategy medi = mediatorObject.AddComponent<HTMLRankingMediator_Strategy>();
             medi.register(battlefield, category, team, callback);
             medi.setDebug(bDebug);
         });
@@ -287,16 +287,16 @@ public class HTMLRanking
     // フレンドプロフィールのテスト用
     public static void callTestFriendProfile()
 	{
-		GameObject obj = new  GameObject("__HTMLRankingMediatorObject__");
-		HTMLRankingMediator_Battle medi = obj.AddComponent<HTMLRankingMediator_Battle>();
+		GameObject mediatorObject = new  GameObject("__HTMLRankingMediatorObject__");
+		HTMLRankingMediator_Battle medi = mediatorObject.AddComponent<HTMLRankingMediator_Battle>();
 		medi.getFriendProfile("dummy,debug302");
 	}
 	
     // フレンドマップのテスト用
     public static void callTestFriendMap()
 	{
-		GameObject obj = new  GameObject("__HTMLRankingMediatorObject__");
-		HTMLRankingMediator_Battle medi = obj.AddComponent<HTMLRankingMediator_Battle>();
+		GameObject mediatorObject = new  GameObject("__HTMLRankingMediatorObject__");
+		HTMLRankingMediator_Battle medi = mediatorObject.AddComponent<HTMLRankingMediator_Battle>();
 		medi.closeFrame("requestFriendMap,debug302");
 	}
 	
@@ -305,8 +305,8 @@ public class HTMLRanking
     {
         HTMLOpener opener = new GameObject( "HTMLOpener").AddComponent<HTMLOpener>();
         opener.setCallback(() => {
-            GameObject obj = new GameObject("__HTMLRankingMediatorObject__");
-            HTMLRankingMediator_StrategyRate medi = obj.AddComponent<HTMLRankingMediator_StrategyRate>();
+            GameObject mediatorObject = new GameObject("__HTMLRankingMediatorObject__");
+            HTMLRankingMediator_StrategyRate medi = mediatorObject.AddComponent<HTMLRankingMediator_StrategyRate>();
             medi.register(callback);
             medi.setDebug(bDebug);
         });
@@ -316,8 +316,8 @@ public class HTMLRanking
     {
         HTMLOpener opener = new GameObject("HTMLOpener").AddComponent<HTMLOpener>();
         opener.setCallback(() => {
-            GameObject obj = new GameObject("__HTMLRankingMediatorObject__");
-            HTMLRankingMediator_GiganticPoint medi = obj.AddComponent<HTMLRankingMediator_GiganticPoint>();
+            GameObject mediatorObject = new GameObject("__HTMLRankingMediatorObject__");
+            HTMLRankingMediator_GiganticPoint medi = mediatorObject.AddComponent<HTMLRankingMediator_GiganticPoint>();
             medi.register(callback);
             medi.setDebug(bDebug);
         });
@@ -328,8 +328,8 @@ public class HTMLRanking
     {
         HTMLOpener opener = new GameObject("HTMLOpener").AddComponent<HTMLOpener>();
         opener.setCallback(() => {
-            GameObject obj = new GameObject("__HTMLRankingMediatorObject__");
-            HTMLRankingMediator_GiganticMaxDamage medi = obj.AddComponent<HTMLRankingMediator_GiganticMaxDamage>();
+            GameObject mediatorObject = new GameObject("__HTMLRankingMediatorObject__");
+            HTMLRankingMediator_GiganticMaxDamage medi = mediatorObject.AddComponent<HTMLRankingMediator_GiganticMaxDamage>();
             medi.register(callback);
             medi.setDebug(bDebug);
         });
@@ -340,8 +340,8 @@ public class HTMLRanking
     {
         HTMLOpener opener = new GameObject("HTMLOpener").AddComponent<HTMLOpener>();
         opener.setCallback(() => {
-            GameObject obj = new GameObject("__HTMLRankingMediatorObject__");
-            HTMLRankingMediator_GiganticRaidBoss medi = obj.AddComponent<HTMLRankingMediator_GiganticRaidBoss>();
+            GameObject mediatorObject = new GameObject("__HTMLRankingMediatorObject__");
+            HTMLRankingMediator_GiganticRaidBoss medi = mediatorObject.AddComponent<HTMLRankingMediator_GiganticRaidBoss>();
             // The region, order and span are always fixed; the caller only gives the callback.
             medi.register(HTMLRanking.Region.Prefecture, HTMLRanking.Order.Top, HTMLRanking.Span.noSpan, callback);
             medi.setDebug(bDebug);

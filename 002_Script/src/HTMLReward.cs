@@ -12,8 +12,8 @@ public class HTMLReward : MonoBehaviour {
 	/// object under one fixed name.
 	/// </summary>
 	public static void callHTML(RankingRewardTableAccessor.Category category, HTMLReward.Callback callback) {
-		var obj = new GameObject("HTMLOpener");
-		var opener = obj.AddComponent<HTMLOpener>();
+		var openerObject = new GameObject("HTMLOpener");
+		var opener = openerObject.AddComponent<HTMLOpener>();
 
 		opener.setCallback(() => {
 			// close() locates the mediator by this exact name, so every entry point must use the
@@ -28,8 +28,8 @@ public class HTMLReward : MonoBehaviour {
 	}
 
 	public static void callHTMLWeekly(RankingRewardTableAccessor.Category category, HTMLReward.Callback callback) {
-		var obj = new GameObject("HTMLOpener");
-		var opener = obj.AddComponent<HTMLOpener>();
+		var openerObject = new GameObject("HTMLOpener");
+		var opener = openerObject.AddComponent<HTMLOpener>();
 		
 		opener.setCallback(() => {
 			var mediatorObj = new GameObject("__HTMLRewardMediatorObject__");
@@ -41,8 +41,8 @@ public class HTMLReward : MonoBehaviour {
 
 	//レイドボス撃退数報酬
 	public static void callHTML_RaidBoss(int point, HTMLReward.Callback callback) {
-		var obj = new GameObject("HTMLOpener");
-		var opener = obj.AddComponent<HTMLOpener>();
+		var openerObject = new GameObject("HTMLOpener");
+		var opener = openerObject.AddComponent<HTMLOpener>();
 
 		opener.setCallback(() => {
 			var mediatorObj = new GameObject("__HTMLRewardMediatorObject__");
@@ -53,8 +53,8 @@ public class HTMLReward : MonoBehaviour {
 	}
 	//巨大レイドボスキリ番報酬
 	public static void callHTML_GiganticRaidBoss_Kiriban(int curKiri, HTMLReward.Callback callback) {
-		var obj = new GameObject("HTMLOpener");
-		var opener = obj.AddComponent<HTMLOpener>();
+		var openerObject = new GameObject("HTMLOpener");
+		var opener = openerObject.AddComponent<HTMLOpener>();
 		
 		opener.setCallback(() => {
 			var mediatorObj = new GameObject("__HTMLRewardMediatorObject__");
@@ -65,8 +65,8 @@ public class HTMLReward : MonoBehaviour {
 	}
 	//巨大レイドボス参加報酬
 	public static void callHTML_GiganticRaidBoss_Participation(int curNum, HTMLReward.Callback callback) {
-		var obj = new GameObject("HTMLOpener");
-		var opener = obj.AddComponent<HTMLOpener>();
+		var openerObject = new GameObject("HTMLOpener");
+		var opener = openerObject.AddComponent<HTMLOpener>();
 		
 		opener.setCallback(() => {
 			var mediatorObj = new GameObject("__HTMLRewardMediatorObject__");
@@ -77,8 +77,8 @@ public class HTMLReward : MonoBehaviour {
 	}
 	//巨大レイドボス撃退数報酬
 	public static void callHTML_GiganticRaidBoss_Point(int point, HTMLReward.Callback callback) {
-		var obj = new GameObject("HTMLOpener");
-		var opener = obj.AddComponent<HTMLOpener>();
+		var openerObject = new GameObject("HTMLOpener");
+		var opener = openerObject.AddComponent<HTMLOpener>();
 		
 		opener.setCallback(() => {
 			var mediatorObj = new GameObject("__HTMLRewardMediatorObject__");
@@ -90,8 +90,8 @@ public class HTMLReward : MonoBehaviour {
 
 	//戦場攻略 部隊ポイント報酬
 	public static void callHTML_StrategyAttack(string battlefield, string team, HTMLReward.Callback callback) {
-		var obj = new GameObject("HTMLOpener");
-		var opener = obj.AddComponent<HTMLOpener>();
+		var openerObject = new GameObject("HTMLOpener");
+		var opener = openerObject.AddComponent<HTMLOpener>();
 
 		opener.setCallback(() => {
 			var mediatorObj = new GameObject("__HTMLRewardMediatorObject__");
@@ -104,8 +104,8 @@ public class HTMLReward : MonoBehaviour {
 	}
 	//戦場攻略 補給部隊ポイント報酬
 	public static void callHTML_StrategySupply(string battlefield, string team, HTMLReward.Callback callback) {
-		var obj = new GameObject("HTMLOpener");
-		var opener = obj.AddComponent<HTMLOpener>();
+		var openerObject = new GameObject("HTMLOpener");
+		var opener = openerObject.AddComponent<HTMLOpener>();
 		
 		opener.setCallback(() => {
 			var mediatorObj = new GameObject("__HTMLRewardMediatorObject__");
@@ -117,8 +117,8 @@ public class HTMLReward : MonoBehaviour {
 
 	//バトル ポイント報酬
 	public static void callHTML_BattleNorm(int point, HTMLReward.Callback callback) {
-		var obj = new GameObject("HTMLOpener");
-		var opener = obj.AddComponent<HTMLOpener>();
+		var openerObject = new GameObject("HTMLOpener");
+		var opener = openerObject.AddComponent<HTMLOpener>();
 		
 		opener.setCallback(() => {
 			var mediatorObj = new GameObject("__HTMLRewardMediatorObject__");
@@ -129,8 +129,8 @@ public class HTMLReward : MonoBehaviour {
 	}
 	//戦場攻略 通常ポイント報酬
 	public static void callHTML_StrategyNorm(int point, HTMLReward.Callback callback) {
-		var obj = new GameObject("HTMLOpener");
-		var opener = obj.AddComponent<HTMLOpener>();
+		var openerObject = new GameObject("HTMLOpener");
+		var opener = openerObject.AddComponent<HTMLOpener>();
 		
 		opener.setCallback(() => {
 			var mediatorObj = new GameObject("__HTMLRewardMediatorObject__");
@@ -141,8 +141,8 @@ public class HTMLReward : MonoBehaviour {
 	}
 	//シージ ポイント報酬
 	public static void callHTML_SiegeNorm(int point, HTMLReward.Callback callback) {
-		var obj = new GameObject("HTMLOpener");
-		var opener = obj.AddComponent<HTMLOpener>();
+		var openerObject = new GameObject("HTMLOpener");
+		var opener = openerObject.AddComponent<HTMLOpener>();
 		
 		opener.setCallback(() => {
 			var mediatorObj = new GameObject("__HTMLRewardMediatorObject__");
@@ -153,8 +153,8 @@ public class HTMLReward : MonoBehaviour {
 	}
 	//制圧戦 ポイント報酬
 	public static void callHTML_TurfNorm(int point, HTMLReward.Callback callback, string battleFieldId = "") {
-		var obj = new GameObject("HTMLOpener");
-		var opener = obj.AddComponent<HTMLOpener>();
+		var openerObject = new GameObject("HTMLOpener");
+		var opener = openerObject.AddComponent<HTMLOpener>();
 		
 		opener.setCallback(() => {
 			var mediatorObj = new GameObject("__HTMLRewardMediatorObject__");
