@@ -148,7 +148,7 @@ public class HTMLBoosterMediator : HTMLBoosterMediatorBase {
 
 					ArrayList lotIconArr = new ArrayList();
 					Hashtable adParamHash = new Hashtable();
-					int num = 0;
+					int iconIndex = 0;
 					// Icons are added in dictionary iteration order, and iconADIs keys "0", "1",
 					// ... follow the same order, so the page can match icon i with its bonus entry
 					// i.
@@ -158,18 +158,18 @@ public class HTMLBoosterMediator : HTMLBoosterMediatorBase {
 
 							Dictionary<string, int> bonus = lotDataBase.getDeckBonus(id, key);
 
-							int atk2 = bonus["DeckAtk"];
-							int def2 = bonus["DeckDef"];
-							int intel2 = bonus["DeckInt"];
+							int bonusAtk = bonus["DeckAtk"];
+							int bonusDef = bonus["DeckDef"];
+							int bonusIntel = bonus["DeckInt"];
 
 							Hashtable eachHash =
 								new Hashtable() {
-								{"atk", atk2} ,
-								{"def", def2} ,
-								{"intel", intel2} };
-							adParamHash[num.ToString()] = eachHash;
+								{"atk", bonusAtk} ,
+								{"def", bonusDef} ,
+								{"intel", bonusIntel} };
+							adParamHash[iconIndex.ToString()] = eachHash;
 
-							num++;
+							iconIndex++;
 						}
 					}
 
