@@ -401,19 +401,19 @@ public class mypageCollection : mypageTask {
 		string regionId = csa.getRegionId( countryId_ );
 		string str = regionId.ToString();
 		// Expects an id like "region03": the text after "region" is parsed as the region number
-		// (3). An id without that prefix makes strArray[1] throw.
-		string[] strArray = str.Split( new string[] {  "region" }, StringSplitOptions.None );//region部分を削除して余りの数だけを返す。
-		int val = int.Parse( strArray[1], NumberStyles.AllowThousands ); // countryNoに数字以外が混じると...
+		// (3). An id without that prefix makes regionParts[1] throw.
+		string[] regionParts = str.Split( new string[] {  "region" }, StringSplitOptions.None );//region部分を削除して余りの数だけを返す。
+		int regionNo = int.Parse( regionParts[1], NumberStyles.AllowThousands ); // countryNoに数字以外が混じると...
 
 		// ソートキーの地域名と地域IDを更新
-		spriteCountrySortKey_g.Text = createName( val , true );
-		KeyIndex = val;
+		spriteCountrySortKey_g.Text = createName( regionNo , true );
+		KeyIndex = regionNo;
 
 		// アートファクトの任意の国を表示
 		ArrayList countryIds = Singleton<RegionTableAccessor>.Instance.getCountryIds( regionId );
 		// regionの開始番号
-		string[] strArray2 = countryIds[0].ToString().Split( new string[] { "country" }, StringSplitOptions.None );//country部分を削除して余りの数だけを返す。
-		countryStartNo_ = int.Parse( strArray2[1], NumberStyles.AllowThousands ); // countryの開始番号
+		string[] countryParts = countryIds[0].ToString().Split( new string[] { "country" }, StringSplitOptions.None );//country部分を削除して余りの数だけを返す。
+		countryStartNo_ = int.Parse( countryParts[1], NumberStyles.AllowThousands ); // countryの開始番号
 		// Stepping wraps within [countryStartNo_, countryMaxCount_].
 		countryMaxCount_ = countryStartNo_ + Singleton<RegionTableAccessor>.Instance.getCountryIds( regionId ).Count - 1; // カウントするときは１始まり
 	}
@@ -630,8 +630,8 @@ public class mypageCollection : mypageTask {
 		ArrayList countryIds = Singleton<RegionTableAccessor>.Instance.getCountryIds( regionId );
 		// Same "countryNN" parsing as onSelectedCountry; an empty region makes countryIds[0]
 		// throw.
-		string[] strArray = countryIds[0].ToString().Split( new string[] { "country" }, StringSplitOptions.None );//country部分を削除して余りの数だけを返す。
-		countryStartNo_ = int.Parse( strArray[1], NumberStyles.AllowThousands ); // countryの開始番号
+		string[] countryParts = countryIds[0].ToString().Split( new string[] { "country" }, StringSplitOptions.None );//country部分を削除して余りの数だけを返す。
+		countryStartNo_ = int.Parse( countryParts[1], NumberStyles.AllowThousands ); // countryの開始番号
 		countryMaxCount_ = countryStartNo_ + Singleton<RegionTableAccessor>.Instance.getCountryIds( regionId ).Count - 1; // カウントするときは１始まり
 
 		// ソートキーリストを閉じる
