@@ -15,10 +15,10 @@ public class HTMLTreasure : MonoBehaviour {
 		HTMLOpener opener = new GameObject("HTMLOpener").AddComponent<HTMLOpener>();
 		opener.setCallback(delegate {
 			//メインオブジェクト生成
-			GameObject obj = new GameObject("__HTMLTreasureMediatorObject__");
-			HTMLTreasureMediator ret = obj.AddComponent<HTMLTreasureMediator>();
-			ret.register(id, callback);
-			ret.setDebug(bDebug);
+			GameObject mediatorObject = new GameObject("__HTMLTreasureMediatorObject__");
+			HTMLTreasureMediator mediator = mediatorObject.AddComponent<HTMLTreasureMediator>();
+			mediator.register(id, callback);
+			mediator.setDebug(bDebug);
 		});
 
 	}

@@ -147,7 +147,7 @@ public class HTMLTreasureMediator : HTMLTreasureMediatorBase {
 		ItemsTableAccessor itemAtr = Singleton<ItemsTableAccessor>.Instance;
 		MessageTableAccessor msgAtr = Singleton<MessageTableAccessor>.Instance;
 
-		int num = 0;
+		int cardCount = 0;
 		foreach (RewardDataEx reward in lotListRaw) {
 			string name = itemAtr.getName(reward.itemId);
 			int getItemNum = reward.countMin;
@@ -167,11 +167,11 @@ public class HTMLTreasureMediator : HTMLTreasureMediatorBase {
 			card.Add("explain", comment);
 
 			// Keys are "0", "1", ... in sorted order; "size" tells the page how many there are.
-			rewardHash[num.ToString()] = card;
-			++num;
+			rewardHash[cardCount.ToString()] = card;
+			++cardCount;
 		}
 
-		outHash["size"] = num;
+		outHash["size"] = cardCount;
 		outHash["isShowComment"] = true;
 
 		string res = MiniJSON.JsonEncode(outHash);
