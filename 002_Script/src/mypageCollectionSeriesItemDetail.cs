@@ -65,14 +65,14 @@ Debug.Log("@ seriedId: " +seriesId_ + " : itemId: " +itemId_ + " : " +param_.Num
 		// Texts must be filled before the layout is positioned below.
 		update();
 
-		EZScreenPlacement t;
-		t = transform.FindChild("infoLayout").GetComponent<EZScreenPlacement>();
-		t.PositionOnScreen();
-		Transform obj = transform.FindChild("bgTape");
-		if( obj ) {
+		EZScreenPlacement placement;
+		placement = transform.FindChild("infoLayout").GetComponent<EZScreenPlacement>();
+		placement.PositionOnScreen();
+		Transform tape = transform.FindChild("bgTape");
+		if( tape ) {
 			// Oversized by 1.5x so the background tape still covers the screen edges after
 			// placement.
-			obj.GetComponent<SimpleSprite>().SetSize(ServiceLocator<Configs>.Instance.ScreenWidth * 1.5f, ServiceLocator<Configs>.Instance.ScreenHeight * 1.5f);
+			tape.GetComponent<SimpleSprite>().SetSize(ServiceLocator<Configs>.Instance.ScreenWidth * 1.5f, ServiceLocator<Configs>.Instance.ScreenHeight * 1.5f);
 		}
 
 		return	true;
@@ -88,12 +88,12 @@ Debug.Log("@ seriedId: " +seriesId_ + " : itemId: " +itemId_ + " : " +param_.Num
 		name_g.Text = work.getSeriesItemName(itemType_, seriesId_, itemId_);
 		desc_g.Text = work.getSeriesItemDesc(itemType_, seriesId_, itemId_);
 
-		string tmp;
-		tmp = itemsTableA.getIconName(itemId_);
+		string iconName;
+		iconName = itemsTableA.getIconName(itemId_);
 		
 		// After the async load, Setup is re-run with the sprite's own values so it re-measures
 		// against the new texture.
-		itemIcon_g.load(AssetPathConverter.convertUnity3dUrl(tmp), 2,
+		itemIcon_g.load(AssetPathConverter.convertUnity3dUrl(iconName), 2,
 						() =>  {
 							SimpleSprite s = itemIcon_g.GetComponent<SimpleSprite>();
 							s.Setup(s.width, s.height, s.lowerLeftPixel, s.pixelsPerUV);
