@@ -95,10 +95,10 @@ public class mypageCollectionSeriesParam {
 
 			// Characters after the first 8 of the key are the ordering number; keys that don't
 			// parse are skipped.
-			string tmp = id.Substring(8);
+			string noText = id.Substring(8);
 			int	No = 0;
 
-			if( !int.TryParse(tmp, out No) ) {
+			if( !int.TryParse(noText, out No) ) {
 				continue;
 			}
 

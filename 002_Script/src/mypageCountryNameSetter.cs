@@ -31,20 +31,20 @@ public class mypageCountryNameSetter : LoginObserver {
 
 		// Message keys run 01..47 with two digits; the drum must hold at least 47 entries.
 		for( int i=0; i<47; i++ ) {
-			string tmp;
+			string messageKey;
 			int	clip; 
-			string str;
+			string countryName;
 
 			clip = i + 1;
 			if(clip < 10) {
-				tmp = "DOUBLECOUNTRY_MSG_0" +clip + "_NAME";
+				messageKey = "DOUBLECOUNTRY_MSG_0" +clip + "_NAME";
 			}
 			else {
-				tmp = "DOUBLECOUNTRY_MSG_" +clip + "_NAME";
+				messageKey = "DOUBLECOUNTRY_MSG_" +clip + "_NAME";
 			}
-			str = messageTable_.getMessage(tmp);
+			countryName = messageTable_.getMessage(messageKey);
 			SpriteText name = drum.menuList_[i].transform.FindChild("name").GetComponent<SpriteText>();
-			drum.menuList_[i].transform.FindChild("name").GetComponent<SpriteText>().Text = str;
+			drum.menuList_[i].transform.FindChild("name").GetComponent<SpriteText>().Text = countryName;
 		}
 	}
 
