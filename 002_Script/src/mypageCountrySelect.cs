@@ -135,12 +135,12 @@ public class mypageCountrySelect : LoginObserver
                 List<string> colorImageTemp = new List<string>();
 
                 int colorIdx = 1;
-                string isNone;
+                string colorImage;
                 // Colour variants are numbered from 1 and read until the table returns empty or
                 // the "none" marker, so a navigator with no variants gets an empty list.
-                while (!string.IsNullOrEmpty(isNone = navigatorTableAccessor.getImage(navitr, colorIdx)) && (isNone != "none"))
+                while (!string.IsNullOrEmpty(colorImage = navigatorTableAccessor.getImage(navitr, colorIdx)) && (colorImage != "none"))
                 {
-                    colorImageTemp.Add(isNone);
+                    colorImageTemp.Add(colorImage);
                     ++colorIdx;
                 }
 
@@ -152,9 +152,9 @@ public class mypageCountrySelect : LoginObserver
             // ignored.
             curHandler = new Handler(afterDecideHandler);
 
-            int num = colorAccessor.getNumber(key);
+            int countryNo = colorAccessor.getNumber(key);
             // Passes the field set by registerCountryId above, which equals countryId_p.
-            CountrySelectCallback(countryId, num);
+            CountrySelectCallback(countryId, countryNo);
         }
     }
 
@@ -199,34 +199,34 @@ public class mypageCountrySelect : LoginObserver
     }
     /// <summary>
     /// Drum index splits into a brightness step (Number / 6) and a colour pattern (Number % 6).
-    /// Example: Number 8 gives step 1, pattern 2, so num = 255 - 15 = 240 and the key colour is (0,
+    /// Example: Number 8 gives step 1, pattern 2, so brightness = 255 - 15 = 240 and the key colour is (0,
     /// 0, 240).
     /// </summary>
     private void onCountryDecide()
     {
         ServiceLocator<SoundPlayer>.Instance.sePlay("se079");
-        int digit1 = nameDrum_.Number / 6;
-        int digit2 = nameDrum_.Number % 6;
-        int num = 255 - 15 * digit1;
-        switch (digit2)
+        int brightnessStep = nameDrum_.Number / 6;
+        int colorPattern = nameDrum_.Number % 6;
+        int brightness = 255 - 15 * brightnessStep;
+        switch (colorPattern)
         {
             case 0:
-                onCountry(num, 0, 0);
+                onCountry(brightness, 0, 0);
                 return;
             case 1:
-                onCountry(0, num, 0);
+                onCountry(0, brightness, 0);
                 return;
             case 2:
-                onCountry(0, 0, num);
+                onCountry(0, 0, brightness);
                 return;
             case 3:
-                onCountry(num, num, 0);
+                onCountry(brightness, brightness, 0);
                 return;
             case 4:
-                onCountry(num, 0, num);
+                onCountry(brightness, 0, brightness);
                 return;
             case 5:
-                onCountry(0, num, num);
+                onCountry(0, brightness, brightness);
                 return;
             default:
                 return;
@@ -244,8 +244,8 @@ public class mypageCountrySelect : LoginObserver
         UnityEngine.Debug.Log("Decide Country key[" + key + "] -> " + countryId_p + ", " + colorAccessor.getName(key) + ", " + countryAttr);
         registerCountryId(countryId_p);
 
-        int num = colorAccessor.getNumber(key);
-        CountrySelectCallback(countryId, num);
+        int countryNo = colorAccessor.getNumber(key);
+        CountrySelectCallback(countryId, countryNo);
     }
 
 }
