@@ -271,8 +271,8 @@ public class mypageProfileUpdate : mypageUpdate
     		        	            // Numbers arrive as double and are truncated to int. Map keys
     		        	            // are the index as a string, and keys that are absent are
     		        	            // skipped.
-    		        	            int val = (int)(double)hashKokudaka[i.ToString()];
-    		        	        	us.updateMapKokudaka(i, val);
+    		        	            int mapKokudaka = (int)(double)hashKokudaka[i.ToString()];
+    		        	        	us.updateMapKokudaka(i, mapKokudaka);
 							    }
 							}
 						}
