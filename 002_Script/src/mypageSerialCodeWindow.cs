@@ -209,10 +209,10 @@ public class mypageSerialCodeWindow : WindowBase{
 			// removed on a later pass.
 			for(int i = 0; i < str.Length; i++){
 				string testStr = str.Substring(i,1);
-				int num = testStr.IndexOfAny(string_array);
+				int matchIndex = testStr.IndexOfAny(string_array);
 				// For a one-character string IndexOfAny gives 0 on a match and -1 on a miss, so
 				// any value other than 0 means the character is not allowed.
-				if(num != testStr.Length-1){
+				if(matchIndex != testStr.Length-1){
 					str = str.Remove(i,1);
 				}
 			}
