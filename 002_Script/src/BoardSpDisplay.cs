@@ -326,10 +326,10 @@ public class BoardSpDisplay : MonoBehaviour {
                 break;
             default:
                 // Mode Idle (or any unlisted mode) tears down every slot, header slot included.
-                for (int obj = 0; obj < controlObject_.Length; obj++) {
-                    if (controlObject_[obj] != null) {
-                        Destroy(controlObject_[obj]);
-                        controlObject_[obj] = null;
+                for (int slot = 0; slot < controlObject_.Length; slot++) {
+                    if (controlObject_[slot] != null) {
+                        Destroy(controlObject_[slot]);
+                        controlObject_[slot] = null;
                     }
                 }
                 break;
