@@ -614,10 +614,10 @@ public class BoardPageBar : MonoBehaviour
         
         updateSlashPageGuide(bActive && bSlashPageGuide_);
         
-        int num = pageDispNum;
-        while (num-- > 0)
+        int pageIndex = pageDispNum;
+        while (pageIndex-- > 0)
         {
-            GameObject obj = pageNumObj_[num];
+            GameObject obj = pageNumObj_[pageIndex];
             if (obj != null)
             {
                 obj.GetComponent<BoardDigitButton>().resetStatus();
@@ -637,34 +637,34 @@ public class BoardPageBar : MonoBehaviour
 
     private int searchFirstItemNo()
     {
-        int num = 0;
+        int itemNo = 0;
 
         // Returns itemMax_ when no item is enabled.
-        for (; num < itemMax_; num++)
+        for (; itemNo < itemMax_; itemNo++)
         {
-            if (bPageNumObj_[num])
+            if (bPageNumObj_[itemNo])
             {
                 break;
             }
         }
         
-        return num;
+        return itemNo;
     }
     
     private int searchLastItemNo()
     {
-        int num = itemMax_;
+        int itemNo = itemMax_;
         
         // Returns -1 when no item is enabled.
-        while (num-- > 0)
+        while (itemNo-- > 0)
         {
-            if (bPageNumObj_[num])
+            if (bPageNumObj_[itemNo])
             {
                 break;
             }
         }
         
-        return num;
+        return itemNo;
     }
 
     private bool jumpItemNo_(int itemNo)
