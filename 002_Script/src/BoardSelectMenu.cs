@@ -47,12 +47,12 @@ public class BoardSelectMenu : MonoBehaviour
     void Start () 
     {
         bStart_ = true;
-        int num = (int)BoardHeader.Category.Num;
-        while(num-- > 0)
+        int categoryIndex = (int)BoardHeader.Category.Num;
+        while(categoryIndex-- > 0)
         {
             // The callback names must match the handler method names exactly, since they are
             // invoked by name.
-            setBtnCallback((BoardHeader.Category)num, defaultCbButton[num]);
+            setBtnCallback((BoardHeader.Category)categoryIndex, defaultCbButton[categoryIndex]);
         }
     }
     
