@@ -83,15 +83,15 @@ public class InboxReader : BrowserProxy
 			{ "end", (double)(-1) }
 		};
 
-		this.reload(args, (Hashtable result1) => {
-			Hashtable args2 =  new Hashtable();
-			Hashtable parcels = (Hashtable)result1["parcels"];
+		this.reload(args, (Hashtable reloadResult) => {
+			Hashtable resolveArgs =  new Hashtable();
+			Hashtable parcels = (Hashtable)reloadResult["parcels"];
 			// Marks every returned parcel as "accept" and claims them all at once.
 			foreach (DictionaryEntry it in parcels) {
-				args2.Add(it.Key, "accept");
+				resolveArgs.Add(it.Key, "accept");
 			}
 
-			this.resolve(args2, (Hashtable result2) => {
+			this.resolve(resolveArgs, (Hashtable resolveResult) => {
 				this.onEnd(null, null);
 				return;
 			});
@@ -178,9 +178,9 @@ public class InboxReader : BrowserProxy
 
 		// The server total is reduced by the hidden parcels so the page's count and paging match
 		// what is shown.
-		int n = (int)(double)res["totalCount"];
-		n -= removeDisplayList.Count;
-		res["totalCount"] = (double)n;
+		int totalCount = (int)(double)res["totalCount"];
+		totalCount -= removeDisplayList.Count;
+		res["totalCount"] = (double)totalCount;
 	}
 
 	private void reload(Hashtable argv, BrowserProxy.Callback callback)
