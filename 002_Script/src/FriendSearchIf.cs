@@ -274,7 +274,7 @@ public class FriendSearchIf : MonoBehaviour {
 		int totalHeight_ = (SortButtonH_g)*(row - 1) + (sortButtonOffsetH_)*(row - 1);
 
 		// それを中央配置するためのオフセット値
-		sortButtonBaseY_ = (int) totalHeight_>>1;
+		sortButtonBaseY_ = totalHeight_>>1;
 
 
 		// ボタン生成
@@ -334,11 +334,11 @@ public class FriendSearchIf : MonoBehaviour {
 			// Unary minus binds before the shift, so this is (-totalWidth_) >> 1. An arithmetic
 			// shift of a negative value rounds down, so 424 gives -212 and 423 gives -212 as well.
 			// With a 230 gap the two centres are -212 and 212.
-			sortButtonBaseX_ = - (int) totalWidth_ >> 1;
+			sortButtonBaseX_ = - totalWidth_ >> 1;
 			sortButtonOffsetW_ = sortButtonOffsetW2_;
 		} else if(codes.Count == 3) {
 			int totalWidth_ = (SortButtonW_g) * (codes.Count - 1) + (sortButtonOffsetW3_) * (codes.Count - 1);
-			sortButtonBaseX_ = - (int) totalWidth_ >> 1;
+			sortButtonBaseX_ = - totalWidth_ >> 1;
 			sortButtonOffsetW_ = sortButtonOffsetW3_;
 		} else {
 			sortButtonBaseX_ =SortButtonW_g*(-(SortButtonColumn_g>>1)) + (SortButtonW_g>>1) -(sortButtonOffsetW4_>>1)   - sortButtonOffsetW4_; 
@@ -351,7 +351,7 @@ public class FriendSearchIf : MonoBehaviour {
 		int totalHeight_ = (SortButtonH_g) * (row - 1) + (sortButtonOffsetH_) * (row - 1);
 
 		// それを中央配置するためのオフセット値
-		sortButtonBaseY_ = (int) (totalHeight_ >> 1);
+		sortButtonBaseY_ = totalHeight_ >> 1;
 
 		// ボタン生成
 		for(int i = 0; i < codes.Count; ++i) {
@@ -399,11 +399,11 @@ public class FriendSearchIf : MonoBehaviour {
 			sortButtonOffsetW_ = 0;
 		} else if(levelMsgArray_.Count == 2) {
 			int totalWidth_ = (SortButtonW_g) * (levelMsgArray_.Count - 1) + (sortButtonOffsetW2_) * (levelMsgArray_.Count - 1);
-			sortButtonBaseX_ = - (int) totalWidth_ >> 1;
+			sortButtonBaseX_ = - totalWidth_ >> 1;
 			sortButtonOffsetW_ = sortButtonOffsetW2_;
 		} else if(levelMsgArray_.Count == 3) {
 			int totalWidth_ = (SortButtonW_g) * (levelMsgArray_.Count - 1) + (sortButtonOffsetW3_) * (levelMsgArray_.Count - 1);
-			sortButtonBaseX_ = - (int) totalWidth_ >> 1;
+			sortButtonBaseX_ = - totalWidth_ >> 1;
 			sortButtonOffsetW_ = sortButtonOffsetW3_;
 		} else {
 			sortButtonBaseX_ =SortButtonW_g*(-(SortButtonColumn_g>>1)) + (SortButtonW_g>>1) -(sortButtonOffsetW4_>>1)  -sortButtonOffsetW4_;
@@ -415,7 +415,7 @@ public class FriendSearchIf : MonoBehaviour {
 		int totalHeight_ = (SortButtonH_g) * (row - 1) + (sortButtonOffsetH_) * (row - 1);
 
 		// それを中央配置するためのオフセット値
-		sortButtonBaseY_ = (int) (totalHeight_ >> 1);
+		sortButtonBaseY_ = totalHeight_ >> 1;
 
 		// ボタン生成
 		for(int i = 0; i < levelMsgArray_.Count; ++i) {
@@ -459,11 +459,11 @@ public class FriendSearchIf : MonoBehaviour {
 			sortButtonOffsetW_ = 0;
 		} else if(enumCategory.Length - 1 == 2) {
 			int totalWidth_ = (SortButtonW_g) * (enumCategory.Length - 1 - 1) + (sortButtonOffsetW2_) * (enumCategory.Length - 1 - 1);
-			sortButtonBaseX_ = - (int) totalWidth_ >> 1;
+			sortButtonBaseX_ = - totalWidth_ >> 1;
 			sortButtonOffsetW_ = sortButtonOffsetW2_;
 		} else if(enumCategory.Length - 1 == 3) {
 			int totalWidth_ = (SortButtonW_g) * (enumCategory.Length - 1 - 1) + (sortButtonOffsetW3_) * (enumCategory.Length - 1 - 1);
-			sortButtonBaseX_ = - (int) totalWidth_ >> 1;
+			sortButtonBaseX_ = - totalWidth_ >> 1;
 			sortButtonOffsetW_ = sortButtonOffsetW3_;
 		} else {
 			sortButtonBaseX_ = SortButtonW_g*(-(SortButtonColumn_g>>1)) + (SortButtonW_g>>1) -(sortButtonOffsetW4_>>1)  -sortButtonOffsetW4_;
@@ -475,7 +475,7 @@ public class FriendSearchIf : MonoBehaviour {
 		int totalHeight_ = (SortButtonH_g) * (row - 1) + (sortButtonOffsetH_) * (row - 1);
 
 		// それを中央配置するためのオフセット値
-		sortButtonBaseY_ = (int) (totalHeight_ >> 1);
+		sortButtonBaseY_ = totalHeight_ >> 1;
 
 		// ボタン生成
 		for(int i = 0; i < enumCategory.Length - 1; ++i) {
@@ -530,11 +530,11 @@ public class FriendSearchIf : MonoBehaviour {
 			sortButtonOffsetW_ = 0;
 		} else if(playArray.Count == 2) {
 			int totalWidth_ = (SortButtonW_g) * (playArray.Count - 1) + (sortButtonOffsetW2_) * (playArray.Count - 1);
-			sortButtonBaseX_ = - (int) totalWidth_ >> 1;
+			sortButtonBaseX_ = - totalWidth_ >> 1;
 			sortButtonOffsetW_ = sortButtonOffsetW2_;
 		} else if(playArray.Count == 3) {
 			int totalWidth_ = (SortButtonW_g) * (playArray.Count - 1) + (sortButtonOffsetW3_) * (playArray.Count - 1);
-			sortButtonBaseX_ = - (int) totalWidth_ >> 1;
+			sortButtonBaseX_ = - totalWidth_ >> 1;
 			sortButtonOffsetW_ = sortButtonOffsetW3_;
 		} else {
 			sortButtonBaseX_ =SortButtonW_g*(-(SortButtonColumn_g>>1)) + (SortButtonW_g>>1) -(sortButtonOffsetW4_>>1)  -sortButtonOffsetW4_;
@@ -546,7 +546,7 @@ public class FriendSearchIf : MonoBehaviour {
 		int totalHeight_ = (SortButtonH_g) * (row - 1) + (sortButtonOffsetH_) * (row - 1);
 
 		// それを中央配置するためのオフセット値
-		sortButtonBaseY_ = (int) (totalHeight_ >> 1);
+		sortButtonBaseY_ = totalHeight_ >> 1;
 
 		// ボタン生成
 		for(int i = 0; i < playArray.Count; ++i) {
