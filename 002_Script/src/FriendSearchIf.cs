@@ -271,10 +271,10 @@ public class FriendSearchIf : MonoBehaviour {
 		int row = (regionNum + 4 - 1) / 4;
 
 		// 縦横の数とオフセットの分のピクセル数を基に最初の座標計算
-		int totalHeight_ = (SortButtonH_g)*(row - 1) + (sortButtonOffsetH_)*(row - 1);
+		int totalHeight = (SortButtonH_g)*(row - 1) + (sortButtonOffsetH_)*(row - 1);
 
 		// それを中央配置するためのオフセット値
-		sortButtonBaseY_ = totalHeight_>>1;
+		sortButtonBaseY_ = totalHeight>>1;
 
 
 		// ボタン生成
@@ -330,15 +330,15 @@ public class FriendSearchIf : MonoBehaviour {
 			sortButtonBaseX_ = 0;
 			sortButtonOffsetW_ = 0;
 		} else if(codes.Count == 2) {
-			int totalWidth_ = (SortButtonW_g) * (codes.Count - 1) + (sortButtonOffsetW2_) * (codes.Count - 1);
-			// Unary minus binds before the shift, so this is (-totalWidth_) >> 1. An arithmetic
+			int totalWidth = (SortButtonW_g) * (codes.Count - 1) + (sortButtonOffsetW2_) * (codes.Count - 1);
+			// Unary minus binds before the shift, so this is (-totalWidth) >> 1. An arithmetic
 			// shift of a negative value rounds down, so 424 gives -212 and 423 gives -212 as well.
 			// With a 230 gap the two centres are -212 and 212.
-			sortButtonBaseX_ = - totalWidth_ >> 1;
+			sortButtonBaseX_ = - totalWidth >> 1;
 			sortButtonOffsetW_ = sortButtonOffsetW2_;
 		} else if(codes.Count == 3) {
-			int totalWidth_ = (SortButtonW_g) * (codes.Count - 1) + (sortButtonOffsetW3_) * (codes.Count - 1);
-			sortButtonBaseX_ = - totalWidth_ >> 1;
+			int totalWidth = (SortButtonW_g) * (codes.Count - 1) + (sortButtonOffsetW3_) * (codes.Count - 1);
+			sortButtonBaseX_ = - totalWidth >> 1;
 			sortButtonOffsetW_ = sortButtonOffsetW3_;
 		} else {
 			sortButtonBaseX_ =SortButtonW_g*(-(SortButtonColumn_g>>1)) + (SortButtonW_g>>1) -(sortButtonOffsetW4_>>1)   - sortButtonOffsetW4_; 
@@ -348,10 +348,10 @@ public class FriendSearchIf : MonoBehaviour {
 
 		// 縦横の数とオフセットの分のピクセル数を基に最初の座標計算
 		int row = (codes.Count - 1) / 4 + 1;
-		int totalHeight_ = (SortButtonH_g) * (row - 1) + (sortButtonOffsetH_) * (row - 1);
+		int totalHeight = (SortButtonH_g) * (row - 1) + (sortButtonOffsetH_) * (row - 1);
 
 		// それを中央配置するためのオフセット値
-		sortButtonBaseY_ = totalHeight_ >> 1;
+		sortButtonBaseY_ = totalHeight >> 1;
 
 		// ボタン生成
 		for(int i = 0; i < codes.Count; ++i) {
@@ -398,12 +398,12 @@ public class FriendSearchIf : MonoBehaviour {
 			sortButtonBaseX_ = 0;
 			sortButtonOffsetW_ = 0;
 		} else if(levelMsgArray_.Count == 2) {
-			int totalWidth_ = (SortButtonW_g) * (levelMsgArray_.Count - 1) + (sortButtonOffsetW2_) * (levelMsgArray_.Count - 1);
-			sortButtonBaseX_ = - totalWidth_ >> 1;
+			int totalWidth = (SortButtonW_g) * (levelMsgArray_.Count - 1) + (sortButtonOffsetW2_) * (levelMsgArray_.Count - 1);
+			sortButtonBaseX_ = - totalWidth >> 1;
 			sortButtonOffsetW_ = sortButtonOffsetW2_;
 		} else if(levelMsgArray_.Count == 3) {
-			int totalWidth_ = (SortButtonW_g) * (levelMsgArray_.Count - 1) + (sortButtonOffsetW3_) * (levelMsgArray_.Count - 1);
-			sortButtonBaseX_ = - totalWidth_ >> 1;
+			int totalWidth = (SortButtonW_g) * (levelMsgArray_.Count - 1) + (sortButtonOffsetW3_) * (levelMsgArray_.Count - 1);
+			sortButtonBaseX_ = - totalWidth >> 1;
 			sortButtonOffsetW_ = sortButtonOffsetW3_;
 		} else {
 			sortButtonBaseX_ =SortButtonW_g*(-(SortButtonColumn_g>>1)) + (SortButtonW_g>>1) -(sortButtonOffsetW4_>>1)  -sortButtonOffsetW4_;
@@ -412,10 +412,10 @@ public class FriendSearchIf : MonoBehaviour {
 
 		// 縦横の数とオフセットの分のピクセル数を基に最初の座標計算
 		int row = (levelMsgArray_.Count - 1) / 4 + 1;
-		int totalHeight_ = (SortButtonH_g) * (row - 1) + (sortButtonOffsetH_) * (row - 1);
+		int totalHeight = (SortButtonH_g) * (row - 1) + (sortButtonOffsetH_) * (row - 1);
 
 		// それを中央配置するためのオフセット値
-		sortButtonBaseY_ = totalHeight_ >> 1;
+		sortButtonBaseY_ = totalHeight >> 1;
 
 		// ボタン生成
 		for(int i = 0; i < levelMsgArray_.Count; ++i) {
@@ -458,12 +458,12 @@ public class FriendSearchIf : MonoBehaviour {
 			sortButtonBaseX_ = 0;
 			sortButtonOffsetW_ = 0;
 		} else if(enumCategory.Length - 1 == 2) {
-			int totalWidth_ = (SortButtonW_g) * (enumCategory.Length - 1 - 1) + (sortButtonOffsetW2_) * (enumCategory.Length - 1 - 1);
-			sortButtonBaseX_ = - totalWidth_ >> 1;
+			int totalWidth = (SortButtonW_g) * (enumCategory.Length - 1 - 1) + (sortButtonOffsetW2_) * (enumCategory.Length - 1 - 1);
+			sortButtonBaseX_ = - totalWidth >> 1;
 			sortButtonOffsetW_ = sortButtonOffsetW2_;
 		} else if(enumCategory.Length - 1 == 3) {
-			int totalWidth_ = (SortButtonW_g) * (enumCategory.Length - 1 - 1) + (sortButtonOffsetW3_) * (enumCategory.Length - 1 - 1);
-			sortButtonBaseX_ = - totalWidth_ >> 1;
+			int totalWidth = (SortButtonW_g) * (enumCategory.Length - 1 - 1) + (sortButtonOffsetW3_) * (enumCategory.Length - 1 - 1);
+			sortButtonBaseX_ = - totalWidth >> 1;
 			sortButtonOffsetW_ = sortButtonOffsetW3_;
 		} else {
 			sortButtonBaseX_ = SortButtonW_g*(-(SortButtonColumn_g>>1)) + (SortButtonW_g>>1) -(sortButtonOffsetW4_>>1)  -sortButtonOffsetW4_;
@@ -472,10 +472,10 @@ public class FriendSearchIf : MonoBehaviour {
 
 		// 縦横の数とオフセットの分のピクセル数を基に最初の座標計算
 		int row = (enumCategory.Length - 1 - 1) / 4 + 1;
-		int totalHeight_ = (SortButtonH_g) * (row - 1) + (sortButtonOffsetH_) * (row - 1);
+		int totalHeight = (SortButtonH_g) * (row - 1) + (sortButtonOffsetH_) * (row - 1);
 
 		// それを中央配置するためのオフセット値
-		sortButtonBaseY_ = totalHeight_ >> 1;
+		sortButtonBaseY_ = totalHeight >> 1;
 
 		// ボタン生成
 		for(int i = 0; i < enumCategory.Length - 1; ++i) {
@@ -529,12 +529,12 @@ public class FriendSearchIf : MonoBehaviour {
 			sortButtonBaseX_ = 0;
 			sortButtonOffsetW_ = 0;
 		} else if(playArray.Count == 2) {
-			int totalWidth_ = (SortButtonW_g) * (playArray.Count - 1) + (sortButtonOffsetW2_) * (playArray.Count - 1);
-			sortButtonBaseX_ = - totalWidth_ >> 1;
+			int totalWidth = (SortButtonW_g) * (playArray.Count - 1) + (sortButtonOffsetW2_) * (playArray.Count - 1);
+			sortButtonBaseX_ = - totalWidth >> 1;
 			sortButtonOffsetW_ = sortButtonOffsetW2_;
 		} else if(playArray.Count == 3) {
-			int totalWidth_ = (SortButtonW_g) * (playArray.Count - 1) + (sortButtonOffsetW3_) * (playArray.Count - 1);
-			sortButtonBaseX_ = - totalWidth_ >> 1;
+			int totalWidth = (SortButtonW_g) * (playArray.Count - 1) + (sortButtonOffsetW3_) * (playArray.Count - 1);
+			sortButtonBaseX_ = - totalWidth >> 1;
 			sortButtonOffsetW_ = sortButtonOffsetW3_;
 		} else {
 			sortButtonBaseX_ =SortButtonW_g*(-(SortButtonColumn_g>>1)) + (SortButtonW_g>>1) -(sortButtonOffsetW4_>>1)  -sortButtonOffsetW4_;
@@ -543,10 +543,10 @@ public class FriendSearchIf : MonoBehaviour {
 
 		// 縦横の数とオフセットの分のピクセル数を基に最初の座標計算
 		int row = (playArray.Count - 1) / 4 + 1;
-		int totalHeight_ = (SortButtonH_g) * (row - 1) + (sortButtonOffsetH_) * (row - 1);
+		int totalHeight = (SortButtonH_g) * (row - 1) + (sortButtonOffsetH_) * (row - 1);
 
 		// それを中央配置するためのオフセット値
-		sortButtonBaseY_ = totalHeight_ >> 1;
+		sortButtonBaseY_ = totalHeight >> 1;
 
 		// ボタン生成
 		for(int i = 0; i < playArray.Count; ++i) {
