@@ -1064,8 +1064,7 @@ public class BoardBody {
         get {
             string sCountryId = PlayerCountryId.ToString();
             CountrySettingAccessor csa = Singleton<CountrySettingAccessor>.Instance;
-            string sRes = csa.ContainsKey( sCountryId ) ? csa.getDoubleCountryNameMessage( sCountryId ) : string.Empty;
-            return sRes;
+            return csa.ContainsKey( sCountryId ) ? csa.getDoubleCountryNameMessage( sCountryId ) : string.Empty;
         }
     }
 

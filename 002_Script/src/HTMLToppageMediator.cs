@@ -268,21 +268,18 @@ public class HTMLToppageMediator : HTMLToppageMediatorBase
 
 	private Hashtable createTopHash()
 	{
-		Hashtable hash = new Hashtable();
-		return hash;
+		return new Hashtable();
 	}
 
 	private Hashtable createInfoHash()
 	{
-		Hashtable hash = new Hashtable();
-		return hash;
+		return new Hashtable();
 	}
 
 	private Hashtable createLoginHash()
 	{
 		Configs configs = ServiceLocator<Configs>.Instance;
-		Hashtable hash = new Hashtable();
-		return hash;
+		return new Hashtable();
 	}
 
 	private void addOfferHash(Hashtable hash)

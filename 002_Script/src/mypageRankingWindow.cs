@@ -1308,16 +1308,14 @@ public class mypageRankingWindow : WindowBase {
 		string ss = string.Format( "{0:D2}", dateTime.Second );
 		// Month and day are not zero-padded but the hour is. Seconds are computed above but are
 		// not part of the result, so the shown time has minute precision.
-		string strTime =  year + "/" + month + "/" + day + " " + hh + ":" + mm;
-		return strTime;
+		return year + "/" + month + "/" + day + " " + hh + ":" + mm;
 	}
 
 	private string getCurDate() {
 		DateTime dateTime = DateTime.UtcNow;
 		// This builds the same "+0000" pattern that getDate parses, so the pair round-trips.
 		// Zero-padding every field is required because ParseExact expects fixed-width parts.
-		string UTC8601 = string.Format( "{0:0000}-{1:00}-{2:00}T{3:00}:{4:00}:{5:00}+0000", dateTime.Year, dateTime.Month, dateTime.Day, dateTime.Hour, dateTime.Minute, dateTime.Second );
-		return UTC8601;
+		return string.Format( "{0:0000}-{1:00}-{2:00}T{3:00}:{4:00}:{5:00}+0000", dateTime.Year, dateTime.Month, dateTime.Day, dateTime.Hour, dateTime.Minute, dateTime.Second );
 	}
 
 	/// <summary>
