@@ -98,20 +98,20 @@ public class BoardSpDisplay : MonoBehaviour {
         aPlacement.relativeTo.vertical = EZScreenPlacement.VERTICAL_ALIGN.SCREEN_TOP;
         aPlacement.PositionOnScreenRecursively();
         // 戻るボタン
-        Transform trBtn = boardHeader.btnBack_.transform;
-        trBtn.localPosition = new Vector3(0, 0, -1);
-        aPlacement = MakeMiscComponent.makeEZScreenPlacement(trBtn, "naviLayout").GetComponent<EZScreenPlacement>();
+        Transform trBackBtn = boardHeader.btnBack_.transform;
+        trBackBtn.localPosition = new Vector3(0, 0, -1);
+        aPlacement = MakeMiscComponent.makeEZScreenPlacement(trBackBtn, "naviLayout").GetComponent<EZScreenPlacement>();
         aPlacement.relativeTo.horizontal = EZScreenPlacement.HORIZONTAL_ALIGN.SCREEN_RIGHT;
         aPlacement.relativeTo.vertical = EZScreenPlacement.VERTICAL_ALIGN.NONE;
         aPlacement.PositionOnScreenRecursively();
         // Set again after PositionOnScreenRecursively, which overwrites the local position.
-        trBtn.localPosition = new Vector3(-50, -30, 0);
+        trBackBtn.localPosition = new Vector3(-50, -30, 0);
         // 城下町ボタン
-        Transform trBtn2 = boardHeader.btnCastleTown_.transform;
+        Transform trCastleTownBtn = boardHeader.btnCastleTown_.transform;
         // Parented to the back button so it follows that button's screen-right placement, 98 px to
         // its left.
-        trBtn2.parent = trBtn;
-        trBtn2.localPosition = new Vector3(-98, 0, 0);
+        trCastleTownBtn.parent = trBackBtn;
+        trCastleTownBtn.localPosition = new Vector3(-98, 0, 0);
 
         // タイトルは非表示
         boardTitle_.active = false;

@@ -82,12 +82,12 @@ public class HTMLGiganticRaidBoss_Participation_RewardMediator : HTMLRewardMedia
 				rewardHash[j] = itemHash;
 			}
 			
-			var kiriban = dataList[i].min;
-			var kiriban2 = dataList[i].max;
+			var minKiriban = dataList[i].min;
+			var maxKiriban = dataList[i].max;
 
 			var hash = new Hashtable {
-				{"low", kiriban},
-				{"high", kiriban2},
+				{"low", minKiriban},
+				{"high", maxKiriban},
 				{"listsize", subListLen},
 				{"itemlist", rewardHash},
 				{"isLast", dataList[i].bLast}

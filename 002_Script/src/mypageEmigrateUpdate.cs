@@ -192,11 +192,11 @@ public class mypageEmigrateUpdate : mypageUpdate
 				ServiceLocator<RpcQueue>.Instance.reliable((object sender) =>
 				{
 					WebApiClient webapi = (WebApiClient)sender;
-					webapi.getMigratePlanCountryStatus(id, (object result1) =>
+					webapi.getMigratePlanCountryStatus(id, (object statusResult) =>
 					{
 						// The reply is cached before the scene change so the migrationLogin scene
 						// can read it.
-						Singleton<MigrateCache>.Instance.setUpMigrateData((Hashtable)result1);
+						Singleton<MigrateCache>.Instance.setUpMigrateData((Hashtable)statusResult);
 
 						ServiceLocator<SoundPlayer>.Instance.bgmStopWWW(0.25f);
 						ServiceLocator<StreamingSceneChanger>.Instance.process("migrationLogin", 0.25f, null);
