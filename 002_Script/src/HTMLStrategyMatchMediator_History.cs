@@ -106,46 +106,42 @@ public class HTMLStrategyMatchMediator_History : HTMLStrategyMatchMediatorBase
 			double rnd = r.NextDouble();// 0<=x<1
 			
 			
-			Hashtable hash1 = new Hashtable { {"0",	
+			Hashtable defenderHash = new Hashtable { {"0",	
 				new Hashtable {
 					{"countryId", string.Format("country{0:00}", ((2*i)+seed)%47+1)},
 					{"rate", 100+(i*10)}
 				}}
 			};
-			Hashtable a = hash1;
 			
 			
-			Hashtable hash2 = new Hashtable { {"0", 
+			Hashtable attackerHash = new Hashtable { {"0", 
 				new Hashtable {
 					{"countryId", string.Format("country{0:00}", ((2*i)+1+seed)%47+1)},
 					{"rate", 100+(i*10)}
 					}}
 			};
-			Hashtable b = hash2;
 			
-			Hashtable hash3 = new Hashtable {
-				{"a", a},
-				{"b", b},
+			Hashtable matchHash = new Hashtable {
+				{"a", defenderHash},
+				{"b", attackerHash},
 				{"winner", (rnd<0.2?"even":(rnd<0.75?"a":"b"))}
 			};
-			var result = hash3;			// 勝敗結果
 			
-			h[string.Format("match_{0:00}", i+1)] = result;
+			h[string.Format("match_{0:00}", i+1)] = matchHash;
 		}
 
 		{
 			double rnd = r.NextDouble();// 0<=x<1
 			
-			Hashtable hash1 = new Hashtable { {"0", 
+			Hashtable defenderHash = new Hashtable { {"0", 
 				new Hashtable {
 					{"countryId", string.Format("country{0:00}", ((44+seed)%47+1))},
 					{"rate", 320}
 				}}
 			};
-			Hashtable a = hash1;
 
 			
-			Hashtable hash2 = new Hashtable { {"0", 
+			Hashtable attackerHash = new Hashtable { {"0", 
 				new Hashtable {
 						{"countryId", string.Format("country{0:00}", ((45+seed)%47+1))},
 						{"rate", 342}
@@ -156,16 +152,14 @@ public class HTMLStrategyMatchMediator_History : HTMLStrategyMatchMediatorBase
 						{"rate", 364}
 					}}
 			};
-			Hashtable b = hash2;
 
-			Hashtable hash3 = new Hashtable {
-				{"a", a},
-				{"b", b},
+			Hashtable matchHash = new Hashtable {
+				{"a", defenderHash},
+				{"b", attackerHash},
 				{"winner", (rnd<0.2?"even":(rnd<0.75?"a":"b"))}
 			};
-			var result = hash3;
 			
-			h["match_23"] = result;
+			h["match_23"] = matchHash;
 		}
 		return h;
 	}
