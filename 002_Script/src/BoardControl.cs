@@ -382,17 +382,17 @@ public class BoardControl : MonoBehaviour
 					                {
 										// True only if the player's team is not "none" and the
 										// turf war cache reports the war has not ended.
-										bool routePossible_ = false;
+										bool routePossible = false;
 										if( response != null ) {
 											Hashtable ht = ( Hashtable)response;
 											if( ht.ContainsKey( "selfBelong" ) ) {
-												Hashtable condition_ =   (Hashtable)ht[ "selfBelong" ];
-												if( "none" != (string)condition_["team"] ) {
-													routePossible_ = checkTurfWarEndTime();
+												Hashtable selfBelong =   (Hashtable)ht[ "selfBelong" ];
+												if( "none" != (string)selfBelong["team"] ) {
+													routePossible = checkTurfWarEndTime();
 						                        }
 											}
 										}
-										BoardBody.IsTurfWar = routePossible_;
+										BoardBody.IsTurfWar = routePossible;
 				                        this.initExtraUserStatus = true;
 				                    } );
 									// Set before the nested response arrives, so in this case
