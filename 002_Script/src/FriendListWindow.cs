@@ -50,8 +50,8 @@ public abstract class FriendListWindow : FriendWindow
 	{
         ServiceLocator<RpcQueue>.Instance.reliable(new RpcQueue.Function((object sender) =>
         {
-            WebApiClient webApi_ = (WebApiClient)sender;    // 通信用スクリプト
-            webApi_.getFriends(option, (object result) =>
+            WebApiClient webApi = (WebApiClient)sender;    // 通信用スクリプト
+            webApi.getFriends(option, (object result) =>
             {
                 // On a null result the list and the callback are left unchanged.
                 if (result == null)
@@ -86,8 +86,8 @@ public abstract class FriendListWindow : FriendWindow
 
         ServiceLocator<RpcQueue>.Instance.reliable(new RpcQueue.Function((object sender) =>
         {
-            WebApiClient webApi_ = (WebApiClient)sender;    // 通信用スクリプト
-            webApi_.findFriends(type, conditions, (object result) =>
+            WebApiClient webApi = (WebApiClient)sender;    // 通信用スクリプト
+            webApi.findFriends(type, conditions, (object result) =>
             {
                 if (result == null)
                 {

@@ -40,8 +40,8 @@ public abstract class FriendSpcWindow : FriendWindow
 			/*
 			 * 詳細情報を取得する
 			 */
-            WebApiClient webApi_ = (WebApiClient)sender;    // 通信用スクリプト
-            webApi_.getFriendProfile(data.id_, false, (object res) =>
+            WebApiClient webApi = (WebApiClient)sender;    // 通信用スクリプト
+            webApi.getFriendProfile(data.id_, false, (object res) =>
             {
                 FriendData friend = new FriendData(data.id_, (Hashtable)res, true);
 
