@@ -106,9 +106,9 @@ public class BoardHeader : MonoBehaviour
 	{
 		get{ return this.transform.FindChild( gCastleButton_ ).gameObject.active;	}
 		set {
-			GameObject obj = this.transform.FindChild( gCastleButton_ ).gameObject;
-			if( obj.active ^ value ) {
-				obj.active = value;
+			GameObject castleButtonObj = this.transform.FindChild( gCastleButton_ ).gameObject;
+			if( castleButtonObj.active ^ value ) {
+				castleButtonObj.active = value;
 			}
 		}
 	}

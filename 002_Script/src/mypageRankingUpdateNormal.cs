@@ -48,8 +48,8 @@ public class mypageRankingUpdateNormal : mypageUpdate
 		ServiceLocator<SoundPlayer>.Instance.sePlay("se005");
 
 		id_ = id;
-		GameObject obj = ServiceLocator<WindowController>.Instance.create( "mypageRankingWindow", id_, null, true, false, false, null );
-		var script = obj.GetComponent<mypageRankingWindow>();
+		GameObject windowObj = ServiceLocator<WindowController>.Instance.create( "mypageRankingWindow", id_, null, true, false, false, null );
+		var script = windowObj.GetComponent<mypageRankingWindow>();
 	}
 
 	private void update()

@@ -76,9 +76,9 @@ public class mypageSerialCodeWindow : WindowBase{
 	
 	void SetupSp()
 	{
-		GameObject obj = GlobalButton.CreateBackButton(body_g.transform, this, "onReturnButton");
-		GlobalButton.LayoutRightBottom(obj);
-		returnButton_g = GlobalButton.GetButton(obj);
+		GameObject returnBtnObj = GlobalButton.CreateBackButton(body_g.transform, this, "onReturnButton");
+		GlobalButton.LayoutRightBottom(returnBtnObj);
+		returnButton_g = GlobalButton.GetButton(returnBtnObj);
 
 		GameObject okBtnObj = GlobalButton.CreateNonLayoutDecideButton(base.transform.FindChild("body"), this, "onOkButton");
 		if (ServiceLocator<Configs>.Instance.Layout == Configs.LayoutType.Low) {

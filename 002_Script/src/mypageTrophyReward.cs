@@ -44,9 +44,9 @@ public class mypageTrophyReward : WindowBase
 
 	void SetupSp()
 	{
-		GameObject obj = GlobalButton.CreateNonLayoutCloseButton(transform, this, "onClose");
-		obj.transform.localPosition = new Vector3 (0, -152, -0.1f);
-		closeButton_ = GlobalButton.GetButton(obj);
+		GameObject closeBtnObj = GlobalButton.CreateNonLayoutCloseButton(transform, this, "onClose");
+		closeBtnObj.transform.localPosition = new Vector3 (0, -152, -0.1f);
+		closeButton_ = GlobalButton.GetButton(closeBtnObj);
 		// The close button stays disabled until the server reply arrives, so the window cannot
 		// close before the rewards have been applied.
 		closeButton_.controlIsEnabled = false;
