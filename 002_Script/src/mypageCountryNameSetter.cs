@@ -126,7 +126,7 @@ public class mypageCountryNameSetter : LoginObserver {
 		/// <summary>
 		/// Fade speed; 6 per second takes about 1/6 s from 0 to 1.
 		/// </summary>
-		private float vec = 6.0f;
+		private float fadeSpeed = 6.0f;
 		private float t;
 		private bool bEnd = false;
 
@@ -187,7 +187,7 @@ public class mypageCountryNameSetter : LoginObserver {
 		private void wait() {}
 
 		private void transActive() {
-			t += Time.deltaTime * vec;
+			t += Time.deltaTime * fadeSpeed;
 			if( t >= 1.0f ) {
 				t = 1.0f;
 				state = this.wait;
@@ -195,7 +195,7 @@ public class mypageCountryNameSetter : LoginObserver {
 		}
 
 		private void transNonActive() {
-			t -= Time.deltaTime * vec;
+			t -= Time.deltaTime * fadeSpeed;
 			if( t <= 0.0f ) {
 				t = 0.0f;
 				state = this.wait;
