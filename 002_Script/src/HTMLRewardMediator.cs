@@ -661,21 +661,21 @@ public class HTMLRewardMediator : HTMLRewardMediatorBase
 		string captionFileName = HashAccessFuncs.getStr(hash, "captionFileName");
 		int myRank = HashAccessFuncs.getInt(hash, "myrank");
 		string cat = HashAccessFuncs.getStr(hash, "category");
-		int n = HashAccessFuncs.getInt(hash, "ranksize");
+		int rankSize = HashAccessFuncs.getInt(hash, "ranksize");
 
 		debugRankingStr += "myrank: " + myRank + "\n";
 		debugRankingStr += "captionFileName: " + captionFileName + "\n";
 		debugRankingStr += "category: " + cat + "\n";
-		debugRankingStr += "ranksize: " + n.ToString() + "\n\n";
-		for (int i = 0; i < n; ++i)
+		debugRankingStr += "ranksize: " + rankSize.ToString() + "\n\n";
+		for (int i = 0; i < rankSize; ++i)
 		{
 			Hashtable tempHash = (Hashtable)hash[i];
 			debugRankingStr += ">>>>> low: " + tempHash["low"].ToString() + "\t";
 			debugRankingStr += "high: " + tempHash["high"].ToString() + "\t";
-			int c = HashAccessFuncs.getInt(tempHash, "listsize");
-			debugRankingStr += "listsize: " + c.ToString() + "<<<<<\n";
+			int listSize = HashAccessFuncs.getInt(tempHash, "listsize");
+			debugRankingStr += "listsize: " + listSize.ToString() + "<<<<<\n";
 			Hashtable itemList = HashAccessFuncs.getHash(tempHash, "itemlist");
-			for (int j = 0; j < c; ++j)
+			for (int j = 0; j < listSize; ++j)
 			{
 				Hashtable techHash = (Hashtable)itemList[j];
 				string id = techHash["id"].ToString();
