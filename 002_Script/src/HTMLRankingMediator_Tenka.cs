@@ -198,12 +198,12 @@ public class HTMLRankingMediator_Tenka : HTMLRankingMediator
 #region override methods
 	protected override void getCurRank(WebApiClient client, HTMLRanking.Turn turn, RankCallback callback)
 	{
-		WebApiFunc_Tenka apiFunc1 = client.getRankersInTurfWar;
-		WebApiFunc_Tenka apiFunc2 = client.getDailyRankersInTurfWar;
+		WebApiFunc_Tenka totalApiFunc = client.getRankersInTurfWar;
+		WebApiFunc_Tenka dailyApiFunc = client.getDailyRankersInTurfWar;
 		Hashtable callFuncHash = new Hashtable()
 		{
-			{HTMLRanking.Span.noSpan, apiFunc1},
-			{HTMLRanking.Span.daily, apiFunc2}
+			{HTMLRanking.Span.noSpan, totalApiFunc},
+			{HTMLRanking.Span.daily, dailyApiFunc}
 		};
 		
 		// Chooses the total or daily API to match the current span, so the around-me rank comes

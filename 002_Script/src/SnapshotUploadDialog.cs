@@ -173,7 +173,7 @@ public class SnapshotUploadDialog : WindowBase
 		uploader.send( userData.userName_, exp.level_,userData.country_, concept_, userStatus.CurrentMapName, delegate(bool isSuccess, int id) {
 			Debug.Log( "result: " + isSuccess + " id = " + id );
 			uploader.destroy( 
-				delegate(bool isSuccess2, int id2) {
+				delegate(bool destroySuccess, int destroyId) {
 					//アップロードが終了した時にそのウィンドウに結果を通知して表示を切り替えます
 					resultDialog.sendEnd(isSuccess,id);
 					onEnd();
