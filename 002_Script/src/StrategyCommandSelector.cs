@@ -214,7 +214,7 @@ public class StrategyCommandSelector : StrategyFSMBase
 	{
 		switch(signal)
 		{
-		case (int)Signal.Enter:
+		case Signal.Enter:
 			// The cell information panel is hidden whenever idle is entered.
 			strategy_.hudController_.cellInformation_.gameObject.SetActiveRecursively(false);
 			
@@ -227,19 +227,19 @@ public class StrategyCommandSelector : StrategyFSMBase
 			strategy_.mapCamera_.CanSwipe = true;
 			break;
 			
-		case (int)Signal.Execute:
+		case Signal.Execute:
 			onIdleUpdate();
 			break;
 			
-		case (int)Signal.Exit:
+		case Signal.Exit:
 			clear();
 			break;
 			
-		case (int)StrategyFSMBase.Signal.toInput:
+		case StrategyFSMBase.Signal.toInput:
 			transition(new State(commandWait));
 			break;
 			
-		case (int)StrategyFSMBase.Signal.toError:
+		case StrategyFSMBase.Signal.toError:
 			transition(new State(error));
 			break;
 		}
@@ -666,7 +666,7 @@ public class StrategyCommandSelector : StrategyFSMBase
 	{
 		switch(signal)
 		{
-		case (int)Signal.Enter:
+		case Signal.Enter:
 			// Without valid cached data the machine parks in none, which reacts to no signal.
 			if (false == Singleton<StrategyDataCache>.Valid)
 			{
@@ -688,14 +688,14 @@ public class StrategyCommandSelector : StrategyFSMBase
 			}
 			break;
 			
-		case (int)Signal.Execute:
+		case Signal.Execute:
 			if (null != moveableRegionSelector_)
 			{
 				moveableRegionSelector_.update();
 			}
 			break;
 			
-		case (int)Signal.Exit:
+		case Signal.Exit:
 			clear();
 			break;
 			
@@ -852,9 +852,9 @@ public class StrategyCommandSelector : StrategyFSMBase
 	{
 		switch(signal)
 		{
-		case (int)Signal.Enter:
+		case Signal.Enter:
 			{
-				Hashtable selfData = (Hashtable)Singleton<StrategyDataCache>.Instance.SelfData;
+				Hashtable selfData = Singleton<StrategyDataCache>.Instance.SelfData;
 				bool isAlive = true;
 				// A missing isAlive key counts as alive, so the generic command-failed dialog is
 				// shown instead.
@@ -873,9 +873,9 @@ public class StrategyCommandSelector : StrategyFSMBase
 				}
 			}
 			break;
-		case (int)Signal.Execute:
+		case Signal.Execute:
 			break;
-		case (int)Signal.Exit:
+		case Signal.Exit:
 			break;
 		}
 		
@@ -889,7 +889,7 @@ public class StrategyCommandSelector : StrategyFSMBase
 	{
 		switch(signal)
 		{
-		case (int)Signal.Enter:
+		case Signal.Enter:
 			moveableRegionSelector_ = new StrategyMoveableRegionSelector(strategy_, ResultType.decide);
 			// The exit callback picks the next state from the selector result: decide returns to
 			// idle, cancel returns to input, and anything else is an error.
@@ -917,11 +917,11 @@ public class StrategyCommandSelector : StrategyFSMBase
 			});
 			break;
 		
-		case (int)Signal.Execute:
+		case Signal.Execute:
 			moveableRegionSelector_.update();
 			break;
 		
-		case (int)Signal.Exit:
+		case Signal.Exit:
 			moveableRegionSelector_.clear();
 			break;
 		}
@@ -965,22 +965,22 @@ public class StrategyCommandSelector : StrategyFSMBase
 				strategy_.mapCamera_.CanSwipe = true;
 				// Only attack, assault, siege and refuge continue into a battle or an action log.
 				// The other commands end once their result is processed.
-				if (cmdId == (int)StrategyCommandButtonReceiver.Command.battle)
+				if (cmdId == StrategyCommandButtonReceiver.Command.battle)
 				{
 					string battleCommand = StrategyCommandButtonReceiver.cmdNameAry_g[cmdId];
 					this.processDirectActionLogView(battleCommand);
 				}
-				else if (cmdId == (int)StrategyCommandButtonReceiver.Command.assault)
+				else if (cmdId == StrategyCommandButtonReceiver.Command.assault)
 				{
 					string battleCommand = StrategyCommandButtonReceiver.cmdNameAry_g[cmdId];
 					this.processDirectActionLogView(battleCommand);
 				}
-				else if (cmdId == (int)StrategyCommandButtonReceiver.Command.siege)
+				else if (cmdId == StrategyCommandButtonReceiver.Command.siege)
 				{
 					string battleCommand = StrategyCommandButtonReceiver.cmdNameAry_g[cmdId];
 					this.processDirectActionLogView(battleCommand);
 				}
-				else if (cmdId == (int)StrategyCommandButtonReceiver.Command.refuge)
+				else if (cmdId == StrategyCommandButtonReceiver.Command.refuge)
 				{
 					string battleCommand = StrategyCommandButtonReceiver.cmdNameAry_g[cmdId];
 					this.processDirectActionLogView(battleCommand);
@@ -1108,9 +1108,9 @@ public class StrategyCommandSelector : StrategyFSMBase
 	{
 		switch(signal)
 		{
-		case (int)Signal.Enter:
+		case Signal.Enter:
 			this.createConfirmDialog(
-			(int)StrategyCommandButtonReceiver.Command.battle,
+			StrategyCommandButtonReceiver.Command.battle,
 			"attack",
 			delegate() {
 				// The troop icon enters its waiting state only after the player confirms. The
@@ -1123,16 +1123,16 @@ public class StrategyCommandSelector : StrategyFSMBase
 						
 						client.sendStrategyCommandIntercept("attack",
 						                                    delegate(object result) {
-							this.executeCommand(troop, (int)StrategyCommandButtonReceiver.Command.battle, result);
+							this.executeCommand(troop, StrategyCommandButtonReceiver.Command.battle, result);
 						});
 					});
 			});
 			break;
 
-		case (int)Signal.Execute:
+		case Signal.Execute:
 			break;
 
-		case (int)Signal.Exit:
+		case Signal.Exit:
 			this.exitCommand();
 			break;
 		}
@@ -1153,9 +1153,9 @@ public class StrategyCommandSelector : StrategyFSMBase
 	{
 		switch(signal)
 		{
-		case (int)Signal.Enter:
+		case Signal.Enter:
 			this.createConfirmDialog(
-			(int)StrategyCommandButtonReceiver.Command.assault,
+			StrategyCommandButtonReceiver.Command.assault,
 			"assault",
 			delegate() {
 				StrategyBuildingIcon troop = this.enterCommand();
@@ -1166,16 +1166,16 @@ public class StrategyCommandSelector : StrategyFSMBase
 					
 					client.sendStrategyCommandIntercept("assault",
 					                                    delegate(object result) {
-						this.executeCommand(troop, (int)StrategyCommandButtonReceiver.Command.assault, result);
+						this.executeCommand(troop, StrategyCommandButtonReceiver.Command.assault, result);
 					});
 				});
 			});
 			break;
 			
-		case (int)Signal.Execute:
+		case Signal.Execute:
 			break;
 			
-		case (int)Signal.Exit:
+		case Signal.Exit:
 			this.exitCommand();
 			break;
 		}
@@ -1196,9 +1196,9 @@ public class StrategyCommandSelector : StrategyFSMBase
 	{
 		switch(signal)
 		{
-		case (int)Signal.Enter:
+		case Signal.Enter:
 			this.createConfirmDialog(
-			(int)StrategyCommandButtonReceiver.Command.siege,
+			StrategyCommandButtonReceiver.Command.siege,
 			"siege",
 			delegate() {
 				StrategyBuildingIcon troop = this.enterCommand();
@@ -1209,14 +1209,14 @@ public class StrategyCommandSelector : StrategyFSMBase
 					
 					client.sendStrategyCommandIntercept("siege",
 					                                    delegate(object result) {
-						this.executeCommand(troop, (int)StrategyCommandButtonReceiver.Command.siege, result);
+						this.executeCommand(troop, StrategyCommandButtonReceiver.Command.siege, result);
 					});
 				});
 			});
 			break;
-		case (int)Signal.Execute:
+		case Signal.Execute:
 			break;
-		case (int)Signal.Exit:
+		case Signal.Exit:
 			this.exitCommand();
 			break;
 		}
@@ -1233,9 +1233,9 @@ public class StrategyCommandSelector : StrategyFSMBase
 	{
 		switch(signal)
 		{
-		case (int)Signal.Enter:
+		case Signal.Enter:
 			this.createConfirmDialog(
-			(int)StrategyCommandButtonReceiver.Command.refuge,
+			StrategyCommandButtonReceiver.Command.refuge,
 			"refuge",
 			delegate() {
 				StrategyBuildingIcon troop = this.enterCommand();
@@ -1246,14 +1246,14 @@ public class StrategyCommandSelector : StrategyFSMBase
 					
 					client.sendStrategyCommandIntercept("refuge",
 					                                    delegate(object result) {
-						this.executeCommand(troop, (int)StrategyCommandButtonReceiver.Command.refuge, result);
+						this.executeCommand(troop, StrategyCommandButtonReceiver.Command.refuge, result);
 					});
 				});
 			});
 			break;
-		case (int)Signal.Execute:
+		case Signal.Execute:
 			break;
-		case (int)Signal.Exit:
+		case Signal.Exit:
 			this.exitCommand();
 			break;
 		}
@@ -1272,9 +1272,9 @@ public class StrategyCommandSelector : StrategyFSMBase
 	{
 		switch(signal)
 		{
-		case (int)Signal.Enter:
+		case Signal.Enter:
 			this.createConfirmDialog(
-			(int)StrategyCommandButtonReceiver.Command.training,
+			StrategyCommandButtonReceiver.Command.training,
 			"training",
 			delegate() {
 				StrategyBuildingIcon troop = this.enterCommand("training");
@@ -1284,16 +1284,16 @@ public class StrategyCommandSelector : StrategyFSMBase
 						WebApiClient client = (WebApiClient)sender;
 						
 						client.sendStrategyCommandTraining(delegate(object result) {
-							this.executeCommand(troop, (int)StrategyCommandButtonReceiver.Command.training, result);
+							this.executeCommand(troop, StrategyCommandButtonReceiver.Command.training, result);
 						});
 					});
 			});
 			break;
 			
-		case (int)Signal.Execute:
+		case Signal.Execute:
 			break;
 			
-		case (int)Signal.Exit:
+		case Signal.Exit:
 			this.exitCommand();
 			break;
 		}
@@ -1312,9 +1312,9 @@ public class StrategyCommandSelector : StrategyFSMBase
 	{
 		switch(signal)
 		{
-		case (int)Signal.Enter:
+		case Signal.Enter:
 			this.createConfirmDialog(
-			(int)StrategyCommandButtonReceiver.Command.recruit,
+			StrategyCommandButtonReceiver.Command.recruit,
 			"conscript",
 			delegate() {
 				StrategyBuildingIcon troop = this.enterCommand("conscript");
@@ -1324,16 +1324,16 @@ public class StrategyCommandSelector : StrategyFSMBase
 						WebApiClient client = (WebApiClient)sender;
 						
 						client.sendStrategyCommandConscript(delegate(object result) {
-							this.executeCommand(troop, (int)StrategyCommandButtonReceiver.Command.recruit, result);
+							this.executeCommand(troop, StrategyCommandButtonReceiver.Command.recruit, result);
 						});
 					});
 			});
 			break;
 			
-		case (int)Signal.Execute:
+		case Signal.Execute:
 			break;
 			
-		case (int)Signal.Exit:
+		case Signal.Exit:
 			this.exitCommand();
 			break;
 		}
@@ -1352,9 +1352,9 @@ public class StrategyCommandSelector : StrategyFSMBase
 	{
 		switch(signal)
 		{
-		case (int)Signal.Enter:
+		case Signal.Enter:
 			this.createConfirmDialog(
-				(int)StrategyCommandButtonReceiver.Command.resupply,
+				StrategyCommandButtonReceiver.Command.resupply,
 				"supply",
 				delegate() {
 				StrategyBuildingIcon troop = this.enterCommand("supply");
@@ -1364,16 +1364,16 @@ public class StrategyCommandSelector : StrategyFSMBase
 						WebApiClient client = (WebApiClient)sender;
 						
 						client.sendStrategyCommandSupply(delegate(object result) {
-							this.executeCommand(troop, (int)StrategyCommandButtonReceiver.Command.resupply, result);
+							this.executeCommand(troop, StrategyCommandButtonReceiver.Command.resupply, result);
 						});
 					});
 			});
 			break;
 			
-		case (int)Signal.Execute:
+		case Signal.Execute:
 			break;
 			
-		case (int)Signal.Exit:
+		case Signal.Exit:
 			this.exitCommand();
 			break;
 		}
@@ -1392,9 +1392,9 @@ public class StrategyCommandSelector : StrategyFSMBase
 	{
 		switch(signal)
 		{
-		case (int)Signal.Enter:
+		case Signal.Enter:
 			this.createConfirmDialog(
-				(int)StrategyCommandButtonReceiver.Command.changeBase,
+				StrategyCommandButtonReceiver.Command.changeBase,
 				"changeBase",
 				delegate() {
 				StrategyBuildingIcon troop = this.enterCommand("changeBase");
@@ -1405,15 +1405,15 @@ public class StrategyCommandSelector : StrategyFSMBase
 					
 					client.sendStrategyCommandChangeBase(delegate(object result) {
 						this.executeCommand(troop,
-						                    (int)StrategyCommandButtonReceiver.Command.changeBase,
+						                    StrategyCommandButtonReceiver.Command.changeBase,
 						                    result);
 					});
 				});
 			});
 			break;
-		case (int)Signal.Execute:
+		case Signal.Execute:
 			break;
-		case (int)Signal.Exit:
+		case Signal.Exit:
 			this.exitCommand();
 			break;
 		}
@@ -1432,10 +1432,10 @@ public class StrategyCommandSelector : StrategyFSMBase
 	{
 		switch(signal)
 		{
-		case (int)Signal.Enter:
+		case Signal.Enter:
 			this.strategizeRegionSelector_ = 
 				new StrategyStrategizeRegionSelector(this.strategy_,
-				                                     (int)StrategyCommandButtonReceiver.Command.strategize,
+				                                     StrategyCommandButtonReceiver.Command.strategize,
 				                                     this);
 			// The strategize selector ends by re-enabling the log and condition buttons before it
 			// picks the next state.
@@ -1464,11 +1464,11 @@ public class StrategyCommandSelector : StrategyFSMBase
 			});
 			break;
 		
-		case (int)Signal.Execute:
+		case Signal.Execute:
 			this.strategizeRegionSelector_.update();
 			break;
 		
-		case (int)Signal.Exit:
+		case Signal.Exit:
 			this.strategizeRegionSelector_.clear();
 			break;
 		}
@@ -1488,9 +1488,9 @@ public class StrategyCommandSelector : StrategyFSMBase
 	{
 		switch(signal)
 		{
-		case (int)Signal.Enter:
+		case Signal.Enter:
 			this.createConfirmDialog(
-				(int)StrategyCommandButtonReceiver.Command.castellation,
+				StrategyCommandButtonReceiver.Command.castellation,
 				"buildCastle",
 				delegate() {
 				StrategyBuildingIcon troop = this.enterCommand("buildCastle");
@@ -1500,14 +1500,14 @@ public class StrategyCommandSelector : StrategyFSMBase
 					WebApiClient client = (WebApiClient)sender;
 					
 					client.sendStrategyCommandBuildCastle(delegate(object result) {
-						this.executeCommand(troop, (int)StrategyCommandButtonReceiver.Command.castellation, result);
+						this.executeCommand(troop, StrategyCommandButtonReceiver.Command.castellation, result);
 					});
 				});
 			});
 			break;
-		case (int)Signal.Execute:
+		case Signal.Execute:
 			break;
-		case (int)Signal.Exit:
+		case Signal.Exit:
 			this.exitCommand();
 			break;
 		}
@@ -1525,10 +1525,10 @@ public class StrategyCommandSelector : StrategyFSMBase
 	{
 		switch(signal)
 		{
-		case (int)Signal.Enter:
+		case Signal.Enter:
 			this.strategizeRegionSelector_ = 
 				new StrategyStrategizeRegionSelector(this.strategy_,
-				                                     (int)StrategyCommandButtonReceiver.Command.revenge,
+				                                     StrategyCommandButtonReceiver.Command.revenge,
 				                                     this);
 			// Same exit handling as strategize, for the revenge variant of the region selector.
 			this.strategizeRegionSelector_.registerExitCallback(delegate() {
@@ -1556,11 +1556,11 @@ public class StrategyCommandSelector : StrategyFSMBase
 			});
 			break;
 		
-		case (int)Signal.Execute:
+		case Signal.Execute:
 			this.strategizeRegionSelector_.update();
 			break;
 		
-		case (int)Signal.Exit:
+		case Signal.Exit:
 			this.strategizeRegionSelector_.clear();
 			break;
 		}
@@ -1578,7 +1578,7 @@ public class StrategyCommandSelector : StrategyFSMBase
 	{
 		switch(signal)
 		{
-		case (int)Signal.Enter:
+		case Signal.Enter:
 			// Icon picking opens the log confirmation for the chosen icon through onPickupIcon.
 			this.iconSelector_ = new StrategyIconSelector(strategy_, false, false);
 			this.iconSelector_.process(onPickupIcon);
@@ -1600,11 +1600,11 @@ public class StrategyCommandSelector : StrategyFSMBase
 			};
 			break;
 			
-		case (int)Signal.Execute:
+		case Signal.Execute:
 			this.iconSelector_.update();
 			break;
 			
-		case (int)Signal.Exit:
+		case Signal.Exit:
 			this.iconSelector_.clear();
 			this.exitCommand();
 			break;
