@@ -25,7 +25,7 @@ public class StrategyArmyWalkRateTableAccessor : TableAccessorCore
 	/// </summary>
 	public float getRate(int index)
 	{
-		Hashtable hashtable = (Hashtable)get("threshold");
+		Hashtable hashtable = get("threshold");
 
 		if (null == hashtable)
 		{
@@ -39,7 +39,7 @@ public class StrategyArmyWalkRateTableAccessor : TableAccessorCore
 
 	public float getSpeed(int index)
 	{
-		Hashtable hashtable = (Hashtable)get("speed");
+		Hashtable hashtable = get("speed");
 		
 		if (null == hashtable)
 		{
@@ -52,7 +52,7 @@ public class StrategyArmyWalkRateTableAccessor : TableAccessorCore
 
 	public float getTime(int index)
 	{
-		Hashtable hashtable = (Hashtable)get("time");
+		Hashtable hashtable = get("time");
 		
 		if (null == hashtable)
 		{

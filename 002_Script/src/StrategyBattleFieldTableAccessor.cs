@@ -23,7 +23,7 @@ public class StrategyBattleFieldTableAccessor : TableAccessorCore
 	/// </summary>
 	public string getCatalogId(string key)
 	{
-		Hashtable hashtable = (Hashtable)get(key);
+		Hashtable hashtable = get(key);
 		
 		if (null == hashtable)
 		{

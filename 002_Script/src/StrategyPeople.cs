@@ -211,7 +211,7 @@ public class StrategyPeople : MonoBehaviour
 		
 		
 		// Higher y gives a larger z, so walkers further up the map sort behind ones lower down.
-		pos.z = baseTileOffset_.z - 1 + ((float) transform.position.y / 1000.0f);
+		pos.z = baseTileOffset_.z - 1 + (transform.position.y / 1000.0f);
 		
 		transform.localPosition = pos;
 		

@@ -49,9 +49,9 @@ public class StrategyPeopleManager : MonoBehaviour
 		
 		// Reads exactly rateTbl.Length rows, so the table must supply at least that many.
 		for(int i = 0; i < rateTbl.Length; i++) {
-			rateTbl[i] = (float)walkRateTable.getRate(i);
-			rateSpeedTbl[i] = (float)walkRateTable.getSpeed(i);
-			rateTimeTbl[i] = (float)walkRateTable.getTime(i);
+			rateTbl[i] = walkRateTable.getRate(i);
+			rateSpeedTbl[i] = walkRateTable.getSpeed(i);
+			rateTimeTbl[i] = walkRateTable.getTime(i);
 		}
 	}
 
@@ -87,7 +87,7 @@ public class StrategyPeopleManager : MonoBehaviour
 		int team_type = derefTeamType(team);
 		if(team_type != -1) {
 			// The prefab is chosen by team, not by the random type computed above.
-			GameObject object_ = (GameObject)Instantiate((GameObject)peoplePrefab_[team_type], transform.position, transform.rotation) as GameObject;
+			GameObject object_ = (GameObject)Instantiate((GameObject)peoplePrefab_[team_type], transform.position, transform.rotation);
 			StrategyPeople people = object_.GetComponent<StrategyPeople>();
 			people.transform.parent = this.transform;
 			people.setup(exitBuilding, enterBuilding,peopleParam_[team_type] , walkSpeed);
@@ -98,7 +98,7 @@ public class StrategyPeopleManager : MonoBehaviour
 	 public void createOutfluxOfPeople(StrategyBuildingIcon exitBuilding, StrategyBuildingIcon enterBuilding, float rate,string team)
 	{
 		
-		GameObject object_ = (GameObject)Instantiate(peopleOutfluxObject_, transform.position, transform.rotation) as GameObject;
+		GameObject object_ = (GameObject)Instantiate(peopleOutfluxObject_, transform.position, transform.rotation);
 		StrategyPeopleOutflux outflux = object_.GetComponent<StrategyPeopleOutflux>();
 		outflux.transform.parent = this.transform;
 		

@@ -1234,7 +1234,7 @@ public class vsSetting_Siege : MonoBehaviour {
         dayFieldSprite_.PlayAnim(stageNo_);
         // 残り時間表記
         TimeSpan availableTime = TimeSpan.FromSeconds(todayEndTime - serverNow)  + TimeSpan.FromMinutes(1);
-        restTime_.Text = string.Format(Singleton<MessageTableAccessor>.Instance.getMessage("VS_MSG_RESTTIME"), (int)availableTime.Hours, (int)availableTime.Minutes);
+        restTime_.Text = string.Format(Singleton<MessageTableAccessor>.Instance.getMessage("VS_MSG_RESTTIME"), availableTime.Hours, availableTime.Minutes);
         
         string advanim;
         // Zero means even, positive means attacker side, negative means defender side.
@@ -1370,11 +1370,11 @@ public class vsSetting_Siege : MonoBehaviour {
             Color c = Color.white;
             if (role == "attacker") {
                 format = messageTable.getMessage("VS_MSG_SIEGE_LOG_ATTACK");
-                c = (Color)logAttackColor_;
+                c = logAttackColor_;
             }
             else if (role == "defender") {
                 format = messageTable.getMessage("VS_MSG_SIEGE_LOG_DEFENCE");
-                c = (Color)logDefenceColor_;
+                c = logDefenceColor_;
             }
             // Roles other than attacker and defender are skipped.
             if (format.Length == 0)
@@ -1697,7 +1697,7 @@ public class vsSetting_Siege : MonoBehaviour {
         maskObj_.enabled = true;
         // The mask covers the whole screen while an HTML view is open, so taps do not reach the
         // buttons beneath. closeHtml shrinks it to zero.
-        maskObj_.size = new Vector3((int)Screen.width, (int)Screen.height, 1f);	//大きさ変更
+        maskObj_.size = new Vector3(Screen.width, Screen.height, 1f);	//大きさ変更
     }
 
     private void closeHtml() {
