@@ -329,10 +329,10 @@ public class TurfWarDetail : WindowBase
         }
 
         {
-            Transform transform0 = MakeMiscComponent.instantiateButton(transform,
+            Transform rankingButton = MakeMiscComponent.instantiateButton(transform,
                 SceneResources.load<GameObject>("btnRanking"),
                 SceneResources.load<GameObject>("font18"));
-            EZScreenPlacement placement = MakeMiscComponent.makeEZScreenPlacement(transform0, transform0.name + "_Placement").GetComponent<EZScreenPlacement>();
+            EZScreenPlacement placement = MakeMiscComponent.makeEZScreenPlacement(rankingButton, rankingButton.name + "_Placement").GetComponent<EZScreenPlacement>();
             placement.relativeTo.horizontal = EZScreenPlacement.HORIZONTAL_ALIGN.SCREEN_RIGHT;
             placement.relativeTo.vertical = EZScreenPlacement.VERTICAL_ALIGN.SCREEN_TOP;
             Camera winCamera = ServiceLocator<GloabalObjectRead>.Instance.WinCameraObject.GetComponent<Camera>();
@@ -344,11 +344,11 @@ public class TurfWarDetail : WindowBase
             // a camera that is not at the origin.
             placementTrans.localPosition = pt - new Vector3(winCamera.transform.position.x, winCamera.transform.position.y, 0);
 
-            UIButton back = transform0.GetComponent<UIButton>();
+            UIButton back = rankingButton.GetComponent<UIButton>();
             // Half the button size is subtracted to keep the whole button inside the top-right
             // corner, with a further 70 units down.
             Vector3 local_pos = new Vector3(-back.width / 2, -back.height / 2 - 70, -2);
-            transform0.localPosition = local_pos;
+            rankingButton.localPosition = local_pos;
 
             back.spriteText.Text = Singleton<MessageTableAccessor>.Instance.getMessage( "SP_MSG_TURFWAR_MSG_RANKING" );
 
@@ -359,35 +359,35 @@ public class TurfWarDetail : WindowBase
 
             // All five ranking buttons share one root, so the panel can be shown or hidden by
             // moving just this transform.
-            GameObject doo = rankingRoot_ = new GameObject("rankingRoot");
-            Transform root = doo.transform;
+            GameObject rankingObject = rankingRoot_ = new GameObject("rankingRoot");
+            Transform root = rankingObject.transform;
             root.parent = transform;
             root.localPosition = Vector3.zero;
 
-            doo = changeRankingButton(root, 0, formatButtonHeader);
-            doo.transform.localPosition = new Vector3(-270, -95, -1);
+            rankingObject = changeRankingButton(root, 0, formatButtonHeader);
+            rankingObject.transform.localPosition = new Vector3(-270, -95, -1);
 
-            doo = changeRankingButton(root, 1, formatButtonHeader);
-            doo.transform.localPosition = new Vector3(-270, 95, -1);
+            rankingObject = changeRankingButton(root, 1, formatButtonHeader);
+            rankingObject.transform.localPosition = new Vector3(-270, 95, -1);
 
-            doo = changeRankingButton(root, 2, "btnRanking");
-            doo.transform.localPosition = new Vector3(0, 0, -1);
+            rankingObject = changeRankingButton(root, 2, "btnRanking");
+            rankingObject.transform.localPosition = new Vector3(0, 0, -1);
 
-            doo = changeRankingButton(root, 3, "btnBlueRanking");
-            doo.transform.localPosition = new Vector3(270, 95, -1);
+            rankingObject = changeRankingButton(root, 3, "btnBlueRanking");
+            rankingObject.transform.localPosition = new Vector3(270, 95, -1);
 
-            doo = changeRankingButton(root, 4, "btnBlueRanking");
-            doo.transform.localPosition = new Vector3(270, -95, -1);
+            rankingObject = changeRankingButton(root, 4, "btnBlueRanking");
+            rankingObject.transform.localPosition = new Vector3(270, -95, -1);
 
             // The panel starts off-screen; OnRankingVisible moves it to rankingRootVisible_.
             root.localPosition = MakeMiscComponent.invisibleScreenPos_;
         }
         {
-            Transform transform0 = MakeMiscComponent.instantiateButton(transform,
+            Transform normRewardButton = MakeMiscComponent.instantiateButton(transform,
                 SceneResources.load<GameObject>("btnRanking"),
                 SceneResources.load<GameObject>("font18"));
-            transform0.name = "normreward";
-            EZScreenPlacement placement = MakeMiscComponent.makeEZScreenPlacement(transform0, transform0.name + "_Placement").GetComponent<EZScreenPlacement>();
+            normRewardButton.name = "normreward";
+            EZScreenPlacement placement = MakeMiscComponent.makeEZScreenPlacement(normRewardButton, normRewardButton.name + "_Placement").GetComponent<EZScreenPlacement>();
             placement.relativeTo.horizontal = EZScreenPlacement.HORIZONTAL_ALIGN.SCREEN_LEFT;
             placement.relativeTo.vertical = EZScreenPlacement.VERTICAL_ALIGN.SCREEN_TOP;
             Camera winCamera = ServiceLocator<GloabalObjectRead>.Instance.WinCameraObject.GetComponent<Camera>();
@@ -396,14 +396,14 @@ public class TurfWarDetail : WindowBase
             Transform placementTrans = placement.transform;
             placementTrans.localPosition -= new Vector3(winCamera.transform.position.x, winCamera.transform.position.y, 0);
 
-            UIButton back = transform0.GetComponent<UIButton>();
+            UIButton back = normRewardButton.GetComponent<UIButton>();
             // Mirrors the ranking button: half a width right of the top-left corner and 70 units
             // below it.
             Vector3 local_pos = new Vector3(back.width / 2, -back.height / 2 - 70, -2);
-            transform0.localPosition = local_pos;
+            normRewardButton.localPosition = local_pos;
 
             // normReward_ now points at this new button; setupModule assigns its handler and text.
-            normReward_ = transform0.GetComponent<UIButton>();
+            normReward_ = normRewardButton.GetComponent<UIButton>();
         }
 
     }
