@@ -80,23 +80,23 @@ public class TurfWarBrief : MonoBehaviour
 
 	IEnumerator swapCamera( string camera1, string camera2 )
 	{
-		Transform obj1 = null;
-		Transform obj2 = null;
+		Transform firstCameraTransform = null;
+		Transform secondCameraTransform = null;
 
 		bool bloop = true;
 		while( bloop )
 		{
-			if( obj1 == null )
+			if( firstCameraTransform == null )
 			{
-				obj1 = transform.Find( camera1 );
+				firstCameraTransform = transform.Find( camera1 );
 			}
 
-			if( obj2 == null )
+			if( secondCameraTransform == null )
 			{
-				obj2 = transform.Find( camera2 );
+				secondCameraTransform = transform.Find( camera2 );
 			}
 
-			if( obj1 == null || obj2 == null )
+			if( firstCameraTransform == null || secondCameraTransform == null )
 			{
 				yield return null;
 				continue;
@@ -109,15 +109,15 @@ public class TurfWarBrief : MonoBehaviour
 
 		// Retried every frame until the swap reports success; the original depth is saved only
 		// after that, so destroy restores whatever depth was last saved.
-		while( GlobalCamera.swapUIManagerCamera (obj1.GetComponent<Camera> (), obj2.GetComponent<Camera> ()) == false )
+		while( GlobalCamera.swapUIManagerCamera (firstCameraTransform.GetComponent<Camera> (), secondCameraTransform.GetComponent<Camera> ()) == false )
 		{
 			yield return null;
 		}
 
-		saveWinCameraDepth_ = obj1.GetComponent<Camera> ().depth;
+		saveWinCameraDepth_ = firstCameraTransform.GetComponent<Camera> ().depth;
 		// Depth 8 keeps the win camera drawing above cameras with a lower depth while the briefing
 		// is shown.
-		obj1.GetComponent<Camera> ().depth = 8f;
+		firstCameraTransform.GetComponent<Camera> ().depth = 8f;
 	}
 
 }
