@@ -96,18 +96,18 @@ public class TurfWarDetailCenter
 		// updateFont also sets advantage to y 321. The switch below runs after it and overrides
 		// that value on layouts other than Low.
 		updateFont();
-		var sprite1 = advantage_.transform.FindChild("frame").GetComponent<PackedSprite>();
-		sprite1.Setup(327, 26);
-		Vector3 pos1;
+		var frameSprite = advantage_.transform.FindChild("frame").GetComponent<PackedSprite>();
+		frameSprite.Setup(327, 26);
+		Vector3 advantagePos;
 		switch (lot) {
 		case Configs.LayoutType.Low:
-			pos1 = new Vector3(0.0f, 321.0f, 0.0f);
+			advantagePos = new Vector3(0.0f, 321.0f, 0.0f);
 			break;
 		default:
-			pos1 = new Vector3(0.0f, 371.0f, 0.0f);
+			advantagePos = new Vector3(0.0f, 371.0f, 0.0f);
 			break;
 		}
-		advantage_.transform.localPosition = pos1;
+		advantage_.transform.localPosition = advantagePos;
 	}
 	
 	/// <summary>
@@ -133,10 +133,10 @@ public class TurfWarDetailCenter
 
 			child = plane.FindChild("leaderInfo/leaderIcon");
 			child.localPosition = new Vector3(0.0f, 20.0f, -2.0f);
-			var sprite1 = child.GetComponent<PackedSprite>();
-			sprite1.autoResize = false;
-			sprite1.pixelPerfect = false;
-			sprite1.Setup(74, 27);
+			var leaderIconSprite = child.GetComponent<PackedSprite>();
+			leaderIconSprite.autoResize = false;
+			leaderIconSprite.pixelPerfect = false;
+			leaderIconSprite.Setup(74, 27);
 			child = plane.FindChild("leaderInfo/eastName");
 			child.localPosition = new Vector3(116.0f, 0.0f, 0.0f);
 			child = plane.FindChild("leaderInfo/westName");
@@ -146,8 +146,8 @@ public class TurfWarDetailCenter
 			child.localPosition = new Vector3(0.0f, -52.0f, -1.0f);
 			// The packed sprite on pointInfo is swapped for a plain sprite sized 330 by 80.
 			GameObject.Destroy(child.GetComponent<PackedSprite>());
-			var sprite2 = MakeMiscComponent.addSprite(child.gameObject).GetComponent<Sprite>();
-			sprite2.SetSize(330, 80);
+			var pointInfoSprite = MakeMiscComponent.addSprite(child.gameObject).GetComponent<Sprite>();
+			pointInfoSprite.SetSize(330, 80);
 			
 			eastPoint_.transform.localPosition = new Vector3(152.0f, 12.0f, -1.0f);
 			MakeMiscComponent.changeSpriteTextTo18Num(eastPoint_);
