@@ -64,12 +64,12 @@ public class StrategySelect_team : MonoBehaviour
         if(null == characters || characters.Count == 0) { return; }
 
         string charaId = characters[0];
-        string easily = Singleton<ItemsTableAccessor>.Instance.getParameterId(charaId);
+        string parameterId = Singleton<ItemsTableAccessor>.Instance.getParameterId(charaId);
 
         CharacterTableAccessor charaAccess = Singleton<CharacterTableAccessor>.Instance;
 
-        string assetName = charaAccess.getAssetName(easily, bushoGrade_);
-        string imageName = charaAccess.getImageName(easily, bushoGrade_, "_3_01");
+        string assetName = charaAccess.getAssetName(parameterId, bushoGrade_);
+        string imageName = charaAccess.getImageName(parameterId, bushoGrade_, "_3_01");
 
         // The callback runs after loading, so the scale and the 50% alpha apply only once the
         // sprite exists.
@@ -91,11 +91,11 @@ public class StrategySelect_team : MonoBehaviour
 
         // This runs right away, before the async load, so it only affects a SimpleSprite that was
         // already on the object.
-        SimpleSprite sprite2 = countryCharacter_.gameObject.GetComponent<SimpleSprite>();
-        if (null != sprite2)
+        SimpleSprite existingSprite = countryCharacter_.gameObject.GetComponent<SimpleSprite>();
+        if (null != existingSprite)
         {
-            sprite2.supposedTextureSize.x = 1024;
-            sprite2.supposedTextureSize.y = 1024;
+            existingSprite.supposedTextureSize.x = 1024;
+            existingSprite.supposedTextureSize.y = 1024;
         }
 
         // 国名styleがシーンまたいでるのでそのままロード
