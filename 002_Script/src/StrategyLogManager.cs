@@ -1202,12 +1202,12 @@ public class StrategyLogManager : MonoBehaviour
             {"party", c.partyName},
         };
 
-        int valiableNum = getTotalSolderNum( c.team == "east" ? 
+        int enemyTotal = getTotalSolderNum( c.team == "east" ? 
                                              "west" : "east" );
         int totalNum = getTotalSolderNum(c.team);
 
         // 過戦準備チェック
-        if( valiableNum == 0 || ( totalNum + valiableNum ) < 10000 ) {
+        if( enemyTotal == 0 || ( totalNum + enemyTotal ) < 10000 ) {
             return;
         }
         // 条件以上超えている
@@ -1216,7 +1216,7 @@ public class StrategyLogManager : MonoBehaviour
         // Compares the contributor's total attack with the opposing team's pre-battle force; for
         // example a total of 4000 against 6000 gives 0.667, which is at least 2/3, so the GREAT
         // message is used.
-        float damageRatio = (float)c.total / valiableNum;
+        float damageRatio = (float)c.total / enemyTotal;
         string msg = string.Empty;
         // The checks run from highest to lowest so the first match wins; a ratio below 1/3 adds no
         // line.
