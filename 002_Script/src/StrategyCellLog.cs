@@ -180,8 +180,7 @@ public class StrategyCellLog : MonoBehaviour
 	private Hashtable getLog()
 	{
 		StrategyDataCache dataCache = Singleton<StrategyDataCache>.Instance;
-		Hashtable logs = (Hashtable)dataCache.CellData["attackLogs"];
-		return logs;
+		return (Hashtable)dataCache.CellData["attackLogs"];
 	}
 	
 	/// <summary>

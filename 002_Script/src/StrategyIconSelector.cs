@@ -160,8 +160,7 @@ public class StrategyIconSelector : StrategyFSMBase
 			Hashtable parameter = icon.Parameter;
 			if(selfTeam == (string)parameter["occupied"]){return true;}
 
-			bool ret = isCanOccupy(icon.GridPosition, selfTeam);
-			return ret;
+			return isCanOccupy(icon.GridPosition, selfTeam);
 		}
 		return false;
 	}
