@@ -350,11 +350,11 @@ public class StrategyLogAnalizer {
 				continue;
 			}
 			
-			foreach( object key2 in messageList.Keys ){
-				Hashtable messageSet = messageList[key2] as Hashtable;
+			foreach( object messageSetKey in messageList.Keys ){
+				Hashtable messageSet = messageList[messageSetKey] as Hashtable;
 				
-				foreach( object key3 in messageSet.Keys ){
-					Hashtable message = messageSet[key3] as Hashtable;
+				foreach( object messageKey in messageSet.Keys ){
+					Hashtable message = messageSet[messageKey] as Hashtable;
 					
 					Hashtable detail = HashAccessFuncs.getHash(message, "detail");
 					// "position" wins over "destPosition" when a detail has both. A detail with
@@ -405,11 +405,11 @@ public class StrategyLogAnalizer {
 				continue;
 			}
 			
-			foreach( object key2 in messageList.Keys ){
-				Hashtable messageSet = messageList[key2] as Hashtable;
+			foreach( object messageSetKey in messageList.Keys ){
+				Hashtable messageSet = messageList[messageSetKey] as Hashtable;
 				
-				foreach( object key3 in messageSet.Keys ){
-					Hashtable message = messageSet[key3] as Hashtable;
+				foreach( object messageKey in messageSet.Keys ){
+					Hashtable message = messageSet[messageKey] as Hashtable;
 					
 					Hashtable detail = HashAccessFuncs.getHash(message, "detail");
 					if( detail.ContainsKey("position")){
