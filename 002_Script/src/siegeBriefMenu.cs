@@ -400,11 +400,11 @@ public class siegeBriefMenu : MonoBehaviour
 		Transform buttonRoot = transform.FindChild("button");
 
 		////////////////////
-		GameObject p2 = GlobalButton.CreateNonLayoutDecideButton(buttonRoot, this, "callbackButtonDecide");
-		GlobalButton.GetButton(p2).SetAnchor(SpriteRoot.ANCHOR_METHOD.BOTTOM_CENTER);
-		p2.name = "ButtonDecide";
+		GameObject buttonObject = GlobalButton.CreateNonLayoutDecideButton(buttonRoot, this, "callbackButtonDecide");
+		GlobalButton.GetButton(buttonObject).SetAnchor(SpriteRoot.ANCHOR_METHOD.BOTTOM_CENTER);
+		buttonObject.name = "ButtonDecide";
 
-		GameObject placement = MakeMiscComponent.makeEZScreenPlacement(p2.transform, p2.name + "_placement");
+		GameObject placement = MakeMiscComponent.makeEZScreenPlacement(buttonObject.transform, buttonObject.name + "_placement");
 		EZScreenPlacement ez = placement.GetComponent<EZScreenPlacement>();
 		ez.relativeTo.horizontal = EZScreenPlacement.HORIZONTAL_ALIGN.SCREEN_CENTER;
 		ez.relativeTo.vertical = EZScreenPlacement.VERTICAL_ALIGN.SCREEN_BOTTOM;
@@ -412,9 +412,9 @@ public class siegeBriefMenu : MonoBehaviour
 		ez.PositionOnScreen();
 		
 		// ボタン
-		p2 = GlobalButton.CreateBackButton(buttonRoot, this, "callbackButtonCancel");
-		p2.name = "ButtonCancel";
-		GlobalButton.LayoutRightBottom(p2);
+		buttonObject = GlobalButton.CreateBackButton(buttonRoot, this, "callbackButtonCancel");
+		buttonObject.name = "ButtonCancel";
+		GlobalButton.LayoutRightBottom(buttonObject);
 		////////////////////
 
 		///////////////
@@ -469,12 +469,12 @@ public class siegeBriefMenu : MonoBehaviour
 
 		// The local position is set before parenting, so it is taken in world space relative to no
 		// parent.
-		p2 = Instantiate(SceneResources.load<GameObject>("ButtonDeck")) as GameObject;
-		p2.transform.localPosition = new Vector3(0, (float)(ServiceLocator<Configs>.Instance.ScreenHeight / 2 - 120), 0 );
-		p2.transform.parent = buttonRoot;
-		UIButton deckButton = p2.GetComponent<UIButton>();
+		buttonObject = Instantiate(SceneResources.load<GameObject>("ButtonDeck")) as GameObject;
+		buttonObject.transform.localPosition = new Vector3(0, (float)(ServiceLocator<Configs>.Instance.ScreenHeight / 2 - 120), 0 );
+		buttonObject.transform.parent = buttonRoot;
+		UIButton deckButton = buttonObject.GetComponent<UIButton>();
 		deckButton.SetAnchor(SpriteRoot.ANCHOR_METHOD.MIDDLE_LEFT);
-		placement = MakeMiscComponent.makeEZScreenPlacement(p2.transform, p2.name + "_placement");
+		placement = MakeMiscComponent.makeEZScreenPlacement(buttonObject.transform, buttonObject.name + "_placement");
 		ez = placement.GetComponent<EZScreenPlacement>();
 		ez.relativeTo.horizontal = EZScreenPlacement.HORIZONTAL_ALIGN.SCREEN_LEFT;
 		ez.relativeTo.vertical = EZScreenPlacement.VERTICAL_ALIGN.NONE;
@@ -514,10 +514,10 @@ public class siegeBriefMenu : MonoBehaviour
 				// Every deck in "siege" must have a card in slot "0". If any is "empty" or an
 				// empty string, the warning is shown instead of entering. An empty "siege" table
 				// counts as complete.
-				Hashtable res2 = (Hashtable)res["siege"];// デッキを取得
+				Hashtable siegeDecks = (Hashtable)res["siege"];// デッキを取得
 				bool enableEntry = true;// デッキにキャラを入れてるか調べる
 
-				foreach (Hashtable dataTmp in res2.Values) {
+				foreach (Hashtable dataTmp in siegeDecks.Values) {
 					Hashtable cids = (Hashtable)dataTmp["ids"];
 					string id = cids["0"].ToString();
 					if ("empty" == id || string.Empty == id) {
