@@ -133,9 +133,9 @@ public class TurfWarWorldMap : MonoBehaviour
         go = changeRankingButton(px, 0, "btnRedRanking");
         go.transform.localPosition = new Vector3(-270f,0f,-1f);
         go = changeRankingButton(px, 1, "btnRanking");
-        Transform t1 = go.transform;
-        t1.localPosition = new Vector3(0f,0f,-1f);
-        t1.FindChild("font12").localPosition = new Vector3(-2f,1f,-2f);
+        Transform centerButton = go.transform;
+        centerButton.localPosition = new Vector3(0f,0f,-1f);
+        centerButton.FindChild("font12").localPosition = new Vector3(-2f,1f,-2f);
         go = changeRankingButton(px, 2, "btnBlueRanking");
         go.transform.localPosition = new Vector3(270f,0f,-1f);
 
@@ -148,9 +148,9 @@ public class TurfWarWorldMap : MonoBehaviour
         Configs.LayoutType layout = ServiceLocator<Configs>.Instance.Layout;
         Transform bgx = transform.FindChild("base");
         SimpleSprite bg = bgx.GetComponent<SimpleSprite>();
-        float x1 = 1138f / ServiceLocator<Configs>.Instance.ScreenWidth;
-        float y1 = 640f / ServiceLocator<Configs>.Instance.ScreenHeight;
-        float r = x1 < y1 ? x1 : y1;
+        float widthRatio = 1138f / ServiceLocator<Configs>.Instance.ScreenWidth;
+        float heightRatio = 640f / ServiceLocator<Configs>.Instance.ScreenHeight;
+        float r = widthRatio < heightRatio ? widthRatio : heightRatio;
         if (r>1f) {
             r = 1;
         }
