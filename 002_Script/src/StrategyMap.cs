@@ -85,11 +85,11 @@ public class StrategyMap : MonoBehaviour
 		basePosition_ = new Vector2( int.Parse(gridPositionMatch[0].ToString()),int.Parse(gridPositionMatch[1].ToString()));
 		playerTeam_	= (string)selfInfo["team"];
 
-		StrategyBuildingIcon icon2 = buildingIconList_.createTroop(null, playerTeam_, playerPosition_);
+		StrategyBuildingIcon playerTroop = buildingIconList_.createTroop(null, playerTeam_, playerPosition_);
 		
 		GameObject tempObj = SceneResources.load<GameObject>("strategy_player_marker");
 		playerMarker_ = Instantiate(tempObj, Vector3.zero, Quaternion.identity) as GameObject;
-		playerMarker_.transform.parent = icon2.transform;
+		playerMarker_.transform.parent = playerTroop.transform;
 		playerMarker_.transform.localPosition = playerMarkerOffset_;
 		
 		buildingIconList_.playMarchRuteGuide( (Hashtable)selfInfo["route"] );
@@ -97,7 +97,7 @@ public class StrategyMap : MonoBehaviour
 		strategy_.hudController_.updateBasePoint();
 		
 		//playerの座標を取る。
-		Vector3 cameraTransform = icon2.gameObject.transform.localPosition;
+		Vector3 cameraTransform = playerTroop.gameObject.transform.localPosition;
 		// Only x and y follow the troop; the camera keeps its own depth.
 		cameraTransform.z = this.strategy_.mapCamera_.transform.localPosition.z;
 		strategy_.mapCamera_.transform.localPosition = cameraTransform;

@@ -133,10 +133,10 @@ public class StrategyResultWindow2 : WindowBase
 	void Start()
 	{
 		Camera camera = ServiceLocator<GloabalObjectRead>.Instance.WinCameraObject.camera;
-		EZScreenPlacement anchor1 = transform.FindChild("matchingListBtnLayout").GetComponent<EZScreenPlacement> ();
-		anchor1.SetCamera(camera);
-		EZScreenPlacement anchor2 = transform.FindChild("battleRankLayout").GetComponent<EZScreenPlacement> ();
-		anchor2.SetCamera(camera);
+		EZScreenPlacement matchingListPlacement = transform.FindChild("matchingListBtnLayout").GetComponent<EZScreenPlacement> ();
+		matchingListPlacement.SetCamera(camera);
+		EZScreenPlacement battleRankPlacement = transform.FindChild("battleRankLayout").GetComponent<EZScreenPlacement> ();
+		battleRankPlacement.SetCamera(camera);
 
 		// コンソールのセットアップ
 		{
