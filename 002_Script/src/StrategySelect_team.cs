@@ -99,14 +99,14 @@ public class StrategySelect_team : MonoBehaviour
         }
 
         // 国名styleがシーンまたいでるのでそのままロード
-        string sup = mainCountryId + countryFontFileEnd_;
+        string countryNameImageName = mainCountryId + countryFontFileEnd_;
 
-        countryName_.AddComponent<AsyncLoadSprite>().load(AssetPathConverter.convertUnity3dUrl(mainCountryId), sup, () => {});
+        countryName_.AddComponent<AsyncLoadSprite>().load(AssetPathConverter.convertUnity3dUrl(mainCountryId), countryNameImageName, () => {});
 
-        Configs.LayoutType kk = ServiceLocator<Configs>.Instance.Layout;
+        Configs.LayoutType layout = ServiceLocator<Configs>.Instance.Layout;
         Transform _transform = countryName_.transform;
         Vector3 localPosition, localScale;
-        switch (kk)
+        switch (layout)
         {
             case Configs.LayoutType.Low: 
                 // In the low layout, a team with a second country gets a smaller name placed
