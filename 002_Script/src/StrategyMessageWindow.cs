@@ -183,22 +183,22 @@ public class StrategyMessageWindow : WindowBase
 			accessor.getInt("WoodCost"),
 			accessor.getInt("IronCost"),
 		};
-		// num counts only positive costs; zero or negative costs are hidden and do not take a
+		// shownCostCount counts only positive costs; zero or negative costs are hidden and do not take a
 		// slot.
-		int num = 0;
+		int shownCostCount = 0;
 		for (uint i = 0; i < 4; i++)
 		{
 			resourceTextContainers_g[i].Text = costs[i].ToString();
 			if (costs[i] > 0)
 			{
-				num++;
+				shownCostCount++;
 			}
 		}
 		
 		// numIndex is the slot among shown costs, so positions stay centred whatever costs are
 		// present, e.g. only food and iron give -60 and 60.
 		int numIndex = 0;
-		switch (num)
+		switch (shownCostCount)
 		{
 		case 0:
 			for (uint i = 0; i < 4; i++)

@@ -249,8 +249,8 @@ public class StrategyPeopleManager : MonoBehaviour
 				int diff_b = 0;
 				
 				for(int loop = 0;loop < 5;loop++) {
-					int num = checkLinkParam(from[loop],ref diff_a,ref diff_b);
-					if (-1 == num) {
+					int linkTeamType = checkLinkParam(from[loop],ref diff_a,ref diff_b);
+					if (-1 == linkTeamType) {
 						// Without a building on the centre chip, no neighbour is examined.
 						if(loop == 0) {
 							break;
@@ -258,12 +258,12 @@ public class StrategyPeopleManager : MonoBehaviour
 							continue;
 						}
 					} else	{
-						teamType[loop] = num;
+						teamType[loop] = linkTeamType;
 						
 						if(loop != 0) {
-							teamNum[num]++;
+							teamNum[linkTeamType]++;
 						} else {
-							Debug.Log("***** x" + x + "y" +y +" team " + num + " diff a " + diff_a + " diff b " + diff_b);
+							Debug.Log("***** x" + x + "y" +y +" team " + linkTeamType + " diff a " + diff_a + " diff b " + diff_b);
 						}
 						
 						diffForceSize[0][loop] = diff_a;

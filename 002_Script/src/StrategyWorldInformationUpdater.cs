@@ -207,16 +207,16 @@ public class StrategyWorldInformationUpdater : MonoBehaviour
 
 		// All 0または、割る数が0にならないように。
 		int all = pointA + pointB;
-		float num = 0.0f;
+		float barValue = 0.0f;
 		if (all > 0)
 		{
 			// The bar shows side B's share, e.g. A 300 and B 100 give 0.25; negative points could
 			// push it out of range, hence the clamp.
-			num = (float)pointB / (float)all;
-			num = Mathf.Clamp(num, 0.0f, 1.0f);
+			barValue = (float)pointB / (float)all;
+			barValue = Mathf.Clamp(barValue, 0.0f, 1.0f);
 		}
 
-		complexionProgressBar_.Value = num;
+		complexionProgressBar_.Value = barValue;
 	}
 
 	/// <summary>
