@@ -46,7 +46,7 @@ public class StrategyMap : MonoBehaviour
 
 		buildingIconList_.clear();
 		// The field is fixed at 10 by 10 whatever width and height are passed.
-		iconField_.setup(10,10);
+		iconField_.setup(StrategyIconField.widthNumMax_g, StrategyIconField.heightNumMax_g);
 
 		Regex gridPosPattern = new Regex("([0-9]+)");
 
