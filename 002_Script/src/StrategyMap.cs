@@ -97,10 +97,10 @@ public class StrategyMap : MonoBehaviour
 		strategy_.hudController_.updateBasePoint();
 		
 		//playerの座標を取る。
-		Vector3 cameraTransform = playerTroop.gameObject.transform.localPosition;
+		Vector3 cameraPosition = playerTroop.gameObject.transform.localPosition;
 		// Only x and y follow the troop; the camera keeps its own depth.
-		cameraTransform.z = this.strategy_.mapCamera_.transform.localPosition.z;
-		strategy_.mapCamera_.transform.localPosition = cameraTransform;
+		cameraPosition.z = this.strategy_.mapCamera_.transform.localPosition.z;
+		strategy_.mapCamera_.transform.localPosition = cameraPosition;
 		playBGM();
 	}
 
