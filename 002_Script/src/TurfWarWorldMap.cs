@@ -429,10 +429,10 @@ public class TurfWarWorldMap : MonoBehaviour
         setInformationVisible(false); 
 	}
 	
-    private void setInformationVisible(bool flag)
+    private void setInformationVisible(bool visible)
     {
 		Vector3 pos = informationRoot_.transform.localPosition;
-		pos.x = flag ? 0 : -20000;
+		pos.x = visible ? 0 : -20000;
 		informationRoot_.transform.localPosition = pos;
     }
 
@@ -617,7 +617,7 @@ public class TurfWarWorldMap : MonoBehaviour
 			{"battlefieldId", battlefieldId},
 		};
 		GameObject go = ServiceLocator<WindowController>.Instance.create("rankingDialog", "rankingDialog", param, true, false, false, delegate(WindowController.WindowResult result) { } );
-        Transform x = go.transform.FindChild("font24");
-        MakeMiscComponent.changeSpriteTextTo18(x.GetComponent<SpriteText>(),false);
+        Transform font24 = go.transform.FindChild("font24");
+        MakeMiscComponent.changeSpriteTextTo18(font24.GetComponent<SpriteText>(),false);
     }
 }
