@@ -597,9 +597,9 @@ public class StrategyCommandButtonReceiver
 		strategizeArea_.transform.localPosition = areaLocalpos;
 	}
 
-	public void setEnableStrategizeConditionButton(bool flag)
+	public void setEnableStrategizeConditionButton(bool enable)
 	{
-		strategizeConditionButton_.controlIsEnabled = flag;
+		strategizeConditionButton_.controlIsEnabled = enable;
 	}
 
 	public void tempHideStrategizeConditionButton()

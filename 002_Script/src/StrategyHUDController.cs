@@ -1086,10 +1086,10 @@ public class StrategyHUDController : MonoBehaviour
     /// <summary>
     /// ナビキャラがいるかどうか。
     /// </summary>
-    /// <param name="flag">いるならtrue,いないならfalse。</param>
-    public void setNaviCharacter(bool flag)
+    /// <param name="exists">いるならtrue,いないならfalse。</param>
+    public void setNaviCharacter(bool exists)
     {
-        isValidNaviCharacter_ = flag;
+        isValidNaviCharacter_ = exists;
     }
 
     /// <summary>

@@ -54,7 +54,7 @@ public class TurfWarResultRenderer : BrowserProxy
     return rankinBonusImgTag_g;
   }
 
-  private static string getPointString(int val, bool flag)
+  private static string getPointString(int val, bool alignWidth)
   {
     // Only negatives are treated as missing; zero is a real score and is printed.
     if (val < 0) { /* 不正値: DBにLogが無いなどでAPIが-1が返ることがあり得る */
@@ -63,7 +63,7 @@ public class TurfWarResultRenderer : BrowserProxy
     string temp = string.Empty;
     // "{0,8:N0}" right-aligns to eight characters, e.g. 1234 becomes "   1,234", so columns line
     // up in the lists.
-    if (flag) { /* 表示幅を揃えたいときは半角8文字のスペースに */
+    if (alignWidth) { /* 表示幅を揃えたいときは半角8文字のスペースに */
       temp = string.Format("{0,8:N0}", val);
     }
     else {
