@@ -32,13 +32,13 @@ public class StrategyStateController : MonoBehaviour {
 	public	void	processCommandWait()
 	{
 		if (null != currentState_)
-			currentState_.call(0);
+			currentState_.call(StrategyFSMBase.Signal.toInput);
 	}
 
 	public	void	processDead()
 	{
 		if (null != currentState_)
-			currentState_.call(1);
+			currentState_.call(StrategyFSMBase.Signal.toError);
 	}
 
 	void Update () {
