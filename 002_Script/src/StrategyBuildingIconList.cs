@@ -16,13 +16,13 @@ public class StrategyBuildingIconList : UnityEngine.MonoBehaviour
 
 	protected StrategyBuildingIcon createBuildingModel(PoliticBuildingModel model, Hashtable param, UnityEngine.Transform parent, UnityEngine.Vector2 gridPos)
 	{
-		StrategyBuildingIcon obj = (new UnityEngine.GameObject(typeof(StrategyBuildingIcon).Name)).AddComponent<StrategyBuildingIcon>();
+		StrategyBuildingIcon icon = (new UnityEngine.GameObject(typeof(StrategyBuildingIcon).Name)).AddComponent<StrategyBuildingIcon>();
 
-		obj.transform.parent = parent;
+		icon.transform.parent = parent;
 
-		obj.setup(model, param, gridPos, UnityEngine.Vector3.zero, strategy_);
+		icon.setup(model, param, gridPos, UnityEngine.Vector3.zero, strategy_);
 
-		return obj;
+		return icon;
 	}
 
 	public void clear()
@@ -44,15 +44,15 @@ public class StrategyBuildingIconList : UnityEngine.MonoBehaviour
 
 	public StrategyBuildingIcon createBuilding(StrategyBuildingIcon in_building, Hashtable param, UnityEngine.Vector2 gridPos)
 	{
-		StrategyBuildingIcon obj = in_building;
+		StrategyBuildingIcon building = in_building;
 
-		if (null == obj)
+		if (null == building)
 		{
-			obj = createBuildingModel(null, param, this.transform, gridPos);
+			building = createBuildingModel(null, param, this.transform, gridPos);
 
 			// This uses Unity's overloaded bool conversion, which is false for a destroyed object
 			// as well as for null.
-			if (false == obj)
+			if (false == building)
 			{
 				UnityEngine.Debug.LogError("not Instantiate object : " + param["buildingIds"]);
 				return null;
@@ -60,18 +60,18 @@ public class StrategyBuildingIconList : UnityEngine.MonoBehaviour
 		}
 		else
 		{
-			obj.transform.parent = this.transform;
-			obj.setup(in_building.Model, param, gridPos, UnityEngine.Vector3.zero, strategy_);
+			building.transform.parent = this.transform;
+			building.setup(in_building.Model, param, gridPos, UnityEngine.Vector3.zero, strategy_);
 		}
 
-		addBuildingList(gridPos, obj);
+		addBuildingList(gridPos, building);
 
-		if (obj.Model != null)
+		if (building.Model != null)
 		{
-			obj.Model.IsValidCollision = true;
+			building.Model.IsValidCollision = true;
 		}
 
-		return obj;
+		return building;
 	}
 
 	public StrategyBuildingIcon createTroop(StrategyBuildingIcon in_building, string team, UnityEngine.Vector2 gridPos)
@@ -83,13 +83,13 @@ public class StrategyBuildingIconList : UnityEngine.MonoBehaviour
 			{ "terrainId", "none" },
 		};
 
-		StrategyBuildingIcon obj = in_building;
+		StrategyBuildingIcon troop = in_building;
 
-		if (null == obj)
+		if (null == troop)
 		{
-			obj = createBuildingModel(null, param, this.transform, gridPos);
+			troop = createBuildingModel(null, param, this.transform, gridPos);
 
-			if (false == obj)
+			if (false == troop)
 			{
 				UnityEngine.Debug.LogError("not Instantiate object : " + param["buildingIds"]);
 				return null;
@@ -97,20 +97,20 @@ public class StrategyBuildingIconList : UnityEngine.MonoBehaviour
 		}
 		else
 		{
-			obj.transform.parent = this.transform;
-			obj.setup(in_building.Model, param, gridPos, UnityEngine.Vector3.zero, strategy_);
+			troop.transform.parent = this.transform;
+			troop.setup(in_building.Model, param, gridPos, UnityEngine.Vector3.zero, strategy_);
 		}
 
 		// A troop is registered only if a building exists at its cell. If none does, the troop is
 		// never placed in troopLists_.
-		moveTroop(obj, gridPos);
+		moveTroop(troop, gridPos);
 
-		if (obj.Model != null)
+		if (troop.Model != null)
 		{
-			obj.Model.IsValidCollision = true;
+			troop.Model.IsValidCollision = true;
 		}
 
-		return obj;
+		return troop;
 	}
 
 	public void moveTroop(StrategyBuildingIcon building, UnityEngine.Vector2 pos)
