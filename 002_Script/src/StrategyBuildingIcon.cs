@@ -304,13 +304,13 @@ public class StrategyBuildingIcon : UnityEngine.MonoBehaviour
 
 		if (string.Empty != modelFile)
 		{
-			var obj = SceneResources.load<UnityEngine.GameObject>(modelFile);
+			var modelPrefab = SceneResources.load<UnityEngine.GameObject>(modelFile);
 
 			// Troops are a sprite prefab placed above the cell, not a model given to
 			// PoliticBuildingModel.
 			if (buildingIdToModelName_["troop1"] == modelFile || buildingIdToModelName_["troop2"] == modelFile)
 			{
-				troopModel_ = UnityEngine.Object.Instantiate(obj, UnityEngine.Vector3.zero, UnityEngine.Quaternion.identity) as UnityEngine.GameObject;
+				troopModel_ = UnityEngine.Object.Instantiate(modelPrefab, UnityEngine.Vector3.zero, UnityEngine.Quaternion.identity) as UnityEngine.GameObject;
 				troopModel_.transform.parent = transform;
 				troopModel_.transform.localPosition = troopModelOffset_;
 				troopModelSprite_ = troopModel_.GetComponent<PackedSprite>();
@@ -319,7 +319,7 @@ public class StrategyBuildingIcon : UnityEngine.MonoBehaviour
 			{
 				UnityEngine.TextAsset asset = SceneResources.load<UnityEngine.TextAsset>("strategy_unit.bin");
 				BitsTexture bits = new BitsTexture(asset.bytes);
-				model_.setupDirect(obj, bits);
+				model_.setupDirect(modelPrefab, bits);
 			}
 		}
 	}

@@ -281,8 +281,8 @@ public class StrategyBuildingPicker
 			return null;
 		}
 		
-		GameObject obj = hit.transform.gameObject;
-		for (Transform parent = obj.transform.parent; null != parent; parent = parent.parent)
+		GameObject hitObject = hit.transform.gameObject;
+		for (Transform parent = hitObject.transform.parent; null != parent; parent = parent.parent)
 		{
 			building = parent.gameObject.GetComponent<StrategyBuilding>();
 			if (null != building)

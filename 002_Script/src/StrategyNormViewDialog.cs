@@ -66,7 +66,7 @@ public class StrategyNormViewDialog : MonoBehaviour
 	{
 		ServiceLocator<SoundPlayer>.Instance.sePlay("se068");
 		
-		GameObject obj  = ServiceLocator<WindowController>.Instance.create(
+		GameObject windowObject  = ServiceLocator<WindowController>.Instance.create(
 				"NormRewardWindow",
 				"reward",
 				new Hashtable() { {"point", rewardPoint_}, {"type", "strategyBattle"}},
@@ -82,7 +82,7 @@ public class StrategyNormViewDialog : MonoBehaviour
 				}
 				);
 		
-		return obj.GetComponent<WindowBase>();
+		return windowObject.GetComponent<WindowBase>();
 	}
 	
 	private void	updateTrophyProgressStatus(Hashtable param)

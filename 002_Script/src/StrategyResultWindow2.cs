@@ -161,13 +161,13 @@ public class StrategyResultWindow2 : WindowBase
 					// A missing "t{j}" child is skipped. Its slot in nameTexts_ then stays empty,
 					// but the index still follows j.
 					if (tf == null) continue;
-					GameObject obj = tf.gameObject;
-					SpriteText txt = obj.GetComponent<SpriteText>();
+					GameObject lineObject = tf.gameObject;
+					SpriteText txt = lineObject.GetComponent<SpriteText>();
 					txt.Text = string.Empty;
 					consoleTexts[i].Add(txt);
 
 					// 名前用のテキスト(システムフォント)
-					nameTexts_[i*maxConsoleLines + j] = new GUISysfontReplacer(obj, false);
+					nameTexts_[i*maxConsoleLines + j] = new GUISysfontReplacer(lineObject, false);
 					nameTexts_[i*maxConsoleLines + j].startSysfont( new Rect(0, 0, fieldWidth_g, fieldHeight_g)
 																	, -1
 																	, 18

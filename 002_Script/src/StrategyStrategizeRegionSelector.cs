@@ -362,7 +362,7 @@ public class StrategyStrategizeRegionSelector : StrategyFSMBase
 
 		// The result callback clears dialog_ first, so clear() will not try to close a window that
 		// has already closed.
-		GameObject obj = ServiceLocator<WindowController>.Instance.create("StrategyMessageWindow", string.Empty, args, false, false, false, delegate(WindowController.WindowResult res) {
+		GameObject windowObject = ServiceLocator<WindowController>.Instance.create("StrategyMessageWindow", string.Empty, args, false, false, false, delegate(WindowController.WindowResult res) {
 			{
 				strategy_.hudController_.setNaviCharacter(false);
 				dialog_ = null;
@@ -395,7 +395,7 @@ public class StrategyStrategizeRegionSelector : StrategyFSMBase
 			}
 		});
 		// Stored so clear() can close the dialog if the state is left while it is still open.
-		dialog_ = obj.GetComponent<WindowBase>();
+		dialog_ = windowObject.GetComponent<WindowBase>();
 	}
 
 	/// <summary>
