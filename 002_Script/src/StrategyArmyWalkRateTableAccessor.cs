@@ -25,41 +25,41 @@ public class StrategyArmyWalkRateTableAccessor : TableAccessorCore
 	/// </summary>
 	public float getRate(int index)
 	{
-		Hashtable hashtable = get("threshold");
+		Hashtable thresholds = get("threshold");
 
-		if (null == hashtable)
+		if (null == thresholds)
 		{
 			return 0f;
 		}
 
-		string str = "level" + index.ToString();
+		string levelKey = "level" + index.ToString();
 		// Throws if the level key is absent, since unboxing null to double fails.
-		return (float)(double)hashtable[str];
+		return (float)(double)thresholds[levelKey];
 	}
 
 	public float getSpeed(int index)
 	{
-		Hashtable hashtable = get("speed");
+		Hashtable speeds = get("speed");
 		
-		if (null == hashtable)
+		if (null == speeds)
 		{
 			return 0f;
 		}
 		
-		string str = "level" + index.ToString();
-		return (float)(double)hashtable[str];		
+		string levelKey = "level" + index.ToString();
+		return (float)(double)speeds[levelKey];		
 	}
 
 	public float getTime(int index)
 	{
-		Hashtable hashtable = get("time");
+		Hashtable times = get("time");
 		
-		if (null == hashtable)
+		if (null == times)
 		{
 			return 0f;
 		}
 		
-		string str = "level" + index.ToString();
-		return (float)(double)hashtable[str];		
+		string levelKey = "level" + index.ToString();
+		return (float)(double)times[levelKey];		
 	}
 }

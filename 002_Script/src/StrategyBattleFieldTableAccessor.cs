@@ -23,13 +23,13 @@ public class StrategyBattleFieldTableAccessor : TableAccessorCore
 	/// </summary>
 	public string getCatalogId(string key)
 	{
-		Hashtable hashtable = get(key);
+		Hashtable row = get(key);
 		
-		if (null == hashtable)
+		if (null == row)
 		{
 			return string.Empty;
 		}
 		
-		return (string)hashtable["catalogId"];
+		return (string)row["catalogId"];
 	}
 }
