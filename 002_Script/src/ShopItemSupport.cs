@@ -45,10 +45,10 @@ public class ShopItemSupport : ShopItem
         Hashtable itemIds = exists.getItemIds(itemObj.ShopItemId);
         foreach (string text in itemIds.Keys)
         {
-            string text2 = Singleton<ItemsTableAccessor>.Instance.getParameterId(text);
-            if (text2 != null)
+            string parameterId = Singleton<ItemsTableAccessor>.Instance.getParameterId(text);
+            if (parameterId != null)
             {
-                this.category_ = Singleton<PotionTableAccessor>.Instance.getCategory(text2);
+                this.category_ = Singleton<PotionTableAccessor>.Instance.getCategory(parameterId);
             }
             if (this.category_ == ItemCategory.none)
             {
@@ -64,7 +64,7 @@ public class ShopItemSupport : ShopItem
         this.brief_g.Text = exists.getBrief(itemObj.ShopItemId);
         // Owned count stays "-" unless the shop entry holds exactly one item id, since a bundle
         // has no single count to show.
-        string text3 = "-";
+        string possessionText = "-";
         ArrayList itemIdsArray = exists.getItemIdsArray(itemObj.ShopItemId);
         if (itemIdsArray.Count == 1)
         {
@@ -73,15 +73,15 @@ public class ShopItemSupport : ShopItem
             if (politicItemParameter != null)
             {
                 this.ammount = politicItemParameter.Amount;
-                text3 = politicItemParameter.Amount.ToString();
+                possessionText = politicItemParameter.Amount.ToString();
             }
             else
             {
                 this.ammount = 0;
-                text3 = this.ammount.ToString();
+                possessionText = this.ammount.ToString();
             }
         }
-        this.posessionNum_g.Text = text3;
+        this.posessionNum_g.Text = possessionText;
         this.checkResource();
         // Special items that map to a build type are blueprints: itemObj is filled as a fresh
         // grade 1, level 1 building and the owned count is read from drafts instead of the item
@@ -90,8 +90,8 @@ public class ShopItemSupport : ShopItem
         {
             // Indexes itemIdsArray without the single-item check above, so a special entry needs
             // at least one item id.
-            string text4 = Singleton<ItemsTableAccessor>.Instance.getParameterId((string)itemIdsArray[0]);
-            string buildType = Singleton<DraftTableAccessor>.Instance.getBuildType(text4);
+            string draftId = Singleton<ItemsTableAccessor>.Instance.getParameterId((string)itemIdsArray[0]);
+            string buildType = Singleton<DraftTableAccessor>.Instance.getBuildType(draftId);
             if (buildType != null)
             {
                 itemObj.DraftId = Singleton<ItemsTableAccessor>.Instance.getParameterId(itemObj.ItemId);
@@ -114,14 +114,14 @@ public class ShopItemSupport : ShopItem
                 {
                     this.ammount = draft.amount;
                 }
-                text3 = this.ammount.ToString();
-                this.posessionNum_g.Text = text3;
+                possessionText = this.ammount.ToString();
+                this.posessionNum_g.Text = possessionText;
             }
         }
         // Only the first quantity is used; with quantity 5 and 3 owned, maxAmmount is 8.
         ArrayList quantities = Singleton<ShopItemTableAccessor>.Instance.getQuantities(this.itemObj_.ShopItemId);
-        int num = (int)((double)quantities[0]);
-        this.maxAmmount = this.ammount + num;
+        int quantity = (int)((double)quantities[0]);
+        this.maxAmmount = this.ammount + quantity;
         UserStatus instance3 = Singleton<UserStatus>.Instance;
         int resourceValue = instance3.getResourceValue(UserStatus.resourcesCreditKeyName_g);
         // Not enough credit hides the buy buttons and blocks buying; otherwise the top-up buttons
