@@ -28,8 +28,8 @@ public class ShopItemSupportDetailWindow : WindowBase
         this.resourcePrefab_ = SceneResources.load<GameObject>("ShopItemResource");
         this.itemObj_ = (ShopItemObject)this.argvHash_["ItemObj"];
         this.isExec_ = (bool)this.argvHash_["Exec"];
-        GameObject gameObject = GlobalButton.CreateBackButton(base.transform, this, "onClose");
-        UIButton button = GlobalButton.GetButton(gameObject);
+        GameObject backButtonObject = GlobalButton.CreateBackButton(base.transform, this, "onClose");
+        UIButton button = GlobalButton.GetButton(backButtonObject);
         // Back button placement depends on the low or normal layout; scale is the same in both.
         if (ServiceLocator<Configs>.Instance.Layout == Configs.LayoutType.Low)
         {
@@ -59,24 +59,24 @@ public class ShopItemSupportDetailWindow : WindowBase
         ShopItemTableAccessor instance = Singleton<ShopItemTableAccessor>.Instance;
         this.name_g.Text = instance.getName(this.itemObj_.ShopItemId);
         this.desc_g.Text = instance.getBrief(this.itemObj_.ShopItemId);
-        string text = instance.getIconName(this.itemObj_.ShopItemId);
+        string iconName = instance.getIconName(this.itemObj_.ShopItemId);
         // With no shop icon name, the first item id's icon is used; an empty id list leaves the
         // name null and the window shows no icon.
-        if (text == null || text == string.Empty)
+        if (iconName == null || iconName == string.Empty)
         {
             ArrayList itemIdsArray = instance.getItemIdsArray(this.itemObj_.ShopItemId);
             if (itemIdsArray != null && itemIdsArray.Count > 0)
             {
                 string itemId = (string)itemIdsArray[0];
-                text = Singleton<ItemsTableAccessor>.Instance.getIconName(itemId);
+                iconName = Singleton<ItemsTableAccessor>.Instance.getIconName(itemId);
             }
         }
-        if (text == null)
+        if (iconName == null)
         {
             Debug.LogError("error: icon name not found " + this.itemObj_.ShopItemId);
             return;
         }
-        this.loadIcon(text);
+        this.loadIcon(iconName);
         // Price is always hidden; only one of buy or top-up stays visible, decided by the Exec
         // flag.
         this.price_g.gameObject.SetActiveRecursively(false);
