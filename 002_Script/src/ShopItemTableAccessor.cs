@@ -104,7 +104,7 @@ public class ShopItemTableAccessor : TableAccessorCore
         {
             return ShopItemTableAccessor.CategoryType.none;
         }
-        Hashtable hashtable2 = new Hashtable
+        Hashtable stringHash = new Hashtable
         {
             {
                 "draft",
@@ -123,7 +123,7 @@ public class ShopItemTableAccessor : TableAccessorCore
                 ShopItemTableAccessor.CategoryType.setitem
             }
         };
-        return (ShopItemTableAccessor.CategoryType)((int)hashtable2[hashtable["category"].ToString()]);
+        return (ShopItemTableAccessor.CategoryType)((int)stringHash[hashtable["category"].ToString()]);
     }
 
     public BuildingCategory getClassBuildingType(string key)
@@ -133,7 +133,7 @@ public class ShopItemTableAccessor : TableAccessorCore
         {
             return BuildingCategory.none;
         }
-        Hashtable hashtable2 = new Hashtable
+        Hashtable stringHash = new Hashtable
         {
             {
                 "castle",
@@ -245,12 +245,12 @@ public class ShopItemTableAccessor : TableAccessorCore
             }
         };
         // Unknown class strings are logged and mapped to none.
-        if (!hashtable2.ContainsKey(hashtable["class"].ToString()))
+        if (!stringHash.ContainsKey(hashtable["class"].ToString()))
         {
             Debug.Log("ShopItemTableAccessor::getClassType() : illegal classType : " + hashtable["class"]);
             return BuildingCategory.none;
         }
-        return (BuildingCategory)((int)hashtable2[hashtable["class"].ToString()]);
+        return (BuildingCategory)((int)stringHash[hashtable["class"].ToString()]);
     }
 
     public ItemCategory getClassItemType(string key)
@@ -260,7 +260,7 @@ public class ShopItemTableAccessor : TableAccessorCore
         {
             return ItemCategory.none;
         }
-        Hashtable hashtable2 = new Hashtable
+        Hashtable stringHash = new Hashtable
         {
             {
                 "potion",
@@ -295,12 +295,12 @@ public class ShopItemTableAccessor : TableAccessorCore
                 ItemCategory.special
             }
         };
-        if (!hashtable2.ContainsKey(hashtable["class"].ToString()))
+        if (!stringHash.ContainsKey(hashtable["class"].ToString()))
         {
             Debug.Log("ShopItemTableAccessor::getClassType() : illegal classType : " + hashtable["class"]);
             return ItemCategory.none;
         }
-        return (ItemCategory)((int)hashtable2[hashtable["class"].ToString()]);
+        return (ItemCategory)((int)stringHash[hashtable["class"].ToString()]);
     }
 
     public bool isSet(string key)
@@ -320,21 +320,21 @@ public class ShopItemTableAccessor : TableAccessorCore
         {
             return null;
         }
-        ArrayList arrayList = (ArrayList)hashtable["itemIds"];
-        ArrayList arrayList2 = (ArrayList)hashtable["quantities"];
-        if (arrayList.Count != arrayList2.Count)
+        ArrayList itemIdsList = (ArrayList)hashtable["itemIds"];
+        ArrayList quantities = (ArrayList)hashtable["quantities"];
+        if (itemIdsList.Count != quantities.Count)
         {
             return null;
         }
-        Hashtable hashtable2 = new Hashtable();
-        for (int i = 0; i < arrayList.Count; i++)
+        Hashtable items = new Hashtable();
+        for (int i = 0; i < itemIdsList.Count; i++)
         {
-            if (!hashtable2.ContainsKey(arrayList[i].ToString()))
+            if (!items.ContainsKey(itemIdsList[i].ToString()))
             {
-                hashtable2.Add(arrayList[i].ToString(), (int)((double)arrayList2[i]));
+                items.Add(itemIdsList[i].ToString(), (int)((double)quantities[i]));
             }
         }
-        return hashtable2;
+        return items;
     }
 
     /// <summary>
