@@ -40,8 +40,7 @@ public class ShopItemTableAccessor : TableAccessorCore
 
     private string getMessage(string key)
     {
-        MessageTableAccessor instance = Singleton<MessageTableAccessor>.Instance;
-        return instance.getMessage(key);
+        return Singleton<MessageTableAccessor>.Instance.getMessage(key);
     }
     
     public string getName(string key)
