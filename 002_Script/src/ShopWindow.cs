@@ -183,8 +183,8 @@ public class ShopWindow : WindowBase
 		itemCnt_ = shopUpdate_.update(pageObj_, offset_, recommendedUpdate);
 		UserStatus us = Singleton<UserStatus>.Instance;
 		int count = us.TotalBuildingCount;
-		int max2 = us.MaxBuildingCount;
-		updateBuildCount( count, max2);
+		int maxBuildingCount = us.MaxBuildingCount;
+		updateBuildCount( count, maxBuildingCount);
 
 		//支援施設のアイテム取得
 		if(shopUpdate_ == shopUpdateBuild_ && recommendedUpdate)
