@@ -212,8 +212,7 @@ public class ShopWindow : WindowBase
 	/// </summary>
 	private void _updatePage(int now, int max)
 	{
-		string str = now.ToString() + " / " + max.ToString();
-		pageText_g.Text = str;
+		pageText_g.Text = now.ToString() + " / " + max.ToString();
 		if(!pageObj_.isPrev())
 		{
 			prevButton_g.SetControlState(UIButton.CONTROL_STATE.DISABLED);
