@@ -567,7 +567,7 @@ public class ShopWindow : WindowBase
 		string fileName = voiceFileNames[index].ToString();
 		// Drops the last 7 characters of the file name and appends the 1-based voice character
 		// number, e.g. voiceRand_g 2 appends "3".
-		string url = fileName.Remove(fileName.Length-7,7)+((int)(voiceRand_g+1)).ToString();
+		string url = fileName.Remove(fileName.Length-7,7)+(voiceRand_g+1).ToString();
 		url = AssetPathConverter.convertUnity3dUrl(url);
 		// Playback happens in the async callback; a failed load gives null and nothing plays.
 		ServiceLocator<AsyncAssetLoader>.Instance.load(url, fileName, "", (AudioClip result) => {
