@@ -486,16 +486,16 @@ public class RewardMenu : MonoBehaviour {
     loadIconFile();
 
     setDispAll(true);
-    int num = 0;
+    int plateIndex = 0;
     foreach (string itemId in itemList2_.Keys) {
       string name = Singleton<ItemsTableAccessor>.Instance.getName(itemId);
 
-      setTextMessage(num, name, itemList2_[itemId]);
-      ++num;
+      setTextMessage(plateIndex, name, itemList2_[itemId]);
+      ++plateIndex;
     }
     // Hides the unused plates, so three rewards leave plates 04 to 08 empty.
-    for (; num < plateMax_; ++num) {
-      setDispMessage(num, false);
+    for (; plateIndex < plateMax_; ++plateIndex) {
+      setDispMessage(plateIndex, false);
     }
 
     return true;
@@ -512,14 +512,14 @@ public class RewardMenu : MonoBehaviour {
 
     loadIconFile();
     setDispAll(true);
-    int num = 0;
+    int plateIndex = 0;
     foreach (string itemId in itemList2_.Keys) {
       string name = Singleton<ItemsTableAccessor>.Instance.getName(itemId);
-      setTextMessage(num, name, itemList2_[itemId]);
-      ++num;
+      setTextMessage(plateIndex, name, itemList2_[itemId]);
+      ++plateIndex;
     }
-    for (; num < plateMax_; ++num) {
-      setDispMessage(num, false);
+    for (; plateIndex < plateMax_; ++plateIndex) {
+      setDispMessage(plateIndex, false);
     }
     return true;
   }
