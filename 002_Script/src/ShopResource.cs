@@ -9,7 +9,7 @@ public class ShopResource : MonoBehaviour
     public ShopItemResource res1_g;
     public ShopItemResource res2_g;
 
-    private Color colorWhile = new Color(1f, 1f, 1f, 1f);
+    private Color colorWhite = new Color(1f, 1f, 1f, 1f);
     private Color colorRed = new Color(1f, 0f, 0f, 1f);
     
     /// <summary>
@@ -19,7 +19,7 @@ public class ShopResource : MonoBehaviour
     {
         if (bCost)
         {
-            res.AmountColor = this.colorWhile;
+            res.AmountColor = this.colorWhite;
         }
         else
         {
