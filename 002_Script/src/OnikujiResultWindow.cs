@@ -185,8 +185,8 @@ public class OnikujiResultWindow : WindowBase
 		for(int i = 0; i < max; i++)
 		{
 			// Page p shows prizes p*max through p*max+max-1. Cells past the end are hidden.
-			int num = max* pageNo + i;
-			if( num < prizeData_.Count)
+			int prizeIndex = max* pageNo + i;
+			if( prizeIndex < prizeData_.Count)
 			{
 				prizeObjs_[i].gameObject.SetActiveRecursively(true);
 				onikujiWork.PrizeData prize = prizeData_[max* pageNo + i];
