@@ -429,7 +429,7 @@ public class onikujiWork : MonoBehaviour {
 				// 戦法チェック
 				Hashtable skillcheck = charaAccessor.getHash("skills");
 				if (skillcheck != null) {
-					int num = 0;
+					int skillCount = 0;
 					foreach (DictionaryEntry tmp in skillcheck) {
 						Hashtable temp = (Hashtable)tmp.Value;
 						string skillid = (string)temp["id"];
@@ -439,9 +439,9 @@ public class onikujiWork : MonoBehaviour {
 							break;		// 戦法なしと判断
 						}
 						charaData.skills.Add(skillid);
-						++num;
+						++skillCount;
 					}
-					charaData.skillcount_ = num;
+					charaData.skillcount_ = skillCount;
 				}
 
 				lot_.charaList.Add(charaData);
