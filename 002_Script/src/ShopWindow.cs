@@ -124,9 +124,9 @@ public class ShopWindow : WindowBase
 		ServiceLocator<SoundPlayer>.Instance.sePlay("se002");
 		createMinoOyaji();
 
-		PoliticMap f = PoliticMap.Instance;
+		PoliticMap politicMap = PoliticMap.Instance;
 		//ボタンに対応していない場合にボタンを処理しない
-		if(!f.Operator.ButtonManager.getLockStatus(PoliticButtonManager.ButtonType.mypage))
+		if(!politicMap.Operator.ButtonManager.getLockStatus(PoliticButtonManager.ButtonType.mypage))
 		{
 			// The loop bound of 3 must match the length of this array; each named child must exist
 			// or FindChild returns null and the next line throws.
