@@ -81,31 +81,31 @@ public class QuestSelect : MonoBehaviour
 
 	private void SetupSp()
 	{
-		SimpleSprite component = base.transform.FindChild("selectRoot/bgImage1").GetComponent<SimpleSprite>();
-		SimpleSprite component2 = base.transform.FindChild("selectRoot/bgImage2").GetComponent<SimpleSprite>();
-		component.Setup((float)ServiceLocator<Configs>.Instance.ScreenWidth, (float)ServiceLocator<Configs>.Instance.ScreenHeight, new Vector2(component.lowerLeftPixel.x, component.lowerLeftPixel.y), new Vector2(component.pixelDimensions.x, component.pixelDimensions.y));
-		component2.Setup((float)ServiceLocator<Configs>.Instance.ScreenWidth, (float)ServiceLocator<Configs>.Instance.ScreenHeight, new Vector2(component2.lowerLeftPixel.x, component2.lowerLeftPixel.y), new Vector2(component2.pixelDimensions.x, component2.pixelDimensions.y));
-		GameObject gameObject = GlobalButton.CreateBackButton(base.transform.FindChild("selectRoot").transform, this, "onBack");
-		this.backButton_ = GlobalButton.GetButton(gameObject);
-		GlobalButton.LayoutRightBottom(gameObject);
+		SimpleSprite bgImage1 = base.transform.FindChild("selectRoot/bgImage1").GetComponent<SimpleSprite>();
+		SimpleSprite bgImage2 = base.transform.FindChild("selectRoot/bgImage2").GetComponent<SimpleSprite>();
+		bgImage1.Setup((float)ServiceLocator<Configs>.Instance.ScreenWidth, (float)ServiceLocator<Configs>.Instance.ScreenHeight, new Vector2(bgImage1.lowerLeftPixel.x, bgImage1.lowerLeftPixel.y), new Vector2(bgImage1.pixelDimensions.x, bgImage1.pixelDimensions.y));
+		bgImage2.Setup((float)ServiceLocator<Configs>.Instance.ScreenWidth, (float)ServiceLocator<Configs>.Instance.ScreenHeight, new Vector2(bgImage2.lowerLeftPixel.x, bgImage2.lowerLeftPixel.y), new Vector2(bgImage2.pixelDimensions.x, bgImage2.pixelDimensions.y));
+		GameObject backButtonObject = GlobalButton.CreateBackButton(base.transform.FindChild("selectRoot").transform, this, "onBack");
+		this.backButton_ = GlobalButton.GetButton(backButtonObject);
+		GlobalButton.LayoutRightBottom(backButtonObject);
 		if (ServiceLocator<Configs>.Instance.Layout == Configs.LayoutType.Low)
 		{
-			GlobalButton.SetPos(gameObject, new Vector3(4f, -3f, -2f));
+			GlobalButton.SetPos(backButtonObject, new Vector3(4f, -3f, -2f));
 		}
 		else
 		{
-			GlobalButton.SetPos(gameObject, new Vector3(7f, -7f, -2f));
+			GlobalButton.SetPos(backButtonObject, new Vector3(7f, -7f, -2f));
 		}
-		GameObject gameObject2 = GlobalButton.CreatePoliticButton(base.transform.FindChild("selectRoot").transform, this, "onPushToPolitic");
-		this.politicButton_ = GlobalButton.GetButton(gameObject2);
-		GlobalButton.LayoutRightTop(gameObject2);
+		GameObject politicButtonObject = GlobalButton.CreatePoliticButton(base.transform.FindChild("selectRoot").transform, this, "onPushToPolitic");
+		this.politicButton_ = GlobalButton.GetButton(politicButtonObject);
+		GlobalButton.LayoutRightTop(politicButtonObject);
 		if (ServiceLocator<Configs>.Instance.Layout == Configs.LayoutType.Low)
 		{
-			GlobalButton.SetPos(gameObject2, new Vector3(0f, -36f, -1f));
+			GlobalButton.SetPos(politicButtonObject, new Vector3(0f, -36f, -1f));
 		}
 		else
 		{
-			GlobalButton.SetPos(gameObject2, new Vector3(5f, -30f, -1f));
+			GlobalButton.SetPos(politicButtonObject, new Vector3(5f, -30f, -1f));
 		}
 	}
 
@@ -136,8 +136,8 @@ public class QuestSelect : MonoBehaviour
 
 	private void transitionSelectStartPosition()
 	{
-		QuestDataCache instance = Singleton<QuestDataCache>.Instance;
-		switch (instance.QuestParameter.getQuestType())
+		QuestDataCache questDataCache = Singleton<QuestDataCache>.Instance;
+		switch (questDataCache.QuestParameter.getQuestType())
 
 		{
 		case QuestDataCache.QuestType.Event:
@@ -153,14 +153,14 @@ public class QuestSelect : MonoBehaviour
 		{
 			// Indexed by AreaCompleteType cast to int, so that value must stay within 0..3: the
 			// first two values resume at area selection, the last two at story selection.
-			QuestSelectFrameTransition.Type[] array = new QuestSelectFrameTransition.Type[]
+			QuestSelectFrameTransition.Type[] startFrames = new QuestSelectFrameTransition.Type[]
 			{
 				QuestSelectFrameTransition.Type.areaSelect,
 				QuestSelectFrameTransition.Type.areaSelect,
 				QuestSelectFrameTransition.Type.storySelect,
 				QuestSelectFrameTransition.Type.storySelect
 			};
-			this.transition_.setup(array[(int)instance.AreaCompleteType]);
+			this.transition_.setup(startFrames[(int)questDataCache.AreaCompleteType]);
 			break;
 		}
 		default:
@@ -173,11 +173,11 @@ public class QuestSelect : MonoBehaviour
 	{
 		ServiceLocator<Fader>.Instance.play(0f, 0.5f);
 		ServiceLocator<SoundPlayer>.Instance.bgmPlayStream("music_utility", 0f);
-		StatusView instance = StatusView.Instance;
-		instance.enableGotoMypage(false);
-		instance.setTimerView(false);
-		QuestDataCache instance2 = Singleton<QuestDataCache>.Instance;
-		if (instance2.IsPlaying)
+		StatusView statusView = StatusView.Instance;
+		statusView.enableGotoMypage(false);
+		statusView.setTimerView(false);
+		QuestDataCache questDataCache = Singleton<QuestDataCache>.Instance;
+		if (questDataCache.IsPlaying)
 		{
 			this.transitionSelectStartPosition();
 		}
@@ -200,15 +200,15 @@ public class QuestSelect : MonoBehaviour
 		{
 			// Scales the navigator sprite to screen height against a 720-pixel base; for a
 			// 1080-high screen the ratio is 1.5 and the sprite is 1536 units square.
-			float num = (float)ServiceLocator<Configs>.Instance.ScreenHeight / 720f;
-			float num2 = 1024f * num;
-			SimpleSprite component = this.navigator_.GetComponent<SimpleSprite>();
-			component.supposedTextureSize.x = num2;
-			component.supposedTextureSize.y = num2;
-			component.Setup(num2, num2, new Vector2(0f, num2), new Vector2(num2, num2));
-			EZScreenPlacement component2 = this.navigator_.transform.parent.GetComponent<EZScreenPlacement>();
+			float heightRatio = (float)ServiceLocator<Configs>.Instance.ScreenHeight / 720f;
+			float spriteSize = 1024f * heightRatio;
+			SimpleSprite sprite = this.navigator_.GetComponent<SimpleSprite>();
+			sprite.supposedTextureSize.x = spriteSize;
+			sprite.supposedTextureSize.y = spriteSize;
+			sprite.Setup(spriteSize, spriteSize, new Vector2(0f, spriteSize), new Vector2(spriteSize, spriteSize));
+			EZScreenPlacement placement = this.navigator_.transform.parent.GetComponent<EZScreenPlacement>();
 			// Re-applies screen placement because the sprite size has just changed.
-			component2.PositionOnScreen();
+			placement.PositionOnScreen();
 		});
 		// Waits until every pending load, including the navigator image, is done before building
 		// the screen.
@@ -218,8 +218,8 @@ public class QuestSelect : MonoBehaviour
 		}
 		// The confirm prefab is instantiated and destroyed straight away, so only loading it has
 		// any lasting effect.
-		GameObject go = UnityEngine.Object.Instantiate(SceneResources.load<GameObject>("confirm")) as GameObject;
-		UnityEngine.Object.DestroyObject(go);
+		GameObject confirmObject = UnityEngine.Object.Instantiate(SceneResources.load<GameObject>("confirm")) as GameObject;
+		UnityEngine.Object.DestroyObject(confirmObject);
 		this.setup();
 		yield break;
 	}
@@ -227,11 +227,11 @@ public class QuestSelect : MonoBehaviour
 	public static void setCompliteCheckBox(GameObject root, QuestSelect.CompliteType type)
 	{
 		// All marks under checkBox are hidden first so a reused entry never shows a stale state.
-		Transform transform = root.transform.FindChild(QuestSelect.checkBoxNodeName_g);
-		if (null != transform)
+		Transform node = root.transform.FindChild(QuestSelect.checkBoxNodeName_g);
+		if (null != node)
 		{
-			transform.gameObject.SetActiveRecursively(false);
-			QuestSelect.enableListObject(transform.gameObject, false);
+			node.gameObject.SetActiveRecursively(false);
+			QuestSelect.enableListObject(node.gameObject, false);
 		}
 		if (type == QuestSelect.CompliteType.invalid)
 		{
@@ -239,15 +239,15 @@ public class QuestSelect : MonoBehaviour
 		}
 		if (type == QuestSelect.CompliteType.none)
 		{
-			transform.gameObject.active = true;
+			node.gameObject.active = true;
 		}
 		else
 		{
-			string str = (type != QuestSelect.CompliteType.finish) ? QuestSelect.compliteBoxNodeName_g : QuestSelect.finishkBoxNodeName_g;
-			string name = QuestSelect.checkBoxNodeName_g + "/" + str;
-			transform = root.transform.FindChild(name);
-			transform.active = true;
-			QuestSelect.enableObject(transform.gameObject, true);
+			string markNodeName = (type != QuestSelect.CompliteType.finish) ? QuestSelect.compliteBoxNodeName_g : QuestSelect.finishkBoxNodeName_g;
+			string name = QuestSelect.checkBoxNodeName_g + "/" + markNodeName;
+			node = root.transform.FindChild(name);
+			node.active = true;
+			QuestSelect.enableObject(node.gameObject, true);
 			root.active = true;
 		}
 	}
@@ -256,10 +256,10 @@ public class QuestSelect : MonoBehaviour
 	/// Hides or shows an object by pushing its local z 10000 units away and back; the -5000
 	/// threshold keeps repeated calls from shifting it twice.
 	/// </summary>
-	public static void enableObject(GameObject obj, bool flg)
+	public static void enableObject(GameObject obj, bool enable)
 	{
 		Vector3 localPosition = obj.transform.localPosition;
-		if (flg)
+		if (enable)
 		{
 			if (localPosition.z <= -5000f)
 			{
@@ -273,11 +273,11 @@ public class QuestSelect : MonoBehaviour
 		obj.transform.localPosition = localPosition;
 	}
 
-	public static void enableListObject(GameObject obj, bool flg)
+	public static void enableListObject(GameObject obj, bool enable)
 	{
-		foreach (Transform transform in obj.transform)
+		foreach (Transform child in obj.transform)
 		{
-			QuestSelect.enableObject(transform.gameObject, flg);
+			QuestSelect.enableObject(child.gameObject, enable);
 		}
 	}
 
