@@ -16,26 +16,26 @@ public class QuestSelectAreaButtonAnimation : MonoBehaviour
 	{
 		if (!isSelection)
 		{
-			Rigidbody component = base.gameObject.GetComponent<Rigidbody>();
-			component.useGravity = true;
-			Configs instance = ServiceLocator<Configs>.Instance;
+			Rigidbody body = base.gameObject.GetComponent<Rigidbody>();
+			body.useGravity = true;
+			Configs configs = ServiceLocator<Configs>.Instance;
 			// Pushes the button in the direction from a point half a screen height above the
 			// origin to the button, so it flies away from that point.
-			Vector3 vector = base.gameObject.transform.position - new Vector3(0f, -instance.screenHeight_ * 0.5f, 0f);
-			vector.Normalize();
-			component.AddForce(vector * 300f, ForceMode.Impulse);
+			Vector3 direction = base.gameObject.transform.position - new Vector3(0f, -configs.screenHeight_ * 0.5f, 0f);
+			direction.Normalize();
+			body.AddForce(direction * 300f, ForceMode.Impulse);
 			return;
 		}
 		this.callback_ = callback;
 		iTween.Stop(base.gameObject, "MoveTo");
 		// Target y is the parent's world y, which places the button at its parent's origin.
-		float num = base.gameObject.transform.position.y - base.gameObject.transform.localPosition.y;
+		float targetY = base.gameObject.transform.position.y - base.gameObject.transform.localPosition.y;
 		Hashtable args = iTween.Hash(new object[]
 		{
 			"x",
 			0,
 			"y",
-			num,
+			targetY,
 			"time",
 			1.5f,
 			"easetype",
@@ -54,7 +54,7 @@ public class QuestSelectAreaButtonAnimation : MonoBehaviour
 
 	private void fadeout()
 	{
-		float num = 0.375f;
+		float fadeTime = 0.375f;
 		Hashtable args = iTween.Hash(new object[]
 		{
 			"x",
@@ -62,39 +62,39 @@ public class QuestSelectAreaButtonAnimation : MonoBehaviour
 			"y",
 			1.5,
 			"time",
-			num,
+			fadeTime,
 			"easetype",
 			iTween.EaseType.linear,
 			"delay",
 			0.5f
 		});
 		iTween.ScaleTo(base.gameObject, args);
-		MeshRenderer[] componentsInChildren = base.gameObject.transform.GetComponentsInChildren<MeshRenderer>();
-		for (int i = 0; i < componentsInChildren.Length; i++)
+		MeshRenderer[] meshRenderers = base.gameObject.transform.GetComponentsInChildren<MeshRenderer>();
+		for (int i = 0; i < meshRenderers.Length; i++)
 		{
-			MeshRenderer meshRenderer = componentsInChildren[i];
-			GameObject gameObject = meshRenderer.gameObject;
+			MeshRenderer meshRenderer = meshRenderers[i];
+			GameObject rendererObject = meshRenderer.gameObject;
 			args = iTween.Hash(new object[]
 			{
 				"a",
 				0f,
 				"time",
-				num,
+				fadeTime,
 				"delay",
 				0.5f
 			});
-			iTween.ColorTo(gameObject, args);
+			iTween.ColorTo(rendererObject, args);
 		}
 	}
 
 	private void Update()
 	{
-		Rigidbody component = base.gameObject.GetComponent<Rigidbody>();
+		Rigidbody body = base.gameObject.GetComponent<Rigidbody>();
 		// Once far below the screen the button is deactivated and gravity stopped, so the fall
 		// does not go on for ever.
 		if (base.transform.position.y < -10000f)
 		{
-			component.useGravity = false;
+			body.useGravity = false;
 			base.gameObject.active = false;
 		}
 	}
