@@ -41,21 +41,21 @@ public class QuestAdvanceRatio : MonoBehaviour
 
     void Awake()
     {
-        Transform transform = base.transform.FindChild(progressBarName_g);
-        progressBar_ = transform.gameObject.GetComponent<UIProgressBar>();
-        transform = base.transform.FindChild(ratioTextNodeName_g);
-        ratioText_ = transform.gameObject.GetComponent<SpriteText>();
+        Transform node = base.transform.FindChild(progressBarName_g);
+        progressBar_ = node.gameObject.GetComponent<UIProgressBar>();
+        node = base.transform.FindChild(ratioTextNodeName_g);
+        ratioText_ = node.gameObject.GetComponent<SpriteText>();
         
-        transform = base.transform.FindChild(ruleNodeName_g);
-        battleRule_ = transform.gameObject.GetComponent<SpriteText>();
+        node = base.transform.FindChild(ruleNodeName_g);
+        battleRule_ = node.gameObject.GetComponent<SpriteText>();
         battleRule_.Text = string.Empty;
         
-        transform = base.transform.FindChild(costNodeName_g);
-        cost_ = transform.gameObject.GetComponent<SpriteText>();
+        node = base.transform.FindChild(costNodeName_g);
+        cost_ = node.gameObject.GetComponent<SpriteText>();
         cost_.Text = string.Empty;
         
-        transform = base.transform.FindChild("costNum");
-        costNum_ = transform.gameObject.GetComponent<SpriteText>();
+        node = base.transform.FindChild("costNum");
+        costNum_ = node.gameObject.GetComponent<SpriteText>();
         costNum_.Text = string.Empty;
   
         // Shows 0 at start, which also sets the displayed value that updateValue compares against.
