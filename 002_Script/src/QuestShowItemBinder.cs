@@ -36,9 +36,9 @@ public class QuestShowItemBinder : MonoBehaviour
 			add((string)items[index]);
 		}
 
-		int num = collections_.Count;
+		int itemCount = collections_.Count;
 
-		for (index = 0; index < num; ++index)
+		for (index = 0; index < itemCount; ++index)
 		{
 			// Open items are removed from collections_ by load, so only locked ones stay available
 			// to open() later.
@@ -66,22 +66,22 @@ public class QuestShowItemBinder : MonoBehaviour
 		
 		// Slots are child transforms named by index; a missing slot makes the call return without
 		// changes.
-		Transform transform = base.transform.FindChild(index.ToString());
+		Transform slot = base.transform.FindChild(index.ToString());
 		
-		if (null == transform)
+		if (null == slot)
 		{
 			return;
 		}
 		
-		GameObject obj = Instantiate(SceneResources.load<GameObject>("itemIcon")) as GameObject;
+		GameObject icon = Instantiate(SceneResources.load<GameObject>("itemIcon")) as GameObject;
 		
-		obj.transform.parent = transform;
-		obj.transform.localPosition = Vector3.zero;
+		icon.transform.parent = slot;
+		icon.transform.localPosition = Vector3.zero;
 
-		SimpleSprite sprite = obj.gameObject.GetComponentInChildren<SimpleSprite>();
+		SimpleSprite sprite = icon.gameObject.GetComponentInChildren<SimpleSprite>();
 		sprite.RenderCamera = GetComponent<PackedSprite>().RenderCamera;
 
-		SpriteText text = transform.gameObject.GetComponentInChildren<SpriteText>();
+		SpriteText text = slot.gameObject.GetComponentInChildren<SpriteText>();
 		text.Text = string.Empty;
 	}
 	
@@ -96,21 +96,21 @@ public class QuestShowItemBinder : MonoBehaviour
 		
 		int index = collections_[id];
 		
-		Transform transform = base.transform.FindChild(index.ToString());
+		Transform slot = base.transform.FindChild(index.ToString());
 		
-		if (null == transform)
+		if (null == slot)
 		{
 			return null;
 		}
 		
-		AsyncLoadSprite sprite = transform.gameObject.GetComponentInChildren<AsyncLoadSprite>();
+		AsyncLoadSprite sprite = slot.gameObject.GetComponentInChildren<AsyncLoadSprite>();
 		if (!isOpen)
 		{
 			// Locked items are drawn dimmed to 35% grey; open items keep their colour.
 			sprite.MainColor = new Color(0.35f, 0.35f, 0.35f, 1.0f);
 		}
 		
-		SpriteText text = transform.gameObject.GetComponentInChildren<SpriteText>();
+		SpriteText text = slot.gameObject.GetComponentInChildren<SpriteText>();
 		// The name is shown empty; the call is kept for its side effect of starting the icon load.
 		text.Text = loadImm( id, ref sprite, callback );
 		text.Text = string.Empty;
@@ -133,14 +133,14 @@ public class QuestShowItemBinder : MonoBehaviour
 		
 		int index = collections_[id];
 		
-		Transform transform = base.transform.FindChild(index.ToString());
+		Transform slot = base.transform.FindChild(index.ToString());
 		
-		if (null == transform)
+		if (null == slot)
 		{
 			return new KeyValuePair<AsyncLoadSprite, bool>(null, false);
 		}
 		
-		AsyncLoadSprite sprite = transform.gameObject.GetComponentInChildren<AsyncLoadSprite>();
+		AsyncLoadSprite sprite = slot.gameObject.GetComponentInChildren<AsyncLoadSprite>();
 
 		int count = collections_.Count;
 		collections_.Remove(id);
