@@ -40,19 +40,19 @@ public class QuestTransitionEffect : MonoBehaviour {
         ModelEffectModifier p = activeObject_.AddComponent<ModelEffectModifier>();
         p.setup(activeObject_);
 
-        Animation component = activeObject_.GetComponent<Animation>();
+        Animation effectAnimation = activeObject_.GetComponent<Animation>();
         // Without an Animation component, no finish callback is registered, so a pending stop
         // callback would never fire.
-        if (null == component) {
+        if (null == effectAnimation) {
             return;
         }
 
         playPlayerTransition(player);
 
-        component.wrapMode = WrapMode.Once;
+        effectAnimation.wrapMode = WrapMode.Once;
         // The stop callback fires once when the animation ends. It is then cleared so a later end
         // can't call it again.
-        AnimationCallback.add(activeObject_, component.clip.name, -1.0f, delegate() {
+        AnimationCallback.add(activeObject_, effectAnimation.clip.name, -1.0f, delegate() {
             if (stop_ != null) {
                 stop_();
                 stop_ = null;
@@ -65,8 +65,8 @@ public class QuestTransitionEffect : MonoBehaviour {
     /// right away. A second call while playing replaces the first callback.
     /// </summary>
     public void stop(Callback callback) {
-        Animation component = activeObject_.GetComponent<Animation>();
-        if (component.IsPlaying(component.clip.name)) {
+        Animation effectAnimation = activeObject_.GetComponent<Animation>();
+        if (effectAnimation.IsPlaying(effectAnimation.clip.name)) {
             stop_ = callback;
         }
         else {
