@@ -154,8 +154,8 @@ public class QuestTypeSelector : MonoBehaviour
     /// </summary>
     void InitBannerColor( int index )
     {
-        int num = index-1;
-        if ( num == mapPageCur_ )
+        int page = index-1;
+        if ( page == mapPageCur_ )
         {
             bannerItems_[index].gameObject.renderer.material.color = new Color(1, 1, 1, 1); 
             buttonItems_[index].GetComponent<BoxCollider>().enabled = true; 
@@ -164,7 +164,7 @@ public class QuestTypeSelector : MonoBehaviour
         {
             float alpha = 1f;
             
-            if (Math.Abs(num - mapPageCur_) >= 2)
+            if (Math.Abs(page - mapPageCur_) >= 2)
             {
                 alpha = 0f;
             }
@@ -187,34 +187,34 @@ public class QuestTypeSelector : MonoBehaviour
             {
                 Vector3 offset =  rootItems_[i].transform.localPosition;
                 bool is2Leave = false;
-                int num = i-1;
-                if ( num == mapPageCur_ )
+                int page = i-1;
+                if ( page == mapPageCur_ )
                 {
                     offset.x = -235;
                 }
                 else
                 {
-                    if ( num < mapPageCur_ )
+                    if ( page < mapPageCur_ )
                     {
                        offset.x = -384;         // マップ移動画面内での左端
-                        // num - mapPageCur_ is always negative here, so this -350 is always added.
+                        // page - mapPageCur_ is always negative here, so this -350 is always added.
                         // For example, one page left ends at -734 before the far-page shift.
-                        offset.x += ( num - mapPageCur_ <= 1 ) ? -350 : 0;
+                        offset.x += ( page - mapPageCur_ <= 1 ) ? -350 : 0;
                     }
                     else
                     {
                         // 選択ボタンの初期位置 + 間にボタンがある
-                        offset.x = ( num - mapPageCur_ ) < 1 ? 0 : 350;
+                        offset.x = ( page - mapPageCur_ ) < 1 ? 0 : 350;
                     }
                     
                     // Pages two or more steps away are pushed further out and made fully
                     // transparent.
-                    if ( 2 <= Math.Abs(num - mapPageCur_) ) is2Leave = true;
+                    if ( 2 <= Math.Abs(page - mapPageCur_) ) is2Leave = true;
                     
                     float alphachange = is2Leave ? 0.5f : 0f;
-                    // The extra shift is only applied to far pages. For example, num - cur = 2
+                    // The extra shift is only applied to far pages. For example, page - cur = 2
                     // gives 2*0.5*542 = 542, and -2 gives -542.
-                    offset.x += (num-mapPageCur_)*alphachange*542; // 荷物全部横幅分ずれてないので、比率 542          
+                    offset.x += (page-mapPageCur_)*alphachange*542; // 荷物全部横幅分ずれてないので、比率 542          
                 }
                 
                 Hashtable args = new Hashtable();
@@ -230,7 +230,7 @@ public class QuestTypeSelector : MonoBehaviour
                 }
                 iTween.MoveTo(rootItems_[i].gameObject, args);
               
-                if ( num == mapPageCur_ )
+                if ( page == mapPageCur_ )
                 {
                     iTween.ScaleTo(rootItems_[i].gameObject,iTween.Hash("y",1f,"x",1f,"time",0.25f));
                     iTween.ColorTo(buttonItems_[i].gameObject,iTween.Hash("r",1f,"g",1f,"b",1f,"time",0.25f));
@@ -258,8 +258,8 @@ public class QuestTypeSelector : MonoBehaviour
             // ロード完了時
             for( int i=1; i<rootItems_.Length; i++ )
             {
-                int num = i-1;
-                if ( num == mapPageCur_ )
+                int page = i-1;
+                if ( page == mapPageCur_ )
                 {
                     iTween.ScaleTo(rootItems_[i].gameObject,iTween.Hash("y",1f,"x",1f,"time",0f));
                     buttonItems_[i].gameObject.renderer.material.color = new Color(1, 1, 1, 1); 
@@ -273,7 +273,7 @@ public class QuestTypeSelector : MonoBehaviour
                 {
                     float alpha = 1f;
                     iTween.ScaleTo(rootItems_[i].gameObject,iTween.Hash("y",0.8f,"x",0.8f,"time",0f));
-                    if (Math.Abs(num - mapPageCur_) >= 2)
+                    if (Math.Abs(page - mapPageCur_) >= 2)
                     {
                         alpha = 0f;
                     }
