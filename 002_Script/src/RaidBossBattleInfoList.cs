@@ -198,7 +198,7 @@ public class RaidBossBattleInfoList : MonoBehaviour
 			(int)(double)x.data_[RaidBossBattleInfo.DamageKey_g]);
 
 
-		int num = ViewListNum_;
+		int rowCount = ViewListNum_;
 		float pos = basePos_;
 		// With more attackers than rows, the page buttons are shown and the rows start at
 		// attackBasePosY_ to leave room for them. Otherwise only as many rows as attackers are
@@ -219,10 +219,10 @@ public class RaidBossBattleInfoList : MonoBehaviour
 		}
 		else
 		{
-			num = attackerData_.Count;
+			rowCount = attackerData_.Count;
 		}
 
-		for (int i = 0  ; i < num; i++)
+		for (int i = 0  ; i < rowCount; i++)
 		{
 			//*データを表示する枠を作成
 			RaidBossBattleInfo newData = ((GameObject)Instantiate(battleInfoObject)).GetComponent<RaidBossBattleInfo>();

@@ -176,7 +176,7 @@ public class RaidBossList : MonoBehaviour
 			}
 		}
 
-		int num = ViewBossNum_;
+		int rowCount = ViewBossNum_;
 		float pos = basePos_;
 		if (raidBossData_.Count > ViewBossNum_)
 		{
@@ -194,11 +194,11 @@ public class RaidBossList : MonoBehaviour
 		}
 		else
 		{
-			num = raidBossData_.Count;
+			rowCount = raidBossData_.Count;
 		}
 
 		//*ビューのGOを作る
-		for (int j = 0; j < num ; j++)
+		for (int j = 0; j < rowCount ; j++)
 		{
 			RaidBoss viewRaid = ((GameObject)Instantiate(raidBossObject_)).GetComponent<RaidBoss>();
 			viewRaidBoss_.Add(viewRaid);
