@@ -434,11 +434,11 @@ public class QuestStoryAreaConfirm : WindowBase
                     continue;
                 }
 
-                object obj = areaParameter[key];
+                object rawValue = areaParameter[key];
 
                 // An empty value counts as unset, like a missing key, and shows "?" rather than
                 // failing the double cast.
-                if (string.Empty == obj.ToString())
+                if (string.Empty == rawValue.ToString())
                 {
                     // 未設定扱い
                     preferredStatus_[id].Text = "?";
@@ -447,9 +447,9 @@ public class QuestStoryAreaConfirm : WindowBase
                     continue;
                 }
 
-                int val = (int)(double)obj;
+                int statusValue = (int)(double)rawValue;
 
-                preferredStatus_[id].Text = val.ToString();
+                preferredStatus_[id].Text = statusValue.ToString();
 
                 id++;
             }
