@@ -230,7 +230,7 @@ public class GiganticRaidBossResultRenderer : BrowserProxy
 	void open(EndCallback endCallback)
 	{
 		var layoutType = ServiceLocator<Configs>.Instance.Layout;
-		Vector2 vector = new Vector2(-1f,-1f);
+		Vector2 frameSize = new Vector2(-1f,-1f);
 
 		string html = null;
 		switch(layoutType)
@@ -243,17 +243,17 @@ public class GiganticRaidBossResultRenderer : BrowserProxy
 		default:
 		case Configs.LayoutType.Mid:
 			html = "giganticRaidBossResult_mid.html";
-			vector.x = 800f;
+			frameSize.x = 800f;
 			break;
 		}
 
-		WebPageControl.setupDefaultFrameSize(layoutType,ref vector);
-		open("giganticRaidBossResult/" + html, frameName_g, vector, endCallback);
+		WebPageControl.setupDefaultFrameSize(layoutType,ref frameSize);
+		open("giganticRaidBossResult/" + html, frameName_g, frameSize, endCallback);
 		// The margins are derived from the final frame size, so this call must follow
 		// setupDefaultFrameSize.
 		ServiceLocator<WebPageControl>.Instance.setupDefaultMargines(
 				layoutType,
-				WebPageControl.calcVector2MaximumFrameSize(vector));
+				WebPageControl.calcVector2MaximumFrameSize(frameSize));
 	}
 
 	/// <summary>
