@@ -40,7 +40,7 @@ public class giganticRaidBossInfo : MonoBehaviour {
 		if( !bStart_ ) {
 			Transform trans;
 			Transform child;
-			GameObject obj;
+			GameObject pointRoot;
 			EZScreenPlacement temp = null;
 			Vector3 adjustPos;
 
@@ -60,8 +60,8 @@ public class giganticRaidBossInfo : MonoBehaviour {
 
 
 			// ポイント表示
-			obj = new GameObject( "pointRoot" );
-			trans = obj.transform;
+			pointRoot = new GameObject( "pointRoot" );
+			trans = pointRoot.transform;
 			trans.parent = transform;
 
 			// contributionPoint becomes the origin of pointRoot; its old position is subtracted
