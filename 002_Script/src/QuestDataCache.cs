@@ -189,8 +189,8 @@ public class QuestDataCache
 	{
 		callback_ = callback;
 		isRunning_ = true;
-		GameObject obj = new GameObject();
-		OneTimeCoroutineCaller caller = obj.AddComponent<OneTimeCoroutineCaller>();
+		GameObject callerObject = new GameObject();
+		OneTimeCoroutineCaller caller = callerObject.AddComponent<OneTimeCoroutineCaller>();
 		caller.call(new OneTimeCoroutineCaller.Callback(process));
 	}
 
@@ -1070,13 +1070,13 @@ public class QuestDataCache
 		var itemTbl = Singleton<ItemsTableAccessor>.Instance;
 		foreach(string id in itemIds)
 		{
-			bool flag = false;
+			bool isAllSearch = false;
 			string iconName = itemTbl.getIconName(id);
 			string fileName = AssetPathConverter.convertUnity3dUrl(iconName);
 
-			AssetCache.Cache cache = assetCache.findCache(string.Empty, fileName, ref flag);
+			AssetCache.Cache cache = assetCache.findCache(string.Empty, fileName, ref isAllSearch);
 			if (null == cache) continue;
-			if (!flag)
+			if (!isAllSearch)
 			{
 				cache.addRef();
 			}
@@ -1093,8 +1093,8 @@ public class QuestDataCache
 		string fileName = Script.StanderdLibrary.getScriptFullPathName(scriptName);
 		if (scriptCache_.ContainsKey(fileName)) { return; }
 		
-		bool flag = false;
-		AssetCache.Cache cache = ServiceLocator<AssetCache>.Instance.findCache(string.Empty, fileName, ref flag);
+		bool isAllSearch = false;
+		AssetCache.Cache cache = ServiceLocator<AssetCache>.Instance.findCache(string.Empty, fileName, ref isAllSearch);
 		if (null == cache) { return; }
 		
 		cache.addRef();
@@ -1146,12 +1146,12 @@ public class QuestDataCache
 
 		foreach(string name in charaNames)
 		{
-			bool flag = false;
+			bool isAllSearch = false;
 			string fileName = AssetPathConverter.convertUnity3dUrl(name);
 
-			AssetCache.Cache cache = assetCache.findCache(string.Empty, fileName, ref flag);
+			AssetCache.Cache cache = assetCache.findCache(string.Empty, fileName, ref isAllSearch);
 			if (null == cache) continue;
-			if (!flag)
+			if (!isAllSearch)
 			{
 				cache.addRef();
 			}
@@ -1171,17 +1171,17 @@ public class QuestDataCache
 	}
 
 	/// <summary>
-	/// A cache reported with flag true is not kept, so clearBGAssetCache never releases it.
+	/// A cache reported with isAllSearch true is not kept, so clearBGAssetCache never releases it.
 	/// </summary>
 	public void saveBgAssetCache(string bgName)
 	{
 		clearBGAssetCache();
 
 		string fileName = AssetPathConverter.convertUnity3dUrl(bgName);
-		bool flag = false;
+		bool isAllSearch = false;
 		AssetCache assetCache = ServiceLocator<AssetCache>.Instance;
-		AssetCache.Cache cache =assetCache.findCache(Script.Layouter.fileGroupName_g, fileName, ref flag);
-		if (null == cache || flag) return;
+		AssetCache.Cache cache =assetCache.findCache(Script.Layouter.fileGroupName_g, fileName, ref isAllSearch);
+		if (null == cache || isAllSearch) return;
 		cache.addRef();
 		bgCache_ = cache;
 	}
