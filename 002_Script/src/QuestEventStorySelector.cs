@@ -127,13 +127,13 @@ public class QuestEventStorySelector : MonoBehaviour
 
   private void OffsetYObject(string name)
   {
-    Transform obj = this.transform.FindChild(name);
-    Vector3 pos = obj.localPosition;
+    Transform node = this.transform.FindChild(name);
+    Vector3 pos = node.localPosition;
     // Shifts the node up by 50 local units; called once per Start, so calling it again would add
     // another 50.
     const float offset = 50f;
     pos.y += offset;
-    obj.localPosition = pos;
+    node.localPosition = pos;
   }
 
   /// <summary>
