@@ -128,11 +128,11 @@ public class giganticRaidBossInfo : MonoBehaviour {
 		// Order must match infoObjs_; any slot past the given values is cleared.
 		setUpInfo( phaseStr, chainStr, getEraseChainTime(), luckyStr, pointStr, lackStr, normStr );
 		sysfontChainUserName_.FontColor = userNameColor_;
-		string str;
-		sysfontChainUserName_.Text = str = accessor.getString( "newestLuckyPlayer" );
+		string luckyPlayerName;
+		sysfontChainUserName_.Text = luckyPlayerName = accessor.getString( "newestLuckyPlayer" );
 
 		// The shadow is shown only when a lucky player name is present.
-		sysfontChainUserName_.transform.parent.FindChild( "shadow" ).active = ( 0 < str.Length ) ? true : false;
+		sysfontChainUserName_.transform.parent.FindChild( "shadow" ).active = ( 0 < luckyPlayerName.Length ) ? true : false;
 
 		if( 0 <= eraseTime_ ) {
 			// Stopped first so a repeated setUp never leaves two countdowns decrementing
