@@ -322,8 +322,6 @@ public class ArtifactSeriesTableAccessor : TableAccessorCore
 			return null;
 		}
 
-		string str = ( string )table[ "name" ];
-
 		return ( string )table[ "name" ];
 	}
 
