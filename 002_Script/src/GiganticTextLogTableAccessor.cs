@@ -50,7 +50,7 @@ public class GiganticTextLogTableAccessor : TableAccessorCore
 		ArrayList list = (ArrayList)data["chainRange"];
 		
 		// Index 1 of "chainRange" is the upper bound, and index 0 is the lower bound.
-		return (int)((double)list[(int)1]);
+		return (int)((double)list[1]);
 	}
 
     private int minChain(string key)
@@ -64,7 +64,7 @@ public class GiganticTextLogTableAccessor : TableAccessorCore
 
         ArrayList list = (ArrayList)data["chainRange"];
 
-        return (int)((double)list[(int)0]);
+        return (int)((double)list[0]);
     }
 
 	private long maxDamage(string key)
@@ -78,7 +78,7 @@ public class GiganticTextLogTableAccessor : TableAccessorCore
 		
 		ArrayList list = (ArrayList)data["damageRange"];
 		
-		return (long)((double)list[(int)1]);
+		return (long)((double)list[1]);
 	}
 
 	private long minDamage(string key)
@@ -92,7 +92,7 @@ public class GiganticTextLogTableAccessor : TableAccessorCore
 		
 		ArrayList list = (ArrayList)data["damageRange"];
 		
-		return (long)((double)list[(int)0]);
+		return (long)((double)list[0]);
 	}
 
 	private string getMessageIdChain(string key)
