@@ -149,7 +149,7 @@ public class ActionPointRefresher
 			// Returns 0 when the points are full or above max, never a negative count.
 			if(dp <= 0.0)
 			{
-				return (int)0;
+				return 0;
 			}
 
 			// 1 減るのに必要な秒数をかけた分
