@@ -47,10 +47,10 @@ public class GiganticTextLogTableAccessor : TableAccessorCore
 			return -1;
 		}
 		
-		ArrayList list = (ArrayList)data["chainRange"];
+		ArrayList chainRange = (ArrayList)data["chainRange"];
 		
 		// Index 1 of "chainRange" is the upper bound, and index 0 is the lower bound.
-		return (int)((double)list[1]);
+		return (int)((double)chainRange[1]);
 	}
 
     private int minChain(string key)
@@ -62,9 +62,9 @@ public class GiganticTextLogTableAccessor : TableAccessorCore
             return -1;
         }
 
-        ArrayList list = (ArrayList)data["chainRange"];
+        ArrayList chainRange = (ArrayList)data["chainRange"];
 
-        return (int)((double)list[0]);
+        return (int)((double)chainRange[0]);
     }
 
 	private long maxDamage(string key)
@@ -76,9 +76,9 @@ public class GiganticTextLogTableAccessor : TableAccessorCore
 			return -1;
 		}
 		
-		ArrayList list = (ArrayList)data["damageRange"];
+		ArrayList damageRange = (ArrayList)data["damageRange"];
 		
-		return (long)((double)list[1]);
+		return (long)((double)damageRange[1]);
 	}
 
 	private long minDamage(string key)
@@ -90,9 +90,9 @@ public class GiganticTextLogTableAccessor : TableAccessorCore
 			return -1;
 		}
 		
-		ArrayList list = (ArrayList)data["damageRange"];
+		ArrayList damageRange = (ArrayList)data["damageRange"];
 		
-		return (long)((double)list[0]);
+		return (long)((double)damageRange[0]);
 	}
 
 	private string getMessageIdChain(string key)
