@@ -50,7 +50,7 @@ public class GiganticLuckyCountTableAccessor : TableAccessorCore
         return int.Parse(hash["contributePoint"].ToString());
     }
 
-    public List<Data> getSortedData(int curCount, int num)
+    public List<Data> getSortedData(int curCount, int maxCount)
     {
         // Built lazily on first call and cached; later calls ignore table changes.
         if (dataList.Count == 0)
@@ -151,8 +151,8 @@ public class GiganticLuckyCountTableAccessor : TableAccessorCore
             }
         }
 
-        // Returns at most num tiers from st; a num of zero or less gives an empty list.
-        for (int i = st; i < dataList.Count && i < st + num; i++)
+        // Returns at most maxCount tiers from st; a maxCount of zero or less gives an empty list.
+        for (int i = st; i < dataList.Count && i < st + maxCount; i++)
         {
             returnList.Add(dataList[i]);
         }

@@ -45,7 +45,7 @@ public class GiganticParticipationRewardTableAccessor : TableAccessorCore
         return hash["rewardId"].ToString();
     }
 
-    public List<Data> getSortedData(int curCount, int num)
+    public List<Data> getSortedData(int curCount, int maxCount)
     {
         if (dataList.Count == 0)
         {
@@ -53,10 +53,10 @@ public class GiganticParticipationRewardTableAccessor : TableAccessorCore
             {
                 Data data = new Data();
 
-                ArrayList list = getRange(key);
+                ArrayList range = getRange(key);
                 // range holds two numbers; a missing key makes getRange null and this throws.
-                data.min = int.Parse(list[0].ToString());
-                data.max = int.Parse(list[1].ToString());
+                data.min = int.Parse(range[0].ToString());
+                data.max = int.Parse(range[1].ToString());
                 // A min of -1 means open start; a max of -1 marks the last tier, covering min
                 // and above. Otherwise max is exclusive, so [10,20] becomes 10..19.
                 if (data.min == -1) { data.min = 0; }
@@ -92,7 +92,7 @@ public class GiganticParticipationRewardTableAccessor : TableAccessorCore
             ix++;
         }
 
-        for (int i = ix; i < dataList.Count && i < ix + num; i++)
+        for (int i = ix; i < dataList.Count && i < ix + maxCount; i++)
         {
             returnList.Add(dataList[i]);
         }
