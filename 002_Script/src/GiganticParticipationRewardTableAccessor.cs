@@ -34,8 +34,7 @@ public class GiganticParticipationRewardTableAccessor : TableAccessorCore
     {
         Hashtable hash = get(key);
         if (null == hash) { return null; }
-        ArrayList list = (ArrayList)hash["range"];
-        return list;
+        return (ArrayList)hash["range"];
     }
 
     public string getReward(string key)
