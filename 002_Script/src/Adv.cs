@@ -410,9 +410,7 @@ public static class AssetPathConverter
 			// The folder comes from the mapped value, not from the key. "item15_0000001" becomes
 			// "assets/item/item15_0000001.unity3d", and a name starting with "skill" goes under
 			// "assets/skillplate/".
-			var path = value.Value[ layout ] + value.Key +  "/" + filename;
-
-			return path;
+			return value.Value[ layout ] + value.Key +  "/" + filename;
 		}
 
 		// With no matching prefix, the bare file name is returned without a folder.
@@ -453,9 +451,7 @@ public static class AssetPathConverter
 			int layout = ( int )ServiceLocator<Configs>.Instance.Layout;
 
 			var value = keyValue.Value;
-			var path = value.Value[ layout ] + value.Key + "/" + filename;
-
-			return path;
+			return value.Value[ layout ] + value.Key + "/" + filename;
 		}
 
 		return filename;
@@ -477,9 +473,7 @@ public static class AssetPathConverter
 			int layout = ( int )ServiceLocator<Configs>.Instance.Layout;
 
 			var value = keyValue.Value;
-			var path = value.Value[ layout ] + value.Key +  "/" + filename;
-
-			return path;
+			return value.Value[ layout ] + value.Key +  "/" + filename;
 		}
 
 		return filename;
@@ -502,9 +496,7 @@ public static class AssetPathConverter
 			int layout = ( int )ServiceLocator<Configs>.Instance.Layout;
 
 			var value = keyValue.Value;
-			var path = value.Value[ layout ] + value.Key + "/" + filename;
-
-			return path;
+			return value.Value[ layout ] + value.Key + "/" + filename;
 		}
 
 		return filename;
