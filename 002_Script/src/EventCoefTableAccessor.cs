@@ -41,8 +41,7 @@ public class EventCoefTableAccessor : TableAccessorCore
         }
 
         // Throws if a present row has no numeric value field.
-        float value = (float)((double)data["value"]);
-        return (value);
+        return (float)((double)data["value"]);
     }
 
 }
