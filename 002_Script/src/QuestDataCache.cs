@@ -296,8 +296,7 @@ public class QuestDataCache
 		ProgressParameter param = QuestParameter;
 		if (!param.IsValid) return null;
 		if (!flags.ContainsKey(questId)) return null;
-		var retFlags = flags[questId];
-		return retFlags;
+		return flags[questId];
 	}
 
 	public Hashtable QuestRewardOpenFlags
@@ -461,8 +460,7 @@ public class QuestDataCache
 
 		Hashtable chapterData = ChapterData;
 		Hashtable area = (Hashtable)chapterData["area" + param.areaId_];
-		int step = (int)((double)area["step"]);
-		return step;
+		return (int)((double)area["step"]);
 	}
 
 	public void cacheCompleteFlags(Callback2 callback)
@@ -932,8 +930,7 @@ public class QuestDataCache
 			return playerAvatorParam_;
 		}
 
-		Hashtable partyCharactor = (Hashtable) characters[index.ToString()];
-		return partyCharactor;
+		return (Hashtable) characters[index.ToString()];
 	}
 
 	/// <summary>
