@@ -619,9 +619,7 @@ public class QuestStoryAreaConfirm : WindowBase
 
         System.DateTime start;
         System.DateTime end;
-        bool result = QuestEventStorySelector.getPeriodDateTime(out start, out end, serverTime, (QuestIndexTableAccessor.Type)param.type_, param.questId_);
-
-        return result;
+        return QuestEventStorySelector.getPeriodDateTime(out start, out end, serverTime, (QuestIndexTableAccessor.Type)param.type_, param.questId_);
     }
 
     /// <summary>
