@@ -251,11 +251,11 @@ public class QuestStoryAreaConfirm : WindowBase
 
 			// The same period check gates entry in isValidQuest, so a quest shown as out of period
 			// here also refuses the decide button.
-			bool result = QuestEventStorySelector.getPeriodDateTime(out start, out end, serverTime, (QuestIndexTableAccessor.Type)questParam.type_, questParam.questId_);
+			bool isInPeriod = QuestEventStorySelector.getPeriodDateTime(out start, out end, serverTime, (QuestIndexTableAccessor.Type)questParam.type_, questParam.questId_);
 
 			MessageTableAccessor mtbl = Singleton<MessageTableAccessor>.Instance;
 
-			if (result) {
+			if (isInPeriod) {
 				System.TimeSpan remaining = end - serverTime;
 				eventQuestTitlePeriod_.Text = tbl.getQuestTitle((QuestIndexTableAccessor.Type)questParam.type_, questParam.questId_);
 				eventQuestTitlePeriod_.Text += "\n";
