@@ -210,7 +210,7 @@ public class QuestHUDController : MonoBehaviour {
 		if ( 0 == state ) {
 			Script.Layouter.isFullAutoSkip_ = false;
 		} else {
-			// The two skip toggles exclude each other, and the autoSkip_ callback at line 250
+			// The two skip toggles exclude each other, and the autoSkip_ callback set in Start
 			// mirrors this.
 			autoSkip_.State = 0;
 			Script.Layouter.isClickEnable_ = false;
