@@ -176,7 +176,7 @@ public class QuestAdvanceRatio : MonoBehaviour
         displyValue_ = (int)value;
 
         // ０～１に状態を調整する.
-        float ratio = (float)value / (float)MaxValue;
+        float ratio = value / (float)MaxValue;
         // Clamped so values above the maximum, or a zero maximum, still give a bar within 0 to 1.
         ratio = Mathf.Clamp(ratio, 0.0f, 1.0f);
         

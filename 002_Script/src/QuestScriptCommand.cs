@@ -1637,7 +1637,7 @@ public class QuestScriptCommand
 	private string getEndScriptName()
 	{
 		// An area that is not complete has no end script.
-		if(0 == (int)getAreaCompleteType())
+		if(0 == getAreaCompleteType())
 		{
 			return string.Empty;
 		}
