@@ -233,7 +233,7 @@ public class LessonScriptCommand {
 
 			bool isQuit = false;
 			// 宛先がインボックス
-			string message = (string)( lessTbl.getTitle( lessonId_ ) +
+			string message = ( lessTbl.getTitle( lessonId_ ) +
 				Singleton<MessageTableAccessor>.Instance.getMessage( "LESSON_MSG_COMPLETE_SUFFIX" ) );
 			GameObject rewardMenu = RewardMenu.create( message, reward, toInbox, delegate() {
 				isQuit = true;
