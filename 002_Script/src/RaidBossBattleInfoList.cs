@@ -138,7 +138,7 @@ public class RaidBossBattleInfoList : MonoBehaviour
 
 			RaidBossScene parent = parent_;
 			// A reply without an owner name means there is no boss to show, so nothing is drawn.
-			if (!((Hashtable)hashAccessor.getHash("ownerInfo")).ContainsKey("name")) //empty には "name" がない
+			if (!hashAccessor.getHash("ownerInfo").ContainsKey("name")) //empty には "name" がない
 			{
 				return;
 			}

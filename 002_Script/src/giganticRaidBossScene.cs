@@ -327,7 +327,7 @@ public class giganticRaidBossScene : MonoBehaviour {
 					if( null != ed ) {
 						backFireEffect_ = GameObject.Instantiate( 
 							ed,
-							new Vector3( 0, ( -(int)ServiceLocator<Configs>.Instance.ScreenHeight / 2 ) + 240 + 150, 10 ),
+							new Vector3( 0, ( -ServiceLocator<Configs>.Instance.ScreenHeight / 2 ) + 240 + 150, 10 ),
 							Quaternion.identity) as GameObject;
 					}
 				}

@@ -118,14 +118,14 @@ using System.Collections.Generic;
 		{
 			// Horizontal gap for two columns of 261-wide buttons with three equal gaps. A 640-wide
 			// screen gives (640 - 522) / 3 = 39.
-			this.sortButtonOffsetW_	= (int)((width - (SortButtonW_g * SortButtonColumn_g)) / (SortButtonColumn_g + 1));
+			this.sortButtonOffsetW_	= ((width - (SortButtonW_g * SortButtonColumn_g)) / (SortButtonColumn_g + 1));
 			this.sortButtonOffsetH_	= SortButtonOffsetLowH_g;
 			// ロゴの大きさを調整
 			this.transform.FindChild("bg/raidFontLayout/raidFont").localScale = new Vector3(0.8f, 0.8f, 1f);
 		}
 		else
 		{
-			this.sortButtonOffsetW_ = (int)((width - (SortButtonW_g * SortButtonColumn_g)) / (SortButtonColumn_g + 1));
+			this.sortButtonOffsetW_ = ((width - (SortButtonW_g * SortButtonColumn_g)) / (SortButtonColumn_g + 1));
 			this.sortButtonOffsetH_ = SortButtonOffsetHigH_g;
 		}
 
