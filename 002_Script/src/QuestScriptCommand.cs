@@ -577,18 +577,18 @@ public class QuestScriptCommand
 			{
 				// Index 3 of the boss event parameters holds the monster id used for the image and
 				// name.
-				string eventValue1 = (string)eventParam[3];
+				string monsterId = (string)eventParam[3];
 				MonsterTableAccessor monsterTable = Singleton<MonsterTableAccessor>.Instance;
-				string charaName = monsterTable.getImageName(eventValue1, 1, imageNameSufix_g);
-				string tmp = string.Empty;
+				string charaName = monsterTable.getImageName(monsterId, 1, imageNameSufix_g);
+				string cnaName = string.Empty;
 
-				QuestDataCache.getCharacterNameToImageName(charaName, ref targetCharacterName_, ref tmp);
+				QuestDataCache.getCharacterNameToImageName(charaName, ref targetCharacterName_, ref cnaName);
 
 				lastEventId_ = 7;
 				// The name is cached so that the next getBGImageName call returns this background
 				// once.
 				bgNameCache_ = getNextBGImageName();
-				targetName_ = monsterTable.getName(eventValue1);
+				targetName_ = monsterTable.getName(monsterId);
 
 				// 勝敗判定
 				if(!Singleton<BattleQuestResult>.Instance.isAttackerWin())
@@ -695,15 +695,15 @@ public class QuestScriptCommand
 		}
 		if(currentCamera)
 		{
-			EZScreenPlacement scr1 = letterBoxMask.transform.FindChild("upLayout").GetComponent<EZScreenPlacement>();
-			scr1.SetCamera(currentCamera);
-			PackedSprite psUp = scr1.transform.FindChild("up").GetComponent<PackedSprite>();
+			EZScreenPlacement upPlacement = letterBoxMask.transform.FindChild("upLayout").GetComponent<EZScreenPlacement>();
+			upPlacement.SetCamera(currentCamera);
+			PackedSprite psUp = upPlacement.transform.FindChild("up").GetComponent<PackedSprite>();
 			// The bars are stretched to the configured screen width and keep their own height.
 			psUp.SetSize(ServiceLocator<Configs>.Instance.ScreenWidth, psUp.height);
 
-			EZScreenPlacement scr2 = letterBoxMask.transform.FindChild("downLayout").GetComponent<EZScreenPlacement>();
-			scr2.SetCamera(currentCamera);
-			PackedSprite psDown = scr2.transform.FindChild("down").GetComponent<PackedSprite>();
+			EZScreenPlacement downPlacement = letterBoxMask.transform.FindChild("downLayout").GetComponent<EZScreenPlacement>();
+			downPlacement.SetCamera(currentCamera);
+			PackedSprite psDown = downPlacement.transform.FindChild("down").GetComponent<PackedSprite>();
 			psDown.SetSize(ServiceLocator<Configs>.Instance.ScreenWidth, psDown.height);
 		}
 
@@ -913,8 +913,8 @@ public class QuestScriptCommand
 			string imageName = characterTable.getImageName(characterId, 1, imageNameSufix_g);
 			
 			// imageName から characterName 切り出し
-			string tmp = string.Empty;
-			QuestDataCache.getCharacterNameToImageName(imageName, ref targetCharacterName_, ref tmp);
+			string cnaName = string.Empty;
+			QuestDataCache.getCharacterNameToImageName(imageName, ref targetCharacterName_, ref cnaName);
 
 			targetName_ = characterTable.getName(characterId);
 
@@ -959,8 +959,8 @@ public class QuestScriptCommand
 		}
 		
 		string characterName = QuestDataCache.getCharacterName(encountInfo);
-		string tmp = string.Empty;
-		QuestDataCache.getCharacterNameToImageName(characterName, ref this.targetCharacterName_, ref tmp);
+		string cnaName = string.Empty;
+		QuestDataCache.getCharacterNameToImageName(characterName, ref this.targetCharacterName_, ref cnaName);
 		
 		this.targetName_ = (string)encountInfo["name"];
 
@@ -977,9 +977,9 @@ public class QuestScriptCommand
 		Hashtable encountInfo = (Hashtable)table["encountInfo"];
 
 		string characterName = QuestDataCache.getCharacterName(encountInfo);
-		string tmp = string.Empty;
+		string cnaName = string.Empty;
 		QuestDataCache questDataCache = Singleton<QuestDataCache>.Instance;
-		QuestDataCache.getCharacterNameToImageName(characterName, ref targetCharacterName_, ref tmp);
+		QuestDataCache.getCharacterNameToImageName(characterName, ref targetCharacterName_, ref cnaName);
 		questDataCache.lastEventId_ = lastEventId_;
 		questDataCache.friendId_ = (string)encountInfo["playerId"];
 		
@@ -1003,11 +1003,11 @@ public class QuestScriptCommand
 		string imageName = Singleton<MonsterTableAccessor>.Instance.getImageName(characterName, 1, imageNameSufix_g);
 		
 		// imageName から characterName 切り出し
-		string tmp = string.Empty;
+		string cnaName = string.Empty;
 		
 		QuestDataCache questDataCache = Singleton<QuestDataCache>.Instance;
 		
-		QuestDataCache.getCharacterNameToImageName(imageName, ref targetCharacterName_, ref tmp);
+		QuestDataCache.getCharacterNameToImageName(imageName, ref targetCharacterName_, ref cnaName);
 		
 		// The encounter id is kept so that skipBattleScene can send it to the battle API.
 		questDataCache.EncountId = (int)(double)encountInfo["encountId"];
@@ -1028,10 +1028,10 @@ public class QuestScriptCommand
 		string imageName = raidBossTable.getImageName(characterName, 1, imageNameSufix_g);
 		
 		// imageName から characterName 切り出し
-		string tmp = string.Empty;
+		string cnaName = string.Empty;
 		
 		QuestDataCache questDataCache = Singleton<QuestDataCache>.Instance;
-		QuestDataCache.getCharacterNameToImageName(imageName, ref targetCharacterName_, ref tmp);
+		QuestDataCache.getCharacterNameToImageName(imageName, ref targetCharacterName_, ref cnaName);
 
 		int pointCost = Singleton<RaidBossTableAccessor>.Instance.getPlayerPointCost(characterName);
 		// The entry table is stored with the normal point cost, which the raid transitions and the
@@ -1524,9 +1524,9 @@ public class QuestScriptCommand
 		// table lookup for the current step.
 		if(string.Empty != bgNameCache_)
 		{
-			string tmp = bgNameCache_;
+			string bgName = bgNameCache_;
 			bgNameCache_ = string.Empty;
-			return tmp;
+			return bgName;
 		}
 
 		QuestDataCache cache = Singleton<QuestDataCache>.Instance;
@@ -1664,9 +1664,9 @@ public class QuestScriptCommand
 	private string getPunishScriptName()
 	{
 		// The punishment script is handed out once and then cleared.
-		string tmp = punishScriptName_;
+		string punishScriptName = punishScriptName_;
 		punishScriptName_ = string.Empty;
-		return tmp;
+		return punishScriptName;
 	}
 	
 	/// <summary>
@@ -1871,8 +1871,8 @@ public class QuestScriptCommand
 		}
 		Singleton<QuestDataCache>.Instance.uncacheCompleteFlags(type);
 
-		IEnumerator e2 = waitSec(0.5f);
-		while(e2.MoveNext())
+		IEnumerator wait = waitSec(0.5f);
+		while(wait.MoveNext())
 		{
 			yield return null;
 		}
@@ -2447,16 +2447,16 @@ public class QuestScriptCommand
 		battleResult.setup(resultHash, information);
 		
 		// battle-result処理
-		BattleLogManager.ConsumptionResources cr = information.attacker.resources;
-		if(cr.bValidate)
+		BattleLogManager.ConsumptionResources resources = information.attacker.resources;
+		if(resources.bValidate)
 		{
 			// The player's resources are overwritten with the amounts the battle reports as
 			// consumed.
-			foreach(string key in cr.amounts.Keys)
+			foreach(string key in resources.amounts.Keys)
 			{
-				BattleLogManager.ConsumptionResources.Amount am = cr.amounts[key];
+				BattleLogManager.ConsumptionResources.Amount amount = resources.amounts[key];
 				UserStatus userStatus = Singleton<UserStatus>.Instance;
-				userStatus.setResourceValue(key, am.amount);
+				userStatus.setResourceValue(key, amount.amount);
 			}
 		}
 
@@ -3046,8 +3046,8 @@ public class QuestScriptCommand
 		string charaName = QuestDataCache.getCharacterName(partyChara_);
 
 		string characterName = string.Empty;
-		string tmp = string.Empty;
-		QuestDataCache.getCharacterNameToImageName(charaName, ref characterName, ref tmp);
+		string cnaName = string.Empty;
+		QuestDataCache.getCharacterNameToImageName(charaName, ref characterName, ref cnaName);
 		return characterName;
 	}
 
@@ -3125,8 +3125,8 @@ public class QuestScriptCommand
 
 		string imageName = Singleton<MonsterTableAccessor>.Instance.getImageName(id, 1, imageNameSufix_g);
 		string charaName = string.Empty;
-		string tmp = string.Empty;
-		QuestDataCache.getCharacterNameToImageName(imageName, ref charaName, ref tmp);
+		string cnaName = string.Empty;
+		QuestDataCache.getCharacterNameToImageName(imageName, ref charaName, ref cnaName);
 
 		return layouter_.loadChara(nodeName, charaName);
 	}
@@ -3320,10 +3320,10 @@ public class QuestScriptCommand
 			// When shown, a hidden PackedSprite is also unhidden, since activating the object
 			// alone leaves it hidden.
 			msgName.gameObject.SetActiveRecursively(true);
-			PackedSprite ps = msgName.gameObject.GetComponent<PackedSprite>();
-			if(null != ps && ps.IsHidden())
+			PackedSprite nameSprite = msgName.gameObject.GetComponent<PackedSprite>();
+			if(null != nameSprite && nameSprite.IsHidden())
 			{
-				ps.Hide(false);
+				nameSprite.Hide(false);
 			}
 		}
 		else
