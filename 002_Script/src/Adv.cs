@@ -144,22 +144,22 @@ public class ActionPointRefresher
 		{
 			UserStatus.ActionPoint actionPoint = userStatus_.getActionPoint( key_ );
 
-			double dp = actionPoint.maxPoint_ - System.Math.Truncate(actionPoint.point_);
+			double missingPoints = actionPoint.maxPoint_ - System.Math.Truncate(actionPoint.point_);
 
 			// Returns 0 when the points are full or above max, never a negative count.
-			if(dp <= 0.0)
+			if(missingPoints <= 0.0)
 			{
 				return 0;
 			}
 
 			// 1 減るのに必要な秒数をかけた分
-			double a = recoverIntervalTime_ * System.Math.Truncate( dp - 1.0 );
+			double restPointsSec = recoverIntervalTime_ * System.Math.Truncate( missingPoints - 1.0 );
 
 			// 次のポイントが増えるまでの時間
-			double b = refreshTime_ - ServiceLocator<ClockTimer>.Instance.fSec;
-			double bb = System.Math.Truncate(b);
+			double nextPointSec = refreshTime_ - ServiceLocator<ClockTimer>.Instance.fSec;
+			double nextPointWholeSec = System.Math.Truncate(nextPointSec);
 
-			return (int)System.Math.Truncate(a+bb);
+			return (int)System.Math.Truncate(restPointsSec+nextPointWholeSec);
 		}
 	}
 
@@ -865,13 +865,13 @@ public class BadWordsFilter
 	/// </summary>
 	private int comparelength( string lhs, string rhs )
 	{
-		int len2 = rhs.Length - lhs.Length;
+		int lengthDiff = rhs.Length - lhs.Length;
 
 		// 長さが違う場合は長さの比較を優先する
-		if( len2 != 0 )
+		if( lengthDiff != 0 )
 		{
 			// Longer words order first. Equal lengths fall back to descending CompareTo order.
-			return len2;
+			return lengthDiff;
 		}
 
 		return rhs.CompareTo( lhs );
@@ -1042,21 +1042,21 @@ public class BadWordsFilter
 	/// <summary>比較処理用コールバック</summary>
 	private int compareStl( string lhs, string rhs )
 	{
-		int len1 = lhs.Length;
-		int len2 = rhs.Length;
-		int len = Mathf.Max( len1, len2 );
+		int lhsLength = lhs.Length;
+		int rhsLength = rhs.Length;
+		int len = Mathf.Max( lhsLength, rhsLength );
 
 		for( int i = 0 ; i < len ; i++ )
 		{
 			// A position past the end counts as 0, which puts a prefix ahead of its longer forms.
-			int c1 = ( i < len1 )? lhs[ i ] : 0;
-			int c2 = ( i < len2 )? rhs[ i ] : 0;
+			int lhsChar = ( i < lhsLength )? lhs[ i ] : 0;
+			int rhsChar = ( i < rhsLength )? rhs[ i ] : 0;
 
-			if( c1 < c2 )
+			if( lhsChar < rhsChar )
 			{
 				return -1;
 			}
-			else if( c2 < c1 )
+			else if( rhsChar < lhsChar )
 			{
 				return 1;
 			}
@@ -1084,13 +1084,13 @@ public class BadWordsFilter
 				return 1;
 			}
 
-			char c1 = badWord[ i ];
-			char c2 = text[ textPos ];
-			int ret1 = c1.CompareTo( c2 );
+			char wordChar = badWord[ i ];
+			char textChar = text[ textPos ];
+			int order = wordChar.CompareTo( textChar );
 
-			if( ret1 != 0 )
+			if( order != 0 )
 			{
-				return ret1;
+				return order;
 			}
 
 			textPos++;
