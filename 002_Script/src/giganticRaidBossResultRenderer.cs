@@ -193,16 +193,16 @@ public class GiganticRaidBossResultRenderer : BrowserProxy
 		ArrayList chainCounts = new ArrayList();
 		ArrayList chainPlayers = new ArrayList();
 		foreach(int chain in chainList){
-			var lis = (string)chainer[chain.ToString()];
+			var players = (string)chainer[chain.ToString()];
 			// The loop stops at the first empty player list, so every higher chain count after it
 			// is dropped too.
-			if(string.Empty == lis){
+			if(string.Empty == players){
 				break;
 			}
 			// chainCounts and chainPlayers stay index-aligned because each pass adds to both or to
 			// neither.
 			chainCounts.Add(string.Format(format,chain));
-			chainPlayers.Add(lis);
+			chainPlayers.Add(players);
 		}
 		res.Add("chainCounts",chainCounts);
 		res.Add("chainPlayers",chainPlayers);
