@@ -24,8 +24,8 @@ public class QuestRandomSelector : MonoBehaviour
     {
         if(ServiceLocator<Configs>.Instance.Layout != Configs.LayoutType.Low)
         {
-            PackedSprite s = transform.FindChild("bgFrame").GetComponent<PackedSprite>();
-            s.SetSize(s.width, 494f);
+            PackedSprite bgFrame = transform.FindChild("bgFrame").GetComponent<PackedSprite>();
+            bgFrame.SetSize(bgFrame.width, 494f);
             questTexts_[0].SetCharacterSize(18f);
             questTexts_[0].transform.localPosition = new Vector3(-176,-186,-2);
             questTexts_[1].SetCharacterSize(18f);
