@@ -321,12 +321,12 @@ public class giganticRaidBossScene : MonoBehaviour {
 				// keeps the effect that is already running.
 				if( effName != effectName_ ) {
 					effectName_ = effName;
-					GameObject ed = SceneResources.load<GameObject>( effName );
+					GameObject effectPrefab = SceneResources.load<GameObject>( effName );
 					Destroy( backFireEffect_ );
 					
-					if( null != ed ) {
+					if( null != effectPrefab ) {
 						backFireEffect_ = GameObject.Instantiate( 
-							ed,
+							effectPrefab,
 							new Vector3( 0, ( -ServiceLocator<Configs>.Instance.ScreenHeight / 2 ) + 240 + 150, 10 ),
 							Quaternion.identity) as GameObject;
 					}
