@@ -41,7 +41,7 @@ public class giganticRaidBossInfo : MonoBehaviour {
 			Transform trans;
 			Transform child;
 			GameObject pointRoot;
-			EZScreenPlacement temp = null;
+			EZScreenPlacement placement = null;
 			Vector3 adjustPos;
 
 			Configs.LayoutType layout = ServiceLocator<Configs>.Instance.Layout;
@@ -51,11 +51,11 @@ public class giganticRaidBossInfo : MonoBehaviour {
 			transform.FindChild( "countryName" ).parent = trans;
 			// The placement anchors the root to the screen; the localPosition set afterwards is
 			// then the offset from that anchor.
-			temp = MakeMiscComponent.makeEZScreenPlacement( trans, trans.name + "_Placement" ).GetComponent<EZScreenPlacement>();
-			temp.relativeTo.horizontal = EZScreenPlacement.HORIZONTAL_ALIGN.CENTER;
-			temp.relativeTo.vertical = EZScreenPlacement.VERTICAL_ALIGN.BOTTOM;
-			temp.SetCamera( Camera.mainCamera );
-			temp.PositionOnScreen();
+			placement = MakeMiscComponent.makeEZScreenPlacement( trans, trans.name + "_Placement" ).GetComponent<EZScreenPlacement>();
+			placement.relativeTo.horizontal = EZScreenPlacement.HORIZONTAL_ALIGN.CENTER;
+			placement.relativeTo.vertical = EZScreenPlacement.VERTICAL_ALIGN.BOTTOM;
+			placement.SetCamera( Camera.mainCamera );
+			placement.PositionOnScreen();
 			trans.localPosition = new Vector3( -220, 86 );
 
 
@@ -84,11 +84,11 @@ public class giganticRaidBossInfo : MonoBehaviour {
 			                                  child.localPosition.y - adjustPos.y,
 			                                  child.localPosition.z - adjustPos.z );
 
-			temp = MakeMiscComponent.makeEZScreenPlacement( trans, trans.name + "_Placement" ).GetComponent<EZScreenPlacement>();
-			temp.relativeTo.horizontal = EZScreenPlacement.HORIZONTAL_ALIGN.RIGHT;
-			temp.relativeTo.vertical = EZScreenPlacement.VERTICAL_ALIGN.TOP;
-			temp.SetCamera( Camera.mainCamera );
-			temp.PositionOnScreen();
+			placement = MakeMiscComponent.makeEZScreenPlacement( trans, trans.name + "_Placement" ).GetComponent<EZScreenPlacement>();
+			placement.relativeTo.horizontal = EZScreenPlacement.HORIZONTAL_ALIGN.RIGHT;
+			placement.relativeTo.vertical = EZScreenPlacement.VERTICAL_ALIGN.TOP;
+			placement.SetCamera( Camera.mainCamera );
+			placement.PositionOnScreen();
 			trans.localPosition = new Vector3( 190, -120 );
 
 			bStart_ = true;
@@ -190,14 +190,14 @@ public class giganticRaidBossInfo : MonoBehaviour {
 	}
 
 	private string getEraseChainTime() {
-		string temp = msgTable.getMessage( "RAIDBOSS_MSG_GIGANTIC_CHAINERASETIME" );
+		string eraseTimeText = msgTable.getMessage( "RAIDBOSS_MSG_GIGANTIC_CHAINERASETIME" );
 		if( 0 > eraseTime_ ) {
-			temp = string.Format( temp, "--", "  --" );
+			eraseTimeText = string.Format( eraseTimeText, "--", "  --" );
 		} else {
 			// Seconds split into minutes and remainder, e.g. 125 gives 2 and 5.
-			temp = string.Format( temp, eraseTime_ / 60, eraseTime_ % 60 );
+			eraseTimeText = string.Format( eraseTimeText, eraseTime_ / 60, eraseTime_ % 60 );
 		}
-		return temp;
+		return eraseTimeText;
 	}
 
 	private long eraseTime_ = -1;
