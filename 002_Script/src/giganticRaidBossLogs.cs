@@ -23,9 +23,9 @@ public class giganticRaidBossLogs : MonoBehaviour {
 	private void buildAwakeHierarchy()
 	{
 
-		GameObject temp = ( UnityEngine.Object.Instantiate( SceneResources.load<GameObject>( "gigaLogbg" ) ) as GameObject );
-		temp.transform.parent = transform;
-		temp.transform.localPosition = new Vector3( -14f, 20f, 1f );
+		GameObject logBg = ( UnityEngine.Object.Instantiate( SceneResources.load<GameObject>( "gigaLogbg" ) ) as GameObject );
+		logBg.transform.parent = transform;
+		logBg.transform.localPosition = new Vector3( -14f, 20f, 1f );
 	}
 
 
