@@ -24,8 +24,8 @@ public class QuestTransitionEffect : MonoBehaviour {
         for (int i = 0; i < targaetNodeCount_g; ++i) {
             string name = string.Format(targetNodeName_g, i + 1);
             Transform trans = activeObject_.transform.Find(name);
-            MeshRenderer rend = trans.gameObject.GetComponent<MeshRenderer>();
-            rend.material.SetTexture("_MainTex", textureList[i]);
+            MeshRenderer meshRenderer = trans.gameObject.GetComponent<MeshRenderer>();
+            meshRenderer.material.SetTexture("_MainTex", textureList[i]);
         }
     }
 
