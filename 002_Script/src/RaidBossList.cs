@@ -132,15 +132,15 @@ public class RaidBossList : MonoBehaviour
 				Hashtable raid_x = (Hashtable)x["raidBossInfo"];
 				Hashtable raid_y = (Hashtable)y["raidBossInfo"];
 				//*条件ソート
-				int rs = statusNumber(raid_x[RaidBoss.statusKey_g].ToString()) 
+				int statusOrder = statusNumber(raid_x[RaidBoss.statusKey_g].ToString()) 
 					- statusNumber(raid_y[RaidBoss.statusKey_g].ToString());
-				if (0 == rs)
+				if (0 == statusOrder)
 				{
 					return (int)(double)raid_x[RaidBoss.limitKey_g] - (int)(double)raid_y[RaidBoss.limitKey_g];
 				}
 				else
 				{
-					return rs;
+					return statusOrder;
 				}
 			});
 			
@@ -231,13 +231,13 @@ public class RaidBossList : MonoBehaviour
 
 	int statusNumber(string statusX)
 	{
-		Hashtable dic = new Hashtable();
-		dic.Add("alive", 0);
-		dic.Add("punish", 1);
-		dic.Add("escape", 2);
+		Hashtable statusNumbers = new Hashtable();
+		statusNumbers.Add("alive", 0);
+		statusNumbers.Add("punish", 1);
+		statusNumbers.Add("escape", 2);
 
 		// An unknown status gives null, and unboxing it to int throws.
-		return (int)dic[statusX];
+		return (int)statusNumbers[statusX];
 	}
 
 	//*表示中項目の変更
