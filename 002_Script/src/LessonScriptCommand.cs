@@ -122,9 +122,9 @@ public class LessonScriptCommand {
 		// again sets x back to 0.
 		SimpleSprite[] sprites = this.layouter_.LayoutTree.GetComponentsInChildren<SimpleSprite>();
 		foreach( SimpleSprite sprite in sprites ) {
-			Vector3 p = sprite.transform.localPosition;
-			p.x = visible ? 0 : 10000;
-			sprite.transform.localPosition = p;
+			Vector3 position = sprite.transform.localPosition;
+			position.x = visible ? 0 : 10000;
+			sprite.transform.localPosition = position;
 		}
 	}
 
@@ -141,23 +141,23 @@ public class LessonScriptCommand {
 			return;
 		}
 		
-		GameObject ptr = null;
+		GameObject titleObject = null;
 		if ( null == titlePosCast ) {
 			GameObject res = SceneResources.load<GameObject>( titleObjectName_g );
-			ptr = (GameObject)GameObject.Instantiate( res );
-			ptr.name = res.name;
-			ptr.transform.parent = this.layouter_.LayoutTree.transform.FindChild( "titleLayout/title" ).transform;
-			ptr.transform.localPosition = Vector3.zero;
+			titleObject = (GameObject)GameObject.Instantiate( res );
+			titleObject.name = res.name;
+			titleObject.transform.parent = this.layouter_.LayoutTree.transform.FindChild( "titleLayout/title" ).transform;
+			titleObject.transform.localPosition = Vector3.zero;
 		} else {
-			ptr = titlePosCast.gameObject;
+			titleObject = titlePosCast.gameObject;
 		}
 		
 		// Reads the lesson chosen in selectLesson, so lesson_setTitle has to run after
 		// lesson_selectLesson.
-		SpriteText scope = this.layouter_.LayoutTree.transform.FindChild( "titleLayout/title/title/text" ).gameObject.GetComponent<SpriteText>();
+		SpriteText titleText = this.layouter_.LayoutTree.transform.FindChild( "titleLayout/title/title/text" ).gameObject.GetComponent<SpriteText>();
 		LessonTableAccessor accessor = Singleton<LessonTableAccessor>.Instance;
 		string title = accessor.getTitle( lessonId_ );
-		scope.Text = title;
+		titleText.Text = title;
 	}
 	
 	private void setCharacterName ( string characterName, bool display )
@@ -173,22 +173,22 @@ public class LessonScriptCommand {
 		}
 		
 		// キャラクター名の用意
-		GameObject ptr = null;
+		GameObject nameObject = null;
 		if ( null == characterPosCast ) {
 			GameObject res = SceneResources.load<GameObject>( characterNameObjectName_g );
-			ptr = (GameObject)GameObject.Instantiate( res );
-			ptr.name = res.name;
+			nameObject = (GameObject)GameObject.Instantiate( res );
+			nameObject.name = res.name;
 			
-			ptr.transform.parent = this.layouter_.LayoutTree.transform.FindChild( "messageLayout/characterName" ).transform;
-			ptr.transform.localPosition = Vector3.zero;
+			nameObject.transform.parent = this.layouter_.LayoutTree.transform.FindChild( "messageLayout/characterName" ).transform;
+			nameObject.transform.localPosition = Vector3.zero;
 		} else {
-			ptr = characterPosCast.gameObject;
+			nameObject = characterPosCast.gameObject;
 		}
 
 		
-		SpriteText scope = this.layouter_.LayoutTree.transform.FindChild( "messageLayout/characterName/characterName/text" ).gameObject.GetComponent<SpriteText>();
+		SpriteText nameText = this.layouter_.LayoutTree.transform.FindChild( "messageLayout/characterName/characterName/text" ).gameObject.GetComponent<SpriteText>();
 		LessonTableAccessor accessor = Singleton<LessonTableAccessor>.Instance;
-		scope.Text = characterName;
+		nameText.Text = characterName;
 	}
 
 	private IEnumerator getReward()
