@@ -330,8 +330,8 @@ public class QuestItemGainPopup : MonoBehaviour
 
 	IEnumerator levelup()
 	{
-		GloabalObjectRead gor = ServiceLocator<GloabalObjectRead>.Instance;
-		GlobalCamera globalCamera = gor.StatusObject;
+		GloabalObjectRead globalObjectRead = ServiceLocator<GloabalObjectRead>.Instance;
+		GlobalCamera globalCamera = globalObjectRead.StatusObject;
 		StatusView view = globalCamera.GetComponent<StatusView>();
 		// This repeats while more level-ups are pending and stops early if startLevelup refuses.
 		// Each pass waits for the level-up callback.
@@ -364,14 +364,14 @@ public class QuestItemGainPopup : MonoBehaviour
 		go.transform.parent = this.transform;
 		go.transform.localPosition = Vector3.zero;
 
-		Animation ani = go.GetComponent<Animation>();
+		Animation effectAnimation = go.GetComponent<Animation>();
 		// The clip speed is the inverse of the wait ratio. For example, in skip mode 1/0.5 doubles
 		// the speed.
-		ani[ani.clip.name].speed = 1f / ((Script.Layouter.IsSkip) ? skipRatio_g : normalRatio_g);
+		effectAnimation[effectAnimation.clip.name].speed = 1f / ((Script.Layouter.IsSkip) ? skipRatio_g : normalRatio_g);
 
-		ModelEffectModifier mem = go.AddComponent<ModelEffectModifier>();
-		mem.isSequentialAnimationPlay = true;
-		mem.setup(go);
+		ModelEffectModifier modifier = go.AddComponent<ModelEffectModifier>();
+		modifier.isSequentialAnimationPlay = true;
+		modifier.setup(go);
 		return go;
 	}
 }
