@@ -129,8 +129,7 @@ public class QuestItemGainPopup : MonoBehaviour
 			// icon does.
 			if(isComplete_)
 			{
-				IEnumerator e2 = showCompleteOpen(ratio);
-				e = e2;
+				e = showCompleteOpen(ratio);
 			}
 			else
 			{
