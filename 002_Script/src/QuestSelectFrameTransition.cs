@@ -418,36 +418,36 @@ public class QuestSelectFrameTransition : MonoBehaviour
 		// falls back to storySelect.
 		QuestDataCache cache = Singleton<QuestDataCache>.Instance;
 		QuestIndexTableAccessor.Type type = cache.CurrentQuestType;
-		Type next_n = Type.storySelect;
+		Type nextFrame = Type.storySelect;
 
 		if(QuestIndexTableAccessor.Type.Story ==  type)
 		{
-			next_n = QuestSelectFrameTransition.Type.storySelect;
+			nextFrame = QuestSelectFrameTransition.Type.storySelect;
 		}
 		else if(QuestIndexTableAccessor.Type.Event ==  type)
 		{
-			next_n = QuestSelectFrameTransition.Type.eventSelect;	
+			nextFrame = QuestSelectFrameTransition.Type.eventSelect;	
 		}
 		else if(QuestIndexTableAccessor.Type.Random ==  type)
 		{
-			next_n = QuestSelectFrameTransition.Type.randomSelect;	
+			nextFrame = QuestSelectFrameTransition.Type.randomSelect;	
 		}
 		else if(QuestIndexTableAccessor.Type.Random2 ==  type)
 		{
-			next_n = QuestSelectFrameTransition.Type.randomSelect;	
+			nextFrame = QuestSelectFrameTransition.Type.randomSelect;	
 		}
 		else if(QuestIndexTableAccessor.Type.Event2 ==  type)
 		{
-			next_n = QuestSelectFrameTransition.Type.event2Select;	
+			nextFrame = QuestSelectFrameTransition.Type.event2Select;	
 		}
 		else if(QuestIndexTableAccessor.Type.Event3 ==  type)
 		{
-			next_n = QuestSelectFrameTransition.Type.event3Select;	
+			nextFrame = QuestSelectFrameTransition.Type.event3Select;	
 		}
 		
 		// Shown before onNext so the button is available on every frame after type selection.
 		toPoliticButton_.active = true;
-		onNext(next_n);
+		onNext(nextFrame);
 	}
 	
 	// ストーリー選択からタイプ選択に行く
