@@ -287,7 +287,7 @@ public class QuestStoryAreaSelector : MonoBehaviour
 
 			for (int i = 0; i < areaItems_.Length; i++)
 			{
-				QuestSelectAreaButtonAnimation pb = areaItems_[i].GetComponent<QuestSelectAreaButtonAnimation>();
+				QuestSelectAreaButtonAnimation buttonAnimation = areaItems_[i].GetComponent<QuestSelectAreaButtonAnimation>();
 				bool highlightEnable = false;
 				if (i == param.areaId_ - 1)
 				{
