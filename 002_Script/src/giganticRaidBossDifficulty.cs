@@ -37,8 +37,8 @@ public class giganticRaidBossDifficulty : MonoBehaviour {
 			float height = ServiceLocator<Configs>.Instance.ScreenHeight;
 			sp.SetSize( width, height );
 
-			BoxCollider coll = mask.GetComponent<BoxCollider>();
-			coll.size = new Vector3( width, height, 0f );
+			BoxCollider maskCollider = mask.GetComponent<BoxCollider>();
+			maskCollider.size = new Vector3( width, height, 0f );
 		}
 
 		return window;
