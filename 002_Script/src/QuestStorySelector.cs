@@ -41,12 +41,12 @@ public class QuestStorySelector : MonoBehaviour {
         // scroll viewport and hides the mask line.
         if (ServiceLocator<Configs>.Instance.Layout != Configs.LayoutType.Low)
         {
-            PackedSprite r = transform.FindChild("bgFrame").GetComponent<PackedSprite>();
-            r.SetSize(r.width, 494);
+            PackedSprite bgFrame = transform.FindChild("bgFrame").GetComponent<PackedSprite>();
+            bgFrame.SetSize(bgFrame.width, 494);
 
-            Vector3 p = buttons_.transform.localPosition;
-            p.y = -317;
-            buttons_.transform.localPosition = p;
+            Vector3 buttonsPos = buttons_.transform.localPosition;
+            buttonsPos.y = -317;
+            buttons_.transform.localPosition = buttonsPos;
             buttons_.GetComponent<UIScrollList>().viewableArea.y = 350;
 
             maskline_.active = false;
