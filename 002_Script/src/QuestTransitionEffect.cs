@@ -37,8 +37,8 @@ public class QuestTransitionEffect : MonoBehaviour {
 
         activeObject_.transform.parent = transform;
         activeObject_.transform.localPosition = new Vector3(0.0f, 0.5f, 0.0f);
-        ModelEffectModifier p = activeObject_.AddComponent<ModelEffectModifier>();
-        p.setup(activeObject_);
+        ModelEffectModifier modifier = activeObject_.AddComponent<ModelEffectModifier>();
+        modifier.setup(activeObject_);
 
         Animation effectAnimation = activeObject_.GetComponent<Animation>();
         // Without an Animation component, no finish callback is registered, so a pending stop
