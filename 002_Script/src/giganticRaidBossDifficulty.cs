@@ -32,10 +32,10 @@ public class giganticRaidBossDifficulty : MonoBehaviour {
 		Transform mask = window.transform.FindChild( "Mask" );
 		if ( mask != null )
 		{
-			SimpleSprite sp = mask.GetComponent<SimpleSprite>();
+			SimpleSprite maskSprite = mask.GetComponent<SimpleSprite>();
 			float width  = ServiceLocator<Configs>.Instance.ScreenWidth;
 			float height = ServiceLocator<Configs>.Instance.ScreenHeight;
-			sp.SetSize( width, height );
+			maskSprite.SetSize( width, height );
 
 			BoxCollider maskCollider = mask.GetComponent<BoxCollider>();
 			maskCollider.size = new Vector3( width, height, 0f );
