@@ -3293,13 +3293,13 @@ public class QuestScriptCommand
 			return;
 		}
 		
-		Transform text = msgName.Find("text");
-		if(null != text)
+		Transform textNode = msgName.Find("text");
+		if(null != textNode)
 		{
-			SpriteText st = text.gameObject.GetComponent<SpriteText>();
-			if(null != st)
+			SpriteText nameText = textNode.gameObject.GetComponent<SpriteText>();
+			if(null != nameText)
 			{
-				st.Text = name;
+				nameText.Text = name;
 			}
 		}
 	}
