@@ -1541,10 +1541,8 @@ public class QuestScriptCommand
 		int sectionId = areaTable.getSectionId((QuestIndexTableAccessor.Type)param.type_, param.questId_, param.chapterId_, 
 			param.areaId_, ref sectionStep);
 		
-		string backGroundImageName = areaTable.getBgImage((QuestIndexTableAccessor.Type)param.type_, 
+		return areaTable.getBgImage((QuestIndexTableAccessor.Type)param.type_, 
 			param.questId_, param.chapterId_, param.areaId_, sectionId);
-		
-		return backGroundImageName;
 	}
 
 	/// <summary>
@@ -1569,10 +1567,8 @@ public class QuestScriptCommand
 				param.questId_, param.chapterId_, param.areaId_, sectionId);
 		}
 
-		string bgmName = areaTable.getBgm((QuestIndexTableAccessor.Type)param.type_, 
+		return areaTable.getBgm((QuestIndexTableAccessor.Type)param.type_, 
 			param.questId_, param.chapterId_, param.areaId_, sectionId);
-
-		return bgmName;
 	}
 
 	/// <summary>
@@ -1595,10 +1591,8 @@ public class QuestScriptCommand
 		{
 			backGroundSectionId++;
 		}
-		string backGroundImageName = areaTable.getBgImage((QuestIndexTableAccessor.Type)param.type_, 
+		return areaTable.getBgImage((QuestIndexTableAccessor.Type)param.type_, 
 			param.questId_, param.chapterId_, param.areaId_, backGroundSectionId);
-		
-		return backGroundImageName;
 	}
 	
 	/// <summary>
