@@ -584,7 +584,7 @@ public class QuestScriptCommand
 
 				QuestDataCache.getCharacterNameToImageName(charaName, ref targetCharacterName_, ref cnaName);
 
-				lastEventId_ = 7;
+				lastEventId_ = (int)QuestAreaTableAccessor.EventType.boss;
 				// The name is cached so that the next getBGImageName call returns this background
 				// once.
 				bgNameCache_ = getNextBGImageName();
@@ -624,7 +624,7 @@ public class QuestScriptCommand
 			bool isObstacleRecoverResult = this.isObstacleRecover(encountWorks);
 			if(isObstacleRecoverResult)
 			{
-				lastEventId_ = 10;
+				lastEventId_ = (int)QuestAreaTableAccessor.EventType.obstacle;
 				bgNameCache_ = getNextBGImageName();
 				
 				Hashtable obstacleTable = (Hashtable)encountWorks["obstacle"];
@@ -1631,7 +1631,7 @@ public class QuestScriptCommand
 	private string getEndScriptName()
 	{
 		// An area that is not complete has no end script.
-		if(0 == getAreaCompleteType())
+		if((int)QuestDataCache.CompleteType.none == getAreaCompleteType())
 		{
 			return string.Empty;
 		}
