@@ -334,15 +334,15 @@ public class QuestStoryAreaConfirm : WindowBase
 			eventQuestProgressionRatio_.Text += getRuleText(sectionId);
 
 			// バナー画像設定
-			int type = 0;
+			int prefixLength = 0;
 			string bannerPath = tbl.getBanner((QuestIndexTableAccessor.Type)questParam.type_, questParam.questId_);
-			// The banner name prefix picks the asset path type passed to convertUnity3dUrl: 11 for
+			// The banner name prefix sets the prefix length passed to convertUnity3dUrl: 11 for
 			// "eventBanner", 9 for "oniBanner" or "emqBanner", 0 otherwise.
 			if (bannerPath.StartsWith("eventBanner")) {
-				type = 11;
+				prefixLength = 11;
 			}
 			else if (bannerPath.StartsWith("oniBanner") || bannerPath.StartsWith("emqBanner")){
-				type = 9;
+				prefixLength = 9;
 			}
 			string spriteName = bannerPath + "_01";
 
@@ -351,7 +351,7 @@ public class QuestStoryAreaConfirm : WindowBase
 			// the new size.
 			sprite.renderer.enabled = false;
 			sprite.setSize(320, 80);
-			sprite.load(AssetPathConverter.convertUnity3dUrl(bannerPath, type), spriteName, new AsyncLoadSprite.Callback(bannerLoadCallback));
+			sprite.load(AssetPathConverter.convertUnity3dUrl(bannerPath, prefixLength), spriteName, new AsyncLoadSprite.Callback(bannerLoadCallback));
 		}
         else
         {
