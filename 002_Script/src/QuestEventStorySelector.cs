@@ -437,22 +437,22 @@ public class QuestEventStorySelector : MonoBehaviour
         bannerItems_[j].gameObject.active = true;
         // The banner stays invisible until its load callback turns the renderer on.
         bannerItems_[j].gameObject.renderer.enabled = false;
-        int texType = 0;
+        int prefixLength = 0;
 
         // 画像のロード
         string path = questIndex.getBanner(type, list_[i].questId);
-        // The banner name prefix picks the texture type passed to the URL converter.
+        // The banner name prefix sets the prefix length passed to the URL converter.
         if (path.StartsWith("eventBanner"))
         {
-          texType = 11;
+          prefixLength = 11;
         }
         else if (path.StartsWith("oniBanner") || path.StartsWith("emqBanner"))
         {
-          texType = 9;
+          prefixLength = 9;
         }
         string texKey = path + "_01";
         bannerItems_[j].setSize(320f, 80f);
-        bannerItems_[j].load(AssetPathConverter.convertUnity3dUrl(path, texType), texKey, callbacks[j]);
+        bannerItems_[j].load(AssetPathConverter.convertUnity3dUrl(path, prefixLength), texKey, callbacks[j]);
 
         // Builds the same key form as the complete-flag table, e.g. type 3 id 12 gives
         // "quest_3_0012".
