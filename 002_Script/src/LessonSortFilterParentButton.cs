@@ -83,12 +83,12 @@ public class LessonSortFilterParentButton : MonoBehaviour
 		int index = 0;
 		foreach( UIButton button in buttons ) {
 			button.transform.parent = sortFilterRoot.transform;
-			Vector3 LocalPos = button.transform.localPosition;
-			LocalPos.x = (float)( - ( ButtonWidth_g * Column_g + ButtonMergineW_g * ( Column_g -1 ) ) * 0.5f
+			Vector3 localPos = button.transform.localPosition;
+			localPos.x = (float)( - ( ButtonWidth_g * Column_g + ButtonMergineW_g * ( Column_g -1 ) ) * 0.5f
 				+ 250 * ( index % Column_g ) + 90 );
-			LocalPos.y = (float)( StartY_g - ( ButtonMergineH_g * ( index / Column_g ) ) );
-			LocalPos.z = -1f;
-			button.transform.localPosition = LocalPos;
+			localPos.y = (float)( StartY_g - ( ButtonMergineH_g * ( index / Column_g ) ) );
+			localPos.z = -1f;
+			button.transform.localPosition = localPos;
 			index++;
 		}
 	}
@@ -108,8 +108,8 @@ public class LessonSortFilterParentButton : MonoBehaviour
 		this.parentButton_.SetControlState( UIButton.CONTROL_STATE.NORMAL );
 		
 		// The scene path is fixed, so the manager object has to stay at that path.
-		LessonMissionSimpleStatusManager LessManager = base.transform.Find( "/root/Lesson/LessonMissionSimpleStatusManager" ).GetComponent<LessonMissionSimpleStatusManager>();
-		LessManager.closeButton();
+		LessonMissionSimpleStatusManager lessonManager = base.transform.Find( "/root/Lesson/LessonMissionSimpleStatusManager" ).GetComponent<LessonMissionSimpleStatusManager>();
+		lessonManager.closeButton();
 	}
 	
 	public void createButtons( LessonMissionSimpleStatusManager manager, Vector2 buttonSize, string sortFilterType )
