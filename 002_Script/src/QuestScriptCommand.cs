@@ -928,11 +928,11 @@ public class QuestScriptCommand
 				break;
 			}
 			string defVoice = characterTable.getDefaultVoice(characterId);
-			VoiceTableAccessor.VoiceScene VScene = VoiceTableAccessor.VoiceScene.Appearance;
-			ArrayList voices = Singleton<VoiceTableAccessor>.Instance.getVoiceFileNames(defVoice, VScene);
+			VoiceTableAccessor.VoiceScene voiceScene = VoiceTableAccessor.VoiceScene.Appearance;
+			ArrayList voices = Singleton<VoiceTableAccessor>.Instance.getVoiceFileNames(defVoice, voiceScene);
 			if (voices == null){break;}
 
-			Debug.Log("voice id : " + defVoice + " type:" + VScene.ToString());
+			Debug.Log("voice id : " + defVoice + " type:" + voiceScene.ToString());
 			
 			// One voice file is picked at random from the candidates.
 			int index = UnityEngine.Random.Range(0, voices.Count);
@@ -1052,8 +1052,8 @@ public class QuestScriptCommand
 			return;
 		}
 		string defVoice = raidBossTable.getVoiceName(characterName);
-		VoiceTableAccessor.VoiceScene VScene = VoiceTableAccessor.VoiceScene.RaidBossEncount;
-		ArrayList voices = Singleton<VoiceTableAccessor>.Instance.getVoiceFileNames(defVoice, VScene);
+		VoiceTableAccessor.VoiceScene voiceScene = VoiceTableAccessor.VoiceScene.RaidBossEncount;
+		ArrayList voices = Singleton<VoiceTableAccessor>.Instance.getVoiceFileNames(defVoice, voiceScene);
 		if (voices != null)
 		{
 			int index = UnityEngine.Random.Range(0, voices.Count);
@@ -2380,8 +2380,8 @@ public class QuestScriptCommand
 					battleEffectParticleSystem.playbackSpeed = effectPlaySpeedWhenSkipMode;
 				}
 
-				ParticleSystem[] ParticleSystemArray = battleEffect.GetComponentsInChildren<ParticleSystem>();
-				foreach(ParticleSystem ps in ParticleSystemArray)
+				ParticleSystem[] particleSystems = battleEffect.GetComponentsInChildren<ParticleSystem>();
+				foreach(ParticleSystem ps in particleSystems)
 				{
 					ps.playbackSpeed = effectPlaySpeedWhenSkipMode;
 				}
@@ -2474,8 +2474,8 @@ public class QuestScriptCommand
 					decisionEffectParticleSystem.playbackSpeed = effectPlaySpeedWhenSkipMode;
 				}
 				
-				ParticleSystem[] ParticleSystemArray = decisionEffect.GetComponentsInChildren<ParticleSystem>();
-				foreach(ParticleSystem ps in ParticleSystemArray)
+				ParticleSystem[] particleSystems = decisionEffect.GetComponentsInChildren<ParticleSystem>();
+				foreach(ParticleSystem ps in particleSystems)
 				{
 					ps.playbackSpeed = effectPlaySpeedWhenSkipMode;
 				}
