@@ -52,8 +52,8 @@ public class CountryRanking : MonoBehaviour
 			}
 			// Example: 3 wins, 1 loss gives 0.75, stored as 75; 2 wins, 1 loss gives 66.66...,
 			// truncated to 66.
-			float num = (float)this.win_ / (float)(this.win_ + this.lose_);
-			this.average_ = (int)(num * 100f);
+			float winRate = (float)this.win_ / (float)(this.win_ + this.lose_);
+			this.average_ = (int)(winRate * 100f);
 		}
 	}
 
@@ -103,13 +103,13 @@ public class CountryRanking : MonoBehaviour
 	/// </summary>
 	private void Start()
 	{
-		UIButton[] array = this.disableButtons_;
-		for (int i = 0; i < array.Length; i++)
+		UIButton[] buttons = this.disableButtons_;
+		for (int i = 0; i < buttons.Length; i++)
 		{
-			UIButton uIButton = array[i];
-			uIButton.controlIsEnabled = false;
-			uIButton.SetControlState(UIButton.CONTROL_STATE.DISABLED);
-			uIButton.Text = "RGBA(0.3,0.3,0.3,1.0)" + uIButton.spriteText.Text;
+			UIButton button = buttons[i];
+			button.controlIsEnabled = false;
+			button.SetControlState(UIButton.CONTROL_STATE.DISABLED);
+			button.Text = "RGBA(0.3,0.3,0.3,1.0)" + button.spriteText.Text;
 		}
 		this.ownCountry_.SetAlignment(SpriteText.Alignment_Type.Left);
 		this.ownCountry_.SetAnchor(SpriteText.Anchor_Pos.Middle_Left);
@@ -136,55 +136,55 @@ public class CountryRanking : MonoBehaviour
 			return;
 		}
 		this.bBuilder_ = true;
-		Transform transform = GameObject.Find("/root/vsSetting/own").transform;
-		UnityEngine.Object original = SceneResources.load<GameObject>("btnRanking");
-		GameObject gameObject = (GameObject)UnityEngine.Object.Instantiate(original);
+		Transform ownRoot = GameObject.Find("/root/vsSetting/own").transform;
+		UnityEngine.Object rankingButtonPrefab = SceneResources.load<GameObject>("btnRanking");
+		GameObject gameObject = (GameObject)UnityEngine.Object.Instantiate(rankingButtonPrefab);
 		this.myHTMLTrigButton_ = gameObject;
-		EZScreenPlacement component = MakeMiscComponent.makeEZScreenPlacement(gameObject.transform, "btnRankingLayout").GetComponent<EZScreenPlacement>();
-		component.relativeTo.horizontal = EZScreenPlacement.HORIZONTAL_ALIGN.SCREEN_LEFT;
-		component.relativeTo.vertical = EZScreenPlacement.VERTICAL_ALIGN.NONE;
-		component.ignoreZ = true;
+		EZScreenPlacement placement = MakeMiscComponent.makeEZScreenPlacement(gameObject.transform, "btnRankingLayout").GetComponent<EZScreenPlacement>();
+		placement.relativeTo.horizontal = EZScreenPlacement.HORIZONTAL_ALIGN.SCREEN_LEFT;
+		placement.relativeTo.vertical = EZScreenPlacement.VERTICAL_ALIGN.NONE;
+		placement.ignoreZ = true;
 		// The button is parented under /root/vsSetting/own before positioning, so
 		// PositionOnScreenRecursively works in that parent's space. The y set below then overrides
 		// the placement's y for each layout.
-		component.transform.parent = transform;
-		component.PositionOnScreenRecursively();
+		placement.transform.parent = ownRoot;
+		placement.PositionOnScreenRecursively();
 		Configs.LayoutType layout = ServiceLocator<Configs>.Instance.Layout;
 		if (layout != Configs.LayoutType.Low)
 		{
-			component.transform.localPosition = new Vector3(component.transform.localPosition.x, -243f, component.transform.localPosition.z);
+			placement.transform.localPosition = new Vector3(placement.transform.localPosition.x, -243f, placement.transform.localPosition.z);
 		}
 		else
 		{
-			component.transform.localPosition = new Vector3(component.transform.localPosition.x, -138f, component.transform.localPosition.z);
+			placement.transform.localPosition = new Vector3(placement.transform.localPosition.x, -138f, placement.transform.localPosition.z);
 		}
-		UIButton component2 = gameObject.GetComponent<UIButton>();
-		component2.SetAnchor(SpriteRoot.ANCHOR_METHOD.BOTTOM_LEFT);
+		UIButton rankingButton = gameObject.GetComponent<UIButton>();
+		rankingButton.SetAnchor(SpriteRoot.ANCHOR_METHOD.BOTTOM_LEFT);
 		// The button calls onHTMLMenuOpen on this component by name, so renaming that method
 		// breaks the button silently.
-		component2.scriptWithMethodToInvoke = this;
-		component2.methodToInvoke = "onHTMLMenuOpen";
-		UnityEngine.Object original2 = SceneResources.load<GameObject>("HTMLRankingMenu");
-		gameObject = (GameObject)UnityEngine.Object.Instantiate(original2);
+		rankingButton.scriptWithMethodToInvoke = this;
+		rankingButton.methodToInvoke = "onHTMLMenuOpen";
+		UnityEngine.Object htmlMenuPrefab = SceneResources.load<GameObject>("HTMLRankingMenu");
+		gameObject = (GameObject)UnityEngine.Object.Instantiate(htmlMenuPrefab);
 		this.myHTMLMenu_ = gameObject;
-		gameObject.transform.parent = transform;
+		gameObject.transform.parent = ownRoot;
 		gameObject.transform.position = new Vector3(0f, 0f, -5f);
 		MonoBehaviour computeScriptWithMethodToInvoke = GameObject.Find("/root/vsSetting").GetComponent<MonoBehaviour>();
 		// Buttons inside the menu invoke their methods on the vsSetting root object, not on this
 		// component.
 		MakeMiscComponent.SetUIButtonMethodToInvokeRecursive(gameObject.transform, computeScriptWithMethodToInvoke, false);
 		this.myMainCamera_ = base.transform.Find("/MainCamera").GetComponent<Camera>();
-		Transform transform2 = this.neighboringPositionRoot_.transform;
+		Transform neighborRoot = this.neighboringPositionRoot_.transform;
 		// Shifts the root left by one column plus the 4-unit gap, so that column 0 of the
 		// neighbour grid sits at x = -394.
-		transform2.localPosition = new Vector3(-this.w_distance - 4f, 44f, transform2.localPosition.z);
-		Transform transform3 = transform2.FindChild("GameObject");
-		transform3.localPosition = new Vector3(394f, 13f, transform3.localPosition.z);
-		UnityEngine.Object original3 = SceneResources.load<GameObject>("myRecordTitle");
-		gameObject = (GameObject)UnityEngine.Object.Instantiate(original3);
-		Transform transform4 = gameObject.transform;
-		transform4.parent = base.transform;
-		transform4.localPosition = new Vector3(0f, 132f, 0.1f);
+		neighborRoot.localPosition = new Vector3(-this.w_distance - 4f, 44f, neighborRoot.localPosition.z);
+		Transform neighborChild = neighborRoot.FindChild("GameObject");
+		neighborChild.localPosition = new Vector3(394f, 13f, neighborChild.localPosition.z);
+		UnityEngine.Object recordTitlePrefab = SceneResources.load<GameObject>("myRecordTitle");
+		gameObject = (GameObject)UnityEngine.Object.Instantiate(recordTitlePrefab);
+		Transform recordTitle = gameObject.transform;
+		recordTitle.parent = base.transform;
+		recordTitle.localPosition = new Vector3(0f, 132f, 0.1f);
 		base.transform.FindChild("myRecord").localPosition = new Vector3(36f, 138f, 0.05f);
 		base.transform.FindChild("myRecord/recordText").localPosition = new Vector3(226f, 0f, 0f);
 		base.transform.FindChild("myRecordpoint").localPosition = new Vector3(36f, 120f, 0.05f);
@@ -460,8 +460,8 @@ public class CountryRanking : MonoBehaviour
 
 	private void updateSituationBg()
 	{
-		GameObject gameObject = base.transform.FindChild("situationBg").gameObject;
-		gameObject.active = false;
+		GameObject situationBg = base.transform.FindChild("situationBg").gameObject;
+		situationBg.active = false;
 	}
 
 	public void openNormHTML(HTMLReward.Callback callback)
