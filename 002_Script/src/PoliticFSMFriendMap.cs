@@ -268,16 +268,16 @@ public class PoliticFSMFriendMap : PoliticFSMBase
 	private void createFriendMapInfo()
 	{
 		this.mapInfo_ = (UnityEngine.Object.Instantiate(SceneResources.load<GameObject>("FriendMapInfoBase")) as GameObject);
-		GameObject gameObject = GameObject.Find("UICamera");
-		this.mapInfo_.transform.parent = gameObject.transform;
+		GameObject uiCamera = GameObject.Find("UICamera");
+		this.mapInfo_.transform.parent = uiCamera.transform;
 		this.mapInfo_.transform.localPosition = Vector3.zero;
-		EZScreenPlacement component = this.mapInfo_.GetComponent<EZScreenPlacement>();
-		component.SetCamera(Politic.UICamera);
-		Transform transform = this.mapInfo_.transform.FindChild("FriendMapInfo");
+		EZScreenPlacement placement = this.mapInfo_.GetComponent<EZScreenPlacement>();
+		placement.SetCamera(Politic.UICamera);
+		Transform friendMapInfo = this.mapInfo_.transform.FindChild("FriendMapInfo");
 		float screenBias = ServiceLocator<Configs>.Instance.ScreenBias;
 		// The y position is -110 - 80 * ScreenBias. A bias of 0.5 gives -150, and a bias of 0
 		// gives -110.
-		transform.localPosition = new Vector3(transform.localPosition.x, -110f - 80f * screenBias, transform.localPosition.z);
+		friendMapInfo.localPosition = new Vector3(friendMapInfo.localPosition.x, -110f - 80f * screenBias, friendMapInfo.localPosition.z);
 		// Drops any status request raised before idle started, so dispStatus does not open on the
 		// first update.
 		PoliticFSMFriendMap.isDispStatus_ = false;
