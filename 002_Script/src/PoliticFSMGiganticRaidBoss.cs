@@ -31,28 +31,28 @@ public class PoliticFSMGiganticRaidBossCannon : PoliticFSMBase
 	{
 		// Later checks overwrite earlier ones. A missing, closed or first-time boss therefore
 		// takes priority over lack of BP, so the BP dialog shows only when the boss is usable.
-		FSMBase.State value = new FSMBase.State(this.scriptWait);
+		FSMBase.State nextState = new FSMBase.State(this.scriptWait);
 		if (Singleton<UserStatus>.Instance.getActionPointValue(UserStatus.battleActionPointkeyName_g) < Singleton<DefinesTableAccessor>.Instance.getFireCannonBattlePoint())
 		{
-			value = new FSMBase.State(this.errorMenuBP);
+			nextState = new FSMBase.State(this.errorMenuBP);
 		}
 		if (Singleton<GiganticRaidBossDataCache>.Valid)
 		{
-			GiganticRaidBossDataCache instance = Singleton<GiganticRaidBossDataCache>.Instance;
-			if (!instance.IsOpen)
+			GiganticRaidBossDataCache bossCache = Singleton<GiganticRaidBossDataCache>.Instance;
+			if (!bossCache.IsOpen)
 			{
-				value = new FSMBase.State(this.errorMenuNotExist);
+				nextState = new FSMBase.State(this.errorMenuNotExist);
 			}
-			else if (instance.IsFirstTime)
+			else if (bossCache.IsFirstTime)
 			{
-				value = new FSMBase.State(this.errorMenuNotReady);
+				nextState = new FSMBase.State(this.errorMenuNotReady);
 			}
 		}
 		else
 		{
-			value = new FSMBase.State(this.errorMenuNotExist);
+			nextState = new FSMBase.State(this.errorMenuNotExist);
 		}
-		base.transition(value);
+		base.transition(nextState);
 	}
 
 	/// <summary>
@@ -61,28 +61,28 @@ public class PoliticFSMGiganticRaidBossCannon : PoliticFSMBase
 	/// </summary>
 	private void checkPhase2()
 	{
-		FSMBase.State value = new FSMBase.State(this.scriptWait);
+		FSMBase.State nextState = new FSMBase.State(this.scriptWait);
 		if (Singleton<UserStatus>.Instance.getActionPointValue(UserStatus.battleActionPointkeyName_g) < Singleton<DefinesTableAccessor>.Instance.getFireCannonBattlePoint())
 		{
-			value = new FSMBase.State(this.returnProduct);
+			nextState = new FSMBase.State(this.returnProduct);
 		}
 		if (Singleton<GiganticRaidBossDataCache>.Valid)
 		{
-			GiganticRaidBossDataCache instance = Singleton<GiganticRaidBossDataCache>.Instance;
-			if (!instance.IsOpen)
+			GiganticRaidBossDataCache bossCache = Singleton<GiganticRaidBossDataCache>.Instance;
+			if (!bossCache.IsOpen)
 			{
-				value = new FSMBase.State(this.errorMenuNotExist);
+				nextState = new FSMBase.State(this.errorMenuNotExist);
 			}
-			else if (instance.IsFirstTime)
+			else if (bossCache.IsFirstTime)
 			{
-				value = new FSMBase.State(this.errorMenuNotReady);
+				nextState = new FSMBase.State(this.errorMenuNotReady);
 			}
 		}
 		else
 		{
-			value = new FSMBase.State(this.errorMenuNotExist);
+			nextState = new FSMBase.State(this.errorMenuNotExist);
 		}
-		base.transition(value);
+		base.transition(nextState);
 	}
 
 	/// <summary>
@@ -91,28 +91,28 @@ public class PoliticFSMGiganticRaidBossCannon : PoliticFSMBase
 	/// </summary>
 	private void checkPhase3()
 	{
-		FSMBase.State value = new FSMBase.State(this.checkFreezing);
+		FSMBase.State nextState = new FSMBase.State(this.checkFreezing);
 		if (Singleton<UserStatus>.Instance.getActionPointValue(UserStatus.battleActionPointkeyName_g) < Singleton<DefinesTableAccessor>.Instance.getFireCannonBattlePoint())
 		{
-			value = new FSMBase.State(this.errorMenuBP);
+			nextState = new FSMBase.State(this.errorMenuBP);
 		}
 		if (Singleton<GiganticRaidBossDataCache>.Valid)
 		{
-			GiganticRaidBossDataCache instance = Singleton<GiganticRaidBossDataCache>.Instance;
-			if (!instance.IsOpen)
+			GiganticRaidBossDataCache bossCache = Singleton<GiganticRaidBossDataCache>.Instance;
+			if (!bossCache.IsOpen)
 			{
-				value = new FSMBase.State(this.errorMenuNotExist);
+				nextState = new FSMBase.State(this.errorMenuNotExist);
 			}
-			else if (instance.IsFirstTime)
+			else if (bossCache.IsFirstTime)
 			{
-				value = new FSMBase.State(this.errorMenuNotReady);
+				nextState = new FSMBase.State(this.errorMenuNotReady);
 			}
 		}
 		else
 		{
-			value = new FSMBase.State(this.errorMenuNotExist);
+			nextState = new FSMBase.State(this.errorMenuNotExist);
 		}
-		base.transition(value);
+		base.transition(nextState);
 	}
 
 	private int returnProduct(int signal)
@@ -139,18 +139,18 @@ public class PoliticFSMGiganticRaidBossCannon : PoliticFSMBase
 		case -3:
 		{
 			this.operator_.lockOperate();
-			string scriptCode_ = "scr2_000018_01";
+			string scriptCode = "scr2_000018_01";
 			// One building type gets the alternate script. SelectBuilding must be non-null here.
 			if (this.operator_.SelectBuilding.BuildingTypeId == "building200_800_01_01_1_1")
 			{
-				scriptCode_ = "scr2_000018_02";
+				scriptCode = "scr2_000018_02";
 			}
 			this.isQuit_ = false;
-			this.startScript(scriptCode_, null, delegate
+			this.startScript(scriptCode, null, delegate
 			{
 				this.isQuit_ = true;
 			});
-			Debug.Log("script started! mission:" + scriptCode_);
+			Debug.Log("script started! mission:" + scriptCode);
 			break;
 		}
 		case -2:
@@ -226,7 +226,7 @@ public class PoliticFSMGiganticRaidBossCannon : PoliticFSMBase
 		case -3:
 		{
 			this.operator_.lockOperate();
-			Hashtable hashtable = new Hashtable
+			Hashtable messageHash = new Hashtable
 			{
 				{
 					"DialogCode",
@@ -234,7 +234,7 @@ public class PoliticFSMGiganticRaidBossCannon : PoliticFSMBase
 				}
 			};
 			this.isWindowClosed_ = false;
-			ServiceLocator<WindowController>.Instance.createMessageWindow(MessageWindow.MessageWindowSize.s, MessageWindow.MessageWindowType.c, hashtable, true, false, false, delegate(WindowController.WindowResult result)
+			ServiceLocator<WindowController>.Instance.createMessageWindow(MessageWindow.MessageWindowSize.s, MessageWindow.MessageWindowType.c, messageHash, true, false, false, delegate(WindowController.WindowResult result)
 			{
 				this.isWindowClosed_ = true;
 			});
@@ -260,7 +260,7 @@ public class PoliticFSMGiganticRaidBossCannon : PoliticFSMBase
 		case -3:
 		{
 			this.operator_.lockOperate();
-			Hashtable hashtable = new Hashtable
+			Hashtable messageHash = new Hashtable
 			{
 				{
 					"DialogCode",
@@ -268,7 +268,7 @@ public class PoliticFSMGiganticRaidBossCannon : PoliticFSMBase
 				}
 			};
 			this.isWindowClosed_ = false;
-			ServiceLocator<WindowController>.Instance.createMessageWindow(MessageWindow.MessageWindowSize.s, MessageWindow.MessageWindowType.c, hashtable, true, false, false, delegate(WindowController.WindowResult result)
+			ServiceLocator<WindowController>.Instance.createMessageWindow(MessageWindow.MessageWindowSize.s, MessageWindow.MessageWindowType.c, messageHash, true, false, false, delegate(WindowController.WindowResult result)
 			{
 				this.isWindowClosed_ = true;
 			});
@@ -297,7 +297,7 @@ public class PoliticFSMGiganticRaidBossCannon : PoliticFSMBase
 			// The status button stays locked while the dialog is open. The exit signal releases
 			// it.
 			this.lockStatusButton();
-			Hashtable hashtable = new Hashtable
+			Hashtable messageHash = new Hashtable
 			{
 				{
 					"DialogCode",
@@ -305,7 +305,7 @@ public class PoliticFSMGiganticRaidBossCannon : PoliticFSMBase
 				}
 			};
 			this.isWindowClosed_ = false;
-			ServiceLocator<WindowController>.Instance.createMessageWindow(MessageWindow.MessageWindowSize.s, MessageWindow.MessageWindowType.a, hashtable, true, false, false, delegate(WindowController.WindowResult result)
+			ServiceLocator<WindowController>.Instance.createMessageWindow(MessageWindow.MessageWindowSize.s, MessageWindow.MessageWindowType.a, messageHash, true, false, false, delegate(WindowController.WindowResult result)
 			{
 				// OK opens the BP inventory, and the flag is set only when that window closes. Any
 				// other result sets it at once. Either way checkPhase2 then rechecks BP.
@@ -376,20 +376,20 @@ public class PoliticFSMGiganticRaidBossFirst : PoliticFSMBase
 	{
 		this.operator_ = map.Operator;
 		PoliticMissionProgressStatus progressStatus = PoliticMissionManager.Instance.getProgressStatus(PoliticFSMGiganticRaidBossFirst.missionCode_);
-		PoliticMissionManager instance = PoliticMissionManager.Instance;
-		string bootCheckFunc = instance.MissionTable.getBootCheckFunc(PoliticFSMGiganticRaidBossFirst.missionCode_);
+		PoliticMissionManager missionManager = PoliticMissionManager.Instance;
+		string bootCheckFunc = missionManager.MissionTable.getBootCheckFunc(PoliticFSMGiganticRaidBossFirst.missionCode_);
 		// Applies only when the mission has no progress, is not complete and uses
 		// event_first_select. A successful selectEventFirstTime marks the sequence opened;
 		// otherwise it is init.
-		if (progressStatus == null && !instance.MissionList.IsCompleteMission(PoliticFSMGiganticRaidBossFirst.missionCode_) && "event_first_select" == bootCheckFunc)
+		if (progressStatus == null && !missionManager.MissionList.IsCompleteMission(PoliticFSMGiganticRaidBossFirst.missionCode_) && "event_first_select" == bootCheckFunc)
 		{
-			if (instance.selectEventFirstTime(PoliticFSMGiganticRaidBossFirst.missionCode_))
+			if (missionManager.selectEventFirstTime(PoliticFSMGiganticRaidBossFirst.missionCode_))
 			{
-				instance.FirstSelectEventSeq = PoliticMissionManager.FirstSelectMissionSequence.opened;
+				missionManager.FirstSelectEventSeq = PoliticMissionManager.FirstSelectMissionSequence.opened;
 			}
 			else
 			{
-				instance.FirstSelectEventSeq = PoliticMissionManager.FirstSelectMissionSequence.init;
+				missionManager.FirstSelectEventSeq = PoliticMissionManager.FirstSelectMissionSequence.init;
 			}
 		}
 		base.transition(new FSMBase.State(this.scriptWait));
@@ -409,9 +409,9 @@ public class PoliticFSMGiganticRaidBossFirst : PoliticFSMBase
 		// Read again on every signal, because mission progress and the sequence change while this
 		// state runs.
 		PoliticMissionProgressStatus progressStatus = PoliticMissionManager.Instance.getProgressStatus(PoliticFSMGiganticRaidBossFirst.missionCode_);
-		PoliticMissionManager instance = PoliticMissionManager.Instance;
-		string bootCheckFunc = instance.MissionTable.getBootCheckFunc(PoliticFSMGiganticRaidBossFirst.missionCode_);
-		PoliticMissionManager.FirstSelectMissionSequence firstSelectEventSeq = instance.FirstSelectEventSeq;
+		PoliticMissionManager missionManager = PoliticMissionManager.Instance;
+		string bootCheckFunc = missionManager.MissionTable.getBootCheckFunc(PoliticFSMGiganticRaidBossFirst.missionCode_);
+		PoliticMissionManager.FirstSelectMissionSequence firstSelectEventSeq = missionManager.FirstSelectEventSeq;
 		switch (signal)
 		{
 		case -3:
@@ -450,11 +450,11 @@ public class PoliticFSMGiganticRaidBossFirst : PoliticFSMBase
 				}
 				else if (firstSelectEventSeq == PoliticMissionManager.FirstSelectMissionSequence.opened)
 				{
-					float fSMOpenTime = instance.FirstSelectMissionOpenTime;
+					float openTime = missionManager.FirstSelectMissionOpenTime;
 					float time = Time.time;
 					// Example: opened at Time.time 100 and now 110.5. Since 10.5 > 10, the wait
 					// ends.
-					if (time - fSMOpenTime > this.timeoutSec)
+					if (time - openTime > this.timeoutSec)
 					{
 						this.endScript();
 						base.transition(new FSMBase.State(this.checkFreezing));
@@ -465,16 +465,16 @@ public class PoliticFSMGiganticRaidBossFirst : PoliticFSMBase
 			{
 				// Retried on every update until requestStartMission accepts. The sequence then
 				// becomes finished, and later, on the finished status, complete.
-				if (instance.requestStartMission(progressStatus))
+				if (missionManager.requestStartMission(progressStatus))
 				{
-					instance.FirstSelectEventSeq = PoliticMissionManager.FirstSelectMissionSequence.finished;
+					missionManager.FirstSelectEventSeq = PoliticMissionManager.FirstSelectMissionSequence.finished;
 				}
 			}
 			else if (progressStatus.NowStatus == PoMissionStatus.finished && firstSelectEventSeq != PoliticMissionManager.FirstSelectMissionSequence.complete)
 			{
-				if (instance.requestStartMission(progressStatus))
+				if (missionManager.requestStartMission(progressStatus))
 				{
-					instance.FirstSelectEventSeq = PoliticMissionManager.FirstSelectMissionSequence.complete;
+					missionManager.FirstSelectEventSeq = PoliticMissionManager.FirstSelectMissionSequence.complete;
 				}
 			}
 			else if (progressStatus.NowStatus == PoMissionStatus.closed || progressStatus.NowStatus == PoMissionStatus.end)
