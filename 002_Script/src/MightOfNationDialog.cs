@@ -352,8 +352,8 @@ public class MightOfNationDialog : WindowBase {
 		}
         ServiceLocator<SoundPlayer>.Instance.sePlay("se005");
 
-        GameObject gameObject = new GameObject("SiegeResultRenderer");
-        SiegeResultRenderer siegeResult = gameObject.AddComponent<SiegeResultRenderer>();
+        GameObject siegeResultObject = new GameObject("SiegeResultRenderer");
+        SiegeResultRenderer siegeResult = siegeResultObject.AddComponent<SiegeResultRenderer>();
         siegeResult.openLog(delegate()
         {
             Debug.Log("SiegeResult close");

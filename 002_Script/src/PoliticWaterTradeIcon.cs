@@ -21,8 +21,8 @@ public class PoliticWaterTradeIcon : PoliticMissionIconBase
 			return instance_;
 		}
 		
-		GameObject gameObject = new GameObject(hierarchyName_);
-		instance_ = gameObject.AddComponent<PoliticWaterTradeIcon>();
+		GameObject iconObject = new GameObject(hierarchyName_);
+		instance_ = iconObject.AddComponent<PoliticWaterTradeIcon>();
 		instance_.progress_ = progress;
 
 		instance_.buildingId_ = progress.BuildingId;

@@ -74,8 +74,8 @@ public class ProductWindow : WindowBase
     {
         Camera cam = ServiceLocator<GloabalObjectRead>.Instance.WinCameraObject.camera;
         // The "Page" child must exist; it is placed against the window camera.
-        Transform transform = this.transform.FindChild("Page");
-        transform.GetComponent<EZScreenPlacement>().SetCamera(cam);
+        Transform page = this.transform.FindChild("Page");
+        page.GetComponent<EZScreenPlacement>().SetCamera(cam);
     }
     
     /// <summary>
