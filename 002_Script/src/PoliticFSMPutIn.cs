@@ -119,14 +119,14 @@ public class PoliticFSMPutIn : PoliticFSMBase
 	{
 		switch( signal )
 		{
-			case ( int )FSMBase.Signal.Enter:
+			case FSMBase.Signal.Enter:
 			lockOnlyReturn();
 			operator_.SelectBuilding = null;
 			operator_.IsHold = false;
 			break;
 
 
-			case ( int )FSMBase.Signal.Execute:
+			case FSMBase.Signal.Execute:
 			if( checkChangeMode() ) break;
 			if( operator_.IsGridInHold ){ operator_.IsHold = true; }
 			{
@@ -257,7 +257,7 @@ public class PoliticFSMPutIn : PoliticFSMBase
 			}
 
 
-			case ( int )FSMBase.Signal.Exit:
+			case FSMBase.Signal.Exit:
 			unlockOnlyReturn();
 			operator_.IsHold = false;
 			break;
@@ -274,7 +274,7 @@ public class PoliticFSMPutIn : PoliticFSMBase
     {
         switch (signal)
         {
-            case (int)FSMBase.Signal.Enter:
+            case FSMBase.Signal.Enter:
             lockOnlyReturn();
             {
                 Hashtable locals = new Hashtable();
@@ -291,7 +291,7 @@ public class PoliticFSMPutIn : PoliticFSMBase
             }
             break;
 
-            case (int)FSMBase.Signal.Execute:
+            case FSMBase.Signal.Execute:
             if (checkChangeMode()) break;
             if (isResult_)
             {
@@ -307,7 +307,7 @@ public class PoliticFSMPutIn : PoliticFSMBase
             }
             break;
 
-            case (int)FSMBase.Signal.Exit:
+            case FSMBase.Signal.Exit:
             unlockOnlyReturn();
             break;
         }
@@ -319,7 +319,7 @@ public class PoliticFSMPutIn : PoliticFSMBase
     {
         switch (signal)
         {
-            case (int)FSMBase.Signal.Enter:
+            case FSMBase.Signal.Enter:
             lockOnlyReturn();
             {
                 Hashtable locals = new Hashtable();
@@ -334,7 +334,7 @@ public class PoliticFSMPutIn : PoliticFSMBase
             }
             break;
 
-            case (int)FSMBase.Signal.Execute:
+            case FSMBase.Signal.Execute:
             if (checkChangeMode()) break;
             if (isResult_)
             {
@@ -350,7 +350,7 @@ public class PoliticFSMPutIn : PoliticFSMBase
             }
             break;
 
-            case (int)FSMBase.Signal.Exit:
+            case FSMBase.Signal.Exit:
             unlockOnlyReturn();
             break;
         }
@@ -365,7 +365,7 @@ public class PoliticFSMPutIn : PoliticFSMBase
 	{
 		switch( signal )
 		{
-			case ( int )FSMBase.Signal.Enter:
+			case FSMBase.Signal.Enter:
 			lockOnlyReturn();
 			{
 				Hashtable locals = new Hashtable();
@@ -381,7 +381,7 @@ public class PoliticFSMPutIn : PoliticFSMBase
 			break;
 
 
-			case ( int )FSMBase.Signal.Execute:
+			case FSMBase.Signal.Execute:
 			if( checkChangeMode() ) break;
 			if( isResult_ )
 			{
@@ -391,7 +391,7 @@ public class PoliticFSMPutIn : PoliticFSMBase
 			break;
 
 
-			case ( int )FSMBase.Signal.Exit:
+			case FSMBase.Signal.Exit:
 			unlockOnlyReturn();
 			break;
 		}
@@ -403,7 +403,7 @@ public class PoliticFSMPutIn : PoliticFSMBase
 	{
 		switch( signal )
 		{
-			case ( int )FSMBase.Signal.Enter:
+			case FSMBase.Signal.Enter:
 			lockOnlyReturn();
 			{
 				Hashtable locals = new Hashtable();
@@ -419,7 +419,7 @@ public class PoliticFSMPutIn : PoliticFSMBase
 			break;
 
 
-			case ( int )FSMBase.Signal.Execute:
+			case FSMBase.Signal.Execute:
 			if( checkChangeMode() ) break;
 			if( isResult_ )
 			{
@@ -429,7 +429,7 @@ public class PoliticFSMPutIn : PoliticFSMBase
 			break;
 
 
-			case ( int )FSMBase.Signal.Exit:
+			case FSMBase.Signal.Exit:
 			unlockOnlyReturn();
 			break;
 		}
@@ -441,7 +441,7 @@ public class PoliticFSMPutIn : PoliticFSMBase
 	{
 		switch( signal )
 		{
-			case ( int )FSMBase.Signal.Enter:
+			case FSMBase.Signal.Enter:
 			lockOnlyReturn();
 			{
 				// One building is stored through lastSelectBuilding_. Several are batched by id in
@@ -472,12 +472,12 @@ public class PoliticFSMPutIn : PoliticFSMBase
 
 
 			// The erase state lasts one update, then returns to start.
-			case ( int )FSMBase.Signal.Execute:
+			case FSMBase.Signal.Execute:
 			transition( new FSMBase.State( start ) );
 			break;
 
 
-			case ( int )FSMBase.Signal.Exit:
+			case FSMBase.Signal.Exit:
 			unlockOnlyReturn();
 			break;
 		}

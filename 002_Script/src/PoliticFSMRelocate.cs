@@ -63,14 +63,14 @@ public class PoliticFSMRelocate : PoliticFSMBase
 	{
 		switch( signal )
 		{
-			case ( int )FSMBase.Signal.Enter:
+			case FSMBase.Signal.Enter:
 			operator_.SelectBuilding = null;
 			lockOnlyReturnSp();
 			Map.BuildingList.allIconVisible( false );
 			break;
 
 
-			case ( int )FSMBase.Signal.Execute:
+			case FSMBase.Signal.Execute:
 			if( checkChangeMode2() ) break;
 
 			// A tap, not a drag-over, on the building pointed at in the previous update starts a
@@ -101,7 +101,7 @@ public class PoliticFSMRelocate : PoliticFSMBase
 			break;
 
 
-			case ( int )FSMBase.Signal.Exit:
+			case FSMBase.Signal.Exit:
 			Map.BuildingList.allIconVisible( true );
 			unlockOnlyReturnSp();
 			break;
@@ -116,7 +116,7 @@ public class PoliticFSMRelocate : PoliticFSMBase
 	{
 		switch( signal )
 		{
-			case ( int )FSMBase.Signal.Enter:
+			case FSMBase.Signal.Enter:
 			operator_.initWaitTimer();
 			// Frees the building's old cells first, so its own footprint is not on the grid while
 			// it is being placed.
@@ -131,7 +131,7 @@ public class PoliticFSMRelocate : PoliticFSMBase
 			break;
 
 
-			case ( int )FSMBase.Signal.Execute:
+			case FSMBase.Signal.Execute:
 			// The timer runs even when the mode changes. The 0.5 s gate below ignores confirm and
 			// cancel input just after lifting, so the starting tap does not also end the move.
 			waitTimer_ += Time.deltaTime;
@@ -194,7 +194,7 @@ public class PoliticFSMRelocate : PoliticFSMBase
 			break;
 
 
-			case ( int )FSMBase.Signal.Exit:
+			case FSMBase.Signal.Exit:
 			operator_.SelectBuilding.changeColor( Color.white, 0.0F );
 			operator_.SelectBuilding.detachCursorModel();
 			operator_.SelectBuilding = null;
@@ -250,7 +250,7 @@ public class PoliticFSMRelocate : PoliticFSMBase
 	{
 		switch( signal )
 		{
-			case ( int )FSMBase.Signal.Enter:
+			case FSMBase.Signal.Enter:
 			lockOnlyReturn();
 			Map.BuildingList.allIconVisible( false );
 			{
@@ -270,7 +270,7 @@ public class PoliticFSMRelocate : PoliticFSMBase
 			break;
 
 
-			case ( int )FSMBase.Signal.Execute:
+			case FSMBase.Signal.Execute:
 			if( checkChangeMode2() ) break;
 			if( isResult_ )
 			{
@@ -280,7 +280,7 @@ public class PoliticFSMRelocate : PoliticFSMBase
             break;
 			
 
-			case ( int )FSMBase.Signal.Exit:
+			case FSMBase.Signal.Exit:
 			Map.BuildingList.allIconVisible( true );
 			unlockOnlyReturn();
 			break;

@@ -37,7 +37,7 @@ public class PoliticFSMShop : PoliticFSMBase
 	{
 		switch( signal )
 		{
-			case ( int )FSMBase.Signal.Enter:
+			case FSMBase.Signal.Enter:
 			// The camera's swipe setting is saved here and restored on EXIT.
 			lastCanSwipe = camera_.CanSwipe;
 			camera_.CanSwipe = false;
@@ -73,7 +73,7 @@ public class PoliticFSMShop : PoliticFSMBase
 			break;
 			
 			
-			case ( int )FSMBase.Signal.Execute:
+			case FSMBase.Signal.Execute:
 			if( checkChangeMode() ) break;
 			if( isResult_ )
 			{
@@ -105,7 +105,7 @@ public class PoliticFSMShop : PoliticFSMBase
 			break;
 			
 			
-			case ( int )FSMBase.Signal.Exit:
+			case FSMBase.Signal.Exit:
 			operator_.unlockOperate();
 			camera_.CanSwipe = lastCanSwipe;
 			break;

@@ -61,7 +61,7 @@ public class PoliticFSMSiegeFirst : PoliticFSMBase
 
 		switch( signal )
 		{
-			case ( int )FSMBase.Signal.Enter:
+			case FSMBase.Signal.Enter:
 			// スクリプト開始
 			operator_.lockOperate();
 			// The script plays for other boot checks, or when there is no status and the sequence
@@ -78,7 +78,7 @@ public class PoliticFSMSiegeFirst : PoliticFSMBase
 			break;
 
 
-			case ( int )FSMBase.Signal.Execute:
+			case FSMBase.Signal.Execute:
 			if ("event_first_select" != missionFunction)
 			{
 				if (isQuit_)
@@ -139,7 +139,7 @@ public class PoliticFSMSiegeFirst : PoliticFSMBase
 			break;
 
 
-			case ( int )FSMBase.Signal.Exit:
+			case FSMBase.Signal.Exit:
 			endScript();
 			operator_.unlockOperate();
 			break;
@@ -152,12 +152,12 @@ public class PoliticFSMSiegeFirst : PoliticFSMBase
 	{
 		switch( signal )
 		{
-			case ( int )FSMBase.Signal.Enter:
+			case FSMBase.Signal.Enter:
 			operator_.lockOperate();
 			break;
 
 
-			case ( int )FSMBase.Signal.Execute:
+			case FSMBase.Signal.Execute:
 			// Waits here until changing the map is allowed.
 			if( IsEnableChangeMap() )
 			{
@@ -166,7 +166,7 @@ public class PoliticFSMSiegeFirst : PoliticFSMBase
 			break;
 		
 		
-			case ( int )FSMBase.Signal.Exit:
+			case FSMBase.Signal.Exit:
 			operator_.unlockOperate();
 			break;
 		}
@@ -178,7 +178,7 @@ public class PoliticFSMSiegeFirst : PoliticFSMBase
 	{
 		switch( signal )
 		{
-			case ( int )FSMBase.Signal.Enter:
+			case FSMBase.Signal.Enter:
 			operator_.lockOperate();
 			
 			ServiceLocator< SoundPlayer >.Instance.bgmStopWWW( 0.25F );
@@ -189,12 +189,12 @@ public class PoliticFSMSiegeFirst : PoliticFSMBase
 			);
 			break;
 			
-			case ( int )FSMBase.Signal.Execute:
+			case FSMBase.Signal.Execute:
 			// Nothing to do; the scene changer takes over from here.
 			break;
 
 
-			case ( int )FSMBase.Signal.Exit:
+			case FSMBase.Signal.Exit:
 			operator_.unlockOperate();
 			break;
 		}

@@ -35,7 +35,7 @@ public class PoliticFSMStartup : PoliticFSMBase
 	{
 		switch( signal )
 		{
-			case ( int )FSMBase.Signal.Enter:
+			case FSMBase.Signal.Enter:
 			operator_.lockOperate();
 			
 			// The checks run in a fixed order and later ones overwrite earlier ones, so the
@@ -96,7 +96,7 @@ public class PoliticFSMStartup : PoliticFSMBase
 			break;
 			
 			
-			case ( int )FSMBase.Signal.Execute:
+			case FSMBase.Signal.Execute:
 			if( isQuit_ )
 			{
 				Map.FSMUpdater.changeMode( PoliticFSMUpdater.Mode.Product );
@@ -104,7 +104,7 @@ public class PoliticFSMStartup : PoliticFSMBase
 			break;
 			
 			
-			case ( int )FSMBase.Signal.Exit:
+			case FSMBase.Signal.Exit:
 			endScript();
 			operator_.unlockOperate();
 			break;
