@@ -140,7 +140,7 @@ public class PoliticMissionConditionOne
 	)
 	{
 		
-		object    ret = (int)0;
+		object    ret = 0;
 
 		return ret;
 	}
@@ -192,7 +192,7 @@ public class PoliticMissionConditionOne
 		object target
 	)
 	{
-		object    ret = (int)0;
+		object    ret = 0;
 		string    workString = castString(target);
 		UserStatus  us = Singleton<UserStatus>.Instance;
 		
@@ -213,7 +213,7 @@ public class PoliticMissionConditionOne
 		object target
 	)
 	{
-		object    ret = (int)0;
+		object    ret = 0;
 		string    workTarget = castString(target);
 		
 		if(workTarget == null)
@@ -259,7 +259,7 @@ public class PoliticMissionConditionOne
 	)
 	{
 		// The default here is 1, not 0, when target is null.
-		object    ret = (int)1;
+		object    ret = 1;
 		string    workTarget = castString(target);
 		
 		if(workTarget == null)
@@ -304,7 +304,7 @@ public class PoliticMissionConditionOne
 		object target
 	)
 	{
-		object    ret = (int)0;
+		object    ret = 0;
 		// The level column carries the expected status name, such as "finished", and target
 		// carries the mission code.
 		string    statusString = castString(level);
@@ -323,7 +323,7 @@ public class PoliticMissionConditionOne
 		// compared against 1.
 		if(currentStatus == shouldStatus)
 		{
-			ret = (int)1;
+			ret = 1;
 		}
 		
 		return ret;
@@ -337,7 +337,7 @@ public class PoliticMissionConditionOne
 		object target
 	)
 	{
-		object    ret = (int)0;
+		object    ret = 0;
 		UserStatus us = one.userStatus_;
 		string    resource = castString(target);
 		
@@ -355,7 +355,7 @@ public class PoliticMissionConditionOne
 		object target
 	)
 	{
-		object    ret = (int)0;
+		object    ret = 0;
 		string    questClearGrade = castString(grade);
 		int       questClearGradeInt = 0;
 		
@@ -385,7 +385,7 @@ public class PoliticMissionConditionOne
 		object target
 	)
 	{
-		object    ret = (int)0;
+		object    ret = 0;
 		string    questClearGrade = castString(grade);
 		int       questClearGradeInt = 0;
 		
@@ -414,7 +414,7 @@ public class PoliticMissionConditionOne
 		object target
 	)
 	{
-		object    ret = (int)0;
+		object    ret = 0;
 		UserStatus userStatus = one.userStatus_;
 		if(userStatus == null)
 		{
@@ -431,12 +431,12 @@ public class PoliticMissionConditionOne
 		if(countrySetting.getDefaultMapNameMessgae(userStatus.Entry.country_) == userStatus.getMapName(0))
 		{
 			// 変更なし
-			ret = (int)0;
+			ret = 0;
 		}
 		else
 		{
 			// 変更した
-			ret = (int)1;
+			ret = 1;
 		}
 		
 		return ret;
@@ -450,7 +450,7 @@ public class PoliticMissionConditionOne
 		object target
 	)
 	{
-		object    ret = (int)0;
+		object    ret = 0;
 		UserStatus userStatus = one.userStatus_;
 		if (userStatus != null)
 		{
