@@ -492,8 +492,8 @@ public class BuildingsDetailWindow : WindowBase {
                 TacticsTableAccessor.CategoryType category = tacAccessor.getCategory(tacticsId);
                 // Category values are taken as starting at 1, so category 1 maps to the first
                 // message key.
-                int index = (int)category.GetHashCode() - 1;
-                string key = tacticsMessageKey[(int)index];
+                int index = category.GetHashCode() - 1;
+                string key = tacticsMessageKey[index];
                 parent.FindChild("type").gameObject.GetComponent<SpriteText>().Text = Singleton<MessageTableAccessor>.Instance.getMessage(key);
                 activeState = true;
             }

@@ -20,7 +20,7 @@ public class CountryRankTableAccessor : TableAccessorCore
 
 	private string getMessage(string key)
 	{
-		MessageTableAccessor msgTable = Singleton<MessageTableAccessor>.Instance as MessageTableAccessor;
+		MessageTableAccessor msgTable = Singleton<MessageTableAccessor>.Instance;
 		return msgTable.getMessage(key);
 	}
 

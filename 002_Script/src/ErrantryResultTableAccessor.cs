@@ -46,7 +46,7 @@ public class ErrantryResultTableAccessor : TableAccessorCore
 	public string getMessage(string key)
 	{
 		string messageIdString = getMessageId(key);
-		MessageTableAccessor msgTable = Singleton<MessageTableAccessor>.Instance as MessageTableAccessor;
+		MessageTableAccessor msgTable = Singleton<MessageTableAccessor>.Instance;
 		return msgTable.getMessage(messageIdString);
 	}
 

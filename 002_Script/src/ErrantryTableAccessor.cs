@@ -150,7 +150,7 @@ public class ErrantryTableAccessor : TableAccessorCore
 		if (h == null) {
 			return null;
 		}
-		MessageTableAccessor table = Singleton<MessageTableAccessor>.Instance as MessageTableAccessor;
+		MessageTableAccessor table = Singleton<MessageTableAccessor>.Instance;
 		if (table == null) {
 			return null;
 		}
@@ -192,7 +192,7 @@ public class ErrantryTableAccessor : TableAccessorCore
 			return null;
 		}
 
-		ErrantryResultTableAccessor accessor = Singleton<ErrantryResultTableAccessor>.Instance as ErrantryResultTableAccessor;
+		ErrantryResultTableAccessor accessor = Singleton<ErrantryResultTableAccessor>.Instance;
 		if (accessor == null) {
 			return null;
 		}

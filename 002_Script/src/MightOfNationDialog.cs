@@ -178,7 +178,7 @@ public class MightOfNationDialog : WindowBase {
 			return;
 		}
 		var sigeResultObject = ( ( GameObject )GameObject.Instantiate(
-		SceneResources.load<GameObject>( mightOfNationSiegeResultPrefabName_g ) ) ) as GameObject;
+		SceneResources.load<GameObject>( mightOfNationSiegeResultPrefabName_g ) ) );
 		var sigeResultComponent = sigeResultObject.GetComponent<MightOfNationSiegeResult>();
 		// Relies on a "SiegeResultLayout" child; without it the plate is parented to the scene
 		// root and the local position becomes world space.

@@ -2588,7 +2588,7 @@ public class PoliticBuilding : MonoBehaviour
 		{
 			return;
 		}
-		UnityEngine.GameObject attachCursol = (UnityEngine.GameObject)UnityEngine.Object.Instantiate(prefab, UnityEngine.Vector3.zero, UnityEngine.Quaternion.identity) as UnityEngine.GameObject;
+		UnityEngine.GameObject attachCursol = (UnityEngine.GameObject)UnityEngine.Object.Instantiate(prefab, UnityEngine.Vector3.zero, UnityEngine.Quaternion.identity);
 		attachCursol.name = cursolName;
 		UnityEngine.Vector3 cursolOffset;
 		getForwaerdOffset(out cursolOffset, -1.000005f);

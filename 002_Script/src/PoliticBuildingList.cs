@@ -710,8 +710,8 @@ public class PoliticBuildingList : MonoBehaviour
 			
 			foreach(KeyValuePair<string, int> entry in produce)
 			{
-				string key = (string)entry.Key;
-				int value = (int)entry.Value;
+				string key = entry.Key;
+				int value = entry.Value;
 
 				if (!costList.ContainsKey(key) )
 				{

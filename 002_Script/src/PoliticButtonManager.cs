@@ -190,7 +190,7 @@ public class PoliticButtonManager : MonoBehaviour {
 			bool status = getStatus(button);
 			// The launcher gets the combined status for every button type, including types that
 			// have no case below.
-			ServiceLocator<LauncherManager>.Instance.SetStatus((int)i, status);
+			ServiceLocator<LauncherManager>.Instance.SetStatus(i, status);
 			switch(button)
 			{
 			case ButtonType.mypage:
@@ -271,7 +271,7 @@ public class PoliticButtonManager : MonoBehaviour {
 			ButtonType button = (ButtonType)i;
 			// This sends only the unlock layer, not the combined status that update() sends.
 			bool status = getLockStatus(button);
-			ServiceLocator<LauncherManager>.Instance.SetStatus((int)i, status);
+			ServiceLocator<LauncherManager>.Instance.SetStatus(i, status);
 		}
 	}
 

@@ -1405,7 +1405,7 @@ public class PoliticFSMProduct : PoliticFSMBase
 									        // call minus the server amount after it, e.g. 500 held
 									        // and 420 returned gives a cost of 80, and the local
 									        // value then drops by that same 80.
-									        int     beforeAmount    = (int)userStatus_.getResourceValue( resourceType );
+									        int     beforeAmount    = userStatus_.getResourceValue( resourceType );
 									        int     afterAmount     = (int)(double)resource[ "amount" ];
 									        costList.Add( resourceType, ( beforeAmount - afterAmount ) );
 									        userStatus_.addResourceValue( resourceType, ( afterAmount - beforeAmount )	);

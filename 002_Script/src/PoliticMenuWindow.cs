@@ -279,7 +279,7 @@ public class PoliticMenuWindow : WindowBase
     /// </summary>
     /// <param name="callback"></param>
     public static void openInventryPP( SimpleInventory.CallbackVoid callback ) {
-        SimpleInventory si = new GameObject().AddComponent<SimpleInventory>() as SimpleInventory;
+        SimpleInventory si = new GameObject().AddComponent<SimpleInventory>();
         List<string> itemids = new List<string>(){
             "item07_0010005",
             "item07_0010006",
@@ -295,7 +295,7 @@ public class PoliticMenuWindow : WindowBase
     /// </summary>
     /// <param name="callback"></param>
     public static void openInventryBP( SimpleInventory.CallbackVoid callback ) {
-        SimpleInventory si = new GameObject().AddComponent<SimpleInventory>() as SimpleInventory;
+        SimpleInventory si = new GameObject().AddComponent<SimpleInventory>();
         List<string> itemids = new List<string>(){
             "item07_0010003",
             "item07_0010004",

@@ -226,7 +226,7 @@ public class PoliticPeople : MonoBehaviour
     // 停止時のアニメーション
     void setStopAnimation()
     {
-        PackedSprite ps = GetComponent<PackedSprite>() as PackedSprite;
+        PackedSprite ps = GetComponent<PackedSprite>();
 
         if (null != ps)
         {
@@ -601,7 +601,7 @@ public class PoliticPeople : MonoBehaviour
         }
 
         // アニメーションの変更
-        PackedSprite packedSprite = GetComponent<PackedSprite>() as PackedSprite;
+        PackedSprite packedSprite = GetComponent<PackedSprite>();
         // Restarts the animation only when its name changes, so repeated calls do not reset the
         // frame.
         if ((null != packedSprite) && (packedSprite.GetCurAnim().name != asset.name_))

@@ -8,7 +8,7 @@ namespace PoliticBuildingState {
 		public StateBuilding(PoliticMap map, PoliticBuilding building) : base(map, building) {
 			userStatus_ = Singleton<UserStatus>.Instance;
 			// A building that needs no more clicks starts straight in the completed state.
-			if ((int)building_.buildingParameter.remainedClickCount_ == 0) {
+			if (building_.buildingParameter.remainedClickCount_ == 0) {
 				transition(complete);
 			} else { 
 				transition(onBuilding);
@@ -64,7 +64,7 @@ namespace PoliticBuildingState {
 						building_.buildingParameter.updateTask(ret);
 
 						// ステート遷移
-						if ((int)building_.buildingParameter.remainedClickCount_ == 0) {
+						if (building_.buildingParameter.remainedClickCount_ == 0) {
 							transition(complete);
 						}
 						else {
