@@ -203,8 +203,7 @@ public class EdictMissionTableAccessor : TableAccessorCore
 		if (h == null) {
 			return null;
 		}
-		EdictMissionTableOne ret = new EdictMissionTableOne(h);
-		return ret;
+		return new EdictMissionTableOne(h);
 	}
 
 	/// <summary>

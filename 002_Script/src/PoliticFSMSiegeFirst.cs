@@ -40,8 +40,7 @@ public class PoliticFSMSiegeFirst : PoliticFSMBase
 
 	public static PoliticFSMSiegeFirst create( PoliticMap map )
 	{
-		PoliticFSMSiegeFirst result = new PoliticFSMSiegeFirst( map );
-		return result;
+		return new PoliticFSMSiegeFirst( map );
 	}
 
 

@@ -140,9 +140,7 @@ public class PoliticMissionConditionOne
 	)
 	{
 		
-		object    ret = 0;
-
-		return ret;
+		return 0;
 	}
 	
 	// ParameterTableへのキャスト補助
@@ -549,9 +547,7 @@ public class PoliticMissionConditionOne
 	)
 
 	{
-		bool ret = false;
-
-		return ret;
+		return false;
 	}
 	
 	// データは計算値よりも小さいか
