@@ -25,7 +25,7 @@ public class PoliticFSMEventBattleEntry : PoliticFSMBase
 	{
 		switch (signal)
 		{
-		case -3:
+		case FSMBase.Signal.Enter:
 		{
 			this.operator_.lockOperate();
 			string str = "scr2_000008_02";
@@ -44,7 +44,7 @@ public class PoliticFSMEventBattleEntry : PoliticFSMBase
 			Debug.Log("script started! file:" + str);
 			break;
 		}
-		case -2:
+		case FSMBase.Signal.Execute:
 			if (this.isQuit_)
 			{
 				// SelectId 0 declines the battle and goes back to Product mode.
@@ -58,7 +58,7 @@ public class PoliticFSMEventBattleEntry : PoliticFSMBase
 				}
 			}
 			break;
-		case -1:
+		case FSMBase.Signal.Exit:
 			this.endScript();
 			this.operator_.unlockOperate();
 			break;
@@ -70,10 +70,10 @@ public class PoliticFSMEventBattleEntry : PoliticFSMBase
 	{
 		switch (signal)
 		{
-		case -3:
+		case FSMBase.Signal.Enter:
 			this.operator_.lockOperate();
 			break;
-		case -2:
+		case FSMBase.Signal.Execute:
 			// The operator stays locked until IsEnableChangeMap is true. Only then are resources
 			// erased and the scene changed.
 			if (this.IsEnableChangeMap())
@@ -82,7 +82,7 @@ public class PoliticFSMEventBattleEntry : PoliticFSMBase
 				base.transition(new FSMBase.State(this.changeScene));
 			}
 			break;
-		case -1:
+		case FSMBase.Signal.Exit:
 			this.operator_.unlockOperate();
 			break;
 		}
@@ -93,7 +93,7 @@ public class PoliticFSMEventBattleEntry : PoliticFSMBase
 	{
 		switch (signal)
 		{
-		case -3:
+		case FSMBase.Signal.Enter:
 			ServiceLocator<SoundPlayer>.Instance.bgmStopWWW(0f);
 			// Category and building id are set before process() starts the scene change. The
 			// reward state reads the same id back after the battle.
@@ -101,7 +101,7 @@ public class PoliticFSMEventBattleEntry : PoliticFSMBase
 			BattleOutBreakCache.setbuildingId(this.operator_.SelectBuilding.buildingParameter.id_);
 			ServiceLocator<StreamingSceneChanger>.Instance.process("vsBattle", 0.5f);
 			break;
-		case -1:
+		case FSMBase.Signal.Exit:
 			break;
 		}
 		return 0;
@@ -128,7 +128,7 @@ public class PoliticFSMEventBattleFirst : PoliticFSMBase
 	{
 		switch (signal)
 		{
-		case -3:
+		case FSMBase.Signal.Enter:
 		{
 			this.operator_.lockOperate();
 			string scriptCode_ = "scr2_000008_01";
@@ -140,13 +140,13 @@ public class PoliticFSMEventBattleFirst : PoliticFSMBase
 			Debug.Log("script started! mission:" + scriptCode_);
 			break;
 		}
-		case -2:
+		case FSMBase.Signal.Execute:
 			if (this.isQuit_)
 			{
 				this.Map.FSMUpdater.changeMode(PoliticFSMUpdater.Mode.Product);
 			}
 			break;
-		case -1:
+		case FSMBase.Signal.Exit:
 			this.endScript();
 			this.operator_.unlockOperate();
 			break;
@@ -175,7 +175,7 @@ public class PoliticFSMEventBattleResolve : PoliticFSMBase
 	{
 		switch (signal)
 		{
-		case -3:
+		case FSMBase.Signal.Enter:
 		{
 			this.operator_.lockOperate();
 			string str = "scr2_000008_04";
@@ -191,13 +191,13 @@ public class PoliticFSMEventBattleResolve : PoliticFSMBase
 			Debug.Log("OutBreakResolve started! :" + str);
 			break;
 		}
-		case -2:
+		case FSMBase.Signal.Execute:
 			if (this.isQuit_)
 			{
 				this.Map.FSMUpdater.changeMode(PoliticFSMUpdater.Mode.Product);
 			}
 			break;
-		case -1:
+		case FSMBase.Signal.Exit:
 			this.endScript();
 			this.operator_.unlockOperate();
 			break;
@@ -226,7 +226,7 @@ public class PoliticFSMEventBattleReward : PoliticFSMBase
 	{
 		switch (signal)
 		{
-		case -3:
+		case FSMBase.Signal.Enter:
 		{
 			this.operator_.lockOperate();
 			string scriptCode_ = "scr2_000008_03";
@@ -245,13 +245,13 @@ public class PoliticFSMEventBattleReward : PoliticFSMBase
 			Debug.Log("script started! file:" + scriptCode_);
 			break;
 		}
-		case -2:
+		case FSMBase.Signal.Execute:
 			if (this.isQuit_)
 			{
 				this.Map.FSMUpdater.changeMode(PoliticFSMUpdater.Mode.Product);
 			}
 			break;
-		case -1:
+		case FSMBase.Signal.Exit:
 			this.endScript();
 			this.operator_.unlockOperate();
 			break;

@@ -101,7 +101,7 @@ public class PoliticFSMFriendMap : PoliticFSMBase
 	{
 		switch (signal)
 		{
-		case -3:
+		case FSMBase.Signal.Enter:
 			this.operator_.lockOperate();
 			this.isQuit_ = false;
 			this.startScript(this.scriptId_, null, delegate
@@ -110,13 +110,13 @@ public class PoliticFSMFriendMap : PoliticFSMBase
 			});
 			Debug.Log("script started! code: " + this.scriptId_);
 			break;
-		case -2:
+		case FSMBase.Signal.Execute:
 			if (this.isQuit_)
 			{
 				this.scriptCallback_();
 			}
 			break;
-		case -1:
+		case FSMBase.Signal.Exit:
 			this.endScript();
 			this.operator_.unlockOperate();
 			break;
@@ -128,7 +128,7 @@ public class PoliticFSMFriendMap : PoliticFSMBase
 	{
 		switch (signal)
 		{
-		case -3:
+		case FSMBase.Signal.Enter:
 			this.operator_.SelectBuilding = null;
 			PoliticPeople.IsStop = false;
 			this.lockFriend();
@@ -136,7 +136,7 @@ public class PoliticFSMFriendMap : PoliticFSMBase
 			this.operator_.IsHold = false;
 			this.camera_.CanSwipe = true;
 			break;
-		case -2:
+		case FSMBase.Signal.Execute:
 			if (this.operator_.IsGridInHold)
 			{
 				this.operator_.IsHold = true;
@@ -173,7 +173,7 @@ public class PoliticFSMFriendMap : PoliticFSMBase
 				this.lastSelectBuilding_ = this.operator_.PointingBuilding;
 			}
 			break;
-		case -1:
+		case FSMBase.Signal.Exit:
 			this.destroyFriendMapInfo();
 			this.unlockFriend();
 			PoliticPeople.IsStop = true;
@@ -188,7 +188,7 @@ public class PoliticFSMFriendMap : PoliticFSMBase
 	{
 		switch (signal)
 		{
-		case -3:
+		case FSMBase.Signal.Enter:
 			this.isFade_ = false;
 			this.isReset_ = false;
 			// Sequence: fade out, reset the map, fade in, play the return script, then switch to
@@ -200,7 +200,7 @@ public class PoliticFSMFriendMap : PoliticFSMBase
 			this.politic_.stopBgm();
 			this.operator_.lockOperate();
 			break;
-		case -2:
+		case FSMBase.Signal.Execute:
 			if (this.isFade_)
 			{
 				// Cleared first so resetMap runs only once. The fade-in that follows sets
@@ -222,7 +222,7 @@ public class PoliticFSMFriendMap : PoliticFSMBase
 				});
 			}
 			break;
-		case -1:
+		case FSMBase.Signal.Exit:
 			PoliticMissionManager.Instance.IsEnable = true;
 			this.operator_.unlockOperate();
 			break;
@@ -235,7 +235,7 @@ public class PoliticFSMFriendMap : PoliticFSMBase
 		string playerId = this.Map.UserInfo.PlayerId;
 		if (string.Empty == playerId)
 		{
-			if (signal == -2)
+			if (signal == FSMBase.Signal.Execute)
 			{
 				base.transition(new FSMBase.State(this.idle));
 			}
@@ -243,7 +243,7 @@ public class PoliticFSMFriendMap : PoliticFSMBase
 		}
 		switch (signal)
 		{
-		case -3:
+		case FSMBase.Signal.Enter:
 			this.lockFriend();
 			this.isWindowClose = false;
 			FriendWindowControll friendWindowControll = new GameObject("friendWindowControll").AddComponent<FriendWindowControll>();
@@ -252,13 +252,13 @@ public class PoliticFSMFriendMap : PoliticFSMBase
 				this.isWindowClose = true;
 			});
 			break;
-		case -2:
+		case FSMBase.Signal.Execute:
 			if (this.isWindowClose)
 			{
 				base.transition(new FSMBase.State(this.idle));
 			}
 			break;
-		case -1:
+		case FSMBase.Signal.Exit:
 			this.unlockFriend();
 			break;
 		}

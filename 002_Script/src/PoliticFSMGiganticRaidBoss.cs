@@ -119,13 +119,13 @@ public class PoliticFSMGiganticRaidBossCannon : PoliticFSMBase
 	{
 		switch (signal)
 		{
-		case -3:
+		case FSMBase.Signal.Enter:
 			this.operator_.lockOperate();
 			this.Map.FSMUpdater.changeMode(PoliticFSMUpdater.Mode.Product);
 			break;
-		case -2:
+		case FSMBase.Signal.Execute:
 			break;
-		case -1:
+		case FSMBase.Signal.Exit:
 			this.operator_.unlockOperate();
 			break;
 		}
@@ -136,7 +136,7 @@ public class PoliticFSMGiganticRaidBossCannon : PoliticFSMBase
 	{
 		switch (signal)
 		{
-		case -3:
+		case FSMBase.Signal.Enter:
 		{
 			this.operator_.lockOperate();
 			string scriptCode = "scr2_000018_01";
@@ -153,7 +153,7 @@ public class PoliticFSMGiganticRaidBossCannon : PoliticFSMBase
 			Debug.Log("script started! mission:" + scriptCode);
 			break;
 		}
-		case -2:
+		case FSMBase.Signal.Execute:
 			if (this.isQuit_)
 			{
 				// SelectId 0 declines and returns to Product mode.
@@ -167,7 +167,7 @@ public class PoliticFSMGiganticRaidBossCannon : PoliticFSMBase
 				}
 			}
 			break;
-		case -1:
+		case FSMBase.Signal.Exit:
 			this.endScript();
 			this.operator_.unlockOperate();
 			break;
@@ -179,17 +179,17 @@ public class PoliticFSMGiganticRaidBossCannon : PoliticFSMBase
 	{
 		switch (signal)
 		{
-		case -3:
+		case FSMBase.Signal.Enter:
 			this.operator_.lockOperate();
 			break;
-		case -2:
+		case FSMBase.Signal.Execute:
 			if (this.IsEnableChangeMap())
 			{
 				this.eraseResourceObject();
 				base.transition(new FSMBase.State(this.changeScene));
 			}
 			break;
-		case -1:
+		case FSMBase.Signal.Exit:
 			this.operator_.unlockOperate();
 			break;
 		}
@@ -200,7 +200,7 @@ public class PoliticFSMGiganticRaidBossCannon : PoliticFSMBase
 	{
 		switch (signal)
 		{
-		case -3:
+		case FSMBase.Signal.Enter:
 			this.operator_.lockOperate();
 			ServiceLocator<SoundPlayer>.Instance.bgmStopWWW(0.25f);
 			Singleton<BattleCategory>.Instance.category = BattleCategory.Category.Gigantic;
@@ -210,9 +210,9 @@ public class PoliticFSMGiganticRaidBossCannon : PoliticFSMBase
 			ServiceLocator<WebApiClient>.Instance.BuildingTypeId = this.operator_.SelectBuilding.BuildingTypeId;
 			ServiceLocator<StreamingSceneChanger>.Instance.process("giganticRaidBoss", string.Empty, 0.25f);
 			break;
-		case -2:
+		case FSMBase.Signal.Execute:
 			break;
-		case -1:
+		case FSMBase.Signal.Exit:
 			this.operator_.unlockOperate();
 			break;
 		}
@@ -223,7 +223,7 @@ public class PoliticFSMGiganticRaidBossCannon : PoliticFSMBase
 	{
 		switch (signal)
 		{
-		case -3:
+		case FSMBase.Signal.Enter:
 		{
 			this.operator_.lockOperate();
 			Hashtable messageHash = new Hashtable
@@ -240,13 +240,13 @@ public class PoliticFSMGiganticRaidBossCannon : PoliticFSMBase
 			});
 			break;
 		}
-		case -2:
+		case FSMBase.Signal.Execute:
 			if (this.isWindowClosed_)
 			{
 				this.Map.FSMUpdater.changeMode(PoliticFSMUpdater.Mode.Product);
 			}
 			break;
-		case -1:
+		case FSMBase.Signal.Exit:
 			this.operator_.unlockOperate();
 			break;
 		}
@@ -257,7 +257,7 @@ public class PoliticFSMGiganticRaidBossCannon : PoliticFSMBase
 	{
 		switch (signal)
 		{
-		case -3:
+		case FSMBase.Signal.Enter:
 		{
 			this.operator_.lockOperate();
 			Hashtable messageHash = new Hashtable
@@ -274,13 +274,13 @@ public class PoliticFSMGiganticRaidBossCannon : PoliticFSMBase
 			});
 			break;
 		}
-		case -2:
+		case FSMBase.Signal.Execute:
 			if (this.isWindowClosed_)
 			{
 				this.Map.FSMUpdater.changeMode(PoliticFSMUpdater.Mode.Product);
 			}
 			break;
-		case -1:
+		case FSMBase.Signal.Exit:
 			this.operator_.unlockOperate();
 			break;
 		}
@@ -291,7 +291,7 @@ public class PoliticFSMGiganticRaidBossCannon : PoliticFSMBase
 	{
 		switch (signal)
 		{
-		case -3:
+		case FSMBase.Signal.Enter:
 		{
 			this.operator_.lockOperate();
 			// The status button stays locked while the dialog is open. The exit signal releases
@@ -323,13 +323,13 @@ public class PoliticFSMGiganticRaidBossCannon : PoliticFSMBase
 			});
 			break;
 		}
-		case -2:
+		case FSMBase.Signal.Execute:
 			if (this.isWindowClosed_)
 			{
 				this.checkPhase2();
 			}
 			break;
-		case -1:
+		case FSMBase.Signal.Exit:
 			this.unlockStatusButton();
 			this.operator_.unlockOperate();
 			break;
@@ -414,7 +414,7 @@ public class PoliticFSMGiganticRaidBossFirst : PoliticFSMBase
 		PoliticMissionManager.FirstSelectMissionSequence firstSelectEventSeq = missionManager.FirstSelectEventSeq;
 		switch (signal)
 		{
-		case -3:
+		case FSMBase.Signal.Enter:
 			this.operator_.lockOperate();
 			// The script plays unless the mission uses event_first_select and already has progress
 			// or a sequence other than init.
@@ -427,7 +427,7 @@ public class PoliticFSMGiganticRaidBossFirst : PoliticFSMBase
 				});
 			}
 			break;
-		case -2:
+		case FSMBase.Signal.Execute:
 			if ("event_first_select" != bootCheckFunc)
 			{
 				if (this.isQuit_)
@@ -487,7 +487,7 @@ public class PoliticFSMGiganticRaidBossFirst : PoliticFSMBase
 				}
 			}
 			break;
-		case -1:
+		case FSMBase.Signal.Exit:
 			this.endScript();
 			this.operator_.unlockOperate();
 			break;
@@ -499,16 +499,16 @@ public class PoliticFSMGiganticRaidBossFirst : PoliticFSMBase
 	{
 		switch (signal)
 		{
-		case -3:
+		case FSMBase.Signal.Enter:
 			this.operator_.lockOperate();
 			break;
-		case -2:
+		case FSMBase.Signal.Execute:
 			if (this.IsEnableChangeMap())
 			{
 				base.transition(new FSMBase.State(this.changeScene));
 			}
 			break;
-		case -1:
+		case FSMBase.Signal.Exit:
 			this.operator_.unlockOperate();
 			break;
 		}
@@ -519,14 +519,14 @@ public class PoliticFSMGiganticRaidBossFirst : PoliticFSMBase
 	{
 		switch (signal)
 		{
-		case -3:
+		case FSMBase.Signal.Enter:
 			this.operator_.lockOperate();
 			ServiceLocator<SoundPlayer>.Instance.bgmStopWWW(0.25f);
 			ServiceLocator<StreamingSceneChanger>.Instance.process("giganticRaidBoss", 0.25f);
 			break;
-		case -2:
+		case FSMBase.Signal.Execute:
 			break;
-		case -1:
+		case FSMBase.Signal.Exit:
 			this.operator_.unlockOperate();
 			break;
 		}

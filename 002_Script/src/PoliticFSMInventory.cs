@@ -60,7 +60,7 @@ public class PoliticFSMInventory : PoliticFSMBase
     private int menuWait(int signal)
     {
         switch (signal) {
-        case -3:
+        case FSMBase.Signal.Enter:
             canSwipe = camera_.CanSwipe;
             camera_.CanSwipe = false;
 			operator_.IsUpdateBuildingInfo = false;
@@ -78,7 +78,7 @@ public class PoliticFSMInventory : PoliticFSMBase
 
             operator_.SelectBuilding = null;
             break;
-        case -2:
+        case FSMBase.Signal.Execute:
             if (checkChangeMode()) {
                 break;
             }
@@ -95,7 +95,7 @@ public class PoliticFSMInventory : PoliticFSMBase
                 cancelNowMode();
             }
             break;
-        case -1:
+        case FSMBase.Signal.Exit:
             operator_.unlockOperate();
             operator_.IsUpdateBuildingInfo = true;
             camera_.CanSwipe = canSwipe;
@@ -111,7 +111,7 @@ public class PoliticFSMInventory : PoliticFSMBase
 	private int putBuilding(int signal)
 	{
         switch (signal) {
-        case -3:
+        case FSMBase.Signal.Enter:
             lockOnlyReturnSp();
             button_.enebleActionMsg(PoliticFSMUpdater.Mode.Construction);
 
@@ -121,7 +121,7 @@ public class PoliticFSMInventory : PoliticFSMBase
 
             isRunning_ = false;
             break;
-        case -2:
+        case FSMBase.Signal.Execute:
             if (isRunning_) {
                 break;
             }
@@ -172,7 +172,7 @@ public class PoliticFSMInventory : PoliticFSMBase
                 }
             }
             break;
-        case -1:
+        case FSMBase.Signal.Exit:
 			// The cursor model is detached before destroySelectBuilding can null selectBuilding_.
 			operator_.SelectBuilding.detachCursorModel();
             destroySelectBuilding();
@@ -191,17 +191,17 @@ public class PoliticFSMInventory : PoliticFSMBase
 	private int putWait(int signal)
 	{
 		switch (signal) {
-		case -3:
+		case FSMBase.Signal.Enter:
 			lockOnlyReturnSp();
 			waitTimer_ = 0;
 			break;
-		case -2:
+		case FSMBase.Signal.Execute:
 			waitTimer_ += Time.deltaTime;
 			if (waitTimer_ >= defaultWaitTime) {
 				transition(menuWait);
 			}
 			break;
-		case -1:
+		case FSMBase.Signal.Exit:
 			unlockOnlyReturnSp();
 			break;
 		}

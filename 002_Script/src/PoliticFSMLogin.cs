@@ -44,7 +44,7 @@ public class PoliticFSMLogin : PoliticFSMBase
 	private int login(int signal)
 	{
 		switch (signal) {
-		case -3:
+		case FSMBase.Signal.Enter:
 			isQuit_ = false;
 			// isQuit_ is set only when the login stamp response arrives; until then the -2 branch
 			// does nothing.
@@ -56,7 +56,7 @@ public class PoliticFSMLogin : PoliticFSMBase
 				});
 			});
 			break;
-		case -2:
+		case FSMBase.Signal.Execute:
 			if (isQuit_) {
 				Configs configs = ServiceLocator<Configs>.Instance;
 				// On a first-time launch the bonus is applied straight away and the opening scene
@@ -77,7 +77,7 @@ public class PoliticFSMLogin : PoliticFSMBase
 				}
 			}
 			break;
-		case -1:
+		case FSMBase.Signal.Exit:
 			break;
 		}
 		return 0;
@@ -88,7 +88,7 @@ public class PoliticFSMLogin : PoliticFSMBase
     private int loginWait(int signal)
     {
         switch (signal) {
-            case -3:
+            case FSMBase.Signal.Enter:
 				ServiceLocator<Fader>.Instance.play(0f, 0.5f);
                 // The UI camera stays off while the opening scene plays, and the exit step turns
                 // it back on.
@@ -99,7 +99,7 @@ public class PoliticFSMLogin : PoliticFSMBase
 				startScript(defaultFileName_, null, () => isQuit_ = true);
 
                 break;
-            case -2:
+            case FSMBase.Signal.Execute:
 				if (isQuit_) {
 					Map.FSMUpdater.IsLogin = true;
 
@@ -112,7 +112,7 @@ public class PoliticFSMLogin : PoliticFSMBase
 				}
 
                 break;
-            case -1:
+            case FSMBase.Signal.Exit:
 				ServiceLocator<Fader>.Instance.play(1f, 0f);
                 uiCamera_.active = true;
                 endScript();

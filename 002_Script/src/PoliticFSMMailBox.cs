@@ -21,7 +21,7 @@ public class PoliticFSMMailBox : PoliticFSMBase
 	private int mailBoxWait(int signal)
 	{
 		switch (signal) {
-		case -3:
+		case FSMBase.Signal.Enter:
 			Map.Operator.lockOperate();
 			missionMan_.IsEnable = false;
 			isQuit_ = false;
@@ -34,7 +34,7 @@ public class PoliticFSMMailBox : PoliticFSMBase
 
 			});
 			break;
-		case -2:
+		case FSMBase.Signal.Execute:
 			if (isQuit_) {
 				// Returns to the starter menu when it should be shown, and to production
 				// otherwise.
@@ -45,7 +45,7 @@ public class PoliticFSMMailBox : PoliticFSMBase
 				}
 			}
 			break;
-		case -1:
+		case FSMBase.Signal.Exit:
 			missionMan_.IsEnable = true;
 			Map.Operator.unlockOperate();
 			break;

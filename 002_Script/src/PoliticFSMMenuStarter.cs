@@ -31,7 +31,7 @@ public class PoliticFSMMenuStarter : PoliticFSMBase
     private int menu(int signal)
     {
         switch (signal) {
-		case -3:
+		case FSMBase.Signal.Enter:
 			operator_.lockOperate();
 
 			// The starter window opens only once, because IsSetupStarter is set right after the
@@ -47,13 +47,13 @@ public class PoliticFSMMenuStarter : PoliticFSMBase
 				ServiceLocator<LauncherManager>.Instance.IsSetupStarter = true;
 			}
 			break;
-		case -2:
+		case FSMBase.Signal.Execute:
 			if (isQuit_) {
 				Map.FSMUpdater.IsEndMenuStarter = true;
 				Map.FSMUpdater.changeMode(PoliticFSMUpdater.Mode.Idle);
 			}
 			break;
-		case -1:
+		case FSMBase.Signal.Exit:
 			// The fade back runs only if the window closed, matching the fade-out done when it
 			// opened.
 			if (isQuit_) {

@@ -33,15 +33,15 @@ public class PoliticFSMMission : PoliticFSMBase
     private int wait(int signal)
     {
         switch (signal) {
-            case -3:
+            case FSMBase.Signal.Enter:
                 break;
-            case -2:
+            case FSMBase.Signal.Execute:
 				// Polls each frame; the scenario does not start until missions have loaded.
 				if (PoliticMissionManager.IsLoaded) {
                     transition(scriptWait);
 				}
                 break;
-            case -1:
+            case FSMBase.Signal.Exit:
                 break;
         }
 
@@ -54,19 +54,19 @@ public class PoliticFSMMission : PoliticFSMBase
     private int scriptWait(int signal)
     {
         switch (signal) {
-            case -3:
+            case FSMBase.Signal.Enter:
                 operator_.lockOperate();
 				isQuit_ = false;
 				startScript(missionCode_, null, () => isQuit_ = true);
                 break;
-            case -2:
+            case FSMBase.Signal.Execute:
                 if (isQuit_) {
 					// The next mode is decided by the mission manager, not by this state.
 					PoliticMissionManager.Instance.callbackEndScript();
                 }
 
                 break;
-            case -1:
+            case FSMBase.Signal.Exit:
 				endScript();
                 operator_.unlockOperate();
                 break;

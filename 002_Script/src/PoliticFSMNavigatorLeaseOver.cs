@@ -44,12 +44,12 @@ public class PoliticFSMNavigatorLeaseOver : PoliticFSMBase
 	private int scriptWait(int signal)
     {
         switch (signal) {
-            case -3:
+            case FSMBase.Signal.Enter:
                 operator_.lockOperate();
 				isQuit_ = false;
 				startScript(scriptId, null, () => isQuit_ = true);
                 break;
-            case -2:
+            case FSMBase.Signal.Execute:
                 if (isQuit_) {
 					// Choice 0 from the scene opens the guide change screen; any other choice
 					// returns to production.
@@ -61,7 +61,7 @@ public class PoliticFSMNavigatorLeaseOver : PoliticFSMBase
                 }
 
                 break;
-            case -1:
+            case FSMBase.Signal.Exit:
 				endScript();
                 operator_.unlockOperate();
                 break;
@@ -76,13 +76,13 @@ public class PoliticFSMNavigatorLeaseOver : PoliticFSMBase
 	private int gotoNavigatorChange(int signal)
 	{
 		switch (signal) {
-		case -3:
+		case FSMBase.Signal.Enter:
 			// This state never calls changeMode; leaving it is up to the scene change.
 			ServiceLocator<StreamingSceneChanger>.Instance.process("navigatorChange", 0.25f);
 			break;
-		case -2:
+		case FSMBase.Signal.Execute:
 			break;
-		case -1:
+		case FSMBase.Signal.Exit:
 			break;
 		}
 		

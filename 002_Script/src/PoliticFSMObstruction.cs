@@ -32,12 +32,12 @@ public class PoliticFSMObstruction : PoliticFSMBase
 	private int wait(int signal)
 	{
 		switch (signal) {
-		case -3:
+		case FSMBase.Signal.Enter:
 			break;
-		case -2:
+		case FSMBase.Signal.Execute:
 			transition(scriptWait);
 			break;
-		case -1:
+		case FSMBase.Signal.Exit:
 			break;
 		}
 		return 0;
@@ -46,7 +46,7 @@ public class PoliticFSMObstruction : PoliticFSMBase
 	private int scriptWait(int signal)
     {
         switch (signal) {
-            case -3:
+            case FSMBase.Signal.Enter:
                 operator_.lockOperate();
 
                 // 村端末の撤去演出開始
@@ -61,12 +61,12 @@ public class PoliticFSMObstruction : PoliticFSMBase
 
 				Debug.Log("mission started! mission:" + defaultMissionCode);
                 break;
-            case -2:
+            case FSMBase.Signal.Execute:
 				if (isQuit_) {
 					Map.FSMUpdater.changeMode(PoliticFSMUpdater.Mode.Product);
 				}
                 break;
-            case -1:
+            case FSMBase.Signal.Exit:
                 endScript();
                 operator_.unlockOperate();
                 break;

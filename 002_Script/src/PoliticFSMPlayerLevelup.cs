@@ -34,10 +34,10 @@ public class PoliticFSMPlayerLevelup : PoliticFSMBase
     private int wait(int signal)
     {
         switch (signal) {
-		case -3:
+		case FSMBase.Signal.Enter:
 			operator_.lockOperate();
 			break;
-		case -2:
+		case FSMBase.Signal.Execute:
 			// Waits until no experience objects are left on screen and no building is frozen
 			// before playing the level-up scene.
 			if (null == creater_ || 0 < creater_.ExpObjectNum || Map.BuildingList.getFreezingBuildingCount() != 0) {
@@ -46,7 +46,7 @@ public class PoliticFSMPlayerLevelup : PoliticFSMBase
 
 			transition(levelup);
 			break;
-		case -1:
+		case FSMBase.Signal.Exit:
 			operator_.unlockOperate();
 			break;
         }
@@ -91,7 +91,7 @@ public class PoliticFSMPlayerLevelup : PoliticFSMBase
     private int levelup(int signal)
     {
         switch (signal) {
-            case -3:
+            case FSMBase.Signal.Enter:
                 operator_.lockOperate();
 				Map.BuildingList.allResetNowIcon();
 
@@ -104,7 +104,7 @@ public class PoliticFSMPlayerLevelup : PoliticFSMBase
 				}
 				startScript("scr2_000002_01", null, () => isQuit_ = true);
                 break;
-            case -2:
+            case FSMBase.Signal.Execute:
                 if (isQuit_) {
 					isQuit_ = false;
 
@@ -123,7 +123,7 @@ public class PoliticFSMPlayerLevelup : PoliticFSMBase
                 }
 
                 break;
-            case -1:
+            case FSMBase.Signal.Exit:
                 endScript();
                 operator_.unlockOperate();
                 break;
@@ -138,7 +138,7 @@ public class PoliticFSMPlayerLevelup : PoliticFSMBase
     private int updateMap(int signal)
     {
         switch (signal) {
-			case -3:
+			case FSMBase.Signal.Enter:
 				operator_.lockOperate();
 
 				// フェード
@@ -160,7 +160,7 @@ public class PoliticFSMPlayerLevelup : PoliticFSMBase
 				}
 
                 break;
-			case -2:
+			case FSMBase.Signal.Execute:
 				if (isQuit_) {
 					ServiceLocator<Fader>.Instance.play(0f, 0.5f);
 
@@ -172,7 +172,7 @@ public class PoliticFSMPlayerLevelup : PoliticFSMBase
 				}
 
 				break;
-			case -1:
+			case FSMBase.Signal.Exit:
 				operator_.unlockOperate();
 				break;
         }
