@@ -54,7 +54,7 @@ public class PoliticFSMInventory : PoliticFSMBase
 	}
 
     /// <summary>
-    /// Menu state. Signal -3 runs on entry, -2 on each update and -1 on exit, as every state in
+    /// Menu state. Signal Enter runs on entry, Execute on each update and Exit on exit, as every state in
     /// these files handles them; entry saves the swipe setting that exit restores.
     /// </summary>
     private int menuWait(int signal)
@@ -73,7 +73,7 @@ public class PoliticFSMInventory : PoliticFSMBase
             hash.Add("filterIndex", filterIndex_);
             ServiceLocator<WindowController>.Instance.setMaskCamera(WindowController.WindowMaskCamera.uiCamera);
             // The close callback is the only place that sets isWindowClosed_, selectId_ and
-            // filterIndex_, so the -2 branch waits for it before acting.
+            // filterIndex_, so the Execute branch waits for it before acting.
             ServiceLocator<WindowController>.Instance.create("InventoryWindow", "Inventory", hash, true, false, false, windowClosedCallback);
 
             operator_.SelectBuilding = null;

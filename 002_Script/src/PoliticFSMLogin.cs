@@ -46,7 +46,7 @@ public class PoliticFSMLogin : PoliticFSMBase
 		switch (signal) {
 		case FSMBase.Signal.Enter:
 			isQuit_ = false;
-			// isQuit_ is set only when the login stamp response arrives; until then the -2 branch
+			// isQuit_ is set only when the login stamp response arrives; until then the Execute branch
 			// does nothing.
 			ServiceLocator<RpcQueue>.Instance.reliable(delegate(object sender){
 				WebApiClient client = (WebApiClient)sender;
