@@ -28,20 +28,20 @@ public class PoliticFSMEventBattleEntry : PoliticFSMBase
 		case FSMBase.Signal.Enter:
 		{
 			this.operator_.lockOperate();
-			string str = "scr2_000008_02";
+			string scriptCode = "scr2_000008_02";
 			// Occupation-category buildings get their own script variant. SelectBuilding is
 			// dereferenced here, so it must be non-null on entry.
 			if (this.operator_.SelectBuilding.IsCategoryOccupation)
 			{
-				str = "scr2_000009_02";
+				scriptCode = "scr2_000009_02";
 			}
-			// Only the script's quit callback sets this back to true, and the -2 poll waits on it.
+			// Only the script's quit callback sets this back to true, and the Execute poll waits on it.
 			this.isQuit_ = false;
-			this.startScript(str, null, delegate
+			this.startScript(scriptCode, null, delegate
 			{
 				this.isQuit_ = true;
 			});
-			Debug.Log("script started! file:" + str);
+			Debug.Log("script started! file:" + scriptCode);
 			break;
 		}
 		case FSMBase.Signal.Execute:
@@ -131,13 +131,13 @@ public class PoliticFSMEventBattleFirst : PoliticFSMBase
 		case FSMBase.Signal.Enter:
 		{
 			this.operator_.lockOperate();
-			string scriptCode_ = "scr2_000008_01";
+			string scriptCode = "scr2_000008_01";
 			this.isQuit_ = false;
-			this.startScript(scriptCode_, null, delegate
+			this.startScript(scriptCode, null, delegate
 			{
 				this.isQuit_ = true;
 			});
-			Debug.Log("script started! mission:" + scriptCode_);
+			Debug.Log("script started! mission:" + scriptCode);
 			break;
 		}
 		case FSMBase.Signal.Execute:
@@ -178,17 +178,17 @@ public class PoliticFSMEventBattleResolve : PoliticFSMBase
 		case FSMBase.Signal.Enter:
 		{
 			this.operator_.lockOperate();
-			string str = "scr2_000008_04";
+			string scriptCode = "scr2_000008_04";
 			if (this.operator_.SelectBuilding.IsCategoryOccupation)
 			{
-				str = "scr2_000009_04";
+				scriptCode = "scr2_000009_04";
 			}
 			this.isQuit_ = false;
-			this.startScript(str, null, delegate
+			this.startScript(scriptCode, null, delegate
 			{
 				this.isQuit_ = true;
 			});
-			Debug.Log("OutBreakResolve started! :" + str);
+			Debug.Log("OutBreakResolve started! :" + scriptCode);
 			break;
 		}
 		case FSMBase.Signal.Execute:
@@ -229,20 +229,20 @@ public class PoliticFSMEventBattleReward : PoliticFSMBase
 		case FSMBase.Signal.Enter:
 		{
 			this.operator_.lockOperate();
-			string scriptCode_ = "scr2_000008_03";
+			string scriptCode = "scr2_000008_03";
 			// Looks up the id stored by the entry state before the battle. If no building has that
 			// id, the default script plays.
 			PoliticBuilding building = this.Map.BuildingList.getBuilding(BattleOutBreakCache.getbuildingId());
 			if (null != building && building.IsCategoryOccupation)
 			{
-				scriptCode_ = "scr2_000009_03";
+				scriptCode = "scr2_000009_03";
 			}
 			this.isQuit_ = false;
-			this.startScript(scriptCode_, null, delegate
+			this.startScript(scriptCode, null, delegate
 			{
 				this.isQuit_ = true;
 			});
-			Debug.Log("script started! file:" + scriptCode_);
+			Debug.Log("script started! file:" + scriptCode);
 			break;
 		}
 		case FSMBase.Signal.Execute:
