@@ -21,16 +21,16 @@ public class MightOfNationSiegeResult : MonoBehaviour {
 			this.plate_.gameObject.active = true;
 			this.text_.gameObject.active = true;
 
-			var messageTable_ = Singleton<MessageTableAccessor>.Instance;
+			var messageTable = Singleton<MessageTableAccessor>.Instance;
 
 			// "won" picks the message variant by suffix, so 1 looks up "...VICTORY1".
 			var isWon = ( int )( double )param[ "won" ];
 
 			var opponents = SiegeResultRenderer.getCountrys( ( Hashtable )param[ "oppositions" ] );
 
-			var siegeResultText = string.Format( messageTable_.getMessage( "SIEGE_MSG_HTML_RESULT_VICTORY" + isWon.ToString() ), opponents );
+			var siegeResultText = string.Format( messageTable.getMessage( "SIEGE_MSG_HTML_RESULT_VICTORY" + isWon.ToString() ), opponents );
 
-			siegeResultText = string.Format( messageTable_.getMessage( "MIGHTOFNATION_MSG_SIEGE_RESULT_VICTORY" + isWon.ToString() ), siegeResultText );
+			siegeResultText = string.Format( messageTable.getMessage( "MIGHTOFNATION_MSG_SIEGE_RESULT_VICTORY" + isWon.ToString() ), siegeResultText );
 
 			// Strips the markup tags from the HTML message text, because the SpriteText shows it
 			// as plain text.
