@@ -310,14 +310,14 @@ public class PoliticEdictEnterMenu : MonoBehaviour
 	/// </summary>
 	private void loadIconFile()
 	{
-		EdictMissionTableAccessor edictMissonTable_ = Singleton<EdictMissionTableAccessor>.Instance;
-		if ( edictMissonTable_ == null )
+		EdictMissionTableAccessor edictMissionTable = Singleton<EdictMissionTableAccessor>.Instance;
+		if ( edictMissionTable == null )
 		{
 			return;
 		}
 
-		GameObject obj = SceneResources.load<GameObject>( "MissionEnterMenuIcon" );
-		if ( null == obj )
+		GameObject iconPrefab = SceneResources.load<GameObject>( "MissionEnterMenuIcon" );
+		if ( null == iconPrefab )
 		{
 			return;
 		}
@@ -325,21 +325,21 @@ public class PoliticEdictEnterMenu : MonoBehaviour
 		for ( int i = 0 ; i < plateMax_ ; ++i )
 		{
 			// 条件が読み切れていなかったら処理をスキップする
-			if ( !( edictMissonTable_.isEnableCondition( status_.MissionCode, i + 1 ) ) )
+			if ( !( edictMissionTable.isEnableCondition( status_.MissionCode, i + 1 ) ) )
 			{
 				continue;
 			}
 
-			string str = edictMissonTable_.getConditionDisplayIcon( status_.MissionCode, i + 1 );
+			string iconName = edictMissionTable.getConditionDisplayIcon( status_.MissionCode, i + 1 );
 
 			// A null icon or "none" leaves that plate without an icon.
-			if ( str == null || "none" == str )
+			if ( iconName == null || "none" == iconName )
 			{
 				continue;
 			}
 
 			Transform parent = transform.FindChild( "BaseMenu/" + ( i + 1 ).ToString( "D2" ) );
-			icon_[i] = Instantiate( obj ) as GameObject;
+			icon_[i] = Instantiate( iconPrefab ) as GameObject;
 			icon_[i].transform.parent = parent;
 			// A local z of -50 places the icon in front of its plate.
 			icon_[i].transform.localPosition = new Vector3( 0f, 0f, -50f );
@@ -349,7 +349,7 @@ public class PoliticEdictEnterMenu : MonoBehaviour
 			if ( null != spr )
 			{
 				// The icon name is played as an animation name on the sprite.
-				spr.PlayAnim( str );
+				spr.PlayAnim( iconName );
 			}
 		}
 	}
