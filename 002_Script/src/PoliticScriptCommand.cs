@@ -685,15 +685,15 @@ public class PoliticScriptCommand
 			yield break;
 		}
 
-		PoliticFriendMapRewardMenu	menu_ = new PoliticFriendMapRewardMenu();
-		if(menu_ == null)
+		PoliticFriendMapRewardMenu	menu = new PoliticFriendMapRewardMenu();
+		if(menu == null)
 		{
 			PoliticFriendMapRewardMenu.finish();
 			yield break;
 		}
 		// With no first-time reward, the menu is not shown and finish() still runs, as on every
 		// other exit.
-		bool isFirst = menu_.calcReward();
+		bool isFirst = menu.calcReward();
 		if(!isFirst)
 		{
 			PoliticFriendMapRewardMenu.finish();
@@ -707,7 +707,7 @@ public class PoliticScriptCommand
 			setVisibleMessageName(false);
 		}
 
-		GameObject go = menu_.createRewardMenu(msg0);
+		GameObject go = menu.createRewardMenu(msg0);
 		// The reward menu is reparented under the layout tree and placed at the shared menu panel
 		// position.
 		go.transform.parent = player_.Layouter.LayoutTree.transform;
@@ -744,13 +744,13 @@ public class PoliticScriptCommand
 			yield break;
 		}
 
-		PoliticErrantryRewardMenu	menu_ = new PoliticErrantryRewardMenu();
-		if(menu_ == null)
+		PoliticErrantryRewardMenu	menu = new PoliticErrantryRewardMenu();
+		if(menu == null)
 		{
 			PoliticErrantryRewardMenu.finish();
 			yield break;
 		}
-		menu_.calcReward();
+		menu.calcReward();
 
 		// ユーザーメッセージ停止
 		if(player_ != null && player_.Layouter != null)
@@ -759,7 +759,7 @@ public class PoliticScriptCommand
 			setVisibleMessageName(false);
 		}
 
-		GameObject go = menu_.createRewardMenu(msg0);
+		GameObject go = menu.createRewardMenu(msg0);
 		go.transform.parent = player_.Layouter.LayoutTree.transform;
 		go.transform.localPosition = menuPanelPos_s;
 
@@ -1383,8 +1383,8 @@ public class PoliticScriptCommand
 	/// </summary>
 	private IEnumerator waitResolveBuildingMenu()
 	{
-		bool isResult_ = false;
-		WindowController.WindowResult result_ = default(WindowController.WindowResult);
+		bool isResult = false;
+		WindowController.WindowResult windowResult = default(WindowController.WindowResult);
 
 		Hashtable messageHash = new Hashtable();
 		messageHash["DialogCode"] = "POLITIC_PUTIN_MSG_WARING_COMPLETE";
@@ -1393,17 +1393,17 @@ public class PoliticScriptCommand
 			MessageWindow.MessageWindowType.a,
 			messageHash, false, false, false,
 			delegate(WindowController.WindowResult result){
-				result_ = result;
-				isResult_ = true;
+				windowResult = result;
+				isResult = true;
 			});
 		ServiceLocator<SoundPlayer>.Instance.sePlay("se005");
-		while(!isResult_)
+		while(!isResult)
 		{
 			yield return 0;
 		}
 
 		// ここで操作
-		if(result_.id == WindowController.WindowResultId.ok)
+		if(windowResult.id == WindowController.WindowResultId.ok)
 		{
 			Debug.Log("ok");
 		}
@@ -1413,22 +1413,22 @@ public class PoliticScriptCommand
 			yield break;
 		}
 
-		isResult_ = false;
-		string errorSource_		= "pp";// モード文字列要素
-		PoliticCostEmptyMsg.ErrorType	errMess_	= PoliticCostEmptyMsg.ErrorType.Building;// エラーの具象要素
+		isResult = false;
+		string errorSource		= "pp";// モード文字列要素
+		PoliticCostEmptyMsg.ErrorType	errorType	= PoliticCostEmptyMsg.ErrorType.Building;// エラーの具象要素
 
 		PoliticCostEmptyMsg.costEmptyWindowFromResourceName(
-			errorSource_,
-			errMess_,
+			errorSource,
+			errorType,
 			delegate(WindowController.WindowResult result){
-							isResult_ = true;
+							isResult = true;
 				});
 		// This yields only once and does not wait for the window callback.
-		if(!isResult_)
+		if(!isResult)
 		{
 			yield return 0;
 		}
-		isResult_ = false;
+		isResult = false;
 
 		yield break;
 	}
@@ -1874,16 +1874,16 @@ public class PoliticScriptCommand
 	{
 		Debug.Log("resolve start!");
 
-		PoliticMap			map_			= PoliticMap.Instance;
+		PoliticMap			map			= PoliticMap.Instance;
 		PoliticBuilding		selectBuilding	= PoliticOperator.Instance.SelectBuilding;
-		string				buildingId_		= selectBuilding.buildingParameter.id_;
-		bool				isQuit_			= false;
+		string				buildingId		= selectBuilding.buildingParameter.id_;
+		bool				isQuit			= false;
 		
 		// 解体処理
 		ServiceLocator<RpcQueue>.Instance.reliable((object sender) => {
 			WebApiClient	client = (WebApiClient)sender;
 			client.resolveBuilding(
-				buildingId_,
+				buildingId,
 				(object result) => {
 					payOutResolveBuilding(selectBuilding);
 					
@@ -1899,8 +1899,8 @@ public class PoliticScriptCommand
 					{
 						// The grid cells are cleared before the building is removed from the list,
 						// while its GridPosition and GridSize are still readable.
-						map_.Fields.setChip(null, selectBuilding.GridPosition, selectBuilding.GridSize,	true);
-						map_.BuildingList.remove(selectBuilding);
+						map.Fields.setChip(null, selectBuilding.GridPosition, selectBuilding.GridSize,	true);
+						map.BuildingList.remove(selectBuilding);
 					}
 					else	// レベル変更成功の場合
 					{
@@ -1908,16 +1908,16 @@ public class PoliticScriptCommand
 					}
 
 					// 操作対象外し
-					map_.Operator.SelectBuilding = map_.Operator.PointingBuilding = null;
+					map.Operator.SelectBuilding = map.Operator.PointingBuilding = null;
 					
 					// 終了
-					isQuit_ = true;
+					isQuit = true;
 				}
 			);
 		});
 
 		// 終了判定
-		if(!isQuit_)
+		if(!isQuit)
 		{
 			// This yields a single frame and then ends, even if the RPC callback has not run yet.
 			yield return 0;
