@@ -123,15 +123,15 @@ public class PoliticWaterTradePlayerWindow : WindowBase
 		}
 
 		//下部案内表示
-		GameObject font18Base_;
+		GameObject fontPrefab;
 		if (ServiceLocator<Configs> .Instance.Layout == Configs.LayoutType.Low) {
-			font18Base_ = SceneResources.load<GameObject> ("font18");
+			fontPrefab = SceneResources.load<GameObject> ("font18");
 		} else {
-			font18Base_ = SceneResources.load<GameObject> ("font24");
+			fontPrefab = SceneResources.load<GameObject> ("font24");
 		}
 
-		if (null != font18Base_) {
-			GameObject civilizationInfomation = Instantiate (font18Base_) as GameObject;
+		if (null != fontPrefab) {
+			GameObject civilizationInfomation = Instantiate (fontPrefab) as GameObject;
 			civilizationInfomation.transform.parent = this.gameObject.transform;
 			civilizationInfomation.transform.localPosition = new Vector3 (0, (float)infoY_, -2);
 
