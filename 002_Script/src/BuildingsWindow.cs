@@ -66,8 +66,8 @@ public class BuildingsWindow : WindowBase {
 	private void Start() {
 		UnityEngine.Camera cameraObj = ServiceLocator<GloabalObjectRead>.Instance.WinCameraObject.GetComponent<UnityEngine.Camera>();
 		// FindChild throws a null reference if no "Page" child exists.
-		UnityEngine.Transform obj_ = transform.FindChild ("Page");
-		EZScreenPlacement screen = obj_.GetComponent<EZScreenPlacement>();
+		UnityEngine.Transform page = transform.FindChild ("Page");
+		EZScreenPlacement screen = page.GetComponent<EZScreenPlacement>();
 		screen.SetCamera( cameraObj );
 	}
 

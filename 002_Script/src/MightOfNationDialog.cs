@@ -110,8 +110,8 @@ public class MightOfNationDialog : WindowBase {
 			maxValue_,
 		};
 
-		CountryRankTableAccessor countryRankAccessor_ = Singleton<CountryRankTableAccessor>.Instance;
-		VsBattleRankBonusTableAccessor battleBonusAccessor_ = Singleton<VsBattleRankBonusTableAccessor>.Instance;
+		CountryRankTableAccessor countryRankAccessor = Singleton<CountryRankTableAccessor>.Instance;
+		VsBattleRankBonusTableAccessor battleBonusAccessor = Singleton<VsBattleRankBonusTableAccessor>.Instance;
 
 		// Zero leaves the prefix empty, so no change shows as "0".
 		string diffStr = string.Empty;
@@ -124,30 +124,30 @@ public class MightOfNationDialog : WindowBase {
 			// "--12".
 			diffStr = "-";
 		}
-		MessageTableAccessor msgTblAccessor_ = Singleton<MessageTableAccessor>.Instance;
+		MessageTableAccessor msgTblAccessor = Singleton<MessageTableAccessor>.Instance;
 		// A negative rank value means no rank and shows "-" instead of a number. Values are
 		// truncated toward zero by the int cast.
 		string[] strs = {
-			msgTblAccessor_.getMessage( "MIGHTOFNATION_MSG_INFORMATION_TITLE" ),
-			msgTblAccessor_.getMessage( "MIGHTOFNATION_MSG_LAST_WEEK_RANKING" ),
-			string.Format( msgTblAccessor_.getMessage( "MIGHTOFNATION_MSG_RANKING_NUMBER" ), ( double )dedicationRank[ "prev" ] < 0 ? "-" : ( ( int )( double )dedicationRank[ "prev" ] ).ToString() ),
-			string.Format( msgTblAccessor_.getMessage( "MIGHTOFNATION_MSG_PLAYER_RANK" ), countryRankAccessor_.getName( ( string )table[ "rank" ] ) ),
-			countryRankAccessor_.getDesc( ( string )table[ "rank" ] ),
-			msgTblAccessor_.getMessage( "MIGHTOFNATION_MSG_LAST_DAY_RANKING" ),
-			string.Format( msgTblAccessor_.getMessage( "MIGHTOFNATION_MSG_RANKING_NUMBER" ), ( double )battleRank[ "prev" ] < 0 ? "-" : ( ( int )( double )battleRank[ "prev" ] ).ToString() ),
-			string.Format( msgTblAccessor_.getMessage( "MIGHTOFNATION_MSG_NOW_RANKING_NUMBER" ), ( double )battleRank[ "current" ] < 0 ? "-" : ( ( int )( double )battleRank[ "current" ] ).ToString() ),
-			( double )battleRank[ "current" ] < 0 ? "-" : battleBonusAccessor_.getDesc( ( ( int )( double )battleRank[ "current" ] ).ToString() ),
-			msgTblAccessor_.getMessage( "MIGHTOFNATION_MSG_INFORMATION_COUNTRY_RANK_NAME" ),
-			string.Format( msgTblAccessor_.getMessage( "MIGHTOFNATION_MSG_INFORMATION_COUNTRY_RANK_VALUE" ), ( double )nationalRank[ "current" ] < 0 ? "-" : ( ( int )( double )nationalRank[ "current" ] ).ToString() ),
-			msgTblAccessor_.getMessage( "MIGHTOFNATION_MSG_INFORMATION_PLAYER_RANK_NAME" ),
-			string.Format( msgTblAccessor_.getMessage( "MIGHTOFNATION_MSG_INFORMATION_PLAYER_RANK_VALUE" ), ( double )dedicationRank[ "current" ] < 0 ? "-" : ( ( int )( double )dedicationRank[ "current" ] ).ToString() ),
-			msgTblAccessor_.getMessage( "MIGHTOFNATION_MSG_INFORMATION_VALUE_NAME" ),
+			msgTblAccessor.getMessage( "MIGHTOFNATION_MSG_INFORMATION_TITLE" ),
+			msgTblAccessor.getMessage( "MIGHTOFNATION_MSG_LAST_WEEK_RANKING" ),
+			string.Format( msgTblAccessor.getMessage( "MIGHTOFNATION_MSG_RANKING_NUMBER" ), ( double )dedicationRank[ "prev" ] < 0 ? "-" : ( ( int )( double )dedicationRank[ "prev" ] ).ToString() ),
+			string.Format( msgTblAccessor.getMessage( "MIGHTOFNATION_MSG_PLAYER_RANK" ), countryRankAccessor.getName( ( string )table[ "rank" ] ) ),
+			countryRankAccessor.getDesc( ( string )table[ "rank" ] ),
+			msgTblAccessor.getMessage( "MIGHTOFNATION_MSG_LAST_DAY_RANKING" ),
+			string.Format( msgTblAccessor.getMessage( "MIGHTOFNATION_MSG_RANKING_NUMBER" ), ( double )battleRank[ "prev" ] < 0 ? "-" : ( ( int )( double )battleRank[ "prev" ] ).ToString() ),
+			string.Format( msgTblAccessor.getMessage( "MIGHTOFNATION_MSG_NOW_RANKING_NUMBER" ), ( double )battleRank[ "current" ] < 0 ? "-" : ( ( int )( double )battleRank[ "current" ] ).ToString() ),
+			( double )battleRank[ "current" ] < 0 ? "-" : battleBonusAccessor.getDesc( ( ( int )( double )battleRank[ "current" ] ).ToString() ),
+			msgTblAccessor.getMessage( "MIGHTOFNATION_MSG_INFORMATION_COUNTRY_RANK_NAME" ),
+			string.Format( msgTblAccessor.getMessage( "MIGHTOFNATION_MSG_INFORMATION_COUNTRY_RANK_VALUE" ), ( double )nationalRank[ "current" ] < 0 ? "-" : ( ( int )( double )nationalRank[ "current" ] ).ToString() ),
+			msgTblAccessor.getMessage( "MIGHTOFNATION_MSG_INFORMATION_PLAYER_RANK_NAME" ),
+			string.Format( msgTblAccessor.getMessage( "MIGHTOFNATION_MSG_INFORMATION_PLAYER_RANK_VALUE" ), ( double )dedicationRank[ "current" ] < 0 ? "-" : ( ( int )( double )dedicationRank[ "current" ] ).ToString() ),
+			msgTblAccessor.getMessage( "MIGHTOFNATION_MSG_INFORMATION_VALUE_NAME" ),
 			( ( int )( double )table[ "nationalPower" ] ).ToString(),
-			msgTblAccessor_.getMessage( "MIGHTOFNATION_MSG_INFORMATION_CONTRIBUTION_NAME" ),
+			msgTblAccessor.getMessage( "MIGHTOFNATION_MSG_INFORMATION_CONTRIBUTION_NAME" ),
 			( ( int )( double )table[ "dedication" ] ).ToString(),
-			msgTblAccessor_.getMessage( "MIGHTOFNATION_MSG_INFORMATION_DIFF_NAME" ),
+			msgTblAccessor.getMessage( "MIGHTOFNATION_MSG_INFORMATION_DIFF_NAME" ),
 			diffStr + ( ( int )diff ).ToString(),
-			msgTblAccessor_.getMessage( "MIGHTOFNATION_MSG_INFORMATION_MAX_CONTRIBUTION_NAME" ),
+			msgTblAccessor.getMessage( "MIGHTOFNATION_MSG_INFORMATION_MAX_CONTRIBUTION_NAME" ),
 			( ( int )( double )table[ "kokudaka" ] * 10 ).ToString(),
 		};
 

@@ -526,38 +526,38 @@ public class PoliticFSMConstruction : PoliticFSMBase
 	/// </summary>
 	public void setSerialSelectBuilding( string draftTypeId, string buildingTypeId, HashSet<Vector2> gridPosList, string uniqueId )
 	{
-		System.Collections.Hashtable serialList_ = new System.Collections.Hashtable();
-		serialList_.Clear();
+		System.Collections.Hashtable serialList = new System.Collections.Hashtable();
+		serialList.Clear();
 
-		System.Collections.ArrayList coordsList_ = new System.Collections.ArrayList();
-		coordsList_.Clear();
+		System.Collections.ArrayList coordsList = new System.Collections.ArrayList();
+		coordsList.Clear();
 
 		foreach( Vector2 gridPos in gridPosList ) {
 
 			System.Collections.ArrayList tempCoord = new System.Collections.ArrayList();
 			tempCoord.Add( gridPos.x );
 			tempCoord.Add( gridPos.y );
-			coordsList_.Add( tempCoord );
+			coordsList.Add( tempCoord );
 
 			PoliticBuilding tempBuilding = buildingList_.createMenuBuilding( null, buildingTypeId, gridPos );
 			tempBuilding.IsEnableScaffold = Map.DraftTable.isImmediateBuild( draftTypeId_ ) ? false : true;
 			tempBuilding.beginWaitingIcon();
 
-			string key_ = "x:" + gridPos.x.ToString() + "y:" + gridPos.y.ToString();
-			serialList_.Add( key_, tempBuilding );
+			string key = "x:" + gridPos.x.ToString() + "y:" + gridPos.y.ToString();
+			serialList.Add( key, tempBuilding );
 
 			Map.Fields.setChipDummy( buildingTypeId, gridPos );
 		}		
 		
 		ServiceLocator<RpcQueue>.Instance.reliable( ( sender ) => {
-			WebApiClient client_ = (WebApiClient)sender;
-			client_.submitBulkBuildAndComplete(draftTypeId, coordsList_, ( result ) => {
+			WebApiClient client = (WebApiClient)sender;
+			client.submitBulkBuildAndComplete(draftTypeId, coordsList, ( result ) => {
 
-				System.Collections.Hashtable hash_ = (System.Collections.Hashtable)result;
-				UserStatus.updateKokudaka( hash_ );
-				System.Collections.Hashtable buildingTable = (System.Collections.Hashtable)hash_[ "buildings" ];
-				System.Collections.Hashtable autoProduceTable = (System.Collections.Hashtable)hash_[ "autoProducings" ];
-				System.Collections.Hashtable originCoordTable = (System.Collections.Hashtable)hash_[ "originCoords" ];
+				System.Collections.Hashtable hash = (System.Collections.Hashtable)result;
+				UserStatus.updateKokudaka( hash );
+				System.Collections.Hashtable buildingTable = (System.Collections.Hashtable)hash[ "buildings" ];
+				System.Collections.Hashtable autoProduceTable = (System.Collections.Hashtable)hash[ "autoProducings" ];
+				System.Collections.Hashtable originCoordTable = (System.Collections.Hashtable)hash[ "originCoords" ];
 
 				if ( ( null == buildingTable ) || ( null == autoProduceTable ) ) {
 					Debug.LogError( "buildingTable or autoProduceTable == null" );
@@ -574,9 +574,9 @@ public class PoliticFSMConstruction : PoliticFSMBase
 						string tempCoordStr = "x:" + tempCoordX.ToString() + "y:" + tempCoordY.ToString();
 				
 						// Buildings whose origin cell was not sent from this client are skipped.
-						if ( !serialList_.ContainsKey( tempCoordStr ) ) { continue; }
+						if ( !serialList.ContainsKey( tempCoordStr ) ) { continue; }
 
-						PoliticBuilding tempBuilding = (PoliticBuilding)serialList_[ tempCoordStr ];
+						PoliticBuilding tempBuilding = (PoliticBuilding)serialList[ tempCoordStr ];
 						tempBuilding.endWaitingIcon(()=>{});
 						
 						System.Collections.Hashtable tableParam = (System.Collections.Hashtable)buildingTable[ buildingId ];
@@ -592,12 +592,12 @@ public class PoliticFSMConstruction : PoliticFSMBase
 						b.changeColor( new Color( 1f, 1f, 1f, 1f ), 0 );
 						// Matched cells are removed from the table, so the loop below only clears
 						// the icons of cells the server did not return.
-						serialList_.Remove( tempCoordStr );
+						serialList.Remove( tempCoordStr );
 					}
-					foreach( PoliticBuilding building_ in serialList_.Values ) {
-						building_.endWaitingIcon( () => { } );
+					foreach( PoliticBuilding building in serialList.Values ) {
+						building.endWaitingIcon( () => { } );
 					}
-					serialList_.Clear();
+					serialList.Clear();
 				}
 			});
 		});

@@ -51,16 +51,16 @@ public class PoliticFSMConstructionMenu : PoliticFSMBase
 
 			ServiceLocator<RpcQueue>.Instance.reliable( ( sender ) => {
 
-				WebApiClient client_ = ( WebApiClient )sender;
-				client_.getMapDrafts( ( result ) => {
+				WebApiClient client = ( WebApiClient )sender;
+				client.getMapDrafts( ( result ) => {
 
-					System.Collections.Hashtable hash_ = ( System.Collections.Hashtable )result;
+					System.Collections.Hashtable hash = ( System.Collections.Hashtable )result;
 
-					Singleton<UserStatus>.Instance.setDraftInfo( hash_ );
+					Singleton<UserStatus>.Instance.setDraftInfo( hash );
 
 					System.Collections.Hashtable param = new System.Collections.Hashtable(); 
 					param.Add( "mapId", Map.MapInfo.MapId ); 
-					param.Add( "buildItems", hash_ ); 
+					param.Add( "buildItems", hash ); 
 
 					ServiceLocator<WindowController>.Instance.setMaskCamera( WindowController.WindowMaskCamera.uiCamera );
 					ServiceLocator<WindowController>.Instance.create( "BuildingWindow", "Building", param, true, false, false, buildingWindowCallback );
@@ -115,8 +115,8 @@ public class PoliticFSMConstructionMenu : PoliticFSMBase
 
 			isClosed_ = false;
 
-			UserStatus userStatus_ = Singleton<UserStatus>.Instance;
-			if ( userStatus_.getActionPointValue( UserStatus.politicActionPointkeyName_g ) == 0 ) {
+			UserStatus userStatus = Singleton<UserStatus>.Instance;
+			if ( userStatus.getActionPointValue( UserStatus.politicActionPointkeyName_g ) == 0 ) {
 				
 				PoliticCostEmptyMsg.costEmptyWindowFromResourceName( "pp", PoliticCostEmptyMsg.ErrorType.Building, ( result ) => {
 					isClosed_ = true;

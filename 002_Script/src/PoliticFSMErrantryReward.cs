@@ -116,8 +116,8 @@ public class PoliticFSMErrantryReward : PoliticFSMBase
 			isQuit_ = false;
 			Debug.Log("recieve errantry WEB API");
 			ServiceLocator<RpcQueue>.Instance.reliable( ( sender ) => {
-				WebApiClient client_ = (WebApiClient)sender;
-				client_.recieveErrantry( MapId, ( result ) => {
+				WebApiClient client = (WebApiClient)sender;
+				client.recieveErrantry( MapId, ( result ) => {
 			
 					// The catalog sheet has to be loaded before the reward totals are built and
 					// the travel state is reset.

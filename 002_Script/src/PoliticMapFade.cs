@@ -197,8 +197,8 @@ public class PoliticMapFade : MonoBehaviour {
 		// filterScale_.z 100.5 the result is about 1.0 world unit.
 		float sizeZ = ( cam_.orthographicSize * 2.0f / cam_.pixelHeight) * filterScale_.z;
 		Vector3 newScale = new Vector3 ( sizeX, 1.0f, sizeZ );
-		Vector3 currentScale_ = transform.localScale;
-		float dist = Vector3.Distance (currentScale_, newScale);
+		Vector3 currentScale = transform.localScale;
+		float dist = Vector3.Distance (currentScale, newScale);
 		// The scale is written only when it has really changed, so an unchanged size does not
 		// touch the transform each frame.
 		if ( dist > 0.0001f ) {

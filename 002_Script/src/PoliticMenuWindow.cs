@@ -108,7 +108,7 @@ public class PoliticMenuWindow : WindowBase
     public void Init( PoliticMap map, PoliticBuilding building )
     {
         // The z of the menu is kept so that only x and y come from the screen-to-world conversion.
-        float tmpZ_ = transform.position.z;
+        float menuZ = transform.position.z;
         mapCamera_ = map.mapCamera_;
         Camera baseCamera = ServiceLocator<GloabalObjectRead>.Instance.WinCameraObject.camera;
         UnityEngine.Camera camera = ( ( MonoBehaviour ) mapCamera_ ).camera;
@@ -143,7 +143,7 @@ public class PoliticMenuWindow : WindowBase
         // The screen point from the map camera is turned back into world space with the window
         // camera, so the menu sits over the building on screen.
         Vector3 windowPos = baseCamera.ScreenToWorldPoint( screenPos );
-        windowPos.z = tmpZ_;
+        windowPos.z = menuZ;
         transform.position = windowPos;
         building_ = building;
 

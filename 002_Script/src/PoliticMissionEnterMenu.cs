@@ -224,8 +224,8 @@ public class PoliticMissionEnterMenu : MonoBehaviour
 	// アイコンファイルを読み込む
 	private void loadIconFile()
 	{
-		PoliticMissionTableAccessor table_ = manager_.MissionTable;
-		if(table_ == null)
+		PoliticMissionTableAccessor missionTable = manager_.MissionTable;
+		if(missionTable == null)
 		{
 			return;
 		}
@@ -240,11 +240,11 @@ public class PoliticMissionEnterMenu : MonoBehaviour
 		for(int inLoop =0; inLoop < plateMax_; inLoop++)
 		{
 			// Condition numbers in the table are 1-based, while plate indexes are 0-based.
-			if(table_.IsEnableCondition(status_.MissionCode, inLoop + 1) == false)
+			if(missionTable.IsEnableCondition(status_.MissionCode, inLoop + 1) == false)
 			{
 				continue;
 			}
-			string iconCode = table_.getConditionDisplayIcon(status_.MissionCode, inLoop + 1);
+			string iconCode = missionTable.getConditionDisplayIcon(status_.MissionCode, inLoop + 1);
 			// The icon code "none" means the plate shows no icon.
 			if((iconCode == null) || (iconCode == "none"))
 			{

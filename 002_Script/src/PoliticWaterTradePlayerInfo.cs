@@ -128,14 +128,14 @@ public class PoliticWaterTradePlayerInfo : MonoBehaviour
 
 	public void startupMyProfile()
 	{
-		PoliticDeckTableAccessor	deckTable_		= Singleton<PoliticDeckTableAccessor>.Instance;
-		UserStatus					userStatus_		= Singleton<UserStatus>.Instance;
+		PoliticDeckTableAccessor	deckTable		= Singleton<PoliticDeckTableAccessor>.Instance;
+		UserStatus					userStatus		= Singleton<UserStatus>.Instance;
 
-		name_			= userStatus_.Entry.userName_;
+		name_			= userStatus.Entry.userName_;
 		// Reads deck 2, slot "4", for the player's own profile.
-		charaId_		= deckTable_.getBaseId	(2, "4");
-		charaGrade_		= deckTable_.getGrade	(2, "4");
-		intelligence_	= deckTable_.getParamInt(2, "4");
+		charaId_		= deckTable.getBaseId	(2, "4");
+		charaGrade_		= deckTable.getGrade	(2, "4");
+		intelligence_	= deckTable.getParamInt(2, "4");
 
 		startup();
 	}

@@ -149,12 +149,12 @@ namespace PoliticBuildingState
 					}
 				default:
 					{
-						var itemTable_ = Singleton<ItemsTableAccessor>.Instance;
-						var category = itemTable_.getCategory(id);
+						var itemTable = Singleton<ItemsTableAccessor>.Instance;
+						var category = itemTable.getCategory(id);
 						type = categoryType(category, id);
 
 						if (type == ResourceType.Tactics) {
-							var taticsId = itemTable_.getParameterId(id);
+							var taticsId = itemTable.getParameterId(id);
 							rare = Singleton<TacticsTableAccessor>.Instance.getRarity(taticsId);
 						}
 						break;
