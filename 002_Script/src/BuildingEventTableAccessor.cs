@@ -134,15 +134,15 @@ public class BuildingEventTableAccessor : TableAccessorCore
 			return 0;
 		}
 
-		int num = 0;
+		int remainCount = 0;
 
 		ArrayList costAmounts = (ArrayList)h["costAmount"];
 		for (int i = 0; i < costAmounts.Count; ++i)
 		{
-			num += (int)(double)costAmounts[i];
+			remainCount += (int)(double)costAmounts[i];
 		}
 
-		return num;
+		return remainCount;
 	}
 
 	/// <summary>

@@ -155,9 +155,9 @@ public class BuildingsDetailWindow : WindowBase {
     private int resource(Transform parent, float x, float offx, float y, float offy) {
         BuildingsTableAccessor accessor = Singleton<BuildingsTableAccessor>.Instance;
         BuildingsTableAccessor.ProduceCost? dataOpt = accessor.getProduceCost(itemObj_.BuildingTypeId);
-        int num = 0;
+        int iconCount = 0;
         if (dataOpt.HasValue) {
-            num = dataOpt.Value.num;
+            iconCount = dataOpt.Value.num;
             for (int i=0; i<dataOpt.Value.num; i++) {
                 // Cost amounts are stored as boxed doubles, so they are unboxed to double before
                 // the int cast.
@@ -172,7 +172,7 @@ public class BuildingsDetailWindow : WindowBase {
                 item.setIcon(key);
             }
         }
-        return num;
+        return iconCount;
     }
 
     // 生産する物資の説明。
@@ -225,10 +225,10 @@ public class BuildingsDetailWindow : WindowBase {
 	 
         UserStatus userStatus = Singleton<UserStatus>.Instance;
         int cnt = 1;
-        int num = 0;
+        int iconCount = 0;
         bool isCastle = produceCostResourceCastle(parent, x, y, rewardId);
         if (!isCastle) {
-            ArrayList result = new ArrayList();
+            ArrayList shownKeys = new ArrayList();
             // Reads at most reward rows 1 and 2, stopping at the first row whose item is not an
             // "item" id.
             for (int i=0; i<2; i++) {   // productsに依存した処理
@@ -240,7 +240,7 @@ public class BuildingsDetailWindow : WindowBase {
                     bool found = true;
                     // found is true when the key is not yet shown, so a repeated resource key is
                     // not drawn twice.
-                    foreach (string s in result) {
+                    foreach (string s in shownKeys) {
                         if (s == key) {
                             found = false;
                             break;
@@ -248,7 +248,7 @@ public class BuildingsDetailWindow : WindowBase {
                     }
                     int amount = -1;
                     if (found) {
-                        result.Add(key);
+                        shownKeys.Add(key);
                         // Rewards of "item15_" items show the item's damage value in place of the
                         // reward count.
                         if (reward.itemId.StartsWith("item15_")) {
@@ -266,15 +266,15 @@ public class BuildingsDetailWindow : WindowBase {
                         
                         item.Amount = amount;
                         item.setIcon(key);
-                        num++;
+                        iconCount++;
                     }
                 }
                 cnt++;               
             }
         }
         // A castle always reports exactly one icon, the tactics reward.
-        if (isCastle) num = 1;
-        return num;
+        if (isCastle) iconCount = 1;
+        return iconCount;
     }
     
     /// <summary>
@@ -310,7 +310,7 @@ public class BuildingsDetailWindow : WindowBase {
         if (!dataOpt.HasValue) {
             return 0;
         }
-        int num = 0;
+        int iconCount = 0;
         UserStatus userStatus = Singleton<UserStatus>.Instance;
         for (int i=0; i<dataOpt.Value.num; i++) {
             int amount = (int)(double)dataOpt.Value.costAmount[i];
@@ -322,9 +322,9 @@ public class BuildingsDetailWindow : WindowBase {
             
             item.Amount = amount;
             item.setIcon(key);
-            num++;
+            iconCount++;
         }
-        return num;
+        return iconCount;
     }
     
     private void loadIcon(AsyncLoadSprite sp, string iconName, int grade) {

@@ -185,7 +185,7 @@ public class BuildingsItem : ShopItem
     //既に領地に同じ拠点施設があるかどうか
     bool checkCastle ()
     {
-        Boolean flag = false;
+        Boolean exists = false;
         //カテゴリーの取得
         BuildingCategory cateType = Singleton<BuildingsTableAccessor>.Instance.getCategoryType(itemObj_.BuildingTypeId);
         // Castle and trader are limited to one each in the territory; other categories always
@@ -194,14 +194,14 @@ public class BuildingsItem : ShopItem
         {
             PoliticMap map = PoliticMap.Instance;
             PoliticBuildingList buildingList = map.BuildingList;
-            flag = buildingList.IsExistBuildingCategory(BuildingCategory.castle);
+            exists = buildingList.IsExistBuildingCategory(BuildingCategory.castle);
         } else if (cateType == BuildingCategory.trader)
         {
             PoliticMap map = PoliticMap.Instance;
             PoliticBuildingList buildingList = map.BuildingList;
-            flag = buildingList.IsExistBuildingCategory(BuildingCategory.trader);
+            exists = buildingList.IsExistBuildingCategory(BuildingCategory.trader);
         }
-        return flag;
+        return exists;
     }
     // 建物詳細画面からの呼び戻し
     private void detailWindowCallback (WindowController.WindowResult winResult)

@@ -292,14 +292,14 @@ public class BuildingsTableAccessor : TableAccessorCore
     //リソースを必要としないカテゴリか
     public Boolean isNoResourceBuilding(String buildingTypeId)
     {
-        Boolean flag = false;
+        Boolean noResource = false;
         BuildingCategory type = getCategoryType(buildingTypeId);
         // Moat, road and disposable are the only categories treated as needing no resources.
         if ((type == BuildingCategory.moat)||(type == BuildingCategory.road) || (type == BuildingCategory.disposable))
         {
-            flag = true;
+            noResource = true;
         }
-        return flag;
+        return noResource;
     }
 
     public Vector2 getSize(String key)

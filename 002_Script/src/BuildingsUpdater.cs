@@ -103,7 +103,7 @@ public class BuildingsUpdater {
 
 	// ページ毎の情報の更新.
 	public int update( PageObject pageObj ) {
-		int num = 0;
+		int itemCount = 0;
 		int cnt = 0;
 		int cntU = 0;
 		bool shadowHide = false;
@@ -135,10 +135,10 @@ public class BuildingsUpdater {
 					shadowHide = true;
 				}
 			}
-			++num;
+			++itemCount;
 		}
 		// The window keeps this count to decide whether old items need a "deleteItem" broadcast.
-		return num;
+		return itemCount;
 	}
 
 	// 分類の切り替え.

@@ -1091,9 +1091,9 @@ public class PoliticFSMProduct : PoliticFSMBase
 				isQuit_	= false;
 				ArrayList	buildingList = new ArrayList();
 				ArrayList productList = new ArrayList();
-				int num = selectProduceList_.Count;
+				int produceCount = selectProduceList_.Count;
 
-				for(int i = 0; i < num; ++i) {
+				for(int i = 0; i < produceCount; ++i) {
 					var building = (PoliticBuilding)selectProduceList_[i];
 					buildingList.Add(int.Parse( building.BuildingId ) );
 					productList.Add(building.calcProductCode( lastProduce_ ) );

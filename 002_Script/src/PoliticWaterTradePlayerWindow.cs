@@ -215,9 +215,9 @@ public class PoliticWaterTradePlayerWindow : WindowBase
 		}
 	
 		// Takes min(count, 4); with no friends playList_ ends up empty.
-		int num = keyList.Count < 4? keyList.Count: 4;
+		int playCount = keyList.Count < 4? keyList.Count: 4;
 		playList_.Clear ();
-		for (int i = 0; i < num; i++) {
+		for (int i = 0; i < playCount; i++) {
 			// Random.value lies in [0,1], so the rounded index stays in 0..Count-1. Example: 3
 			// keys and value 0.8 give round(1.6) = 2.
 			int index = (int)Mathf.Round ((keyList.Count - 1) * UnityEngine.Random.value);
