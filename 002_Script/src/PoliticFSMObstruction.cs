@@ -128,7 +128,7 @@ public class PoliticFSMObstruction : PoliticFSMBase
 		Hashtable table = beta.getCost(eventId);
 
 		// コストから資源を取得するループ
-		string text = string.Empty;
+		string costText = string.Empty;
 		foreach (DictionaryEntry entry in table) {
 			string itemId = (string)entry.Key;
 			int value = (int)entry.Value;
@@ -136,11 +136,11 @@ public class PoliticFSMObstruction : PoliticFSMBase
 			// 行動力以外ならば、名前と値を追加
 			if (itemId != messagePP_) {
                 string name = Singleton<ItemsTableAccessor>.Instance.getName(itemId);
-				text += " " + name + " " + value.ToString();
+				costText += " " + name + " " + value.ToString();
 			}
 		}
 
-		return text;
+		return costText;
 	}
 
 	/// <summary>

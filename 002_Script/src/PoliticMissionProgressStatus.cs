@@ -661,8 +661,8 @@ public class PoliticMissionProgressStatus : PoliticMissionProgressStatusBase
 				
 				// The amount is stored as a double and truncated. It is subtracted by adding a
 				// negative value.
-				int num = (int)(double)args[j];
-				status.addResourceValue(itemId, -num);
+				int amount = (int)(double)args[j];
+				status.addResourceValue(itemId, -amount);
 			}
 		}
 	}
