@@ -82,10 +82,10 @@ public class PoliticMissionProgressList :
 	private Hashtable					storyQuestComleteFlags_;				// 銀河戦史進捗情報
 
 	private ArrayList					missionList_		= new ArrayList();
-	private ArrayList					statusList2_		= new ArrayList();
+	private ArrayList					requestStatusList_		= new ArrayList();
 
-	private ArrayList					missionList3_		= new ArrayList();	// 勅諚
-	private ArrayList					statusList3_		= new ArrayList();	// 勅諚
+	private ArrayList					edictMissionList_		= new ArrayList();	// 勅諚
+	private ArrayList					edictStatusList_		= new ArrayList();	// 勅諚
 
 
 	#region for Errantry
@@ -1288,13 +1288,13 @@ public class PoliticMissionProgressList :
 		bool	isFinish = false;
 
 		missionList_.Clear();
-		statusList2_.Clear();
+		requestStatusList_.Clear();
 		for ( int i = 0; i < checkList_.Count; ++i ) {
 			PoliticMissionProgressStatus	missionProgress = checkList_[ i ];
 			if ( missionProgress.IsUpdate ) {
 				Debug.Log( missionProgress.MissionCode + ":" + missionProgress.getPoMissionString(  missionProgress.RequestStatus ) );
 				missionList_.Add( missionProgress.MissionCode );
-				statusList2_.Add( missionProgress.getPoMissionString(  missionProgress.RequestStatus ) );
+				requestStatusList_.Add( missionProgress.getPoMissionString(  missionProgress.RequestStatus ) );
 				missionProgress.IsUpdate = false;
 				// The completion sound plays once per batch if any entry in it is finishing.
 				if ( PoMissionStatus.finished == missionProgress.RequestStatus ) {
@@ -1314,7 +1314,7 @@ public class PoliticMissionProgressList :
 
 		ServiceLocator<RpcQueue>.Instance.reliable(( object sender ) => {
 			var api = (WebApiClient)sender;
-			api.changePoliticMissionState( missionList_, statusList2_, ( object result ) => {
+			api.changePoliticMissionState( missionList_, requestStatusList_, ( object result ) => {
 				Hashtable	hash = (Hashtable)result;
 
 				Hashtable	missions = (Hashtable)hash[ "mission" ];
@@ -1337,8 +1337,8 @@ public class PoliticMissionProgressList :
 	void makeUpdateEdictStatusList() {
 		bool	isFinish = false;
 
-		missionList3_.Clear();
-		statusList3_.Clear();
+		edictMissionList_.Clear();
+		edictStatusList_.Clear();
 		for ( int i = 0; i < checkEdictList_.Count; ++i ) {
 			PoliticEdictProgressStatus	missionProgress = checkEdictList_[ i ];
 			if ( !missionProgress.IsUpdate ) {
@@ -1350,13 +1350,13 @@ public class PoliticMissionProgressList :
 			// is sent as two entries.
 			if ( ( PoMissionStatus.opened == missionProgress.NowStatus ) && ( PoMissionStatus.finished == missionProgress.RequestStatus ) ) {
 				// openedからfinishedにするときは一段階飛ばしが来るので
-				missionList3_.Add( missionProgress.MissionCode );
-				statusList3_.Add( missionProgress.getPoMissionString( PoMissionStatus.accepted ) );
-				missionList3_.Add( missionProgress.MissionCode );
-				statusList3_.Add( missionProgress.getPoMissionString( PoMissionStatus.finished ) );
+				edictMissionList_.Add( missionProgress.MissionCode );
+				edictStatusList_.Add( missionProgress.getPoMissionString( PoMissionStatus.accepted ) );
+				edictMissionList_.Add( missionProgress.MissionCode );
+				edictStatusList_.Add( missionProgress.getPoMissionString( PoMissionStatus.finished ) );
 			} else {
-				missionList3_.Add( missionProgress.MissionCode );
-				statusList3_.Add( missionProgress.getPoMissionString( missionProgress.RequestStatus ) );
+				edictMissionList_.Add( missionProgress.MissionCode );
+				edictStatusList_.Add( missionProgress.getPoMissionString( missionProgress.RequestStatus ) );
 			}
 			missionProgress.IsUpdate = false;
 			if ( PoMissionStatus.finished == missionProgress.RequestStatus ) {
@@ -1364,7 +1364,7 @@ public class PoliticMissionProgressList :
 			}
 		}
 
-		if ( 0 == missionList3_.Count ) {
+		if ( 0 == edictMissionList_.Count ) {
 			return;
 		}
 
@@ -1372,8 +1372,8 @@ public class PoliticMissionProgressList :
 			ServiceLocator<SoundPlayer>.Instance.sePlay( "se025" );
 		}
 
-		ArrayList	sendMissions = new ArrayList( missionList3_ );
-		ArrayList	sendStatuses = new ArrayList( statusList3_ );
+		ArrayList	sendMissions = new ArrayList( edictMissionList_ );
+		ArrayList	sendStatuses = new ArrayList( edictStatusList_ );
 		ServiceLocator<RpcQueue>.Instance.reliable(( object sender ) => {
 			var api = (WebApiClient)sender;
 			api.changeEdictMissionState( sendMissions, sendStatuses, delegate( object result ) {
