@@ -376,10 +376,10 @@ public class PoliticMissionProgressList :
 			// Its icon is looked up by code here.
 			if ( one.IsComplete ) {
 				statusList_[ one.MissionCode ] = PoMissionStatus.closed;
-				GameObject	obj;
-				if ( iconList_.TryGetValue( one.MissionCode, out obj ) ) {
+				GameObject	iconObject;
+				if ( iconList_.TryGetValue( one.MissionCode, out iconObject ) ) {
 					iconList_.Remove( one.MissionCode );
-					Destroy( obj );
+					Destroy( iconObject );
 				}
 				checkList_.Remove( one );
 				isSort_ = true;
@@ -445,10 +445,10 @@ public class PoliticMissionProgressList :
 		case ErrantryPhase.init:
 			// 行脚中の探索
 			for ( int index = 0; index < UserStatus.defaultMapCount_g; ++index ) {
-				UserStatus.Travel	tTmp	= userStatus_.getTravel( index );
+				UserStatus.Travel	travel	= userStatus_.getTravel( index );
 				// Only an expedition that has finished gets an icon, and only the first finished
 				// one found by map index.
-				if ( !tTmp.IsFinished ) {
+				if ( !travel.IsFinished ) {
 					continue;
 				}
 
@@ -466,10 +466,10 @@ public class PoliticMissionProgressList :
 
 		case ErrantryPhase.main:
 			{
-				UserStatus.Travel	tTmp	= userStatus_.getTravel( nowErrantryId_ );
+				UserStatus.Travel	travel	= userStatus_.getTravel( nowErrantryId_ );
 				// Once the tracked expedition is no longer finished, its icon is removed and the
 				// scan starts again.
-				if ( !tTmp.IsFinished ) {
+				if ( !travel.IsFinished ) {
 					Destroy( errantryIcon_.gameObject );
 					errantryIcon_ = null;
 					isEnable = true;
@@ -1540,31 +1540,31 @@ public class PoliticMissionProgressList :
 		GameObject	parent	 = GameObject.Find( "MissionIconBase" );
 
 		if ( null == buttonList_[ 0 ] ) {
-			GameObject	original	= SceneResources.load<GameObject>( "MissionBtnPrev" );
-			buttonList_[ 0 ]	= GameObject.Instantiate( original ) as GameObject;
+			GameObject	prevPrefab	= SceneResources.load<GameObject>( "MissionBtnPrev" );
+			buttonList_[ 0 ]	= GameObject.Instantiate( prevPrefab ) as GameObject;
 			buttonList_[ 0 ].transform.parent = parent.transform;
 			// basePos_ keeps the prev button's base position. updateListIcon derives both buttons'
 			// positions from it, so the next button's own base position is only used until the
 			// first update.
 			buttonList_[ 0 ].transform.localPosition = basePos_ = basePrevPos_;
-			UIButton	uibutton = buttonList_[ 0 ].GetComponent<UIButton>();
-			if ( null != uibutton ) {
-				uibutton.scriptWithMethodToInvoke	= this;
-				uibutton.methodToInvoke				= "pushPrevButton";
+			UIButton	prevButton = buttonList_[ 0 ].GetComponent<UIButton>();
+			if ( null != prevButton ) {
+				prevButton.scriptWithMethodToInvoke	= this;
+				prevButton.methodToInvoke				= "pushPrevButton";
 			}
 
 			buttonList_[ 0 ].SetActiveRecursively( false );
 		}
 
 		if ( null == buttonList_[ 1 ] ) {
-			GameObject	original	= SceneResources.load<GameObject>( "MissionBtnNext" );
-			buttonList_[ 1 ] = GameObject.Instantiate( original ) as GameObject;
+			GameObject	nextPrefab	= SceneResources.load<GameObject>( "MissionBtnNext" );
+			buttonList_[ 1 ] = GameObject.Instantiate( nextPrefab ) as GameObject;
 			buttonList_[ 1 ].transform.parent = parent.transform;
 			buttonList_[ 1 ].transform.localPosition = baseNextPos_;
-			UIButton	uibutton = buttonList_[ 1 ].GetComponent<UIButton>();
-			if ( null != uibutton ) {
-				uibutton.scriptWithMethodToInvoke	= this;
-				uibutton.methodToInvoke				= "pushNextButton";
+			UIButton	nextButton = buttonList_[ 1 ].GetComponent<UIButton>();
+			if ( null != nextButton ) {
+				nextButton.scriptWithMethodToInvoke	= this;
+				nextButton.methodToInvoke				= "pushNextButton";
 			}
 			buttonList_[ 1 ].SetActiveRecursively( false );
 		}
@@ -1600,12 +1600,12 @@ public class PoliticMissionProgressList :
 		// The prev button moves down one icon height for each fixed icon (raid boss, expedition or
 		// trade, decree) placed above the list. startIndex is 0 or offset_.
 		buttonList_[ 0 ].transform.localPosition = new Vector3( basePos_.x, basePos_.y - iconOffset_ * startIndex, basePos_.z );
-		UIButton	uibutton0 = buttonList_[ 0 ].GetComponent<UIButton>();
-		if ( null != uibutton0 ) {
+		UIButton	prevButton = buttonList_[ 0 ].GetComponent<UIButton>();
+		if ( null != prevButton ) {
 			if ( 0 == PoliticMissionIconBase.OffsetIndex ) {
-				uibutton0.controlIsEnabled = false;
+				prevButton.controlIsEnabled = false;
 			} else {
-				uibutton0.controlIsEnabled = true;
+				prevButton.controlIsEnabled = true;
 			}
 		}
 
@@ -1613,14 +1613,14 @@ public class PoliticMissionProgressList :
 		// The next button sits half an icon below the last visible slot. Example: Mid layout,
 		// startIndex 1, 5 shown: y = -304 - 105 * 6.5 = -986.5.
 		buttonList_[ 1 ].transform.localPosition = new Vector3( basePos_.x, basePos_.y - iconOffset_ * ( startIndex + displayMission + 0.5f ), basePos_.z );
-		UIButton	uibutton1 = buttonList_[ 1 ].GetComponent<UIButton>();
-		if ( null != uibutton1 ) {
+		UIButton	nextButton = buttonList_[ 1 ].GetComponent<UIButton>();
+		if ( null != nextButton ) {
 			// Next is disabled once the offset reaches missionCount - displayMission. Example: 8
 			// missions, 5 shown: it is disabled from offset 3 on.
 			if ( PoliticMissionIconBase.OffsetIndex >= ( missionCount - displayMission) ) {
-				uibutton1.controlIsEnabled = false;
+				nextButton.controlIsEnabled = false;
 			} else {
-				uibutton1.controlIsEnabled = true;
+				nextButton.controlIsEnabled = true;
 			}
 		}
 	}
