@@ -170,17 +170,17 @@ public class NavigatorMessageTableAccessor
             }
             // The configured language is tried first, then "tw". If both are empty, an error is
             // logged and an empty string is returned.
-            string v = (string)data[keyName_];
-            if (string.IsNullOrEmpty(v))
+            string message = (string)data[keyName_];
+            if (string.IsNullOrEmpty(message))
             {
-                v = (string)data[keyName2_];
-                if (string.IsNullOrEmpty(v))
+                message = (string)data[keyName2_];
+                if (string.IsNullOrEmpty(message))
                 {
                     Debug.LogError("this Message no this Key  = " + key);
                     return string.Empty;
                 }
             }
-            return v;
+            return message;
         }
 
 

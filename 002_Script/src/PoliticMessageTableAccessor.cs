@@ -104,17 +104,17 @@ public class PoliticMessageTableAccessor : TableAccessorCore
             }
             // The configured language is tried first, then "tw". If both are empty, the result is
             // an empty string.
-            string v = (string)data[keyName_];
-            if (string.IsNullOrEmpty(v))
+            string message = (string)data[keyName_];
+            if (string.IsNullOrEmpty(message))
             {
-                v = (string)data[keyName2_];
-                if (string.IsNullOrEmpty(v))
+                message = (string)data[keyName2_];
+                if (string.IsNullOrEmpty(message))
                 {
                     Debug.LogError("this Message no this Key  = " + key);
                     return string.Empty;
                 }
             }
-            return v;
+            return message;
         }
         else
         {
