@@ -45,8 +45,8 @@ public class BgModelWork {
 
 		// Mesh colliders are removed so the scenery never takes part in picking or physics on the
 		// map.
-		MeshCollider[] meshCollider = model_.GetComponentsInChildren<MeshCollider>();
-		foreach (MeshCollider collider in meshCollider) {
+		MeshCollider[] meshColliders = model_.GetComponentsInChildren<MeshCollider>();
+		foreach (MeshCollider collider in meshColliders) {
 			UnityEngine.Object.DestroyObject(collider);
 		}
 
@@ -68,8 +68,8 @@ public class BgModelWork {
 		// The tuning below runs only when the root has no renderer of its own; a root renderer
 		// leaves every child material untouched.
 		if (null == model_.renderer) {
-			Renderer[] renderer = model_.transform.GetComponentsInChildren<Renderer>();
-			foreach (Renderer rend in renderer) {
+			Renderer[] renderers = model_.transform.GetComponentsInChildren<Renderer>();
+			foreach (Renderer rend in renderers) {
 				rend.castShadows = false;
 				rend.receiveShadows = false;
 				// Reading material here gives each renderer its own material instance before the

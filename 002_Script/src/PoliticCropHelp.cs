@@ -38,13 +38,13 @@ public class PoliticCropHelp : MonoBehaviour
     }
 
     private void setProductInfo(string productTypeId) {
-        Transform transform;
+        Transform child;
         SpriteText text;
 
     //  名前
-        transform = this.transform.Find("infoBase/font18");
-        if(null != transform){
-            text = transform.GetComponent<SpriteText>();
+        child = this.transform.Find("infoBase/font18");
+        if(null != child){
+            text = child.GetComponent<SpriteText>();
             text.Text = Singleton<ItemsTableAccessor>.Instance.getName(itemId_);
         }
 
@@ -54,12 +54,12 @@ public class PoliticCropHelp : MonoBehaviour
         // are not shown.
         int costAmount = (produce.Value.num <= 2) ? produce.Value.num : 2;
         for(int i = 0; i < 2; ++i) {
-            transform = this.transform.Find("infoCosts/smallIcon" + i.ToString());
-            if(null == transform) {
+            child = this.transform.Find("infoCosts/smallIcon" + i.ToString());
+            if(null == child) {
                 continue;
             }
-            PackedSprite sprite = transform.GetComponent<PackedSprite>();
-            text = transform.GetComponentInChildren<SpriteText>();
+            PackedSprite sprite = child.GetComponent<PackedSprite>();
+            text = child.GetComponentInChildren<SpriteText>();
             if (i < costAmount) {
                 string costKey = (string)produce.Value.costType[i];
                 sprite.renderer.enabled = true;
@@ -78,12 +78,12 @@ public class PoliticCropHelp : MonoBehaviour
         string rewardId = Singleton<ProductsTableAccessor>.Instance.getRewardId(productTypeId);
         RewardTableAccessor.RewardData reward = Singleton<RewardTableAccessor>.Instance.getReward(rewardId,1);
         string resourceKey = Singleton<UserStatus>.Instance.convItemIdToResourceKey(reward.itemId);
-        transform = this.transform.Find("infoProduct/smallIcon");
-        PackedSprite spriteProduct = transform.GetComponent<PackedSprite>();
+        child = this.transform.Find("infoProduct/smallIcon");
+        PackedSprite spriteProduct = child.GetComponent<PackedSprite>();
         spriteProduct.PlayAnim(resourceKey);
 
     //  数
-        text = transform.GetComponentInChildren<SpriteText>();
+        text = child.GetComponentInChildren<SpriteText>();
 
         // Items with this prefix show their damage value in place of the reward count.
         if(reward.itemId.StartsWith("item15_")) {
@@ -93,16 +93,16 @@ public class PoliticCropHelp : MonoBehaviour
         }
 
     //  時間
-        transform = this.transform.Find("infoProduct/timeIcon/font18");
-        text = transform.GetComponent<SpriteText>();
+        child = this.transform.Find("infoProduct/timeIcon/font18");
+        text = child.GetComponent<SpriteText>();
 
         int dueInterval = Singleton<ProductsTableAccessor>.Instance.getDueInterval(productTypeId);
         string produceTime = createProduceTime( dueInterval );
         text.Text = produceTime;
 
     //  時間後ろの単位
-        transform = this.transform.Find("infoProduct/timeIcon/unitText");
-        text = transform.GetComponent<SpriteText>();
+        child = this.transform.Find("infoProduct/timeIcon/unitText");
+        text = child.GetComponent<SpriteText>();
         produceTime = createProduceTimeSp( dueInterval );
         text.Text = produceTime;
     }
