@@ -311,10 +311,10 @@ public class PoliticButton : MonoBehaviour
 		Politic.UICamera.orthographicSize = Screen.height * 0.5f;
 		Politic.MissionCamera.orthographicSize = Screen.height * 0.5f;
 
-		EZScreenPlacement[] tmp = Politic.UICamera.GetComponentsInChildren<EZScreenPlacement>();
-		foreach(EZScreenPlacement PlacementScript in tmp)
+		EZScreenPlacement[] placements = Politic.UICamera.GetComponentsInChildren<EZScreenPlacement>();
+		foreach(EZScreenPlacement placement in placements)
 		{
-			PlacementScript.SetCamera(Politic.UICamera);
+			placement.SetCamera(Politic.UICamera);
 		}
 
 		EZScreenPlacement eventPlacementScript = eventButtonController_.GetComponent<EZScreenPlacement>();
@@ -692,8 +692,8 @@ public class PoliticButton : MonoBehaviour
 		StatusView statusView = ServiceLocator<GloabalObjectRead>.Instance.StatusObject.GetComponent<StatusView>();
 		statusView.setTimerView(false);
 
-		PoliticGainResourceObject[] obj = FindObjectsOfType ( typeof ( PoliticGainResourceObject ) ) as PoliticGainResourceObject [];
-		foreach ( PoliticGainResourceObject item in obj )
+		PoliticGainResourceObject[] gainResources = FindObjectsOfType ( typeof ( PoliticGainResourceObject ) ) as PoliticGainResourceObject [];
+		foreach ( PoliticGainResourceObject item in gainResources )
 		{
 			Destroy (item.gameObject);
 		}
