@@ -200,11 +200,11 @@ public class NavigatorChangeSelect : MonoBehaviour {
 		NavigatorTableAccessor navigatorTableAccessor = Singleton<NavigatorTableAccessor>.Instance;
 
 		//Navigator色選択部分
-		GameObject NVWindowPrefab = SceneResources.load<GameObject>("NavigatorWindow");
-		if (NVWindowPrefab != null) {
+		GameObject nvWindowPrefab = SceneResources.load<GameObject>("NavigatorWindow");
+		if (nvWindowPrefab != null) {
 			int num = this.detailList.Count;
 			float adj1X = 0.0f;
-			float adj1Y = 110.0f;
+			float slotWidth = 110.0f;
 			Vector3 startPos = naviLTNode.transform.localPosition;
 			float adj2X = 0.0f;
 
@@ -220,7 +220,7 @@ public class NavigatorChangeSelect : MonoBehaviour {
 			}
 			// Centres a row sized for five slots of 110 units: with 3 windows the row shifts right
 			// by (5 - 3) * 110 * 0.5 = 110.
-			adj2X = (5 - createNum) * adj1Y * 0.5f;
+			adj2X = (5 - createNum) * slotWidth * 0.5f;
 
 			int setCount = 0;
 			int selNum = this.curSelectColorId < 0 ? 0 : this.curSelectColorId;
@@ -235,10 +235,10 @@ public class NavigatorChangeSelect : MonoBehaviour {
 				setCount++;
 				valiDetalList.Add(d);
 
-				GameObject nVWinObj = (GameObject)Instantiate(NVWindowPrefab);
-				nVWinObj.transform.parent = naviLTNode.transform;
-				nVWinObj.transform.localPosition = new Vector3(adj2X + adj1X + i * adj1Y, 10f, 0f);
-				d.window = nVWinObj.GetComponent<NavigatorChangeNVWindow>();
+				GameObject nvWindow = (GameObject)Instantiate(nvWindowPrefab);
+				nvWindow.transform.parent = naviLTNode.transform;
+				nvWindow.transform.localPosition = new Vector3(adj2X + adj1X + i * slotWidth, 10f, 0f);
+				d.window = nvWindow.GetComponent<NavigatorChangeNVWindow>();
 			}
 			detailList = valiDetalList;
 		}
