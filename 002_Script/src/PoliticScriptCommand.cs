@@ -1835,19 +1835,19 @@ public class PoliticScriptCommand
 			return;
 		}
 		
-		BuildingEventTableAccessor	buliding_event = Singleton<BuildingEventTableAccessor>.Instance;
+		BuildingEventTableAccessor	buildingEventTable = Singleton<BuildingEventTableAccessor>.Instance;
 		UserStatus					status = Singleton<UserStatus>.Instance;
 		string						eventId = building.buildingParameter.eventId_;
-		if(buliding_event == null || eventId == null || status == null)
+		if(buildingEventTable == null || eventId == null || status == null)
 		{
 			return;
 		}
 		
-		Hashtable	Cost = buliding_event.getCost(eventId);
-		foreach(DictionaryEntry Entry in Cost)
+		Hashtable	cost = buildingEventTable.getCost(eventId);
+		foreach(DictionaryEntry entry in cost)
 		{
-			string	itemId = (string)Entry.Key;
-			int		amount = (int)Entry.Value;
+			string	itemId = (string)entry.Key;
+			int		amount = (int)entry.Value;
 			string	apKey = status.convItemIdToActionKey(itemId);
 			// Each cost item is charged either as an action point or as a resource, trying action
 			// points first. "none" from a converter means the item is not of that kind. Items of
