@@ -72,7 +72,7 @@ public class NavigatorChangeSelectType : MonoBehaviour
 		List<string> navigatorArray = env.getSelectableNavigators("default");
 		string curSelectNav = env.getCurSelectNavigator();
 
-		int colorId=0;
+		int nodeIndex=0;
 
 		nodeRoot = new GameObject("RootNode");
 		nodeRoot.transform.parent = gameObject.transform;
@@ -87,20 +87,20 @@ public class NavigatorChangeSelectType : MonoBehaviour
 		{
 			for (int i = 0; i < 2; i++)
 			{
-				GameObject obj = GameObject.Instantiate(prefab) as GameObject;
-				obj.transform.parent = nodeRoot.transform;
+				GameObject nodeObject = GameObject.Instantiate(prefab) as GameObject;
+				nodeObject.transform.parent = nodeRoot.transform;
 				// Page i sits at i * offsetX, e.g. page 1 at x = 2000; both buttons are moved by
 				// the same amount as the node object.
-				obj.transform.localPosition = new Vector3(colorId * offsetX, 0.0f, 0.0f);
-				var node = obj.GetComponent<NavigatorChangeNode>();
+				nodeObject.transform.localPosition = new Vector3(nodeIndex * offsetX, 0.0f, 0.0f);
+				var node = nodeObject.GetComponent<NavigatorChangeNode>();
 				string aId0 = navigatorArray[i * 2];
 				string aId1 = navigatorArray[i * 2 + 1];
 				node.setup(aId0, aId0 == curSelectNav, aId1, aId1 == curSelectNav);
 				Vector3 pos0 = node.btn0.transform.localPosition;
-				pos0.x += colorId * offsetX;
+				pos0.x += nodeIndex * offsetX;
 				node.btn0.transform.localPosition = pos0;
 				Vector3 pos1 = node.btn1.transform.localPosition;
-				pos1.x += colorId * offsetX;
+				pos1.x += nodeIndex * offsetX;
 				node.btn1.transform.localPosition = pos1;
 
 				node.callback = (hash) =>
@@ -109,14 +109,14 @@ public class NavigatorChangeSelectType : MonoBehaviour
 				};
 
 				nodes.Add(node);
-				colorId++;
+				nodeIndex++;
 			}
 		}
 		else
 		{
-			GameObject obj = GameObject.Instantiate(prefab) as GameObject;
-			obj.transform.parent = nodeRoot.transform;
-			var node = obj.GetComponent<NavigatorChangeNode>();
+			GameObject nodeObject = GameObject.Instantiate(prefab) as GameObject;
+			nodeObject.transform.parent = nodeRoot.transform;
+			var node = nodeObject.GetComponent<NavigatorChangeNode>();
 			string aId0 = navigatorArray[0];
 			string aId1 = navigatorArray[1];
 			node.setup(aId0, aId0 == curSelectNav, aId1, aId1 == curSelectNav);
@@ -125,9 +125,9 @@ public class NavigatorChangeSelectType : MonoBehaviour
 				onDecide(hash);
 			};
 			nodes.Add(node);
-			// colorId is raised here as well so the first rental node lands at offsetX, next to
+			// nodeIndex is raised here as well so the first rental node lands at offsetX, next to
 			// this single normal node.
-			colorId++;
+			nodeIndex++;
 		}
 
 
@@ -137,17 +137,17 @@ public class NavigatorChangeSelectType : MonoBehaviour
 		List<string> navigatorArrayRental = env.getSelectableNavigators("rental");
 		foreach (string id in navigatorArrayRental)
 		{
-			GameObject obj = GameObject.Instantiate(rPrefab) as GameObject;
-			obj.transform.parent = nodeRoot.transform;
-			obj.transform.localPosition = new Vector3(colorId * offsetX, 0.0f, 0.0f);
-			var node = obj.GetComponent<NavigatorChangeNode>();
+			GameObject nodeObject = GameObject.Instantiate(rPrefab) as GameObject;
+			nodeObject.transform.parent = nodeRoot.transform;
+			nodeObject.transform.localPosition = new Vector3(nodeIndex * offsetX, 0.0f, 0.0f);
+			var node = nodeObject.GetComponent<NavigatorChangeNode>();
 			node.callback = (hash) =>
 			{
 				onDecide(hash);
 			};
 			node.setup(id, id == curSelectNav, null, false);
 			nodes.Add(node);
-			colorId++;
+			nodeIndex++;
 		}
 
 		// Set setInitNodeId before setup; the jump is instant and skips the slide animation.
@@ -161,11 +161,11 @@ public class NavigatorChangeSelectType : MonoBehaviour
 	private void SetupSp()
 	{
 		{
-			GameObject a = GlobalButton.CreateBackButton(transform, this, "onReturn");
-			GlobalButton.LayoutRightBottom(a);
+			GameObject backButton = GlobalButton.CreateBackButton(transform, this, "onReturn");
+			GlobalButton.LayoutRightBottom(backButton);
 
-			GameObject b = GlobalButton.CreatePoliticButton(transform, this, "onReturnPolitic");
-			GlobalButton.LayoutRightTop(b);
+			GameObject politicButton = GlobalButton.CreatePoliticButton(transform, this, "onReturnPolitic");
+			GlobalButton.LayoutRightTop(politicButton);
 		}
 	}
 	#endregion
