@@ -500,8 +500,8 @@ public class KokugiScene : UnityEngine.MonoBehaviour
 
 		bool done= false;
 		ServiceLocator<RpcQueue>.Instance.reliable((sender)=>{
-			var action= (WebApiClient)sender;
-			action.getStatus((result)=>{
+			var client= (WebApiClient)sender;
+			client.getStatus((result)=>{
 				var response= new HashAccessor((Hashtable)result);
 				if(null!=response)
 				{
@@ -546,8 +546,8 @@ public class KokugiScene : UnityEngine.MonoBehaviour
 
 		bool	done= false;
 		ServiceLocator<RpcQueue>.Instance.reliable((sender)=>{
-			var action= (WebApiClient)sender;
-			action.getStatus((result)=>{
+			var client= (WebApiClient)sender;
+			client.getStatus((result)=>{
 				var response= new HashAccessor((Hashtable)result);
 				if(null!=response)
 				{
@@ -624,11 +624,11 @@ public class KokugiScene : UnityEngine.MonoBehaviour
 		Transform child= findChild(parent, name);
 		if(null != child)
 		{
-			SpriteText obj= child.GetComponent<SpriteText>();
-			if(null != obj)
+			SpriteText text= child.GetComponent<SpriteText>();
+			if(null != text)
 			{
 				// A null message id clears the text instead of looking up a message.
-				obj.Text= (null==messageId) ? string.Empty : Singleton<MessageTableAccessor>.Instance.getMessage(messageId);
+				text.Text= (null==messageId) ? string.Empty : Singleton<MessageTableAccessor>.Instance.getMessage(messageId);
 			}
 		}
 	}
@@ -638,10 +638,10 @@ public class KokugiScene : UnityEngine.MonoBehaviour
 		Transform child= findChild(parent, name);
 		if(null != child)
 		{
-			SpriteText obj= child.GetComponent<SpriteText>();
-			if(null != obj)
+			SpriteText text= child.GetComponent<SpriteText>();
+			if(null != text)
 			{
-				obj.Text= message;
+				text.Text= message;
 			}
 		}
 	}
