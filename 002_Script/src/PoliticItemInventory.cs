@@ -111,8 +111,8 @@ public class PoliticItemInventory :MonoBehaviour
 	public void useItem (string uniqueId, int quantity, PoliticItemInventoryCallback callback)
 	{
 		ServiceLocator<RpcQueue>.Instance.predicable ((sender) => {
-			WebApiClient wsender = (WebApiClient)sender;
-			wsender.usePotion (uniqueId, quantity, (result) => {
+			WebApiClient client = (WebApiClient)sender;
+			client.usePotion (uniqueId, quantity, (result) => {
 				Hashtable hash = result as Hashtable;
 				if(hash.ContainsKey("result"))
 				{			
@@ -144,8 +144,8 @@ public class PoliticItemInventory :MonoBehaviour
 		// Clears first, so IsSetup stays false until the "potions" reply has been loaded.
 		clear ();
 		ServiceLocator<RpcQueue>.Instance.reliable ((sender) => {
-			WebApiClient wsender = (WebApiClient)sender;
-			wsender.getPotions ((result) => {
+			WebApiClient client = (WebApiClient)sender;
+			client.getPotions ((result) => {
 				Hashtable hash = result as Hashtable;
 				if(hash.ContainsKey("potions")) 
 				{

@@ -735,8 +735,8 @@ public class PoliticMissionManager : MonoBehaviour
 		isRunningEdict_ = true;
 		
 		ServiceLocator<RpcQueue>.Instance.reliable( (sender) => {
-			WebApiClient t_sender = (WebApiClient)sender;
-			t_sender.raiseEdictMission((result) => {
+			WebApiClient client = (WebApiClient)sender;
+			client.raiseEdictMission((result) => {
 				Hashtable data = (Hashtable)result;
 				
 				// The JSON numbers arrive as double and are truncated to int. The point struct's
@@ -789,8 +789,8 @@ public class PoliticMissionManager : MonoBehaviour
     {
         ServiceLocator<RpcQueue>.Instance.reliable((sender) =>
         {
-            WebApiClient t_sender = (WebApiClient)sender;
-            t_sender.solvePlayerLevelCap((result) =>
+            WebApiClient client = (WebApiClient)sender;
+            client.solvePlayerLevelCap((result) =>
             {
                 Hashtable t_data = (Hashtable)result;
 
