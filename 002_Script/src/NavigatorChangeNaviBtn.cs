@@ -149,9 +149,9 @@ public class NavigatorChangeNaviBtn : MonoBehaviour {
 	}
 	
 	void SwapPosY( GameObject go, float y ) {
-		Vector3 ua  = go.transform.localPosition;
-		ua.y  = y;
-		go.transform.localPosition = ua;
+		Vector3 pos  = go.transform.localPosition;
+		pos.y  = y;
+		go.transform.localPosition = pos;
 	}
 
 
@@ -172,11 +172,11 @@ public class NavigatorChangeNaviBtn : MonoBehaviour {
 	}
 
 	void Update() {
-		Ray c             = Camera.main.ScreenPointToRay(Input.mousePosition);
+		Ray ray             = Camera.main.ScreenPointToRay(Input.mousePosition);
 		RaycastHit hit    = new RaycastHit();
 		// Nothing hit by the ray counts as the cursor leaving; hitting another collider leaves
 		// bCursor as it is.
-		if (Physics.Raycast(c, out hit)) {
+		if (Physics.Raycast(ray, out hit)) {
 			GameObject hitObject    = hit.collider.gameObject;
 			if (hitObject == gameObject) {
 					if (!bCursor) {

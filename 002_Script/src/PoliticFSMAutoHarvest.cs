@@ -183,10 +183,10 @@ public class PoliticFSMAutoHarvest : PoliticFSMBase
 		}
 		
 		// ｱｸｼｮﾝﾎﾟｲﾝﾄを減らす
-		int per19 = Singleton<DefinesTableAccessor>.Instance.getAutoHarvestPoint();
+		int harvestCost = Singleton<DefinesTableAccessor>.Instance.getAutoHarvestPoint();
 		// A single building costs 1 AP; more than one costs the table's flat auto-harvest cost,
 		// whatever the count.
-		int apPoint = (list.Count == 1) ? 1 : per19;
+		int apPoint = (list.Count == 1) ? 1 : harvestCost;
     	Singleton<UserStatus>.Instance.addActionPoint(UserStatus.politicActionPointkeyName_g, -apPoint);;	
 		
     	// 建物に終了を促す

@@ -70,9 +70,9 @@ public class PoliticFSMWaterTradeEntry : PoliticFSMBase
 				queue.reliable(delegate(System.Object sender) {
 					WebApiClient wClient = (WebApiClient)sender;
 					wClient.getFriendsWaterTrade(delegate(System.Object result) {
-						Hashtable temp = (Hashtable)result;
-						if(temp.ContainsKey("traders")){
-							friendHash_ = (Hashtable)temp["traders"];
+						Hashtable response = (Hashtable)result;
+						if(response.ContainsKey("traders")){
+							friendHash_ = (Hashtable)response["traders"];
 						}
 						isQuit_ = true;
 					});

@@ -37,8 +37,8 @@ public class PoliticMissionManager : MonoBehaviour
 		// This returns null when no MissionCamera object exists; callers must check for null.
 		get
 		{
-			GameObject t = GameObject.Find("MissionCamera");
-			return null == t ? null : t.GetComponent<PoliticMissionManager>();
+			GameObject missionCamera = GameObject.Find("MissionCamera");
+			return null == missionCamera ? null : missionCamera.GetComponent<PoliticMissionManager>();
 		}
 	}
 
@@ -546,8 +546,8 @@ public class PoliticMissionManager : MonoBehaviour
 	{
 		get
 		{
-			AssetBundle t = ServiceLocator<AssetCache>.Instance.getCache("SceneStarter", "politicAssets.unity3d");
-			return null == t ? false : true;
+			AssetBundle bundle = ServiceLocator<AssetCache>.Instance.getCache("SceneStarter", "politicAssets.unity3d");
+			return null == bundle ? false : true;
 		}
 	}
 

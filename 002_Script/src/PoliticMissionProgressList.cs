@@ -523,9 +523,9 @@ public class PoliticMissionProgressList :
 				PoliticWaterTradeProgressStatus	flow = new PoliticWaterTradeProgressStatus( buildingHash );
 				// Add throws if the same building id appears twice.
 				checkWaterTradeList_.Add( buildingId, flow );
-				PoliticBuilding	building1 = map_.BuildingList.getBuilding( buildingId );
-				if ( null != building1 ) {
-					building1.buildingParameter.setWaterTrade();
+				PoliticBuilding	tradeBuilding = map_.BuildingList.getBuilding( buildingId );
+				if ( null != tradeBuilding ) {
+					tradeBuilding.buildingParameter.setWaterTrade();
 				}
 			}
 		}
@@ -541,9 +541,9 @@ public class PoliticMissionProgressList :
 
 		PoliticWaterTradeProgressStatus	flow = new PoliticWaterTradeProgressStatus( healthHash );
 		checkWaterTradeList_.Add( buildingId, flow );
-		PoliticBuilding	building1 = map_.BuildingList.getBuilding( buildingId );
-		if ( null != building1 ) {
-			building1.setWaterTrade();
+		PoliticBuilding	tradeBuilding = map_.BuildingList.getBuilding( buildingId );
+		if ( null != tradeBuilding ) {
+			tradeBuilding.setWaterTrade();
 		}
 		map_.BuildingList.sendWaterTradingFleet( hash );
 	}

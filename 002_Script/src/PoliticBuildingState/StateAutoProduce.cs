@@ -400,10 +400,10 @@ namespace PoliticBuildingState
 				// The exp value is assigned, not added, so the server's figure replaces the local
 				// one.
 				var exp = (int)((double)hash["exp"]);
-				PoliticBuilding building2 = building_.Map.BuildingList.getBuilding(friendId);
-				if(building2 != null) {
-					building2.buildingParameter.exp_ = exp;
-					building2.calcStartIcon();
+				PoliticBuilding friendBuilding = building_.Map.BuildingList.getBuilding(friendId);
+				if(friendBuilding != null) {
+					friendBuilding.buildingParameter.exp_ = exp;
+					friendBuilding.calcStartIcon();
 				}
 			}
 
