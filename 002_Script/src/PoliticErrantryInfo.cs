@@ -6,9 +6,9 @@ using System.Collections;
 /// and the three SpriteText arrays are indexed the same way.
 /// </summary>
 public class PoliticErrantryInfo : MonoBehaviour {
-	SpriteText[] ppoint_ = new SpriteText[3];
-	SpriteText[] resource_ = new SpriteText[3];
-	SpriteText[] knowledge_ = new SpriteText[3];
+	SpriteText[] ppoint_ = new SpriteText[(int)InfoType.max];
+	SpriteText[] resource_ = new SpriteText[(int)InfoType.max];
+	SpriteText[] knowledge_ = new SpriteText[(int)InfoType.max];
 	public AsyncLoadSprite icon_;
 	UserStatus userStatus_;
 	UserStatus.TravelCommerce travel_;
@@ -347,15 +347,15 @@ public class PoliticErrantryInfo : MonoBehaviour {
 	/// always gives 0.
 	/// </summary>
 	int calcMode() {
-		int mode = 0;
+		int mode = (int)InfoType.start;
 		
 		if(travel_.IsFinished && travel_.PlaceId == errantryId_)
 		{
-			mode = 2;
+			mode = (int)InfoType.recieve;
 		}
 		else if(travel_.IsTravel && travel_.PlaceId == errantryId_)
 		{
-			mode = 1;
+			mode = (int)InfoType.cancel;
 		}
 		return mode;
 	}

@@ -41,11 +41,11 @@ public class PoliticWaterTradeInfo : MonoBehaviour
 	PoliticMissionManager			missionMan_		= null;
 
 	// 情報欄の交易消耗品の見出しスプライト
-	SpriteText[] ppoint_		= new SpriteText[3];
-	SpriteText[] resource_		= new SpriteText[3];
-	SpriteText[] knowledge_		= new SpriteText[3];
+	SpriteText[] ppoint_		= new SpriteText[(int)InfoType.max];
+	SpriteText[] resource_		= new SpriteText[(int)InfoType.max];
+	SpriteText[] knowledge_		= new SpriteText[(int)InfoType.max];
 	// 情報欄の参照
-	Transform[]	info_			= new Transform[3];
+	Transform[]	info_			= new Transform[(int)InfoType.max];
 
 	int				mapId_;
 	string			buildingId_;							// 街ID。
@@ -89,7 +89,7 @@ public class PoliticWaterTradeInfo : MonoBehaviour
 
 		// The panel references are filled in by startup; until then checkStatus would dereference
 		// nulls.
-		if (null == info_[0] || null == info_[1] || null == info_[2]) {
+		if (null == info_[(int)InfoType.start] || null == info_[(int)InfoType.cancel] || null == info_[(int)InfoType.recieve]) {
 			return;
 		}
 
@@ -322,12 +322,12 @@ public class PoliticWaterTradeInfo : MonoBehaviour
 
 		// Panels are both deactivated and moved off in depth by enableObject; the two are always
 		// applied together.
-		info_[0].gameObject.SetActiveRecursively(true);
-		info_[1].gameObject.SetActiveRecursively(false);
-		info_[2].gameObject.SetActiveRecursively(false);
-		enableObject(info_[0].gameObject, true);
-		enableObject(info_[1].gameObject, false);
-		enableObject(info_[2].gameObject, false);
+		info_[(int)InfoType.start].gameObject.SetActiveRecursively(true);
+		info_[(int)InfoType.cancel].gameObject.SetActiveRecursively(false);
+		info_[(int)InfoType.recieve].gameObject.SetActiveRecursively(false);
+		enableObject(info_[(int)InfoType.start].gameObject, true);
+		enableObject(info_[(int)InfoType.cancel].gameObject, false);
+		enableObject(info_[(int)InfoType.recieve].gameObject, false);
 
 		// 交易所見出し。
 		SpriteText spriteText = transform.FindChild("placeTitle").GetComponent<SpriteText>();
@@ -340,7 +340,7 @@ public class PoliticWaterTradeInfo : MonoBehaviour
 		needTime.Text = defaultString;
 
 		// 開始ボタン
-		UIButton startButton = info_[0].FindChild("startButton").GetComponent<UIButton>();
+		UIButton startButton = info_[(int)InfoType.start].FindChild("startButton").GetComponent<UIButton>();
 		if (UIButton.CONTROL_STATE.DISABLE != startButton.controlState) {
 			startButton.SetControlState(UIButton.CONTROL_STATE.DISABLE);
 		}
@@ -420,29 +420,29 @@ public class PoliticWaterTradeInfo : MonoBehaviour
 		// Only one water trade per building is tracked, so a different TradeId means this route is
 		// blocked.
 		if (trade_.TradeId != tradeId_) {
-			info_[0].gameObject.SetActiveRecursively(true);
-			info_[1].gameObject.SetActiveRecursively(false);
-			info_[2].gameObject.SetActiveRecursively(false);
-			enableObject(info_[0].gameObject, true);
-			enableObject(info_[1].gameObject, false);
-			enableObject(info_[2].gameObject, false);
+			info_[(int)InfoType.start].gameObject.SetActiveRecursively(true);
+			info_[(int)InfoType.cancel].gameObject.SetActiveRecursively(false);
+			info_[(int)InfoType.recieve].gameObject.SetActiveRecursively(false);
+			enableObject(info_[(int)InfoType.start].gameObject, true);
+			enableObject(info_[(int)InfoType.cancel].gameObject, false);
+			enableObject(info_[(int)InfoType.recieve].gameObject, false);
 
 			// 開始ボタン
-			UIButton startButton = info_[0].FindChild("startButton").GetComponent<UIButton>();
+			UIButton startButton = info_[(int)InfoType.start].FindChild("startButton").GetComponent<UIButton>();
 			if (UIButton.CONTROL_STATE.DISABLE != startButton.controlState) {
 				startButton.SetControlState(UIButton.CONTROL_STATE.DISABLE);
 			}
 
 		} else {
-			info_[0].gameObject.SetActiveRecursively(false);
-			info_[1].gameObject.SetActiveRecursively(false);
-			info_[2].gameObject.SetActiveRecursively(true);
-			enableObject(info_[0].gameObject, false);
-			enableObject(info_[1].gameObject, false);
-			enableObject(info_[2].gameObject, true);
+			info_[(int)InfoType.start].gameObject.SetActiveRecursively(false);
+			info_[(int)InfoType.cancel].gameObject.SetActiveRecursively(false);
+			info_[(int)InfoType.recieve].gameObject.SetActiveRecursively(true);
+			enableObject(info_[(int)InfoType.start].gameObject, false);
+			enableObject(info_[(int)InfoType.cancel].gameObject, false);
+			enableObject(info_[(int)InfoType.recieve].gameObject, true);
 
 			// 受領ボタン
-			UIButton recvButton = info_[2].FindChild("startButton").GetComponent<UIButton>();
+			UIButton recvButton = info_[(int)InfoType.recieve].FindChild("startButton").GetComponent<UIButton>();
 			if (UIButton.CONTROL_STATE.DISABLE == recvButton.controlState) {
 				recvButton.SetControlState(UIButton.CONTROL_STATE.NORMAL);
 			}
@@ -455,35 +455,35 @@ public class PoliticWaterTradeInfo : MonoBehaviour
 	public void checkCancel()
 	{
 		if (trade_.TradeId != tradeId_) {
-			info_[0].gameObject.SetActiveRecursively(true);
-			info_[1].gameObject.SetActiveRecursively(false);
-			info_[2].gameObject.SetActiveRecursively(false);
-			enableObject(info_[0].gameObject, true);
-			enableObject(info_[1].gameObject, false);
-			enableObject(info_[2].gameObject, false);
+			info_[(int)InfoType.start].gameObject.SetActiveRecursively(true);
+			info_[(int)InfoType.cancel].gameObject.SetActiveRecursively(false);
+			info_[(int)InfoType.recieve].gameObject.SetActiveRecursively(false);
+			enableObject(info_[(int)InfoType.start].gameObject, true);
+			enableObject(info_[(int)InfoType.cancel].gameObject, false);
+			enableObject(info_[(int)InfoType.recieve].gameObject, false);
 
 			// 開始ボタン
-			UIButton startButton = info_[0].FindChild("startButton").GetComponent<UIButton>();
+			UIButton startButton = info_[(int)InfoType.start].FindChild("startButton").GetComponent<UIButton>();
 			if (UIButton.CONTROL_STATE.DISABLE != startButton.controlState) {
 				startButton.SetControlState(UIButton.CONTROL_STATE.DISABLE);
 			}
 
 		} else {
-			info_[0].gameObject.SetActiveRecursively(false);
-			info_[1].gameObject.SetActiveRecursively(true);
-			info_[2].gameObject.SetActiveRecursively(false);
-			enableObject(info_[0].gameObject, false);
-			enableObject(info_[1].gameObject, true);
-			enableObject(info_[2].gameObject, false);
+			info_[(int)InfoType.start].gameObject.SetActiveRecursively(false);
+			info_[(int)InfoType.cancel].gameObject.SetActiveRecursively(true);
+			info_[(int)InfoType.recieve].gameObject.SetActiveRecursively(false);
+			enableObject(info_[(int)InfoType.start].gameObject, false);
+			enableObject(info_[(int)InfoType.cancel].gameObject, true);
+			enableObject(info_[(int)InfoType.recieve].gameObject, false);
 
 			// 終了時刻。
-			SpriteText spriteText = info_[1].FindChild("remainCount").GetComponent<SpriteText>();
+			SpriteText spriteText = info_[(int)InfoType.cancel].FindChild("remainCount").GetComponent<SpriteText>();
 			if (null != spriteText) {
 				spriteText.Text = TimeSpan.FromSeconds(trade_.RestTime).ToString();
 			}
 
 			// 進捗。
-			UIProgressBar progress = info_[1].FindChild("progressBar").GetComponent<UIProgressBar>();
+			UIProgressBar progress = info_[(int)InfoType.cancel].FindChild("progressBar").GetComponent<UIProgressBar>();
 			if (null != progress) {
 				// Progress runs from 0 to 1 against the table duration, not the shortened one, so
 				// with a time reduction it never starts at 0. A zero duration divides by zero.
@@ -491,14 +491,14 @@ public class PoliticWaterTradeInfo : MonoBehaviour
 			}
 
 			// 早送りボタン。
-			UIButton hurry = info_[1].FindChild("shortcutButton").GetComponent<UIButton>();
+			UIButton hurry = info_[(int)InfoType.cancel].FindChild("shortcutButton").GetComponent<UIButton>();
 			// The speed-up button is always kept disabled here.
 			if (UIButton.CONTROL_STATE.DISABLE != hurry.controlState) {
 				hurry.SetControlState(UIButton.CONTROL_STATE.DISABLE);
 			}
 
 			// 取消ボタン
-			UIButton cancelButton = info_[1].FindChild("startButton").GetComponent<UIButton>();
+			UIButton cancelButton = info_[(int)InfoType.cancel].FindChild("startButton").GetComponent<UIButton>();
 			if (UIButton.CONTROL_STATE.DISABLE == cancelButton.controlState) {
 				cancelButton.SetControlState(UIButton.CONTROL_STATE.NORMAL);
 			}
