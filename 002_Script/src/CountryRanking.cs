@@ -149,8 +149,7 @@ public class CountryRanking : MonoBehaviour
 		// the placement's y for each layout.
 		placement.transform.parent = ownRoot;
 		placement.PositionOnScreenRecursively();
-		Configs.LayoutType layout = ServiceLocator<Configs>.Instance.Layout;
-		if (layout != Configs.LayoutType.Low)
+		if (ServiceLocator<Configs>.Instance.Layout != Configs.LayoutType.Low)
 		{
 			placement.transform.localPosition = new Vector3(placement.transform.localPosition.x, -243f, placement.transform.localPosition.z);
 		}
@@ -223,8 +222,7 @@ public class CountryRanking : MonoBehaviour
 	{
 		if (this.myHTMLTrigButton_ != null)
 		{
-			LayerInvisible layerInvisible = Singleton<LayerInvisible>.Instance;
-			layerInvisible.visibleRecursively(this.myHTMLTrigButton_.transform, bVisible);
+			Singleton<LayerInvisible>.Instance.visibleRecursively(this.myHTMLTrigButton_.transform, bVisible);
 		}
 	}
 
@@ -460,8 +458,7 @@ public class CountryRanking : MonoBehaviour
 
 	private void updateSituationBg()
 	{
-		GameObject situationBg = base.transform.FindChild("situationBg").gameObject;
-		situationBg.active = false;
+		base.transform.FindChild("situationBg").gameObject.active = false;
 	}
 
 	public void openNormHTML(HTMLReward.Callback callback)

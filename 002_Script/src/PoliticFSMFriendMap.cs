@@ -268,11 +268,9 @@ public class PoliticFSMFriendMap : PoliticFSMBase
 	private void createFriendMapInfo()
 	{
 		this.mapInfo_ = (UnityEngine.Object.Instantiate(SceneResources.load<GameObject>("FriendMapInfoBase")) as GameObject);
-		GameObject uiCamera = GameObject.Find("UICamera");
-		this.mapInfo_.transform.parent = uiCamera.transform;
+		this.mapInfo_.transform.parent = GameObject.Find("UICamera").transform;
 		this.mapInfo_.transform.localPosition = Vector3.zero;
-		EZScreenPlacement placement = this.mapInfo_.GetComponent<EZScreenPlacement>();
-		placement.SetCamera(Politic.UICamera);
+		this.mapInfo_.GetComponent<EZScreenPlacement>().SetCamera(Politic.UICamera);
 		Transform friendMapInfo = this.mapInfo_.transform.FindChild("FriendMapInfo");
 		float screenBias = ServiceLocator<Configs>.Instance.ScreenBias;
 		// The y position is -110 - 80 * ScreenBias. A bias of 0.5 gives -150, and a bias of 0
