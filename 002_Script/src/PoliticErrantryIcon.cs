@@ -22,8 +22,8 @@ public class PoliticErrantryIcon : PoliticMissionIconBase
 			return instance_;
 		}
 
-		GameObject obj = new GameObject(hierarchyName_);
-		instance_ = obj.AddComponent<PoliticErrantryIcon>();
+		GameObject iconObject = new GameObject(hierarchyName_);
+		instance_ = iconObject.AddComponent<PoliticErrantryIcon>();
 		instance_.mapId_ = mapId;
 		instance_.setupFile(textureName_, callback);
 		return instance_;

@@ -30,13 +30,13 @@ public class PoliticRaidBossIcon : PoliticMissionIconBase
             return instance_.gameObject;
         }
 
-        GameObject obj = new GameObject(hierarchyName_);
-        PoliticRaidBossIcon script = obj.AddComponent<PoliticRaidBossIcon>();
+        GameObject iconObject = new GameObject(hierarchyName_);
+        PoliticRaidBossIcon script = iconObject.AddComponent<PoliticRaidBossIcon>();
         instance_ = script;
 
         script.setupFile(textureName_, callback);
 
-        return obj;
+        return iconObject;
     }
 
     //------------------------------------------------------------
