@@ -27,8 +27,8 @@ public class PoliticEventGiganticRaidBossButton : PoliticEventButton {
 	void setAllDisable()
 	{	
 		// Every referenced object must be assigned, or this throws.
-		GameObject[] obj = new GameObject[5]{ base_, result_, makeup_, button_.gameObject, closeTime_.gameObject };
-		foreach(GameObject item in obj)
+		GameObject[] objs = new GameObject[5]{ base_, result_, makeup_, button_.gameObject, closeTime_.gameObject };
+		foreach(GameObject item in objs)
 			item.active = false;
 	}
 	

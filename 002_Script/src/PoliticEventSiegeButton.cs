@@ -25,8 +25,8 @@ public class PoliticEventSiegeButton : PoliticEventButton {
 	void setAllDisable()
 	{	
 		// Siege also hides the advantage marker, which is only shown while the event is open.
-		GameObject[] obj = new GameObject[6]{ advantage_, base_, result_, makeup_, button_.gameObject, closeTime_.gameObject };
-		foreach(GameObject item in obj)
+		GameObject[] objs = new GameObject[6]{ advantage_, base_, result_, makeup_, button_.gameObject, closeTime_.gameObject };
+		foreach(GameObject item in objs)
 			item.active = false;
 	}
 	
