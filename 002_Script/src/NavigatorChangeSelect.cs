@@ -202,7 +202,6 @@ public class NavigatorChangeSelect : MonoBehaviour {
 		//Navigator色選択部分
 		GameObject nvWindowPrefab = SceneResources.load<GameObject>("NavigatorWindow");
 		if (nvWindowPrefab != null) {
-			int num = this.detailList.Count;
 			float adj1X = 0.0f;
 			float slotWidth = 110.0f;
 			Vector3 startPos = naviLTNode.transform.localPosition;

@@ -272,7 +272,6 @@ public class PoliticMissionProgressList :
 					foreach ( string key in typeHash.Keys ) {
 						// Numbers from the server arrive as double and are cast through double to
 						// int.
-						int		num		= (int)(double)typeHash[ key ];
 						user.setBuildingCount( key, (int)(double)typeHash[ key ] );
 					}
 				}
