@@ -134,10 +134,10 @@ public class PopUpBuildingIcon : MonoBehaviour
 		// The previous state is kept so panels are only parked when the kind of panel changes; a
 		// change of building alone only triggers repositioning inside the setters.
 		PopUpBuildingIcon.State state = this.state_;
-		bool flag = false;
+		bool isBuildingChanged = false;
 		if (this.nowBuilding_ != building)
 		{
-			flag = true;
+			isBuildingChanged = true;
 		}
 		this.nowBuilding_ = building;
 		if (building.IsEventBattle)
@@ -189,22 +189,22 @@ public class PopUpBuildingIcon : MonoBehaviour
 		case PopUpBuildingIcon.State.None:
 			break;
 		case PopUpBuildingIcon.State.Zzz:
-			this.setZzzPopUp(screenPos, building, flag);
+			this.setZzzPopUp(screenPos, building, isBuildingChanged);
 			break;
 		case PopUpBuildingIcon.State.Building:
-			this.setBuildingPopUp(screenPos, building, flag);
+			this.setBuildingPopUp(screenPos, building, isBuildingChanged);
 			break;
 		case PopUpBuildingIcon.State.Producing:
-			this.setProducingPopUp(screenPos, building, flag);
+			this.setProducingPopUp(screenPos, building, isBuildingChanged);
 			break;
 		case PopUpBuildingIcon.State.levelUp:
-			this.setLevelUpPopUp(screenPos, building, flag);
+			this.setLevelUpPopUp(screenPos, building, isBuildingChanged);
 			break;
 		case PopUpBuildingIcon.State.Stricken:
-			this.setStrickenPopUp(screenPos, building, flag);
+			this.setStrickenPopUp(screenPos, building, isBuildingChanged);
 			break;
 		case PopUpBuildingIcon.State.Decorate:
-			this.setDecoratePopUp(screenPos, building, flag);
+			this.setDecoratePopUp(screenPos, building, isBuildingChanged);
 			break;
 		}
 	}
@@ -309,12 +309,12 @@ public class PopUpBuildingIcon : MonoBehaviour
 		{
 			return;
 		}
-		int num = 0;
+		int costIndex = 0;
 		// Only two slots exist; with three or more costs the second slot is overwritten and ends
 		// with the last entry.
 		foreach (KeyValuePair<string, int> current in levelUpCosts)
 		{
-			if (num == 0)
+			if (costIndex == 0)
 			{
 				this.levelUpCost1.setting(current.Key, current.Value.ToString());
 			}
@@ -322,7 +322,7 @@ public class PopUpBuildingIcon : MonoBehaviour
 			{
 				this.levelUpCost2.setting(current.Key, current.Value.ToString());
 			}
-			num++;
+			costIndex++;
 		}
 	}
 
@@ -353,12 +353,12 @@ public class PopUpBuildingIcon : MonoBehaviour
 		this.zzzCost1.setting(string.Empty, this.msgTable_.getMessage("SHOP_MSG_NONE"));
 		this.zzzCost2.setting(string.Empty, string.Empty);
 		this.zzzProduct.setting(string.Empty, this.msgTable_.getMessage("SHOP_MSG_NONE"));
-		SpriteText component = this.zzzRestCountText_.transform.parent.GetComponent<SpriteText>();
+		SpriteText restCountLabel = this.zzzRestCountText_.transform.parent.GetComponent<SpriteText>();
 		// This building type shows durability under its own label and no product, cost or time.
 		if (building.BuildingTypeId == "building300_000_01_01_1_1")
 		{
-			component.gameObject.SetActiveRecursively(true);
-			component.Text = this.msgTable_.getMessage("POLITIC_MSG_REST_ ERRANTYCOUNT");
+			restCountLabel.gameObject.SetActiveRecursively(true);
+			restCountLabel.Text = this.msgTable_.getMessage("POLITIC_MSG_REST_ ERRANTYCOUNT");
 			if (building.buildingParameter.IsInfiniteDurability)
 			{
 				this.zzzPopUp_g.setText("restCount", this.msgTable_.getMessage("POLITIC_MSG_ETERNITY"), new Color32(90, 90, 80, 255));
@@ -369,35 +369,35 @@ public class PopUpBuildingIcon : MonoBehaviour
 			}
 			return;
 		}
-		component.Text = this.msgTable_.getMessage("POLITIC_MSG_REST_PRODUCT_COUNT");
+		restCountLabel.Text = this.msgTable_.getMessage("POLITIC_MSG_REST_PRODUCT_COUNT");
 		if (products.Count == 0)
 		{
-			component.gameObject.SetActiveRecursively(false);
+			restCountLabel.gameObject.SetActiveRecursively(false);
 			return;
 		}
-		component.gameObject.SetActiveRecursively(true);
+		restCountLabel.gameObject.SetActiveRecursively(true);
 		var productCosts = building.getProductCosts(products[0].ToString());
 		if (productCosts.Count != 0)
 		{
-			int num = 0;
+			int costIndex = 0;
 			foreach (KeyValuePair<string, int> current in productCosts)
 			{
-				string text = current.Value.ToString();
+				string costText = current.Value.ToString();
 				// With more than one product the amount is replaced by a select prompt, since the
 				// costs shown belong only to the first product.
 				if (products.Count > 1)
 				{
-					text = this.msgTable_.getMessage("POLITIC_MSG_PRODUCE_SELECT");
+					costText = this.msgTable_.getMessage("POLITIC_MSG_PRODUCE_SELECT");
 				}
-				if (num == 0)
+				if (costIndex == 0)
 				{
-					this.zzzCost1.setting(current.Key, text);
+					this.zzzCost1.setting(current.Key, costText);
 				}
 				else
 				{
-					this.zzzCost2.setting(current.Key, text);
+					this.zzzCost2.setting(current.Key, costText);
 				}
-				num++;
+				costIndex++;
 			}
 		}
 		string rewardId = this.productsTableAccessor_.getRewardId(products[0].ToString());
@@ -405,29 +405,29 @@ public class PopUpBuildingIcon : MonoBehaviour
 		// Builds the time from non-zero parts only; for example 3720 seconds gives 1 hour and 2
 		// minutes, with days and seconds left out.
 		TimeSpan timeSpan = TimeSpan.FromSeconds((double)this.productsTableAccessor_.getDueInterval(products[0].ToString()));
-		string text2 = this.createTime(timeSpan.Days, "SYSTEM_MSG_DAYS");
-		text2 += this.createTime(timeSpan.Hours, "SYSTEM_MSG_HOURS");
-		text2 += this.createTime(timeSpan.Minutes, "SYSTEM_MSG_MINUTES");
-		text2 += this.createTime(timeSpan.Seconds, "SYSTEM_MSG_SECONDS");
-		this.zzzTimeText_.Text = text2;
+		string dueTimeText = this.createTime(timeSpan.Days, "SYSTEM_MSG_DAYS");
+		dueTimeText += this.createTime(timeSpan.Hours, "SYSTEM_MSG_HOURS");
+		dueTimeText += this.createTime(timeSpan.Minutes, "SYSTEM_MSG_MINUTES");
+		dueTimeText += this.createTime(timeSpan.Seconds, "SYSTEM_MSG_SECONDS");
+		this.zzzTimeText_.Text = dueTimeText;
 		if (string.Empty != rewardId)
 		{
-			int num2 = 1;
-			string text3 = string.Empty;
+			int rewardIndex = 1;
+			string rewardItemId = string.Empty;
 			RewardTableAccessor.RewardData reward;
 			// Skips reward rows whose item is that id and takes the first other one, stepping the
 			// index from 1; it stops only when such a row is found.
 			while (true)
 			{
-				reward = this.rewardTableAccessor_.getReward(rewardId, num2);
-				text3 = reward.itemId;
-				if (text3 != "item11_0000501")
+				reward = this.rewardTableAccessor_.getReward(rewardId, rewardIndex);
+				rewardItemId = reward.itemId;
+				if (rewardItemId != "item11_0000501")
 				{
 					break;
 				}
-				num2++;
+				rewardIndex++;
 			}
-			string aminName = this.zzzProduct.getAminName(text3);
+			string aminName = this.zzzProduct.getAminName(rewardItemId);
 			if (products.Count > 1)
 			{
 				this.zzzProduct.setting(aminName, this.msgTable_.getMessage("POLITIC_MSG_PRODUCE_SELECT"));
@@ -444,8 +444,8 @@ public class PopUpBuildingIcon : MonoBehaviour
 			}
 			else
 			{
-				string text4 = Singleton<UserStatus>.Instance.calcAmount(building.Grade, building.buildingParameter.level_, reward.countMin, reward.countMax).ToString();
-				this.zzzProduct.setting(aminName, text4);
+				string productAmount = Singleton<UserStatus>.Instance.calcAmount(building.Grade, building.buildingParameter.level_, reward.countMin, reward.countMax).ToString();
+				this.zzzProduct.setting(aminName, productAmount);
 			}
 		}
 		// For friend buildings the time text is replaced with the friend-click message, overriding
@@ -480,7 +480,7 @@ public class PopUpBuildingIcon : MonoBehaviour
 	public void setProducingPopUp(Vector3 ScreenPosition, PoliticBuilding building, bool buildingChange)
 	{
 		// Remaining time is truncated to whole seconds, so 12.9 shows as 12.
-		int num = (int)building.ProductRemainingTime;
+		int remainingSeconds = (int)building.ProductRemainingTime;
 		if (buildingChange)
 		{
 			this.producingPopUp_g.transform.position = this.UICamera_.ScreenToWorldPoint(ScreenPosition);
@@ -504,20 +504,20 @@ public class PopUpBuildingIcon : MonoBehaviour
 			{
 				return;
 			}
-			int num2 = 1;
-			string text = string.Empty;
+			int rewardIndex = 1;
+			string rewardItemId = string.Empty;
 			RewardTableAccessor.RewardData reward;
 			while (true)
 			{
-				reward = this.rewardTableAccessor_.getReward(rewardId, num2);
-				text = reward.itemId;
-				if (text != "item11_0000501")
+				reward = this.rewardTableAccessor_.getReward(rewardId, rewardIndex);
+				rewardItemId = reward.itemId;
+				if (rewardItemId != "item11_0000501")
 				{
 					break;
 				}
-				num2++;
+				rewardIndex++;
 			}
-			string aminName = this.product_.getAminName(text);
+			string aminName = this.product_.getAminName(rewardItemId);
 			if (aminName == "bomb")
 			{
 				string amount = Singleton<MessageTableAccessor>.Instance.getMessage("POLITIC_MSG_PRORUCINGMSG");
@@ -540,9 +540,9 @@ public class PopUpBuildingIcon : MonoBehaviour
 		{
 			this.producingPopUp_g.setText("restCount", building.buildingParameter.durabilityCount_.ToString(), new Color32(190, 50, 20, 255));
 		}
-		if (this.restTime_ != num)
+		if (this.restTime_ != remainingSeconds)
 		{
-			this.restTime_ = num;
+			this.restTime_ = remainingSeconds;
 			// Remaining time is capped at the full interval so the timer ratio never goes below 0.
 			if (this.restTime_ > this.needTime_)
 			{
