@@ -50,21 +50,20 @@ public class PopUpBuildingIcon_Resources : MonoBehaviour
 		{
 			return "equip";
 		}
-		var hashtable = new Hashtable();
-		hashtable.Add("item11_0000101", "gold");
-		hashtable.Add("item11_0000301", "food");
-		hashtable.Add("item11_0000401", "iron");
-		hashtable.Add("item11_0000201", "wood");
-		hashtable.Add("item11_0001101", "soul");
-		hashtable.Add("item11_0001701", "soul");
-		hashtable.Add("item11_0001501", "soul");
-		hashtable.Add("item07_0070001", "skillExpUpItem");
-		var hashtable2 = hashtable;
+		var animNames = new Hashtable();
+		animNames.Add("item11_0000101", "gold");
+		animNames.Add("item11_0000301", "food");
+		animNames.Add("item11_0000401", "iron");
+		animNames.Add("item11_0000201", "wood");
+		animNames.Add("item11_0001101", "soul");
+		animNames.Add("item11_0001701", "soul");
+		animNames.Add("item11_0001501", "soul");
+		animNames.Add("item07_0070001", "skillExpUpItem");
 		string result = string.Empty;
 		// Unknown ids are logged and shown with the gold icon rather than failing.
 		try
 		{
-			result = hashtable2[itemId].ToString();
+			result = animNames[itemId].ToString();
 		}
 		catch
 		{
