@@ -106,14 +106,14 @@ public class decisiveBattleSituation : MonoBehaviour
 		Hashtable field = (Hashtable)((Hashtable)situation["battlefields"])[selfFieldName];
 		Situation status;
 		status = default(Situation);
-		float num = (float)((double)field["east"]);
-		float num2 = (float)((double)field["west"]);
+		float eastPercent = (float)((double)field["east"]);
+		float westPercent = (float)((double)field["west"]);
 		status.eastPoint = (int)((double)field["eastPoint"]);
 		status.westPoint = (int)((double)field["westPoint"]);
 		// The percentages arrive on a 0 to 100 scale, e.g. 62 becomes 0.62 and is shown as "62 %"
 		// with format P0.
-		status.eastRatio = ((num == 0f) ? 0f : (num / 100f));
-		status.westRatio = ((num2 == 0f) ? 0f : (num2 / 100f));
+		status.eastRatio = ((eastPercent == 0f) ? 0f : (eastPercent / 100f));
+		status.westRatio = ((westPercent == 0f) ? 0f : (westPercent / 100f));
 		status.advantageTeam = field[("advantage")].ToString();
 		// The bar follows the west share only.
 		this.bar.Value = status.westRatio;
