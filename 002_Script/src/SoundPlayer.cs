@@ -187,10 +187,10 @@ public class SoundPlayer : MonoBehaviour
 		}
 		set
 		{
-			AudioSource[] array = this.seSource_;
-			for (int i = 0; i < array.Length; i++)
+			AudioSource[] seSources = this.seSource_;
+			for (int i = 0; i < seSources.Length; i++)
 			{
-				AudioSource audioSource = array[i];
+				AudioSource audioSource = seSources[i];
 				audioSource.mute = !value;
 			}
 		}
@@ -489,8 +489,8 @@ public class SoundPlayer : MonoBehaviour
 
 	private string getBgmPath(string fileName)
 	{
-		string text = AssetPathConverter.convertUrl(SoundPlayer.bgmNameBase_g);
-		return text.Replace(SoundPlayer.bgmNameBase_g, fileName + ".unity3d");
+		string bgmUrl = AssetPathConverter.convertUrl(SoundPlayer.bgmNameBase_g);
+		return bgmUrl.Replace(SoundPlayer.bgmNameBase_g, fileName + ".unity3d");
 	}
 
 	public void bgmPlayStream(string musicId, float sec, float volume, bool isLoop, SoundPlayer.Callback callback)
@@ -1013,10 +1013,10 @@ public class SoundPlayer : MonoBehaviour
 			"onupdatetarget",
 			base.gameObject
 		});
-		AudioSource[] array = this.seSource_;
-		for (int i = 0; i < array.Length; i++)
+		AudioSource[] seSources = this.seSource_;
+		for (int i = 0; i < seSources.Length; i++)
 		{
-			AudioSource audioSource = array[i];
+			AudioSource audioSource = seSources[i];
 			// Each SE source runs its own tween with the same handler, so all three write to
 			// seFadeRatio_ every frame.
 			iTween.ValueTo(audioSource.gameObject, args);
@@ -1025,20 +1025,20 @@ public class SoundPlayer : MonoBehaviour
 
 	public void seFadeStop()
 	{
-		AudioSource[] array = this.seSource_;
-		for (int i = 0; i < array.Length; i++)
+		AudioSource[] seSources = this.seSource_;
+		for (int i = 0; i < seSources.Length; i++)
 		{
-			AudioSource audioSource = array[i];
+			AudioSource audioSource = seSources[i];
 			iTween.Stop(audioSource.gameObject, "ValueTo");
 		}
 	}
 
 	public void seStopAll()
 	{
-		AudioSource[] array = this.seSource_;
-		for (int i = 0; i < array.Length; i++)
+		AudioSource[] seSources = this.seSource_;
+		for (int i = 0; i < seSources.Length; i++)
 		{
-			AudioSource audioSource = array[i];
+			AudioSource audioSource = seSources[i];
 			audioSource.Stop();
 		}
 	}
@@ -1079,10 +1079,10 @@ public class SoundPlayer : MonoBehaviour
 
 	public void voiceStopAll()
 	{
-		AudioSource[] array = this.voiceSource_;
-		for (int i = 0; i < array.Length; i++)
+		AudioSource[] voiceSources = this.voiceSource_;
+		for (int i = 0; i < voiceSources.Length; i++)
 		{
-			AudioSource audioSource = array[i];
+			AudioSource audioSource = voiceSources[i];
 			audioSource.Stop();
 		}
 	}
