@@ -27,17 +27,17 @@ public class PopUpBuildingIconObj : MonoBehaviour
 	{
 		if (null != this.nameText_ && this.sysfontNameText_ == null)
 		{
-			string text = this.nameText_.text;
+			string buildingName = this.nameText_.text;
 			GUISysfontReplacer.destroyTextMesh(this.nameText_.gameObject);
 			this.sysfontNameText_ = new GUISysfontReplacer(this.nameText_.gameObject, true);
 			this.nameText_ = null;
-			Transform transform = this.sysfontNameText_.fontObject().transform;
+			Transform fontTransform = this.sysfontNameText_.fontObject().transform;
 			// The name text mesh is replaced by a system font text once; the guard on
 			// sysfontNameText_ makes repeated calls do nothing.
-			this.sysfontNameText_.startSysfont(new Rect(transform.localPosition.x, transform.localPosition.y, 198f, 24f), transform.localPosition.z, 18, this.nameColor_, SysFontText.PivotAlignment.Top, false);
+			this.sysfontNameText_.startSysfont(new Rect(fontTransform.localPosition.x, fontTransform.localPosition.y, 198f, 24f), fontTransform.localPosition.z, 18, this.nameColor_, SysFontText.PivotAlignment.Top, false);
 			this.sysfontNameText_.sysFontText().IsBold = true;
 			this.sysfontNameText_.sysFontText().Alignment = SysFont.Alignment.Center;
-			this.sysfontNameText_.updateSysfont(text);
+			this.sysfontNameText_.updateSysfont(buildingName);
 		}
 	}
 
@@ -50,34 +50,34 @@ public class PopUpBuildingIconObj : MonoBehaviour
 
 	public void setLevelGrade(bool isLevelMax, int level, int grade, int exp, int needExp)
 	{
-		string text;
-		float num;
-		MessageTableAccessor instance = Singleton<MessageTableAccessor>.Instance;
+		string levelLabel;
+		float expPercent;
+		MessageTableAccessor messageTable = Singleton<MessageTableAccessor>.Instance;
 		// At max level the percent is fixed at 100 and the level number is replaced by a full
 		// label in the max colour.
 		if (isLevelMax)
 		{
-			text = PopUpBuildingIcon.getColorTag(this.levelMaxColor_) + instance.getMessage("SYSTEM_POINTTIMER_FULL") + PopUpBuildingIcon.getColorTag(this.nameColor_);
-			num = 100f;
+			levelLabel = PopUpBuildingIcon.getColorTag(this.levelMaxColor_) + messageTable.getMessage("SYSTEM_POINTTIMER_FULL") + PopUpBuildingIcon.getColorTag(this.nameColor_);
+			expPercent = 100f;
 		}
 		else
 		{
-			text = level.ToString();
-			num = (float)exp / (float)needExp;
+			levelLabel = level.ToString();
+			expPercent = (float)exp / (float)needExp;
 			// Percent keeps one decimal and is clamped: exp 37 of 120 gives 30.8; a needExp of 0
 			// gives infinity, which the clamp turns into 100.
-			num = Mathf.Clamp(Mathf.Floor(num * 1000f), 0f, 1000f) / 10f;
+			expPercent = Mathf.Clamp(Mathf.Floor(expPercent * 1000f), 0f, 1000f) / 10f;
 		}
 		this.levelText_.Text = DeckConflate.buildString(new object[]
 		{
 			PopUpBuildingIcon.getColorTag(this.nameColor_),
-			instance.getMessage("POLITIC_MSG_BUILDINGLEVEL"),
+			messageTable.getMessage("POLITIC_MSG_BUILDINGLEVEL"),
 			" ",
-			text,
+			levelLabel,
 			"(",
-			num,
+			expPercent,
 			"%) ",
-			instance.getMessage("POLITIC_MSG_BUILDINGGRADE"),
+			messageTable.getMessage("POLITIC_MSG_BUILDINGGRADE"),
 			" ",
 			grade
 		});
