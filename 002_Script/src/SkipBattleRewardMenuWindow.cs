@@ -117,10 +117,10 @@ public class SkipBattleRewardMenuWindow : WindowBase
 		}
 		//ローカルのリストに獲得アイテム名とそれに対応するアイコンファイルを登録しておく
 		foreach(string itemId in rewardHash_.Keys) {
-			int num = (int)rewardHash_[itemId];
+			int itemCount = (int)rewardHash_[itemId];
 			// Copying into the dictionary means a repeated id overwrites the earlier count rather
 			// than adding a second row.
-			itemList2_[itemId] = num;
+			itemList2_[itemId] = itemCount;
 		}
 		//アイコンファイルをロードする
 		loadIconFile();
@@ -160,14 +160,14 @@ public class SkipBattleRewardMenuWindow : WindowBase
 		bool isOk = false;
 		// FindChild returning null would throw on .gameObject before the null check below is
 		// reached.
-		GameObject obj = ((Transform)this.transform.FindChild("BaseMenu/Name/mess")).gameObject;
+		GameObject obj = this.transform.FindChild("BaseMenu/Name/mess").gameObject;
 		if( null == obj ) {
 			return isOk;
 		}
 
-		SpriteText text = obj.GetComponent<SpriteText>();
-		if( null != text ) {
-			text.Text = message;
+		SpriteText nameLabel = obj.GetComponent<SpriteText>();
+		if( null != nameLabel ) {
+			nameLabel.Text = message;
 			isOk = true;
 		}
 		
@@ -262,7 +262,7 @@ public class SkipBattleRewardMenuWindow : WindowBase
 		return isOk;
 	}
 
-	private bool setTextMessage( int index, string itemName, int num)
+	private bool setTextMessage( int index, string itemName, int itemCount)
 	{
 		bool isOk = false;
 
@@ -282,7 +282,7 @@ public class SkipBattleRewardMenuWindow : WindowBase
 		//文字の出力
 		text = colorBar.FindChild("count").GetComponent<SpriteText>();
 		if( null != text ) {
-			text.Text = num.ToString();
+			text.Text = itemCount.ToString();
 		}
 		isOk = true;
 
