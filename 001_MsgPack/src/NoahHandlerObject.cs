@@ -155,11 +155,11 @@ public class NoahHandlerObject : MonoBehaviour, NoahUnity.NoahHandlerInterface {
 		
 		public void responder ( Command.CallbackKind cbkind, string arg )
 		{
-			int num = this.queue_.Count;
+			int pendingCount = this.queue_.Count;
 			// The count is taken before the loop so each entry present on arrival is looked at
 			// once; entries put back at the tail are not revisited in this pass. Entries not
 			// waiting for this kind go back unchanged, so queue order is kept.
-			while( 0 < num-- ) {
+			while( 0 < pendingCount-- ) {
 				CommandQueue que = (CommandQueue)this.queue_.Dequeue();
 				if ( que.IsCallback(cbkind) )
 				{
