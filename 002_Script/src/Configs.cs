@@ -1018,9 +1018,8 @@ public class Configs :
 		json.Add("token", token);
 		json.Add("now", updateTime);
 		json.Add("host", hostName_);
-		System.Collections.Hashtable hashtable = json;
 
-		string str     = MiniJSON.JsonEncode(hashtable);
+		string str     = MiniJSON.JsonEncode(json);
 		// Application.ExternalCall invokes the JavaScript function "update" in the page hosting
 		// the player, passing the JSON text as its only argument.
 		Application.ExternalCall("update", str);
