@@ -352,28 +352,28 @@ public class DrumPicker : MonoBehaviour
 		}
 
 		// 奥行きを領域には描画しない
-		int num = number_;
+		int menuIndex = number_;
 		float scale;
 		for(int i = 0; i < menuList_.Count; ++i)
 		{
-			pos = menuList_[num].transform.localPosition;
+			pos = menuList_[menuIndex].transform.localPosition;
 			// z grows with distance from centre, e.g. at half the visible range it is 2; beyond
 			// 2.125 the entry is hidden.
 			pos.z = Mathf.Abs(pos.y) / (iconSize_ * (visibleNum_ >> 1)) + 1;
 			if(pos.z < 2.125f)
 			{
-				menuList_[num].gameObject.SetActiveRecursively(true);
+				menuList_[menuIndex].gameObject.SetActiveRecursively(true);
 				// Cosine shrinks entries toward the edges so the list reads as a cylinder.
 				scale = Mathf.Cos(Mathf.Abs(pos.y) / (iconSize_ * (visibleNum_ >> 1)));
-                menuList_[num].transform.localScale = new Vector3(scale, scale, 1);
+                menuList_[menuIndex].transform.localScale = new Vector3(scale, scale, 1);
 				pos.y *= scale;
-				menuList_[num].transform.localPosition = pos;
+				menuList_[menuIndex].transform.localPosition = pos;
 			}
 			else
 			{
-				menuList_[num].gameObject.SetActiveRecursively(false);
+				menuList_[menuIndex].gameObject.SetActiveRecursively(false);
 			}
-			num = (num + 1) % menuList_.Count;
+			menuIndex = (menuIndex + 1) % menuList_.Count;
 		}
 	}
 

@@ -105,13 +105,13 @@ public class EnemyDeck : MonoBehaviour
 	{
 		this.IsEnable(true);
 		this.deckBg_.transform.localPosition = new Vector3(-158f, 19f, -0.1f);
-		AutoSpriteBase component = this.deckBg_.GetComponent<AutoSpriteBase>();
-		component.Setup(482f, 247f);
+		AutoSpriteBase autoSprite = this.deckBg_.GetComponent<AutoSpriteBase>();
+		autoSprite.Setup(482f, 247f);
 		base.transform.localPosition = this.visiblePos_;
 		this.title_.transform.localPosition = new Vector3(-108f, 85f, 0f);
 		this.btnGotoBattle_.transform.localPosition = new Vector3(-156f, -171f, 0f);
-		component = this.btnGotoBattle_.GetComponent<AutoSpriteBase>();
-		component.Setup(486f, 134f);
+		autoSprite = this.btnGotoBattle_.GetComponent<AutoSpriteBase>();
+		autoSprite.Setup(486f, 134f);
 		// Replaces the reference found in Awake with a fresh prefab instance. Its button targets
 		// the vsSetting component.
 		if (this.btnListUpdate_ != null)

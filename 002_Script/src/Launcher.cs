@@ -1259,13 +1259,13 @@ public class Launcher : WindowBase
         // numWidth must be non-zero; a zero value throws on this division and on the modulo below.
         int height = buttons.Count / numWidth;
         float startX, startY, blankX, blankY;
-        bool flag = false;
+        bool hasShortRow = false;
 
         if (buttons.Count % numWidth != 0)
         {
             width = buttons.Count % numWidth;
             height++;
-            flag = true;
+            hasShortRow = true;
         }
 
         foreach (UIButton child in buttons)
@@ -1288,7 +1288,7 @@ public class Launcher : WindowBase
             // After the short first row, i is bumped once more so that i % numWidth and i /
             // numWidth land on column 0 of row 1. Example: with numWidth 3 and a first row of 2, i
             // goes from 2 to 3, giving x 0 and y 1.
-            if (i == width && flag)
+            if (i == width && hasShortRow)
             {
                 width = numWidth;
                 i++;
