@@ -818,8 +818,7 @@ namespace Script
 				// With a single choice and skip on, that choice is picked automatically so
 				// skipping does not stop on it.
 				if (commandSelector_.SelectCount == 1 && IsSkip) {
-					int num = 0;
-					commandSelector_.onDecide(num);
+					commandSelector_.onDecide(0);
 					yield return null;
 					break;
 				}
@@ -860,8 +859,7 @@ namespace Script
 				{
 					while(!commandSelector_.IsSelected) {
 						if (commandSelector_.SelectCount == 1 && IsSkip) {
-							int num = 0;
-							commandSelector_.onDecide(num);
+							commandSelector_.onDecide(0);
 							yield return null;
 							break;
 						}
@@ -874,8 +872,7 @@ namespace Script
 			{
 				while(!commandSelector_.IsSelected) {
 					if (commandSelector_.SelectCount == 1 && IsSkip) {
-						int num = 0;
-						commandSelector_.onDecide(num);
+						commandSelector_.onDecide(0);
 						yield return null;
 						break;
 					}
