@@ -69,14 +69,14 @@ public class VoiceTableAccessor : TableAccessorCore
             // A key with no table entry gets category -1, though such keys are already skipped by
             // the buyable check.
             int category = getCategory( key );
-            ArrayList array = null;
+            ArrayList categoryVoices = null;
             if ( categoryList_.ContainsKey( category ) ) {
-                array = categoryList_[ category ];
+                categoryVoices = categoryList_[ category ];
             } else {
-                array = new ArrayList();
-                categoryList_.Add( category, array );
+                categoryVoices = new ArrayList();
+                categoryList_.Add( category, categoryVoices );
 			}
-            array.Add( key );
+            categoryVoices.Add( key );
 		}
         // Each category list is sorted by key string, so "10" comes before "9" when keys are
         // numeric strings.
@@ -203,8 +203,7 @@ public class VoiceTableAccessor : TableAccessorCore
     {
         // Throws KeyNotFoundException for a category with no buyable voices; callers get the
         // shared list, not a copy.
-        ArrayList array = categoryList_[ categoryNumber ];
-        return array;
+        return categoryList_[ categoryNumber ];
 	}
 
     /// <summary>
