@@ -188,18 +188,18 @@ public class GloabalObjectRead : MonoBehaviour
 	public void setStatusVisible(bool visible)
 	{
 		//userstatusの表示状態を切り替える
-		((Transform)StatusObject.transform
-				.FindChild("UserStatus")).gameObject
+		StatusObject.transform
+				.FindChild("UserStatus").gameObject
 				.SetActiveRecursively(visible);
  
 		//resourceの表示状態を切り替える
-		((Transform)StatusObject.transform
-				.FindChild("Resources")).gameObject
+		StatusObject.transform
+				.FindChild("Resources").gameObject
 				.SetActiveRecursively(visible);
 
 		//アクションポイントの表示状態を切り替える
-		((Transform)StatusObject.transform
-				.FindChild("actionpoint")).gameObject
+		StatusObject.transform
+				.FindChild("actionpoint").gameObject
 				.SetActiveRecursively(visible);
 
 		if(visible) {
