@@ -151,15 +151,15 @@ public class SoundPlayer : MonoBehaviour
 		// fades only need to change a ratio field.
 		foreach (AudioSource audioSource in this.seSource_)
 		{
-			audioSource.volume = this.seVolume_ * this.seFadeRatio_ * 0.6f;
+			audioSource.volume = this.seVolume_ * this.seFadeRatio_ * BIAS_SE_VOLUME;
 		}
 		// Final BGM gain is the product of four factors. Example: saved 0.5, table base 0.9, fade
 		// 1, bias 0.8 gives 0.36. Direct writes to bgmSource_.volume elsewhere last only until
 		// this runs again.
-		this.bgmSource_.volume = this.bgmVolume_ * this.bgmBaseVolume_ * this.bgmFadeRatio_ * 0.8f;
+		this.bgmSource_.volume = this.bgmVolume_ * this.bgmBaseVolume_ * this.bgmFadeRatio_ * BIAS_BGM_VOLUME;
 		foreach (AudioSource audioSource2 in this.voiceSource_)
 		{
-			audioSource2.volume = this.voiceVolume_ * this.voiceFadeRatio_ * 0.7f;
+			audioSource2.volume = this.voiceVolume_ * this.voiceFadeRatio_ * BIAS_VOICE_VOLUME;
 		}
 	}
 
@@ -972,7 +972,7 @@ public class SoundPlayer : MonoBehaviour
 		}
 		// One-shots all go through the first SE source and take the volume given here; Update's
 		// per-source volume is multiplied in on top.
-		this.seSource_[0].PlayOneShot(audioClip, volume * this.SeVolume * 0.6f);
+		this.seSource_[0].PlayOneShot(audioClip, volume * this.SeVolume * BIAS_SE_VOLUME);
 		return this.seSource_[0];
 	}
 
@@ -986,7 +986,7 @@ public class SoundPlayer : MonoBehaviour
 		voiceAudioSource.clip = audioClip;
 		// Update overwrites this volume next frame with the channel volume alone, so the per-call
 		// volume lasts one frame.
-		voiceAudioSource.volume = volume * this.VoiceVolume * 0.7f;
+		voiceAudioSource.volume = volume * this.VoiceVolume * BIAS_VOICE_VOLUME;
 		voiceAudioSource.loop = false;
 		voiceAudioSource.Play();
 		return voiceAudioSource;
