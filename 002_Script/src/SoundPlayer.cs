@@ -157,9 +157,9 @@ public class SoundPlayer : MonoBehaviour
 		// 1, bias 0.8 gives 0.36. Direct writes to bgmSource_.volume elsewhere last only until
 		// this runs again.
 		this.bgmSource_.volume = this.bgmVolume_ * this.bgmBaseVolume_ * this.bgmFadeRatio_ * BIAS_BGM_VOLUME;
-		foreach (AudioSource audioSource2 in this.voiceSource_)
+		foreach (AudioSource voiceAudioSource in this.voiceSource_)
 		{
-			audioSource2.volume = this.voiceVolume_ * this.voiceFadeRatio_ * BIAS_VOICE_VOLUME;
+			voiceAudioSource.volume = this.voiceVolume_ * this.voiceFadeRatio_ * BIAS_VOICE_VOLUME;
 		}
 	}
 
