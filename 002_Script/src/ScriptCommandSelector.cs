@@ -322,14 +322,14 @@ public class ScriptCommandSelector : MonoBehaviour {
 	/// </summary>
 	private bool IsRaidBoss()
 	{
-		Transform q1 = transform.Find("/quest_layout(Clone)");
-		if(q1)
+		Transform questLayout = transform.Find("/quest_layout(Clone)");
+		if(questLayout)
 		{
-			Transform center = q1.FindChild("center");
+			Transform center = questLayout.FindChild("center");
 			if(center)
 			{
-				Transform[] l1 = center.GetComponentsInChildren<Transform>();
-				if(l1.Length > 1)
+				Transform[] centerTransforms = center.GetComponentsInChildren<Transform>();
+				if(centerTransforms.Length > 1)
 				{
 					return true;
 				}
@@ -344,16 +344,16 @@ public class ScriptCommandSelector : MonoBehaviour {
 	/// </summary>
 	private Transform IsTreasureBox()
 	{
-		Transform q1 = transform.Find("/quest_layout(Clone)");
-		if(q1)
+		Transform questLayout = transform.Find("/quest_layout(Clone)");
+		if(questLayout)
 		{
-			Transform layer1 = q1.FindChild("layer1");
+			Transform layer1 = questLayout.FindChild("layer1");
 			if(layer1)
 			{
-				Transform[] l2 = layer1.GetComponentsInChildren<Transform>();
-				foreach(Transform t2 in l2)
+				Transform[] layerTransforms = layer1.GetComponentsInChildren<Transform>();
+				foreach(Transform layerTransform in layerTransforms)
 				{
-					if ((t2.name == "eff1_100007_01(Clone)") || (t2.name == "eff1_100010_01(Clone)") || (t2.name == "eff1_100013_01(Clone)")) {
+					if ((layerTransform.name == "eff1_100007_01(Clone)") || (layerTransform.name == "eff1_100010_01(Clone)") || (layerTransform.name == "eff1_100013_01(Clone)")) {
 						return layer1;
 					}
 				}
