@@ -147,13 +147,13 @@ public class EnemyDeck : MonoBehaviour
 		this.type_ = base.transform.FindChild("type").gameObject;
 		this.characterDeck_ = base.transform.FindChild("characterDeck").gameObject;
 		this.vsSetting_ = GameObject.Find("/root/vsSetting");
-		Transform transform = GameObject.Find("/root/bg/GameObject").transform;
-		transform.parent = base.transform;
-		this.title_ = transform.gameObject;
+		Transform titleTransform = GameObject.Find("/root/bg/GameObject").transform;
+		titleTransform.parent = base.transform;
+		this.title_ = titleTransform.gameObject;
 		base.transform.localPosition = MakeMiscComponent.invisibleScreenPos_;
 		this.status_ = base.GetComponent<StatusSprites>();
-		GameObject gameObject = base.transform.FindChild("name").gameObject;
-		this.status_.name_ = MakeMiscComponent.changeTextMeshToSysFontText(gameObject, 20, SysFontText.PivotAlignment.Left, SysFont.Alignment.Left, 1, 11);
+		GameObject nameObject = base.transform.FindChild("name").gameObject;
+		this.status_.name_ = MakeMiscComponent.changeTextMeshToSysFontText(nameObject, 20, SysFontText.PivotAlignment.Left, SysFont.Alignment.Left, 1, 11);
 	}
 
 	/// <summary>
@@ -162,12 +162,12 @@ public class EnemyDeck : MonoBehaviour
 	/// </summary>
 	private void setOffsetY(float yoffset)
 	{
-		Transform transform = this.deckBg_.transform;
-		transform.localPosition = new Vector3(transform.localPosition.x, 19f + yoffset, transform.localPosition.z);
-		transform = base.transform;
-		transform.localPosition = new Vector3(transform.localPosition.x, 19f + yoffset, transform.localPosition.z);
-		transform = this.btnGotoBattle_.transform;
-		transform.localPosition = new Vector3(transform.localPosition.x, -171f + yoffset, transform.localPosition.z);
+		Transform target = this.deckBg_.transform;
+		target.localPosition = new Vector3(target.localPosition.x, 19f + yoffset, target.localPosition.z);
+		target = base.transform;
+		target.localPosition = new Vector3(target.localPosition.x, 19f + yoffset, target.localPosition.z);
+		target = this.btnGotoBattle_.transform;
+		target.localPosition = new Vector3(target.localPosition.x, -171f + yoffset, target.localPosition.z);
 	}
 
 	private void Start()
