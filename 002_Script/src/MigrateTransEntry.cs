@@ -64,10 +64,10 @@ public class MigrateTransEntry : MonoBehaviour
             GameObject layout = new GameObject("TitleBaseLayout");
             layout.transform.parent = gameObjBGImage.transform;
 
-            GameObject gameObject = MakeMiscComponent.makeSimpleSprite("TitleBase");
-            gameObject.transform.parent = layout.transform;
-            gameObject.transform.localPosition = Vector3.zero;
-            SimpleSprite sprite = gameObject.GetComponent<SimpleSprite>();
+            GameObject titleBase = MakeMiscComponent.makeSimpleSprite("TitleBase");
+            titleBase.transform.parent = layout.transform;
+            titleBase.transform.localPosition = Vector3.zero;
+            SimpleSprite sprite = titleBase.GetComponent<SimpleSprite>();
             sprite.SetAnchor(SpriteRoot.ANCHOR_METHOD.UPPER_LEFT);
             sprite.renderer.material.mainTexture = SceneResources.load<Texture>("ui7_010_081_1");
             sprite.Setup(320, 100, new Vector2(0, 100), new Vector2(320, 100));
@@ -83,12 +83,12 @@ public class MigrateTransEntry : MonoBehaviour
             GameObject layout = new GameObject("BarLayout");
             layout.transform.parent = gameObjBGImage.transform;
 
-            GameObject gameObject = MakeMiscComponent.makeSimpleSprite("Bar");
-            Transform transform = gameObject.transform;
-            transform.parent = layout.transform;
-            transform.localPosition = Vector3.zero;
+            GameObject bar = MakeMiscComponent.makeSimpleSprite("Bar");
+            Transform barTransform = bar.transform;
+            barTransform.parent = layout.transform;
+            barTransform.localPosition = Vector3.zero;
 
-            SimpleSprite sprite = gameObject.GetComponent<SimpleSprite>();
+            SimpleSprite sprite = bar.GetComponent<SimpleSprite>();
             sprite.SetAnchor(SpriteRoot.ANCHOR_METHOD.UPPER_CENTER);
             sprite.renderer.material.mainTexture = SceneResources.load<Texture>("ui7_010_082_1");
             // The bar is drawn at least 1100 px wide and stretches with the screen beyond that.
@@ -99,7 +99,7 @@ public class MigrateTransEntry : MonoBehaviour
             placement.relativeTo.horizontal = EZScreenPlacement.HORIZONTAL_ALIGN.CENTER;
             placement.relativeTo.vertical = EZScreenPlacement.VERTICAL_ALIGN.BOTTOM;
             placement.ignoreZ = true;
-            placement.renderCamera = transform.Find("/LoginSceneCamera").GetComponent<Camera>();
+            placement.renderCamera = barTransform.Find("/LoginSceneCamera").GetComponent<Camera>();
         }
 
         GameObject backButtonRoot = GlobalButton.CreateBackButton(gameObjBGImage.transform.parent, this, "onBackButton");
