@@ -174,23 +174,23 @@ public class SettingCardObj : MonoBehaviour
 				}
 				// Offsets by half the texture size, e.g. a 256x512 texture is placed at (-128,
 				// 256, 0), so the snapshot is taken over the whole image.
-				GameObject gameObject = UnityEngine.Object.Instantiate(this.characterRootResource_, new Vector3((float)(-(texture.width >> 1)), (float)(texture.height >> 1), 0f), Quaternion.identity) as GameObject;
-				gameObject.renderer.material.mainTexture = texture;
-				PackedSprite componentInChildren = gameObject.GetComponentInChildren<PackedSprite>();
-				if (null != componentInChildren)
+				GameObject characterRoot = UnityEngine.Object.Instantiate(this.characterRootResource_, new Vector3((float)(-(texture.width >> 1)), (float)(texture.height >> 1), 0f), Quaternion.identity) as GameObject;
+				characterRoot.renderer.material.mainTexture = texture;
+				PackedSprite reincarnationMark = characterRoot.GetComponentInChildren<PackedSprite>();
+				if (null != reincarnationMark)
 				{
 					// The child overlay is shown only when the grade maps to a reincarnation count
 					// above zero.
-					Compatibility.setActive(componentInChildren.gameObject, CharacterStatus.toReincarnationCount(grade) > 0);
+					Compatibility.setActive(reincarnationMark.gameObject, CharacterStatus.toReincarnationCount(grade) > 0);
 				}
 				RenderingSnapshot rs = new RenderingSnapshot();
 				this.deleteRenderTexture();
 				this.renderTexture_ = rs;
-				rs.process(gameObject, texture.width, texture.height, RenderTextureFormat.ARGB32, delegate(Texture texture1)
+				rs.process(characterRoot, texture.width, texture.height, RenderTextureFormat.ARGB32, delegate(Texture snapshot)
 				{
 					if (texture != null)
 					{
-						this.cardObject.renderer.material.mainTexture = texture1;
+						this.cardObject.renderer.material.mainTexture = snapshot;
 					}
 					this.changing = false;
 				}, 0f);
@@ -218,36 +218,36 @@ public class SettingCardObj : MonoBehaviour
 		this.cardObject.active = true;
 		TacticsTableAccessor tacticsTable = Singleton<TacticsTableAccessor>.Instance;
 		string image = tacticsTable.getImage(tacticsId);
-		string uRL = AssetPathConverter.convertUnity3dUrl(image);
-		string name = image + "_01";
+		string bundleUrl = AssetPathConverter.convertUnity3dUrl(image);
+		string assetName = image + "_01";
 
 		// The comparison uses the bundle URL, not the asset name, so two ids sharing an image do
 		// not reload.
-		if (this.fileName_ == uRL && !this.changing)
+		if (this.fileName_ == bundleUrl && !this.changing)
 		{
 			return;
 		}
-		this.fileName_ = uRL;
+		this.fileName_ = bundleUrl;
 		releaseTexture ();
 		this.changing = true;
 		this.cardObject.renderer.material.mainTexture = SceneResources.load<Texture2D>(this.loadingSpriteName_);
-		this.hashkey = ServiceLocator<AsyncAssetLoader>.Instance.load(uRL, name, string.Empty, delegate(Texture2D texture)
+		this.hashkey = ServiceLocator<AsyncAssetLoader>.Instance.load(bundleUrl, assetName, string.Empty, delegate(Texture2D texture)
 		{
 			// The render object is placed at (-64, 128), half of the 128x256 snapshot size used
 			// below.
-			GameObject gameObject = (GameObject)(UnityEngine.Object.Instantiate(SceneResources.load<GameObject>(this.tacticsRenderObjName), new Vector3(-64f, 128f, 0f), Quaternion.identity));
+			GameObject tacticsRender = (GameObject)(UnityEngine.Object.Instantiate(SceneResources.load<GameObject>(this.tacticsRenderObjName), new Vector3(-64f, 128f, 0f), Quaternion.identity));
 			if (count <= 0)
 			{
-				gameObject.renderer.material = SceneResources.load<Material>("cardGrayScaleMaterial");
+				tacticsRender.renderer.material = SceneResources.load<Material>("cardGrayScaleMaterial");
 			}
-			gameObject.renderer.material.mainTexture = texture;
+			tacticsRender.renderer.material.mainTexture = texture;
 			this.isRenderTexture = true;
-			gameObject.GetComponentInChildren<SpriteText>().Text = "x" + count.ToString();
+			tacticsRender.GetComponentInChildren<SpriteText>().Text = "x" + count.ToString();
 			RenderingSnapshot rs = new RenderingSnapshot();
 			this.renderingSnapshot_ = rs;
-			rs.process(gameObject, 128, 256, RenderTextureFormat.ARGB32, delegate(Texture texture1)
+			rs.process(tacticsRender, 128, 256, RenderTextureFormat.ARGB32, delegate(Texture snapshot)
 			{
-				this.cardObject.renderer.material.mainTexture = texture1;
+				this.cardObject.renderer.material.mainTexture = snapshot;
 				this.changing = false;
 				bSetCard_	=	true;
 			}, 0f);
