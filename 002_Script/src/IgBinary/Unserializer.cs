@@ -322,11 +322,9 @@ class Unserializer
             case IgBinaryValueType_long64n:
                 return readUInt64() * -1.0;
             case IgBinaryValueType_array8:
-                Hashtable table_ = readArray(readByte());
-                return table_;
+                return readArray(readByte());
             case IgBinaryValueType_array16:
-                Hashtable table = readArray(readUInt16());
-                return table;
+                return readArray(readUInt16());
             case IgBinaryValueType_array32:
                 return readArray(readInt32());
             case IgBinaryValueType_string8:
