@@ -210,8 +210,7 @@ public class GUISysfontReplacer {
 		float posX = inputRectGUI_.x + offset.x;
 		float posY = inputRectGUI_.y + offset.y;
 		
-		Vector2 vector = new Vector2 (posX, posY);
-		return vector;
+		return new Vector2 (posX, posY);
 	}
 
 	~GUISysfontReplacer()

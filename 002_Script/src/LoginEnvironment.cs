@@ -374,8 +374,7 @@ public class LoginEnvironment : MonoBehaviour
 	}
 
 	public string getAttribute() {
-		string result = countrySettingAccessor.getAttribute(countryId);
-		return result;
+		return countrySettingAccessor.getAttribute(countryId);
 	}
 
 	public void registerBushoTexture( Texture tex )

@@ -208,8 +208,7 @@ public class WebPageControl : MonoBehaviour
 	public static float	calcMaximumFrameSize(Vector2 frameSize) {
 		float sc = Screen.width  / frameSize.x;
 		float sz = Screen.height / frameSize.y;
-		float ret = ((sc > sz)? sz : sc);
-		return ret;
+		return ((sc > sz)? sz : sc);
 	}
 
 	/**
@@ -218,8 +217,7 @@ public class WebPageControl : MonoBehaviour
 	 *  \note   
 	*/
 	public static Vector2 calcVector2MaximumFrameSize(Vector2 frameSize) {
-		Vector2 ret = frameSize * calcMaximumFrameSize (frameSize);
-		return ret;
+		return frameSize * calcMaximumFrameSize (frameSize);
 	}
 
 	/**
