@@ -257,7 +257,7 @@ class Unserializer
                     key = readUInt32();
                     break;
                 case IgBinaryValueType_long64p:
-                    key = (ulong)readUInt64();
+                    key = readUInt64();
                     break;
                 case IgBinaryValueType_long64n:
                     key = (long)readUInt64() * -1;
