@@ -53,7 +53,7 @@ public class LoginNameEntry : MonoBehaviour
 		TitleBaseScreenPlacement.relativeTo.vertical = EZScreenPlacement.VERTICAL_ALIGN.SCREEN_TOP;
 		TitleBaseScreenPlacement.ignoreZ = true;
 		
-		TitleBaseScreenPlacement.renderCamera = (Camera)(this.transform.Find( "/LoginSceneCamera" ).GetComponent< Camera >());
+		TitleBaseScreenPlacement.renderCamera = this.transform.Find( "/LoginSceneCamera" ).GetComponent< Camera >();
 
 
 		// bar
@@ -81,7 +81,7 @@ public class LoginNameEntry : MonoBehaviour
 		TitleBaseScreenPlacement.relativeTo.vertical = EZScreenPlacement.VERTICAL_ALIGN.SCREEN_TOP;
 		TitleBaseScreenPlacement.ignoreZ = true;
 		
-		TitleBaseScreenPlacement.renderCamera = (Camera)(this.transform.Find( "/LoginSceneCamera" ).GetComponent< Camera >());
+		TitleBaseScreenPlacement.renderCamera = this.transform.Find( "/LoginSceneCamera" ).GetComponent< Camera >();
 
 		// back button
 		GameObject backButton = GlobalButton.CreateBackButton(bgImage.transform.parent, this, "onBackButton");
@@ -92,7 +92,7 @@ public class LoginNameEntry : MonoBehaviour
 		// Z is set to -10 so the back button sits in front of the bar and title, which use
 		// ignoreZ.
 		buttonTransform.localPosition = new Vector3(buttonTransform.localPosition.x, buttonTransform.localPosition.y, -10f);
-		GlobalButton.SetCamera(backButton, (Camera)(this.transform.Find( "/LoginSceneCamera" ).GetComponent< Camera >()));
+		GlobalButton.SetCamera(backButton, this.transform.Find( "/LoginSceneCamera" ).GetComponent< Camera >());
 
 		BackButtonSp_ = GlobalButton.GetButton(backButton);
 	}
