@@ -221,8 +221,8 @@ public static class Calc
 	/// Both operands must be non-null. An unknown type on either side selects double math.
 	/// </summary>
 	static private	TypeId	calcType( object lhs, object rhs ) {
-		if( !calcMatrix_.ContainsKey( (Type)lhs.GetType() ) )	return	TypeId.Number;
-		if( !calcMatrix_.ContainsKey( (Type)rhs.GetType() ) )	return	TypeId.Number;
+		if( !calcMatrix_.ContainsKey( lhs.GetType() ) )	return	TypeId.Number;
+		if( !calcMatrix_.ContainsKey( rhs.GetType() ) )	return	TypeId.Number;
 		// Both types are listed, so the inner table has an entry for the pair.
 		return	calcMatrix_[ lhs.GetType() ][ rhs.GetType() ];
 	}

@@ -168,8 +168,8 @@ public static class Cast
 	/// </summary>
 	static public	object	abstract_cast<T>( object value )	{
 		if( null == value )	return	value;
-		if( !castMatrix_.ContainsKey( (Type)typeof(T) ) )			return	value;
-		if( !castMatrix_.ContainsKey( (Type)value.GetType() ) )	return	value;
+		if( !castMatrix_.ContainsKey( typeof(T) ) )			return	value;
+		if( !castMatrix_.ContainsKey( value.GetType() ) )	return	value;
 		
 		return	castMatrix_[ value.GetType() ][ typeof(T) ]( value );
 	}
@@ -184,10 +184,10 @@ public static class Cast
 			// cannot produce, it throws instead.
 			return (T)System.Convert.ChangeType( 0, typeof(T) );
 		}
-		if( !castMatrix_.ContainsKey( (Type)typeof(T) ) )			{
+		if( !castMatrix_.ContainsKey( typeof(T) ) )			{
 			return (T)System.Convert.ChangeType( 0, typeof(T) );
 		}
-		if( !castMatrix_.ContainsKey( (Type)value.GetType() ) ) {
+		if( !castMatrix_.ContainsKey( value.GetType() ) ) {
 			return (T)System.Convert.ChangeType( 0, typeof(T) );
 		}
 		Parser	c	= castMatrix_[ value.GetType() ][ typeof(T) ];
