@@ -310,7 +310,7 @@ public class SimpleInventoryDialog : WindowBase
             }
 
             GameObject obj = Instantiate(SceneResources.load<GameObject>(itemPrefabName_g) ) as GameObject;
-            SimpleInventoryItem item = obj.GetComponent<SimpleInventoryItem>() as SimpleInventoryItem;
+            SimpleInventoryItem item = obj.GetComponent<SimpleInventoryItem>();
 
             item.gameObject.transform.parent = this.gameObject.transform;
             item.gameObject.transform.localPosition = offset;
