@@ -470,7 +470,7 @@ public class SoundPlayer : MonoBehaviour
 		this.bgmSource_.time = 0f;
 		if (volume < 0f)
 		{
-			this.bgmBaseVolume_ = (float)Singleton<MusicTableAccessor>.Instance.getVolume(musicId);
+			this.bgmBaseVolume_ = Singleton<MusicTableAccessor>.Instance.getVolume(musicId);
 		}
 		else
 		{
@@ -521,7 +521,7 @@ public class SoundPlayer : MonoBehaviour
 		// A negative volume means "use the music table's volume for this id".
 		if (volume < 0f)
 		{
-			this.bgmBaseVolume_ = (float)Singleton<MusicTableAccessor>.Instance.getVolume(musicId);
+			this.bgmBaseVolume_ = Singleton<MusicTableAccessor>.Instance.getVolume(musicId);
 		}
 		else
 		{
