@@ -107,7 +107,7 @@ public class UnderCommIcon
 			// デバッグ情報
 			string dotsString = string.Empty;
 			// Bits 5-6 of count_ give 0 to 3 dots. The count steps every 32 calls.
-			int i = (int)(count_ >> 5) & 0x03;
+			int i = (count_ >> 5) & 0x03;
 			while(i -- > 0) {
 				dotsString += ".";
 			}

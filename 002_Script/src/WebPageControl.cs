@@ -184,7 +184,7 @@ public class WebPageControl : MonoBehaviour
 
 			int pos = 0;
 			for(int i=0; i<2; i++, pos++) {
-				pos = (int)msg.IndexOf(',', pos);
+				pos = msg.IndexOf(',', pos);
 			}
 			string url = WWW.UnEscapeURL(msg.Substring(pos));
 
@@ -327,7 +327,7 @@ public class WebPageControl : MonoBehaviour
 
 			int pos = 0;
 			for(int i=0; i<3; i++, pos++) {
-				pos = (int)msg.IndexOf(',', pos);
+				pos = msg.IndexOf(',', pos);
 			}
 			string param2 = msg.Substring(pos);
 
