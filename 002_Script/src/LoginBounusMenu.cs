@@ -180,9 +180,9 @@ public class LoginBounusMenu : MonoBehaviour
 		if (isCleared)
 		{
 			Transform clear = go.transform.FindChild("ClearIcon");
-			PackedSprite sp2  = clear.GetComponent<PackedSprite>();
-			sp2.hideAtStart = false;
-			sp2.Hide(false);
+			PackedSprite clearIcon  = clear.GetComponent<PackedSprite>();
+			clearIcon.hideAtStart = false;
+			clearIcon.Hide(false);
 			
 			MeshRenderer mr = clear.GetComponent<MeshRenderer>();
 			mr.enabled = true;
@@ -335,16 +335,16 @@ public class LoginBounusMenu : MonoBehaviour
 	{
 		// Today's cell is Menu(count−1). A count of 1 gives Menu00.
 		Transform clear = transform.FindChild("Base/Menu" + (todayStampCount_ - 1).ToString("D2") + "/ClearIcon");
-		PackedSprite sp2 = clear.GetComponent<PackedSprite>();
-		sp2.hideAtStart = false;
-		sp2.Hide(false);
+		PackedSprite clearIcon = clear.GetComponent<PackedSprite>();
+		clearIcon.hideAtStart = false;
+		clearIcon.Hide(false);
 		
 		MeshRenderer mr = clear.GetComponent<MeshRenderer>();
 		mr.enabled = true;
 		// Starts at 10 and shrinks by 0.3 per frame down to 1. That takes about 30 frames, so the
 		// duration depends on frame rate, not time.
 		stampScale_ = 10.0f;
-		sp2.transform.localScale = new Vector3(stampScale_, stampScale_, 1.0f);
+		clearIcon.transform.localScale = new Vector3(stampScale_, stampScale_, 1.0f);
 
 		ServiceLocator<SoundPlayer>.Instance.sePlay("se052");
 	}
@@ -353,7 +353,7 @@ public class LoginBounusMenu : MonoBehaviour
 	{
 		bool ret = false;
 		Transform clear = transform.FindChild("Base/Menu" + (todayStampCount_ - 1).ToString("D2") + "/ClearIcon");
-		PackedSprite sp2 = clear.GetComponent<PackedSprite>();
+		PackedSprite clearIcon = clear.GetComponent<PackedSprite>();
 		stampScale_ -= 0.3f;
 		if (stampScale_ <= 1.0f)
 		{
@@ -361,7 +361,7 @@ public class LoginBounusMenu : MonoBehaviour
 			ServiceLocator<SoundPlayer>.Instance.sePlay("se083");
 			ret = true;
 		}
-		sp2.transform.localScale = new Vector3(stampScale_, stampScale_, 1.0f);
+		clearIcon.transform.localScale = new Vector3(stampScale_, stampScale_, 1.0f);
 
 		return ret;
 	}

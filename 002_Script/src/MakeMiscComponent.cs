@@ -471,9 +471,9 @@ public class MakeMiscComponent
 		UIButton	btn = gm.GetComponent<UIButton>();
 
 		gm = (GameObject)GameObject.Instantiate( prefabFont );
-		Transform	tr2	= gm.transform;
-		tr2.parent = tr;
-		tr2.localPosition = Vector3.zero;
+		Transform	fontTransform	= gm.transform;
+		fontTransform.parent = tr;
+		fontTransform.localPosition = Vector3.zero;
 		btn.spriteText    = gm.GetComponent<SpriteText>();
 		return tr;
 	}
