@@ -435,8 +435,8 @@ public class HashAccessFuncs
 		}
 		Hashtable subHash = getHash(hash, name);
 		
-		foreach( string num in order ){
-			ret.Add( getInt(subHash,num) );
+		foreach( string key in order ){
+			ret.Add( getInt(subHash,key) );
 		}
 		return ret;
 	}
@@ -461,8 +461,8 @@ public class HashAccessFuncs
 		}
 		Hashtable subHash = getHash(hash, name);
 		
-		foreach( string num in order ){
-			ret.Add( getLong(subHash,num) );
+		foreach( string key in order ){
+			ret.Add( getLong(subHash,key) );
 		}
 		return ret;
 	}
@@ -520,8 +520,8 @@ public class HashAccessFuncs
 		}
 		Hashtable subHash = getHash(hash, name);
 		
-		foreach( string num in order ){
-			ret.Add( getStr(subHash,num) );
+		foreach( string key in order ){
+			ret.Add( getStr(subHash,key) );
 		}
 		return ret;
 	}
