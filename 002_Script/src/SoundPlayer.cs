@@ -426,15 +426,15 @@ public class SoundPlayer : MonoBehaviour
 
 	private static string getBasePath()
 	{
-		Configs instance = ServiceLocator<Configs>.Instance;
+		Configs configs = ServiceLocator<Configs>.Instance;
 		// Base URL for streamed files: host, platform and language folders.
-		return "http://" + instance.DownloadsBase + "/client/" + Configs.Platform + "/" + instance.Language + "/";
+		return "http://" + configs.DownloadsBase + "/client/" + Configs.Platform + "/" + configs.Language + "/";
 	}
 
 	public void bgmPlayStream(string musicId, float sec)
 	{
-		Configs instance = ServiceLocator<Configs>.Instance;
-		if (instance.BgmSetting == Configs.SwitchType.Off)
+		Configs configs = ServiceLocator<Configs>.Instance;
+		if (configs.BgmSetting == Configs.SwitchType.Off)
 		{
 			return;
 		}
@@ -505,8 +505,8 @@ public class SoundPlayer : MonoBehaviour
 		{
 			return;
 		}
-		Configs instance = ServiceLocator<Configs>.Instance;
-		if (instance.BgmSetting == Configs.SwitchType.Off)
+		Configs configs = ServiceLocator<Configs>.Instance;
+		if (configs.BgmSetting == Configs.SwitchType.Off)
 		{
 			return;
 		}
@@ -744,8 +744,8 @@ public class SoundPlayer : MonoBehaviour
 
 	private YieldInstruction bgmCrossFadePlayStream(string musicId, float sec)
 	{
-		Configs instance = ServiceLocator<Configs>.Instance;
-		if (instance.BgmSetting == Configs.SwitchType.Off)
+		Configs configs = ServiceLocator<Configs>.Instance;
+		if (configs.BgmSetting == Configs.SwitchType.Off)
 		{
 			return null;
 		}
@@ -935,8 +935,8 @@ public class SoundPlayer : MonoBehaviour
 
 	public AudioSource sePlay(string seId)
 	{
-		SoundEffectTableAccessor instance = Singleton<SoundEffectTableAccessor>.Instance;
-		string fileName = instance.getFileName(seId);
+		SoundEffectTableAccessor seTable = Singleton<SoundEffectTableAccessor>.Instance;
+		string fileName = seTable.getFileName(seId);
 		if (fileName == string.Empty)
 		{
 			return null;
@@ -952,8 +952,8 @@ public class SoundPlayer : MonoBehaviour
 				return null;
 			}
 		}
-		float volume = (float)instance.getVolume(seId);
-		bool isLoop = instance.isLoop(seId);
+		float volume = (float)seTable.getVolume(seId);
+		bool isLoop = seTable.isLoop(seId);
 		return this.sePlay(audioClip, volume, isLoop);
 	}
 
