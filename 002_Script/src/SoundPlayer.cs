@@ -438,7 +438,7 @@ public class SoundPlayer : MonoBehaviour
 		{
 			return;
 		}
-		float volume = (float)Singleton<MusicTableAccessor>.Instance.getVolume(musicId);
+		float volume = Singleton<MusicTableAccessor>.Instance.getVolume(musicId);
 		this.bgmPlayStream(musicId, sec, volume, true, delegate()
 		{
 		});
@@ -738,7 +738,7 @@ public class SoundPlayer : MonoBehaviour
 			Debug.LogError("Bgm Start Failed" + url);
 			return null;
 		}
-		float volume = (float)Singleton<MusicTableAccessor>.Instance.getVolume(musicId);
+		float volume = Singleton<MusicTableAccessor>.Instance.getVolume(musicId);
 		return base.StartCoroutine(this.bgmCrossFade2(audioClip, sec, volume));
 	}
 
@@ -757,7 +757,7 @@ public class SoundPlayer : MonoBehaviour
 		}
 		this.bgmId_ = musicId;
 		string url = this.getUrl(fileName);
-		float volume = (float)Singleton<MusicTableAccessor>.Instance.getVolume(musicId);
+		float volume = Singleton<MusicTableAccessor>.Instance.getVolume(musicId);
 		return base.StartCoroutine(this.bgmCrossFade(url, fileName, sec, volume));
 	}
 
@@ -952,7 +952,7 @@ public class SoundPlayer : MonoBehaviour
 				return null;
 			}
 		}
-		float volume = (float)seTable.getVolume(seId);
+		float volume = seTable.getVolume(seId);
 		bool isLoop = seTable.isLoop(seId);
 		return this.sePlay(audioClip, volume, isLoop);
 	}
