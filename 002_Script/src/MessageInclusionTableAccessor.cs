@@ -16,7 +16,7 @@ public class MessageInclusionTableAccessor
         /// Fallback language column, read only when the configured language's text is null or
         /// empty.
         /// </summary>
-        private string keyName2_ = "tw";
+        private string fallbackKeyName_ = "tw";
 
         //	初期化
         public MssageInclusionTable( string filename )
@@ -42,7 +42,7 @@ public class MessageInclusionTableAccessor
             if ( string.IsNullOrEmpty( msg ) )
             {
                 //	なぜか has が true を返すときがある( 参照しなくても)
-                msg = (string)messageHash[ keyName2_ ];
+                msg = (string)messageHash[ fallbackKeyName_ ];
                 if ( string.IsNullOrEmpty( msg ) )
                 {
                     Debug.LogError( "this Message no this Key  = " + key );

@@ -34,7 +34,7 @@ public class MessageTableAccessor
         /// <summary>
         /// Fallback column, read when the configured language's text is null or empty.
         /// </summary>
-        private string keyName2_ = "tw";
+        private string fallbackKeyName_ = "tw";
 
         //	初期化
         public MssageTable( string filename )
@@ -59,7 +59,7 @@ public class MessageTableAccessor
             if ( string.IsNullOrEmpty( msg ) )
             {
                 //	なぜか has が true を返すときがある( 参照しなくても)
-                msg = (string)messageHash[ keyName2_ ];
+                msg = (string)messageHash[ fallbackKeyName_ ];
                 if ( string.IsNullOrEmpty( msg ) )
                 {
                     Debug.LogError( "this Message no this Key  = " + key );
