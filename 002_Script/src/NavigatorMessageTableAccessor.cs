@@ -115,7 +115,7 @@ public class NavigatorMessageTableAccessor
         /// the current configured language.
         /// </summary>
         private static string keyName_ = "jp";
-        private static string keyName2_ = "tw";
+        private static string fallbackKeyName_ = "tw";
         private string fileName_;
 
 
@@ -173,7 +173,7 @@ public class NavigatorMessageTableAccessor
             string message = (string)data[keyName_];
             if (string.IsNullOrEmpty(message))
             {
-                message = (string)data[keyName2_];
+                message = (string)data[fallbackKeyName_];
                 if (string.IsNullOrEmpty(message))
                 {
                     Debug.LogError("this Message no this Key  = " + key);

@@ -34,7 +34,7 @@ public class PoliticMessageTableAccessor : TableAccessorCore
 
     private static Dictionary<Configs.ContainerType, VendorData> vendorTable_;
     private static string keyName_;
-    private static string keyName2_;
+    private static string fallbackKeyName_;
     private string fileName_;
     private string containerHead_;
     private MessageTableAccessor messTable_;
@@ -58,7 +58,7 @@ public class PoliticMessageTableAccessor : TableAccessorCore
         vendorTable.Add(Configs.ContainerType.ymbga, new VendorData(ymbgaHead_, "ymbgaPoliticMessage.json"));
         vendorTable_ = vendorTable;
         keyName_ = "jp";
-        keyName2_ = "tw";
+        fallbackKeyName_ = "tw";
     }
 
     /// <summary>
@@ -107,7 +107,7 @@ public class PoliticMessageTableAccessor : TableAccessorCore
             string message = (string)data[keyName_];
             if (string.IsNullOrEmpty(message))
             {
-                message = (string)data[keyName2_];
+                message = (string)data[fallbackKeyName_];
                 if (string.IsNullOrEmpty(message))
                 {
                     Debug.LogError("this Message no this Key  = " + key);
