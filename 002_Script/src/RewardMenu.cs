@@ -27,7 +27,7 @@ public class RewardMenu : MonoBehaviour {
   private Hashtable rewardHash_ = null;
   private Hashtable toInboxHash_ = null;
   private PoliticMissionManager manager_ = null;
-  private Dictionary<string, int> itemList2_;
+  private Dictionary<string, int> itemCounts_;
   private GameObject[] icon_;
   private Callback callback_ = null;
 
@@ -113,7 +113,7 @@ public class RewardMenu : MonoBehaviour {
     if (null != gami) {
       manager_ = gami.GetComponent<PoliticMissionManager>();
     }
-    itemList2_ = new Dictionary<string, int>();
+    itemCounts_ = new Dictionary<string, int>();
     icon_ = new GameObject[plateMax_];
     phase_ = Phase.init;
     setDispAll(false);
@@ -421,12 +421,12 @@ public class RewardMenu : MonoBehaviour {
   /// アイコンの読み込み.
   /// </summary>
   private void loadIconFile() {
-    if (null == itemList2_ || 0 == itemList2_.Count) {
+    if (null == itemCounts_ || 0 == itemCounts_.Count) {
       return;
     }
 
     int index = 0;
-    foreach (string itemId in itemList2_.Keys) {
+    foreach (string itemId in itemCounts_.Keys) {
       // Only eight icons fit; later items get no plate.
       if (index >= plateMax_) {
         break;
@@ -480,17 +480,17 @@ public class RewardMenu : MonoBehaviour {
       string itemId = (string)data.Key;
       // JSON numbers arrive as double, so 3.0 becomes a count of 3.
       int count = (int)((double)data.Value);
-      itemList2_[itemId] = count;
+      itemCounts_[itemId] = count;
     }
 
     loadIconFile();
 
     setDispAll(true);
     int plateIndex = 0;
-    foreach (string itemId in itemList2_.Keys) {
+    foreach (string itemId in itemCounts_.Keys) {
       string name = Singleton<ItemsTableAccessor>.Instance.getName(itemId);
 
-      setTextMessage(plateIndex, name, itemList2_[itemId]);
+      setTextMessage(plateIndex, name, itemCounts_[itemId]);
       ++plateIndex;
     }
     // Hides the unused plates, so three rewards leave plates 04 to 08 empty.
@@ -507,15 +507,15 @@ public class RewardMenu : MonoBehaviour {
   private bool makeFriendMapReward() {
     foreach (string itemId in rewardHash_.Keys) {
       int count = (int)((double)rewardHash_[itemId]);
-      itemList2_[itemId] = count;
+      itemCounts_[itemId] = count;
     }
 
     loadIconFile();
     setDispAll(true);
     int plateIndex = 0;
-    foreach (string itemId in itemList2_.Keys) {
+    foreach (string itemId in itemCounts_.Keys) {
       string name = Singleton<ItemsTableAccessor>.Instance.getName(itemId);
-      setTextMessage(plateIndex, name, itemList2_[itemId]);
+      setTextMessage(plateIndex, name, itemCounts_[itemId]);
       ++plateIndex;
     }
     for (; plateIndex < plateMax_; ++plateIndex) {

@@ -17,7 +17,7 @@ public class SkipBattleRewardMenuWindow : WindowBase
 	
 	private bool isClose_ = false;
 	private Hashtable rewardHash_;
-	private Dictionary<string, int> itemList2_;
+	private Dictionary<string, int> itemCounts_;
 	private GameObject[] icon_;
 
 	private float timeForAutoClose_;
@@ -39,7 +39,7 @@ public class SkipBattleRewardMenuWindow : WindowBase
 	public override bool setup(WindowController.WindowParameter winParam)
 	{
 		ServiceLocator<SoundPlayer>.Instance.sePlay("se070");
-		itemList2_ = new Dictionary<string, int>();
+		itemCounts_ = new Dictionary<string, int>();
 		icon_ = new GameObject[plateMax_];
 
 		// Everything starts hidden and is only shown once setReward has filled the rows, so an
@@ -120,7 +120,7 @@ public class SkipBattleRewardMenuWindow : WindowBase
 			int itemCount = (int)rewardHash_[itemId];
 			// Copying into the dictionary means a repeated id overwrites the earlier count rather
 			// than adding a second row.
-			itemList2_[itemId] = itemCount;
+			itemCounts_[itemId] = itemCount;
 		}
 		//アイコンファイルをロードする
 		loadIconFile();
@@ -131,9 +131,9 @@ public class SkipBattleRewardMenuWindow : WindowBase
 		int count = 0;
 		// Rows are filled in dictionary order; with more than plateMax_ items, setTextMessage
 		// finds no plate for the extra rows and returns false.
-		foreach(string itemId in itemList2_.Keys) {
+		foreach(string itemId in itemCounts_.Keys) {
 			string itemName = Singleton<ItemsTableAccessor>.Instance.getName(itemId);
-			setTextMessage(count,itemName,itemList2_[itemId]);
+			setTextMessage(count,itemName,itemCounts_[itemId]);
 			count++;
 		}
 		//足りない行を非表示にしておく
@@ -191,12 +191,12 @@ public class SkipBattleRewardMenuWindow : WindowBase
 	//-------------------------------
 	private void loadIconFile()
 	{
-		if(null == itemList2_ || 0 == itemList2_.Count) {
+		if(null == itemCounts_ || 0 == itemCounts_.Count) {
 			return;
 		}
 
 		int count = 0;
-		foreach(string itemId in itemList2_.Keys) {
+		foreach(string itemId in itemCounts_.Keys) {
 			if(count>=plateMax_) {
 				break;
 			}
