@@ -5,7 +5,7 @@
 // file <name>@<key>=<value>.json answers the requests whose params hold that key with that value
 // (at any depth; the first such file in name order), before <name>.json. As every host the game
 // names is pointed here, it also stands in for the asset server: an asset bundle (<path>.unity3d)
-// is served from the file <path>.unity3d.json (a zip) or, zipped on request, from the plain files
+// is served from the file <path>.unity3d (a zip) or, zipped on request, from the plain files
 // of the folder <path>.unity3d/; one that neither holds is missing art, answered with a blank
 // bundle (an empty zip archive, holding no assets). It keeps the calls it was sent; a client that
 // hangs up before its answer is written goes unanswered.
@@ -89,7 +89,9 @@ namespace GameServer
 			bool bundle = file == null && name.EndsWith (".unity3d", StringComparison.Ordinal);
 			if (bundle) {
 				MemoryStream zip = new MemoryStream ();
-				if (Directory.Exists (stem))
+				if (File.Exists (stem))
+					zip = new MemoryStream (File.ReadAllBytes (stem));
+				else if (Directory.Exists (stem))
 					ZipFile.CreateFromDirectory (stem, zip);
 				else
 					new ZipArchive (zip, ZipArchiveMode.Create, true).Dispose ();

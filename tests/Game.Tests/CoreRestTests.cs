@@ -83,7 +83,7 @@ public class CoreRestTests
 	{
 		string dir = Path.Combine(responses, "client", Configs.Platform, "jp", "assets", Path.GetDirectoryName(path));
 		Directory.CreateDirectory(dir);
-		using (var zip = new System.IO.Compression.ZipArchive(File.Create(Path.Combine(dir, MD5.Compute(Path.GetFileName(path)) + ".unity3d.json")), System.IO.Compression.ZipArchiveMode.Create))
+		using (var zip = new System.IO.Compression.ZipArchive(File.Create(Path.Combine(dir, MD5.Compute(Path.GetFileName(path)) + ".unity3d")), System.IO.Compression.ZipArchiveMode.Create))
 		using (var w = new StreamWriter(zip.CreateEntry(file).Open())) w.Write(text);
 	}
 
@@ -476,7 +476,7 @@ public class CoreRestTests
 		{
 			string dir = Path.Combine(responses, "client", Configs.Platform, "jp", "assets", "vse");
 			Directory.CreateDirectory(dir);
-			using (var zip = new System.IO.Compression.ZipArchive(File.Create(Path.Combine(dir, MD5.Compute("vse001_1_000001") + ".unity3d.json")), System.IO.Compression.ZipArchiveMode.Create))
+			using (var zip = new System.IO.Compression.ZipArchive(File.Create(Path.Combine(dir, MD5.Compute("vse001_1_000001") + ".unity3d")), System.IO.Compression.ZipArchiveMode.Create))
 			using (var w = zip.CreateEntry("vse001_1_000001.wav").Open()) w.Write(Wav(4000));
 			using (var server = new StandInServer(responses))
 			{

@@ -70,7 +70,7 @@ public class StrategyTests : IDisposable
 	static Strategy OpenWarMap(string responses)
 	{
 		// The bundle: its ground model is served by name; it holds the units' blank hit mask (no width, no height).
-		string bundle = System.IO.Path.Combine(responses, "client", Configs.Platform, "jp", "assets", "strategyMap", MD5.Compute("strategyMap001") + ".unity3d.json");
+		string bundle = System.IO.Path.Combine(responses, "client", Configs.Platform, "jp", "assets", "strategyMap", MD5.Compute("strategyMap001") + ".unity3d");
 		System.IO.Directory.CreateDirectory(System.IO.Path.GetDirectoryName(bundle));
 		using (var zip = new System.IO.Compression.ZipArchive(System.IO.File.Create(bundle), System.IO.Compression.ZipArchiveMode.Create))
 		using (var mask = zip.CreateEntry("strategy_unit.bin.bytes").Open())
