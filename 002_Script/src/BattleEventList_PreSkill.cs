@@ -70,9 +70,9 @@ public class BattleEventList_PreSkill : BattleEventListBase
 			return;
 		}
 		
-		int list = ((target==0)?(attacker):(defender));		//0:atk 1:def
-		string teireiName = ((list==0)?("A"):("D"));
-		string LR = ((list==0)?("L"):("R"));
+		int side = ((target==attacker)?(attacker):(defender));		//0:atk 1:def
+		string teireiName = ((side==attacker)?("A"):("D"));
+		string LR = ((side==attacker)?("L"):("R"));
 		
 		//-----------
 		//Phase1:イントロ
@@ -138,14 +138,14 @@ public class BattleEventList_PreSkill : BattleEventListBase
 		Dictionary< int , List<Turn> > turns = param.hash["turns"] as Dictionary< int , List<Turn> >;
 		int skCount = turns.Count;
 		
-		bool flag = false;
-		// flag is set after the first inner iteration, so only the first skill of the lowest turn
+		bool firstSkillShown = false;
+		// firstSkillShown is set after the first inner iteration, so only the first skill of the lowest turn
 		// that exists (0 to 4) is shown.
-		for(int i = 0;i < 5 && !flag;i ++){
+		for(int i = 0;i < 5 && !firstSkillShown;i ++){
 			if(!turns.ContainsKey(i))continue;
 			
 			List<Turn> sames = turns[i];
-			for(int j=0;j<sames.Count && !flag;flag=true,j++){
+			for(int j=0;j<sames.Count && !firstSkillShown;firstSkillShown=true,j++){
 				string skillName = sames[j].getSkillName();
 				string effCategory = Singleton<MonsterSkillTableAccessor>.Instance.getEffectCategory( skillName );
 				// The effect category must parse as an integer; it is zero-padded to four digits,
@@ -191,8 +191,8 @@ public class BattleEventList_PreSkill : BattleEventListBase
 	//--------------------------------------------------------------------------
 	private BattleFlowList.Clips addSkillNames( Info info , ProcMessage.Param param )
 	{
-		int list = ((target==0)?(attacker):(defender));		//0:atk 1:def
-		string teireiName = ((list==0)?("A"):("D"));
+		int side = ((target==attacker)?(attacker):(defender));		//0:atk 1:def
+		string teireiName = ((side==attacker)?("A"):("D"));
 
 		Dictionary< int , List<Turn> > turns = param.hash["turns"] as Dictionary< int , List<Turn> >;
 		int skCount = turns.Count;
@@ -221,7 +221,7 @@ public class BattleEventList_PreSkill : BattleEventListBase
 			//同じ技が発動したときカウンタを増やしてはいけない
 			if(skrs.Count!=0){
 				flowClips.add( new string[]{ "Skill_Pre_"+teireiName+"_Effect_00"+(counter+1).ToString()+"_01" } );
-				flowClips.addTask( new ChangeSkillTexture( list , i , counter , skrs ) );
+				flowClips.addTask( new ChangeSkillTexture( side , i , counter , skrs ) );
 				counter ++;
 			}
 		}
@@ -292,8 +292,8 @@ public class BattleEventList_PreSkill : BattleEventListBase
 				);
 			}
 	
-			BattleLogManager.Target target = ((this.target==0)?(BattleLogManager.Target.Attacker):(BattleLogManager.Target.Defender));
-			string LR = ((this.target==0)?("L"):("R"));
+			BattleLogManager.Target target = ((this.target==attacker)?(BattleLogManager.Target.Attacker):(BattleLogManager.Target.Defender));
+			string LR = ((this.target==attacker)?("L"):("R"));
 			
 			//-----------------------
 			//ブルアッパーテクスチャ変更

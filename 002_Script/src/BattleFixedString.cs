@@ -44,20 +44,20 @@ public class BattleFixedString : MonoBehaviour
 	// 子供のリストを初期化
 	void Start ()
 	{
-		List<Transform> tmp = new List<Transform>();
+		List<Transform> sortedChildren = new List<Transform>();
 
 		// BattleFixedCharが張り付けてあるEnvironmentオブジェクトの子供目線で見ていく
 		digitNum = transform.GetChildCount();
 		for( int i=0; i<digitNum; ++i ){
 			Transform child = transform.GetChild(i);
-			tmp.Add( child );
+			sortedChildren.Add( child );
 		}
 
 		// Children are sorted by name, so digit order depends on object naming.
-		tmp.Sort((Transform x, Transform y)=>{
+		sortedChildren.Sort((Transform x, Transform y)=>{
 			return x.name.CompareTo(y.name); 
 		});
-		foreach( var v in tmp )
+		foreach( var v in sortedChildren )
 		{
 			children.Add( v );
 		}
@@ -74,18 +74,18 @@ public class BattleFixedString : MonoBehaviour
 
 		// 子供たちのリストを取得
 		BattleFixedChar[] tmpChars = transform.GetComponentsInChildren<BattleFixedChar>();
-		List<BattleFixedChar> tmp2 = new List<BattleFixedChar>();
+		List<BattleFixedChar> sortedChars = new List<BattleFixedChar>();
 
 		foreach( BattleFixedChar f in tmpChars ){
-			tmp2.Add( f );
+			sortedChars.Add( f );
 		}
 
-		tmp2.Sort((BattleFixedChar x, BattleFixedChar y)=>{
+		sortedChars.Sort((BattleFixedChar x, BattleFixedChar y)=>{
 			return x.gameObject.name.CompareTo(y.gameObject.name);
 		});
 
 		// 子供ごとに情報を渡して登録
-		foreach( BattleFixedChar fixedChar in tmp2 ){
+		foreach( BattleFixedChar fixedChar in sortedChars ){
 			fixedChar.setup( fixedFontTexture, separableMode, tmpStrMap );
 			chars.Add( fixedChar );
 		}
@@ -115,10 +115,10 @@ public class BattleFixedString : MonoBehaviour
 			chars[i].setVisibility(true); 
 		}
 
-		// Surplus chars are hidden. When the string is longer than the number of chars, num is
+		// Surplus chars are hidden. When the string is longer than the number of chars, surplusCount is
 		// negative and the loop does not run.
-		var num = chars.Count - str.Length;
-		for(int i=langth; i<langth +num; i++ ){
+		var surplusCount = chars.Count - str.Length;
+		for(int i=langth; i<langth +surplusCount; i++ ){
 			chars[i].setVisibility(false); // 最大1文字分非表示にして始める
 		}
 

@@ -1003,10 +1003,10 @@ public class DeckMake : DeckModeObject
             {"0" , defPanel_.getDeckData()}
         };
         Hashtable polTable = new Hashtable();
-        int i2;
-        for (i2 = 0; i2 < polPanelList_.Count; i2++)
+        int polIndex;
+        for (polIndex = 0; polIndex < polPanelList_.Count; polIndex++)
         {
-            polTable.Add(i2.ToString(), polPanelList_[i2].getDeckData());
+            polTable.Add(polIndex.ToString(), polPanelList_[polIndex].getDeckData());
         }
         Hashtable questTable = new Hashtable()
         {
@@ -1023,7 +1023,7 @@ public class DeckMake : DeckModeObject
             {"1",siegeDef_.getDeckData()}
         };
 
-        ((UIManager)UIManager.instance).enabled = false;
+        UIManager.instance.enabled = false;
         ServiceLocator<RpcQueue>.Instance.reliable((sender) =>
         {
             WebApiClient client = (WebApiClient)sender;
@@ -1031,7 +1031,7 @@ public class DeckMake : DeckModeObject
             atkTable, defTable, polTable, questTable, strategyTable, siegeTable,
             (result) =>
             {
-                ((UIManager)UIManager.instance).enabled = true;
+                UIManager.instance.enabled = true;
 
                 // Only the attack, defence and political decks are written to the deck cache.
                 Singleton<PlayerDeckCache>.Instance.clearParameter();

@@ -105,13 +105,13 @@ public class EnemyDeck : MonoBehaviour
 	{
 		this.IsEnable(true);
 		this.deckBg_.transform.localPosition = new Vector3(-158f, 19f, -0.1f);
-		AutoSpriteBase component = this.deckBg_.GetComponent<AutoSpriteBase>();
-		component.Setup(482f, 247f);
+		AutoSpriteBase autoSprite = this.deckBg_.GetComponent<AutoSpriteBase>();
+		autoSprite.Setup(482f, 247f);
 		base.transform.localPosition = this.visiblePos_;
 		this.title_.transform.localPosition = new Vector3(-108f, 85f, 0f);
 		this.btnGotoBattle_.transform.localPosition = new Vector3(-156f, -171f, 0f);
-		component = this.btnGotoBattle_.GetComponent<AutoSpriteBase>();
-		component.Setup(486f, 134f);
+		autoSprite = this.btnGotoBattle_.GetComponent<AutoSpriteBase>();
+		autoSprite.Setup(486f, 134f);
 		// Replaces the reference found in Awake with a fresh prefab instance. Its button targets
 		// the vsSetting component.
 		if (this.btnListUpdate_ != null)
@@ -147,13 +147,13 @@ public class EnemyDeck : MonoBehaviour
 		this.type_ = base.transform.FindChild("type").gameObject;
 		this.characterDeck_ = base.transform.FindChild("characterDeck").gameObject;
 		this.vsSetting_ = GameObject.Find("/root/vsSetting");
-		Transform transform = GameObject.Find("/root/bg/GameObject").transform;
-		transform.parent = base.transform;
-		this.title_ = transform.gameObject;
+		Transform titleTransform = GameObject.Find("/root/bg/GameObject").transform;
+		titleTransform.parent = base.transform;
+		this.title_ = titleTransform.gameObject;
 		base.transform.localPosition = MakeMiscComponent.invisibleScreenPos_;
 		this.status_ = base.GetComponent<StatusSprites>();
-		GameObject gameObject = base.transform.FindChild("name").gameObject;
-		this.status_.name_ = MakeMiscComponent.changeTextMeshToSysFontText(gameObject, 20, SysFontText.PivotAlignment.Left, SysFont.Alignment.Left, 1, 11);
+		GameObject nameObject = base.transform.FindChild("name").gameObject;
+		this.status_.name_ = MakeMiscComponent.changeTextMeshToSysFontText(nameObject, 20, SysFontText.PivotAlignment.Left, SysFont.Alignment.Left, 1, 11);
 	}
 
 	/// <summary>
@@ -162,12 +162,12 @@ public class EnemyDeck : MonoBehaviour
 	/// </summary>
 	private void setOffsetY(float yoffset)
 	{
-		Transform transform = this.deckBg_.transform;
-		transform.localPosition = new Vector3(transform.localPosition.x, 19f + yoffset, transform.localPosition.z);
-		transform = base.transform;
-		transform.localPosition = new Vector3(transform.localPosition.x, 19f + yoffset, transform.localPosition.z);
-		transform = this.btnGotoBattle_.transform;
-		transform.localPosition = new Vector3(transform.localPosition.x, -171f + yoffset, transform.localPosition.z);
+		Transform target = this.deckBg_.transform;
+		target.localPosition = new Vector3(target.localPosition.x, 19f + yoffset, target.localPosition.z);
+		target = base.transform;
+		target.localPosition = new Vector3(target.localPosition.x, 19f + yoffset, target.localPosition.z);
+		target = this.btnGotoBattle_.transform;
+		target.localPosition = new Vector3(target.localPosition.x, -171f + yoffset, target.localPosition.z);
 	}
 
 	private void Start()

@@ -115,7 +115,7 @@ public class NavigatorMessageTableAccessor
         /// the current configured language.
         /// </summary>
         private static string keyName_ = "jp";
-        private static string keyName2_ = "tw";
+        private static string fallbackKeyName_ = "tw";
         private string fileName_;
 
 
@@ -170,17 +170,17 @@ public class NavigatorMessageTableAccessor
             }
             // The configured language is tried first, then "tw". If both are empty, an error is
             // logged and an empty string is returned.
-            string v = (string)data[keyName_];
-            if (string.IsNullOrEmpty(v))
+            string message = (string)data[keyName_];
+            if (string.IsNullOrEmpty(message))
             {
-                v = (string)data[keyName2_];
-                if (string.IsNullOrEmpty(v))
+                message = (string)data[fallbackKeyName_];
+                if (string.IsNullOrEmpty(message))
                 {
                     Debug.LogError("this Message no this Key  = " + key);
                     return string.Empty;
                 }
             }
-            return v;
+            return message;
         }
 
 

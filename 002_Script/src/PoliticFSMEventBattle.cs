@@ -25,26 +25,26 @@ public class PoliticFSMEventBattleEntry : PoliticFSMBase
 	{
 		switch (signal)
 		{
-		case -3:
+		case FSMBase.Signal.Enter:
 		{
 			this.operator_.lockOperate();
-			string str = "scr2_000008_02";
+			string scriptCode = "scr2_000008_02";
 			// Occupation-category buildings get their own script variant. SelectBuilding is
 			// dereferenced here, so it must be non-null on entry.
 			if (this.operator_.SelectBuilding.IsCategoryOccupation)
 			{
-				str = "scr2_000009_02";
+				scriptCode = "scr2_000009_02";
 			}
-			// Only the script's quit callback sets this back to true, and the -2 poll waits on it.
+			// Only the script's quit callback sets this back to true, and the Execute poll waits on it.
 			this.isQuit_ = false;
-			this.startScript(str, null, delegate
+			this.startScript(scriptCode, null, delegate
 			{
 				this.isQuit_ = true;
 			});
-			Debug.Log("script started! file:" + str);
+			Debug.Log("script started! file:" + scriptCode);
 			break;
 		}
-		case -2:
+		case FSMBase.Signal.Execute:
 			if (this.isQuit_)
 			{
 				// SelectId 0 declines the battle and goes back to Product mode.
@@ -58,7 +58,7 @@ public class PoliticFSMEventBattleEntry : PoliticFSMBase
 				}
 			}
 			break;
-		case -1:
+		case FSMBase.Signal.Exit:
 			this.endScript();
 			this.operator_.unlockOperate();
 			break;
@@ -70,10 +70,10 @@ public class PoliticFSMEventBattleEntry : PoliticFSMBase
 	{
 		switch (signal)
 		{
-		case -3:
+		case FSMBase.Signal.Enter:
 			this.operator_.lockOperate();
 			break;
-		case -2:
+		case FSMBase.Signal.Execute:
 			// The operator stays locked until IsEnableChangeMap is true. Only then are resources
 			// erased and the scene changed.
 			if (this.IsEnableChangeMap())
@@ -82,7 +82,7 @@ public class PoliticFSMEventBattleEntry : PoliticFSMBase
 				base.transition(new FSMBase.State(this.changeScene));
 			}
 			break;
-		case -1:
+		case FSMBase.Signal.Exit:
 			this.operator_.unlockOperate();
 			break;
 		}
@@ -93,7 +93,7 @@ public class PoliticFSMEventBattleEntry : PoliticFSMBase
 	{
 		switch (signal)
 		{
-		case -3:
+		case FSMBase.Signal.Enter:
 			ServiceLocator<SoundPlayer>.Instance.bgmStopWWW(0f);
 			// Category and building id are set before process() starts the scene change. The
 			// reward state reads the same id back after the battle.
@@ -101,7 +101,7 @@ public class PoliticFSMEventBattleEntry : PoliticFSMBase
 			BattleOutBreakCache.setbuildingId(this.operator_.SelectBuilding.buildingParameter.id_);
 			ServiceLocator<StreamingSceneChanger>.Instance.process("vsBattle", 0.5f);
 			break;
-		case -1:
+		case FSMBase.Signal.Exit:
 			break;
 		}
 		return 0;
@@ -128,25 +128,25 @@ public class PoliticFSMEventBattleFirst : PoliticFSMBase
 	{
 		switch (signal)
 		{
-		case -3:
+		case FSMBase.Signal.Enter:
 		{
 			this.operator_.lockOperate();
-			string scriptCode_ = "scr2_000008_01";
+			string scriptCode = "scr2_000008_01";
 			this.isQuit_ = false;
-			this.startScript(scriptCode_, null, delegate
+			this.startScript(scriptCode, null, delegate
 			{
 				this.isQuit_ = true;
 			});
-			Debug.Log("script started! mission:" + scriptCode_);
+			Debug.Log("script started! mission:" + scriptCode);
 			break;
 		}
-		case -2:
+		case FSMBase.Signal.Execute:
 			if (this.isQuit_)
 			{
 				this.Map.FSMUpdater.changeMode(PoliticFSMUpdater.Mode.Product);
 			}
 			break;
-		case -1:
+		case FSMBase.Signal.Exit:
 			this.endScript();
 			this.operator_.unlockOperate();
 			break;
@@ -175,29 +175,29 @@ public class PoliticFSMEventBattleResolve : PoliticFSMBase
 	{
 		switch (signal)
 		{
-		case -3:
+		case FSMBase.Signal.Enter:
 		{
 			this.operator_.lockOperate();
-			string str = "scr2_000008_04";
+			string scriptCode = "scr2_000008_04";
 			if (this.operator_.SelectBuilding.IsCategoryOccupation)
 			{
-				str = "scr2_000009_04";
+				scriptCode = "scr2_000009_04";
 			}
 			this.isQuit_ = false;
-			this.startScript(str, null, delegate
+			this.startScript(scriptCode, null, delegate
 			{
 				this.isQuit_ = true;
 			});
-			Debug.Log("OutBreakResolve started! :" + str);
+			Debug.Log("OutBreakResolve started! :" + scriptCode);
 			break;
 		}
-		case -2:
+		case FSMBase.Signal.Execute:
 			if (this.isQuit_)
 			{
 				this.Map.FSMUpdater.changeMode(PoliticFSMUpdater.Mode.Product);
 			}
 			break;
-		case -1:
+		case FSMBase.Signal.Exit:
 			this.endScript();
 			this.operator_.unlockOperate();
 			break;
@@ -226,32 +226,32 @@ public class PoliticFSMEventBattleReward : PoliticFSMBase
 	{
 		switch (signal)
 		{
-		case -3:
+		case FSMBase.Signal.Enter:
 		{
 			this.operator_.lockOperate();
-			string scriptCode_ = "scr2_000008_03";
+			string scriptCode = "scr2_000008_03";
 			// Looks up the id stored by the entry state before the battle. If no building has that
 			// id, the default script plays.
 			PoliticBuilding building = this.Map.BuildingList.getBuilding(BattleOutBreakCache.getbuildingId());
 			if (null != building && building.IsCategoryOccupation)
 			{
-				scriptCode_ = "scr2_000009_03";
+				scriptCode = "scr2_000009_03";
 			}
 			this.isQuit_ = false;
-			this.startScript(scriptCode_, null, delegate
+			this.startScript(scriptCode, null, delegate
 			{
 				this.isQuit_ = true;
 			});
-			Debug.Log("script started! file:" + scriptCode_);
+			Debug.Log("script started! file:" + scriptCode);
 			break;
 		}
-		case -2:
+		case FSMBase.Signal.Execute:
 			if (this.isQuit_)
 			{
 				this.Map.FSMUpdater.changeMode(PoliticFSMUpdater.Mode.Product);
 			}
 			break;
-		case -1:
+		case FSMBase.Signal.Exit:
 			this.endScript();
 			this.operator_.unlockOperate();
 			break;

@@ -31,28 +31,28 @@ public class PoliticFSMGiganticRaidBossCannon : PoliticFSMBase
 	{
 		// Later checks overwrite earlier ones. A missing, closed or first-time boss therefore
 		// takes priority over lack of BP, so the BP dialog shows only when the boss is usable.
-		FSMBase.State value = new FSMBase.State(this.scriptWait);
+		FSMBase.State nextState = new FSMBase.State(this.scriptWait);
 		if (Singleton<UserStatus>.Instance.getActionPointValue(UserStatus.battleActionPointkeyName_g) < Singleton<DefinesTableAccessor>.Instance.getFireCannonBattlePoint())
 		{
-			value = new FSMBase.State(this.errorMenuBP);
+			nextState = new FSMBase.State(this.errorMenuBP);
 		}
 		if (Singleton<GiganticRaidBossDataCache>.Valid)
 		{
-			GiganticRaidBossDataCache instance = Singleton<GiganticRaidBossDataCache>.Instance;
-			if (!instance.IsOpen)
+			GiganticRaidBossDataCache bossCache = Singleton<GiganticRaidBossDataCache>.Instance;
+			if (!bossCache.IsOpen)
 			{
-				value = new FSMBase.State(this.errorMenuNotExist);
+				nextState = new FSMBase.State(this.errorMenuNotExist);
 			}
-			else if (instance.IsFirstTime)
+			else if (bossCache.IsFirstTime)
 			{
-				value = new FSMBase.State(this.errorMenuNotReady);
+				nextState = new FSMBase.State(this.errorMenuNotReady);
 			}
 		}
 		else
 		{
-			value = new FSMBase.State(this.errorMenuNotExist);
+			nextState = new FSMBase.State(this.errorMenuNotExist);
 		}
-		base.transition(value);
+		base.transition(nextState);
 	}
 
 	/// <summary>
@@ -61,28 +61,28 @@ public class PoliticFSMGiganticRaidBossCannon : PoliticFSMBase
 	/// </summary>
 	private void checkPhase2()
 	{
-		FSMBase.State value = new FSMBase.State(this.scriptWait);
+		FSMBase.State nextState = new FSMBase.State(this.scriptWait);
 		if (Singleton<UserStatus>.Instance.getActionPointValue(UserStatus.battleActionPointkeyName_g) < Singleton<DefinesTableAccessor>.Instance.getFireCannonBattlePoint())
 		{
-			value = new FSMBase.State(this.returnProduct);
+			nextState = new FSMBase.State(this.returnProduct);
 		}
 		if (Singleton<GiganticRaidBossDataCache>.Valid)
 		{
-			GiganticRaidBossDataCache instance = Singleton<GiganticRaidBossDataCache>.Instance;
-			if (!instance.IsOpen)
+			GiganticRaidBossDataCache bossCache = Singleton<GiganticRaidBossDataCache>.Instance;
+			if (!bossCache.IsOpen)
 			{
-				value = new FSMBase.State(this.errorMenuNotExist);
+				nextState = new FSMBase.State(this.errorMenuNotExist);
 			}
-			else if (instance.IsFirstTime)
+			else if (bossCache.IsFirstTime)
 			{
-				value = new FSMBase.State(this.errorMenuNotReady);
+				nextState = new FSMBase.State(this.errorMenuNotReady);
 			}
 		}
 		else
 		{
-			value = new FSMBase.State(this.errorMenuNotExist);
+			nextState = new FSMBase.State(this.errorMenuNotExist);
 		}
-		base.transition(value);
+		base.transition(nextState);
 	}
 
 	/// <summary>
@@ -91,41 +91,41 @@ public class PoliticFSMGiganticRaidBossCannon : PoliticFSMBase
 	/// </summary>
 	private void checkPhase3()
 	{
-		FSMBase.State value = new FSMBase.State(this.checkFreezing);
+		FSMBase.State nextState = new FSMBase.State(this.checkFreezing);
 		if (Singleton<UserStatus>.Instance.getActionPointValue(UserStatus.battleActionPointkeyName_g) < Singleton<DefinesTableAccessor>.Instance.getFireCannonBattlePoint())
 		{
-			value = new FSMBase.State(this.errorMenuBP);
+			nextState = new FSMBase.State(this.errorMenuBP);
 		}
 		if (Singleton<GiganticRaidBossDataCache>.Valid)
 		{
-			GiganticRaidBossDataCache instance = Singleton<GiganticRaidBossDataCache>.Instance;
-			if (!instance.IsOpen)
+			GiganticRaidBossDataCache bossCache = Singleton<GiganticRaidBossDataCache>.Instance;
+			if (!bossCache.IsOpen)
 			{
-				value = new FSMBase.State(this.errorMenuNotExist);
+				nextState = new FSMBase.State(this.errorMenuNotExist);
 			}
-			else if (instance.IsFirstTime)
+			else if (bossCache.IsFirstTime)
 			{
-				value = new FSMBase.State(this.errorMenuNotReady);
+				nextState = new FSMBase.State(this.errorMenuNotReady);
 			}
 		}
 		else
 		{
-			value = new FSMBase.State(this.errorMenuNotExist);
+			nextState = new FSMBase.State(this.errorMenuNotExist);
 		}
-		base.transition(value);
+		base.transition(nextState);
 	}
 
 	private int returnProduct(int signal)
 	{
 		switch (signal)
 		{
-		case -3:
+		case FSMBase.Signal.Enter:
 			this.operator_.lockOperate();
 			this.Map.FSMUpdater.changeMode(PoliticFSMUpdater.Mode.Product);
 			break;
-		case -2:
+		case FSMBase.Signal.Execute:
 			break;
-		case -1:
+		case FSMBase.Signal.Exit:
 			this.operator_.unlockOperate();
 			break;
 		}
@@ -136,24 +136,24 @@ public class PoliticFSMGiganticRaidBossCannon : PoliticFSMBase
 	{
 		switch (signal)
 		{
-		case -3:
+		case FSMBase.Signal.Enter:
 		{
 			this.operator_.lockOperate();
-			string scriptCode_ = "scr2_000018_01";
+			string scriptCode = "scr2_000018_01";
 			// One building type gets the alternate script. SelectBuilding must be non-null here.
 			if (this.operator_.SelectBuilding.BuildingTypeId == "building200_800_01_01_1_1")
 			{
-				scriptCode_ = "scr2_000018_02";
+				scriptCode = "scr2_000018_02";
 			}
 			this.isQuit_ = false;
-			this.startScript(scriptCode_, null, delegate
+			this.startScript(scriptCode, null, delegate
 			{
 				this.isQuit_ = true;
 			});
-			Debug.Log("script started! mission:" + scriptCode_);
+			Debug.Log("script started! mission:" + scriptCode);
 			break;
 		}
-		case -2:
+		case FSMBase.Signal.Execute:
 			if (this.isQuit_)
 			{
 				// SelectId 0 declines and returns to Product mode.
@@ -167,7 +167,7 @@ public class PoliticFSMGiganticRaidBossCannon : PoliticFSMBase
 				}
 			}
 			break;
-		case -1:
+		case FSMBase.Signal.Exit:
 			this.endScript();
 			this.operator_.unlockOperate();
 			break;
@@ -179,17 +179,17 @@ public class PoliticFSMGiganticRaidBossCannon : PoliticFSMBase
 	{
 		switch (signal)
 		{
-		case -3:
+		case FSMBase.Signal.Enter:
 			this.operator_.lockOperate();
 			break;
-		case -2:
+		case FSMBase.Signal.Execute:
 			if (this.IsEnableChangeMap())
 			{
 				this.eraseResourceObject();
 				base.transition(new FSMBase.State(this.changeScene));
 			}
 			break;
-		case -1:
+		case FSMBase.Signal.Exit:
 			this.operator_.unlockOperate();
 			break;
 		}
@@ -200,7 +200,7 @@ public class PoliticFSMGiganticRaidBossCannon : PoliticFSMBase
 	{
 		switch (signal)
 		{
-		case -3:
+		case FSMBase.Signal.Enter:
 			this.operator_.lockOperate();
 			ServiceLocator<SoundPlayer>.Instance.bgmStopWWW(0.25f);
 			Singleton<BattleCategory>.Instance.category = BattleCategory.Category.Gigantic;
@@ -210,9 +210,9 @@ public class PoliticFSMGiganticRaidBossCannon : PoliticFSMBase
 			ServiceLocator<WebApiClient>.Instance.BuildingTypeId = this.operator_.SelectBuilding.BuildingTypeId;
 			ServiceLocator<StreamingSceneChanger>.Instance.process("giganticRaidBoss", string.Empty, 0.25f);
 			break;
-		case -2:
+		case FSMBase.Signal.Execute:
 			break;
-		case -1:
+		case FSMBase.Signal.Exit:
 			this.operator_.unlockOperate();
 			break;
 		}
@@ -223,10 +223,10 @@ public class PoliticFSMGiganticRaidBossCannon : PoliticFSMBase
 	{
 		switch (signal)
 		{
-		case -3:
+		case FSMBase.Signal.Enter:
 		{
 			this.operator_.lockOperate();
-			Hashtable hashtable = new Hashtable
+			Hashtable messageHash = new Hashtable
 			{
 				{
 					"DialogCode",
@@ -234,19 +234,19 @@ public class PoliticFSMGiganticRaidBossCannon : PoliticFSMBase
 				}
 			};
 			this.isWindowClosed_ = false;
-			ServiceLocator<WindowController>.Instance.createMessageWindow(MessageWindow.MessageWindowSize.s, MessageWindow.MessageWindowType.c, hashtable, true, false, false, delegate(WindowController.WindowResult result)
+			ServiceLocator<WindowController>.Instance.createMessageWindow(MessageWindow.MessageWindowSize.s, MessageWindow.MessageWindowType.c, messageHash, true, false, false, delegate(WindowController.WindowResult result)
 			{
 				this.isWindowClosed_ = true;
 			});
 			break;
 		}
-		case -2:
+		case FSMBase.Signal.Execute:
 			if (this.isWindowClosed_)
 			{
 				this.Map.FSMUpdater.changeMode(PoliticFSMUpdater.Mode.Product);
 			}
 			break;
-		case -1:
+		case FSMBase.Signal.Exit:
 			this.operator_.unlockOperate();
 			break;
 		}
@@ -257,10 +257,10 @@ public class PoliticFSMGiganticRaidBossCannon : PoliticFSMBase
 	{
 		switch (signal)
 		{
-		case -3:
+		case FSMBase.Signal.Enter:
 		{
 			this.operator_.lockOperate();
-			Hashtable hashtable = new Hashtable
+			Hashtable messageHash = new Hashtable
 			{
 				{
 					"DialogCode",
@@ -268,19 +268,19 @@ public class PoliticFSMGiganticRaidBossCannon : PoliticFSMBase
 				}
 			};
 			this.isWindowClosed_ = false;
-			ServiceLocator<WindowController>.Instance.createMessageWindow(MessageWindow.MessageWindowSize.s, MessageWindow.MessageWindowType.c, hashtable, true, false, false, delegate(WindowController.WindowResult result)
+			ServiceLocator<WindowController>.Instance.createMessageWindow(MessageWindow.MessageWindowSize.s, MessageWindow.MessageWindowType.c, messageHash, true, false, false, delegate(WindowController.WindowResult result)
 			{
 				this.isWindowClosed_ = true;
 			});
 			break;
 		}
-		case -2:
+		case FSMBase.Signal.Execute:
 			if (this.isWindowClosed_)
 			{
 				this.Map.FSMUpdater.changeMode(PoliticFSMUpdater.Mode.Product);
 			}
 			break;
-		case -1:
+		case FSMBase.Signal.Exit:
 			this.operator_.unlockOperate();
 			break;
 		}
@@ -291,13 +291,13 @@ public class PoliticFSMGiganticRaidBossCannon : PoliticFSMBase
 	{
 		switch (signal)
 		{
-		case -3:
+		case FSMBase.Signal.Enter:
 		{
 			this.operator_.lockOperate();
 			// The status button stays locked while the dialog is open. The exit signal releases
 			// it.
 			this.lockStatusButton();
-			Hashtable hashtable = new Hashtable
+			Hashtable messageHash = new Hashtable
 			{
 				{
 					"DialogCode",
@@ -305,7 +305,7 @@ public class PoliticFSMGiganticRaidBossCannon : PoliticFSMBase
 				}
 			};
 			this.isWindowClosed_ = false;
-			ServiceLocator<WindowController>.Instance.createMessageWindow(MessageWindow.MessageWindowSize.s, MessageWindow.MessageWindowType.a, hashtable, true, false, false, delegate(WindowController.WindowResult result)
+			ServiceLocator<WindowController>.Instance.createMessageWindow(MessageWindow.MessageWindowSize.s, MessageWindow.MessageWindowType.a, messageHash, true, false, false, delegate(WindowController.WindowResult result)
 			{
 				// OK opens the BP inventory, and the flag is set only when that window closes. Any
 				// other result sets it at once. Either way checkPhase2 then rechecks BP.
@@ -323,13 +323,13 @@ public class PoliticFSMGiganticRaidBossCannon : PoliticFSMBase
 			});
 			break;
 		}
-		case -2:
+		case FSMBase.Signal.Execute:
 			if (this.isWindowClosed_)
 			{
 				this.checkPhase2();
 			}
 			break;
-		case -1:
+		case FSMBase.Signal.Exit:
 			this.unlockStatusButton();
 			this.operator_.unlockOperate();
 			break;
@@ -376,20 +376,20 @@ public class PoliticFSMGiganticRaidBossFirst : PoliticFSMBase
 	{
 		this.operator_ = map.Operator;
 		PoliticMissionProgressStatus progressStatus = PoliticMissionManager.Instance.getProgressStatus(PoliticFSMGiganticRaidBossFirst.missionCode_);
-		PoliticMissionManager instance = PoliticMissionManager.Instance;
-		string bootCheckFunc = instance.MissionTable.getBootCheckFunc(PoliticFSMGiganticRaidBossFirst.missionCode_);
+		PoliticMissionManager missionManager = PoliticMissionManager.Instance;
+		string bootCheckFunc = missionManager.MissionTable.getBootCheckFunc(PoliticFSMGiganticRaidBossFirst.missionCode_);
 		// Applies only when the mission has no progress, is not complete and uses
 		// event_first_select. A successful selectEventFirstTime marks the sequence opened;
 		// otherwise it is init.
-		if (progressStatus == null && !instance.MissionList.IsCompleteMission(PoliticFSMGiganticRaidBossFirst.missionCode_) && "event_first_select" == bootCheckFunc)
+		if (progressStatus == null && !missionManager.MissionList.IsCompleteMission(PoliticFSMGiganticRaidBossFirst.missionCode_) && "event_first_select" == bootCheckFunc)
 		{
-			if (instance.selectEventFirstTime(PoliticFSMGiganticRaidBossFirst.missionCode_))
+			if (missionManager.selectEventFirstTime(PoliticFSMGiganticRaidBossFirst.missionCode_))
 			{
-				instance.FirstSelectEventSeq = PoliticMissionManager.FirstSelectMissionSequence.opened;
+				missionManager.FirstSelectEventSeq = PoliticMissionManager.FirstSelectMissionSequence.opened;
 			}
 			else
 			{
-				instance.FirstSelectEventSeq = PoliticMissionManager.FirstSelectMissionSequence.init;
+				missionManager.FirstSelectEventSeq = PoliticMissionManager.FirstSelectMissionSequence.init;
 			}
 		}
 		base.transition(new FSMBase.State(this.scriptWait));
@@ -409,12 +409,12 @@ public class PoliticFSMGiganticRaidBossFirst : PoliticFSMBase
 		// Read again on every signal, because mission progress and the sequence change while this
 		// state runs.
 		PoliticMissionProgressStatus progressStatus = PoliticMissionManager.Instance.getProgressStatus(PoliticFSMGiganticRaidBossFirst.missionCode_);
-		PoliticMissionManager instance = PoliticMissionManager.Instance;
-		string bootCheckFunc = instance.MissionTable.getBootCheckFunc(PoliticFSMGiganticRaidBossFirst.missionCode_);
-		PoliticMissionManager.FirstSelectMissionSequence firstSelectEventSeq = instance.FirstSelectEventSeq;
+		PoliticMissionManager missionManager = PoliticMissionManager.Instance;
+		string bootCheckFunc = missionManager.MissionTable.getBootCheckFunc(PoliticFSMGiganticRaidBossFirst.missionCode_);
+		PoliticMissionManager.FirstSelectMissionSequence firstSelectEventSeq = missionManager.FirstSelectEventSeq;
 		switch (signal)
 		{
-		case -3:
+		case FSMBase.Signal.Enter:
 			this.operator_.lockOperate();
 			// The script plays unless the mission uses event_first_select and already has progress
 			// or a sequence other than init.
@@ -427,7 +427,7 @@ public class PoliticFSMGiganticRaidBossFirst : PoliticFSMBase
 				});
 			}
 			break;
-		case -2:
+		case FSMBase.Signal.Execute:
 			if ("event_first_select" != bootCheckFunc)
 			{
 				if (this.isQuit_)
@@ -450,11 +450,11 @@ public class PoliticFSMGiganticRaidBossFirst : PoliticFSMBase
 				}
 				else if (firstSelectEventSeq == PoliticMissionManager.FirstSelectMissionSequence.opened)
 				{
-					float fSMOpenTime = instance.FirstSelectMissionOpenTime;
+					float openTime = missionManager.FirstSelectMissionOpenTime;
 					float time = Time.time;
 					// Example: opened at Time.time 100 and now 110.5. Since 10.5 > 10, the wait
 					// ends.
-					if (time - fSMOpenTime > this.timeoutSec)
+					if (time - openTime > this.timeoutSec)
 					{
 						this.endScript();
 						base.transition(new FSMBase.State(this.checkFreezing));
@@ -465,16 +465,16 @@ public class PoliticFSMGiganticRaidBossFirst : PoliticFSMBase
 			{
 				// Retried on every update until requestStartMission accepts. The sequence then
 				// becomes finished, and later, on the finished status, complete.
-				if (instance.requestStartMission(progressStatus))
+				if (missionManager.requestStartMission(progressStatus))
 				{
-					instance.FirstSelectEventSeq = PoliticMissionManager.FirstSelectMissionSequence.finished;
+					missionManager.FirstSelectEventSeq = PoliticMissionManager.FirstSelectMissionSequence.finished;
 				}
 			}
 			else if (progressStatus.NowStatus == PoMissionStatus.finished && firstSelectEventSeq != PoliticMissionManager.FirstSelectMissionSequence.complete)
 			{
-				if (instance.requestStartMission(progressStatus))
+				if (missionManager.requestStartMission(progressStatus))
 				{
-					instance.FirstSelectEventSeq = PoliticMissionManager.FirstSelectMissionSequence.complete;
+					missionManager.FirstSelectEventSeq = PoliticMissionManager.FirstSelectMissionSequence.complete;
 				}
 			}
 			else if (progressStatus.NowStatus == PoMissionStatus.closed || progressStatus.NowStatus == PoMissionStatus.end)
@@ -487,7 +487,7 @@ public class PoliticFSMGiganticRaidBossFirst : PoliticFSMBase
 				}
 			}
 			break;
-		case -1:
+		case FSMBase.Signal.Exit:
 			this.endScript();
 			this.operator_.unlockOperate();
 			break;
@@ -499,16 +499,16 @@ public class PoliticFSMGiganticRaidBossFirst : PoliticFSMBase
 	{
 		switch (signal)
 		{
-		case -3:
+		case FSMBase.Signal.Enter:
 			this.operator_.lockOperate();
 			break;
-		case -2:
+		case FSMBase.Signal.Execute:
 			if (this.IsEnableChangeMap())
 			{
 				base.transition(new FSMBase.State(this.changeScene));
 			}
 			break;
-		case -1:
+		case FSMBase.Signal.Exit:
 			this.operator_.unlockOperate();
 			break;
 		}
@@ -519,14 +519,14 @@ public class PoliticFSMGiganticRaidBossFirst : PoliticFSMBase
 	{
 		switch (signal)
 		{
-		case -3:
+		case FSMBase.Signal.Enter:
 			this.operator_.lockOperate();
 			ServiceLocator<SoundPlayer>.Instance.bgmStopWWW(0.25f);
 			ServiceLocator<StreamingSceneChanger>.Instance.process("giganticRaidBoss", 0.25f);
 			break;
-		case -2:
+		case FSMBase.Signal.Execute:
 			break;
-		case -1:
+		case FSMBase.Signal.Exit:
 			this.operator_.unlockOperate();
 			break;
 		}

@@ -54,13 +54,13 @@ public class PoliticFSMInventory : PoliticFSMBase
 	}
 
     /// <summary>
-    /// Menu state. Signal -3 runs on entry, -2 on each update and -1 on exit, as every state in
+    /// Menu state. Signal Enter runs on entry, Execute on each update and Exit on exit, as every state in
     /// these files handles them; entry saves the swipe setting that exit restores.
     /// </summary>
     private int menuWait(int signal)
     {
         switch (signal) {
-        case -3:
+        case FSMBase.Signal.Enter:
             canSwipe = camera_.CanSwipe;
             camera_.CanSwipe = false;
 			operator_.IsUpdateBuildingInfo = false;
@@ -73,12 +73,12 @@ public class PoliticFSMInventory : PoliticFSMBase
             hash.Add("filterIndex", filterIndex_);
             ServiceLocator<WindowController>.Instance.setMaskCamera(WindowController.WindowMaskCamera.uiCamera);
             // The close callback is the only place that sets isWindowClosed_, selectId_ and
-            // filterIndex_, so the -2 branch waits for it before acting.
+            // filterIndex_, so the Execute branch waits for it before acting.
             ServiceLocator<WindowController>.Instance.create("InventoryWindow", "Inventory", hash, true, false, false, windowClosedCallback);
 
             operator_.SelectBuilding = null;
             break;
-        case -2:
+        case FSMBase.Signal.Execute:
             if (checkChangeMode()) {
                 break;
             }
@@ -95,7 +95,7 @@ public class PoliticFSMInventory : PoliticFSMBase
                 cancelNowMode();
             }
             break;
-        case -1:
+        case FSMBase.Signal.Exit:
             operator_.unlockOperate();
             operator_.IsUpdateBuildingInfo = true;
             camera_.CanSwipe = canSwipe;
@@ -111,7 +111,7 @@ public class PoliticFSMInventory : PoliticFSMBase
 	private int putBuilding(int signal)
 	{
         switch (signal) {
-        case -3:
+        case FSMBase.Signal.Enter:
             lockOnlyReturnSp();
             button_.enebleActionMsg(PoliticFSMUpdater.Mode.Construction);
 
@@ -121,7 +121,7 @@ public class PoliticFSMInventory : PoliticFSMBase
 
             isRunning_ = false;
             break;
-        case -2:
+        case FSMBase.Signal.Execute:
             if (isRunning_) {
                 break;
             }
@@ -172,7 +172,7 @@ public class PoliticFSMInventory : PoliticFSMBase
                 }
             }
             break;
-        case -1:
+        case FSMBase.Signal.Exit:
 			// The cursor model is detached before destroySelectBuilding can null selectBuilding_.
 			operator_.SelectBuilding.detachCursorModel();
             destroySelectBuilding();
@@ -191,17 +191,17 @@ public class PoliticFSMInventory : PoliticFSMBase
 	private int putWait(int signal)
 	{
 		switch (signal) {
-		case -3:
+		case FSMBase.Signal.Enter:
 			lockOnlyReturnSp();
 			waitTimer_ = 0;
 			break;
-		case -2:
+		case FSMBase.Signal.Execute:
 			waitTimer_ += Time.deltaTime;
 			if (waitTimer_ >= defaultWaitTime) {
 				transition(menuWait);
 			}
 			break;
-		case -1:
+		case FSMBase.Signal.Exit:
 			unlockOnlyReturnSp();
 			break;
 		}

@@ -32,12 +32,12 @@ public class PoliticFSMObstruction : PoliticFSMBase
 	private int wait(int signal)
 	{
 		switch (signal) {
-		case -3:
+		case FSMBase.Signal.Enter:
 			break;
-		case -2:
+		case FSMBase.Signal.Execute:
 			transition(scriptWait);
 			break;
-		case -1:
+		case FSMBase.Signal.Exit:
 			break;
 		}
 		return 0;
@@ -46,7 +46,7 @@ public class PoliticFSMObstruction : PoliticFSMBase
 	private int scriptWait(int signal)
     {
         switch (signal) {
-            case -3:
+            case FSMBase.Signal.Enter:
                 operator_.lockOperate();
 
                 // 村端末の撤去演出開始
@@ -61,12 +61,12 @@ public class PoliticFSMObstruction : PoliticFSMBase
 
 				Debug.Log("mission started! mission:" + defaultMissionCode);
                 break;
-            case -2:
+            case FSMBase.Signal.Execute:
 				if (isQuit_) {
 					Map.FSMUpdater.changeMode(PoliticFSMUpdater.Mode.Product);
 				}
                 break;
-            case -1:
+            case FSMBase.Signal.Exit:
                 endScript();
                 operator_.unlockOperate();
                 break;
@@ -128,7 +128,7 @@ public class PoliticFSMObstruction : PoliticFSMBase
 		Hashtable table = beta.getCost(eventId);
 
 		// コストから資源を取得するループ
-		string text = string.Empty;
+		string costText = string.Empty;
 		foreach (DictionaryEntry entry in table) {
 			string itemId = (string)entry.Key;
 			int value = (int)entry.Value;
@@ -136,11 +136,11 @@ public class PoliticFSMObstruction : PoliticFSMBase
 			// 行動力以外ならば、名前と値を追加
 			if (itemId != messagePP_) {
                 string name = Singleton<ItemsTableAccessor>.Instance.getName(itemId);
-				text += " " + name + " " + value.ToString();
+				costText += " " + name + " " + value.ToString();
 			}
 		}
 
-		return text;
+		return costText;
 	}
 
 	/// <summary>

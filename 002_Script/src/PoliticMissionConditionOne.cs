@@ -140,9 +140,7 @@ public class PoliticMissionConditionOne
 	)
 	{
 		
-		object    ret = (int)0;
-
-		return ret;
+		return 0;
 	}
 	
 	// ParameterTableへのキャスト補助
@@ -192,7 +190,7 @@ public class PoliticMissionConditionOne
 		object target
 	)
 	{
-		object    ret = (int)0;
+		object    ret = 0;
 		string    workString = castString(target);
 		UserStatus  us = Singleton<UserStatus>.Instance;
 		
@@ -213,7 +211,7 @@ public class PoliticMissionConditionOne
 		object target
 	)
 	{
-		object    ret = (int)0;
+		object    ret = 0;
 		string    workTarget = castString(target);
 		
 		if(workTarget == null)
@@ -259,7 +257,7 @@ public class PoliticMissionConditionOne
 	)
 	{
 		// The default here is 1, not 0, when target is null.
-		object    ret = (int)1;
+		object    ret = 1;
 		string    workTarget = castString(target);
 		
 		if(workTarget == null)
@@ -304,7 +302,7 @@ public class PoliticMissionConditionOne
 		object target
 	)
 	{
-		object    ret = (int)0;
+		object    ret = 0;
 		// The level column carries the expected status name, such as "finished", and target
 		// carries the mission code.
 		string    statusString = castString(level);
@@ -323,7 +321,7 @@ public class PoliticMissionConditionOne
 		// compared against 1.
 		if(currentStatus == shouldStatus)
 		{
-			ret = (int)1;
+			ret = 1;
 		}
 		
 		return ret;
@@ -337,7 +335,7 @@ public class PoliticMissionConditionOne
 		object target
 	)
 	{
-		object    ret = (int)0;
+		object    ret = 0;
 		UserStatus us = one.userStatus_;
 		string    resource = castString(target);
 		
@@ -355,7 +353,7 @@ public class PoliticMissionConditionOne
 		object target
 	)
 	{
-		object    ret = (int)0;
+		object    ret = 0;
 		string    questClearGrade = castString(grade);
 		int       questClearGradeInt = 0;
 		
@@ -385,7 +383,7 @@ public class PoliticMissionConditionOne
 		object target
 	)
 	{
-		object    ret = (int)0;
+		object    ret = 0;
 		string    questClearGrade = castString(grade);
 		int       questClearGradeInt = 0;
 		
@@ -414,7 +412,7 @@ public class PoliticMissionConditionOne
 		object target
 	)
 	{
-		object    ret = (int)0;
+		object    ret = 0;
 		UserStatus userStatus = one.userStatus_;
 		if(userStatus == null)
 		{
@@ -431,12 +429,12 @@ public class PoliticMissionConditionOne
 		if(countrySetting.getDefaultMapNameMessgae(userStatus.Entry.country_) == userStatus.getMapName(0))
 		{
 			// 変更なし
-			ret = (int)0;
+			ret = 0;
 		}
 		else
 		{
 			// 変更した
-			ret = (int)1;
+			ret = 1;
 		}
 		
 		return ret;
@@ -450,7 +448,7 @@ public class PoliticMissionConditionOne
 		object target
 	)
 	{
-		object    ret = (int)0;
+		object    ret = 0;
 		UserStatus userStatus = one.userStatus_;
 		if (userStatus != null)
 		{
@@ -549,9 +547,7 @@ public class PoliticMissionConditionOne
 	)
 
 	{
-		bool ret = false;
-
-		return ret;
+		return false;
 	}
 	
 	// データは計算値よりも小さいか

@@ -37,8 +37,8 @@ public class PoliticMissionManager : MonoBehaviour
 		// This returns null when no MissionCamera object exists; callers must check for null.
 		get
 		{
-			GameObject t = GameObject.Find("MissionCamera");
-			return null == t ? null : t.GetComponent<PoliticMissionManager>();
+			GameObject missionCamera = GameObject.Find("MissionCamera");
+			return null == missionCamera ? null : missionCamera.GetComponent<PoliticMissionManager>();
 		}
 	}
 
@@ -546,8 +546,8 @@ public class PoliticMissionManager : MonoBehaviour
 	{
 		get
 		{
-			AssetBundle t = ServiceLocator<AssetCache>.Instance.getCache("SceneStarter", "politicAssets.unity3d");
-			return null == t ? false : true;
+			AssetBundle bundle = ServiceLocator<AssetCache>.Instance.getCache("SceneStarter", "politicAssets.unity3d");
+			return null == bundle ? false : true;
 		}
 	}
 
@@ -735,8 +735,8 @@ public class PoliticMissionManager : MonoBehaviour
 		isRunningEdict_ = true;
 		
 		ServiceLocator<RpcQueue>.Instance.reliable( (sender) => {
-			WebApiClient t_sender = (WebApiClient)sender;
-			t_sender.raiseEdictMission((result) => {
+			WebApiClient client = (WebApiClient)sender;
+			client.raiseEdictMission((result) => {
 				Hashtable data = (Hashtable)result;
 				
 				// The JSON numbers arrive as double and are truncated to int. The point struct's
@@ -789,8 +789,8 @@ public class PoliticMissionManager : MonoBehaviour
     {
         ServiceLocator<RpcQueue>.Instance.reliable((sender) =>
         {
-            WebApiClient t_sender = (WebApiClient)sender;
-            t_sender.solvePlayerLevelCap((result) =>
+            WebApiClient client = (WebApiClient)sender;
+            client.solvePlayerLevelCap((result) =>
             {
                 Hashtable t_data = (Hashtable)result;
 

@@ -82,10 +82,10 @@ public class PoliticMissionProgressList :
 	private Hashtable					storyQuestComleteFlags_;				// 銀河戦史進捗情報
 
 	private ArrayList					missionList_		= new ArrayList();
-	private ArrayList					statusList2_		= new ArrayList();
+	private ArrayList					requestStatusList_		= new ArrayList();
 
-	private ArrayList					missionList3_		= new ArrayList();	// 勅諚
-	private ArrayList					statusList3_		= new ArrayList();	// 勅諚
+	private ArrayList					edictMissionList_		= new ArrayList();	// 勅諚
+	private ArrayList					edictStatusList_		= new ArrayList();	// 勅諚
 
 
 	#region for Errantry
@@ -272,7 +272,6 @@ public class PoliticMissionProgressList :
 					foreach ( string key in typeHash.Keys ) {
 						// Numbers from the server arrive as double and are cast through double to
 						// int.
-						int		num		= (int)(double)typeHash[ key ];
 						user.setBuildingCount( key, (int)(double)typeHash[ key ] );
 					}
 				}
@@ -376,10 +375,10 @@ public class PoliticMissionProgressList :
 			// Its icon is looked up by code here.
 			if ( one.IsComplete ) {
 				statusList_[ one.MissionCode ] = PoMissionStatus.closed;
-				GameObject	obj;
-				if ( iconList_.TryGetValue( one.MissionCode, out obj ) ) {
+				GameObject	iconObject;
+				if ( iconList_.TryGetValue( one.MissionCode, out iconObject ) ) {
 					iconList_.Remove( one.MissionCode );
-					Destroy( obj );
+					Destroy( iconObject );
 				}
 				checkList_.Remove( one );
 				isSort_ = true;
@@ -445,10 +444,10 @@ public class PoliticMissionProgressList :
 		case ErrantryPhase.init:
 			// 行脚中の探索
 			for ( int index = 0; index < UserStatus.defaultMapCount_g; ++index ) {
-				UserStatus.Travel	tTmp	= userStatus_.getTravel( index );
+				UserStatus.Travel	travel	= userStatus_.getTravel( index );
 				// Only an expedition that has finished gets an icon, and only the first finished
 				// one found by map index.
-				if ( !tTmp.IsFinished ) {
+				if ( !travel.IsFinished ) {
 					continue;
 				}
 
@@ -466,10 +465,10 @@ public class PoliticMissionProgressList :
 
 		case ErrantryPhase.main:
 			{
-				UserStatus.Travel	tTmp	= userStatus_.getTravel( nowErrantryId_ );
+				UserStatus.Travel	travel	= userStatus_.getTravel( nowErrantryId_ );
 				// Once the tracked expedition is no longer finished, its icon is removed and the
 				// scan starts again.
-				if ( !tTmp.IsFinished ) {
+				if ( !travel.IsFinished ) {
 					Destroy( errantryIcon_.gameObject );
 					errantryIcon_ = null;
 					isEnable = true;
@@ -523,9 +522,9 @@ public class PoliticMissionProgressList :
 				PoliticWaterTradeProgressStatus	flow = new PoliticWaterTradeProgressStatus( buildingHash );
 				// Add throws if the same building id appears twice.
 				checkWaterTradeList_.Add( buildingId, flow );
-				PoliticBuilding	building1 = map_.BuildingList.getBuilding( buildingId );
-				if ( null != building1 ) {
-					building1.buildingParameter.setWaterTrade();
+				PoliticBuilding	tradeBuilding = map_.BuildingList.getBuilding( buildingId );
+				if ( null != tradeBuilding ) {
+					tradeBuilding.buildingParameter.setWaterTrade();
 				}
 			}
 		}
@@ -541,9 +540,9 @@ public class PoliticMissionProgressList :
 
 		PoliticWaterTradeProgressStatus	flow = new PoliticWaterTradeProgressStatus( healthHash );
 		checkWaterTradeList_.Add( buildingId, flow );
-		PoliticBuilding	building1 = map_.BuildingList.getBuilding( buildingId );
-		if ( null != building1 ) {
-			building1.setWaterTrade();
+		PoliticBuilding	tradeBuilding = map_.BuildingList.getBuilding( buildingId );
+		if ( null != tradeBuilding ) {
+			tradeBuilding.setWaterTrade();
 		}
 		map_.BuildingList.sendWaterTradingFleet( hash );
 	}
@@ -1288,13 +1287,13 @@ public class PoliticMissionProgressList :
 		bool	isFinish = false;
 
 		missionList_.Clear();
-		statusList2_.Clear();
+		requestStatusList_.Clear();
 		for ( int i = 0; i < checkList_.Count; ++i ) {
 			PoliticMissionProgressStatus	missionProgress = checkList_[ i ];
 			if ( missionProgress.IsUpdate ) {
 				Debug.Log( missionProgress.MissionCode + ":" + missionProgress.getPoMissionString(  missionProgress.RequestStatus ) );
 				missionList_.Add( missionProgress.MissionCode );
-				statusList2_.Add( missionProgress.getPoMissionString(  missionProgress.RequestStatus ) );
+				requestStatusList_.Add( missionProgress.getPoMissionString(  missionProgress.RequestStatus ) );
 				missionProgress.IsUpdate = false;
 				// The completion sound plays once per batch if any entry in it is finishing.
 				if ( PoMissionStatus.finished == missionProgress.RequestStatus ) {
@@ -1314,7 +1313,7 @@ public class PoliticMissionProgressList :
 
 		ServiceLocator<RpcQueue>.Instance.reliable(( object sender ) => {
 			var api = (WebApiClient)sender;
-			api.changePoliticMissionState( missionList_, statusList2_, ( object result ) => {
+			api.changePoliticMissionState( missionList_, requestStatusList_, ( object result ) => {
 				Hashtable	hash = (Hashtable)result;
 
 				Hashtable	missions = (Hashtable)hash[ "mission" ];
@@ -1337,8 +1336,8 @@ public class PoliticMissionProgressList :
 	void makeUpdateEdictStatusList() {
 		bool	isFinish = false;
 
-		missionList3_.Clear();
-		statusList3_.Clear();
+		edictMissionList_.Clear();
+		edictStatusList_.Clear();
 		for ( int i = 0; i < checkEdictList_.Count; ++i ) {
 			PoliticEdictProgressStatus	missionProgress = checkEdictList_[ i ];
 			if ( !missionProgress.IsUpdate ) {
@@ -1350,13 +1349,13 @@ public class PoliticMissionProgressList :
 			// is sent as two entries.
 			if ( ( PoMissionStatus.opened == missionProgress.NowStatus ) && ( PoMissionStatus.finished == missionProgress.RequestStatus ) ) {
 				// openedからfinishedにするときは一段階飛ばしが来るので
-				missionList3_.Add( missionProgress.MissionCode );
-				statusList3_.Add( missionProgress.getPoMissionString( PoMissionStatus.accepted ) );
-				missionList3_.Add( missionProgress.MissionCode );
-				statusList3_.Add( missionProgress.getPoMissionString( PoMissionStatus.finished ) );
+				edictMissionList_.Add( missionProgress.MissionCode );
+				edictStatusList_.Add( missionProgress.getPoMissionString( PoMissionStatus.accepted ) );
+				edictMissionList_.Add( missionProgress.MissionCode );
+				edictStatusList_.Add( missionProgress.getPoMissionString( PoMissionStatus.finished ) );
 			} else {
-				missionList3_.Add( missionProgress.MissionCode );
-				statusList3_.Add( missionProgress.getPoMissionString( missionProgress.RequestStatus ) );
+				edictMissionList_.Add( missionProgress.MissionCode );
+				edictStatusList_.Add( missionProgress.getPoMissionString( missionProgress.RequestStatus ) );
 			}
 			missionProgress.IsUpdate = false;
 			if ( PoMissionStatus.finished == missionProgress.RequestStatus ) {
@@ -1364,7 +1363,7 @@ public class PoliticMissionProgressList :
 			}
 		}
 
-		if ( 0 == missionList3_.Count ) {
+		if ( 0 == edictMissionList_.Count ) {
 			return;
 		}
 
@@ -1372,8 +1371,8 @@ public class PoliticMissionProgressList :
 			ServiceLocator<SoundPlayer>.Instance.sePlay( "se025" );
 		}
 
-		ArrayList	sendMissions = new ArrayList( missionList3_ );
-		ArrayList	sendStatuses = new ArrayList( statusList3_ );
+		ArrayList	sendMissions = new ArrayList( edictMissionList_ );
+		ArrayList	sendStatuses = new ArrayList( edictStatusList_ );
 		ServiceLocator<RpcQueue>.Instance.reliable(( object sender ) => {
 			var api = (WebApiClient)sender;
 			api.changeEdictMissionState( sendMissions, sendStatuses, delegate( object result ) {
@@ -1540,31 +1539,31 @@ public class PoliticMissionProgressList :
 		GameObject	parent	 = GameObject.Find( "MissionIconBase" );
 
 		if ( null == buttonList_[ 0 ] ) {
-			GameObject	original	= SceneResources.load<GameObject>( "MissionBtnPrev" );
-			buttonList_[ 0 ]	= GameObject.Instantiate( original ) as GameObject;
+			GameObject	prevPrefab	= SceneResources.load<GameObject>( "MissionBtnPrev" );
+			buttonList_[ 0 ]	= GameObject.Instantiate( prevPrefab ) as GameObject;
 			buttonList_[ 0 ].transform.parent = parent.transform;
 			// basePos_ keeps the prev button's base position. updateListIcon derives both buttons'
 			// positions from it, so the next button's own base position is only used until the
 			// first update.
 			buttonList_[ 0 ].transform.localPosition = basePos_ = basePrevPos_;
-			UIButton	uibutton = buttonList_[ 0 ].GetComponent<UIButton>();
-			if ( null != uibutton ) {
-				uibutton.scriptWithMethodToInvoke	= this;
-				uibutton.methodToInvoke				= "pushPrevButton";
+			UIButton	prevButton = buttonList_[ 0 ].GetComponent<UIButton>();
+			if ( null != prevButton ) {
+				prevButton.scriptWithMethodToInvoke	= this;
+				prevButton.methodToInvoke				= "pushPrevButton";
 			}
 
 			buttonList_[ 0 ].SetActiveRecursively( false );
 		}
 
 		if ( null == buttonList_[ 1 ] ) {
-			GameObject	original	= SceneResources.load<GameObject>( "MissionBtnNext" );
-			buttonList_[ 1 ] = GameObject.Instantiate( original ) as GameObject;
+			GameObject	nextPrefab	= SceneResources.load<GameObject>( "MissionBtnNext" );
+			buttonList_[ 1 ] = GameObject.Instantiate( nextPrefab ) as GameObject;
 			buttonList_[ 1 ].transform.parent = parent.transform;
 			buttonList_[ 1 ].transform.localPosition = baseNextPos_;
-			UIButton	uibutton = buttonList_[ 1 ].GetComponent<UIButton>();
-			if ( null != uibutton ) {
-				uibutton.scriptWithMethodToInvoke	= this;
-				uibutton.methodToInvoke				= "pushNextButton";
+			UIButton	nextButton = buttonList_[ 1 ].GetComponent<UIButton>();
+			if ( null != nextButton ) {
+				nextButton.scriptWithMethodToInvoke	= this;
+				nextButton.methodToInvoke				= "pushNextButton";
 			}
 			buttonList_[ 1 ].SetActiveRecursively( false );
 		}
@@ -1600,12 +1599,12 @@ public class PoliticMissionProgressList :
 		// The prev button moves down one icon height for each fixed icon (raid boss, expedition or
 		// trade, decree) placed above the list. startIndex is 0 or offset_.
 		buttonList_[ 0 ].transform.localPosition = new Vector3( basePos_.x, basePos_.y - iconOffset_ * startIndex, basePos_.z );
-		UIButton	uibutton0 = buttonList_[ 0 ].GetComponent<UIButton>();
-		if ( null != uibutton0 ) {
+		UIButton	prevButton = buttonList_[ 0 ].GetComponent<UIButton>();
+		if ( null != prevButton ) {
 			if ( 0 == PoliticMissionIconBase.OffsetIndex ) {
-				uibutton0.controlIsEnabled = false;
+				prevButton.controlIsEnabled = false;
 			} else {
-				uibutton0.controlIsEnabled = true;
+				prevButton.controlIsEnabled = true;
 			}
 		}
 
@@ -1613,14 +1612,14 @@ public class PoliticMissionProgressList :
 		// The next button sits half an icon below the last visible slot. Example: Mid layout,
 		// startIndex 1, 5 shown: y = -304 - 105 * 6.5 = -986.5.
 		buttonList_[ 1 ].transform.localPosition = new Vector3( basePos_.x, basePos_.y - iconOffset_ * ( startIndex + displayMission + 0.5f ), basePos_.z );
-		UIButton	uibutton1 = buttonList_[ 1 ].GetComponent<UIButton>();
-		if ( null != uibutton1 ) {
+		UIButton	nextButton = buttonList_[ 1 ].GetComponent<UIButton>();
+		if ( null != nextButton ) {
 			// Next is disabled once the offset reaches missionCount - displayMission. Example: 8
 			// missions, 5 shown: it is disabled from offset 3 on.
 			if ( PoliticMissionIconBase.OffsetIndex >= ( missionCount - displayMission) ) {
-				uibutton1.controlIsEnabled = false;
+				nextButton.controlIsEnabled = false;
 			} else {
-				uibutton1.controlIsEnabled = true;
+				nextButton.controlIsEnabled = true;
 			}
 		}
 	}

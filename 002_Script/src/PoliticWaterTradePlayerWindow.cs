@@ -123,15 +123,15 @@ public class PoliticWaterTradePlayerWindow : WindowBase
 		}
 
 		//下部案内表示
-		GameObject font18Base_;
+		GameObject fontPrefab;
 		if (ServiceLocator<Configs> .Instance.Layout == Configs.LayoutType.Low) {
-			font18Base_ = SceneResources.load<GameObject> ("font18");
+			fontPrefab = SceneResources.load<GameObject> ("font18");
 		} else {
-			font18Base_ = SceneResources.load<GameObject> ("font24");
+			fontPrefab = SceneResources.load<GameObject> ("font24");
 		}
 
-		if (null != font18Base_) {
-			GameObject civilizationInfomation = Instantiate (font18Base_) as GameObject;
+		if (null != fontPrefab) {
+			GameObject civilizationInfomation = Instantiate (fontPrefab) as GameObject;
 			civilizationInfomation.transform.parent = this.gameObject.transform;
 			civilizationInfomation.transform.localPosition = new Vector3 (0, (float)infoY_, -2);
 
@@ -215,9 +215,9 @@ public class PoliticWaterTradePlayerWindow : WindowBase
 		}
 	
 		// Takes min(count, 4); with no friends playList_ ends up empty.
-		int num = keyList.Count < 4? keyList.Count: 4;
+		int playCount = keyList.Count < 4? keyList.Count: 4;
 		playList_.Clear ();
-		for (int i = 0; i < num; i++) {
+		for (int i = 0; i < playCount; i++) {
 			// Random.value lies in [0,1], so the rounded index stays in 0..Count-1. Example: 3
 			// keys and value 0.8 give round(1.6) = 2.
 			int index = (int)Mathf.Round ((keyList.Count - 1) * UnityEngine.Random.value);

@@ -37,14 +37,13 @@ public class PotionTableAccessor : TableAccessorCore
 
 	public string getName(string key)
 	{
-		Hashtable hashtable = this.get(key);
-		if (hashtable == null)
+		Hashtable data = this.get(key);
+		if (data == null)
 		{
 			return string.Empty;
 		}
-		string messageId = (string)hashtable["name"];
-		MessageTableAccessor instance = Singleton<MessageTableAccessor>.Instance;
-		return instance.getMessage(messageId);
+		string messageId = (string)data["name"];
+		return Singleton<MessageTableAccessor>.Instance.getMessage(messageId);
 	}
 
 	/// <summary>
@@ -52,47 +51,46 @@ public class PotionTableAccessor : TableAccessorCore
 	/// </summary>
 	public ItemCategory getCategory(string key)
 	{
-		Hashtable hashtable = this.get(key);
-		if (hashtable == null)
+		Hashtable data = this.get(key);
+		if (data == null)
 		{
 			return ItemCategory.none;
 		}
-		var hashtable2 = new Hashtable();
-		hashtable2.Add("potion", ItemCategory.potion);
-		hashtable2.Add("doping", ItemCategory.doping);
-		hashtable2.Add("skill", ItemCategory.skill);
-		hashtable2.Add("gradeup", ItemCategory.gradeup);
-		hashtable2.Add("inheritskill", ItemCategory.inheritskill);
-		hashtable2.Add("ticket", ItemCategory.ticket);
-		hashtable2.Add("key", ItemCategory.key);
-		hashtable2.Add("dopingRemove", ItemCategory.dopingRemove);
-		hashtable2.Add("buildingFabric", ItemCategory.buildingFabric);
-		var hashtable3 = hashtable2;
-		if (!hashtable3.ContainsKey(hashtable["category"].ToString()))
+		var categoryMap = new Hashtable();
+		categoryMap.Add("potion", ItemCategory.potion);
+		categoryMap.Add("doping", ItemCategory.doping);
+		categoryMap.Add("skill", ItemCategory.skill);
+		categoryMap.Add("gradeup", ItemCategory.gradeup);
+		categoryMap.Add("inheritskill", ItemCategory.inheritskill);
+		categoryMap.Add("ticket", ItemCategory.ticket);
+		categoryMap.Add("key", ItemCategory.key);
+		categoryMap.Add("dopingRemove", ItemCategory.dopingRemove);
+		categoryMap.Add("buildingFabric", ItemCategory.buildingFabric);
+		if (!categoryMap.ContainsKey(data["category"].ToString()))
 		{
 			return ItemCategory.none;
 		}
-		return (ItemCategory)hashtable3[hashtable["category"].ToString()];
+		return (ItemCategory)categoryMap[data["category"].ToString()];
 	}
 
 	public ArrayList getUses(string key)
 	{
-		Hashtable hashtable = this.get(key);
-		if (hashtable == null)
+		Hashtable data = this.get(key);
+		if (data == null)
 		{
 			return null;
 		}
-		return (ArrayList)hashtable["uses"];
+		return (ArrayList)data["uses"];
 	}
 
 	public ArrayList getEffects(string key)
 	{
-		Hashtable hashtable = this.get(key);
-		if (hashtable == null)
+		Hashtable data = this.get(key);
+		if (data == null)
 		{
 			return null;
 		}
-		return (ArrayList)hashtable["effects"];
+		return (ArrayList)data["effects"];
 	}
 
 	/// <summary>
@@ -100,23 +98,23 @@ public class PotionTableAccessor : TableAccessorCore
 	/// </summary>
 	public int getInitialAmount(string key)
 	{
-		Hashtable hashtable = this.get(key);
-		if (hashtable == null)
+		Hashtable data = this.get(key);
+		if (data == null)
 		{
 			return 0;
 		}
-		return (int)((double)hashtable["initialAmount"]);
+		return (int)((double)data["initialAmount"]);
 	}
 
 	public string getItemId(string key)
 	{
-		Hashtable hashtable = this.get(key);
-		if (hashtable == null)
+		Hashtable data = this.get(key);
+		if (data == null)
 		{
 			return string.Empty;
 		}
 		// This field is read under the key itemID, spelled differently from the struct field.
-		return (string)hashtable["itemID"];
+		return (string)data["itemID"];
 	}
 
 	public PotionTableAccessor.PotionTableObject getPotionObject(string key)
@@ -138,21 +136,21 @@ public class PotionTableAccessor : TableAccessorCore
 	/// </summary>
 	public int getSortNo(string key)
 	{
-		Hashtable hashtable = this.get(key);
-		if (hashtable == null)
+		Hashtable data = this.get(key);
+		if (data == null)
 		{
 			return -1;
 		}
-		return (int)((double)hashtable["sortno"]);
+		return (int)((double)data["sortno"]);
 	}
 
 	public ArrayList getRange(string key)
 	{
-		Hashtable hashtable = this.get(key);
-		if (hashtable == null)
+		Hashtable data = this.get(key);
+		if (data == null)
 		{
 			return null;
 		}
-		return (ArrayList)hashtable["range"];
+		return (ArrayList)data["range"];
 	}
 }

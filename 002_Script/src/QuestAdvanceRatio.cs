@@ -41,21 +41,21 @@ public class QuestAdvanceRatio : MonoBehaviour
 
     void Awake()
     {
-        Transform transform = base.transform.FindChild(progressBarName_g);
-        progressBar_ = transform.gameObject.GetComponent<UIProgressBar>();
-        transform = base.transform.FindChild(ratioTextNodeName_g);
-        ratioText_ = transform.gameObject.GetComponent<SpriteText>();
+        Transform node = base.transform.FindChild(progressBarName_g);
+        progressBar_ = node.gameObject.GetComponent<UIProgressBar>();
+        node = base.transform.FindChild(ratioTextNodeName_g);
+        ratioText_ = node.gameObject.GetComponent<SpriteText>();
         
-        transform = base.transform.FindChild(ruleNodeName_g);
-        battleRule_ = transform.gameObject.GetComponent<SpriteText>();
+        node = base.transform.FindChild(ruleNodeName_g);
+        battleRule_ = node.gameObject.GetComponent<SpriteText>();
         battleRule_.Text = string.Empty;
         
-        transform = base.transform.FindChild(costNodeName_g);
-        cost_ = transform.gameObject.GetComponent<SpriteText>();
+        node = base.transform.FindChild(costNodeName_g);
+        cost_ = node.gameObject.GetComponent<SpriteText>();
         cost_.Text = string.Empty;
         
-        transform = base.transform.FindChild("costNum");
-        costNum_ = transform.gameObject.GetComponent<SpriteText>();
+        node = base.transform.FindChild("costNum");
+        costNum_ = node.gameObject.GetComponent<SpriteText>();
         costNum_.Text = string.Empty;
   
         // Shows 0 at start, which also sets the displayed value that updateValue compares against.
@@ -176,7 +176,7 @@ public class QuestAdvanceRatio : MonoBehaviour
         displyValue_ = (int)value;
 
         // ０～１に状態を調整する.
-        float ratio = (float)value / (float)MaxValue;
+        float ratio = value / (float)MaxValue;
         // Clamped so values above the maximum, or a zero maximum, still give a bar within 0 to 1.
         ratio = Mathf.Clamp(ratio, 0.0f, 1.0f);
         

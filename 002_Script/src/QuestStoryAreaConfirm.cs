@@ -251,11 +251,11 @@ public class QuestStoryAreaConfirm : WindowBase
 
 			// The same period check gates entry in isValidQuest, so a quest shown as out of period
 			// here also refuses the decide button.
-			bool result = QuestEventStorySelector.getPeriodDateTime(out start, out end, serverTime, (QuestIndexTableAccessor.Type)questParam.type_, questParam.questId_);
+			bool isInPeriod = QuestEventStorySelector.getPeriodDateTime(out start, out end, serverTime, (QuestIndexTableAccessor.Type)questParam.type_, questParam.questId_);
 
 			MessageTableAccessor mtbl = Singleton<MessageTableAccessor>.Instance;
 
-			if (result) {
+			if (isInPeriod) {
 				System.TimeSpan remaining = end - serverTime;
 				eventQuestTitlePeriod_.Text = tbl.getQuestTitle((QuestIndexTableAccessor.Type)questParam.type_, questParam.questId_);
 				eventQuestTitlePeriod_.Text += "\n";
@@ -334,15 +334,15 @@ public class QuestStoryAreaConfirm : WindowBase
 			eventQuestProgressionRatio_.Text += getRuleText(sectionId);
 
 			// バナー画像設定
-			int type = 0;
+			int prefixLength = 0;
 			string bannerPath = tbl.getBanner((QuestIndexTableAccessor.Type)questParam.type_, questParam.questId_);
-			// The banner name prefix picks the asset path type passed to convertUnity3dUrl: 11 for
+			// The banner name prefix sets the prefix length passed to convertUnity3dUrl: 11 for
 			// "eventBanner", 9 for "oniBanner" or "emqBanner", 0 otherwise.
 			if (bannerPath.StartsWith("eventBanner")) {
-				type = 11;
+				prefixLength = 11;
 			}
 			else if (bannerPath.StartsWith("oniBanner") || bannerPath.StartsWith("emqBanner")){
-				type = 9;
+				prefixLength = 9;
 			}
 			string spriteName = bannerPath + "_01";
 
@@ -351,7 +351,7 @@ public class QuestStoryAreaConfirm : WindowBase
 			// the new size.
 			sprite.renderer.enabled = false;
 			sprite.setSize(320, 80);
-			sprite.load(AssetPathConverter.convertUnity3dUrl(bannerPath, type), spriteName, new AsyncLoadSprite.Callback(bannerLoadCallback));
+			sprite.load(AssetPathConverter.convertUnity3dUrl(bannerPath, prefixLength), spriteName, new AsyncLoadSprite.Callback(bannerLoadCallback));
 		}
         else
         {
@@ -434,11 +434,11 @@ public class QuestStoryAreaConfirm : WindowBase
                     continue;
                 }
 
-                object obj = areaParameter[key];
+                object rawValue = areaParameter[key];
 
                 // An empty value counts as unset, like a missing key, and shows "?" rather than
                 // failing the double cast.
-                if (string.Empty == obj.ToString())
+                if (string.Empty == rawValue.ToString())
                 {
                     // 未設定扱い
                     preferredStatus_[id].Text = "?";
@@ -447,9 +447,9 @@ public class QuestStoryAreaConfirm : WindowBase
                     continue;
                 }
 
-                int val = (int)(double)obj;
+                int statusValue = (int)(double)rawValue;
 
-                preferredStatus_[id].Text = val.ToString();
+                preferredStatus_[id].Text = statusValue.ToString();
 
                 id++;
             }
@@ -619,9 +619,7 @@ public class QuestStoryAreaConfirm : WindowBase
 
         System.DateTime start;
         System.DateTime end;
-        bool result = QuestEventStorySelector.getPeriodDateTime(out start, out end, serverTime, (QuestIndexTableAccessor.Type)param.type_, param.questId_);
-
-        return result;
+        return QuestEventStorySelector.getPeriodDateTime(out start, out end, serverTime, (QuestIndexTableAccessor.Type)param.type_, param.questId_);
     }
 
     /// <summary>

@@ -24,8 +24,8 @@ public class QuestTransitionEffect : MonoBehaviour {
         for (int i = 0; i < targaetNodeCount_g; ++i) {
             string name = string.Format(targetNodeName_g, i + 1);
             Transform trans = activeObject_.transform.Find(name);
-            MeshRenderer rend = trans.gameObject.GetComponent<MeshRenderer>();
-            rend.material.SetTexture("_MainTex", textureList[i]);
+            MeshRenderer meshRenderer = trans.gameObject.GetComponent<MeshRenderer>();
+            meshRenderer.material.SetTexture("_MainTex", textureList[i]);
         }
     }
 
@@ -37,22 +37,22 @@ public class QuestTransitionEffect : MonoBehaviour {
 
         activeObject_.transform.parent = transform;
         activeObject_.transform.localPosition = new Vector3(0.0f, 0.5f, 0.0f);
-        ModelEffectModifier p = activeObject_.AddComponent<ModelEffectModifier>();
-        p.setup(activeObject_);
+        ModelEffectModifier modifier = activeObject_.AddComponent<ModelEffectModifier>();
+        modifier.setup(activeObject_);
 
-        Animation component = activeObject_.GetComponent<Animation>();
+        Animation effectAnimation = activeObject_.GetComponent<Animation>();
         // Without an Animation component, no finish callback is registered, so a pending stop
         // callback would never fire.
-        if (null == component) {
+        if (null == effectAnimation) {
             return;
         }
 
         playPlayerTransition(player);
 
-        component.wrapMode = WrapMode.Once;
+        effectAnimation.wrapMode = WrapMode.Once;
         // The stop callback fires once when the animation ends. It is then cleared so a later end
         // can't call it again.
-        AnimationCallback.add(activeObject_, component.clip.name, -1.0f, delegate() {
+        AnimationCallback.add(activeObject_, effectAnimation.clip.name, -1.0f, delegate() {
             if (stop_ != null) {
                 stop_();
                 stop_ = null;
@@ -65,8 +65,8 @@ public class QuestTransitionEffect : MonoBehaviour {
     /// right away. A second call while playing replaces the first callback.
     /// </summary>
     public void stop(Callback callback) {
-        Animation component = activeObject_.GetComponent<Animation>();
-        if (component.IsPlaying(component.clip.name)) {
+        Animation effectAnimation = activeObject_.GetComponent<Animation>();
+        if (effectAnimation.IsPlaying(effectAnimation.clip.name)) {
             stop_ = callback;
         }
         else {

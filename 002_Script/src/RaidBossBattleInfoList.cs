@@ -138,7 +138,7 @@ public class RaidBossBattleInfoList : MonoBehaviour
 
 			RaidBossScene parent = parent_;
 			// A reply without an owner name means there is no boss to show, so nothing is drawn.
-			if (!((Hashtable)hashAccessor.getHash("ownerInfo")).ContainsKey("name")) //empty には "name" がない
+			if (!hashAccessor.getHash("ownerInfo").ContainsKey("name")) //empty には "name" がない
 			{
 				return;
 			}
@@ -198,7 +198,7 @@ public class RaidBossBattleInfoList : MonoBehaviour
 			(int)(double)x.data_[RaidBossBattleInfo.DamageKey_g]);
 
 
-		int num = ViewListNum_;
+		int rowCount = ViewListNum_;
 		float pos = basePos_;
 		// With more attackers than rows, the page buttons are shown and the rows start at
 		// attackBasePosY_ to leave room for them. Otherwise only as many rows as attackers are
@@ -219,10 +219,10 @@ public class RaidBossBattleInfoList : MonoBehaviour
 		}
 		else
 		{
-			num = attackerData_.Count;
+			rowCount = attackerData_.Count;
 		}
 
-		for (int i = 0  ; i < num; i++)
+		for (int i = 0  ; i < rowCount; i++)
 		{
 			//*データを表示する枠を作成
 			RaidBossBattleInfo newData = ((GameObject)Instantiate(battleInfoObject)).GetComponent<RaidBossBattleInfo>();

@@ -124,9 +124,9 @@ public class ShopWindow : WindowBase
 		ServiceLocator<SoundPlayer>.Instance.sePlay("se002");
 		createMinoOyaji();
 
-		PoliticMap f = PoliticMap.Instance;
+		PoliticMap politicMap = PoliticMap.Instance;
 		//ボタンに対応していない場合にボタンを処理しない
-		if(!f.Operator.ButtonManager.getLockStatus(PoliticButtonManager.ButtonType.mypage))
+		if(!politicMap.Operator.ButtonManager.getLockStatus(PoliticButtonManager.ButtonType.mypage))
 		{
 			// The loop bound of 3 must match the length of this array; each named child must exist
 			// or FindChild returns null and the next line throws.
@@ -183,8 +183,8 @@ public class ShopWindow : WindowBase
 		itemCnt_ = shopUpdate_.update(pageObj_, offset_, recommendedUpdate);
 		UserStatus us = Singleton<UserStatus>.Instance;
 		int count = us.TotalBuildingCount;
-		int max2 = us.MaxBuildingCount;
-		updateBuildCount( count, max2);
+		int maxBuildingCount = us.MaxBuildingCount;
+		updateBuildCount( count, maxBuildingCount);
 
 		//支援施設のアイテム取得
 		if(shopUpdate_ == shopUpdateBuild_ && recommendedUpdate)
@@ -212,8 +212,7 @@ public class ShopWindow : WindowBase
 	/// </summary>
 	private void _updatePage(int now, int max)
 	{
-		string str = now.ToString() + " / " + max.ToString();
-		pageText_g.Text = str;
+		pageText_g.Text = now.ToString() + " / " + max.ToString();
 		if(!pageObj_.isPrev())
 		{
 			prevButton_g.SetControlState(UIButton.CONTROL_STATE.DISABLED);
@@ -568,7 +567,7 @@ public class ShopWindow : WindowBase
 		string fileName = voiceFileNames[index].ToString();
 		// Drops the last 7 characters of the file name and appends the 1-based voice character
 		// number, e.g. voiceRand_g 2 appends "3".
-		string url = fileName.Remove(fileName.Length-7,7)+((int)(voiceRand_g+1)).ToString();
+		string url = fileName.Remove(fileName.Length-7,7)+(voiceRand_g+1).ToString();
 		url = AssetPathConverter.convertUnity3dUrl(url);
 		// Playback happens in the async callback; a failed load gives null and nothing plays.
 		ServiceLocator<AsyncAssetLoader>.Instance.load(url, fileName, "", (AudioClip result) => {

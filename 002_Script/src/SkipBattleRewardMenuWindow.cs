@@ -17,7 +17,7 @@ public class SkipBattleRewardMenuWindow : WindowBase
 	
 	private bool isClose_ = false;
 	private Hashtable rewardHash_;
-	private Dictionary<string, int> itemList2_;
+	private Dictionary<string, int> itemCounts_;
 	private GameObject[] icon_;
 
 	private float timeForAutoClose_;
@@ -39,7 +39,7 @@ public class SkipBattleRewardMenuWindow : WindowBase
 	public override bool setup(WindowController.WindowParameter winParam)
 	{
 		ServiceLocator<SoundPlayer>.Instance.sePlay("se070");
-		itemList2_ = new Dictionary<string, int>();
+		itemCounts_ = new Dictionary<string, int>();
 		icon_ = new GameObject[plateMax_];
 
 		// Everything starts hidden and is only shown once setReward has filled the rows, so an
@@ -117,10 +117,10 @@ public class SkipBattleRewardMenuWindow : WindowBase
 		}
 		//ローカルのリストに獲得アイテム名とそれに対応するアイコンファイルを登録しておく
 		foreach(string itemId in rewardHash_.Keys) {
-			int num = (int)rewardHash_[itemId];
+			int itemCount = (int)rewardHash_[itemId];
 			// Copying into the dictionary means a repeated id overwrites the earlier count rather
 			// than adding a second row.
-			itemList2_[itemId] = num;
+			itemCounts_[itemId] = itemCount;
 		}
 		//アイコンファイルをロードする
 		loadIconFile();
@@ -131,9 +131,9 @@ public class SkipBattleRewardMenuWindow : WindowBase
 		int count = 0;
 		// Rows are filled in dictionary order; with more than plateMax_ items, setTextMessage
 		// finds no plate for the extra rows and returns false.
-		foreach(string itemId in itemList2_.Keys) {
+		foreach(string itemId in itemCounts_.Keys) {
 			string itemName = Singleton<ItemsTableAccessor>.Instance.getName(itemId);
-			setTextMessage(count,itemName,itemList2_[itemId]);
+			setTextMessage(count,itemName,itemCounts_[itemId]);
 			count++;
 		}
 		//足りない行を非表示にしておく
@@ -160,14 +160,14 @@ public class SkipBattleRewardMenuWindow : WindowBase
 		bool isOk = false;
 		// FindChild returning null would throw on .gameObject before the null check below is
 		// reached.
-		GameObject obj = ((Transform)this.transform.FindChild("BaseMenu/Name/mess")).gameObject;
+		GameObject obj = this.transform.FindChild("BaseMenu/Name/mess").gameObject;
 		if( null == obj ) {
 			return isOk;
 		}
 
-		SpriteText text = obj.GetComponent<SpriteText>();
-		if( null != text ) {
-			text.Text = message;
+		SpriteText nameLabel = obj.GetComponent<SpriteText>();
+		if( null != nameLabel ) {
+			nameLabel.Text = message;
 			isOk = true;
 		}
 		
@@ -191,12 +191,12 @@ public class SkipBattleRewardMenuWindow : WindowBase
 	//-------------------------------
 	private void loadIconFile()
 	{
-		if(null == itemList2_ || 0 == itemList2_.Count) {
+		if(null == itemCounts_ || 0 == itemCounts_.Count) {
 			return;
 		}
 
 		int count = 0;
-		foreach(string itemId in itemList2_.Keys) {
+		foreach(string itemId in itemCounts_.Keys) {
 			if(count>=plateMax_) {
 				break;
 			}
@@ -262,7 +262,7 @@ public class SkipBattleRewardMenuWindow : WindowBase
 		return isOk;
 	}
 
-	private bool setTextMessage( int index, string itemName, int num)
+	private bool setTextMessage( int index, string itemName, int itemCount)
 	{
 		bool isOk = false;
 
@@ -282,7 +282,7 @@ public class SkipBattleRewardMenuWindow : WindowBase
 		//文字の出力
 		text = colorBar.FindChild("count").GetComponent<SpriteText>();
 		if( null != text ) {
-			text.Text = num.ToString();
+			text.Text = itemCount.ToString();
 		}
 		isOk = true;
 

@@ -151,15 +151,15 @@ public class SoundPlayer : MonoBehaviour
 		// fades only need to change a ratio field.
 		foreach (AudioSource audioSource in this.seSource_)
 		{
-			audioSource.volume = this.seVolume_ * this.seFadeRatio_ * 0.6f;
+			audioSource.volume = this.seVolume_ * this.seFadeRatio_ * BIAS_SE_VOLUME;
 		}
 		// Final BGM gain is the product of four factors. Example: saved 0.5, table base 0.9, fade
 		// 1, bias 0.8 gives 0.36. Direct writes to bgmSource_.volume elsewhere last only until
 		// this runs again.
-		this.bgmSource_.volume = this.bgmVolume_ * this.bgmBaseVolume_ * this.bgmFadeRatio_ * 0.8f;
-		foreach (AudioSource audioSource2 in this.voiceSource_)
+		this.bgmSource_.volume = this.bgmVolume_ * this.bgmBaseVolume_ * this.bgmFadeRatio_ * BIAS_BGM_VOLUME;
+		foreach (AudioSource voiceAudioSource in this.voiceSource_)
 		{
-			audioSource2.volume = this.voiceVolume_ * this.voiceFadeRatio_ * 0.7f;
+			voiceAudioSource.volume = this.voiceVolume_ * this.voiceFadeRatio_ * BIAS_VOICE_VOLUME;
 		}
 	}
 
@@ -187,10 +187,10 @@ public class SoundPlayer : MonoBehaviour
 		}
 		set
 		{
-			AudioSource[] array = this.seSource_;
-			for (int i = 0; i < array.Length; i++)
+			AudioSource[] seSources = this.seSource_;
+			for (int i = 0; i < seSources.Length; i++)
 			{
-				AudioSource audioSource = array[i];
+				AudioSource audioSource = seSources[i];
 				audioSource.mute = !value;
 			}
 		}
@@ -426,19 +426,19 @@ public class SoundPlayer : MonoBehaviour
 
 	private static string getBasePath()
 	{
-		Configs instance = ServiceLocator<Configs>.Instance;
+		Configs configs = ServiceLocator<Configs>.Instance;
 		// Base URL for streamed files: host, platform and language folders.
-		return "http://" + instance.DownloadsBase + "/client/" + Configs.Platform + "/" + instance.Language + "/";
+		return "http://" + configs.DownloadsBase + "/client/" + Configs.Platform + "/" + configs.Language + "/";
 	}
 
 	public void bgmPlayStream(string musicId, float sec)
 	{
-		Configs instance = ServiceLocator<Configs>.Instance;
-		if (instance.BgmSetting == Configs.SwitchType.Off)
+		Configs configs = ServiceLocator<Configs>.Instance;
+		if (configs.BgmSetting == Configs.SwitchType.Off)
 		{
 			return;
 		}
-		float volume = (float)Singleton<MusicTableAccessor>.Instance.getVolume(musicId);
+		float volume = Singleton<MusicTableAccessor>.Instance.getVolume(musicId);
 		this.bgmPlayStream(musicId, sec, volume, true, delegate()
 		{
 		});
@@ -470,7 +470,7 @@ public class SoundPlayer : MonoBehaviour
 		this.bgmSource_.time = 0f;
 		if (volume < 0f)
 		{
-			this.bgmBaseVolume_ = (float)Singleton<MusicTableAccessor>.Instance.getVolume(musicId);
+			this.bgmBaseVolume_ = Singleton<MusicTableAccessor>.Instance.getVolume(musicId);
 		}
 		else
 		{
@@ -489,8 +489,8 @@ public class SoundPlayer : MonoBehaviour
 
 	private string getBgmPath(string fileName)
 	{
-		string text = AssetPathConverter.convertUrl(SoundPlayer.bgmNameBase_g);
-		return text.Replace(SoundPlayer.bgmNameBase_g, fileName + ".unity3d");
+		string bgmUrl = AssetPathConverter.convertUrl(SoundPlayer.bgmNameBase_g);
+		return bgmUrl.Replace(SoundPlayer.bgmNameBase_g, fileName + ".unity3d");
 	}
 
 	public void bgmPlayStream(string musicId, float sec, float volume, bool isLoop, SoundPlayer.Callback callback)
@@ -505,8 +505,8 @@ public class SoundPlayer : MonoBehaviour
 		{
 			return;
 		}
-		Configs instance = ServiceLocator<Configs>.Instance;
-		if (instance.BgmSetting == Configs.SwitchType.Off)
+		Configs configs = ServiceLocator<Configs>.Instance;
+		if (configs.BgmSetting == Configs.SwitchType.Off)
 		{
 			return;
 		}
@@ -521,7 +521,7 @@ public class SoundPlayer : MonoBehaviour
 		// A negative volume means "use the music table's volume for this id".
 		if (volume < 0f)
 		{
-			this.bgmBaseVolume_ = (float)Singleton<MusicTableAccessor>.Instance.getVolume(musicId);
+			this.bgmBaseVolume_ = Singleton<MusicTableAccessor>.Instance.getVolume(musicId);
 		}
 		else
 		{
@@ -738,14 +738,14 @@ public class SoundPlayer : MonoBehaviour
 			Debug.LogError("Bgm Start Failed" + url);
 			return null;
 		}
-		float volume = (float)Singleton<MusicTableAccessor>.Instance.getVolume(musicId);
+		float volume = Singleton<MusicTableAccessor>.Instance.getVolume(musicId);
 		return base.StartCoroutine(this.bgmCrossFade2(audioClip, sec, volume));
 	}
 
 	private YieldInstruction bgmCrossFadePlayStream(string musicId, float sec)
 	{
-		Configs instance = ServiceLocator<Configs>.Instance;
-		if (instance.BgmSetting == Configs.SwitchType.Off)
+		Configs configs = ServiceLocator<Configs>.Instance;
+		if (configs.BgmSetting == Configs.SwitchType.Off)
 		{
 			return null;
 		}
@@ -757,7 +757,7 @@ public class SoundPlayer : MonoBehaviour
 		}
 		this.bgmId_ = musicId;
 		string url = this.getUrl(fileName);
-		float volume = (float)Singleton<MusicTableAccessor>.Instance.getVolume(musicId);
+		float volume = Singleton<MusicTableAccessor>.Instance.getVolume(musicId);
 		return base.StartCoroutine(this.bgmCrossFade(url, fileName, sec, volume));
 	}
 
@@ -935,8 +935,8 @@ public class SoundPlayer : MonoBehaviour
 
 	public AudioSource sePlay(string seId)
 	{
-		SoundEffectTableAccessor instance = Singleton<SoundEffectTableAccessor>.Instance;
-		string fileName = instance.getFileName(seId);
+		SoundEffectTableAccessor seTable = Singleton<SoundEffectTableAccessor>.Instance;
+		string fileName = seTable.getFileName(seId);
 		if (fileName == string.Empty)
 		{
 			return null;
@@ -952,8 +952,8 @@ public class SoundPlayer : MonoBehaviour
 				return null;
 			}
 		}
-		float volume = (float)instance.getVolume(seId);
-		bool isLoop = instance.isLoop(seId);
+		float volume = seTable.getVolume(seId);
+		bool isLoop = seTable.isLoop(seId);
 		return this.sePlay(audioClip, volume, isLoop);
 	}
 
@@ -972,7 +972,7 @@ public class SoundPlayer : MonoBehaviour
 		}
 		// One-shots all go through the first SE source and take the volume given here; Update's
 		// per-source volume is multiplied in on top.
-		this.seSource_[0].PlayOneShot(audioClip, volume * this.SeVolume * 0.6f);
+		this.seSource_[0].PlayOneShot(audioClip, volume * this.SeVolume * BIAS_SE_VOLUME);
 		return this.seSource_[0];
 	}
 
@@ -986,7 +986,7 @@ public class SoundPlayer : MonoBehaviour
 		voiceAudioSource.clip = audioClip;
 		// Update overwrites this volume next frame with the channel volume alone, so the per-call
 		// volume lasts one frame.
-		voiceAudioSource.volume = volume * this.VoiceVolume * 0.7f;
+		voiceAudioSource.volume = volume * this.VoiceVolume * BIAS_VOICE_VOLUME;
 		voiceAudioSource.loop = false;
 		voiceAudioSource.Play();
 		return voiceAudioSource;
@@ -1013,10 +1013,10 @@ public class SoundPlayer : MonoBehaviour
 			"onupdatetarget",
 			base.gameObject
 		});
-		AudioSource[] array = this.seSource_;
-		for (int i = 0; i < array.Length; i++)
+		AudioSource[] seSources = this.seSource_;
+		for (int i = 0; i < seSources.Length; i++)
 		{
-			AudioSource audioSource = array[i];
+			AudioSource audioSource = seSources[i];
 			// Each SE source runs its own tween with the same handler, so all three write to
 			// seFadeRatio_ every frame.
 			iTween.ValueTo(audioSource.gameObject, args);
@@ -1025,20 +1025,20 @@ public class SoundPlayer : MonoBehaviour
 
 	public void seFadeStop()
 	{
-		AudioSource[] array = this.seSource_;
-		for (int i = 0; i < array.Length; i++)
+		AudioSource[] seSources = this.seSource_;
+		for (int i = 0; i < seSources.Length; i++)
 		{
-			AudioSource audioSource = array[i];
+			AudioSource audioSource = seSources[i];
 			iTween.Stop(audioSource.gameObject, "ValueTo");
 		}
 	}
 
 	public void seStopAll()
 	{
-		AudioSource[] array = this.seSource_;
-		for (int i = 0; i < array.Length; i++)
+		AudioSource[] seSources = this.seSource_;
+		for (int i = 0; i < seSources.Length; i++)
 		{
-			AudioSource audioSource = array[i];
+			AudioSource audioSource = seSources[i];
 			audioSource.Stop();
 		}
 	}
@@ -1079,10 +1079,10 @@ public class SoundPlayer : MonoBehaviour
 
 	public void voiceStopAll()
 	{
-		AudioSource[] array = this.voiceSource_;
-		for (int i = 0; i < array.Length; i++)
+		AudioSource[] voiceSources = this.voiceSource_;
+		for (int i = 0; i < voiceSources.Length; i++)
 		{
-			AudioSource audioSource = array[i];
+			AudioSource audioSource = voiceSources[i];
 			audioSource.Stop();
 		}
 	}

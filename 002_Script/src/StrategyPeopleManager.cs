@@ -49,9 +49,9 @@ public class StrategyPeopleManager : MonoBehaviour
 		
 		// Reads exactly rateTbl.Length rows, so the table must supply at least that many.
 		for(int i = 0; i < rateTbl.Length; i++) {
-			rateTbl[i] = (float)walkRateTable.getRate(i);
-			rateSpeedTbl[i] = (float)walkRateTable.getSpeed(i);
-			rateTimeTbl[i] = (float)walkRateTable.getTime(i);
+			rateTbl[i] = walkRateTable.getRate(i);
+			rateSpeedTbl[i] = walkRateTable.getSpeed(i);
+			rateTimeTbl[i] = walkRateTable.getTime(i);
 		}
 	}
 
@@ -87,7 +87,7 @@ public class StrategyPeopleManager : MonoBehaviour
 		int team_type = derefTeamType(team);
 		if(team_type != -1) {
 			// The prefab is chosen by team, not by the random type computed above.
-			GameObject object_ = (GameObject)Instantiate((GameObject)peoplePrefab_[team_type], transform.position, transform.rotation) as GameObject;
+			GameObject object_ = (GameObject)Instantiate((GameObject)peoplePrefab_[team_type], transform.position, transform.rotation);
 			StrategyPeople people = object_.GetComponent<StrategyPeople>();
 			people.transform.parent = this.transform;
 			people.setup(exitBuilding, enterBuilding,peopleParam_[team_type] , walkSpeed);
@@ -98,7 +98,7 @@ public class StrategyPeopleManager : MonoBehaviour
 	 public void createOutfluxOfPeople(StrategyBuildingIcon exitBuilding, StrategyBuildingIcon enterBuilding, float rate,string team)
 	{
 		
-		GameObject object_ = (GameObject)Instantiate(peopleOutfluxObject_, transform.position, transform.rotation) as GameObject;
+		GameObject object_ = (GameObject)Instantiate(peopleOutfluxObject_, transform.position, transform.rotation);
 		StrategyPeopleOutflux outflux = object_.GetComponent<StrategyPeopleOutflux>();
 		outflux.transform.parent = this.transform;
 		
@@ -249,8 +249,8 @@ public class StrategyPeopleManager : MonoBehaviour
 				int diff_b = 0;
 				
 				for(int loop = 0;loop < 5;loop++) {
-					int num = checkLinkParam(from[loop],ref diff_a,ref diff_b);
-					if (-1 == num) {
+					int linkTeamType = checkLinkParam(from[loop],ref diff_a,ref diff_b);
+					if (-1 == linkTeamType) {
 						// Without a building on the centre chip, no neighbour is examined.
 						if(loop == 0) {
 							break;
@@ -258,12 +258,12 @@ public class StrategyPeopleManager : MonoBehaviour
 							continue;
 						}
 					} else	{
-						teamType[loop] = num;
+						teamType[loop] = linkTeamType;
 						
 						if(loop != 0) {
-							teamNum[num]++;
+							teamNum[linkTeamType]++;
 						} else {
-							Debug.Log("***** x" + x + "y" +y +" team " + num + " diff a " + diff_a + " diff b " + diff_b);
+							Debug.Log("***** x" + x + "y" +y +" team " + linkTeamType + " diff a " + diff_a + " diff b " + diff_b);
 						}
 						
 						diffForceSize[0][loop] = diff_a;

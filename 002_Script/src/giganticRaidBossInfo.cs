@@ -40,8 +40,8 @@ public class giganticRaidBossInfo : MonoBehaviour {
 		if( !bStart_ ) {
 			Transform trans;
 			Transform child;
-			GameObject obj;
-			EZScreenPlacement temp = null;
+			GameObject pointRoot;
+			EZScreenPlacement placement = null;
 			Vector3 adjustPos;
 
 			Configs.LayoutType layout = ServiceLocator<Configs>.Instance.Layout;
@@ -51,17 +51,17 @@ public class giganticRaidBossInfo : MonoBehaviour {
 			transform.FindChild( "countryName" ).parent = trans;
 			// The placement anchors the root to the screen; the localPosition set afterwards is
 			// then the offset from that anchor.
-			temp = MakeMiscComponent.makeEZScreenPlacement( trans, trans.name + "_Placement" ).GetComponent<EZScreenPlacement>();
-			temp.relativeTo.horizontal = EZScreenPlacement.HORIZONTAL_ALIGN.CENTER;
-			temp.relativeTo.vertical = EZScreenPlacement.VERTICAL_ALIGN.BOTTOM;
-			temp.SetCamera( Camera.mainCamera );
-			temp.PositionOnScreen();
+			placement = MakeMiscComponent.makeEZScreenPlacement( trans, trans.name + "_Placement" ).GetComponent<EZScreenPlacement>();
+			placement.relativeTo.horizontal = EZScreenPlacement.HORIZONTAL_ALIGN.CENTER;
+			placement.relativeTo.vertical = EZScreenPlacement.VERTICAL_ALIGN.BOTTOM;
+			placement.SetCamera( Camera.mainCamera );
+			placement.PositionOnScreen();
 			trans.localPosition = new Vector3( -220, 86 );
 
 
 			// ポイント表示
-			obj = new GameObject( "pointRoot" );
-			trans = obj.transform;
+			pointRoot = new GameObject( "pointRoot" );
+			trans = pointRoot.transform;
 			trans.parent = transform;
 
 			// contributionPoint becomes the origin of pointRoot; its old position is subtracted
@@ -84,11 +84,11 @@ public class giganticRaidBossInfo : MonoBehaviour {
 			                                  child.localPosition.y - adjustPos.y,
 			                                  child.localPosition.z - adjustPos.z );
 
-			temp = MakeMiscComponent.makeEZScreenPlacement( trans, trans.name + "_Placement" ).GetComponent<EZScreenPlacement>();
-			temp.relativeTo.horizontal = EZScreenPlacement.HORIZONTAL_ALIGN.RIGHT;
-			temp.relativeTo.vertical = EZScreenPlacement.VERTICAL_ALIGN.TOP;
-			temp.SetCamera( Camera.mainCamera );
-			temp.PositionOnScreen();
+			placement = MakeMiscComponent.makeEZScreenPlacement( trans, trans.name + "_Placement" ).GetComponent<EZScreenPlacement>();
+			placement.relativeTo.horizontal = EZScreenPlacement.HORIZONTAL_ALIGN.RIGHT;
+			placement.relativeTo.vertical = EZScreenPlacement.VERTICAL_ALIGN.TOP;
+			placement.SetCamera( Camera.mainCamera );
+			placement.PositionOnScreen();
 			trans.localPosition = new Vector3( 190, -120 );
 
 			bStart_ = true;
@@ -128,11 +128,11 @@ public class giganticRaidBossInfo : MonoBehaviour {
 		// Order must match infoObjs_; any slot past the given values is cleared.
 		setUpInfo( phaseStr, chainStr, getEraseChainTime(), luckyStr, pointStr, lackStr, normStr );
 		sysfontChainUserName_.FontColor = userNameColor_;
-		string str;
-		sysfontChainUserName_.Text = str = accessor.getString( "newestLuckyPlayer" );
+		string luckyPlayerName;
+		sysfontChainUserName_.Text = luckyPlayerName = accessor.getString( "newestLuckyPlayer" );
 
 		// The shadow is shown only when a lucky player name is present.
-		sysfontChainUserName_.transform.parent.FindChild( "shadow" ).active = ( 0 < str.Length ) ? true : false;
+		sysfontChainUserName_.transform.parent.FindChild( "shadow" ).active = ( 0 < luckyPlayerName.Length ) ? true : false;
 
 		if( 0 <= eraseTime_ ) {
 			// Stopped first so a repeated setUp never leaves two countdowns decrementing
@@ -190,14 +190,14 @@ public class giganticRaidBossInfo : MonoBehaviour {
 	}
 
 	private string getEraseChainTime() {
-		string temp = msgTable.getMessage( "RAIDBOSS_MSG_GIGANTIC_CHAINERASETIME" );
+		string eraseTimeText = msgTable.getMessage( "RAIDBOSS_MSG_GIGANTIC_CHAINERASETIME" );
 		if( 0 > eraseTime_ ) {
-			temp = string.Format( temp, "--", "  --" );
+			eraseTimeText = string.Format( eraseTimeText, "--", "  --" );
 		} else {
 			// Seconds split into minutes and remainder, e.g. 125 gives 2 and 5.
-			temp = string.Format( temp, eraseTime_ / 60, eraseTime_ % 60 );
+			eraseTimeText = string.Format( eraseTimeText, eraseTime_ / 60, eraseTime_ % 60 );
 		}
-		return temp;
+		return eraseTimeText;
 	}
 
 	private long eraseTime_ = -1;

@@ -31,20 +31,20 @@ public class mypageCountryNameSetter : LoginObserver {
 
 		// Message keys run 01..47 with two digits; the drum must hold at least 47 entries.
 		for( int i=0; i<47; i++ ) {
-			string tmp;
+			string messageKey;
 			int	clip; 
-			string str;
+			string countryName;
 
 			clip = i + 1;
 			if(clip < 10) {
-				tmp = "DOUBLECOUNTRY_MSG_0" +clip + "_NAME";
+				messageKey = "DOUBLECOUNTRY_MSG_0" +clip + "_NAME";
 			}
 			else {
-				tmp = "DOUBLECOUNTRY_MSG_" +clip + "_NAME";
+				messageKey = "DOUBLECOUNTRY_MSG_" +clip + "_NAME";
 			}
-			str = messageTable_.getMessage(tmp);
+			countryName = messageTable_.getMessage(messageKey);
 			SpriteText name = drum.menuList_[i].transform.FindChild("name").GetComponent<SpriteText>();
-			drum.menuList_[i].transform.FindChild("name").GetComponent<SpriteText>().Text = str;
+			drum.menuList_[i].transform.FindChild("name").GetComponent<SpriteText>().Text = countryName;
 		}
 	}
 
@@ -126,7 +126,7 @@ public class mypageCountryNameSetter : LoginObserver {
 		/// <summary>
 		/// Fade speed; 6 per second takes about 1/6 s from 0 to 1.
 		/// </summary>
-		private float vec = 6.0f;
+		private float fadeSpeed = 6.0f;
 		private float t;
 		private bool bEnd = false;
 
@@ -187,7 +187,7 @@ public class mypageCountryNameSetter : LoginObserver {
 		private void wait() {}
 
 		private void transActive() {
-			t += Time.deltaTime * vec;
+			t += Time.deltaTime * fadeSpeed;
 			if( t >= 1.0f ) {
 				t = 1.0f;
 				state = this.wait;
@@ -195,7 +195,7 @@ public class mypageCountryNameSetter : LoginObserver {
 		}
 
 		private void transNonActive() {
-			t -= Time.deltaTime * vec;
+			t -= Time.deltaTime * fadeSpeed;
 			if( t <= 0.0f ) {
 				t = 0.0f;
 				state = this.wait;

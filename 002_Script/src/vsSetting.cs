@@ -125,24 +125,24 @@ public class vsSetting : UnityEngine.MonoBehaviour {
             client.getDeckBonus(delegate(object result) {
                 HashAccessor h = new HashAccessor((System.Collections.Hashtable)result);
                 UnityEngine.GameObject original = SceneResources.load<UnityEngine.GameObject>("bonusIcon_sp");
-                UnityEngine.GameObject obj = (UnityEngine.GameObject)UnityEngine.Object.Instantiate(original, new UnityEngine.Vector3(-330f, 280f, -1f), UnityEngine.Quaternion.identity);
+                UnityEngine.GameObject bonusIcon = (UnityEngine.GameObject)UnityEngine.Object.Instantiate(original, new UnityEngine.Vector3(-330f, 280f, -1f), UnityEngine.Quaternion.identity);
                 Configs.LayoutType layout = ServiceLocator<Configs>.Instance.Layout;
                 // The icon and its label get separate offsets for the Low layout and for every
                 // other layout.
                 if (layout == Configs.LayoutType.Low) {
-                    obj.transform.localPosition = new UnityEngine.Vector3(204f, 174f, -1f);
-                    obj.transform.FindChild("politic/font18").localPosition = new UnityEngine.Vector3(-24f, -22f, -1f);
+                    bonusIcon.transform.localPosition = new UnityEngine.Vector3(204f, 174f, -1f);
+                    bonusIcon.transform.FindChild("politic/font18").localPosition = new UnityEngine.Vector3(-24f, -22f, -1f);
                 } else {
-                    obj.transform.localPosition = new UnityEngine.Vector3(300f, 234f, -1f);
-                    obj.transform.FindChild("politic/font18").localPosition = new UnityEngine.Vector3(-56f, -40f, -1f);
+                    bonusIcon.transform.localPosition = new UnityEngine.Vector3(300f, 234f, -1f);
+                    bonusIcon.transform.FindChild("politic/font18").localPosition = new UnityEngine.Vector3(-56f, -40f, -1f);
                 }
                 UnityEngine.Camera cam = this.transform.FindChild("/MainCamera").GetComponent<UnityEngine.Camera>();
                 // Each repeat-collider in the icon is given the main camera for its ray tests,
                 // otherwise it cannot hit-test on this screen.
-                MakeMiscComponent.SetColliderCallbackRepeatRecursiveDelegate(obj.transform, delegate(ColliderCallbackRepeat child) {
+                MakeMiscComponent.SetColliderCallbackRepeatRecursiveDelegate(bonusIcon.transform, delegate(ColliderCallbackRepeat child) {
                     child.RayCamera = cam;
                 }, true);
-                obj.GetComponent<DeckBonusIcon>().setUp(result);
+                bonusIcon.GetComponent<DeckBonusIcon>().setUp(result);
                 System.Collections.Hashtable hash = h.getHash("deck");
                 this.deckBonus_ = new System.Collections.Generic.Dictionary<string, System.Collections.Hashtable>();
                 // Flattens deck, then slot, into slot id to bonus table. Slots with the id "empty"
@@ -154,11 +154,11 @@ public class vsSetting : UnityEngine.MonoBehaviour {
                     foreach (System.Collections.DictionaryEntry slotEntry in deckHash)
                     {
                         System.Collections.Hashtable slotHash = (System.Collections.Hashtable)slotEntry.Value;
-                        string text = slotHash["id"].ToString();
-                        if (text != "empty") {
+                        string slotId = slotHash["id"].ToString();
+                        if (slotId != "empty") {
                             System.Collections.Hashtable bonusHash = (System.Collections.Hashtable)slotHash["bonus"];
                             if (bonusHash != null && bonusHash.Count > 0) {
-                                this.deckBonus_.Add(text, bonusHash);
+                                this.deckBonus_.Add(slotId, bonusHash);
                             }
                         }
                     }
@@ -189,9 +189,9 @@ public class vsSetting : UnityEngine.MonoBehaviour {
         this.userStatus_ = Singleton<UserStatus>.Instance;
         GlobalCamera gmObject = ServiceLocator<GloabalObjectRead>.Instance.StatusObject;
         if (gmObject != null) {
-            StatusView component = gmObject.GetComponent<StatusView>();
-            component.enableGotoMypage(false);
-            component.setTimerView(false);
+            StatusView statusView = gmObject.GetComponent<StatusView>();
+            statusView.enableGotoMypage(false);
+            statusView.setTimerView(false);
         }
         this.effResource = SceneResources.load<UnityEngine.GameObject>("eff_Round_SkipBattle");
         this.setUp();
@@ -221,8 +221,8 @@ public class vsSetting : UnityEngine.MonoBehaviour {
         // The quick battle button is optional in the layout. Update and builderHierarchy check
         // goSimpleVsButton_ for null.
         if (!(transform == null)) {
-            UIButton uIButton = this.goSimpleVsButton_ = transform.GetComponent<UIButton>();
-            uIButton.scriptWithMethodToInvoke = this;
+            UIButton simpleVsButton = this.goSimpleVsButton_ = transform.GetComponent<UIButton>();
+            simpleVsButton.scriptWithMethodToInvoke = this;
         }
         this.effScalingShaderAdditive_ = UnityEngine.Shader.Find("Particles With Scaling/Additive");
         this.effScalingShaderAlphaBlended_ = UnityEngine.Shader.Find("Particles With Scaling/Alpha Blended");
@@ -304,8 +304,7 @@ public class vsSetting : UnityEngine.MonoBehaviour {
     private void Sort(System.Collections.Generic.List<AdversaryData> sortList) {
         int levelValue = Singleton<UserStatus>.Instance.getLevelValue();
         sortList.Sort(delegate(AdversaryData x, AdversaryData y) {
-            int point = y.Point - x.Point;
-            return point;
+            return y.Point - x.Point;
         });
     }
     
@@ -337,9 +336,9 @@ public class vsSetting : UnityEngine.MonoBehaviour {
             this.countryPanel_.SetActiveRecursively(false);
             this.decisiveBattlePanel_.transform.localPosition = MakeMiscComponent.invisibleScreenPos_;
             if (this.toLog_ == null) {
-                UnityEngine.GameObject obj = this.toLog_ = (UnityEngine.GameObject)UnityEngine.Object.Instantiate(SceneResources.load<UnityEngine.GameObject>("toLog"));
-                obj.GetComponent<UIButton>().scriptWithMethodToInvoke = this;
-                UnityEngine.Transform transform = obj.transform;
+                UnityEngine.GameObject toLogButton = this.toLog_ = (UnityEngine.GameObject)UnityEngine.Object.Instantiate(SceneResources.load<UnityEngine.GameObject>("toLog"));
+                toLogButton.GetComponent<UIButton>().scriptWithMethodToInvoke = this;
+                UnityEngine.Transform transform = toLogButton.transform;
                 transform.parent = this.decisiveBattlePanel_.transform;
                 transform.localPosition = new UnityEngine.Vector3(22f, -190f, 0f);
             }
@@ -596,22 +595,22 @@ public class vsSetting : UnityEngine.MonoBehaviour {
         if (this.skipBattleFlag) {
             return;
         }
-        string text = string.Empty;
-        System.Collections.Generic.Dictionary<string, int> dictionary = new System.Collections.Generic.Dictionary<string, int>();
+        string shortCostType = string.Empty;
+        System.Collections.Generic.Dictionary<string, int> costAmounts = new System.Collections.Generic.Dictionary<string, int>();
         foreach (Cost cost in this.player_.cost_.CostList) {
             if (this.userStatus_.getResourceValue(cost.ResourceName) < cost.Amount) {
-                text = cost.Type;
+                shortCostType = cost.Type;
                 break;
             }
             // Dictionary.Add throws if two costs name the same resource.
-            dictionary.Add(cost.ResourceName, cost.Amount);
+            costAmounts.Add(cost.ResourceName, cost.Amount);
         }
-        if (text.Length > 0) {
-            PoliticCostEmptyMsg.costEmptyWindowFromResourceName(text, "VS_MSG_COSTEMPTY", delegate(WindowController.WindowResult result) {
+        if (shortCostType.Length > 0) {
+            PoliticCostEmptyMsg.costEmptyWindowFromResourceName(shortCostType, "VS_MSG_COSTEMPTY", delegate(WindowController.WindowResult result) {
             });
             return;
         }
-        this.cache_.Cost = dictionary;
+        this.cache_.Cost = costAmounts;
         // An empty tactics deck still lets the player go ahead, but only after confirming a
         // warning.
         if (this.player_.IsTacticsEmpty) {
@@ -641,21 +640,21 @@ public class vsSetting : UnityEngine.MonoBehaviour {
         if (this.skipBattleFlag) {
             return;
         }
-        string text = string.Empty;
-        System.Collections.Generic.Dictionary<string, int> dictionary = new System.Collections.Generic.Dictionary<string, int>();
+        string shortCostType = string.Empty;
+        System.Collections.Generic.Dictionary<string, int> costAmounts = new System.Collections.Generic.Dictionary<string, int>();
         foreach (Cost cost in this.player_.cost_.CostList) {
             if (this.userStatus_.getResourceValue(cost.ResourceName) < cost.Amount) {
-                text = cost.Type;
+                shortCostType = cost.Type;
                 break;
             }
-            dictionary.Add(cost.ResourceName, cost.Amount);
+            costAmounts.Add(cost.ResourceName, cost.Amount);
         }
-        if (text.Length > 0) {
-            PoliticCostEmptyMsg.costEmptyWindowFromResourceName(text, "VS_MSG_COSTEMPTY", delegate(WindowController.WindowResult result) {
+        if (shortCostType.Length > 0) {
+            PoliticCostEmptyMsg.costEmptyWindowFromResourceName(shortCostType, "VS_MSG_COSTEMPTY", delegate(WindowController.WindowResult result) {
             });
             return;
         }
-        this.cache_.Cost = dictionary;
+        this.cache_.Cost = costAmounts;
         this.lockAdversaryObj(true);
         if (this.player_.IsTacticsEmpty) {
             System.Collections.Hashtable @params = new System.Collections.Hashtable
@@ -973,9 +972,9 @@ public class vsSetting : UnityEngine.MonoBehaviour {
     /// Then it calls ret.
     /// </summary>
     private void checkUserLevelUp(vsSetting.CheckDelegate ret) {
-        StatusView instance = StatusView.Instance;
-        if (instance != null && instance.canLevelup) {
-            instance.startLevelup(false, delegate {
+        StatusView statusView = StatusView.Instance;
+        if (statusView != null && statusView.canLevelup) {
+            statusView.startLevelup(false, delegate {
                 this.checkUserLevelUp(ret);
             });
         } else {
@@ -993,8 +992,8 @@ public class vsSetting : UnityEngine.MonoBehaviour {
     /// </summary>
     private System.Collections.IEnumerator executeSkipBattle() {
         this.visibleRanking(true);
-        UnityEngine.AsyncOperation ret = ServiceLocator<RegularGarbageCollector>.Instance.unloadUnusedAssets(true);
-        while (!ret.isDone) {
+        UnityEngine.AsyncOperation unloadOperation = ServiceLocator<RegularGarbageCollector>.Instance.unloadUnusedAssets(true);
+        while (!unloadOperation.isDone) {
             yield return null;
         }
         this.soundPlayer_.sePlay("se067");
@@ -1028,13 +1027,13 @@ public class vsSetting : UnityEngine.MonoBehaviour {
             }
         };
         UnityEngine.Debug.Log("------Battle VS/Tenkawakeme/Siege Mode-------");
-        vsSettingCache instance = Singleton<vsSettingCache>.Instance;
+        vsSettingCache cache = Singleton<vsSettingCache>.Instance;
         // Read back from the cache that was just written, so the server request uses this battle's
         // enemy and item.
-        string raivalId = instance.EnemyToken;
-        string itemId = instance.ArtifactName;
+        string raivalId = cache.EnemyToken;
+        string itemId = cache.ArtifactName;
         bool isTenkawakeme = Singleton<vsSettingCache>.Instance.IsDecisiveBattle;
-        bool isBot = instance.IsBot;
+        bool isBot = cache.IsBot;
         System.Collections.Hashtable feed = null;
         ServiceLocator<RpcQueue>.Instance.reliable(delegate(object sender) {
             BattleApiClient battleApiClient = new BattleApiClient();
@@ -1092,11 +1091,11 @@ public class vsSetting : UnityEngine.MonoBehaviour {
                     foreach (System.Collections.DictionaryEntry slotEntry in deckHash)
                     {
                         System.Collections.Hashtable slotHash = (System.Collections.Hashtable)slotEntry.Value;
-                        string text = slotHash["id"].ToString();
-                        if (text != "empty") {
+                        string slotId = slotHash["id"].ToString();
+                        if (slotId != "empty") {
                             System.Collections.Hashtable bonusHash = (System.Collections.Hashtable)slotHash["bonus"];
                             if (bonusHash != null && bonusHash.Count > 0) {
-                                this.deckBonus_.Add(text, bonusHash);
+                                this.deckBonus_.Add(slotId, bonusHash);
                             }
                         }
                     }
@@ -1189,9 +1188,9 @@ public class vsSetting : UnityEngine.MonoBehaviour {
             if (null != rewardMenuWindow) {
                 UnityEngine.Transform transform = rewardMenuWindow.transform;
                 transform.localPosition = new UnityEngine.Vector3(0f, 0f, transform.localPosition.z);
-                SkipBattleRewardMenuWindow component = rewardMenuWindow.GetComponent<SkipBattleRewardMenuWindow>();
-                if (null != component) {
-                    component.setReward(mergedRewardHash);
+                SkipBattleRewardMenuWindow rewardMenu = rewardMenuWindow.GetComponent<SkipBattleRewardMenuWindow>();
+                if (null != rewardMenu) {
+                    rewardMenu.setReward(mergedRewardHash);
                 }
             }
         });
