@@ -237,11 +237,11 @@ public class BattleEventListBase {
             // BattleNums is looked up every frame until it exists; the task returns false
             // meanwhile and retries.
             if(battleNums == null) {
-                GameObject obj = GameObject.Find("BattleNums");
-                if(obj == null) {
+                GameObject battleNumsObject = GameObject.Find("BattleNums");
+                if(battleNumsObject == null) {
                     return false;
                 }
-                battleNums = obj.GetComponent<BattleNums>();
+                battleNums = battleNumsObject.GetComponent<BattleNums>();
                 if(battleNums == null) {
                     return false;
                 }
@@ -293,11 +293,11 @@ public class BattleEventListBase {
 
         protected override bool innerExecute() {
             if(battleNums == null) {
-                GameObject obj = GameObject.Find("BattleNums");
-                if(obj == null) {
+                GameObject battleNumsObject = GameObject.Find("BattleNums");
+                if(battleNumsObject == null) {
                     return false;
                 }   
-                battleNums = obj.GetComponent<BattleNums>();
+                battleNums = battleNumsObject.GetComponent<BattleNums>();
                 if(battleNums == null) {
                     return false;
                 }
@@ -326,11 +326,11 @@ public class BattleEventListBase {
 
         protected override bool innerExecute() {
             if(battleNums == null) {
-                GameObject obj = GameObject.Find("BattleNums");
-                if(obj == null) {
+                GameObject battleNumsObject = GameObject.Find("BattleNums");
+                if(battleNumsObject == null) {
                     return false;
                 }
-                battleNums = obj.GetComponent<BattleNums>();
+                battleNums = battleNumsObject.GetComponent<BattleNums>();
                 if(battleNums == null) {
                     return false;
                 }
@@ -372,13 +372,13 @@ public class BattleEventListBase {
             this.hp = -1;
         }
         protected override bool innerExecute() {
-            GameObject obj = GameObject.Find("BattleHPGaugeManager");            
+            GameObject gaugeManagerObject = GameObject.Find("BattleHPGaugeManager");            
 
             // The task waits until the gauge manager exists.
-            if(obj == null) { 
+            if(gaugeManagerObject == null) { 
                 return false; 
             }
-            BattleHPGaugeManager m = obj.GetComponent<BattleHPGaugeManager>();
+            BattleHPGaugeManager m = gaugeManagerObject.GetComponent<BattleHPGaugeManager>();
             if(flag == Flag.toMax) {
                 m.setHP(target, m.getMaxHP(target));
             }else{                    
@@ -403,12 +403,12 @@ public class BattleEventListBase {
             this.color = color;
         }
         protected override bool innerExecute() {
-            GameObject obj = GameObject.Find("BattleHPGaugeManager");            
+            GameObject gaugeManagerObject = GameObject.Find("BattleHPGaugeManager");            
 
-            if(obj == null) {
+            if(gaugeManagerObject == null) {
                 return false;
             }
-            BattleHPGaugeManager m = obj.GetComponent<BattleHPGaugeManager>();
+            BattleHPGaugeManager m = gaugeManagerObject.GetComponent<BattleHPGaugeManager>();
             m.setColor(target, color);
             return true;
         }
@@ -516,10 +516,10 @@ public class BattleEventListBase {
 
         //---------------------------------------------------------------------
         private bool play() {                        
-            GameObject obj = GameObject.Find("BattleVoiceManager");
-            if(obj == null){ return true; }
+            GameObject voiceManagerObject = GameObject.Find("BattleVoiceManager");
+            if(voiceManagerObject == null){ return true; }
 
-            BattleVoiceManager mgr = obj.GetComponent<BattleVoiceManager>();
+            BattleVoiceManager mgr = voiceManagerObject.GetComponent<BattleVoiceManager>();
             if(mgr == null) { return true; }
 
             // Any target other than 0 is treated as the second side.
@@ -556,10 +556,10 @@ public class BattleEventListBase {
                 }
                 return true;
             }
-            GameObject obj = GameObject.Find("BattleVoiceManager");
-            if(obj == null){ return true; }
+            GameObject voiceManagerObject = GameObject.Find("BattleVoiceManager");
+            if(voiceManagerObject == null){ return true; }
             
-            BattleVoiceManager mgr = obj.GetComponent<BattleVoiceManager>();
+            BattleVoiceManager mgr = voiceManagerObject.GetComponent<BattleVoiceManager>();
             if(mgr == null) { return true; }
 
             voice = mgr.getVoice(BattleFixedTables.getFriendVoiceName(order, voiceType));
@@ -615,9 +615,9 @@ public class BattleEventListBase {
             // still at least the current one for the renderer, so an older, slower request cannot
             // overwrite a newer nameplate.
             m.requestTexture(BattleFixedTables.getNameplateName(target, order), delegate(Texture tex) {
-                GameObject obj = GameObject.Find("RightOfUseManager"); 
-                if(obj != null) {
-                    BattleRightOfUseManager mgr = obj.GetComponent<BattleRightOfUseManager>();
+                GameObject rightOfUseObject = GameObject.Find("RightOfUseManager"); 
+                if(rightOfUseObject != null) {
+                    BattleRightOfUseManager mgr = rightOfUseObject.GetComponent<BattleRightOfUseManager>();
                     
                     if((mgr != null) && (renderer != null) && (id >= mgr.getCurrentId(renderer.name))){
                         renderer.renderer.material.mainTexture = tex;
@@ -627,7 +627,7 @@ public class BattleEventListBase {
             return true;
         }
 
-        private int moveRightOfUse(GameObject obj) {
+        private int moveRightOfUse(GameObject claimedObject) {
             GameObject m = GameObject.Find("RightOfUseManager");
             if(m == null) {
                 // Created on first use so the right-of-use counter lives for the whole scene.
@@ -637,7 +637,7 @@ public class BattleEventListBase {
 
             BattleRightOfUseManager mgr = m.GetComponent<BattleRightOfUseManager>();
             if(mgr != null) {
-                return mgr.getRightOfUse(obj.name);
+                return mgr.getRightOfUse(claimedObject.name);
             }
             return -1;
         }
@@ -646,8 +646,8 @@ public class BattleEventListBase {
             // Once the texture manager is cached the lookup is skipped; if it has no
             // BattleTextureManager component the task ends without changing the nameplate.
             if(m == null) {
-                GameObject obj = GameObject.Find("BattleTextureManager");
-                m = (obj != null) ? obj.GetComponent<BattleTextureManager>() : null;
+                GameObject texManagerObject = GameObject.Find("BattleTextureManager");
+                m = (texManagerObject != null) ? texManagerObject.GetComponent<BattleTextureManager>() : null;
                 if(m == null) {
                     return true;
                 }
@@ -704,9 +704,9 @@ public class BattleEventListBase {
             this.list = list;
             // The icon manager is looked up once at construction; if it is absent then, execution
             // attaches nothing.
-            GameObject obj = GameObject.Find("BattleCardIconManager");
-            if(obj != null){
-                iconManager = obj.GetComponent<BattleCardIconManager>();
+            GameObject iconManagerObject = GameObject.Find("BattleCardIconManager");
+            if(iconManagerObject != null){
+                iconManager = iconManagerObject.GetComponent<BattleCardIconManager>();
             }
         }
         protected override bool innerExecute() {

@@ -150,15 +150,15 @@ public class BattleEventList_Friend : BattleEventListBase {
 		/// Creates the RightOfUseManager on first use and takes a new claim id for the object's
 		/// name; -1 means no manager component was found.
 		/// </summary>
-		private int moveRightOfUse(GameObject obj) {
+		private int moveRightOfUse(GameObject claimedObject) {
 			GameObject rightOfUseObject = GameObject.Find("RightOfUseManager");
 			if (rightOfUseObject == null) {
 				rightOfUseObject = new GameObject("RightOfUseManager");
 				rightOfUseObject.AddComponent<BattleRightOfUseManager>();
 			}
-			BattleRightOfUseManager component = rightOfUseObject.GetComponent<BattleRightOfUseManager>();
-			if (component != null)
-				return component.getRightOfUse(obj.name);
+			BattleRightOfUseManager rightOfUseManager = rightOfUseObject.GetComponent<BattleRightOfUseManager>();
+			if (rightOfUseManager != null)
+				return rightOfUseManager.getRightOfUse(claimedObject.name);
 			else
 				return -1;
 		}	
@@ -292,15 +292,15 @@ public class BattleEventList_Friend : BattleEventListBase {
 			return true;
 		}
 
-		private int moveRightOfUse(GameObject obj) {
+		private int moveRightOfUse(GameObject claimedObject) {
 			GameObject rightOfUseObject = GameObject.Find("RightOfUseManager");
 			if (rightOfUseObject == null) {
 				rightOfUseObject = new GameObject("RightOfUseManager");
 				rightOfUseObject.AddComponent<BattleRightOfUseManager>();
 			}
-			BattleRightOfUseManager component = rightOfUseObject.GetComponent<BattleRightOfUseManager>();
-			if (component != null)
-				return component.getRightOfUse(obj.name);
+			BattleRightOfUseManager rightOfUseManager = rightOfUseObject.GetComponent<BattleRightOfUseManager>();
+			if (rightOfUseManager != null)
+				return rightOfUseManager.getRightOfUse(claimedObject.name);
 			else
 				return -1;
 		}

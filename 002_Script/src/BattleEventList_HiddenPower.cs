@@ -95,8 +95,8 @@ public class BattleEventList_HiddenPower : BattleEventListBase {
 		protected override bool innerExecute() {
 			// The background is created once; later calls reuse the existing clone found by its
 			// instance name.
-			GameObject obj = GameObject.Find("btl_Back_HiddenPower(Clone)");
-			if (null == obj) {
+			GameObject hiddenPowerBack = GameObject.Find("btl_Back_HiddenPower(Clone)");
+			if (null == hiddenPowerBack) {
 				GameObject.Instantiate(SceneResources.load<GameObject>("btl_Back_HiddenPower"));
 			}
 			return true;

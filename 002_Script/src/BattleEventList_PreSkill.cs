@@ -254,8 +254,8 @@ public class BattleEventList_PreSkill : BattleEventListBase
 		protected override bool innerExecute()
 		{
 			BattleDebug.drawLog("Skill Texture Loading Request",0.4f);
-			GameObject obj = GameObject.Find("BattleTextureManager");
-			BattleTextureManager btm = (obj != null) ? obj.GetComponent<BattleTextureManager>() : null;
+			GameObject texManagerObject = GameObject.Find("BattleTextureManager");
+			BattleTextureManager btm = (texManagerObject != null) ? texManagerObject.GetComponent<BattleTextureManager>() : null;
 
 			if( btm==null ){
 				return true;

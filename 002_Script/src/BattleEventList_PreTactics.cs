@@ -206,8 +206,8 @@ public class BattleEventList_PreTactics : BattleEventListBase
 		{
 			BattleDebug.drawLog("Skill Texture Loading Request", 0.4f);
 			
-			GameObject obj = GameObject.Find("BattleTextureManager");
-			BattleTextureManager manager = (obj != null) ? obj.GetComponent<BattleTextureManager>() : null;
+			GameObject texManagerObject = GameObject.Find("BattleTextureManager");
+			BattleTextureManager manager = (texManagerObject != null) ? texManagerObject.GetComponent<BattleTextureManager>() : null;
 			if(manager == null)
 			{
 				return true;
@@ -260,8 +260,8 @@ public class BattleEventList_PreTactics : BattleEventListBase
 		{
 			BattleDebug.drawLog("Tactics Texture Loading Request", 0.4f);
 			
-			GameObject obj = GameObject.Find("BattleTextureManager");
-			BattleTextureManager manager = (obj != null) ? obj.GetComponent<BattleTextureManager>() : null;
+			GameObject texManagerObject = GameObject.Find("BattleTextureManager");
+			BattleTextureManager manager = (texManagerObject != null) ? texManagerObject.GetComponent<BattleTextureManager>() : null;
 			if(manager == null)
 			{
 				return true;

@@ -275,7 +275,7 @@ public class BattleEventList_Round : BattleEventListBase
 		/// <summary>
 		/// 右行使ナンバリング.
 		/// </summary>
-		private int moveRightOfUse(GameObject obj)
+		private int moveRightOfUse(GameObject claimedObject)
 		{
 			GameObject manager = GameObject.Find("RightOfUseManager");
 			if(null == manager)		// 初回生成.
@@ -287,7 +287,7 @@ public class BattleEventList_Round : BattleEventListBase
 			BattleRightOfUseManager com = manager.GetComponent<BattleRightOfUseManager>();
 			if(com != null)
 			{
-				return com.getRightOfUse(obj.name);
+				return com.getRightOfUse(claimedObject.name);
 			}
 
 			return -1;
@@ -301,8 +301,8 @@ public class BattleEventList_Round : BattleEventListBase
 		{
 			BattleDebug.drawLog("BustUp Texture Change", 0.4f);
 
-			GameObject obj = GameObject.Find("BattleTextureManager");
-			BattleTextureManager manager = (obj != null) ? obj.GetComponent<BattleTextureManager>() : null;
+			GameObject texManagerObject = GameObject.Find("BattleTextureManager");
+			BattleTextureManager manager = (texManagerObject != null) ? texManagerObject.GetComponent<BattleTextureManager>() : null;
 			if(manager == null)
 			{
 				return true;

@@ -74,8 +74,8 @@ public class BattleEventList_RoundAttrib : BattleEventListBase {
 		protected override bool innerExecute() {
 			BattleDebug.drawLog( "Attrib Texture Loading Request", 0.4f );
 			
-			GameObject obj = GameObject.Find( "BattleTextureManager" );
-			BattleTextureManager texManager = (obj != null) ? obj.GetComponent<BattleTextureManager>() : null;
+			GameObject texManagerObject = GameObject.Find( "BattleTextureManager" );
+			BattleTextureManager texManager = (texManagerObject != null) ? texManagerObject.GetComponent<BattleTextureManager>() : null;
 			
 			if (texManager == null) {
 				return true;

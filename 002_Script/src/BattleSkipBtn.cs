@@ -49,9 +49,9 @@ public class BattleSkipBtn : MonoBehaviour
 
 		Singleton<BattleReplayData>.Instance.clear();
 
-		GameObject obj = GameObject.Find( "BattleResultPrefab(Clone)" );
-		if ( obj ) {
-			BattleResultManager manager = obj.GetComponent<BattleResultManager>();
+		GameObject resultPrefabObject = GameObject.Find( "BattleResultPrefab(Clone)" );
+		if ( resultPrefabObject ) {
+			BattleResultManager manager = resultPrefabObject.GetComponent<BattleResultManager>();
 			manager.stopUpdate();
 		}
 
