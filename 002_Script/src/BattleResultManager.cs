@@ -244,9 +244,9 @@ public class BattleResultManager : MonoBehaviour
 			env = envObj.GetComponent<BattleEnvironment>();
 		}
 
-		var component = ObjFinder<BattleOvercrankBtnBlinker>.FindComponent("OvercrankButton");
-		if(component != null) {
-			component.offOverCrank();
+		var overcrankBlinker = ObjFinder<BattleOvercrankBtnBlinker>.FindComponent("OvercrankButton");
+		if(overcrankBlinker != null) {
+			overcrankBlinker.offOverCrank();
 		}
 
 
@@ -329,28 +329,28 @@ public class BattleResultManager : MonoBehaviour
 		SimpleSprite[] spriteArr = GetComponentsInChildren<SimpleSprite>();
 		BattleDebug.Log(spriteArr.GetLength(0).ToString() + " splites detected in ResultRoot.", debugId);
 		for(int i=0; i<spriteArr.GetLength(0); i++) {
-			GameObject obj = spriteArr[i].gameObject;
-			string name = obj.name;
+			GameObject spriteObject = spriteArr[i].gameObject;
+			string name = spriteObject.name;
 			BattleDebug.Log("Splite: " + name, debugId);
-			spliteMap.Add(name, obj);
+			spliteMap.Add(name, spriteObject);
 		}
 
 		// Hashに登録
 		PackedSprite[] pSpriteArr = GetComponentsInChildren<PackedSprite>();
 		BattleDebug.Log(pSpriteArr.GetLength(0).ToString()+" packed splites detected in ResultRoot.", debugId);
 		for(int i=0; i<pSpriteArr.GetLength(0); i++) {
-			GameObject obj = pSpriteArr[i].gameObject;
-			string name = obj.name;
+			GameObject packedSpriteObject = pSpriteArr[i].gameObject;
+			string name = packedSpriteObject.name;
 			BattleDebug.Log("PackedSplite: " + name, debugId);
-			packedSpriteMap.Add(name, obj);
+			packedSpriteMap.Add(name, packedSpriteObject);
 		}
 
 		// Hashに登録
 		BattleCountUpper[] countArr = GetComponentsInChildren<BattleCountUpper>();
 		BattleDebug.Log(countArr.GetLength(0).ToString() + " counter detected in ResultRoot.", debugId);
 		for(int i=0; i<countArr.GetLength(0); i++) {
-			GameObject obj = countArr[i].gameObject;
-			string name = obj.name;
+			GameObject counterObject = countArr[i].gameObject;
+			string name = counterObject.name;
 			BattleDebug.Log("Counter: " + name, debugId);
 			counterMap.Add(name, countArr[i]);
 		}
@@ -359,8 +359,8 @@ public class BattleResultManager : MonoBehaviour
 		BattleSkillBarController[] SkillBarArr = GetComponentsInChildren<BattleSkillBarController>();
 		BattleDebug.Log(SkillBarArr.GetLength(0).ToString() + " skill bars detected in ResultRoot.", debugId);
 		for(int i=0; i<SkillBarArr.GetLength(0); i++) {
-			GameObject obj = SkillBarArr[i].gameObject;
-			string name = obj.name;
+			GameObject skillBarObject = SkillBarArr[i].gameObject;
+			string name = skillBarObject.name;
 			BattleDebug.Log("Skill Bar: " + name, debugId);
 			skillBarMap.Add(name, SkillBarArr[i]);
 		}
@@ -369,8 +369,8 @@ public class BattleResultManager : MonoBehaviour
 		SpriteText[] spriteTextArr=GetComponentsInChildren<SpriteText>();
 		BattleDebug.Log(spriteTextArr.GetLength(0).ToString() + " text mesh detected in ResultRoot.", debugId);
 		for(int i=0; i<spriteTextArr.GetLength(0); i++) {
-			GameObject obj = spriteTextArr[i].gameObject;
-			string name = obj.name;
+			GameObject spriteTextObject = spriteTextArr[i].gameObject;
+			string name = spriteTextObject.name;
 			BattleDebug.Log("TextMesh: " + name, debugId);
 			Debug.Log(name);
 			textMeshMap.Add(name, spriteTextArr[i]);
