@@ -214,14 +214,14 @@ public class vsSetting : UnityEngine.MonoBehaviour {
         // Resets the time scale in case a previous scene left it changed. onSetupEnd resets it
         // again.
         UnityEngine.Time.timeScale = 1f;
-        UnityEngine.GameObject gameObject = (UnityEngine.GameObject)UnityEngine.Object.Instantiate(SceneResources.load<UnityEngine.GameObject>("simpleVsButtonLayout"));
-        UnityEngine.Transform transform = gameObject.transform;
-        transform.parent = this.transform;
-        transform = transform.FindChild("simpleVsButton");
+        UnityEngine.GameObject simpleVsButtonLayout = (UnityEngine.GameObject)UnityEngine.Object.Instantiate(SceneResources.load<UnityEngine.GameObject>("simpleVsButtonLayout"));
+        UnityEngine.Transform layoutTransform = simpleVsButtonLayout.transform;
+        layoutTransform.parent = this.transform;
+        layoutTransform = layoutTransform.FindChild("simpleVsButton");
         // The quick battle button is optional in the layout. Update and builderHierarchy check
         // goSimpleVsButton_ for null.
-        if (!(transform == null)) {
-            UIButton simpleVsButton = this.goSimpleVsButton_ = transform.GetComponent<UIButton>();
+        if (!(layoutTransform == null)) {
+            UIButton simpleVsButton = this.goSimpleVsButton_ = layoutTransform.GetComponent<UIButton>();
             simpleVsButton.scriptWithMethodToInvoke = this;
         }
         this.effScalingShaderAdditive_ = UnityEngine.Shader.Find("Particles With Scaling/Additive");
@@ -238,17 +238,17 @@ public class vsSetting : UnityEngine.MonoBehaviour {
         }
         this.listRoot_.transform.localPosition = this.adversaryVisiblePos_;
         transform = UnityEngine.GameObject.Find("/root").transform;
-        UnityEngine.GameObject gameObject = GlobalButton.CreateBackButton(transform, this, "returnScene");
-        gameObject.name = "returnButton";
-        GlobalButton.LayoutRightBottom(gameObject);
-        UIButton button = GlobalButton.GetButton(gameObject);
+        UnityEngine.GameObject buttonObject = GlobalButton.CreateBackButton(transform, this, "returnScene");
+        buttonObject.name = "returnButton";
+        GlobalButton.LayoutRightBottom(buttonObject);
+        UIButton button = GlobalButton.GetButton(buttonObject);
         transform = transform.FindChild("toPolitic");
-        gameObject = GlobalButton.CreatePoliticButton(transform, this, "returnPolitic");
-        GlobalButton.LayoutRightBottom(gameObject);
+        buttonObject = GlobalButton.CreatePoliticButton(transform, this, "returnPolitic");
+        GlobalButton.LayoutRightBottom(buttonObject);
         // Moves the politic button left by the back button's width so the two sit side by side at
         // the bottom right.
-        gameObject.transform.localPosition = new UnityEngine.Vector3(gameObject.transform.localPosition.x - button.width, gameObject.transform.localPosition.y, gameObject.transform.localPosition.z);
-        this.toPoliticButton_ = GlobalButton.GetButton(gameObject);
+        buttonObject.transform.localPosition = new UnityEngine.Vector3(buttonObject.transform.localPosition.x - button.width, buttonObject.transform.localPosition.y, buttonObject.transform.localPosition.z);
+        this.toPoliticButton_ = GlobalButton.GetButton(buttonObject);
         if (this.goSimpleVsButton_ != null) {
             transform = this.goSimpleVsButton_.transform;
             // Places the quick battle button to the left of both the politic button and the back
@@ -338,9 +338,9 @@ public class vsSetting : UnityEngine.MonoBehaviour {
             if (this.toLog_ == null) {
                 UnityEngine.GameObject toLogButton = this.toLog_ = (UnityEngine.GameObject)UnityEngine.Object.Instantiate(SceneResources.load<UnityEngine.GameObject>("toLog"));
                 toLogButton.GetComponent<UIButton>().scriptWithMethodToInvoke = this;
-                UnityEngine.Transform transform = toLogButton.transform;
-                transform.parent = this.decisiveBattlePanel_.transform;
-                transform.localPosition = new UnityEngine.Vector3(22f, -190f, 0f);
+                UnityEngine.Transform toLogTransform = toLogButton.transform;
+                toLogTransform.parent = this.decisiveBattlePanel_.transform;
+                toLogTransform.localPosition = new UnityEngine.Vector3(22f, -190f, 0f);
             }
             // onSetupEnd, and with it IsCountrySettingsReady = true, is reached only through the
             // decisive battle setup callback. The country branch relies on CountryRanking to mark
@@ -403,20 +403,20 @@ public class vsSetting : UnityEngine.MonoBehaviour {
             return;
         }
         if (this.adversaryObjs_.Count == 0) {
-            UnityEngine.Transform transform = base.transform.FindChild("adversaryList/adversaryFrame");
-            if (transform == null) {
+            UnityEngine.Transform adversaryFrame = base.transform.FindChild("adversaryList/adversaryFrame");
+            if (adversaryFrame == null) {
                 return;
             }
-            AutoSpriteBase autoSpriteBase = transform.GetComponent<AutoSpriteBase>();
+            AutoSpriteBase autoSpriteBase = adversaryFrame.GetComponent<AutoSpriteBase>();
             autoSpriteBase.Setup(301f, 68f);
             UnityEngine.GameObject original = SceneResources.load<UnityEngine.GameObject>("adversaryListObjSp");
             for (int i = 0; i < this.adversaryCount; i++) {
-                UnityEngine.GameObject gameObject = (UnityEngine.GameObject)UnityEngine.Object.Instantiate(original);
-                this.adversaryObjs_.Add(gameObject.GetComponent<AdversaryListObj>());
-                gameObject.transform.parent = this.listRoot_;
+                UnityEngine.GameObject adversaryRow = (UnityEngine.GameObject)UnityEngine.Object.Instantiate(original);
+                this.adversaryObjs_.Add(adversaryRow.GetComponent<AdversaryListObj>());
+                adversaryRow.transform.parent = this.listRoot_;
                 // Rows are stacked downwards, 69 units apart. Row 3 sits at y = -207 relative to
                 // listRoot_.
-                gameObject.transform.localPosition = UnityEngine.Vector3.down * (float)i * listDistance_h;
+                adversaryRow.transform.localPosition = UnityEngine.Vector3.down * (float)i * listDistance_h;
             }
         }
         if (change) {
@@ -817,8 +817,7 @@ public class vsSetting : UnityEngine.MonoBehaviour {
         } else {
             localPosition = this.adversaryInvisiblePos_;
         }
-        UnityEngine.Transform transform = this.listRoot_.transform;
-        transform.localPosition = localPosition;
+        this.listRoot_.transform.localPosition = localPosition;
     }
     
     /// <summary>
@@ -826,11 +825,11 @@ public class vsSetting : UnityEngine.MonoBehaviour {
     /// not changed.
     /// </summary>
     public static void settingRenderEnabled(UnityEngine.Transform trans, bool isEnable) {
-        foreach (UnityEngine.Transform transform in trans) {
-            if (transform.renderer != null) {
-                transform.renderer.enabled = isEnable;
+        foreach (UnityEngine.Transform child in trans) {
+            if (child.renderer != null) {
+                child.renderer.enabled = isEnable;
             }
-            vsSetting.settingRenderEnabled(transform.transform, isEnable);
+            vsSetting.settingRenderEnabled(child.transform, isEnable);
         }
     }
     
@@ -866,21 +865,21 @@ public class vsSetting : UnityEngine.MonoBehaviour {
     }
     
     public static UnityEngine.GameObject instantiateNormRewardButton(UnityEngine.MonoBehaviour scriptWithMethodToInvoke) {
-        UnityEngine.GameObject gameObject = (UnityEngine.GameObject)UnityEngine.Object.Instantiate(SceneResources.load<UnityEngine.GameObject>(vsSetting.normRewardPrefabName_));
-        UnityEngine.Transform transform = gameObject.transform;
-        transform.parent = scriptWithMethodToInvoke.transform;
+        UnityEngine.GameObject normRewardButton = (UnityEngine.GameObject)UnityEngine.Object.Instantiate(SceneResources.load<UnityEngine.GameObject>(vsSetting.normRewardPrefabName_));
+        UnityEngine.Transform buttonTransform = normRewardButton.transform;
+        buttonTransform.parent = scriptWithMethodToInvoke.transform;
         // Placed on screen before its position is read, so createNormRewardButton stores the
         // placed position as the visible one.
-        gameObject.GetComponent<EZScreenPlacement>().PositionOnScreenRecursively();
-        transform.FindChild("normRewardList").GetComponent<UIButton>().scriptWithMethodToInvoke = scriptWithMethodToInvoke;
-        return gameObject;
+        normRewardButton.GetComponent<EZScreenPlacement>().PositionOnScreenRecursively();
+        buttonTransform.FindChild("normRewardList").GetComponent<UIButton>().scriptWithMethodToInvoke = scriptWithMethodToInvoke;
+        return normRewardButton;
     }
     
     public UnityEngine.GameObject createNormRewardButton() {
-        UnityEngine.GameObject gameObject = vsSetting.instantiateNormRewardButton(this);
-        this.normRewardButtons_ = gameObject;
-        this.normRewardButtonVisiblePos_ = gameObject.transform.localPosition;
-        return gameObject;
+        UnityEngine.GameObject normRewardButton = vsSetting.instantiateNormRewardButton(this);
+        this.normRewardButtons_ = normRewardButton;
+        this.normRewardButtonVisiblePos_ = normRewardButton.transform.localPosition;
+        return normRewardButton;
     }
     
     private void visibleNormRewardButton(bool bVisible) {
@@ -1164,7 +1163,7 @@ public class vsSetting : UnityEngine.MonoBehaviour {
                 }
             }
         }
-        UnityEngine.GameObject skipBattleResultWindow = ServiceLocator<WindowController>.Instance.createSkipBattleResultWindow(delegate(WindowController.WindowResult winResult0) {
+        UnityEngine.GameObject skipBattleResultWindow = ServiceLocator<WindowController>.Instance.createSkipBattleResultWindow(delegate(WindowController.WindowResult skipResultWindowResult) {
             string wonMessage = string.Empty;
             MessageTableAccessor messageTable = Singleton<MessageTableAccessor>.Instance;
             if ("attacker" == winner) {
@@ -1186,8 +1185,8 @@ public class vsSetting : UnityEngine.MonoBehaviour {
                 isComplete = true;
             });
             if (null != rewardMenuWindow) {
-                UnityEngine.Transform transform = rewardMenuWindow.transform;
-                transform.localPosition = new UnityEngine.Vector3(0f, 0f, transform.localPosition.z);
+                UnityEngine.Transform rewardMenuTransform = rewardMenuWindow.transform;
+                rewardMenuTransform.localPosition = new UnityEngine.Vector3(0f, 0f, rewardMenuTransform.localPosition.z);
                 SkipBattleRewardMenuWindow rewardMenu = rewardMenuWindow.GetComponent<SkipBattleRewardMenuWindow>();
                 if (null != rewardMenu) {
                     rewardMenu.setReward(mergedRewardHash);
