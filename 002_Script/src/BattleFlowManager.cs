@@ -23,12 +23,12 @@ public class BattleFlowManager : MonoBehaviour
         {
             GameObject battleGrandParent = GameObject.Find("BattleGrandParent");
             string substr = AssetPathConverter.convertUnity3dUrl(fileName, "eff_GiganticRaidBoss".Length);
-            ServiceLocator<AsyncAssetLoader>.Instance.loadObject(substr, fileName, "vsBattleAssets", obj =>
+            ServiceLocator<AsyncAssetLoader>.Instance.loadObject(substr, fileName, "vsBattleAssets", loadedAsset =>
             {
                 this.bLoad = true;
-                if (obj != null)
+                if (loadedAsset != null)
                 {
-                    GameObject newObj = obj as GameObject;
+                    GameObject newObj = loadedAsset as GameObject;
                     if (newObj != null)
                     {
                         GameObject dupObj = GameObject.Instantiate(newObj) as GameObject;
@@ -794,19 +794,19 @@ public class BattleFlowManager : MonoBehaviour
         Transform gauge_L = grandParent.transform.FindChild("btl_Gauge_L_001");
         if (gauge_L != null)
         {
-            GameObject obj = (GameObject)Instantiate(gauge_L.gameObject);
-            Vector3 pos = obj.transform.localPosition;
+            GameObject gaugeCopy = (GameObject)Instantiate(gauge_L.gameObject);
+            Vector3 pos = gaugeCopy.transform.localPosition;
             pos.y -= ofs_Y;
-            obj.transform.localPosition = pos;
+            gaugeCopy.transform.localPosition = pos;
         }
 
         Transform gauge_R = grandParent.transform.FindChild("btl_Gauge_R_001");
         if (gauge_R != null)
         {
-            GameObject obj = (GameObject)Instantiate(gauge_R.gameObject);
-            Vector3 pos = obj.transform.localPosition;
+            GameObject gaugeCopy = (GameObject)Instantiate(gauge_R.gameObject);
+            Vector3 pos = gaugeCopy.transform.localPosition;
             pos.y -= ofs_Y;
-            obj.transform.localPosition = pos;
+            gaugeCopy.transform.localPosition = pos;
         }
 
         GameObject obj_back = GameObject.Find("btl_Back_HiddenPower(Clone)");
@@ -870,9 +870,9 @@ public class BattleFlowManager : MonoBehaviour
         string head;
         prefabName = pickUpPrefabName(prefabName, out head);
 
-        GameObject obj = BattleResourceLoader.loadPrefab(prefabName);
+        GameObject timelinePrefab = BattleResourceLoader.loadPrefab(prefabName);
         
-        if (obj == null)
+        if (timelinePrefab == null)
         {
             Debug.LogWarning("can't find timeline prefub... [" + prefabName + "]");
             return null;
@@ -880,9 +880,7 @@ public class BattleFlowManager : MonoBehaviour
 
         BattleDebug.Log("create timeline prefub: " + prefabName + " (eventOrder = " + count + ")", debugID_g);
 
-        BattleEventTimeline te = obj.GetComponent<BattleEventTimeline>();
-
-        return te;
+        return timelinePrefab.GetComponent<BattleEventTimeline>();
     }
 
     void patchPosition(GameObject gm, string prefabName)
