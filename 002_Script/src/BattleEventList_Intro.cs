@@ -60,12 +60,12 @@ public class BattleEventList_Intro : BattleEventListBase
         private void dropAttacher(string objName, Texture tex, int useOfRightId)
         {
             GameObject env = GameObject.Find("BattleEnvironment");
-            var component = env.GetComponent<BattleEnvironment>();
+            var environment = env.GetComponent<BattleEnvironment>();
             var attacher = new Attacher();
             attacher.objName = objName;
             attacher.tex = tex;
             attacher.useOfRightId = useOfRightId;
-            component.addTask(attacher);
+            environment.addTask(attacher);
         }
 
         // マテリアル更新
@@ -332,11 +332,11 @@ public class BattleEventList_Intro : BattleEventListBase
                     {
                         if (obj_BG != null)
                         {
-                            Transform a = obj_BG.transform.FindChild("Back_001_A");
-                            if (a != null)
+                            Transform backA = obj_BG.transform.FindChild("Back_001_A");
+                            if (backA != null)
                             {
-                                Transform o = a.FindChild("Back_001");
-                                o.gameObject.renderer.material.mainTexture = tex;
+                                Transform back = backA.FindChild("Back_001");
+                                back.gameObject.renderer.material.mainTexture = tex;
                             }
                         }
                     });
@@ -891,17 +891,17 @@ public class BattleEventList_Intro : BattleEventListBase
                 GameObject root = GameObject.Find("root");
                 // Any existing button is destroyed before a new one is made, so only one object
                 // per name hangs under root.
-                Transform rst = root.transform.FindChild("SkipButton");
-                if (rst != null)
+                Transform buttonTransform = root.transform.FindChild("SkipButton");
+                if (buttonTransform != null)
                 {
-                    GameObject.Destroy(rst.gameObject);
+                    GameObject.Destroy(buttonTransform.gameObject);
                 }
-                GameObject msg = (GameObject)GameObject.Instantiate(SceneResources.load<GameObject>("SkipButton"));
-                Transform b = root.transform.FindChild("SkipButtonObserver");
-                msg.name = "SkipButton";
-                msg.GetComponent<UIButton>().scriptWithMethodToInvoke = b.GetComponent<MonoBehaviour>();
-                rst = msg.transform;
-                rst.parent = root.transform;
+                GameObject button = (GameObject)GameObject.Instantiate(SceneResources.load<GameObject>("SkipButton"));
+                Transform skipButtonObserver = root.transform.FindChild("SkipButtonObserver");
+                button.name = "SkipButton";
+                button.GetComponent<UIButton>().scriptWithMethodToInvoke = skipButtonObserver.GetComponent<MonoBehaviour>();
+                buttonTransform = button.transform;
+                buttonTransform.parent = root.transform;
                 Vector3 pos = new Vector3();
                 // The Low layout puts the buttons 4 units further out on x: 64 against 60.
                 switch (layoutType)
@@ -913,20 +913,20 @@ public class BattleEventList_Intro : BattleEventListBase
                         pos = new Vector3(60.0f, 282.0f, 10010);
                         break;
                 }
-                rst.localPosition = pos;
-                rst.localScale = new Vector3(BattleEnvironment.orthoScaleBias,BattleEnvironment.orthoScaleBias, 1f);
+                buttonTransform.localPosition = pos;
+                buttonTransform.localScale = new Vector3(BattleEnvironment.orthoScaleBias,BattleEnvironment.orthoScaleBias, 1f);
 
                 // 加速ボタンを新規のオブジェクトに変更
-                rst = root.transform.FindChild("OvercrankButton");
-                if (rst != null)
+                buttonTransform = root.transform.FindChild("OvercrankButton");
+                if (buttonTransform != null)
                 {
-                    GameObject.Destroy(rst.gameObject);
+                    GameObject.Destroy(buttonTransform.gameObject);
                 }
-                msg = (GameObject)GameObject.Instantiate(SceneResources.load<GameObject>("OvercrankButton"));
-                msg.name = "OvercrankButton";
-                msg.GetComponent<UIButton>().scriptWithMethodToInvoke = msg.GetComponent<BattleOvercrankBtnBlinker>();
-                rst = msg.transform;
-                rst.parent = root.transform;
+                button = (GameObject)GameObject.Instantiate(SceneResources.load<GameObject>("OvercrankButton"));
+                button.name = "OvercrankButton";
+                button.GetComponent<UIButton>().scriptWithMethodToInvoke = button.GetComponent<BattleOvercrankBtnBlinker>();
+                buttonTransform = button.transform;
+                buttonTransform.parent = root.transform;
                 switch (layoutType)
                 {
                     case Configs.LayoutType.Low:
@@ -936,21 +936,21 @@ public class BattleEventList_Intro : BattleEventListBase
                         pos = new Vector3(-60.0f, 282.0f, 10010);
                         break;
                 }
-                rst.localPosition = pos;
-                rst.localScale = new Vector3(BattleEnvironment.orthoScaleBias, BattleEnvironment.orthoScaleBias, 1f);
+                buttonTransform.localPosition = pos;
+                buttonTransform.localScale = new Vector3(BattleEnvironment.orthoScaleBias, BattleEnvironment.orthoScaleBias, 1f);
 
                 // 観戦解除ボタンを新規のオブジェクトに変更
-                rst = root.transform.FindChild("ReplayBtn");
-                if (rst != null)
+                buttonTransform = root.transform.FindChild("ReplayBtn");
+                if (buttonTransform != null)
                 {
-                    GameObject.Destroy(rst.gameObject);
+                    GameObject.Destroy(buttonTransform.gameObject);
                 }
-                msg = (GameObject)GameObject.Instantiate(SceneResources.load<GameObject>("ReplayBtn"));
-                b = root.transform.FindChild("SkipButtonObserver");
-                msg.name = "ReplayBtn";
-                msg.GetComponent<UIButton>().scriptWithMethodToInvoke = b.GetComponent<MonoBehaviour>();
-                rst = msg.transform;
-                rst.parent = root.transform;
+                button = (GameObject)GameObject.Instantiate(SceneResources.load<GameObject>("ReplayBtn"));
+                skipButtonObserver = root.transform.FindChild("SkipButtonObserver");
+                button.name = "ReplayBtn";
+                button.GetComponent<UIButton>().scriptWithMethodToInvoke = skipButtonObserver.GetComponent<MonoBehaviour>();
+                buttonTransform = button.transform;
+                buttonTransform.parent = root.transform;
                 Vector3 replayBtnPos = new Vector3();
                 Vector3 replayLocalScale = new Vector3(BattleEnvironment.orthoScaleBias, BattleEnvironment.orthoScaleBias, 1f);
                 switch (layoutType)
@@ -964,11 +964,11 @@ public class BattleEventList_Intro : BattleEventListBase
                         replayLocalScale = new Vector3(BattleEnvironment.orthoScaleBias * 1.25f, BattleEnvironment.orthoScaleBias * 1.25f, 1f);
                         break;
                 }
-                rst.localPosition = replayBtnPos;
-                rst.localScale = replayLocalScale;
+                buttonTransform.localPosition = replayBtnPos;
+                buttonTransform.localScale = replayLocalScale;
                 // The replay button is created hidden; only the skip and speed-up buttons are
                 // shown below.
-                rst.gameObject.active = false;
+                buttonTransform.gameObject.active = false;
 
                 // 観戦アイコン移動
                 Transform replayingIcon = root.transform.FindChild("ReplayingIcon");
@@ -1223,36 +1223,36 @@ public class BattleEventList_Intro : BattleEventListBase
                 {
                     // The last argument is the length limit: 10 for name and level, 15 for the
                     // country name.
-                    SysFontText text = changeTextMeshtoSysFontText(target, nameTr.gameObject, 10);
-                    if (text != null)
+                    SysFontText nameText = changeTextMeshtoSysFontText(target, nameTr.gameObject, 10);
+                    if (nameText != null)
                     {
-                        text.Text = name;
+                        nameText.Text = name;
                     }
                 }
                 Transform countryTr = nameObj.transform.FindChild("country");
                 if (countryTr != null)
                 {
-                    SysFontText text = changeTextMeshtoSysFontText(target, countryTr.gameObject, 15);
-                    if (text != null)
+                    SysFontText countryText = changeTextMeshtoSysFontText(target, countryTr.gameObject, 15);
+                    if (countryText != null)
                     {
-                        text.Text = countryName;
+                        countryText.Text = countryName;
                     }
                 }
                 Transform levelTr = nameObj.transform.FindChild("level");
                 if (levelTr != null)
                 {
-                    SysFontText text = changeTextMeshtoSysFontText(target, levelTr.gameObject, 10);
-                    if (text != null)
+                    SysFontText levelText = changeTextMeshtoSysFontText(target, levelTr.gameObject, 10);
+                    if (levelText != null)
                     {
-                        text.Text = level;
+                        levelText.Text = level;
                     }
                 }
                 {
                     Transform backTr = nameObj.transform.FindChild("nameBack");
                     if (backTr != null)
                     {
-                        SysFontText text = changeTextMeshtoSysFontText(target, backTr.gameObject, 10);
-                        if (text != null)
+                        SysFontText backText = changeTextMeshtoSysFontText(target, backTr.gameObject, 10);
+                        if (backText != null)
                         {
                             backTr.gameObject.GetComponent<BattleTextBack>().setTarget(nameTr);
                         }
@@ -1262,8 +1262,8 @@ public class BattleEventList_Intro : BattleEventListBase
                     Transform backTr = nameObj.transform.FindChild("countryBack");
                     if (backTr != null)
                     {
-                        SysFontText text = changeTextMeshtoSysFontText(target, backTr.gameObject, 15);
-                        if (text != null)
+                        SysFontText backText = changeTextMeshtoSysFontText(target, backTr.gameObject, 15);
+                        if (backText != null)
                         {
                             backTr.gameObject.GetComponent<BattleTextBack>().setTarget(countryTr);
                         }
@@ -1273,8 +1273,8 @@ public class BattleEventList_Intro : BattleEventListBase
                     Transform backTr = nameObj.transform.FindChild("levelBack");
                     if (backTr != null)
                     {
-                        SysFontText text = changeTextMeshtoSysFontText(target, backTr.gameObject, 10);
-                        if (text != null)
+                        SysFontText backText = changeTextMeshtoSysFontText(target, backTr.gameObject, 10);
+                        if (backText != null)
                         {
                             backTr.gameObject.GetComponent<BattleTextBack>().setTarget(levelTr);
                         }
