@@ -21,11 +21,11 @@ public class EffectiveEntity : MonoBehaviour {
 	public void load(string name, string groupName, int anchor, Transform root) {
 		anchor_ = anchor;
 		ServiceLocator<AsyncAssetLoader>.Instance.loadObject(
-			Script.StanderdLibrary.getFullPathName(name), name, groupName, delegate(Object obj) {
+			Script.StanderdLibrary.getFullPathName(name), name, groupName, delegate(Object loadedAsset) {
 				if (isCleared_ || this == null) {
 					return;
 				}
-				setup(obj, root, groupName);
+				setup(loadedAsset, root, groupName);
 			}
 		);
 	}
@@ -79,14 +79,14 @@ public class EffectiveEntity : MonoBehaviour {
 		get { return entity_; }
 	}
 
-	private void setup(Object obj, Transform root, string groupName) {
-		Texture2D texture = obj as Texture2D;
+	private void setup(Object loadedAsset, Transform root, string groupName) {
+		Texture2D texture = loadedAsset as Texture2D;
 		if (null != texture) {
 			entity_ = new EffectiveSprite(texture, anchor_, transform, root, groupName);
 			entity_.Visible = isVisible_;
 			return;
 		}
-		GameObject model = obj as GameObject;
+		GameObject model = loadedAsset as GameObject;
 		if (null != model) {
 			entity_ = new EffectiveModel((Instantiate(model) as GameObject), transform, root);
 			entity_.Visible = isVisible_;
@@ -109,9 +109,9 @@ public class EffectiveModel : EffectiveEntity.Interface {
 		setup(model, parent, root);
 	}
 
-	private void setup(GameObject model, Transform transform, Transform root) {
+	private void setup(GameObject model, Transform parent, Transform root) {
 		model_ = model;
-		model_.transform.parent = transform;
+		model_.transform.parent = parent;
 
 		Vector3 position = model_.transform.localPosition;
 		position.x = 0.0f;
@@ -136,7 +136,7 @@ public class EffectiveModel : EffectiveEntity.Interface {
 		}
 
 		effector_ = new GameObject("modifier").AddComponent<ModelEffectModifier>();
-		effector_.transform.parent = transform;
+		effector_.transform.parent = parent;
 		effector_.transform.localPosition = Vector3.zero;
 
 		effector_.isSequentialAnimationPlay = true;
@@ -246,7 +246,7 @@ public class EffectivePlane : EffectiveEntity.Interface {
 		setup(color, parent, root);
 	}
 
-	private void setup(Color color, Transform transform, Transform root) {
+	private void setup(Color color, Transform parent, Transform root) {
 		sprite_ = new GameObject("plane").AddComponent<SimpleSprite>();
 		if (null == sprite_) {
 			return;
@@ -283,7 +283,7 @@ public class EffectivePlane : EffectiveEntity.Interface {
 		);
 		sprite_.CalcSize();
 
-		sprite_.transform.parent = transform;
+		sprite_.transform.parent = parent;
 		sprite_.transform.localPosition = Vector3.zero;
 
 		animation_ = sprite_.gameObject.AddComponent<EffectiveAnimation>();
@@ -355,7 +355,7 @@ public class EffectiveSprite : EffectiveEntity.Interface {
 		setup(texture, anchor, parent, root);
 	}
 
-	private void setup(Texture2D texture, int anchor, Transform transform, Transform root) {
+	private void setup(Texture2D texture, int anchor, Transform parent, Transform root) {
 		sprite_ = new GameObject(texture.name).AddComponent<SimpleSprite>();
 		if (null == sprite_) {
 			return;
@@ -422,14 +422,14 @@ public class EffectiveSprite : EffectiveEntity.Interface {
 			actualSize.y = pixelDimensions.y = 896 * scale;
 
 			// The parent of the given transform must hold an EZScreenPlacement, or this throws.
-			EZScreenPlacement ezscreen = transform.parent.GetComponent<EZScreenPlacement>();
+			EZScreenPlacement ezscreen = parent.parent.GetComponent<EZScreenPlacement>();
 			ezscreen.PositionOnScreen();
 		}
 		
 		sprite_.supposedTextureSize = baseInfo;
 		sprite_.Setup(actualSize.x, actualSize.y, new Vector2(0.0f, dim.y), new Vector2(pixelDimensions.x, pixelDimensions.y), renderer.material);
 
-		sprite_.transform.parent = transform;
+		sprite_.transform.parent = parent;
 		sprite_.transform.localPosition = Vector3.zero;
 
 		animation_ = sprite_.gameObject.AddComponent<EffectiveAnimation>();
