@@ -65,7 +65,6 @@ public class BattleManager
         RequestTalkVoiceLoder requestTalkVoiceLoader = new RequestTalkVoiceLoder(this.logManager);
         this.manager.addChild(requestTalkVoiceLoader, false);
 
-        //@add 6192
         requestTalkVoiceLoader.texLoader2_ = requestTextureLoader2;
 
         // Managerの開始通知
@@ -238,7 +237,6 @@ public class BattleManager
 
         private State state;
 
-        // @add 6188
         public BattleTextureManager texManager_;
 
         private List<BattleTextureInfo> stopperTexList = new
@@ -249,7 +247,6 @@ public class BattleManager
         {
             this.logManager = logManager;
             state = request;
-            // @add 6188
             texManager_ = null;
         }
 
@@ -276,11 +273,9 @@ public class BattleManager
                 // 非同期読み込み
                 stopperTexList = battleTextureManager.asyncLoad(infos);
 
-                // @add 6188
                 texManager_ = battleTextureManager;
             }
 
-            //@add 6022
             state = waitStopperTexLoad;
 
             // Always returns false so the task keeps running into the wait state.
