@@ -79,21 +79,21 @@ public IconInfo(int x, int y, int frame) {
         }
 
         //アイコンの生成と描画
-        GameObject obj = (GameObject)Instantiate(iconDict[name].prefab);
-        PackedSprite sprite = obj.GetComponent<PackedSprite>();
+        GameObject icon = (GameObject)Instantiate(iconDict[name].prefab);
+        PackedSprite sprite = icon.GetComponent<PackedSprite>();
         // Pausing holds the chosen frame as a still icon.
         sprite.PlayAnim(0, iconDict[name].frame);
         sprite.PauseAnim();
 
-        obj.transform.parent        = cardsList[target][order].transform;
+        icon.transform.parent        = cardsList[target][order].transform;
         // The extra -10 in y lifts the icon off the card surface.
-        obj.transform.localPosition = iconDict[name].pos + new Vector3(0.0f,-10.0f,0.0f);
-        obj.transform.localScale    = new Vector3(1.0f,1.0f,1.0f);
+        icon.transform.localPosition = iconDict[name].pos + new Vector3(0.0f,-10.0f,0.0f);
+        icon.transform.localScale    = new Vector3(1.0f,1.0f,1.0f);
 
         //エフェクト描画（4秒後に破棄）
         if(effectPrefab != null){
             GameObject effect = (GameObject)Instantiate(effectPrefab);
-            effect.transform.parent = obj.transform;
+            effect.transform.parent = icon.transform;
             effect.transform.localPosition = new Vector3(0.0f,-1.0f,0.0f);
             Destroy(effect,4.0f);
         }
@@ -107,7 +107,7 @@ public IconInfo(int x, int y, int frame) {
             Destroy(openObject);
         }
 
-        curOpenIconCategory[id] = obj;
+        curOpenIconCategory[id] = icon;
 
     }
 

@@ -25,9 +25,9 @@ public class BattleFullTest
 	/// </summary>
 	public static void dropScene(BattleFullTestScene.Callback callback)
 	{
-		GameObject obj = new GameObject("FullDebugScene");
-		BattleFullTestScene comp = obj.AddComponent<BattleFullTestScene>();
-		comp.setDecideCallback(callback);
+		GameObject sceneObject = new GameObject("FullDebugScene");
+		BattleFullTestScene scene = sceneObject.AddComponent<BattleFullTestScene>();
+		scene.setDecideCallback(callback);
 	}
 	
 	/// <summary>

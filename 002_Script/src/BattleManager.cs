@@ -40,8 +40,8 @@ public class BattleManager
         this.manager = new BattleTask(env, "manager");
 
         // BattleEnvironmentクラスを見つける
-        GameObject go = GameObject.Find("BattleEnvironment");
-        BattleEnvironment environment = go.GetComponent<BattleEnvironment>();
+        GameObject envObject = GameObject.Find("BattleEnvironment");
+        BattleEnvironment environment = envObject.GetComponent<BattleEnvironment>();
 
         // LogManagerを作る
         // 諸々オーガナイズする

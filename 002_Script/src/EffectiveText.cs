@@ -30,11 +30,11 @@ public class EffectiveText : MonoBehaviour {
 	private IsClickCheck isClickCheck_ = () => { return Input.GetMouseButtonDown(0); };
 
 	public static void bind(Script.Environment env) {
-		Script.Variables v = env.Variable;
-		v["MessageSlow"] = SpeedType.Slow;
-		v["MessageNormal"] = SpeedType.Normal;
-		v["MessageFast"] = SpeedType.Fast;
-		v["MessageFlush"] = SpeedType.Flush;
+		Script.Variables variables = env.Variable;
+		variables["MessageSlow"] = SpeedType.Slow;
+		variables["MessageNormal"] = SpeedType.Normal;
+		variables["MessageFast"] = SpeedType.Fast;
+		variables["MessageFlush"] = SpeedType.Flush;
 	}
 
 	public SpeedType Speed {
