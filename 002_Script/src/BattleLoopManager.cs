@@ -18,13 +18,13 @@ public class BattleLoopManager : MonoBehaviour
 
         // false - ID既存
         // true  - 追加成功
-        public bool add(GameObject gameObject, string id)
+        public bool add(GameObject model, string id)
         {
             if (modelNames.ContainsKey(id))
             {
                 return false;
             }
-            modelNames.Add(id, gameObject);
+            modelNames.Add(id, model);
             return true;
         }
 
@@ -38,8 +38,8 @@ public class BattleLoopManager : MonoBehaviour
                 return;
             }
 
-            GameObject go = modelNames[id];
-            GameObject.Destroy(go);
+            GameObject model = modelNames[id];
+            GameObject.Destroy(model);
             modelNames.Remove(id);
         }
 
@@ -95,18 +95,18 @@ public class BattleLoopManager : MonoBehaviour
 
     }
 
-    public bool setLoopModel(GameObject gameObject, string groupName, string idInGroup)
+    public bool setLoopModel(GameObject model, string groupName, string idInGroup)
     {
         if (this.gameObjects.ContainsKey(groupName))
         {
             GameObjectGroup group = this.gameObjects[groupName];
-            return group.add(gameObject, idInGroup);
+            return group.add(model, idInGroup);
         }
 
         GameObjectGroup newGroup = new GameObjectGroup();
         // The first object of a new group is always accepted, so true is returned without
         // checking.
-        newGroup.add(gameObject, idInGroup);
+        newGroup.add(model, idInGroup);
         this.gameObjects.Add(groupName, newGroup);
 
         return true;
