@@ -96,10 +96,10 @@ public class BattleNums : MonoBehaviour
                 return false;
             }
 
-            GameObject go = GameObject.Find(this.objMap[id]);
-            if (go != null)
+            GameObject numberObject = GameObject.Find(this.objMap[id]);
+            if (numberObject != null)
             {
-                fiString = go.GetComponent<BattleFixedString>();
+                fiString = numberObject.GetComponent<BattleFixedString>();
                 this.valMap[id] = fiString;
             }
             else
@@ -145,13 +145,13 @@ public class BattleNums : MonoBehaviour
             return false;
         }
 
-        GameObject go = GameObject.Find(this.objMap[id]);
-        if (go != null)
+        GameObject numberObject = GameObject.Find(this.objMap[id]);
+        if (numberObject != null)
         {
-            fiString = go.GetComponent<BattleFixedString>();
+            fiString = numberObject.GetComponent<BattleFixedString>();
             if (fiString == null)
             {
-                fiString = go.GetComponentInChildren<BattleFixedString>();
+                fiString = numberObject.GetComponentInChildren<BattleFixedString>();
                 if (fiString == null)
                 {
                     return false;
@@ -180,7 +180,7 @@ public class BattleNums : MonoBehaviour
         // Renaming prevents the next Find by the same name from returning this object again.
         if (afterRename)
         {
-            go.name = go.name + "(hadSetValue)";
+            numberObject.name = numberObject.name + "(hadSetValue)";
         }
 
         return true;
@@ -200,10 +200,10 @@ public class BattleNums : MonoBehaviour
                 return false;
             }
 
-            GameObject go = GameObject.Find(this.objMap[id]);
-            if (go != null)
+            GameObject numberObject = GameObject.Find(this.objMap[id]);
+            if (numberObject != null)
             {
-                fiString = go.GetComponent<BattleFixedString>();
+                fiString = numberObject.GetComponent<BattleFixedString>();
                 this.valMap[id] = fiString;
             }
             else
@@ -236,13 +236,13 @@ public class BattleNums : MonoBehaviour
             return false;
         }
 
-        GameObject go = GameObject.Find(this.objMap[id]);
-        if (go != null)
+        GameObject numberObject = GameObject.Find(this.objMap[id]);
+        if (numberObject != null)
         {
-            fiString = go.GetComponent<BattleFixedString>();
+            fiString = numberObject.GetComponent<BattleFixedString>();
             if (fiString == null)
             {
-                fiString = go.GetComponentInChildren<BattleFixedString>();
+                fiString = numberObject.GetComponentInChildren<BattleFixedString>();
                 if (fiString == null)
                 {
                     return false;

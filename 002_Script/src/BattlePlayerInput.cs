@@ -18,10 +18,10 @@ public class BattlePlayerInput : MonoBehaviour{
 	/// nothing without a FlowManager object.
 	/// </summary>
 	public void onStart() {
-		GameObject	go = GameObject.Find("FlowManager");
-		if (null == go)
+		GameObject	flowManagerObject = GameObject.Find("FlowManager");
+		if (null == flowManagerObject)
 			return;
-		BattleFlowManager	bfm = go.GetComponent<BattleFlowManager>();
+		BattleFlowManager	bfm = flowManagerObject.GetComponent<BattleFlowManager>();
 		if (null != bfm) {
 			bfm.skipTo(skipClipName);
 			BattleDebug.Log("Skip to " + skipClipName);

@@ -100,16 +100,16 @@ public class BattlePrefabManager : MonoBehaviour{
 			BattleDebug.LogWarning("there was load request " + prefabName + ", but not finished loading.", 1);
 			return null;
 		}
-		GameObject	go = Instantiate(prefab, pos, q) as GameObject;
-		go.name		= prefabName;
+		GameObject	prefabInstance = Instantiate(prefab, pos, q) as GameObject;
+		prefabInstance.name		= prefabName;
 
 		BattleDebug.Log("success to instanciat " + prefabName + ".", 1);
 
 		string	buildingType = ServiceLocator<WebApiClient>.Instance.BuildingTypeId;
 		// For this building type the cannon body gets an alternate texture and the next
 		// damage-number spawns are set to swap icon meshes.
-		if ("building200_800_01_01_1_1" == buildingType && "btl_Taihou_L_001" == go.name) {
-			GameObject	bodyA = go.transform.FindChild("btl_Taihou_L_001_A").FindChild("btl_Taihou_L_001_fbx").gameObject;
+		if ("building200_800_01_01_1_1" == buildingType && "btl_Taihou_L_001" == prefabInstance.name) {
+			GameObject	bodyA = prefabInstance.transform.FindChild("btl_Taihou_L_001_A").FindChild("btl_Taihou_L_001_fbx").gameObject;
 			if (null != bodyA) {
 				var mat = SceneResources.load<Texture2D>("btl_tex_Taihou_02");
 				if(null != mat) {
@@ -121,7 +121,7 @@ public class BattlePrefabManager : MonoBehaviour{
 			}
 		}
 		if( prefabName == "btl_Damage_Num_001" && MeshSIcon.none != IconStatus){
-			GameObject IconObject = go.transform.FindChild("btl_Damage_Root").gameObject;
+			GameObject IconObject = prefabInstance.transform.FindChild("btl_Damage_Root").gameObject;
 			if( null != IconObject ){
 				var loadmesh = (IconObject.transform.FindChild(meshName)).GetComponent<MeshFilter>();
 				var invmesh = (IconObject.transform.FindChild("btl_Damage_02")).GetComponent<MeshFilter>();
@@ -132,6 +132,6 @@ public class BattlePrefabManager : MonoBehaviour{
 				meshName    = "btl_Damage_02";
 			}
 		}
-		return go;
+		return prefabInstance;
 	}
 }
