@@ -106,19 +106,19 @@ public class BattleFixedString : MonoBehaviour
 
 		// Only the first min(chars, length) glyphs are drawn. When inverseDirect is set, chars[0]
 		// shows the last character of the string.
-		int langth = chars.Count < str.Length ? chars.Count : str.Length;
-		for(int i=0; i<langth; i++ ) // 16 45 025 250 2500 25000 250000 2500000 25000000
+		int drawCount = chars.Count < str.Length ? chars.Count : str.Length;
+		for(int i=0; i<drawCount; i++ ) // 16 45 025 250 2500 25000 250000 2500000 25000000
 		{	// 文字数分回して描画->逆順にして前回の描画を後の文字で消す
-			int idx = inverseDirect ? langth -i -1 : i;
-			string char4 = str.Substring( idx , 1 ); // (最大)4文字とって、その中から最後の要素取り出し
-			chars[i].change( char4 );
+			int idx = inverseDirect ? drawCount -i -1 : i;
+			string character = str.Substring( idx , 1 ); // (最大)4文字とって、その中から最後の要素取り出し
+			chars[i].change( character );
 			chars[i].setVisibility(true); 
 		}
 
 		// Surplus chars are hidden. When the string is longer than the number of chars, surplusCount is
 		// negative and the loop does not run.
 		var surplusCount = chars.Count - str.Length;
-		for(int i=langth; i<langth +surplusCount; i++ ){
+		for(int i=drawCount; i<drawCount +surplusCount; i++ ){
 			chars[i].setVisibility(false); // 最大1文字分非表示にして始める
 		}
 
