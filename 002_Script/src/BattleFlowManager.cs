@@ -660,12 +660,12 @@ public class BattleFlowManager : MonoBehaviour
     {
         if (env != null && env.dumpEvents)
         {
-            string s = string.Empty;
+            string eventDump = string.Empty;
             for (int i = outputEvents.Count-1; i >= 0; i--)
             {
-                s += outputEvents[i] + "\n";
+                eventDump += outputEvents[i] + "\n";
             }
-            GUI.TextArea(new Rect(600, 60, 300, 500), s);
+            GUI.TextArea(new Rect(600, 60, 300, 500), eventDump);
         }
     }
     // Use this for initialization

@@ -752,20 +752,20 @@ public partial class BattleLogManager
 		// With no stored feed this returns a one-element array whose only element is null, not an
 		// empty array, so callers always get at least one slot.
 		if ( logFromServer == null ) return new string[1];
-		string str = MiniJSON.JsonEncode( logFromServer );
+		string encodedLog = MiniJSON.JsonEncode( logFromServer );
 		const int rowEachElement = 10000;
 		// Splits the encoded log into chunks of 10000 characters, with the last chunk holding the
 		// remainder. For example, a 25000-character string gives 25000 / 10000 + 1 = 3 chunks of
 		// 10000, 10000 and 5000 characters. A length that is an exact multiple, such as 20000,
 		// still gives 3 chunks, the last one an empty string.
-		int elementNum = ( str.Length / rowEachElement ) + 1;
+		int elementNum = ( encodedLog.Length / rowEachElement ) + 1;
 		string[] logs = new string[ elementNum ];
 
 		for ( int i=0; i<elementNum; i++ ) {
 			if ( i+1 < elementNum ) {
-				logs[ i ] = str.Substring( i * rowEachElement, rowEachElement );
+				logs[ i ] = encodedLog.Substring( i * rowEachElement, rowEachElement );
 			} else {
-				logs[ i ] = str.Substring( i * rowEachElement );
+				logs[ i ] = encodedLog.Substring( i * rowEachElement );
 			}
 		}
 		return logs;

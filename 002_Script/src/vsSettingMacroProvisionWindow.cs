@@ -69,11 +69,11 @@ public class vsSettingMacroProvisionWindow : WindowBase
 	private void OnGUI()
 	{
 		Vector2 pos = sysfontInput2_.GUISysfont();
-		float b = ServiceLocator<Configs>.Instance.ScreenBias;
+		float screenBias = ServiceLocator<Configs>.Instance.ScreenBias;
 		// Shifts the field by half the size gained from ScreenBias; for example, bias 1.5 with
 		// width 240 moves it by 60.
-		pos.x += (inputRect_.width * b - inputRect_.width) * 0.5f;
-		pos.y += (inputRect_.height * b - inputRect_.height) * 0.5f - 9f;
+		pos.x += (inputRect_.width * screenBias - inputRect_.width) * 0.5f;
+		pos.y += (inputRect_.height * screenBias - inputRect_.height) * 0.5f - 9f;
 		Vector2 wordpos = sysfontWord_.GUISysfont();
 		Rect rect = new Rect(pos.x, pos.y, inputRect_.width, inputRect_.height);
 		Rect wordrect = new Rect(wordpos.x, wordpos.y, wordRect_.width, wordRect_.height);
