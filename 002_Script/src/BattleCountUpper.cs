@@ -83,17 +83,17 @@ public class BattleCountUpper : MonoBehaviour
         }
 
         curVal += addVal;
-        long outputText = curVal;
+        long outputVal = curVal;
         string textSuffix =string.Empty;
 
         //桁溢れ対応
-        if(outputText >= text.Threshold*10)
+        if(outputVal >= text.Threshold*10)
         {
-            outputText /= text.Threshold;
+            outputVal /= text.Threshold;
             textSuffix = "A";
         }
 
-        text.changeStr(String.Format(format, outputText) + textSuffix);
+        text.changeStr(String.Format(format, outputVal) + textSuffix);
 
         if (addVal > 0)
         {
