@@ -184,19 +184,19 @@ public class EffectiveAnimation : MonoBehaviour {
 		iTween.Stop( gameObject, "MoveTo" );
 		targetPosition_ = goal;
 		// The loop never finishes, so oncomplete is not set. Only a stop call or a slide ends it.
-		Hashtable	hashTable	= iTween.Hash( "y", targetPosition_.y, "easetype", iTween.EaseType.linear, "looptype", iTween.LoopType.pingPong, "time", sec );
+		Hashtable	tweenArgs	= iTween.Hash( "y", targetPosition_.y, "easetype", iTween.EaseType.linear, "looptype", iTween.LoopType.pingPong, "time", sec );
 		// Each bob starts from the rest position so the loop goes between orignalPosition_.y and
 		// goal.y.
 		gameObject.transform.position	= orignalPosition_;
-		iTween.MoveTo( gameObject, hashTable );
+		iTween.MoveTo( gameObject, tweenArgs );
 	}
 	//**************************************************************************
 	public	void playShake( float sec ) {
 		iTween.Stop( gameObject, "ShakePosition" );
 		// This shakes by up to 75 units on each of x and y. No completion snap follows, so iTween
 		// restores the position itself.
-		Hashtable	hashTable	= iTween.Hash( "x", 75f, "y", 75f, "time", sec );
-		iTween.ShakePosition( gameObject, hashTable );
+		Hashtable	tweenArgs	= iTween.Hash( "x", 75f, "y", 75f, "time", sec );
+		iTween.ShakePosition( gameObject, tweenArgs );
 	}
 
 	//**************************************************************************
@@ -206,10 +206,10 @@ public class EffectiveAnimation : MonoBehaviour {
 		iTween.Stop(gameObject, "MoveTo");
 		targetPosition_ = goal;
 		// The object is moved onto the target at the end of the tween.
-		Hashtable hashTable = iTween.Hash("x", targetPosition_.x, "y", targetPosition_.y, "time", sec, "easetype", eraseType, "oncomplete", "onComplite");
+		Hashtable tweenArgs = iTween.Hash("x", targetPosition_.x, "y", targetPosition_.y, "time", sec, "easetype", eraseType, "oncomplete", "onComplite");
 		// The object is placed at the start point before the tween reads the current position.
 		gameObject.transform.position = start;
-		iTween.MoveTo(gameObject, hashTable);
+		iTween.MoveTo(gameObject, tweenArgs);
 	}
 
 	//**************************************************************************
@@ -271,8 +271,8 @@ public class EffectiveAnimation : MonoBehaviour {
 	private	void playFadeAlpha( float target, float sec ) {
 		// Only the alpha is tweened. The r, g and b channels are left as the material has them.
 		iTween.Stop( gameObject, "ColorTo" );
-		Hashtable hashTable = iTween.Hash( "a", target, "time", sec, "oncomplete", "onComplite" );
-		iTween.ColorTo( gameObject, hashTable );
+		Hashtable tweenArgs = iTween.Hash( "a", target, "time", sec, "oncomplete", "onComplite" );
+		iTween.ColorTo( gameObject, tweenArgs );
 	}
 	
 	// グレー出力
@@ -324,8 +324,8 @@ public class EffectiveAnimation : MonoBehaviour {
 	private	void playFadeColor( Color color, float sec ) {
 		iTween.Stop( gameObject, "ColorTo" );
 		// This tweens the _Color property on the material, with alpha left unchanged.
-		Hashtable hashTable = iTween.Hash( "r", color.r, "g", color.g, "b", color.b, "time", sec, "NamedColorValue", "_Color", "oncomplete", "onComplite" );
-		iTween.ColorTo( gameObject, hashTable );
+		Hashtable tweenArgs = iTween.Hash( "r", color.r, "g", color.g, "b", color.b, "time", sec, "NamedColorValue", "_Color", "oncomplete", "onComplite" );
+		iTween.ColorTo( gameObject, tweenArgs );
 	}
 
 	//**************************************************************************
