@@ -79,22 +79,22 @@ public class BattleEventListBase {
             // Two sides by five card orders, every counter starting at 0; both constructors must
             // build the same shape or getCurVoiceId indexes out of range.
             for (int i = 0; i < 2; ++i) {
-                List<int> v = new List<int>();
+                List<int> sideVoices = new List<int>();
                 for (int j = 0; j < 5; ++j) {
-                    v.Add(0);
+                    sideVoices.Add(0);
                 }
-                curVoice.Add(v);
+                curVoice.Add(sideVoices);
             }
         }
         public Info(bool isBoss, BattleLogManager logManager) {
             this.isBoss = isBoss;
             this.logManager = logManager;
             for (int i = 0; i < 2; ++i) {
-                List<int> v = new List<int>();
+                List<int> sideVoices = new List<int>();
                 for (int j = 0; j < 5; ++j) {
-                    v.Add(0);
+                    sideVoices.Add(0);
                 }
-                curVoice.Add(v);
+                curVoice.Add(sideVoices);
             }
         }
         private string convHeikaStrToInitial(string troopStr){
