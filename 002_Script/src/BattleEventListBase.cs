@@ -378,16 +378,16 @@ public class BattleEventListBase {
             if(gaugeManagerObject == null) { 
                 return false; 
             }
-            BattleHPGaugeManager m = gaugeManagerObject.GetComponent<BattleHPGaugeManager>();
+            BattleHPGaugeManager gaugeManager = gaugeManagerObject.GetComponent<BattleHPGaugeManager>();
             if(flag == Flag.toMax) {
-                m.setHP(target, m.getMaxHP(target));
+                gaugeManager.setHP(target, gaugeManager.getMaxHP(target));
             }else{                    
                 // -1 means keep the current maximum; set the maximum before HP so the new HP is
                 // measured against it.
                 if(maxHp != -1) {
-                    m.setMaxHP(target, maxHp);
+                    gaugeManager.setMaxHP(target, maxHp);
                 }
-                m.setHP(target, hp);
+                gaugeManager.setHP(target, hp);
             }
             return true;
         }
@@ -408,8 +408,8 @@ public class BattleEventListBase {
             if(gaugeManagerObject == null) {
                 return false;
             }
-            BattleHPGaugeManager m = gaugeManagerObject.GetComponent<BattleHPGaugeManager>();
-            m.setColor(target, color);
+            BattleHPGaugeManager gaugeManager = gaugeManagerObject.GetComponent<BattleHPGaugeManager>();
+            gaugeManager.setColor(target, color);
             return true;
         }
     }   
@@ -628,14 +628,14 @@ public class BattleEventListBase {
         }
 
         private int moveRightOfUse(GameObject claimedObject) {
-            GameObject m = GameObject.Find("RightOfUseManager");
-            if(m == null) {
+            GameObject rightOfUseObject = GameObject.Find("RightOfUseManager");
+            if(rightOfUseObject == null) {
                 // Created on first use so the right-of-use counter lives for the whole scene.
-                m = new GameObject("RightOfUseManager");
-                m.AddComponent<BattleRightOfUseManager>();
+                rightOfUseObject = new GameObject("RightOfUseManager");
+                rightOfUseObject.AddComponent<BattleRightOfUseManager>();
             }
 
-            BattleRightOfUseManager mgr = m.GetComponent<BattleRightOfUseManager>();
+            BattleRightOfUseManager mgr = rightOfUseObject.GetComponent<BattleRightOfUseManager>();
             if(mgr != null) {
                 return mgr.getRightOfUse(claimedObject.name);
             }
@@ -667,9 +667,9 @@ public class BattleEventListBase {
 
         protected override bool innerExecute() {
             GameObject env = GameObject.Find("BattleEnvironment");
-            var m = env.GetComponent<BattleEnvironment>();
+            var environment = env.GetComponent<BattleEnvironment>();
             // With sound off the task finishes without touching the music.
-            if(m.soundOff) { return true; }
+            if(environment.soundOff) { return true; }
 
             String sound = "music_versus";
             // Category checks come first, so a boss battle inside these categories still gets the
@@ -722,8 +722,8 @@ public class BattleEventListBase {
             return true;
         }
 
-        int convOrder(string s){
-            Dictionary<string, int> m = new Dictionary<string, int>{
+        int convOrder(string position){
+            Dictionary<string, int> orderByPosition = new Dictionary<string, int>{
                 {"1st",  0},
                 {"2nd",  1},
                 {"3rd",  2},
@@ -731,8 +731,8 @@ public class BattleEventListBase {
                 {"5th",  4}
             };
             // Unknown position strings fall back to the first slot, 0.
-            if(!m.ContainsKey(s)){ return 0; }
-            return m[s];
+            if(!orderByPosition.ContainsKey(position)){ return 0; }
+            return orderByPosition[position];
         }
 
     }// end ShowStaticParamIcon class
