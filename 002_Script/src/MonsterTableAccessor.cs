@@ -273,9 +273,7 @@ public class MonsterTableAccessor {
 			return string.Empty;
 		}
 		
-		string imageName = tableAccessor.getImageName(key, grade, imageType);
-		
-		return imageName;
+		return tableAccessor.getImageName(key, grade, imageType);
 	}
 	
 	/// <summary>
