@@ -123,7 +123,7 @@ public class vsSetting : UnityEngine.MonoBehaviour {
         ServiceLocator<RpcQueue>.Instance.reliable(delegate(object sender) {
             WebApiClient client = (WebApiClient)sender;
             client.getDeckBonus(delegate(object result) {
-                HashAccessor h = new HashAccessor((System.Collections.Hashtable)result);
+                HashAccessor bonusAccessor = new HashAccessor((System.Collections.Hashtable)result);
                 UnityEngine.GameObject original = SceneResources.load<UnityEngine.GameObject>("bonusIcon_sp");
                 UnityEngine.GameObject bonusIcon = (UnityEngine.GameObject)UnityEngine.Object.Instantiate(original, new UnityEngine.Vector3(-330f, 280f, -1f), UnityEngine.Quaternion.identity);
                 Configs.LayoutType layout = ServiceLocator<Configs>.Instance.Layout;
@@ -143,12 +143,12 @@ public class vsSetting : UnityEngine.MonoBehaviour {
                     child.RayCamera = cam;
                 }, true);
                 bonusIcon.GetComponent<DeckBonusIcon>().setUp(result);
-                System.Collections.Hashtable hash = h.getHash("deck");
+                System.Collections.Hashtable decksHash = bonusAccessor.getHash("deck");
                 this.deckBonus_ = new System.Collections.Generic.Dictionary<string, System.Collections.Hashtable>();
                 // Flattens deck, then slot, into slot id to bonus table. Slots with the id "empty"
                 // and slots with no bonus entries are skipped. Dictionary.Add throws if the same
                 // id appears in two slots.
-                foreach (System.Collections.DictionaryEntry deckEntry in hash)
+                foreach (System.Collections.DictionaryEntry deckEntry in decksHash)
                 {
                     System.Collections.Hashtable deckHash = (System.Collections.Hashtable)deckEntry.Value;
                     foreach (System.Collections.DictionaryEntry slotEntry in deckHash)
@@ -177,11 +177,11 @@ public class vsSetting : UnityEngine.MonoBehaviour {
         ServiceLocator<RpcQueue>.Instance.reliable(delegate(object sender) {
             WebApiClient client = (WebApiClient)sender;
             client.getFriends("ok", delegate(object result) {
-                System.Collections.Hashtable hash = (System.Collections.Hashtable)result;
+                System.Collections.Hashtable friendsHash = (System.Collections.Hashtable)result;
                 this.friendIdList_ = new System.Collections.Generic.List<string>();
-                foreach (System.Collections.DictionaryEntry item in hash)
+                foreach (System.Collections.DictionaryEntry friendEntry in friendsHash)
                 {
-                    this.friendIdList_.Add(item.Key.ToString());
+                    this.friendIdList_.Add(friendEntry.Key.ToString());
                 }
                 this.listUpdate();
             });
@@ -1081,10 +1081,10 @@ public class vsSetting : UnityEngine.MonoBehaviour {
         ServiceLocator<RpcQueue>.Instance.reliable(delegate(object sender) {
             WebApiClient client = (WebApiClient)sender;
             client.getDeckBonus(delegate(object result) {
-                HashAccessor h = new HashAccessor((System.Collections.Hashtable)result);
-                System.Collections.Hashtable hash = h.getHash("deck");
+                HashAccessor bonusAccessor = new HashAccessor((System.Collections.Hashtable)result);
+                System.Collections.Hashtable decksHash = bonusAccessor.getHash("deck");
                 this.deckBonus_ = new System.Collections.Generic.Dictionary<string, System.Collections.Hashtable>();
-                foreach (System.Collections.DictionaryEntry deckEntry in hash)
+                foreach (System.Collections.DictionaryEntry deckEntry in decksHash)
                 {
                     System.Collections.Hashtable deckHash = (System.Collections.Hashtable)deckEntry.Value;
                     foreach (System.Collections.DictionaryEntry slotEntry in deckHash)
