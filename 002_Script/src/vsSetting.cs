@@ -373,22 +373,22 @@ public class vsSetting : UnityEngine.MonoBehaviour {
         if (datas.Count <= count) {
             return datas;
         }
-        System.Collections.Generic.List<AdversaryData> list;
+        System.Collections.Generic.List<AdversaryData> rotationWindow;
         // Strict less-than sends an exact fit to the end into the wrap branch. With 10 entries,
         // index 5 and count 5, the tail gives 5 entries, count becomes 0, an empty range is
         // appended and index ends at 0.
         if (this.index + count < datas.Count) {
-            list = datas.GetRange(this.index, count);
+            rotationWindow = datas.GetRange(this.index, count);
         } else {
-            list = datas.GetRange(this.index, datas.Count - this.index);
+            rotationWindow = datas.GetRange(this.index, datas.Count - this.index);
             // count is reused as the number still needed from the head, so the later index +=
             // count lands just past the wrapped part.
-            count -= list.Count;
+            count -= rotationWindow.Count;
             this.index = 0;
-            list.AddRange(datas.GetRange(0, count));
+            rotationWindow.AddRange(datas.GetRange(0, count));
         }
         this.index += count;
-        return list;
+        return rotationWindow;
     }
     
     /// <summary>
@@ -755,10 +755,10 @@ public class vsSetting : UnityEngine.MonoBehaviour {
     /// Only one sub panel may exist at a time. Returns false without taking ownership when one is
     /// already open.
     /// </summary>
-    public bool reqSubPanel(UnityEngine.GameObject gm, UnityEngine.MonoBehaviour returnScriptWithMethodToInvoke, string returnMethodToInvoke, UnityEngine.Camera camera = null) {
+    public bool reqSubPanel(UnityEngine.GameObject panel, UnityEngine.MonoBehaviour returnScriptWithMethodToInvoke, string returnMethodToInvoke, UnityEngine.Camera camera = null) {
         bool result;
         if (this.subpanel_ == null) {
-            this.subpanel_ = new MakeMiscComponent.SubPanel(gm, returnScriptWithMethodToInvoke, returnMethodToInvoke, camera);
+            this.subpanel_ = new MakeMiscComponent.SubPanel(panel, returnScriptWithMethodToInvoke, returnMethodToInvoke, camera);
             result = true;
         } else {
             result = false;
