@@ -124,8 +124,8 @@ public class vsSetting : UnityEngine.MonoBehaviour {
             WebApiClient client = (WebApiClient)sender;
             client.getDeckBonus(delegate(object result) {
                 HashAccessor bonusAccessor = new HashAccessor((System.Collections.Hashtable)result);
-                UnityEngine.GameObject original = SceneResources.load<UnityEngine.GameObject>("bonusIcon_sp");
-                UnityEngine.GameObject bonusIcon = (UnityEngine.GameObject)UnityEngine.Object.Instantiate(original, new UnityEngine.Vector3(-330f, 280f, -1f), UnityEngine.Quaternion.identity);
+                UnityEngine.GameObject bonusIconPrefab = SceneResources.load<UnityEngine.GameObject>("bonusIcon_sp");
+                UnityEngine.GameObject bonusIcon = (UnityEngine.GameObject)UnityEngine.Object.Instantiate(bonusIconPrefab, new UnityEngine.Vector3(-330f, 280f, -1f), UnityEngine.Quaternion.identity);
                 Configs.LayoutType layout = ServiceLocator<Configs>.Instance.Layout;
                 // The icon and its label get separate offsets for the Low layout and for every
                 // other layout.
@@ -409,9 +409,9 @@ public class vsSetting : UnityEngine.MonoBehaviour {
             }
             AutoSpriteBase autoSpriteBase = adversaryFrame.GetComponent<AutoSpriteBase>();
             autoSpriteBase.Setup(301f, 68f);
-            UnityEngine.GameObject original = SceneResources.load<UnityEngine.GameObject>("adversaryListObjSp");
+            UnityEngine.GameObject adversaryRowPrefab = SceneResources.load<UnityEngine.GameObject>("adversaryListObjSp");
             for (int i = 0; i < this.adversaryCount; i++) {
-                UnityEngine.GameObject adversaryRow = (UnityEngine.GameObject)UnityEngine.Object.Instantiate(original);
+                UnityEngine.GameObject adversaryRow = (UnityEngine.GameObject)UnityEngine.Object.Instantiate(adversaryRowPrefab);
                 this.adversaryObjs_.Add(adversaryRow.GetComponent<AdversaryListObj>());
                 adversaryRow.transform.parent = this.listRoot_;
                 // Rows are stacked downwards, 69 units apart. Row 3 sits at y = -207 relative to
@@ -1047,8 +1047,8 @@ public class vsSetting : UnityEngine.MonoBehaviour {
         if (ServiceLocator<Configs>.Instance.IsDebugMode) {
             UnityEngine.Debug.Log("skipBattle:effect start");
         }
-        UnityEngine.GameObject eff_ = (UnityEngine.GameObject)UnityEngine.Object.Instantiate(this.effResource);
-        MakeMiscComponent.SetRecursiveDelegate<UnityEngine.Transform>(eff_.transform, delegate(UnityEngine.Transform child) {
+        UnityEngine.GameObject effect = (UnityEngine.GameObject)UnityEngine.Object.Instantiate(this.effResource);
+        MakeMiscComponent.SetRecursiveDelegate<UnityEngine.Transform>(effect.transform, delegate(UnityEngine.Transform child) {
             child.gameObject.AddComponent<ParticleScaling>();
             // Every child needs a renderer, because it is read without a check. Alpha Blended
             // materials keep their blend mode and all other shaders become additive, so the
@@ -1061,9 +1061,9 @@ public class vsSetting : UnityEngine.MonoBehaviour {
         }, true);
         // The effect is scaled to fill the screen on both axes and left unscaled in depth.
         float efscale = MakeMiscComponent.biasFullScreenSize();
-        eff_.transform.localScale = new UnityEngine.Vector3(efscale, efscale, 1f);
+        effect.transform.localScale = new UnityEngine.Vector3(efscale, efscale, 1f);
         yield return new UnityEngine.WaitForSeconds(1.25f);
-        UnityEngine.Object.Destroy(eff_);
+        UnityEngine.Object.Destroy(effect);
         if (ServiceLocator<Configs>.Instance.IsDebugMode) {
             UnityEngine.Debug.Log("skipBattle:effect finidh");
         }
