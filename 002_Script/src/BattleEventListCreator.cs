@@ -35,7 +35,7 @@ public class BattleEventListCreator
 	public virtual List<BattleFlowList.Clips> create()
 	{
 		// Always returns a list, never null; for any version other than 1 it stays empty.
-		var ret = new List<BattleFlowList.Clips>();
+		var clips = new List<BattleFlowList.Clips>();
 
 		// Only log output version 1 is turned into clips; other version values produce no events.
 		if ( version == 1 )
@@ -52,14 +52,14 @@ public class BattleEventListCreator
 				BattleEventListBase.Info info =
 					new BattleEventListBase.Info( true, logManager);
 				BattleEventListEntry entry = new BattleEventListEntry();
-				result = entry.create( msgEnum, info, ref ret );
+				result = entry.create( msgEnum, info, ref clips );
 			}
 			else
 			{
 				BattleEventListBase.Info info =
 					new BattleEventListBase.Info( false, logManager);
 				BattleEventListEntry entry = new BattleEventListEntry();
-				result = entry.create( msgEnum, info, ref ret );
+				result = entry.create( msgEnum, info, ref clips );
 			}
 			// The result string from the entry is only logged; it does not change what is
 			// returned.
@@ -67,6 +67,6 @@ public class BattleEventListCreator
 				10 );
 		}
 		
-		return ret;
+		return clips;
 	}
 }

@@ -284,13 +284,13 @@ public class BattleEventList_RoundTactics : BattleEventListBase
 				return false;
 			}
 
-			var tobj = card.transform.FindChild("btl_eff_Tactic_Name_001");
-			if (tobj == null)
+			var nameTransform = card.transform.FindChild("btl_eff_Tactic_Name_001");
+			if (nameTransform == null)
 			{
 				return false;
 			}
 
-			GameObject tgtObj = tobj.gameObject;
+			GameObject tgtObj = nameTransform.gameObject;
 			bt.requestTexture(BattleFixedTables.getTacticsCardName(names[0]), (Texture tex) => // 作戦名＋登場回数のテクスチャのみ取得して張り付ける
 			{
 				// The texture arrives asynchronously, so the name object may have been destroyed
