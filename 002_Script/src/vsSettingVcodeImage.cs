@@ -60,8 +60,8 @@ public class vsSettingVcodeImage : MonoBehaviour
 				}
 				// The value comes URL-escaped and must be unescaped before Base64 decoding.
 				string UnESCimage = WWW.UnEscapeURL(VCodeImage);
-				byte[] b = System.Convert.FromBase64String(FixBase64ForImage(UnESCimage));
-				texture.LoadImage(b);
+				byte[] imageBytes = System.Convert.FromBase64String(FixBase64ForImage(UnESCimage));
+				texture.LoadImage(imageBytes);
 				
 				setImage2Sprite(texture);
 			});
@@ -71,15 +71,15 @@ public class vsSettingVcodeImage : MonoBehaviour
 	private void setImage2Sprite(Texture texture)
 	{
 		SimpleSprite ss = sprite_;
-		MeshRenderer renderer_ = ss.gameObject.GetComponent<MeshRenderer>();
-		if (null == renderer_)
+		MeshRenderer spriteRenderer = ss.gameObject.GetComponent<MeshRenderer>();
+		if (null == spriteRenderer)
 			return;
 		Material newmat = new Material(Shader.Find("Diffuse"));
 		newmat.name = "vCodeImg";
-		renderer_.material = newmat;
+		spriteRenderer.material = newmat;
 		newmat.SetTexture("_MainTex", texture);
 		newmat.SetColor("_Color", Color.white);
-		renderer_.sharedMaterial = newmat;
+		spriteRenderer.sharedMaterial = newmat;
 
 		Vector2 textureSize = Vector2.zero;
 		// A size configured on the sprite takes precedence over the texture's own size.
@@ -120,7 +120,7 @@ public class vsSettingVcodeImage : MonoBehaviour
 			pixelDimensions.y = height;
 		}
 
-		ss.Setup(width, height, lowerLeftPixel, pixelDimensions, renderer_.material);
+		ss.Setup(width, height, lowerLeftPixel, pixelDimensions, spriteRenderer.material);
 		ss.CalcSize();
 		ss.enabled = true;
 	}
