@@ -50,13 +50,13 @@ public class BattleProgressController : MonoBehaviour
 		// bar value is not updated here.
 		if(null == emptyProgressBar_)
 		{
-			AutoSprite autoSprite_ = GetComponentInChildren<AutoSprite>();
-			if(null == autoSprite_)
+			AutoSprite emptyBarSprite = GetComponentInChildren<AutoSprite>();
+			if(null == emptyBarSprite)
 			{
 				return;
 			}
 
-			emptyProgressBar_ = autoSprite_.gameObject;
+			emptyProgressBar_ = emptyBarSprite.gameObject;
 			emptyProgressBar_.SetActiveRecursively(false);
 		}
 		
