@@ -64,11 +64,11 @@ public class BattleResourceLoader {
 	/// Forces the file path for this one load and restores the previous mode afterwards.
 	/// </summary>
 	public static GameObject loadPrefabFromFile(string fileName) {
-		bool	push = bUseAssetBandle;
+		bool	savedUseAssetBandle = bUseAssetBandle;
 		bUseAssetBandle = false;
-		GameObject	ret = load<GameObject>(fileName, ".prefab");
-		bUseAssetBandle = push;
-		return ret;
+		GameObject	prefab = load<GameObject>(fileName, ".prefab");
+		bUseAssetBandle = savedUseAssetBandle;
+		return prefab;
 	}
 
 }

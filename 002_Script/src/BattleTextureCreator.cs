@@ -69,9 +69,9 @@ public class BattleTextureCreator
 																if      (sizeType == "_3_01") cardSizeType = "card2d_bustup";
 																else if (sizeType == "_1_02") cardSizeType = "reincarnationRenderTexS";
 
-																GameObject original = SceneResources.load<GameObject>( cardSizeType );
+																GameObject cardPrefab = SceneResources.load<GameObject>( cardSizeType );
 
-																GameObject posObj = (GameObject)GameObject.Instantiate( original,
+																GameObject posObj = (GameObject)GameObject.Instantiate( cardPrefab,
 																	new Vector3( -texSizeW/2, texSizeH/2, 0 ), Quaternion.identity );
 
 																if ( posObj == null ) {
@@ -132,8 +132,8 @@ public class BattleTextureCreator
 															string cardSizeType = "card2d_deck";
 															if      ( sizeType == "_3_01" ) cardSizeType = "card2d_bustup";
 
-															GameObject original = SceneResources.load<GameObject>( cardSizeType );
-															GameObject posObj = (GameObject)GameObject.Instantiate( original,
+															GameObject cardPrefab = SceneResources.load<GameObject>( cardSizeType );
+															GameObject posObj = (GameObject)GameObject.Instantiate( cardPrefab,
 																new Vector3( -texSize/2, texSize/2, 0 ), Quaternion.identity );
 															if ( posObj == null ){
 																BattleDebug.Log( cardSizeType + " is not found in hierarchy." );

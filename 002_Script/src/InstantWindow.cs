@@ -30,14 +30,14 @@ public class InstantWindow : WindowBase
 	
 	public override bool setup( WindowController.WindowParameter winParam )
 	{
-		string	str			= winParam.id;
+		string	messageIdOrText			= winParam.id;
 
 		// With no hash, id is a message-table key. With a hash, id is shown as literal text.
 		if ( null == winParam.hash )
 		{
-			message_g.Text	= Singleton< MessageTableAccessor >.Instance.getMessage( str );
+			message_g.Text	= Singleton< MessageTableAccessor >.Instance.getMessage( messageIdOrText );
 		}else{
-			message_g.Text	= str;
+			message_g.Text	= messageIdOrText;
 		}
 
 		setMaskCollisionCallback( new WindowMaskPanel.MaskCollisionCallback( onClose ) );
