@@ -94,8 +94,8 @@ public class BattleManager
         {
             BattleDebug.Log("Start InitializeBattleLog.");
 
-            GameObject sceGo = GameObject.Find("BattleEnvironment");
-            BattleEnvironment environment = sceGo.GetComponent<BattleEnvironment>();
+            GameObject envObject = GameObject.Find("BattleEnvironment");
+            BattleEnvironment environment = envObject.GetComponent<BattleEnvironment>();
 
             // "戦闘ログ作成中"マーク
             this.manager.logManager.tellBattleProccess( this );

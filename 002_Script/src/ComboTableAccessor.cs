@@ -20,41 +20,41 @@ public class ComboTableAccessor : TableAccessorCore
     // コンボ名を取得
     public string getName( string key )
     {
-        Hashtable returnValue = @get(key);
-        if (returnValue == null) {
+        Hashtable row = @get(key);
+        if (row == null) {
             return string.Empty;
         }
-        return returnValue["name"].ToString();
+        return row["name"].ToString();
     }
 
     public string getMainCharacterCode( string key )
     {
-        Hashtable returnValue = @get(key);
-        if (returnValue == null) {
+        Hashtable row = @get(key);
+        if (row == null) {
             return string.Empty;
         }
         // The column name "mainCcharacterCode" is spelled this way and must match the JSON key
         // exactly.
-        return returnValue["mainCcharacterCode"].ToString();
+        return row["mainCcharacterCode"].ToString();
     }
 
     public ArrayList getSubCharacterCode(string key)
     {
-        Hashtable returnValue = @get(key);
-        if (returnValue == null) {
+        Hashtable row = @get(key);
+        if (row == null) {
             // A missing row gives a new empty list, but a missing column gives null.
             return new ArrayList();
         }
-        return (ArrayList)returnValue["subCharacterCodes"];
+        return (ArrayList)row["subCharacterCodes"];
     }
 
     // コンボ詳細
     public string getDesc( string key )
     {
-        Hashtable returnValue = @get(key);
-        if (returnValue == null) {
+        Hashtable row = @get(key);
+        if (row == null) {
             return string.Empty;
         }
-        return returnValue["desc"].ToString();
+        return row["desc"].ToString();
     }
 }
