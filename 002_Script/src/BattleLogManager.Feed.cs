@@ -902,11 +902,11 @@ public partial class BattleLogManager
 
 			string[] keyNames = new string[ 4 ] { "gold", "food", "iron", "wood" };
 			foreach ( string name in keyNames ) {
-				Hashtable one = HashAccessFuncs.getHash( hash, name );
-				if ( one != null && one.Count > 0 ) {
+				Hashtable resourceHash = HashAccessFuncs.getHash( hash, name );
+				if ( resourceHash != null && resourceHash.Count > 0 ) {
 					Amount amount = new Amount();
-					amount.amount = HashAccessFuncs.getInt( one, "amount" );
-					amount.maxAmount = HashAccessFuncs.getInt( one, "maxAmount" );
+					amount.amount = HashAccessFuncs.getInt( resourceHash, "amount" );
+					amount.maxAmount = HashAccessFuncs.getInt( resourceHash, "maxAmount" );
 					amounts.Add( name, amount );
 				}
 			}
