@@ -287,7 +287,7 @@ public class BattleFullTest
 		Hashtable paramDef = createWork(9999,9999,9999);
 		Hashtable paramPower = createWork(atk,1345,1250);
 		
-		Hashtable roun;
+		Hashtable roundDamage;
 		{
 			Hashtable data_round = new Hashtable();
 			data_round.Add("1st",324);
@@ -295,7 +295,7 @@ public class BattleFullTest
 			data_round.Add("3rd",631);
 			data_round.Add("4th",687);
 			data_round.Add("5th",1539);
-			roun = data_round;
+			roundDamage = data_round;
 		}
 		
 		Hashtable position;
@@ -331,7 +331,7 @@ public class BattleFullTest
 			data_result.Add("maxParamParson",paramPower);
 			data_result.Add("maxDamage",atk);
 			data_result.Add("totalDamage",def);
-			data_result.Add("roundDamage",roun);
+			data_result.Add("roundDamage",roundDamage);
 			data_result.Add("skillCount",0);
 			data_result.Add("comboCount",0);
 			// target 0 reads attacker character ids from the settings, and any other value reads
