@@ -9,7 +9,7 @@ public class BattleBonusBlinker : MonoBehaviour
     private State state;
     private int cur = 0;
     private PackedSprite target;
-    private List<string> list = new List<string>();
+    private List<string> animNames = new List<string>();
 
     private float interval = 1f;
     private float waitInterval = 0.3f;
@@ -20,16 +20,16 @@ public class BattleBonusBlinker : MonoBehaviour
         target = gameObject.GetComponent<PackedSprite>();
         // With no sprite or no names the component stays idle, so addAnimName must run before
         // Start.
-        if (target == null || list.Count == 0)
+        if (target == null || animNames.Count == 0)
         {
             state = noTarget;
             return;
         }
 
-        if (list.Count == 1)
+        if (animNames.Count == 1)
         {
             // A single name is shown permanently without blinking.
-            target.DoAnim(list[0]); //常時表示
+            target.DoAnim(animNames[0]); //常時表示
             state = noTarget;
             return;
         }
@@ -49,7 +49,7 @@ public class BattleBonusBlinker : MonoBehaviour
 
     void setAnim()
     {
-        target.DoAnim(list[cur]);
+        target.DoAnim(animNames[cur]);
         state = show;
         // Each animation shows for interval (1 s), hides for waitInterval (0.3 s), then moves to
         // the next one.
@@ -75,7 +75,7 @@ public class BattleBonusBlinker : MonoBehaviour
         {
             elapsed = 0f;
             // Cycles back, e.g. with 3 names: 0,1,2,0.
-            cur = (cur + 1) % list.Count;
+            cur = (cur + 1) % animNames.Count;
            setAnim();
            target.gameObject.renderer.enabled = true;
         }
@@ -83,6 +83,6 @@ public class BattleBonusBlinker : MonoBehaviour
 
     public void addAnimName(string name)
     {
-        list.Add(name);
+        animNames.Add(name);
     }
 }
