@@ -11,7 +11,7 @@ public class BattleCountUpper : MonoBehaviour
     public float        changeSpeed = 0.05f;
     public string       format = "{0:d}";
 
-    private BattleFixedString text;
+    private BattleFixedString fixedString;
     public  long        targetVal;
     private long        curTargetVal;
     private long        curVal;
@@ -30,25 +30,25 @@ public class BattleCountUpper : MonoBehaviour
 
     private void Start()
     {
-        text = GetComponent<BattleFixedString>();
+        fixedString = GetComponent<BattleFixedString>();
         state = first;
         curVal = curTargetVal = targetVal;
-        if (text != null)
+        if (fixedString != null)
         {
             // Start writes the raw target, then first rewrites it with the format.
-            text.changeStr(targetVal.ToString());
+            fixedString.changeStr(targetVal.ToString());
         }
     }
 
     private void first()
     {
-        text.changeStr(String.Format(format, curVal));
+        fixedString.changeStr(String.Format(format, curVal));
         state = wait;
     }
 
     private void Update()
     {
-        if (text == null) {
+        if (fixedString == null) {
             return;
         }
         state();
@@ -87,13 +87,13 @@ public class BattleCountUpper : MonoBehaviour
         string textSuffix =string.Empty;
 
         //桁溢れ対応
-        if(outputVal >= text.Threshold*10)
+        if(outputVal >= fixedString.Threshold*10)
         {
-            outputVal /= text.Threshold;
+            outputVal /= fixedString.Threshold;
             textSuffix = "A";
         }
 
-        text.changeStr(String.Format(format, outputVal) + textSuffix);
+        fixedString.changeStr(String.Format(format, outputVal) + textSuffix);
 
         if (addVal > 0)
         {
