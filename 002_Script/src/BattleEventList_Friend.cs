@@ -168,17 +168,17 @@ public class BattleEventList_Friend : BattleEventListBase {
 			BattleDebug.drawLog("BustUp Texture Change", 0.4f);
 
 			GameObject texManagerObject = GameObject.Find("BattleTextureManager");
-			// Find returns null when BattleTextureManager is absent, and m is then left null for
-			// the check below.
-			BattleTextureManager m = (texManagerObject != null) ? texManagerObject.GetComponent<BattleTextureManager>() : null;
-			if (m == null) {
+			// Find returns null when BattleTextureManager is absent, and texManager is then left
+			// null for the check below.
+			BattleTextureManager texManager = (texManagerObject != null) ? texManagerObject.GetComponent<BattleTextureManager>() : null;
+			if (texManager == null) {
 				// play例外的に終了させる
 				return true;
 			}
 
 			// Right.
 			string rTexName = BattleFixedTables.getDefaultTextureName("_3_01");
-			m.requestTexture(rTexName, delegate(Texture defaultTex) {
+			texManager.requestTexture(rTexName, delegate(Texture defaultTex) {
 				GameObject obj_L = GameObject.Find("chara_L_001");
 				if (obj_L != null) {
 					obj_L.renderer.material.mainTexture = defaultTex;
@@ -223,7 +223,7 @@ public class BattleEventList_Friend : BattleEventListBase {
 				int rightOfUseId = moveRightOfUse(obj_L);
 				// あとから左上書き
 				string texName = BattleFixedTables.getFiendTextureName(order);
-				m.requestTexture(texName, delegate(Texture tex) {
+				texManager.requestTexture(texName, delegate(Texture tex) {
 					GameObject rightOfUseObject = GameObject.Find("RightOfUseManager");
 					if (rightOfUseObject != null) {
 						BattleRightOfUseManager managerComponent = rightOfUseObject.GetComponent<BattleRightOfUseManager>();
