@@ -591,7 +591,7 @@ public class BattleEventListBase {
     public class NamePlateTextureChange : BattleTask {
         BattleLogManager.Target target;
         int             order;
-        BattleTextureManager m;
+        BattleTextureManager texManager;
         State state;
         delegate bool State();
 
@@ -614,7 +614,7 @@ public class BattleEventListBase {
             // The texture arrives later; it is applied only if this request's right-of-use id is
             // still at least the current one for the renderer, so an older, slower request cannot
             // overwrite a newer nameplate.
-            m.requestTexture(BattleFixedTables.getNameplateName(target, order), delegate(Texture tex) {
+            texManager.requestTexture(BattleFixedTables.getNameplateName(target, order), delegate(Texture tex) {
                 GameObject rightOfUseObject = GameObject.Find("RightOfUseManager"); 
                 if(rightOfUseObject != null) {
                     BattleRightOfUseManager mgr = rightOfUseObject.GetComponent<BattleRightOfUseManager>();
@@ -645,10 +645,10 @@ public class BattleEventListBase {
         protected override bool innerExecute() {
             // Once the texture manager is cached the lookup is skipped; if it has no
             // BattleTextureManager component the task ends without changing the nameplate.
-            if(m == null) {
+            if(texManager == null) {
                 GameObject texManagerObject = GameObject.Find("BattleTextureManager");
-                m = (texManagerObject != null) ? texManagerObject.GetComponent<BattleTextureManager>() : null;
-                if(m == null) {
+                texManager = (texManagerObject != null) ? texManagerObject.GetComponent<BattleTextureManager>() : null;
+                if(texManager == null) {
                     return true;
                 }
             }

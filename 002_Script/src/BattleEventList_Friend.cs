@@ -251,7 +251,7 @@ public class BattleEventList_Friend : BattleEventListBase {
 
 		private delegate bool State();
 		private int order;
-		private BattleTextureManager m;
+		private BattleTextureManager texManager;
 		private State state;
 
 		public NamePlateTextureChange(int order) : base("NamePlateTextureChange") {
@@ -274,7 +274,7 @@ public class BattleEventList_Friend : BattleEventListBase {
 			int rightOfUseId = moveRightOfUse(plateObject);
 			// The plate texture is always requested for attacker slot 4, whatever this instance's
 			// order is.
-			m.requestTexture(BattleFixedTables.getNameplateName(BattleLogManager.Target.Attacker, 4)
+			texManager.requestTexture(BattleFixedTables.getNameplateName(BattleLogManager.Target.Attacker, 4)
 							, delegate(Texture tex) {
 				
 								GameObject rightOfUseObject = GameObject.Find("RightOfUseManager");
@@ -308,10 +308,10 @@ public class BattleEventList_Friend : BattleEventListBase {
 		protected override bool innerExecute()
 		{
 			// The texture manager is looked up once and cached across retries of the state.
-			if (m == null) {
+			if (texManager == null) {
 				GameObject texManagerObject = GameObject.Find("BattleTextureManager");
-				m = (texManagerObject != null) ? texManagerObject.GetComponent<BattleTextureManager>() : null;
-				if (m == null) {
+				texManager = (texManagerObject != null) ? texManagerObject.GetComponent<BattleTextureManager>() : null;
+				if (texManager == null) {
 					// play例外的に終了させる
 					return true;
 				}
