@@ -103,8 +103,8 @@ public class LoginComfirmation : LoginObserver {
 			if( trs == null ){
 				continue;
 			}
-			GameObject obj = trs.gameObject;
-			UIButton bt = obj.GetComponent<UIButton>();
+			GameObject buttonObject = trs.gameObject;
+			UIButton bt = buttonObject.GetComponent<UIButton>();
 			if( bt == null ){
 				continue;
 			}
@@ -170,7 +170,7 @@ public class LoginComfirmation : LoginObserver {
 		ezLayout.renderCamera          = transform.Find("/LoginSceneCamera").GetComponent<Camera>();
 		
 		//Button
-		GameObject obj;
+		GameObject newButton;
 		// Low keeps the buttons placed in the scene; other layouts load "_mid" button prefabs and
 		// give them fixed positions.
 		switch(layout){
@@ -178,20 +178,20 @@ public class LoginComfirmation : LoginObserver {
 			break;
 		default:
 			trs = transform.FindChild("ChabgePageboyButton");
-			obj = this.changeButton(trs, "ChangePageboyButton_mid");
-			obj.transform.localPosition = new Vector3(386f, -140f, -10f);
+			newButton = this.changeButton(trs, "ChangePageboyButton_mid");
+			newButton.transform.localPosition = new Vector3(386f, -140f, -10f);
 			
 			trs = transform.FindChild("ChangeCountryButton");
-			obj = this.changeButton(trs, "ChangeCountryButton_mid");
-			obj.transform.localPosition = new Vector3(386f, -35f, -10f);
+			newButton = this.changeButton(trs, "ChangeCountryButton_mid");
+			newButton.transform.localPosition = new Vector3(386f, -35f, -10f);
 			
 			trs = transform.FindChild("ChangeNameButton");
-			obj = this.changeButton(trs, "ChangeNameButton_mid");
-			obj.transform.localPosition = new Vector3(386f, 70f, -10f);
+			newButton = this.changeButton(trs, "ChangeNameButton_mid");
+			newButton.transform.localPosition = new Vector3(386f, 70f, -10f);
 			
 			trs = transform.FindChild("FinalDecideButton");
-			obj = this.changeButton(trs, "FinalDecideButton_mid");
-			obj.transform.localPosition = new Vector3(164f, -140f, -10f);
+			newButton = this.changeButton(trs, "FinalDecideButton_mid");
+			newButton.transform.localPosition = new Vector3(164f, -140f, -10f);
 			break;
 		}
 		
@@ -237,22 +237,22 @@ public class LoginComfirmation : LoginObserver {
 		UIButton uiBtn = trs.GetComponent<UIButton>();
 		
 		// ボタンをロード
-		GameObject instance = (GameObject)GameObject.Instantiate(SceneResources.load<GameObject>(instanceName));
-		instance.transform.parent = trs.parent;
-		instance.name = trs.gameObject.name;
+		GameObject newButton = (GameObject)GameObject.Instantiate(SceneResources.load<GameObject>(instanceName));
+		newButton.transform.parent = trs.parent;
+		newButton.name = trs.gameObject.name;
 		trs.gameObject.name += "_dust";
 		
 		// ボタンのコールバックメソッドを同期
-		UIButton newUiButton = instance.GetComponent<UIButton>();
+		UIButton newUiButton = newButton.GetComponent<UIButton>();
 		newUiButton.scriptWithMethodToInvoke = uiBtn.scriptWithMethodToInvoke;
 		newUiButton.methodToInvoke           = uiBtn.methodToInvoke;
 		
 		// 位置情報を同期
-		instance.transform.localPosition = trs.localPosition;
+		newButton.transform.localPosition = trs.localPosition;
 		
 		// 旧ボタンを削除
 		GameObject.Destroy(trs.gameObject);
-		return instance;
+		return newButton;
 	}
 	
 	private void Update() {

@@ -75,8 +75,8 @@ public class MigrateComfirmation : LoginObserver {
             attr.renderer.enabled = true;
         }
 
-		GameObject obj = GameObject.Find( "NameText" );
-		obj.GetComponent< SysFontText >().Text = env.getName();
+		GameObject nameText = GameObject.Find( "NameText" );
+		nameText.GetComponent< SysFontText >().Text = env.getName();
 
 		GameObject countryNameObj = GameObject.Find( "LargeName" ).gameObject;
 		countryNameObj.renderer.material.mainTexture = env.getCurCountryLargeNameTexture();
@@ -147,18 +147,18 @@ public class MigrateComfirmation : LoginObserver {
 		case Configs.LayoutType.Low:
 			break;
 		default:
-			GameObject obj;
+			GameObject newButton;
 			tf = transform.FindChild( "ChabgePageboyButton" );
-			obj = changeButton( tf, "ChangePageboyButton_mid" );
-			obj.transform.localPosition = new Vector3( 386.0f, -140.0f, -10.0f );
+			newButton = changeButton( tf, "ChangePageboyButton_mid" );
+			newButton.transform.localPosition = new Vector3( 386.0f, -140.0f, -10.0f );
 
 			tf = transform.FindChild( "ChangeCountryButton" );
-			obj = changeButton( tf, "ChangeCountryButton_mid" );
-			obj.transform.localPosition = new Vector3( 386.0f, -35.0f, -10.0f );
+			newButton = changeButton( tf, "ChangeCountryButton_mid" );
+			newButton.transform.localPosition = new Vector3( 386.0f, -35.0f, -10.0f );
 
 			tf = transform.FindChild( "FinalDecideButton" );
-			obj = changeButton( tf, "FinalDecideButton_mid" );
-			obj.transform.localPosition = new Vector3( 164.0f, -140.0f, -10.0f );
+			newButton = changeButton( tf, "FinalDecideButton_mid" );
+			newButton.transform.localPosition = new Vector3( 164.0f, -140.0f, -10.0f );
 			break;
 		}
 
@@ -200,22 +200,22 @@ public class MigrateComfirmation : LoginObserver {
 
 		GameObject original = SceneResources.load< GameObject >( instanceName );
 
-		GameObject obj = ( GameObject )GameObject.Instantiate( original );
+		GameObject newButton = ( GameObject )GameObject.Instantiate( original );
 
-		obj.transform.parent = trs.parent;
-		obj.name = trs.gameObject.name;
+		newButton.transform.parent = trs.parent;
+		newButton.name = trs.gameObject.name;
 		trs.gameObject.name += "_dust";
 
 		// まずはここにある通常ボタンを中解像度ボタンに差し替え
-		UIButton newUiButton = obj.GetComponent< UIButton >();
+		UIButton newUiButton = newButton.GetComponent< UIButton >();
 		newUiButton.scriptWithMethodToInvoke = uiButton.scriptWithMethodToInvoke;
 		newUiButton.methodToInvoke = uiButton.methodToInvoke;
-		obj.transform.localPosition = trs.localPosition;
+		newButton.transform.localPosition = trs.localPosition;
 
 		// 頑張って管理していた元ボタンは消してあげる
 		Object.Destroy( trs.gameObject );
 
-		return obj;
+		return newButton;
 	}
 
 
@@ -267,8 +267,8 @@ public class MigrateComfirmation : LoginObserver {
 		
 		GameObject original = SceneResources.load< GameObject >( "MigrateConfirmWindow" );
 		
-		GameObject obj = ( GameObject )GameObject.Instantiate( original );
-		MigrateConfirmWindow confirmWindow = obj.GetComponent< MigrateConfirmWindow >();
+		GameObject windowObject = ( GameObject )GameObject.Instantiate( original );
+		MigrateConfirmWindow confirmWindow = windowObject.GetComponent< MigrateConfirmWindow >();
 		// On cancel the window destroys itself before calling back, and onReturn then restores the
 		// buttons.
 		confirmWindow.onCancelCallback = delegate() {
@@ -308,8 +308,8 @@ public class MigrateComfirmation : LoginObserver {
 	private void onLastConfirm() {
 		GameObject original = SceneResources.load< GameObject >( "MigrateLastConfirmWindow" );
 
-		GameObject obj = ( GameObject )GameObject.Instantiate( original );
-		MigrateLastConfirmWindow lastConfirmWindow = obj.GetComponent< MigrateLastConfirmWindow >();
+		GameObject windowObject = ( GameObject )GameObject.Instantiate( original );
+		MigrateLastConfirmWindow lastConfirmWindow = windowObject.GetComponent< MigrateLastConfirmWindow >();
 
 		lastConfirmWindow.setPositions( migrateEnv.getMyCountryName(), migrateEnv.getSelectCountryName () );
 
