@@ -58,8 +58,8 @@ public class LoginCrossFader : MonoBehaviour
 
 	public void request(string texName)
 	{
-		var obj = new GameObject("loadingTask");
-		var task = obj.AddComponent<LoginLoadingTask>();
+		var taskObject = new GameObject("loadingTask");
+		var task = taskObject.AddComponent<LoginLoadingTask>();
 
 		if(task != null)
 		{

@@ -384,10 +384,10 @@ public class LoginNameEntry : MonoBehaviour
 			{
 				// The clone name is looked up because this path leaves curRootObject set to the
 				// same object.
-				GameObject obj = GameObject.Find("Trans_PageboySelect(Clone)");
-				if( obj != null )
+				GameObject pageboySelect = GameObject.Find("Trans_PageboySelect(Clone)");
+				if( pageboySelect != null )
 				{
-					Destroy( obj );
+					Destroy( pageboySelect );
 				}
 				
 				sceneState = new SceneState( sceneState_CountrySelect_Create );

@@ -34,11 +34,11 @@ public class LoginPageboyColors : LoginObserver
 
 		private SimpleSprite getSprite( string name )
 		{
-			GameObject obj = this.colorObj.transform.FindChild( name ).gameObject;
-			if( obj == null ){
+			GameObject spriteObject = this.colorObj.transform.FindChild( name ).gameObject;
+			if( spriteObject == null ){
 				return null;
 			}
-			SimpleSprite sp = obj.GetComponent<SimpleSprite>();
+			SimpleSprite sp = spriteObject.GetComponent<SimpleSprite>();
 			if( sp == null ){
 				LoginDebug.LogWarning( "SimpleSplite in obj is nothing !" );
 			}

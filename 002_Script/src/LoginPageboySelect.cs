@@ -805,8 +805,8 @@ public class LoginPageboySelect : LoginObserver
         /// then.
         /// </summary>
         public void setSexTexture( Texture tex ) {
-            GameObject obj    = gameObject.transform.FindChild( "Sex" ).gameObject;
-            sexSprite         = obj.GetComponent< SimpleSprite >();
+            GameObject sexObject    = gameObject.transform.FindChild( "Sex" ).gameObject;
+            sexSprite         = sexObject.GetComponent< SimpleSprite >();
             sexSprite.renderer.material.mainTexture  = tex;
         }
 

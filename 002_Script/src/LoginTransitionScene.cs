@@ -25,14 +25,14 @@ public class LoginTransitionScene : UnityEngine.MonoBehaviour {
 	// Use this for initialization
 	private void Start () {
 		// Find Environment
-		UnityEngine.GameObject obj = UnityEngine.GameObject.Find("LoginEnvironment");
-		if(obj == null) {
+		UnityEngine.GameObject envObject = UnityEngine.GameObject.Find("LoginEnvironment");
+		if(envObject == null) {
 			LoginDebug.LogWarning("can not find LoginEnvironment game object.");
 			return;
 		}
 		
 		// Find Environment Script
-		env = obj.GetComponent<LoginEnvironment>();
+		env = envObject.GetComponent<LoginEnvironment>();
 		if( env == null ) {
 			LoginDebug.LogWarning("can not find LoginEnvironment component in gameobject.");
 			return;
@@ -87,11 +87,11 @@ public class LoginTransitionScene : UnityEngine.MonoBehaviour {
 
 	private void loadNext() {
 		if(elapsedFadeOut <= 0f) {
-			UnityEngine.GameObject obj = SceneResources.load<UnityEngine.GameObject>(nextTransitionName);
-			if ( obj == null ) {
+			UnityEngine.GameObject nextPrefab = SceneResources.load<UnityEngine.GameObject>(nextTransitionName);
+			if ( nextPrefab == null ) {
 				LoginDebug.LogWarning ( "next transition [" + nextTransitionName + "] was not found in Project" ) ;
 			} else {
-				UnityEngine.GameObject nextScene = (UnityEngine.GameObject)UnityEngine.Object.Instantiate(obj);
+				UnityEngine.GameObject nextScene = (UnityEngine.GameObject)UnityEngine.Object.Instantiate(nextPrefab);
 				// The instance is named after its prefab so it can be found by that name.
 				nextScene.name = nextTransitionName;
 			}
