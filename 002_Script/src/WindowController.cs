@@ -358,17 +358,17 @@ public class WindowController : MonoBehaviour {
 	/// <param name='targetCamera'>
 	/// Target camera.
 	/// </param>
-	/// <param name='gameObject'>
+	/// <param name='windowObject'>
 	/// Game object.
 	/// </param>
 	/// <param name='operateFlag'>
 	/// Operate flag.
 	/// </param>
-	private GameObject createMask(GameObject targetCamera, GameObject gameObject, bool operateFlag)
+	private GameObject createMask(GameObject targetCamera, GameObject windowObject, bool operateFlag)
 	{
 		GameObject parts = (GameObject)Instantiate(maskPrefab_);
 		WindowMaskPanel windowMaskPanel = parts.GetComponent<WindowMaskPanel>();
-		windowMaskPanel.init(targetCamera, gameObject, operateFlag);
+		windowMaskPanel.init(targetCamera, windowObject, operateFlag);
 		return parts;
 	}
 	#endregion
@@ -477,14 +477,14 @@ public class WindowController : MonoBehaviour {
 		}
 	}
 	
-	public void setHitMaskCollider(bool flag)
+	public void setHitMaskCollider(bool enable)
 	{
 		if (uiCameraMask_ == null) {
 			return;
 		}
 		
 		WindowMaskPanel windowMaskPanel = uiCameraMask_.GetComponent<WindowMaskPanel>();
-		windowMaskPanel.setHitCollider(flag);
+		windowMaskPanel.setHitCollider(enable);
 	}
 
 	#endregion

@@ -24,15 +24,15 @@ public class WindowMask : MonoBehaviour {
     private MaskCollisionCallback maskCollisionCallback_ = null;
 	
 	// Use this for initialization
-	public void init(GameObject targetCamera,GameObject obj, bool maskFlag, bool operateFlag)
+	public void init(GameObject targetCamera,GameObject windowObject, bool maskFlag, bool operateFlag)
     {
-		// The mask follows the camera, centred on it and 0.1 behind obj in z so it renders just
+		// The mask follows the camera, centred on it and 0.1 behind windowObject in z so it renders just
 		// behind that window.
 		this.transform.parent = targetCamera.transform;
 
         this.transform.position = new Vector3(targetCamera.transform.position.x,
 											  targetCamera.transform.position.y,
-											  obj.transform.position.z + 0.1f);
+											  windowObject.transform.position.z + 0.1f);
 		
 		maskFlag_     = maskFlag;
         operateFlag_  = operateFlag;

@@ -51,10 +51,10 @@ public class WindowMaskColor : MonoBehaviour {
 	}
 	
 	#region Gameobjectの描画位置（深度）に合わせて、非表示物を配置する
-	public void setZ(GameObject obj){
+	public void setZ(GameObject target){
 		Vector3 sepPos = this.transform.position;
-        // 0.1 behind obj in z, the same spacing WindowMask uses.
-        sepPos.z = obj.transform.position.z + 0.1f;
+        // 0.1 behind target in z, the same spacing WindowMask uses.
+        sepPos.z = target.transform.position.z + 0.1f;
 		this.transform.position=sepPos;
 	}
 	#endregion

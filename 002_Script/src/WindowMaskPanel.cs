@@ -20,14 +20,14 @@ public class WindowMaskPanel : MonoBehaviour {
 	}
 	
     // Use this for initialization
-    public void init(GameObject targetCamera,GameObject obj, bool operateFlag)
+    public void init(GameObject targetCamera,GameObject windowObject, bool operateFlag)
     {
-		// The panel is kept on the camera just behind obj so clicks miss the window and hit it.
+		// The panel is kept on the camera just behind windowObject so clicks miss the window and hit it.
 		this.transform.parent = targetCamera.transform;
 
         this.transform.position = new Vector3(targetCamera.transform.position.x,
 											  targetCamera.transform.position.y,
-											  obj.transform.position.z + 0.1f);
+											  windowObject.transform.position.z + 0.1f);
 
         // 最大範囲はディスプレイ解像度一杯一杯
         UIButton obj_button = panelObject.GetComponent<UIButton>();
@@ -60,14 +60,14 @@ public class WindowMaskPanel : MonoBehaviour {
 	}
 	
 	// 判定をon/off
-	public void setHitCollider(bool flag ){
+	public void setHitCollider(bool enable ){
 		// Toggles only the collider and leaves the panel active; it does nothing when no collider
 		// exists.
 		Collider objCol = panelObject.GetComponent<Collider>();
 		if( null == objCol ){
 			return;
 		}
-		objCol.enabled = flag;
+		objCol.enabled = enable;
 	}
 	
 	// マスクが叩かれた時に動かす物
