@@ -887,14 +887,14 @@ public class NoahHandlerObject : MonoBehaviour, NoahUnity.NoahHandlerInterface {
 	public void Start () {
 	}
 
-	public void OnApplicationPause ( bool flag ) {
+	public void OnApplicationPause ( bool paused ) {
 		// Pause handling runs only after init and a successful connect; bConnect_ is set in
 		// OnConnect and cleared only in Awake.
 		if( ( bInit_ ) && ( bConnect_ ) ) {
-			if( flag ) {
+			if( paused ) {
 				// Listeners hear the pause first, with an empty arg, before the banner is closed
 				// and the SDK suspended.
-				this.cbApplicationPauseNotifer_( flag , string.Empty );
+				this.cbApplicationPauseNotifer_( paused , string.Empty );
 				
 				// interstitialを閉じる
 				NoahUnity.Noah.Instance.CloseBanner();
@@ -918,23 +918,23 @@ public class NoahHandlerObject : MonoBehaviour, NoahUnity.NoahHandlerInterface {
 							switch( state ) {
 								case NoahUnity.Noah.ResultState.Unconnected:
 								// コネクト失敗
-								this.cbApplicationPauseNotifer_( flag , arg );
+								this.cbApplicationPauseNotifer_( paused , arg );
 								break;
 								case NoahUnity.Noah.ResultState.Failure:
 								// コネクト失敗
-								this.cbApplicationPauseNotifer_( flag , arg );
+								this.cbApplicationPauseNotifer_( paused , arg );
 								break;
 								case NoahUnity.Noah.ResultState.Success:
 								{
 									// コネクト成功
 									// commit
 									this.commit( action_id , delegate( string arg2 ) {
-											this.cbApplicationPauseNotifer_( flag , arg2);
+											this.cbApplicationPauseNotifer_( paused , arg2);
 										});
 									break;
 								}
 								default:
-								this.cbApplicationPauseNotifer_( flag , arg );
+								this.cbApplicationPauseNotifer_( paused , arg );
 								break;
 							}
 						}
@@ -943,7 +943,7 @@ public class NoahHandlerObject : MonoBehaviour, NoahUnity.NoahHandlerInterface {
 		}
 	}
 	
-	static void onPause( bool flag , string arg ) {
+	static void onPause( bool paused , string arg ) {
 		return;
 	}
 	

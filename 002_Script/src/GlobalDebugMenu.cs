@@ -60,7 +60,7 @@ public class GlobalDebugMenu : MonoBehaviour {
 	/// Shows or hides the status, UI and mission cameras together. The status camera must exist;
 	/// the other two are optional lookups by name.
 	/// </summary>
-	public void setInfomationRender(bool flag) {
+	public void setInfomationRender(bool visible) {
 		GloabalObjectRead gor = ServiceLocator<GloabalObjectRead>.Instance;
 		GlobalCamera statusCamera = gor.StatusObject;
 		Camera uiCamera = null;
@@ -71,7 +71,7 @@ public class GlobalDebugMenu : MonoBehaviour {
 		}
 		GameObject mission = GameObject.Find("MissionCamera");
 
-		enableInfo_ = flag;
+		enableInfo_ = visible;
 		statusCamera.camera.enabled = enableInfo_;
 		if(null != uiCamera) {
 			uiCamera.camera.enabled = enableInfo_;

@@ -257,7 +257,7 @@ public class RenderingSnapshotWorker : MonoBehaviour {
 	}
 	
 	//! レンダリング対象全体のオンオフ.
-	void setAllEnable(bool flag) {
+	void setAllEnable(bool enable) {
 		foreach (MeshRenderer renderer in validObjects_) {
 			
 			// null check
@@ -267,7 +267,7 @@ public class RenderingSnapshotWorker : MonoBehaviour {
 			
 			// Uses the legacy active flag, which covers only that object; renderers nested deeper
 			// are switched one by one.
-			renderer.gameObject.active = flag;
+			renderer.gameObject.active = enable;
 		}
 		
 		foreach (var text in validSysfontObjects_) {
@@ -277,7 +277,7 @@ public class RenderingSnapshotWorker : MonoBehaviour {
 				continue;
 			}
 			
-			text.gameObject.active = flag;
+			text.gameObject.active = enable;
 		}
 	}
 

@@ -583,13 +583,13 @@ namespace Script
 		/// 可視属性の変更.
 		/// </summary>
 		/// <param name="handle">オブジェクトのハンドル.</param>
-		/// <param name="flag">true=可視, false=不可視.</param>
+		/// <param name="visible">true=可視, false=不可視.</param>
 		//-----------------------------------------------------------------
-		public void setVisible(uint handle, bool flag)
+		public void setVisible(uint handle, bool visible)
 		{
 			if (!entityList_.ContainsKey(handle))
 				return;
-			entityList_ [handle].Visible = flag;
+			entityList_ [handle].Visible = visible;
 		}
 		
 		//-----------------------------------------------------------------
@@ -744,9 +744,9 @@ namespace Script
 		/// <summary>
 		/// メッセージ表示のオンオフ.
 		/// </summary>
-		/// <param name="flag">true=表示, false=非表示.</param>
+		/// <param name="visible">true=表示, false=非表示.</param>
 		//-----------------------------------------------------------------
-		public void setVisibleMessage(bool flag)
+		public void setVisibleMessage(bool visible)
 		{
 			UnityEngine.Transform node = findNode(messageNodeName_g);
 			if (null == node)
@@ -759,7 +759,7 @@ namespace Script
 				// Only renderers on active objects are switched, so a hidden "next" marker keeps
 				// its renderer state.
 				if (renderer.gameObject.active)
-					renderer.enabled = flag;
+					renderer.enabled = visible;
 			}
 		}
 		
