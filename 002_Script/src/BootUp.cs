@@ -188,9 +188,9 @@ public class BootUp : MonoBehaviour
 			// after the name request answers, and the scene changes only after creation answers.
 			WebApiClient webApiObj = (WebApiClient) sender;
 			webApiObj.registerName( userName, delegate( object result ) {
-				ServiceLocator<RpcQueue>.Instance.reliable( delegate( object sender2 ) {
-					WebApiClient webApiObj2 = (WebApiClient) sender2;
-					webApiObj2.createPlayer( userName, "country01", "navi8000101", "color1", string.Empty, delegate( object result2 ) {
+				ServiceLocator<RpcQueue>.Instance.reliable( delegate( object createSender ) {
+					WebApiClient createApiObj = (WebApiClient) createSender;
+					createApiObj.createPlayer( userName, "country01", "navi8000101", "color1", string.Empty, delegate( object createResult ) {
 						transitionScene(nextScene_);
 						status_ = "sucess";
 					} );

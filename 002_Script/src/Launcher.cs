@@ -959,7 +959,7 @@ public class Launcher : WindowBase
         politicButtons_.RemoveRange(PoliticMissionManager.OpenMapCount, 3 - PoliticMissionManager.OpenMapCount);
 
         int width = ServiceLocator<Configs>.Instance.ScreenWidth;
-        int height2 = ServiceLocator<Configs>.Instance.ScreenHeight;
+        int screenHeight = ServiceLocator<Configs>.Instance.ScreenHeight;
         // OpenMapCount serves as the column count, so all map buttons share one row; a count of 0
         // makes CalcPosIcon divide by zero.
         CalcPosIcon(politicButtons_, PoliticMissionManager.OpenMapCount, ServiceLocator<Configs>.Instance.ScreenWidth, ServiceLocator<Configs>.Instance.ScreenHeight, 0);

@@ -697,8 +697,8 @@ public class MakeMiscComponent
 				st		= level;
 			}
 
-			for( int num = 0; num < st; num++ ) {
-				rxEmoji	= new Regex( pictorialSymbolCharaCode2_g[num] );
+			for( int patternIndex = 0; patternIndex < st; patternIndex++ ) {
+				rxEmoji	= new Regex( pictorialSymbolCharaCode2_g[patternIndex] );
 				ans		= rxEmoji.IsMatch( str );
 				if( ans ) {
 					break;
@@ -724,8 +724,8 @@ public class MakeMiscComponent
 			st		= level;
 		}
 
-		for( int num = 0; num < st; num++ ) {
-			rxEmoji	= new Regex( pictorialSymbolCharaCode2_g[num] );
+		for( int patternIndex = 0; patternIndex < st; patternIndex++ ) {
+			rxEmoji	= new Regex( pictorialSymbolCharaCode2_g[patternIndex] );
 			str		= rxEmoji.Replace( str, replaceChar );
 		}
 

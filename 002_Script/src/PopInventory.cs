@@ -693,11 +693,11 @@ public class InventoryWindow : WindowBase
 										PopUpBuildingIcon.getColorTag( Color.white ) );
 			}
 		}
-		string message2 = string.Format( messageTable.getMessage( "INVENTORY_MSG_CONFIRM_EVOLUTION_OVERG4" ),
+		string confirmMessage = string.Format( messageTable.getMessage( "INVENTORY_MSG_CONFIRM_EVOLUTION_OVERG4" ),
 			                               Singleton<BuildingsTableAccessor>.Instance.getName( targetObj.BuildingTypeId ),
 										   targetObj.Grade + 1,
 			                               items);
-		GameObject confirmWindow = ServiceLocator<WindowController>.Instance.createMessageWindowAL( message2, true, false, false, result => 
+		GameObject confirmWindow = ServiceLocator<WindowController>.Instance.createMessageWindowAL( confirmMessage, true, false, false, result => 
 		{
 			if ( result.id == WindowController.WindowResultId.ok )
 			{
@@ -881,8 +881,8 @@ public class InventoryWindow : WindowBase
 	{
 		ServiceLocator<SoundPlayer>.Instance.sePlay("se005");
 
-		GameObject instance = ServiceLocator<WindowController>.Instance.create( "InventorySaleList", "Sale", null, true, false, false, null );
-		saleList_ = instance.GetComponent<InventorySaleList>();
+		GameObject saleListObject = ServiceLocator<WindowController>.Instance.create( "InventorySaleList", "Sale", null, true, false, false, null );
+		saleList_ = saleListObject.GetComponent<InventorySaleList>();
 		saleList_.init( this );
 		
 		for ( int i = 0; i < stockList_.Count; i++ ) 
@@ -903,8 +903,8 @@ public class InventoryWindow : WindowBase
 	{
 		ServiceLocator<SoundPlayer>.Instance.sePlay("se005");
 
-		GameObject instance = ServiceLocator<WindowController>.Instance.create( "InventoryDeliverList", "Deliver", null, true, false, false, null );
-		deliverList_ = instance.GetComponent<InventoryDeliverList>();
+		GameObject deliverListObject = ServiceLocator<WindowController>.Instance.create( "InventoryDeliverList", "Deliver", null, true, false, false, null );
+		deliverList_ = deliverListObject.GetComponent<InventoryDeliverList>();
 		deliverList_.init( this );
 		
 		for ( int i = 0; i < stockList_.Count; i++ ) 

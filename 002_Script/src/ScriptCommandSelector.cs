@@ -147,11 +147,11 @@ public class ScriptCommandSelector : MonoBehaviour {
 	/// </summary>
 	public void addCommand(string name, int id)
 	{
-		GameObject obj = Object.Instantiate(buttonPrefab_) as GameObject;
-		if (null == obj)
+		GameObject buttonObject = Object.Instantiate(buttonPrefab_) as GameObject;
+		if (null == buttonObject)
 			Debug.Log("error");
 		
-		UIButton button = obj.GetComponent<UIButton>();
+		UIButton button = buttonObject.GetComponent<UIButton>();
 		if(null == button)
 		{
 			Debug.Break();
@@ -165,13 +165,13 @@ public class ScriptCommandSelector : MonoBehaviour {
 		node.transform.localPosition = Vector3.zero;
 		
 		// The button stays inactive until show() activates it.
-		obj.SetActiveRecursively ( false );
-		obj.transform.parent = node.transform;
-		obj.transform.localPosition = Vector3.zero;
+		buttonObject.SetActiveRecursively ( false );
+		buttonObject.transform.parent = node.transform;
+		buttonObject.transform.localPosition = Vector3.zero;
 		
 		button.Text = name;
 		
-		ScriptButtonEventMediator eve = obj.AddComponent<ScriptButtonEventMediator>();
+		ScriptButtonEventMediator eve = buttonObject.AddComponent<ScriptButtonEventMediator>();
 		button.scriptWithMethodToInvoke = eve;
 		button.methodToInvoke = "call";
 		
@@ -191,8 +191,8 @@ public class ScriptCommandSelector : MonoBehaviour {
 		if(buttonList_.Count == 0)
 			return;
 	
-		var button0 = buttonList_[0];
-		var height = button0.height;
+		var firstButton = buttonList_[0];
+		var height = firstButton.height;
 		
 		float base_margin = 0;
 		float pos_y = 0;

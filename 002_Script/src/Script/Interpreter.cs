@@ -1042,12 +1042,12 @@ namespace Script {
 			key = "#" + name;
 			function = state.Env.getFuncsiton(key, needRreturnValue, argc);
 			if (function != null) {
-				XmlNode node1 = innerFunctionNodes_[Functions.createKey(name, needRreturnValue, argc)];
+				XmlNode definitionNode = innerFunctionNodes_[Functions.createKey(name, needRreturnValue, argc)];
 				// The list is inserted into itself at index 0 and the definition node at index 1.
 				// evalInnerFunctionCall relies on this layout, so the user arguments shift to
 				// index 2.
 				argv.Insert(0, argv);
-				argv.Insert(1, node1);
+				argv.Insert(1, definitionNode);
 				return function;
 			}
 
@@ -1057,9 +1057,9 @@ namespace Script {
 			key = "#" + scene_name;
 			function = state.Env.getFuncsiton(key, needRreturnValue, argc);
 			if (function != null) {
-				XmlNode node2 = innerFunctionNodes_[Functions.createKey(scene_name, needRreturnValue, argc)];
+				XmlNode definitionNode = innerFunctionNodes_[Functions.createKey(scene_name, needRreturnValue, argc)];
 				argv.Insert(0, argv);
-				argv.Insert(1, node2);
+				argv.Insert(1, definitionNode);
 			}
 
 			if (function == null) {
@@ -1069,9 +1069,9 @@ namespace Script {
 				key = "#" + no_prefix_name;
 				function = state.Env.getFuncsiton(key, needRreturnValue, argc);
 				if (function != null) {
-					XmlNode node2 = innerFunctionNodes_[Functions.createKey(no_prefix_name, needRreturnValue, argc)];
+					XmlNode definitionNode = innerFunctionNodes_[Functions.createKey(no_prefix_name, needRreturnValue, argc)];
 					argv.Insert(0, argv);
-					argv.Insert(1, node2);
+					argv.Insert(1, definitionNode);
 					return function;
 				}
 			}
@@ -1105,10 +1105,10 @@ namespace Script {
 			// non-null Current becomes the result. If that Current is null, evalResult_ keeps
 			// whatever an earlier evaluation left in it.
 			var res = function.call(argv);
-			var e2 = res as IEnumerator;
-			if (e2 != null) {
+			var routine = res as IEnumerator;
+			if (routine != null) {
 				try {
-					while (e2.MoveNext()) {
+					while (routine.MoveNext()) {
 						yield return null;
 					}
 				} finally {
@@ -1116,8 +1116,8 @@ namespace Script {
 				if (isError_) {
 					yield break;
 				}
-				if (e2.Current != null) {
-					evalResult_ = e2.Current;
+				if (routine.Current != null) {
+					evalResult_ = routine.Current;
 				}
 			} else {
 				evalResult_ = res;
