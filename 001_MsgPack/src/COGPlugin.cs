@@ -55,9 +55,9 @@ public class COGPlugin {
 			if (null == gameObj)
 			{
 				
-				GameObject obj = new GameObject("COGPlugin");
+				GameObject pluginObject = new GameObject("COGPlugin");
 				
-				_controller = obj.AddComponent<COGPluginController>();
+				_controller = pluginObject.AddComponent<COGPluginController>();
 			}
 			if (_controller == null)
 			{

@@ -13,30 +13,30 @@ public class AnimationCallback : MonoBehaviour {
     private Dictionary<int, Callback> callbacks_ = new Dictionary<int, Callback>();
 
     // コールバックの登録
-    // obj			コールバックを登録するGameObject
+    // target			コールバックを登録するGameObject
     // clipName		アニメーション名。指定しなければデフォルトパラメータが設定される
     // callbackTime	コールバックを行う時間を秒で指定。負数を指定した場合はアニメーション終端となる。
     // callback		コールバック本体
     // 戻り値			キャンセル用のハンドル。負数はエラー
-    public static int add(GameObject obj, string clipName, float callbackTime, Callback callback) {
+    public static int add(GameObject target, string clipName, float callbackTime, Callback callback) {
         // One component per object, so all handles on that object share one dictionary;
         // the handle counter is shared by all objects.
-        AnimationCallback animationCallback = obj.GetComponent<AnimationCallback>();
+        AnimationCallback animationCallback = target.GetComponent<AnimationCallback>();
         if (null == animationCallback) {
-            animationCallback = obj.AddComponent<AnimationCallback>();
+            animationCallback = target.AddComponent<AnimationCallback>();
         }
         return animationCallback.add(clipName, callbackTime, callback);
     }
     // コールバックの登録。アニメーション名が指定されなかったとして動作する。
-    public static int add(GameObject obj, float callbackTime, Callback callback) {
-        return add(obj, "", callbackTime, callback);
+    public static int add(GameObject target, float callbackTime, Callback callback) {
+        return add(target, "", callbackTime, callback);
     }
 
     // コールバックの登録解除
-    // obj			コールバックを登録したGameObject
+    // target			コールバックを登録したGameObject
     // handle		コールバックの登録時に取得したハンドル
-    public static void remove(GameObject obj, int handle) {
-        AnimationCallback animationCallback = obj.GetComponent<AnimationCallback>();
+    public static void remove(GameObject target, int handle) {
+        AnimationCallback animationCallback = target.GetComponent<AnimationCallback>();
         if (null == animationCallback) {
             return;
         }

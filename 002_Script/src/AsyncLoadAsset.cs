@@ -61,8 +61,8 @@ public class AsyncLoadAsset<T>
 				// Skips the queued step if cancel cleared the handle before it ran.
 				if (-1 >= this.loadHandle_) return;
 
-				var obj = new GameObject();
-				AsyncLoadAssetHolder holder = obj.AddComponent<AsyncLoadAssetHolder>();
+				var holderObject = new GameObject();
+				AsyncLoadAssetHolder holder = holderObject.AddComponent<AsyncLoadAssetHolder>();
 				HolderLibrary.add( createKey( this.fileName_, this.assetName_ ), holder );
 				holder.Param = new AsyncLoadAssetHolder.Parameter(this.assetName_, result, typeof(T), isAsync);
 				this.assetLoadHandle_ = holder.Param.addCallback((asset)=>{

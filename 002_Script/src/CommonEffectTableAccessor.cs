@@ -32,14 +32,14 @@ public class CommonEffectTableAccessor : TableAccessorCore
     /// <param name="key">キー.</param>
     public string getName(string key)
     {
-        Hashtable obj = this.get(key);
+        Hashtable row = this.get(key);
         MessageTableAccessor message = Singleton<MessageTableAccessor>.Instance;
         
         // Unknown keys fall back to a fixed placeholder message rather than empty text.
-        if (obj == null)
+        if (row == null)
             return message.getMessage("COMMON_EFFECT_MSG_00000_00_NAME");
         // The name field holds a message key, not display text.
-        return message.getMessage((string)obj["name"]);
+        return message.getMessage((string)row["name"]);
     }
     
 
@@ -50,12 +50,12 @@ public class CommonEffectTableAccessor : TableAccessorCore
     /// <param name="key">キー.</param>
     public string getDesc(string key)
     {
-        Hashtable obj = this.get(key);
+        Hashtable row = this.get(key);
         MessageTableAccessor message = Singleton<MessageTableAccessor>.Instance;
         
-        if (obj == null)
+        if (row == null)
             return message.getMessage("COMMON_EFFECT_MSG_00000_00_DESC");
-        return message.getMessage((string)obj["desc"]);
+        return message.getMessage((string)row["desc"]);
     }
 
     /// <summary>
@@ -65,9 +65,9 @@ public class CommonEffectTableAccessor : TableAccessorCore
     /// <param name="key">キー.</param>
     public string getCondition1B(string key)
     {
-        Hashtable obj = this.get(key);
-        if (obj == null) return string.Empty;
+        Hashtable row = this.get(key);
+        if (row == null) return string.Empty;
         // condition1B is returned raw, not looked up as a message key.
-        return (string)obj["condition1B"];
+        return (string)row["condition1B"];
     }
 }

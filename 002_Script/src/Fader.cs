@@ -57,8 +57,8 @@ public class Fader : MonoBehaviour
 		// The icon prefab path depends on the language setting; Instantiate fails when the
 		// resource is missing.
 		string resPath = config.language_ + "/Loading/loadingIcon";
-		GameObject obj = Instantiate( Resources.Load( resPath ) ) as GameObject;
-		loadingIcon_ = obj.GetComponent<LoadingIcon>();
+		GameObject iconObject = Instantiate( Resources.Load( resPath ) ) as GameObject;
+		loadingIcon_ = iconObject.GetComponent<LoadingIcon>();
 		loadingIcon_.transform.parent = gameObject.transform;
 		loadingIcon_.transform.localPosition = Vector3.zero;
 		loadingIcon_.gameObject.active = false;

@@ -68,14 +68,14 @@ public class InstallFileDataBase : JsonTableAccessorCore
 		{
 			// If the JSON does not parse, the table is reset to empty. Otherwise the table is the
 			// object under "versioninfo".
-			object obj			= MiniJSON.JsonDecode( txtasset.text );
+			object decoded			= MiniJSON.JsonDecode( txtasset.text );
 			Debug.Log( txtasset.text );
-			if ( obj == null )
+			if ( decoded == null )
 			{
 				Debug.LogError( "error: json perse faild:" + tableFilename_g );
 				bValid_			= reset( new Hashtable() );
 			}else{
-				Hashtable	hash	= (Hashtable)obj;
+				Hashtable	hash	= (Hashtable)decoded;
 
 				bValid_				= reset( (Hashtable)hash[ rootKeyName_g ] );
 			}

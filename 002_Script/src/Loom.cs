@@ -14,9 +14,9 @@ public class Loom : MonoBehaviour
 	public static void RunAsync(System.Action action)
 	{
 		if (null == current_) {
-			GameObject obj = new GameObject("Loom");
-			Object.DontDestroyOnLoad(obj);
-			current_ = obj.AddComponent<Loom>();
+			GameObject loomObject = new GameObject("Loom");
+			Object.DontDestroyOnLoad(loomObject);
+			current_ = loomObject.AddComponent<Loom>();
 		}
 		ThreadPool.QueueUserWorkItem(delegate(object state) {
 			try {

@@ -31,8 +31,8 @@ public class OnOffTableAccessor : TableAccessorCore {
 		
 			if( key == "enable_type" )continue;
 		
-			Hashtable hashtable = get( key );
-			bool openFlag = ( bool )hashtable[ useColumn ];
+			Hashtable row = get( key );
+			bool openFlag = ( bool )row[ useColumn ];
 			enableTable.Add( key, openFlag );
 		}
 	}

@@ -14,9 +14,9 @@ public class PageController : MonoBehaviour {
 	}
 	// ページオブジェクトを生成して登録します。
 	public PageObject Create(int maxItemNum, int dispItemNum) {
-		PageObject obj = new PageObject(maxItemNum, dispItemNum);
-		list_.Add(obj);
-		return obj;
+		PageObject page = new PageObject(maxItemNum, dispItemNum);
+		list_.Add(page);
+		return page;
 	}
 
 	// ページを削除します。

@@ -119,9 +119,9 @@ public class ResidentAsset : MonoBehaviour {
 		for (int iLoop = 0 ; iLoop < assetFileNames_.Length ; ++iLoop) {
 			// Bundles are cached by file name without directories, so the path is removed before
 			// the lookup.
-			Object obj = load(Path.GetFileName(assetFileNames_[iLoop]), filename, type);
-			if (obj != null) {
-				return obj;
+			Object asset = load(Path.GetFileName(assetFileNames_[iLoop]), filename, type);
+			if (asset != null) {
+				return asset;
 			}
 		}
 		

@@ -501,9 +501,9 @@ public class SceneResources : MonoBehaviour {
 		}
 		
 		// Assetに無いのであれば Resourceも見てほしい
-		UnityEngine.Object obj = loadGlobal(filename, type);
+		UnityEngine.Object asset = loadGlobal(filename, type);
 
-		if (null != obj) return obj;
+		if (null != asset) return asset;
 		
 		return null;
 

@@ -41,12 +41,12 @@ public static class ServiceLocator<T> where T : MonoBehaviour
 
 	private static T create()
 	{
-		GameObject obj = new GameObject(typeof(T).Name);
+		GameObject serviceObject = new GameObject(typeof(T).Name);
 		if (typeof(T) == typeof(ServiceLocatorRoot)) {
-			Object.DontDestroyOnLoad(obj);
+			Object.DontDestroyOnLoad(serviceObject);
 		} else {
-			obj.transform.parent = ServiceLocator<ServiceLocatorRoot>.Instance.transform;
+			serviceObject.transform.parent = ServiceLocator<ServiceLocatorRoot>.Instance.transform;
 		}
-		return obj.AddComponent<T>();
+		return serviceObject.AddComponent<T>();
 	}
 }

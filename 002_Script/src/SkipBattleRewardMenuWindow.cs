@@ -160,12 +160,12 @@ public class SkipBattleRewardMenuWindow : WindowBase
 		bool isOk = false;
 		// FindChild returning null would throw on .gameObject before the null check below is
 		// reached.
-		GameObject obj = this.transform.FindChild("BaseMenu/Name/mess").gameObject;
-		if( null == obj ) {
+		GameObject nameObject = this.transform.FindChild("BaseMenu/Name/mess").gameObject;
+		if( null == nameObject ) {
 			return isOk;
 		}
 
-		SpriteText nameLabel = obj.GetComponent<SpriteText>();
+		SpriteText nameLabel = nameObject.GetComponent<SpriteText>();
 		if( null != nameLabel ) {
 			nameLabel.Text = message;
 			isOk = true;

@@ -234,14 +234,14 @@ public class TableResources : MonoBehaviour
 	/// </summary>
 	private Hashtable loadResources(string name)
 	{
-		var obj = Resources.Load("tables/" + name);
-		if (obj == null) {
+		var asset = Resources.Load("tables/" + name);
+		if (asset == null) {
 			Debug.LogError("error: found not table file:" + name);
 			// A missing resource gives an empty table, so load never reaches its own error branch
 			// for this case.
 			return new Hashtable();
 		}
-		var text = ((TextAsset)obj).text;
+		var text = ((TextAsset)asset).text;
 		return MiniJSON.JsonDecode(text) as Hashtable;
 	}
 

@@ -17,8 +17,8 @@ public class TitleTransitionSequencer : MonoBehaviour
 	{
 		ServiceLocator<Fader>.Instance.play( 1.0f, 0.0f );
 		{
-			GameObject obj = new GameObject( "BackgroundLoad" );
-			backgroundLoad_ = obj.AddComponent<BackGroundTableLoad>();
+			GameObject loaderObject = new GameObject( "BackgroundLoad" );
+			backgroundLoad_ = loaderObject.AddComponent<BackGroundTableLoad>();
 		}
 		
 		foreach( TitleTransition value in sequence_ ) {

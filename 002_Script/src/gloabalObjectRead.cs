@@ -117,12 +117,12 @@ public class GloabalObjectRead : MonoBehaviour
 			//live2dでCookieを利用したかったので処理順変更.
 			ServiceLocator<UserStatusUpdater>.Instance.setup();
 
-			var obj = Instantiate(SceneResources.load<GameObject>
+			var statusCamera = Instantiate(SceneResources.load<GameObject>
 				("globalAssets.unity3d",statusCameraName)) as GameObject;
-			obj.transform.parent = parent;
-			obj.name = statusCameraName;
+			statusCamera.transform.parent = parent;
+			statusCamera.name = statusCameraName;
 
-			userStatus_ = obj.GetComponent<GlobalCamera>();
+			userStatus_ = statusCamera.GetComponent<GlobalCamera>();
 			//処理用グローバル参照
 			setUserStatus();
 

@@ -49,10 +49,10 @@ public class GlobalButton : MonoBehaviour
 	/// <param name="methodToInvoke">Method to invoke.</param>
 	public static GameObject Create(string name, Transform parent, MonoBehaviour scriptWithMethodToInvoke, string methodToInvoke)
 	{
-		GameObject obj = CreateButton(name, parent, scriptWithMethodToInvoke, methodToInvoke);
+		GameObject buttonObject = CreateButton(name, parent, scriptWithMethodToInvoke, methodToInvoke);
 
 		// Edit Z-Position
-		EZScreenPlacement place = GetScreenPlacement(obj);
+		EZScreenPlacement place = GetScreenPlacement(buttonObject);
 		place.relativeTo.horizontal = EZScreenPlacement .HORIZONTAL_ALIGN.SCREEN_CENTER;
 		place.relativeTo.vertical = EZScreenPlacement .VERTICAL_ALIGN.SCREEN_CENTER;
 		// Placement is computed with the main camera, whatever the parent's camera.
@@ -68,7 +68,7 @@ public class GlobalButton : MonoBehaviour
 		lp.z = 0;
 		place.transform.localPosition = lp;
 			
-		return obj;
+		return buttonObject;
 	}
 
 	/// <summary>
