@@ -85,11 +85,11 @@ public class COGPluginController : MonoBehaviour
 	/// <summary>
 	/// AndroidOAuthLogin固有の初期化し
 	/// </summary>
-   	static void COGStartup(int buildEnv, string clientID, string gameObject)
+   	static void COGStartup(int buildEnv, string clientID, string gameObjectName)
 	{
 		SetAndroidProxyClass();
 		
-		_androidProxyClass.CallStatic("COGStartup", buildEnv, clientID, gameObject);
+		_androidProxyClass.CallStatic("COGStartup", buildEnv, clientID, gameObjectName);
 	}
 	
 	/// <summary>

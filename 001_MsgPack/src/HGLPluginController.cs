@@ -49,10 +49,10 @@ public class HGLPluginController : MonoBehaviour
     /// Creates the Java proxy class on first use. HGLShowHGLoginView needs this to have run first,
     /// because it does not create the class itself.
     /// </summary>
-    public static void HGLStartup(int buildEnv, string clientID, string secret, string gameObject)
+    public static void HGLStartup(int buildEnv, string clientID, string secret, string gameObjectName)
     {
         SetAndroidProxyClass();
-        _androidProxyClass.CallStatic("KPStartup", buildEnv, clientID, secret, gameObject);
+        _androidProxyClass.CallStatic("KPStartup", buildEnv, clientID, secret, gameObjectName);
     }
 
     public static void HGLShowHGLoginView()
