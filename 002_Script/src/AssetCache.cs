@@ -141,10 +141,10 @@ public class AssetCache : MonoBehaviour
 	public void unloadGroup(string groupName, bool bUnloadAllLoadedObjects = false){
 		var key = getKeyName( groupName, string.Empty );
 
-		foreach ( var value in cache_){
-			if ( !value.Key.ToString().StartsWith( key ) ) continue;
+		foreach ( var entry in cache_){
+			if ( !entry.Key.ToString().StartsWith( key ) ) continue;
 
-			Cache cache = value.Value;
+			Cache cache = entry.Value;
 			// The count is forced to zero whatever other holders remain; the unload happens at the
 			// next Update.
 			cache.releaseAll();
@@ -156,8 +156,8 @@ public class AssetCache : MonoBehaviour
 	// for all
 	public void unloadAll(){
 		
-		foreach ( var value in cache_){
-			Cache cache = value.Value;
+		foreach ( var entry in cache_){
+			Cache cache = entry.Value;
 			cache.releaseAll();
 		}
 		isUnloadFlush_ = true;
@@ -220,11 +220,11 @@ public class AssetCache : MonoBehaviour
 	public void unloadFlushForce( bool bUnloadAllLoadedObjects = false){
 		List<string> deleteNames = new List<string>();
 
-		foreach ( var value in cache_){
-			Cache cache = value.Value;
+		foreach ( var entry in cache_){
+			Cache cache = entry.Value;
 			if ( 0 >= cache.RefCount){
 				cache.clear( bUnloadAllLoadedObjects );
-				deleteNames.Add( value.Key );
+				deleteNames.Add( entry.Key );
 			}
 		}
 
@@ -235,9 +235,9 @@ public class AssetCache : MonoBehaviour
 
 	public void dump(){
 		Debug.Log("Cache Dump: size = " + cache_.Count );
-		foreach ( var value in cache_){
-			Cache cache = value.Value;
-			Debug.Log("name: " + value.Key + " refCount = " + cache.RefCount );
+		foreach ( var entry in cache_){
+			Cache cache = entry.Value;
+			Debug.Log("name: " + entry.Key + " refCount = " + cache.RefCount );
 		}
 	}
 
@@ -264,12 +264,12 @@ public class AssetCache : MonoBehaviour
 
 		//Second search assetName
 		isAllSearch = true;
-		foreach ( var value in cache_){
-			var name = value.Key;
+		foreach ( var entry in cache_){
+			var name = entry.Key;
 			var split = name.Split( ':' );
 			if ( 2 > split.Length ) continue;
 			if ( split [1] == assetName ){
-				return value.Value;
+				return entry.Value;
 			}
 		}
 		

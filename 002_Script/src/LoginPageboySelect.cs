@@ -280,8 +280,8 @@ public class LoginPageboySelect : LoginObserver
         // Toggles every LoginCollideRect under this object, which includes both characters and the
         // colour swatches.
         LoginCollideRect[] rects = gameObject.GetComponentsInChildren< LoginCollideRect >();
-        foreach( LoginCollideRect ass in rects ) {
-            ass.setReady( isOn );
+        foreach( LoginCollideRect rect in rects ) {
+            rect.setReady( isOn );
         }
     }
     private void pageboySelectState( bool isSelect ) {
@@ -289,8 +289,8 @@ public class LoginPageboySelect : LoginObserver
             pageBoy1.gameObject.GetComponent< LoginPageboyObserver >(),
             pageBoy2.gameObject.GetComponent< LoginPageboyObserver >()
         };
-        foreach( LoginPageboyObserver ass in pageObs ) {
-            ass.activeObserver( isSelect );
+        foreach( LoginPageboyObserver observer in pageObs ) {
+            observer.activeObserver( isSelect );
         }
     }
 

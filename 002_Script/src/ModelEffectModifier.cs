@@ -47,9 +47,9 @@ public class ModelEffectModifier : MonoBehaviour
 			return parent;
 		}
 
-		foreach( Transform i in parent )
+		foreach( Transform child in parent )
 		{
-			Transform found = FindTransform( i, name );
+			Transform found = FindTransform( child, name );
 			if( null != found )
 			{
 				return found;

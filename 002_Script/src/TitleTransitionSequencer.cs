@@ -21,9 +21,9 @@ public class TitleTransitionSequencer : MonoBehaviour
 			backgroundLoad_ = loaderObject.AddComponent<BackGroundTableLoad>();
 		}
 		
-		foreach( TitleTransition value in sequence_ ) {
+		foreach( TitleTransition step in sequence_ ) {
 			// All steps start inactive; a step runs only when play is called on it.
-			value.gameObject.SetActiveRecursively( false );
+			step.gameObject.SetActiveRecursively( false );
 		}
 	}
 	
