@@ -483,9 +483,9 @@ public class LoginNameEntry : MonoBehaviour
 			{
 				switch( decideComfirmationObserver.getButtonId() )
 				{
-					case 0:sceneStateChangeBack = new SceneState( sceneState_NameEntry_Create );		break;
-					case 1:sceneStateChangeBack = new SceneState( sceneState_CountrySelect_Create );	break;
-					case 2:sceneStateChangeBack = new SceneState( sceneState_Pageboy_Create );			break;
+					case LoginComfirmation.ChangeNameId:sceneStateChangeBack = new SceneState( sceneState_NameEntry_Create );		break;
+					case LoginComfirmation.ChangeCountryId:sceneStateChangeBack = new SceneState( sceneState_CountrySelect_Create );	break;
+					case LoginComfirmation.ChangePageboyId:sceneStateChangeBack = new SceneState( sceneState_Pageboy_Create );			break;
 				}
 				elapsed = s_confirmFadeTime;
 				env.setFade( 1.0f, 1.0f / elapsed );

@@ -340,8 +340,8 @@ public class MigrateTransEntry : MonoBehaviour
                 {  
                     switch(decideComfirmationObserver.getButtonId())
                     {
-                    case 1: sceneStateChangeBack = this.sceneState_CountrySelect_Create; break;
-                    case 2: sceneStateChangeBack = this.sceneState_Pageboy_Create; break;
+                    case MigrateComfirmation.ChangeCountryId: sceneStateChangeBack = this.sceneState_CountrySelect_Create; break;
+                    case MigrateComfirmation.ChangePageboyId: sceneStateChangeBack = this.sceneState_Pageboy_Create; break;
                     }
                     elapsed = confirmFadeTime;
                     env.setFade (1, 1 / elapsed);
