@@ -67,14 +67,14 @@ public class AssetsFileVersion : JsonTableAccessorCore
 	public void setup(TextAsset  txtasset)
 	{
 		if (bValid_ == false) {
-			object o = MiniJSON.JsonDecode(txtasset.text);
+			object decoded = MiniJSON.JsonDecode(txtasset.text);
 			// Bad JSON still marks the table with an empty one, so later setup calls will not
 			// retry.
-			if (o == null) {
+			if (decoded == null) {
 				Debug.LogError("error: json perse faild:" + tableFilename_g);
 				bValid_ = reset(new Hashtable());
 			} else {
-				Hashtable root = (Hashtable)o;
+				Hashtable root = (Hashtable)decoded;
 				// Only the versioninfo entry under the root is kept.
 				bValid_ = reset((Hashtable)root[rootKeyName_g]);
 			}

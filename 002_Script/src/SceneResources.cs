@@ -458,12 +458,12 @@ public class SceneResources : MonoBehaviour {
 		if (null == localAsset_) {
 			return (null != globalAsset_) ? globalAsset_.load(bundleName, filename, type) : null;
 		}
-		UnityEngine.Object o = localAsset_.load(bundleName, filename, type);		
-		if ( (null == o) && (null != globalAsset_)) {
-			o = globalAsset_.load(bundleName, filename, type);
+		UnityEngine.Object asset = localAsset_.load(bundleName, filename, type);		
+		if ( (null == asset) && (null != globalAsset_)) {
+			asset = globalAsset_.load(bundleName, filename, type);
 		}
 
-		return o;
+		return asset;
 	}
 	
 	static UnityEngine.Object load(ResidentAsset residentAsset, string bundleName, string filename, System.Type type) {
@@ -471,11 +471,11 @@ public class SceneResources : MonoBehaviour {
 	}
 	
 	static UnityEngine.Object loadGlobal(string filename, System.Type type) {
-		UnityEngine.Object o;
+		UnityEngine.Object asset;
 		
 		if (globalAsset_ != null) {
-			o = globalAsset_.load(filename, type);			
-			if (null != o) return o;
+			asset = globalAsset_.load(filename, type);			
+			if (null != asset) return asset;
 		}
 		// With no global group, or no match in it, Resources is searched by the same path.
 		return Resources.Load(filename, type);
@@ -496,8 +496,8 @@ public class SceneResources : MonoBehaviour {
 			string assetFileName_ = assetFileName_g[iLoop];
 			string bundleName = Path.GetFileName(assetFileName_);
 			
-			UnityEngine.Object o = load(bundleName , filename, type);
-			if (null != o) return o;
+			UnityEngine.Object bundleAsset = load(bundleName , filename, type);
+			if (null != bundleAsset) return bundleAsset;
 		}
 		
 		// Assetに無いのであれば Resourceも見てほしい
