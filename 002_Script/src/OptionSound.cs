@@ -67,28 +67,28 @@ public class OptionSound : WindowBase
 		if (Input.touchCount >= 1) {
 			Touch touch = Input.GetTouch(0);
 			if (touch.phase == TouchPhase.Moved) {
-				RaycastHit temp = new RaycastHit();
+				RaycastHit currentHit = new RaycastHit();
 				RaycastHit hit	= new RaycastHit();
 				
 				Ray ray		= currentCamera_.ScreenPointToRay(touch.position);
 				Ray oldRay	= currentCamera_.ScreenPointToRay(oldPosition_);
 				
-				if (bgmKnob_.collider.Raycast(oldRay, out hit, 3000.0f) && !bgmKnob_.collider.Raycast(ray, out temp, 3000.0f) ||
-				   seKnob_.collider.Raycast(oldRay, out hit, 3000.0f) && !seKnob_.collider.Raycast(ray, out temp, 3000.0f) ||
-				   voiceKnob_.collider.Raycast(oldRay, out hit, 3000.0f) && !voiceKnob_.collider.Raycast(ray, out temp, 3000.0f)) {
+				if (bgmKnob_.collider.Raycast(oldRay, out hit, 3000.0f) && !bgmKnob_.collider.Raycast(ray, out currentHit, 3000.0f) ||
+				   seKnob_.collider.Raycast(oldRay, out hit, 3000.0f) && !seKnob_.collider.Raycast(ray, out currentHit, 3000.0f) ||
+				   voiceKnob_.collider.Raycast(oldRay, out hit, 3000.0f) && !voiceKnob_.collider.Raycast(ray, out currentHit, 3000.0f)) {
 					hit.transform.gameObject.SendMessage("OnMouseExit");
 					hit.transform.gameObject.SendMessage("OnMouseExit");
 					hit.transform.gameObject.SendMessage("OnMouseExit");
 				}
 			} else if (touch.phase == TouchPhase.Ended) {
-				RaycastHit temp = new RaycastHit();
+				RaycastHit hit = new RaycastHit();
 				
 				Ray ray		= currentCamera_.ScreenPointToRay(touch.position);
-				if (bgmKnob_.collider.Raycast(ray, out temp, 3000.0f) || seKnob_.collider.Raycast(ray, out temp, 3000.0f) ||
-				   				voiceKnob_.collider.Raycast(ray, out temp, 3000.0f)) {
-					temp.transform.gameObject.SendMessage("OnMouseUp");
-					temp.transform.gameObject.SendMessage("OnMouseUp");
-					temp.transform.gameObject.SendMessage("OnMouseUp");
+				if (bgmKnob_.collider.Raycast(ray, out hit, 3000.0f) || seKnob_.collider.Raycast(ray, out hit, 3000.0f) ||
+				   				voiceKnob_.collider.Raycast(ray, out hit, 3000.0f)) {
+					hit.transform.gameObject.SendMessage("OnMouseUp");
+					hit.transform.gameObject.SendMessage("OnMouseUp");
+					hit.transform.gameObject.SendMessage("OnMouseUp");
 				}
 			}
 			
