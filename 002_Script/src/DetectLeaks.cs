@@ -9,13 +9,13 @@ public class DetectLeaks : MonoBehaviour
 		// debugging.
 		var objects = FindObjectsOfType(typeof(Object));
 		var dict = new Dictionary<string, int>();
-		foreach (var o in objects)
+		foreach (var loaded in objects)
 		{
-			var t = o.GetType().ToString();
-			if (dict.ContainsKey(t))
-				dict[t]++;
+			var typeName = loaded.GetType().ToString();
+			if (dict.ContainsKey(typeName))
+				dict[typeName]++;
 			else
-				dict[t] = 1;
+				dict[typeName] = 1;
 		}
 		var apt = new List<KeyValuePair<string, int>>(dict);
 		// Sorts by count, highest first.
@@ -23,7 +23,7 @@ public class DetectLeaks : MonoBehaviour
 		{
 				return nextPair.Value.CompareTo(firstPair.Value);
 		});
-		foreach (var k in apt)
-			GUILayout.Label(k.Key + ": " + k.Value);
+		foreach (var entry in apt)
+			GUILayout.Label(entry.Key + ": " + entry.Value);
 	}
 }

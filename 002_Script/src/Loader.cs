@@ -64,9 +64,9 @@ public class Loader : MonoBehaviour
 
         public void callback( string name, AssetBundle value )
         {
-            foreach (var it in callbackList_)
+            foreach (var entry in callbackList_)
             {
-                it.Value( name, value );
+                entry.Value( name, value );
 			}
 		}
 

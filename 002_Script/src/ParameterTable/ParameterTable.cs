@@ -78,9 +78,9 @@ namespace ParameterTable {
 		/// </summary>
 		public IEnumerator<KeyValuePair<Value, Value>> GetEnumerator()
 		{
-			foreach ( var it in map_ )
+			foreach ( var entry in map_ )
 			{
-				yield return new KeyValuePair<Value, Value>( new Value(it.Key), new Value(it.Value) );
+				yield return new KeyValuePair<Value, Value>( new Value(entry.Key), new Value(entry.Value) );
 			}
 		}
 		
@@ -124,9 +124,9 @@ namespace ParameterTable {
 			// A null array enumerates as empty and reports a Count of 0.
 			if ( null == array_ ) { yield break; }
 
-			foreach ( var it in array_ )
+			foreach ( var element in array_ )
 			{
-				yield return new Value(it);
+				yield return new Value(element);
 			}
 		}
 
