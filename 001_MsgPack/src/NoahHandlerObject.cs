@@ -169,8 +169,8 @@ public class NoahHandlerObject : MonoBehaviour, NoahUnity.NoahHandlerInterface {
 						// The decoded object must hold a "result" whose text is an integer; a
 						// missing key throws NullReferenceException and other text makes int.Parse
 						// throw FormatException.
-						string strTmp = ht["result"].ToString ();
-						NoahUnity.Noah.ResultState state = NoahUnity.Noah.ConvertResultState (int.Parse (strTmp));
+						string statusCode = ht["result"].ToString ();
+						NoahUnity.Noah.ResultState state = NoahUnity.Noah.ConvertResultState (int.Parse (statusCode));
 
 						switch (state) {
 						case NoahUnity.Noah.ResultState.Unconnected:
@@ -292,11 +292,11 @@ public class NoahHandlerObject : MonoBehaviour, NoahUnity.NoahHandlerInterface {
 			bool bResult = true;
 			Hashtable ht = MiniJSON.JsonDecode( arg ) as Hashtable;
 			if( null != ht ) {
-				string strTmp = ht["result"].ToString();
+				string statusCode = ht["result"].ToString();
 				switch (cbkind) {
 				case CallbackKind.OnCommit:
 					// 組が成功しているか、別経緯で組が失敗しているかなのでコールバック割り込ませる
-					switch (NoahUnity.Noah.ConvertResultState(int.Parse(strTmp))) {
+					switch (NoahUnity.Noah.ConvertResultState(int.Parse(statusCode))) {
 						case NoahUnity.Noah.ResultState.Unconnected:
 						// 割り込ませない
 							break;
@@ -317,7 +317,7 @@ public class NoahHandlerObject : MonoBehaviour, NoahUnity.NoahHandlerInterface {
 				case CallbackKind.OnConnect:
 					// 組が成功すれば、組に対するコールバックは不要とコールバック割り込ませない
 					// 組が失敗しているならコールバック割り込ませる
-					switch (NoahUnity.Noah.ConvertResultState(int.Parse(strTmp))) {
+					switch (NoahUnity.Noah.ConvertResultState(int.Parse(statusCode))) {
 						case NoahUnity.Noah.ResultState.Unconnected:
 							// 割り込ませない
 							break;
@@ -390,8 +390,8 @@ public class NoahHandlerObject : MonoBehaviour, NoahUnity.NoahHandlerInterface {
 			bool bResult = true;
 			Hashtable ht = MiniJSON.JsonDecode( arg ) as Hashtable;
 			if( null != ht ) {
-				string strTmp = ht["result"].ToString();
-				switch (NoahUnity.Noah.ConvertResultState(int.Parse(strTmp))) {
+				string statusCode = ht["result"].ToString();
+				switch (NoahUnity.Noah.ConvertResultState(int.Parse(statusCode))) {
 					case NoahUnity.Noah.ResultState.Unconnected:
 					// バナー表示失敗なのでリトライ必要
 						break;
@@ -482,8 +482,8 @@ public class NoahHandlerObject : MonoBehaviour, NoahUnity.NoahHandlerInterface {
 			// Only Close ends the offer request; every other decoded result keeps it queued, and
 			// each one is still passed to the caller.
 			bool bResult = false;
-			string strTmp = ht["result"].ToString();
-			switch (NoahUnity.Noah.ConvertResultState(int.Parse(strTmp))) {
+			string statusCode = ht["result"].ToString();
+			switch (NoahUnity.Noah.ConvertResultState(int.Parse(statusCode))) {
 				case NoahUnity.Noah.ResultState.Success:
 					//	処理成功
 					break;
@@ -913,8 +913,8 @@ public class NoahHandlerObject : MonoBehaviour, NoahUnity.NoahHandlerInterface {
 						// to listeners directly. An undecodable result notifies nobody.
 						Hashtable ht = MiniJSON.JsonDecode( arg ) as Hashtable;
 						if( null != ht ) {
-							string strTmp = ht["result"].ToString();
-							NoahUnity.Noah.ResultState state = NoahUnity.Noah.ConvertResultState(int.Parse(strTmp));
+							string statusCode = ht["result"].ToString();
+							NoahUnity.Noah.ResultState state = NoahUnity.Noah.ConvertResultState(int.Parse(statusCode));
 							switch( state ) {
 								case NoahUnity.Noah.ResultState.Unconnected:
 								// コネクト失敗
@@ -928,8 +928,8 @@ public class NoahHandlerObject : MonoBehaviour, NoahUnity.NoahHandlerInterface {
 								{
 									// コネクト成功
 									// commit
-									this.commit( action_id , delegate( string arg2 ) {
-											this.cbApplicationPauseNotifer_( paused , arg2);
+									this.commit( action_id , delegate( string commitArg ) {
+											this.cbApplicationPauseNotifer_( paused , commitArg);
 										});
 									break;
 								}
@@ -966,8 +966,8 @@ public class NoahHandlerObject : MonoBehaviour, NoahUnity.NoahHandlerInterface {
 	public void OnConnect( string arg ) {
 		Hashtable ht = MiniJSON.JsonDecode( arg ) as Hashtable;
 		if( null != ht ) {
-			string strTmp = ht["result"].ToString();
-			switch (NoahUnity.Noah.ConvertResultState(int.Parse(strTmp))) {
+			string statusCode = ht["result"].ToString();
+			switch (NoahUnity.Noah.ConvertResultState(int.Parse(statusCode))) {
 				case NoahUnity.Noah.ResultState.Unconnected:
 					break;
 				case NoahUnity.Noah.ResultState.Failure:

@@ -80,16 +80,16 @@ public class NoahService : MonoBehaviour
 							// NOAH接続完了結果取得監視
 
 							noahandle_.commit( action_id,
-											   delegate( string arg2 ) {
+											   delegate( string commitArg ) {
 											
-													Hashtable	hasharg2 = MiniJSON.JsonDecode( arg2 ) as Hashtable;
-													if( hasharg2 == null ) {
+													Hashtable	commitHash = MiniJSON.JsonDecode( commitArg ) as Hashtable;
+													if( commitHash == null ) {
 														return;
 													}
 
-													String	statusCode2 = hasharg2[ "result" ].ToString();
+													String	commitStatusCode = commitHash[ "result" ].ToString();
 
-													switch( Noah.ConvertResultState( int.Parse( statusCode2 ) ) ) {
+													switch( Noah.ConvertResultState( int.Parse( commitStatusCode ) ) ) {
 													/*
 													 * 結果:成功
 													 */
