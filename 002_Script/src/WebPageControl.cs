@@ -190,9 +190,9 @@ public class WebPageControl : MonoBehaviour
 
 			Object[] objects = GameObject.FindSceneObjectsOfType(typeof(GameObject));
 			foreach (Object obj in objects){
-				GameObject bonus = (GameObject)obj;
-				if(bonus.name == target){
-					bonus.SendMessage(func, url);
+				GameObject sceneObject = (GameObject)obj;
+				if(sceneObject.name == target){
+					sceneObject.SendMessage(func, url);
 				}
 			}
 		} else if (param.Length == 2 && param [0] == "close") {
@@ -329,16 +329,16 @@ public class WebPageControl : MonoBehaviour
 			for(int i=0; i<3; i++, pos++) {
 				pos = msg.IndexOf(',', pos);
 			}
-			string param2 = msg.Substring(pos);
+			string argument = msg.Substring(pos);
 
 			if(encorded == true) {
-				param2 = WWW.UnEscapeURL(param2);
+				argument = WWW.UnEscapeURL(argument);
 			}
 			Object[] objects = GameObject.FindSceneObjectsOfType(typeof(GameObject));
 			foreach (Object obj in objects){
-				GameObject bonus = (GameObject)obj;
-				if(bonus.name == target){
-					bonus.SendMessage(func, param2);
+				GameObject sceneObject = (GameObject)obj;
+				if(sceneObject.name == target){
+					sceneObject.SendMessage(func, argument);
 					if (encorded == false) {
 						if (func == "closeChildFrame" || func == "closeFrame") {
 							closeFrame (string.Empty);
