@@ -1019,10 +1019,10 @@ public class Configs :
 		json.Add("now", updateTime);
 		json.Add("host", hostName_);
 
-		string str     = MiniJSON.JsonEncode(json);
+		string jsonText     = MiniJSON.JsonEncode(json);
 		// Application.ExternalCall invokes the JavaScript function "update" in the page hosting
 		// the player, passing the JSON text as its only argument.
-		Application.ExternalCall("update", str);
+		Application.ExternalCall("update", jsonText);
 	}
 
 	/// <summary>

@@ -135,8 +135,8 @@ public class Loader : MonoBehaviour
                 DateTime baseDate = new DateTime(1970, 1, 1, 0, 0, 0, 0);
                 baseDate = baseDate.AddHours(9);
                 DateTime timeStamp = baseDate.AddSeconds(clockTimer.Sec);
-                string str = timeStamp.ToString("yyyyMMddHHmmss");
-                retPath = retPath + "&t=" + str;
+                string timeStampText = timeStamp.ToString("yyyyMMddHHmmss");
+                retPath = retPath + "&t=" + timeStampText;
             }
             if( configs.IsDebugMode )
             {
