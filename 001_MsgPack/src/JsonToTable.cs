@@ -38,8 +38,8 @@ public class JsonToTable
 	/// </summary>
 	private static KeyValuePair<string, object> getTopTable( Dictionary<string, object> top )
 	{
-		foreach( var i in top ) {
-			return i;
+		foreach( var table in top ) {
+			return table;
 		}
 		return new KeyValuePair<string, object>(string.Empty, null);
 	}
@@ -48,8 +48,8 @@ public class JsonToTable
 	{
 		Dictionary<uint, object> retDic = new Dictionary<uint, object>();
 
-		foreach (var i in top) {
-			retDic.Add( CRC32.Compute( i.Key ), i.Value );
+		foreach (var field in top) {
+			retDic.Add( CRC32.Compute( field.Key ), field.Value );
 		}
 
 		return retDic;
@@ -60,8 +60,8 @@ public class JsonToTable
 		Dictionary<uint, object> retDic = new Dictionary<uint, object>();
 		Dictionary<string, object> subTop = getTopTable( top ).Value as Dictionary<string, object>;
 
-		foreach( var i in subTop ) {
-			retDic.Add( CRC32.Compute( i.Key ), convertParam( i.Value as Dictionary<string, object> ) );
+		foreach( var record in subTop ) {
+			retDic.Add( CRC32.Compute( record.Key ), convertParam( record.Value as Dictionary<string, object> ) );
 		}
 
 		return retDic;
@@ -75,10 +75,10 @@ public class JsonToTable
 		bufferSize = 0;
 		string raw = "[";
 		string punctuation = string.Empty;
-		foreach( var i in top ) {
-			Dictionary<string, object> subDic = i.Value as Dictionary<string, object>;
-			foreach( var j in subDic ) {
-				raw += punctuation + "\"" + j.Key + "\"";
+		foreach( var table in top ) {
+			Dictionary<string, object> subDic = table.Value as Dictionary<string, object>;
+			foreach( var record in subDic ) {
+				raw += punctuation + "\"" + record.Key + "\"";
 				punctuation = ",";
 			}
 		}
@@ -104,18 +104,18 @@ public class JsonToTable
 		Dictionary<string, object> subDic = null;
 		// The outer loop never breaks, so subDic ends as the first record of the last table. An
 		// empty top leaves it null.
-		foreach( var i in top ) {
-			Dictionary<string,object> subTop = i.Value as Dictionary<string, object>;
-			foreach (var j in subTop) {
-				subDic = j.Value as Dictionary<string, object>;
+		foreach( var table in top ) {
+			Dictionary<string,object> subTop = table.Value as Dictionary<string, object>;
+			foreach (var record in subTop) {
+				subDic = record.Value as Dictionary<string, object>;
 				break;
 			}
 		}
 
 		string raw = "[";
 		string punctuation = string.Empty;
-		foreach( var i in subDic ) {
-			raw += punctuation + "\"" + i.Key + "\"";
+		foreach( var field in subDic ) {
+			raw += punctuation + "\"" + field.Key + "\"";
 			punctuation = ",";
 		}
 		raw += "]";
