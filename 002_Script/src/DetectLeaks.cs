@@ -17,13 +17,13 @@ public class DetectLeaks : MonoBehaviour
 			else
 				dict[typeName] = 1;
 		}
-		var apt = new List<KeyValuePair<string, int>>(dict);
+		var sortedCounts = new List<KeyValuePair<string, int>>(dict);
 		// Sorts by count, highest first.
-		apt.Sort(delegate(KeyValuePair<string, int> firstPair, KeyValuePair<string, int> nextPair)
+		sortedCounts.Sort(delegate(KeyValuePair<string, int> firstPair, KeyValuePair<string, int> nextPair)
 		{
 				return nextPair.Value.CompareTo(firstPair.Value);
 		});
-		foreach (var entry in apt)
+		foreach (var entry in sortedCounts)
 			GUILayout.Label(entry.Key + ": " + entry.Value);
 	}
 }
