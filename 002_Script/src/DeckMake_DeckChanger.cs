@@ -49,12 +49,12 @@ public class DeckMake_DeckChanger : MonoBehaviour
 		// nowCount says.
 		if (deckCount == 1)
 		{
-			UIRadioBtn[] array = this.deckButtons_;
-			for (int i = 0; i < array.Length; i++)
+			UIRadioBtn[] deckButtons = this.deckButtons_;
+			for (int i = 0; i < deckButtons.Length; i++)
 			{
-				UIRadioBtn uIRadioBtn = array[i];
-				uIRadioBtn.collider.enabled = false;
-				uIRadioBtn.Value = false;
+				UIRadioBtn deckButton = deckButtons[i];
+				deckButton.collider.enabled = false;
+				deckButton.Value = false;
 			}
 			this.deckButtons_[0].Value = true;
 		}
