@@ -187,9 +187,9 @@ public class CharacterConflatePost : MonoBehaviour {
 				// A card returned without a clone is ignored rather than throwing.
 				if(settingList_.ContainsKey(fablic))
 				{
-					GameObject obj = settingList_[fablic];
+					GameObject settingClone = settingList_[fablic];
 					settingList_.Remove(fablic);
-					Destroy(obj);
+					Destroy(settingClone);
 				}
 			}
 			if(fablic.ParentBase.type == BaseType.Character)
