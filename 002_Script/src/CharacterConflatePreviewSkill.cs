@@ -62,50 +62,50 @@ public class CharacterConflatePreviewSkill : MonoBehaviour {
 	}
 	private Transform getChildObject(string objectName)
 	{
-		Transform obj = null;
+		Transform child = null;
 		if(mouseOverObj_ != null)
 		{
-			obj = mouseOverObj_.transform.FindChild(objectName);
+			child = mouseOverObj_.transform.FindChild(objectName);
 		}
-		if(obj == null)
+		if(child == null)
 		{
-			obj = this.transform.FindChild(objectName);
+			child = this.transform.FindChild(objectName);
 		}
-		return obj;
+		return child;
 	}
 
 	void Awake()
 	{
-		Transform obj = null;
-		if((obj = getChildObject("skillSymbol")) != null) {
-			symbol_ = obj.GetComponent<PackedSprite>();
+		Transform child = null;
+		if((child = getChildObject("skillSymbol")) != null) {
+			symbol_ = child.GetComponent<PackedSprite>();
 		}
-		if((obj = getChildObject("name")) != null) {
-			name_ = obj.GetComponent<SpriteText>();
+		if((child = getChildObject("name")) != null) {
+			name_ = child.GetComponent<SpriteText>();
 		}
-		if((obj = getChildObject("skillLevel")) != null) {
-			level_ = obj.GetComponent<SpriteText>();
+		if((child = getChildObject("skillLevel")) != null) {
+			level_ = child.GetComponent<SpriteText>();
 		}
-		if((obj = getChildObject("ExpBar")) != null) {
-			exp_ = obj.GetComponent<ExpObject>();
+		if((child = getChildObject("ExpBar")) != null) {
+			exp_ = child.GetComponent<ExpObject>();
 		}
-		if((obj = getChildObject("desc")) != null) {
-			desc_ = obj.GetComponent<SpriteText>();
+		if((child = getChildObject("desc")) != null) {
+			desc_ = child.GetComponent<SpriteText>();
 		}
-		if((obj = getChildObject("grade")) != null){
-			learnGrade_ = obj.GetComponent<SpriteText>();
+		if((child = getChildObject("grade")) != null){
+			learnGrade_ = child.GetComponent<SpriteText>();
 		}
-		if((obj = getChildObject("skillType")) != null){
-			skillType_ = obj.GetComponent<CharacterConflatePreviewSkillType>();
+		if((child = getChildObject("skillType")) != null){
+			skillType_ = child.GetComponent<CharacterConflatePreviewSkillType>();
 		}
-		if((obj = getChildObject("gradeSymbol")) != null){
-			learnGradeSymbol_ = obj.GetComponent<PackedSprite>();
+		if((child = getChildObject("gradeSymbol")) != null){
+			learnGradeSymbol_ = child.GetComponent<PackedSprite>();
 		}
-		if((obj = getChildObject("timing")) != null){
-			timing_ = obj.GetComponent<SpriteText>();
+		if((child = getChildObject("timing")) != null){
+			timing_ = child.GetComponent<SpriteText>();
 		}
-		if((obj = getChildObject("lv")) != null){
-			skillLevelLabel_ = obj.GetComponent<PackedSprite>();
+		if((child = getChildObject("lv")) != null){
+			skillLevelLabel_ = child.GetComponent<PackedSprite>();
 		}
 		// Requires a child named "name" with a SpriteText; without it this throws.
 		nameNormal_ = name_.color;
