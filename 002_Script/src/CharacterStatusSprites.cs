@@ -59,14 +59,14 @@ public class CharacterStatusSprites : MonoBehaviour {
 	public void createSkillObj(){
 		skills_ = new List<CharacterConflatePreviewSkill>();
 		for(int i = 0 ;i < skillMax_;i++){
-			GameObject obj = (GameObject)Instantiate(SceneResources.load<GameObject>(SkillObjName_));
-			obj.transform.parent = skillPos_.transform;
-			obj.transform.localScale = Vector3.one;
-			obj.transform.localPosition = Vector3.zero + Vector3.down * addSkillPosY_ * i ;
-			CharacterConflatePreviewSkill skill = obj.GetComponent<CharacterConflatePreviewSkill>();
+			GameObject skillRow = (GameObject)Instantiate(SceneResources.load<GameObject>(SkillObjName_));
+			skillRow.transform.parent = skillPos_.transform;
+			skillRow.transform.localScale = Vector3.one;
+			skillRow.transform.localPosition = Vector3.zero + Vector3.down * addSkillPosY_ * i ;
+			CharacterConflatePreviewSkill skill = skillRow.GetComponent<CharacterConflatePreviewSkill>();
 			skills_.Add(skill);
 
-			obj.SetActiveRecursively(false);
+			skillRow.SetActiveRecursively(false);
 		}
 	}
 

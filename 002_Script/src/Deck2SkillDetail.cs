@@ -33,12 +33,12 @@ public class Deck2SkillDetail : MonoBehaviour
 		isOpen_ = false;
 
 		// The skill preview object is built once here and reused on every Open.
-		GameObject obj = (GameObject)GameObject.Instantiate(SceneResources.load<GameObject>(SkillObjName_));
-		obj.transform.parent = skillPos_;
-		obj.transform.localScale = Vector3.one;
-		obj.transform.localPosition = Vector3.zero;
+		GameObject skillPreview = (GameObject)GameObject.Instantiate(SceneResources.load<GameObject>(SkillObjName_));
+		skillPreview.transform.parent = skillPos_;
+		skillPreview.transform.localScale = Vector3.one;
+		skillPreview.transform.localPosition = Vector3.zero;
 
-		skillObj_ = obj.GetComponent<CharacterConflatePreviewSkill>();
+		skillObj_ = skillPreview.GetComponent<CharacterConflatePreviewSkill>();
 
 		mask_g.Setup( Screen.width * 2, Screen.height * 2 );
 		mask_g.gameObject.active = false;
