@@ -193,11 +193,11 @@ public partial class Deck2Back : MonoBehaviour {
 		Hashtable data = new Hashtable();
 		data.Add("DialogCode", "DECK_MSG_WARNING_MAXCOUNT_CONFLATE");
 
-		GameObject obj = ServiceLocator<WindowController>.Instance.createMessageWindow( MessageWindow.MessageWindowSize.s, MessageWindow.MessageWindowType.c,
+		GameObject messageWindow = ServiceLocator<WindowController>.Instance.createMessageWindow( MessageWindow.MessageWindowSize.s, MessageWindow.MessageWindowType.c,
 			                                                            data, true, false, true, null);
 		// The window's first SpriteText receives the message formatted with maxCount in place of
 		// {0}. For example, a limit of 5 shows 5 in the text.
-		obj.GetComponentInChildren<SpriteText> ().Text = string.Format(msgTable_.getMessage ("DECK_MSG_WARNING_MAXCOUNT_CONFLATE"), maxCount);
+		messageWindow.GetComponentInChildren<SpriteText> ().Text = string.Format(msgTable_.getMessage ("DECK_MSG_WARNING_MAXCOUNT_CONFLATE"), maxCount);
 	}
 
 	/// <summary>

@@ -431,7 +431,7 @@ public class DeckConflate_Skill : DeckConflate
 			common.moneyObj.HaveMoney, msgTable_.getMessage("DECK_MSG_ARROW"),
 			common.moneyObj.HaveMoney - moneyCost_, "\n",
 			msgTable_.getMessage("DECK_MSG_CONFLATE_RIGHT"));
-		GameObject obj = ServiceLocator<WindowController>.Instance.create("skillAccessionConfimationWindow",
+		GameObject confirmationWindow = ServiceLocator<WindowController>.Instance.create("skillAccessionConfimationWindow",
 			"confimation", null, true, false, true, delegate (WindowController.WindowResult result) {
 			// Only an OK result starts the request. The buttons are locked so that the transfer
 			// cannot be sent twice or the screen left while it runs.
@@ -448,7 +448,7 @@ public class DeckConflate_Skill : DeckConflate
 		// root skills untouched.
 		Skill[] tmp = (Skill[])rootStatus.Skill.Clone();
 		tmp[leafSkill_.SelectSkillIndex] = leafStatus.Skill[leafSkill_.SelectSkillIndex];
-		obj.GetComponent<SkillConfimationWindow>().setUp(rootStatus.Grade, rootStatus.Skill, tmp, windowMessage);
+		confirmationWindow.GetComponent<SkillConfimationWindow>().setUp(rootStatus.Grade, rootStatus.Skill, tmp, windowMessage);
 	}
 
 	/// <summary>
@@ -541,8 +541,8 @@ public class DeckConflate_Skill : DeckConflate
 						// 新しいステータスを反映する
 						CharacterStatus newStat = (CharacterStatus)setNewStatus(accessor.getHash("destCharacter"));
 						// ウィンドウ生成
-						GameObject obj = ServiceLocator<WindowController>.Instance.create("skillAccessionSuccessWindow", "skill", null, true, false, true, null);
-						SkillSuccessWindow sWindow = obj.GetComponent<SkillSuccessWindow>();
+						GameObject successWindow = ServiceLocator<WindowController>.Instance.create("skillAccessionSuccessWindow", "skill", null, true, false, true, null);
+						SkillSuccessWindow sWindow = successWindow.GetComponent<SkillSuccessWindow>();
 						sWindow.setUp(status.Grade, status.Skill, newStat.Skill, rootSkill_.SelectSkillIndex, isDestroy, itemName);
 						sWindow.CardTexture = rootCard;
 						ServiceLocator<SoundPlayer>.Instance.sePlay("se063");
