@@ -280,12 +280,12 @@ public class Deck2SkillReincar : MonoBehaviour
 		{
 			for (int i = 0; i < platenum; ++i)
 			{
-				GameObject obj = GameObject.Instantiate(SceneResources.load<GameObject>(platePrefab)) as GameObject;
-				obj.transform.parent = tsfm;
+				GameObject plateObj = GameObject.Instantiate(SceneResources.load<GameObject>(platePrefab)) as GameObject;
+				plateObj.transform.parent = tsfm;
 				// plateOffsetY is negative, so plate i sits 120*i units below the first.
-				obj.transform.localPosition = Vector3.up * plateOffsetY * i;
+				plateObj.transform.localPosition = Vector3.up * plateOffsetY * i;
 
-				plates.Add(new Plate(obj));
+				plates.Add(new Plate(plateObj));
 			}
 		}
 	}

@@ -34,10 +34,10 @@ public class DeckConflate_Skill_SkillObj : MonoBehaviour {
 		for(int i=0; i<skillMax_; ++i) {
 			// Slots stack 34 units apart downward, e.g. slot 2 sits 68 below the panel, slightly
 			// in front of it.
-			GameObject obj = Instantiate(skillObj, transform.position + Vector3.down * i * distance + Vector3.back * 0.1f, Quaternion.identity) as GameObject;
-			obj.transform.parent = transform;
+			GameObject slotObj = Instantiate(skillObj, transform.position + Vector3.down * i * distance + Vector3.back * 0.1f, Quaternion.identity) as GameObject;
+			slotObj.transform.parent = transform;
 
-			skills_.Add(obj.GetComponent<CharacterConflatePreviewSkill>());
+			skills_.Add(slotObj.GetComponent<CharacterConflatePreviewSkill>());
 			// Copy of i so each button's delegate keeps its own slot, not the loop's final value.
 			int index = i;
 			buttons_[i].SetValueChangedDelegate(delegate(IUIObject sender) {

@@ -31,12 +31,12 @@ public class DeckConflate_UseItemWindow : WindowBase {
 		foreach(string id in itemIds) {
 
 			// インスタンス化
-			GameObject obj = (GameObject)Instantiate(itemObj.gameObject);
-			obj.transform.parent = transform;
+			GameObject itemRow = (GameObject)Instantiate(itemObj.gameObject);
+			itemRow.transform.parent = transform;
 
 			// Centers the row 128 apart: with 3 items, offsets are 128, 0 and -128.
 			float sidePos = 128.0f * (itemIds.Length / 2.0f - i - 0.5f);
-			obj.transform.localPosition = Vector3.left * sidePos + Vector3.back * 1.0f;
+			itemRow.transform.localPosition = Vector3.left * sidePos + Vector3.back * 1.0f;
 			int amount = 0;
 
 			if(potions.ContainsKey(id)) {
@@ -46,7 +46,7 @@ public class DeckConflate_UseItemWindow : WindowBase {
 				amount = (int)((double)potion["amount"]);
 			}
 
-			DeckConflate_OddsItem item = obj.GetComponent<DeckConflate_OddsItem>();
+			DeckConflate_OddsItem item = itemRow.GetComponent<DeckConflate_OddsItem>();
 			item.setUp(id, amount);
 			itemList_.Add(item);
 			++i;
