@@ -42,9 +42,9 @@ public class DeckChangeVoice : DeckModeObject
         characterTable_ = Singleton<CharacterTableAccessor>.Instance;
         voiceTable_ = Singleton<VoiceTableAccessor>.Instance;
 		
-		UnityEngine.GameObject obj = (UnityEngine.GameObject)Instantiate(SceneResources.load<UnityEngine.GameObject>("VoiceSelBg"));
-		obj.transform.parent = transform;
-		voiceChang_ = obj.GetComponent<VoiceSelBg>();
+		UnityEngine.GameObject voiceSelBg = (UnityEngine.GameObject)Instantiate(SceneResources.load<UnityEngine.GameObject>("VoiceSelBg"));
+		voiceSelBg.transform.parent = transform;
+		voiceChang_ = voiceSelBg.GetComponent<VoiceSelBg>();
 		
         listObj_ = SceneResources.load<UnityEngine.GameObject>("voiceActor2");
 		voicePlayer_ = deckScene_.preview_.characterPreview_.GetComponentInChildren<PlaySampleVoice>();
