@@ -206,9 +206,9 @@ public abstract class DeckConflateCards : MonoBehaviour
     {
         if (cardDic_.ContainsKey(status))
             return cardDic_[status];
-        CharacterConflateBase obj = createCard(status, canStopLoad);
-        cardDic_.Add(status, obj);
-        return obj;
+        CharacterConflateBase card = createCard(status, canStopLoad);
+        cardDic_.Add(status, card);
+        return card;
     }
     #endregion
 
@@ -243,9 +243,9 @@ public abstract class DeckConflateCards : MonoBehaviour
                 list.Add(cardDic_[node]);
             else
             {
-                CharacterConflateBase obj = createCard(node, true);
-                list.Add(obj);
-                cardDic_.Add(node, obj);
+                CharacterConflateBase card = createCard(node, true);
+                list.Add(card);
+                cardDic_.Add(node, card);
             }
         }
         return list;
