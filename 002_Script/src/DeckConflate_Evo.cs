@@ -493,8 +493,8 @@ public class DeckConflate_Evo : DeckConflate
                             Hashtable dialogHash = new Hashtable();
                             dialogHash.Add("DialogCode", "DECK_MSG_CONFLATE_RESULT");
                             GameObject w = ServiceLocator<WindowController>.Instance.createMessageWindow(MessageWindow.MessageWindowSize.s, MessageWindow.MessageWindowType.c, dialogHash, true, false, true, null);
-                            SpriteText text = w.GetComponentInChildren<SpriteText>();
-                            text.Text = msgTable_.getMessage("DECK_MSG_EVOLUTION_FAILD");
+                            SpriteText messageText = w.GetComponentInChildren<SpriteText>();
+                            messageText.Text = msgTable_.getMessage("DECK_MSG_EVOLUTION_FAILD");
                             ServiceLocator<SoundPlayer>.Instance.sePlay("se064");
                         }
                     }));

@@ -73,9 +73,9 @@ public class DeckPostPanelPolitic : DeckPostPanel
             skillView.transform.localPosition = skillViewOffset_g;
             skillView.SetActiveRecursively(false);
 
-            SpriteText text = skillView.GetComponent<SpriteText>();
+            SpriteText skillText = skillView.GetComponent<SpriteText>();
 
-            text.Text = string.Empty;
+            skillText.Text = string.Empty;
 
             skillView_.Add(skillView);
         }
