@@ -85,55 +85,55 @@ public class DeckSale_Tactics : MonoBehaviour
 		for (int i = 0; i < maxCount_; i++)
 		{
 			GameObject rowObject = (GameObject)UnityEngine.Object.Instantiate(rowPrefab, Vector3.zero, Quaternion.identity);
-			DeckSaleTacticsObj component = rowObject.GetComponent<DeckSaleTacticsObj>();
+			DeckSaleTacticsObj rowLogic = rowObject.GetComponent<DeckSaleTacticsObj>();
 			float buttonSign = 0f;
 			// The first four rows put their buttons on the negative side and the last four on the
 			// positive side, so the buttons of the lower rows stay inside the panel.
 			buttonSign = ((i >= 4) ? 1 : (-1));
-			resoMode_ = component.resoMode_;
+			resoMode_ = rowLogic.resoMode_;
 			// The two layout modes differ only in row spacing and button offset: 42 and 85 in mode
 			// 0, 62 and 95 otherwise.
-			if (component.resoMode_ == 0)
+			if (rowLogic.resoMode_ == 0)
 			{
 				rowObject.transform.position = nameRootPos_.position + new Vector3(-50f, i * -42, 20f);
-				Vector3 localPosition = component.addButton_.transform.localPosition;
+				Vector3 localPosition = rowLogic.addButton_.transform.localPosition;
 				localPosition.y = 85f * buttonSign;
-				component.addButton_.transform.localPosition = localPosition;
-				localPosition = component.subButton_.transform.localPosition;
+				rowLogic.addButton_.transform.localPosition = localPosition;
+				localPosition = rowLogic.subButton_.transform.localPosition;
 				localPosition.y = 85f * buttonSign;
-				component.subButton_.transform.localPosition = localPosition;
-				localPosition = component.maxButton_.transform.localPosition;
+				rowLogic.subButton_.transform.localPosition = localPosition;
+				localPosition = rowLogic.maxButton_.transform.localPosition;
 				localPosition.y = 85f * buttonSign;
-				component.maxButton_.transform.localPosition = localPosition;
-				localPosition = component.minButton_.transform.localPosition;
+				rowLogic.maxButton_.transform.localPosition = localPosition;
+				localPosition = rowLogic.minButton_.transform.localPosition;
 				localPosition.y = 85f * buttonSign;
-				component.minButton_.transform.localPosition = localPosition;
+				rowLogic.minButton_.transform.localPosition = localPosition;
 			}
 			else
 			{
 				rowObject.transform.position = nameRootPos_.position + new Vector3(-70f, i * -62, 20f);
-				Vector3 localPosition = component.addButton_.transform.localPosition;
+				Vector3 localPosition = rowLogic.addButton_.transform.localPosition;
 				localPosition.y = 95f * buttonSign;
-				component.addButton_.transform.localPosition = localPosition;
-				localPosition = component.subButton_.transform.localPosition;
+				rowLogic.addButton_.transform.localPosition = localPosition;
+				localPosition = rowLogic.subButton_.transform.localPosition;
 				localPosition.y = 95f * buttonSign;
-				component.subButton_.transform.localPosition = localPosition;
-				localPosition = component.maxButton_.transform.localPosition;
+				rowLogic.subButton_.transform.localPosition = localPosition;
+				localPosition = rowLogic.maxButton_.transform.localPosition;
 				localPosition.y = 95f * buttonSign;
-				component.maxButton_.transform.localPosition = localPosition;
-				localPosition = component.minButton_.transform.localPosition;
+				rowLogic.maxButton_.transform.localPosition = localPosition;
+				localPosition = rowLogic.minButton_.transform.localPosition;
 				localPosition.y = 95f * buttonSign;
-				component.minButton_.transform.localPosition = localPosition;
+				rowLogic.minButton_.transform.localPosition = localPosition;
 			}
-			component.setIndex(i + 1);
-			component.setRemoveCallback(delegate(CharacterConflateFablic fablic, bool fast)
+			rowLogic.setIndex(i + 1);
+			rowLogic.setRemoveCallback(delegate(CharacterConflateFablic fablic, bool fast)
 			{
 				deckScene_.ClickCardBase(fablic.ParentBase);
 				saleTacticsIndex_.Remove(fablic.ParentBase);
 				fablic.returnBase(fast);
 				calcPrice();
 			});
-			component.changeAmountCallback(delegate(CharacterConflateBase baseObj, int amount)
+			rowLogic.changeAmountCallback(delegate(CharacterConflateBase baseObj, int amount)
 			{
 				calcPrice();
 				if (!isSale_)
@@ -155,7 +155,7 @@ public class DeckSale_Tactics : MonoBehaviour
 					});
 				}
 			});
-			component.openChangeAmountCallback(delegate(DeckSaleTacticsObj saleTacticsObj)
+			rowLogic.openChangeAmountCallback(delegate(DeckSaleTacticsObj saleTacticsObj)
 			{
 				saleTacticsObj_ = saleTacticsObj;
 				preChangeAmount_ = saleTacticsObj.Amount;
@@ -177,7 +177,7 @@ public class DeckSale_Tactics : MonoBehaviour
 				saleTacticsObj_ = null;
 				preChangeAmount_ = 0;
 			});
-			nameList_.Add(component);
+			nameList_.Add(rowLogic);
 			// Rows start hidden and are shown only when a card is dropped into that slot.
 			rowObject.SetActiveRecursively(false);
 			rowObject.transform.parent = nameRootPos_;
@@ -359,9 +359,9 @@ public class DeckSale_Tactics : MonoBehaviour
 
 	private void isOverAmount()
 	{
-		Hashtable hashtable = new Hashtable();
-		hashtable.Add("DialogCode", "DECK_MSG_WARNING_MAXCOUNT_SALETACTICSCOUNT");
-		GameObject messageWindow = ServiceLocator<WindowController>.Instance.createMessageWindow(MessageWindow.MessageWindowSize.s, MessageWindow.MessageWindowType.c, hashtable, true, false, true, null);
+		Hashtable dialogParams = new Hashtable();
+		dialogParams.Add("DialogCode", "DECK_MSG_WARNING_MAXCOUNT_SALETACTICSCOUNT");
+		GameObject messageWindow = ServiceLocator<WindowController>.Instance.createMessageWindow(MessageWindow.MessageWindowSize.s, MessageWindow.MessageWindowType.c, dialogParams, true, false, true, null);
 		messageWindow.GetComponentInChildren<SpriteText>().Text = Singleton<MessageTableAccessor>.Instance.getMessage("DECK_MSG_WARNING_MAXCOUNT_SALETACTICSCOUNT");
 	}
 
@@ -541,15 +541,15 @@ public class DeckSale_Tactics : MonoBehaviour
 			if (result.id == WindowController.WindowResultId.ok)
 			{
 				deckSale_.SaleButton.SetControlState(UIButton.CONTROL_STATE.DISABLED);
-				Hashtable hashtable = new Hashtable();
+				Hashtable amountByItemId = new Hashtable();
 				foreach (KeyValuePair<CharacterConflateBase, int> item in saleTacticsIndex_)
 				{
 					// Donation is sent keyed by item id, so each tactics id is converted first.
-					hashtable.Add(Singleton<ItemsTableAccessor>.Instance.getTactics2ItemId(item.Key.Status.Id), nameList_[item.Value].Amount);
+					amountByItemId.Add(Singleton<ItemsTableAccessor>.Instance.getTactics2ItemId(item.Key.Status.Id), nameList_[item.Value].Amount);
 					tacticsList.Add(item.Key);
 				}
 				DedicateOfMaterials dedicateOfMaterials = new GameObject().AddComponent<DedicateOfMaterials>();
-				dedicateOfMaterials.dedicateTactics(hashtable, delegate(bool isSucceed, Hashtable reply)
+				dedicateOfMaterials.dedicateTactics(amountByItemId, delegate(bool isSucceed, Hashtable reply)
 				{
 					UnityEngine.Debug.Log("dedicate is " + isSucceed);
 					if (reply != null && isSucceed)
