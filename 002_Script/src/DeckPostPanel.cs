@@ -178,16 +178,16 @@ public class DeckPostPanel : MonoBehaviour {
 		// Character posts are spawned 120 below each name object and parented to this panel. That
 		// puts them in the GetComponentsInChildren pass below.
 		for(int cnt = 0; cnt < postNameObj_.Count; cnt++) {
-			GameObject obj = (GameObject)Instantiate(SceneResources.load<GameObject>(characterPostName));
-			obj.transform.position = postNameObj_[cnt].transform.position + Vector3.down*120;
-			CharacterConflatePost post = obj.GetComponent<CharacterConflatePost>();
+			GameObject postObj = (GameObject)Instantiate(SceneResources.load<GameObject>(characterPostName));
+			postObj.transform.position = postNameObj_[cnt].transform.position + Vector3.down*120;
+			CharacterConflatePost post = postObj.GetComponent<CharacterConflatePost>();
 			post.baseType = BaseType.Character;
 			post.OneCharacter = true;
 			post.settingObj_ = createPostSelectingObj(cnt);
 			post.Type = PostType.CharacterDeck;
 			post.IsLeader = false;
 			CharacterPosts_.Add(post);
-			obj.transform.parent = this.transform;
+			postObj.transform.parent = this.transform;
 		}
 
 		// initList runs on every post under the panel, so tactics and equipment posts that are
@@ -203,12 +203,12 @@ public class DeckPostPanel : MonoBehaviour {
 	/// until a post uses it.
 	/// </summary>
 	protected GameObject createPostSelectingObj(int postCount) {
-		GameObject obj = (GameObject)Instantiate(SceneResources.load<GameObject>("settingBase2"));
-		obj.GetComponent<postSettingObject>().init(deckType, deckCount_, postCount, selectingObjColor_);
-		obj.SetActiveRecursively(false);
-		obj.transform.parent = this.transform;
-		obj.transform.position = Vector3.one*1000;
-		return obj;
+		GameObject selectingObj = (GameObject)Instantiate(SceneResources.load<GameObject>("settingBase2"));
+		selectingObj.GetComponent<postSettingObject>().init(deckType, deckCount_, postCount, selectingObjColor_);
+		selectingObj.SetActiveRecursively(false);
+		selectingObj.transform.parent = this.transform;
+		selectingObj.transform.position = Vector3.one*1000;
+		return selectingObj;
 	}
 	
 	/**

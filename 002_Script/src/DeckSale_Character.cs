@@ -50,17 +50,17 @@ public class DeckSale_Character : MonoBehaviour {
             postCallback();
         });
         for(int i = 0; i < maxCount; i++){
-            GameObject obj = (GameObject)Instantiate(SceneResources.load<GameObject>("saleCharacterName2"),
+            GameObject rowObject = (GameObject)Instantiate(SceneResources.load<GameObject>("saleCharacterName2"),
                                                      Vector3.zero, Quaternion.identity);
-            DeckSaleFablicObj fablicObj = obj.GetComponent<DeckSaleFablicObj>();
+            DeckSaleFablicObj fablicObj = rowObject.GetComponent<DeckSaleFablicObj>();
             resoMode_ = fablicObj.resoMode_;
             if (fablicObj.resoMode_ == 0) {
                 // Rows are stacked downward, 42 units apart in resolution mode 0 and 62 units
                 // apart otherwise. For example, the third row (i=2) sits at y-84 or y-124.
-                obj.transform.position = nameRootPos_.position + new Vector3(-15, i * -42 , 3);
+                rowObject.transform.position = nameRootPos_.position + new Vector3(-15, i * -42 , 3);
             }
             else {
-                obj.transform.position = nameRootPos_.position + new Vector3(-15, i * -62 , 3);
+                rowObject.transform.position = nameRootPos_.position + new Vector3(-15, i * -62 , 3);
             }
             // The return button sends the card back to its base and then passes it to the deck
             // scene, so the scene can react to the change.
@@ -70,8 +70,8 @@ public class DeckSale_Character : MonoBehaviour {
             });
             characterName_.Add(fablicObj);
             // Rows stay hidden until postCallback fills them.
-            obj.SetActiveRecursively(false);
-            obj.transform.parent = nameRootPos_;
+            rowObject.SetActiveRecursively(false);
+            rowObject.transform.parent = nameRootPos_;
         }
 
         if (deckBack_ == null) {
