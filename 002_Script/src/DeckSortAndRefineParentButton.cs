@@ -46,11 +46,11 @@ public class DeckSortAndRefineParentButton : MonoBehaviour {
 	
 	private DeckSortAndRefineButton createButton(DeckSortAndRefine sortAndRefineObj, Vector3 localPosition, SortRefine sortType)
 	{
-		GameObject instance = (GameObject)Instantiate(SceneResources.load<GameObject>("sortButton2"));
-		instance.transform.parent = parentButtonPos_;
-		instance.transform.localPosition = localPosition;
+		GameObject buttonObj = (GameObject)Instantiate(SceneResources.load<GameObject>("sortButton2"));
+		buttonObj.transform.parent = parentButtonPos_;
+		buttonObj.transform.localPosition = localPosition;
 		
-		DeckSortAndRefineButton button = instance.GetComponent<DeckSortAndRefineButton>();
+		DeckSortAndRefineButton button = buttonObj.GetComponent<DeckSortAndRefineButton>();
 		button.parent_ = sortAndRefineObj;
 		button.sortType = sortType;
 		if (type_ == DeckSortAndRefine.Type.Sort) {
