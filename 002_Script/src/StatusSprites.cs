@@ -126,7 +126,7 @@ public class StatusSprites : MonoBehaviour
 			EthnicType ethnicType = accessor.getEthnicType(country);
 			// Only these three ethnic types have icons; any other value gives a null lookup, and
 			// ToString on it throws.
-			Hashtable hashtable = new Hashtable
+			Hashtable ethnicIconAnims = new Hashtable
 			{
 				{
 					EthnicType.Human,
@@ -141,7 +141,7 @@ public class StatusSprites : MonoBehaviour
 					"ONI"
 				}
 			};
-			this.ethnicIcon_.PlayAnim(hashtable[ethnicType].ToString());
+			this.ethnicIcon_.PlayAnim(ethnicIconAnims[ethnicType].ToString());
 		}
 	}
 
