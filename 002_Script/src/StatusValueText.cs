@@ -243,9 +243,9 @@ public class StatusValueText : MonoBehaviour
                                 && oldValue_ < nowValue_
                                 && gameObject.active)
                             {
-                                var obj = (GameObject)Instantiate(effectObj_, transform.position + pointEffectAddPos_, Quaternion.identity);
-                                obj.transform.parent = transform;
-                                Destroy(obj, 2.0f);
+                                var effect = (GameObject)Instantiate(effectObj_, transform.position + pointEffectAddPos_, Quaternion.identity);
+                                effect.transform.parent = transform;
+                                Destroy(effect, 2.0f);
                             }
                         }
 );
@@ -272,9 +272,9 @@ public class StatusValueText : MonoBehaviour
                     && gameObject.active)
                 {
 
-                    var obj = (GameObject)Instantiate(effectObj_, transform.position + pointEffectAddPos_, Quaternion.identity);
-                    obj.transform.parent = transform;
-                    Destroy(obj, 2.0f);
+                    var effect = (GameObject)Instantiate(effectObj_, transform.position + pointEffectAddPos_, Quaternion.identity);
+                    effect.transform.parent = transform;
+                    Destroy(effect, 2.0f);
                 }
             });
         }

@@ -320,8 +320,8 @@ public class StatusView : MonoBehaviour
     {
         // Each call creates a new host object for the coroutine; setupStatus destroys it when it
         // finishes.
-        GameObject obj = new GameObject();
-        setupProcess_ = obj.AddComponent<OneTimeCoroutineCaller>();
+        GameObject coroutineHost = new GameObject();
+        setupProcess_ = coroutineHost.AddComponent<OneTimeCoroutineCaller>();
         setupProcess_.call(setupStatus);
     }
     
