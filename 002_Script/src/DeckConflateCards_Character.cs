@@ -635,23 +635,23 @@ public class DeckConflateCards_Character : DeckConflateCards
 
 	protected override void setupBaseObj(CardStatus cardStatus, CharacterConflateFablic fablic, CharacterConflateBase baseObj)
 	{
-		GameObject	obj			= (GameObject)Instantiate(deckStockBase_);
+		GameObject	stockBaseObj			= (GameObject)Instantiate(deckStockBase_);
 		
-		Deck2StockBase stockBase = obj.GetComponent<Deck2StockBase>();
+		Deck2StockBase stockBase = stockBaseObj.GetComponent<Deck2StockBase>();
 
 		baseObj.StockBase = stockBase;
-		obj.transform.parent = baseObj.transform;
+		stockBaseObj.transform.parent = baseObj.transform;
 		// Placed 10 units toward the camera, in front of its parent base.
-		obj.transform.localPosition = Vector3.back * 10.0f;
+		stockBaseObj.transform.localPosition = Vector3.back * 10.0f;
 		
-		obj.GetComponent<Deck2StockBase>().BaseObj = baseObj;
+		stockBaseObj.GetComponent<Deck2StockBase>().BaseObj = baseObj;
 
 		if (fablic.timeBonus_ != null)
 		{
 			// A copy of the card's time-bonus marker is made for the stock slot, which
 			// afterCreateFunc later finds through timeBonus_g.
 			GameObject	crossBonus	= (GameObject)Instantiate(fablic.timeBonus_.gameObject);
-			crossBonus.transform.parent = obj.transform;
+			crossBonus.transform.parent = stockBaseObj.transform;
 			switch (ServiceLocator<Configs>.Instance.Layout)
 			{
 			case Configs.LayoutType.Low:

@@ -266,11 +266,11 @@ public class DeckConflateCards_Equip : DeckConflateCards
 
 	protected override void setupBaseObj(CardStatus cardStatus, CharacterConflateFablic fablic, CharacterConflateBase baseObj)
 	{
-		GameObject	obj			= (GameObject)Instantiate(deckStockBase_);
+		GameObject	stockBaseObj			= (GameObject)Instantiate(deckStockBase_);
 		
-		baseObj.StockBase = obj.GetComponent<Deck2EquipBase>();
-		obj.transform.parent = baseObj.transform;
-		obj.transform.localPosition = Vector3.back * 10.0f;
+		baseObj.StockBase = stockBaseObj.GetComponent<Deck2EquipBase>();
+		stockBaseObj.transform.parent = baseObj.transform;
+		stockBaseObj.transform.localPosition = Vector3.back * 10.0f;
 		
 		baseObj.StockBase.BaseObj = baseObj;
 		
