@@ -86,12 +86,12 @@ public class DeckStorage : DeckModeObject
 		{
 			// One name row per post slot, stacked 20 units apart downward, e.g. row 3 sits 60
 			// units below nameRootPos_.
-			GameObject	obj = (GameObject)Instantiate(
+			GameObject	rowObject = (GameObject)Instantiate(
 				prefab,
 				nameRootPos_.position + (Vector3.up * -20 * count) + (Vector3.forward * 3),
 				Quaternion.identity
 			);
-			ConflateCharacterName name	= obj.GetComponent<ConflateCharacterName>();
+			ConflateCharacterName name	= rowObject.GetComponent<ConflateCharacterName>();
 			name.setReturnButtonCallback(
 				delegate(CharacterConflateFablic fablic){
 					fablic.returnBase(false);
@@ -99,10 +99,10 @@ public class DeckStorage : DeckModeObject
 				}
 			);
 
-			obj.transform.parent	= nameRootPos_;
+			rowObject.transform.parent	= nameRootPos_;
 			characterName_.Add(name);
 			// Rows stay hidden until postCallBack shows one per posted card.
-			obj.SetActiveRecursively(false);
+			rowObject.SetActiveRecursively(false);
 		}
 
 		if(deckBack_ == null)	deckBack_ = Deck2Back.Instance;
