@@ -185,8 +185,7 @@ public class InventoryEvolutionUpdate : InventoryUpdate
             // A building is listed if it matches the target exactly, or if it is a fully levelled
             // fabric of the same grade.
             if(canGradeUp(param, grade, levelUpId) || isWildCard(param, levelUpId)) {
-                InventoryItemObject obj = createItemObject(param, list[i]);
-                list_.Add(obj);
+                list_.Add(createItemObject(param, list[i]));
             }
         }
     }

@@ -205,9 +205,8 @@ public class InventoryUpdateInventoryBuild : InventoryUpdate
         for (int i = 0; i < list.Length; i++)
         {
             PoliticBuildingParameter param = ServiceLocator<PoliticBuildingInventory>.Instance.get(list[i]);
-            InventoryItemObject obj = createItemObject( param, list[i] );
 
-            list_.Add( obj );
+            list_.Add( createItemObject( param, list[i] ) );
         }
 
         // アイテム表示IDでソート

@@ -186,8 +186,7 @@ public class InventoryUpdateInventoryItem : InventoryUpdate
         for (int i = 0; i < list.Length; i++)
         {
             PoliticItemParameter param = ServiceLocator<PoliticItemInventory>.Instance.get(list[i]);
-            InventoryItemObject obj = createItemObj( param );
-            list_.Add(obj);
+            list_.Add(createItemObj( param ));
         }
 
         // アイテム表示IDでソート

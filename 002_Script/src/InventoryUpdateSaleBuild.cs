@@ -210,9 +210,8 @@ public class InventoryUpdateSaleBuild : InventoryUpdate
         for (int i = 0; i < list.Length; i++)
         {
             PoliticBuildingParameter param = ServiceLocator<PoliticBuildingInventory>.Instance.get(list[i]);
-            InventoryItemObject obj = createItemObject(param, list[i]);
 
-            list_.Add(obj);
+            list_.Add(createItemObject(param, list[i]));
         }
 
         // アイテム表示IDでソート
