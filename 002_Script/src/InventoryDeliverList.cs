@@ -214,10 +214,10 @@ public class InventoryDeliverList : WindowBase {
         BuildingsTableAccessor buildAccessor = Singleton<BuildingsTableAccessor>.Instance;
         
         for( int i = 0; i < sellList_.Count; ++i ) {
-            InventoryItemObject obj = sellList_[ i ];
+            InventoryItemObject item = sellList_[ i ];
             SaleListButton t = buttonList_[i];
-            t.name.Text = buildAccessor.getName( obj.BuildingTypeId );
-            int dedication = buildAccessor.getDedication( obj.BuildingTypeId );
+            t.name.Text = buildAccessor.getName( item.BuildingTypeId );
+            int dedication = buildAccessor.getDedication( item.BuildingTypeId );
             t.price.Text = string.Format("{0:N0}", dedication );
             // The total is the sum of each building's dedication value, for example 100 + 250
             // gives 350.

@@ -172,14 +172,14 @@ public class InventorySaleList : WindowBase
 
         int total = 0;
         for(int i=0; i<sellList_.Count; i++) {
-            InventoryItemObject obj = sellList_[i];
+            InventoryItemObject item = sellList_[i];
             // Relies on sellList_.Count never exceeding buttonList_.Count, which addItem's cap
             // keeps true.
             SaleListButton btn = buttonList_[i];
-            btn.name.Text = Singleton<BuildingsTableAccessor>.Instance.getName(obj.BuildingTypeId);
+            btn.name.Text = Singleton<BuildingsTableAccessor>.Instance.getName(item.BuildingTypeId);
 
             int price = Singleton<ItemIdToShopIdTableAccessor>.Instance.getPrice
-                ( obj.ItemId );
+                ( item.ItemId );
             // masterdata から価格を取得する
             btn.price.Text = price.ToString();
             total += price;
@@ -218,10 +218,10 @@ public class InventorySaleList : WindowBase
 		ArrayList table = new ArrayList();
         for( int i=0; i<sellList_.Count; i++ ) {
 
-            InventoryItemObject obj = sellList_[i];
+            InventoryItemObject item = sellList_[i];
 			// BuildId is held as a string but the server call is fed ints, so a non-numeric id
 			// throws here.
-			table.Add ( int.Parse(obj.BuildId) );
+			table.Add ( int.Parse(item.BuildId) );
         }
 
         ServiceLocator<RpcQueue>.Instance.reliable(delegate(object sender) {

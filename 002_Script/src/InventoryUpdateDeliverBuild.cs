@@ -264,8 +264,8 @@ public class InventoryUpdateDeliverBuild : InventoryUpdate
         {
             for (int i = 0; i < sellList_.Count; i++)
             {
-                InventoryItemObject obj = sellList_[i];
-                if (obj.BuildId == buildId)
+                InventoryItemObject item = sellList_[i];
+                if (item.BuildId == buildId)
                 {
                     return true;
                 }

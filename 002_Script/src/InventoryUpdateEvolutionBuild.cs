@@ -207,18 +207,18 @@ public class InventoryUpdateEvolutionBuild : InventoryUpdate
         for (int i = 0; i < list.Length; i++)
         {
             PoliticBuildingParameter param = ServiceLocator<PoliticBuildingInventory>.Instance.get(list[i]);
-            InventoryItemObject obj = createItemObject(param, list[i]);
+            InventoryItemObject item = createItemObject(param, list[i]);
 
             // 経験値が満タンのものだけ
-			int needExp  = Singleton<LevelUpTableAccessor>.Instance.getNeedExp(obj.LevelupTypeId);
+			int needExp  = Singleton<LevelUpTableAccessor>.Instance.getNeedExp(item.LevelupTypeId);
 			// 進化できないものは抜く
 			if ( needExp != 0 ||	// レベルMAXではない
-				obj.Grade >= evolutionGradeMax_ ||	// グレードが最大なら進化できない
-				isFabric(obj.BuildingTypeId) )	// 機械は進化しない
+				item.Grade >= evolutionGradeMax_ ||	// グレードが最大なら進化できない
+				isFabric(item.BuildingTypeId) )	// 機械は進化しない
 			{
 				continue;
 			}
-			list_.Add( obj );
+			list_.Add( item );
         }
 
         // アイテム表示IDでソート

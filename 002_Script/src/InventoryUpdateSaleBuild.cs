@@ -250,8 +250,8 @@ public class InventoryUpdateSaleBuild : InventoryUpdate
         {
             for (int i = 0; i < sellList_.Count; i++)
             {
-                InventoryItemObject obj = sellList_[i];
-                if (obj.BuildId == buildId)
+                InventoryItemObject item = sellList_[i];
+                if (item.BuildId == buildId)
                 {
                     return true;
                 }
