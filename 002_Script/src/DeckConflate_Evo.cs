@@ -424,8 +424,8 @@ public class DeckConflate_Evo : DeckConflate
                         if (result)
                         {
                             // 融合成功
-                            GameObject w = ServiceLocator<WindowController>.Instance.create("evoSuccessWindow", "DeckEvo", null, true, false, true, null);
-                            EvoSuccessWindow successWin = w.GetComponent<EvoSuccessWindow>();
+                            GameObject successWindow = ServiceLocator<WindowController>.Instance.create("evoSuccessWindow", "DeckEvo", null, true, false, true, null);
+                            EvoSuccessWindow successWin = successWindow.GetComponent<EvoSuccessWindow>();
                             CharacterStatus newStatus = (CharacterStatus)setNewStatus(hashRes.getHash(characterDataKey_));
                             // rootCard holds the pre-evolution texture, loaded by evolitionEffect.
                             successWin.OldTexture = rootCard;
@@ -492,8 +492,8 @@ public class DeckConflate_Evo : DeckConflate
                             // 融合失敗
                             Hashtable dialogHash = new Hashtable();
                             dialogHash.Add("DialogCode", "DECK_MSG_CONFLATE_RESULT");
-                            GameObject w = ServiceLocator<WindowController>.Instance.createMessageWindow(MessageWindow.MessageWindowSize.s, MessageWindow.MessageWindowType.c, dialogHash, true, false, true, null);
-                            SpriteText messageText = w.GetComponentInChildren<SpriteText>();
+                            GameObject messageWindow = ServiceLocator<WindowController>.Instance.createMessageWindow(MessageWindow.MessageWindowSize.s, MessageWindow.MessageWindowType.c, dialogHash, true, false, true, null);
+                            SpriteText messageText = messageWindow.GetComponentInChildren<SpriteText>();
                             messageText.Text = msgTable_.getMessage("DECK_MSG_EVOLUTION_FAILD");
                             ServiceLocator<SoundPlayer>.Instance.sePlay("se064");
                         }
