@@ -28,32 +28,32 @@ public class DeckPostPanelAttack : DeckPostPanel
 		// Use this for initialization
 		private void Start ()
 		{
-				var v = attention_.GetComponent<SimpleSprite>();
-				Vector3	p = v.transform.localPosition;
+				var attentionSprite = attention_.GetComponent<SimpleSprite>();
+				Vector3	localPos = attentionSprite.transform.localPosition;
 
 				// Low layout uses a narrower banner (605 wide at x 242) than the default (655 wide
 				// at x 262); y stays 123 in both.
 				switch (ServiceLocator<Configs>.Instance.Layout)
 				{
 				case Configs.LayoutType.Low:
-						p.x	= 242;
-						p.y	= 123;
-						v.SetSize(605, 36);
+						localPos.x	= 242;
+						localPos.y	= 123;
+						attentionSprite.SetSize(605, 36);
 						break;
 				default:
-						p.x	= 262;
-						p.y	= 123;
-						v.SetSize(655, 36);
+						localPos.x	= 262;
+						localPos.y	= 123;
+						attentionSprite.SetSize(655, 36);
 						break;
 				}
 
-				v.transform.localPosition	= p;
+				attentionSprite.transform.localPosition	= localPos;
 		
-				var t = attention_.GetComponentInChildren<SpriteText>();
-				p		= t.transform.localPosition;
+				var attentionText = attention_.GetComponentInChildren<SpriteText>();
+				localPos		= attentionText.transform.localPosition;
 				// The child text is centred vertically inside the banner by zeroing its local y.
-				p.y		= 0;
-				t.transform.localPosition	= p;
+				localPos.y		= 0;
+				attentionText.transform.localPosition	= localPos;
 		}
 
 		// ポストを作る関数
@@ -260,13 +260,13 @@ public class DeckPostPanelAttack : DeckPostPanel
 
 		void Update()
 		{
-				var	v	= IsAfterBonusAttention;
+				var	showAttention	= IsAfterBonusAttention;
 
 				// Only toggles on a change, so the recursive activation is not repeated every
 				// frame.
-				if (v == attention_.active)		return;
+				if (showAttention == attention_.active)		return;
 
-				if (v)	attention_.SetActiveRecursively(true);
+				if (showAttention)	attention_.SetActiveRecursively(true);
 				else	attention_.SetActiveRecursively(false);
 		}
 
