@@ -181,7 +181,7 @@ public class DeckUseItem_itemSelect : DeckUseItem_itemViewMode
 		
 		float width_ = width;
 		
-		GameObject go = SceneResources.load<GameObject>("conflateItemRenderedItem2");
+		GameObject itemPrefab = SceneResources.load<GameObject>("conflateItemRenderedItem2");
 		GameObject root = new GameObject();
 		// Parks the temporary root far along +Z so it stays out of view while the sprites load.
 		root.transform.position = Vector3.forward * 10000.0f;
@@ -190,7 +190,7 @@ public class DeckUseItem_itemSelect : DeckUseItem_itemViewMode
 		// the x values are -146, 0, 146, then -73 and 73.
 		if(potionId.Length == 5){
 			for(int i = 0; i < potionId.Length; i++){
-				GameObject item = (GameObject)Instantiate(go);
+				GameObject item = (GameObject)Instantiate(itemPrefab);
 				item.transform.parent = root.transform;
 				Vector3 pos = Vector3.zero;
 				switch(i % 5){
@@ -224,7 +224,7 @@ public class DeckUseItem_itemSelect : DeckUseItem_itemViewMode
 			// and 3 items give x -146, 0 and 146.
 			float tmp = (potionId.Length - 1) * 0.5f;
 			for(int i = 0; i < potionId.Length; i++){
-				GameObject item = (GameObject)Instantiate(go);
+				GameObject item = (GameObject)Instantiate(itemPrefab);
 				item.transform.parent = root.transform;
 				item.transform.localPosition = (Vector3.right * width_) * (i - tmp);
 				item.GetComponent<ConflateItem_Rendered>().setUp(potionTable_.getName(potionId[i]), potionTable_.getItemId(potionId[i]), new AsyncLoadSprite.Callback(()=>{++endCount_;}));
