@@ -71,17 +71,17 @@ public class CharacterStatusSprites : MonoBehaviour {
 	}
 
 	/// <summary>
-	/// A missing text object is skipped, but obj must not be null.
+	/// A missing text object is skipped, but value must not be null.
 	/// </summary>
-	public static void setSpriteText( SpriteText text ,object obj){
+	public static void setSpriteText( SpriteText text ,object value){
 		if( text != null ){
-			text.Text = obj.ToString();
+			text.Text = value.ToString();
 		}
 	}
 
-	public static void setSpriteText( SpriteText text ,object obj ,Color color){
+	public static void setSpriteText( SpriteText text ,object value ,Color color){
 		if( text != null ){
-			text.Text = obj.ToString();
+			text.Text = value.ToString();
 			text.Color = color;
 		}
 	}

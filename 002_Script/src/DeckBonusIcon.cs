@@ -17,9 +17,9 @@ public class DeckBonusIcon : MonoBehaviour {
 	// ローカル変数
 	private readonly string[] deckKeys_ = new string[]{ "attack", "defense", "politic", "quest" };
 
-	public void setUp( object obj )
+	public void setUp( object bonusData )
 	{
-		var hash = new HashAccessor( (Hashtable)obj );
+		var hash = new HashAccessor( (Hashtable)bonusData );
 		string battleBonus = hash.getString( battleRankBonusKey_ );
 		string politicBonus = hash.getString( countryRankBonusKey_ );
 		if( battleBonus == null || battleBonus.Length == 0 ) {
