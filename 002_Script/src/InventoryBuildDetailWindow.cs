@@ -882,27 +882,27 @@ public class InventoryBuildDetailWindow : WindowBase
 	/// The button is always shown when flg is true. It stays visible but is disabled when the
 	/// window was opened without Exec.
 	/// </summary>
-	void enableShop (GameObject obj, bool flg)
+	void enableShop (GameObject panel, bool flg)
 	{
-		UIButton button = obj.transform.FindChild("shop").gameObject.GetComponent<UIButton>();
+		UIButton button = panel.transform.FindChild("shop").gameObject.GetComponent<UIButton>();
 		button.gameObject.SetActiveRecursively(flg);
 		if (!isExec_) {
 			button.SetControlState(UIButton.CONTROL_STATE.DISABLED);
 		}
 	}
 
-	void enableBuild (GameObject obj, bool flg)
+	void enableBuild (GameObject panel, bool flg)
 	{
-		UIButton button = obj.transform.FindChild("build").gameObject.GetComponent<UIButton>();
+		UIButton button = panel.transform.FindChild("build").gameObject.GetComponent<UIButton>();
 		button.gameObject.SetActiveRecursively(flg);
 		if (!isExec_) {
 			button.SetControlState(UIButton.CONTROL_STATE.DISABLED);
 		}
 	}
 
-	void enableDeriver (GameObject obj, bool flg)
+	void enableDeriver (GameObject panel, bool flg)
 	{
-		UIButton button = obj.transform.FindChild("deriver").gameObject.GetComponent<UIButton>();
+		UIButton button = panel.transform.FindChild("deriver").gameObject.GetComponent<UIButton>();
 		button.gameObject.SetActiveRecursively(flg);
 		if (!isExec_) {
 			button.SetControlState(UIButton.CONTROL_STATE.DISABLED);

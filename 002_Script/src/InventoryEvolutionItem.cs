@@ -236,11 +236,11 @@ public class InventoryEvolutionItem : InventoryItem {
 
     //-------------------------------------------------------
     //!< ゲームオブジェクトと有効状態を渡して有効状態に変更する
-    //!< @param  gameObject  ゲームオブジェクト
+    //!< @param  itemObject  ゲームオブジェクト
     //!< @param  flg         有効状態
-    private void enableItem( GameObject gameObject, bool flg )
+    private void enableItem( GameObject itemObject, bool flg )
     {
-        gameObject.SetActiveRecursively( flg );
+        itemObject.SetActiveRecursively( flg );
     }
 
     //-------------------------------------------------------
