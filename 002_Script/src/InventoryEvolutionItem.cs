@@ -344,11 +344,11 @@ public class InventoryEvolutionItem : InventoryItem {
 
     //-------------------------------------------------------
     //!< 表示・非表示
-    public override void popup(bool flag)
+    public override void popup(bool show)
     {
-        popup_g.SetActiveRecursively(flag);
+        popup_g.SetActiveRecursively(show);
 
-        if (flag)
+        if (show)
         {
             itemPopup_.dispInfo( category_ );
         }

@@ -44,11 +44,11 @@ public class InventoryItem : MonoBehaviour
 
     //-----------------------------------------------------------
     // 説明文矢印を表示する
-    // flag: ポップアップフラグ
-    public virtual void popup(bool flag)
+    // show: ポップアップフラグ
+    public virtual void popup(bool show)
     {
         // Subclasses override this to fill the popup as well.
-        popup_g.SetActiveRecursively(flag);
+        popup_g.SetActiveRecursively(show);
     }
 
 

@@ -171,11 +171,11 @@ public class InventoryItemDeliverBuild : InventoryItem
     }
 
     // 説明文矢印を表示する
-    // flag: ポップアップフラグ
-    public override void popup(bool flag)
+    // show: ポップアップフラグ
+    public override void popup(bool show)
     {
-        popup_g.SetActiveRecursively(flag);
-        if (flag) {
+        popup_g.SetActiveRecursively(show);
+        if (show) {
             // 建物をタイプにより、表示する情報を変える
             itemPopup_.dispInfo(category_);
         }

@@ -180,10 +180,10 @@ public class InventoryItemInventoryBuild : InventoryItem
     /// <summary>
     /// Assumes init has already run createPopup; before that popup_g and itemPopup_ are null.
     /// </summary>
-    public override void popup(bool flag)
+    public override void popup(bool show)
     {
-        popup_g.SetActiveRecursively(flag);
-        if (flag) {
+        popup_g.SetActiveRecursively(show);
+        if (show) {
             itemPopup_.dispInfo(category_);
         }
     }

@@ -62,7 +62,7 @@ public class InventoryItemInventoryItem : InventoryItem
         }
     }
 		
-	public override void popup(bool flag)
+	public override void popup(bool show)
 	{
 	}
     

@@ -149,10 +149,10 @@ public class InventoryItemSaleBuild : InventoryItem
         itemPopup_.setup(itemObj_);
     }
     
-    public override void popup(bool flag)
+    public override void popup(bool show)
     {
-        popup_g.SetActiveRecursively(flag);
-        if (flag) {
+        popup_g.SetActiveRecursively(show);
+        if (show) {
             itemPopup_.dispInfo(category_);
         }
     }
