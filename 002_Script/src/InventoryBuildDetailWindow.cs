@@ -254,7 +254,7 @@ public class InventoryBuildDetailWindow : WindowBase
 			ArrayList alreadyOutputResource = new ArrayList ();
 			// At most two reward slots (itemNo 1 and 2) are read. The loop stops at the first slot
 			// whose itemId does not start with "item", so a later slot is never shown after a gap.
-			for (int num = 0; num < 2; ++num) {
+			for (int slot = 0; slot < 2; ++slot) {
 				RewardTableAccessor.RewardData rewardData
 					= rewardAccessor.getReward (rewardId, itemNo);
 				if (!rewardData.itemId.StartsWith ("item")) {
@@ -517,12 +517,12 @@ public class InventoryBuildDetailWindow : WindowBase
 		RewardTableAccessor rewardAccessor = Singleton<RewardTableAccessor>.Instance;
 		ItemsTableAccessor itemsAccessor = Singleton<ItemsTableAccessor>.Instance;
 		TacticsTableAccessor tacticsAccessor = TacticsTableAccessor.Instance;
-		for (int num = 1; num <= 4; ++num) {
+		for (int cardNo = 1; cardNo <= 4; ++cardNo) {
 			RewardTableAccessor.RewardData rewardData
-				= rewardAccessor.getReward (rewardId, num);
-			// "{0,0:D2}" pads num to two digits, so num 3 gives "03" and the child name "03_card".
+				= rewardAccessor.getReward (rewardId, cardNo);
+			// "{0,0:D2}" pads cardNo to two digits, so cardNo 3 gives "03" and the child name "03_card".
 			// The prefab must have children "01_card" through "04_card".
-			string childname = string.Format ("{0,0:D2}", num) + "_card";
+			string childname = string.Format ("{0,0:D2}", cardNo) + "_card";
 			Transform child = b3_tactics_g.transform.FindChild (childname);
 			bool disp = false;
 			if (rewardData.itemId.StartsWith ("item")) {
