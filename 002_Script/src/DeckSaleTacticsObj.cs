@@ -216,9 +216,9 @@ public class DeckSaleTacticsObj : MonoBehaviour
 		}
     }
     
-    public void addAmount(int num)
+    public void addAmount(int delta)
     {
-    	amount_ += num;
+    	amount_ += delta;
 		amountChange();
     }
 
