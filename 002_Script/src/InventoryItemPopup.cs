@@ -57,8 +57,8 @@ public class InventoryItemPopup : MonoBehaviour
 		productSAS_g.gameObject.SetActiveRecursively(flg);
 	}
 	
-	private void enableParam(GameObject obj, bool flg){
-		obj.SetActiveRecursively(flg);
+	private void enableParam(GameObject paramObject, bool flg){
+		paramObject.SetActiveRecursively(flg);
 	}
 
 	//-----------------------------------------
@@ -312,14 +312,14 @@ public class InventoryItemPopup : MonoBehaviour
 		resourceObj.setIcon(type);
 	}
 	
-	private void costSAII(string res1, string res2){
+	private void costSAII(string firstResourceKey, string secondResourceKey){
 		enableParam(costSAII_g, true);
 		
 		ShopItemResource firstResourceObj = costSAII_g.transform.Find("resource1").GetComponent<ShopItemResource>();
-		firstResourceObj.setIcon(res1);
+		firstResourceObj.setIcon(firstResourceKey);
 		
 		ShopItemResource secondResourceObj = costSAII_g.transform.Find("resource2").GetComponent<ShopItemResource>();
-		secondResourceObj.setIcon(res2);
+		secondResourceObj.setIcon(secondResourceKey);
 	}
 	
 	private void costSAIS(string text){
