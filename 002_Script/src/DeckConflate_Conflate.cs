@@ -221,12 +221,12 @@ public class DeckConflate_Conflate : DeckConflate
 		{
 			conflateList[MaxCount].returnBase(false);
 			
-			Hashtable nip = new Hashtable();
-			nip.Add("DialogCode", "DECK_MSG_WARNING_MAXCOUNT_CONFLATE");
+			Hashtable dialogParams = new Hashtable();
+			dialogParams.Add("DialogCode", "DECK_MSG_WARNING_MAXCOUNT_CONFLATE");
 			GameObject output = ServiceLocator< WindowController >.Instance.createMessageWindow(
 				MessageWindow.MessageWindowSize.s,
 				MessageWindow.MessageWindowType.c,
-				nip, true, false, true, null);
+				dialogParams, true, false, true, null);
 			output.GetComponentInChildren<SpriteText>().Text = string.Format(
 				msgTable_.getMessage("DECK_MSG_WARNING_MAXCOUNT_CONFLATE"), MaxCount);
 			return;
@@ -388,12 +388,12 @@ public class DeckConflate_Conflate : DeckConflate
 	{	
 		ServiceLocator< SoundPlayer >.Instance.sePlay("se059");
 
-		Hashtable nip = new Hashtable();
-		nip.Add("DialogCode", "DECK_MSG_CONFLATE_CONFIIMATION");
+		Hashtable dialogParams = new Hashtable();
+		dialogParams.Add("DialogCode", "DECK_MSG_CONFLATE_CONFIIMATION");
 		GameObject output = ServiceLocator< WindowController >.Instance.createMessageWindow(
 			MessageWindow.MessageWindowSize.m,
 			MessageWindow.MessageWindowType.b,
-			nip, true, false, true, null);
+			dialogParams, true, false, true, null);
 		SpriteText message = output.GetComponentInChildren<SpriteText>();
 		string rowText = message.Text;
 		// Adds the gold before and after paying, using the moneyCost_ worked out by the last
@@ -552,8 +552,8 @@ public class DeckConflate_Conflate : DeckConflate
 							prospectiveExpText.Text = status.Level + msgTable_.getMessage("DECK_MSG_ARROW") + status.Level;
 							
 							
-							Hashtable nip = new Hashtable();
-							nip.Add("DialogCode", "DECK_MSG_CONFLATE_RESULT");
+							Hashtable dialogParams = new Hashtable();
+							dialogParams.Add("DialogCode", "DECK_MSG_CONFLATE_RESULT");
 							
 							GameObject successObject = (GameObject)Instantiate(conflateRankObj_);
 							successObject.GetComponent<PackedSprite>().PlayAnim(successRank - 1);
@@ -572,7 +572,7 @@ public class DeckConflate_Conflate : DeckConflate
 									output = ServiceLocator< WindowController >.Instance.createMessageWindow(
 										MessageWindow.MessageWindowSize.l,
 										MessageWindow.MessageWindowType.c,
-										nip, true, false, true, null);
+										dialogParams, true, false, true, null);
 									
 									successObject.transform.parent = output.transform;
 									successObject.transform.localPosition = Vector3.up*92.0f + Vector3.back*1.0f;
@@ -586,7 +586,7 @@ public class DeckConflate_Conflate : DeckConflate
 									output = ServiceLocator< WindowController >.Instance.createMessageWindow(
 										MessageWindow.MessageWindowSize.m,
 										MessageWindow.MessageWindowType.c,
-										nip, true, false, true, null);
+										dialogParams, true, false, true, null);
 									
 									successObject.transform.parent = output.transform;
 									successObject.transform.localPosition = Vector3.up*72.0f + Vector3.back*1.0f;
@@ -652,7 +652,7 @@ public class DeckConflate_Conflate : DeckConflate
 									output = ServiceLocator< WindowController >.Instance.createMessageWindow(
 										MessageWindow.MessageWindowSize.s,
 										MessageWindow.MessageWindowType.c,
-										nip, true, false, true, null);
+										dialogParams, true, false, true, null);
 									
 									successObject.transform.parent = output.transform;
 									successObject.transform.localPosition = Vector3.up*50.0f + Vector3.back*1.0f;
@@ -663,7 +663,7 @@ public class DeckConflate_Conflate : DeckConflate
 									output = ServiceLocator< WindowController >.Instance.createMessageWindow(
 										MessageWindow.MessageWindowSize.m,
 										MessageWindow.MessageWindowType.c,
-										nip, true, false, true, null);
+										dialogParams, true, false, true, null);
 									
 									successObject.transform.parent = output.transform;
 									successObject.transform.localPosition = Vector3.up*65.0f + Vector3.back*1.0f;
