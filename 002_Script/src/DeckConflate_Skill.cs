@@ -185,10 +185,10 @@ public class DeckConflate_Skill : DeckConflate
 		// Ten markers are placed 29 units apart and centred on the root. The offsets run from 29 *
 		// (0 - 4.5) = -130.5 to 29 * (9 - 4.5) = 130.5.
 		for(int i=0; i<10; i++) {
-			PackedSprite p = ((GameObject)Instantiate(targetObj)).GetComponent<PackedSprite>();
-			p.transform.parent = accessPointRoot_.transform;
-			p.transform.localPosition = Vector3.right * 29.0f * (i - 4.5f);
-			pointObj_.Add(p);
+			PackedSprite pointSprite = ((GameObject)Instantiate(targetObj)).GetComponent<PackedSprite>();
+			pointSprite.transform.parent = accessPointRoot_.transform;
+			pointSprite.transform.localPosition = Vector3.right * 29.0f * (i - 4.5f);
+			pointObj_.Add(pointSprite);
 		}
 		// The template child is removed after cloning, so only the ten markers remain under the
 		// root.
