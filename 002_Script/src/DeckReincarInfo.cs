@@ -268,11 +268,11 @@ public class DeckReincarInfo : MonoBehaviour
 		Transform parent = transform.FindChild("reincarSkillPosition");
 		if(null != parent){
             for(int i = 0; i < platenum; ++i){
-				GameObject p = Instantiate(SceneResources.load<GameObject>(platePrefab)) as GameObject;
-				p.transform.parent = parent;
+				GameObject plateObj = Instantiate(SceneResources.load<GameObject>(platePrefab)) as GameObject;
+				plateObj.transform.parent = parent;
 				// Plates are stacked downward 65 units apart; plate i sits at y = -65 * i.
-				p.transform.localPosition = (new Vector3(0f, plateOffsetY, 0f)) * i;
-				plates.Add(new Plate(p));
+				plateObj.transform.localPosition = (new Vector3(0f, plateOffsetY, 0f)) * i;
+				plates.Add(new Plate(plateObj));
 			}
 		}
 	}
@@ -284,22 +284,22 @@ public class DeckReincarInfo : MonoBehaviour
 		//植えた位置から表示をする.
 		int pageIndex = Page*plates.Count;
 		int count = 0;
-		foreach(var p in plates){
+		foreach(var plate in plates){
 			int index = pageIndex + count++;
 			if(index < items.Count){
-				p.setActive(true);
+				plate.setActive(true);
 				
-				if(null != p.Name){
-					p.Name.Text = items[index].Name;
+				if(null != plate.Name){
+					plate.Name.Text = items[index].Name;
 				}
-				if(null != p.Desc){
-					p.Desc.Text = items[index].Desc;
+				if(null != plate.Desc){
+					plate.Desc.Text = items[index].Desc;
 				}
 				
-				p.setLamp(items[index].BattleType);
+				plate.setLamp(items[index].BattleType);
 			}
 			else{
-				p.setActive(false);
+				plate.setActive(false);
 			}
 		}
 	}
