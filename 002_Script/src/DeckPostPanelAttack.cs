@@ -91,15 +91,15 @@ public class DeckPostPanelAttack : DeckPostPanel
 											if (changeingPost.PostCharacterList.Count == 0 ||
 												afterBonusBases_[changeingPost] != changeingPost.PostCharacterList[0].ParentBase)
 											{
-													CharacterConflateBase	c		= afterBonusBases_[changeingPost];
-													if (eraseBonusList_.ContainsKey(c) == false)
+													CharacterConflateBase	bonusBase		= afterBonusBases_[changeingPost];
+													if (eraseBonusList_.ContainsKey(bonusBase) == false)
 													{
-															int						bonus	= ((CharacterStatus)c.Status).AfterBonus;
-															eraseBonusList_.Add(c, bonus);
+															int						bonus	= ((CharacterStatus)bonusBase.Status).AfterBonus;
+															eraseBonusList_.Add(bonusBase, bonus);
 						
-															CharacterStatus	s	= (CharacterStatus)c.Status;
-															s.AfterBonus		= 0;
-															afterBonusBases_[changeingPost].eraseAfterBonus(s);
+															CharacterStatus	bonusStatus	= (CharacterStatus)bonusBase.Status;
+															bonusStatus.AfterBonus		= 0;
+															afterBonusBases_[changeingPost].eraseAfterBonus(bonusStatus);
 													}
 											}
 											else
@@ -110,11 +110,11 @@ public class DeckPostPanelAttack : DeckPostPanel
 													// zero.
 													if (eraseBonusList_.ContainsKey(afterBonusBases_[changeingPost]))
 													{
-															CharacterConflateBase	c		= afterBonusBases_[changeingPost];
-															CharacterStatus	s	= (CharacterStatus)c.Status;
-															s.AfterBonus		= eraseBonusList_[c];
-															c.setAfterBonusStatus(s);
-															eraseBonusList_.Remove(c);
+															CharacterConflateBase	bonusBase		= afterBonusBases_[changeingPost];
+															CharacterStatus	bonusStatus	= (CharacterStatus)bonusBase.Status;
+															bonusStatus.AfterBonus		= eraseBonusList_[bonusBase];
+															bonusBase.setAfterBonusStatus(bonusStatus);
+															eraseBonusList_.Remove(bonusBase);
 													}
 											}
 		
@@ -246,14 +246,14 @@ public class DeckPostPanelAttack : DeckPostPanel
 
 						if (post.PostCharacterList.Count == 0 || afterBonusBases_[post] != post.PostCharacterList[0].ParentBase)
 						{
-								CharacterStatus s			= (CharacterStatus)afterBonusBases_[post].Status;
-								s.AfterBonus				= 0;
-								afterBonusBases_[post].eraseAfterBonus(s);
+								CharacterStatus bonusStatus			= (CharacterStatus)afterBonusBases_[post].Status;
+								bonusStatus.AfterBonus				= 0;
+								afterBonusBases_[post].eraseAfterBonus(bonusStatus);
 								afterBonusBases_.Remove(post);
 
 								// Needs a scene object named "deck" carrying DeckScene; otherwise
 								// this line throws.
-								GameObject.Find("deck").GetComponent<DeckScene>().DeckBonus.Remove(s.Id);
+								GameObject.Find("deck").GetComponent<DeckScene>().DeckBonus.Remove(bonusStatus.Id);
 						}
 				}
 		}
