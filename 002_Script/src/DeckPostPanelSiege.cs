@@ -27,10 +27,10 @@ public class DeckPostPanelSiege : DeckPostPanel
 		// ポストを作る関数
 		public override void settingPostObject()
 		{
-				Vector3	v = attentionText_.gameObject.transform.localPosition;
-				v.x		= 80;
-				v.y		= 40;
-				attentionText_.gameObject.transform.localPosition	= v;
+				Vector3	pos = attentionText_.gameObject.transform.localPosition;
+				pos.x		= 80;
+				pos.y		= 40;
+				attentionText_.gameObject.transform.localPosition	= pos;
 			
 				createPost();
 			
@@ -47,12 +47,12 @@ public class DeckPostPanelSiege : DeckPostPanel
 						}
 
 						// Y座標の位置を変更
-						v	 = postNameObj_[0].transform.localPosition;
+						pos	 = postNameObj_[0].transform.localPosition;
 						// The active post goes in the fifth column (index 4), e.g. x 480 on Low
 						// with a width of 120; other markers take columns 0, 1, 2...
-						v.x	 = 4 * wholeWidth;
-						v.y	 = 120;
-						postNameObj_[0].transform.localPosition	= v;
+						pos.x	 = 4 * wholeWidth;
+						pos.y	 = 120;
+						postNameObj_[0].transform.localPosition	= pos;
 
 						if (CharacterPosts_.Count != 0)
 						{				
@@ -64,22 +64,22 @@ public class DeckPostPanelSiege : DeckPostPanel
 						
 						for (int i = 0; i < dontPostNameObj_.Count; ++i )
 						{
-								v = dontPostNameObj_[i].transform.localPosition;
-								v.x = i * wholeWidth;
-								v.y	 = 120;
-								dontPostNameObj_[i].transform.localPosition	= v;
+								pos = dontPostNameObj_[i].transform.localPosition;
+								pos.x = i * wholeWidth;
+								pos.y	 = 120;
+								dontPostNameObj_[i].transform.localPosition	= pos;
 						}
 
 						if (TacticsPosts_.Count == 1)
 						{
-								v = TacticsPosts_[0].transform.position;
-								Vector3	w = postNameObj_[0].transform.position;
+								pos = TacticsPosts_[0].transform.position;
+								Vector3	markerPos = postNameObj_[0].transform.position;
 								// A single tactics slot sits 12 left of the active marker; several
 								// sit 12 right of their own markers, using the active marker once
 								// markers run out. All are 180 below the marker.
-								v.x	= w.x - 12;
-								v.y	= w.y - 120 - 60;
-								TacticsPosts_[0].transform.position = v;
+								pos.x	= markerPos.x - 12;
+								pos.y	= markerPos.y - 120 - 60;
+								TacticsPosts_[0].transform.position = pos;
 						}
 						else
 						{
@@ -87,19 +87,19 @@ public class DeckPostPanelSiege : DeckPostPanel
 								{
 										if (i < dontPostNameObj_.Count)
 										{
-												v = TacticsPosts_[i].transform.position;
-												Vector3	w = dontPostNameObj_[i].transform.position;
-												v.x	= w.x + 12;
-												v.y	= w.y - 120 - 60;
-												TacticsPosts_[i].transform.position = v;
+												pos = TacticsPosts_[i].transform.position;
+												Vector3	markerPos = dontPostNameObj_[i].transform.position;
+												pos.x	= markerPos.x + 12;
+												pos.y	= markerPos.y - 120 - 60;
+												TacticsPosts_[i].transform.position = pos;
 										}
 										else
 										{
-												v = TacticsPosts_[i].transform.position;
-												Vector3	w = postNameObj_[0].transform.position;
-												v.x	= w.x + 12;
-												v.y	= w.y - 120 - 60;
-												TacticsPosts_[i].transform.position = v;
+												pos = TacticsPosts_[i].transform.position;
+												Vector3	markerPos = postNameObj_[0].transform.position;
+												pos.x	= markerPos.x + 12;
+												pos.y	= markerPos.y - 120 - 60;
+												TacticsPosts_[i].transform.position = pos;
 										}
 								}
 						}
