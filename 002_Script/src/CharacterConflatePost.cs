@@ -100,10 +100,10 @@ public class CharacterConflatePost : MonoBehaviour {
 			}
 			else
 			{
-				GameObject ins = (GameObject)Object.Instantiate(settingObj_);
-				ins.SetActiveRecursively(true);
-				setObj = ins;
-				postSettingObject po = ins.GetComponent<postSettingObject>();
+				GameObject settingClone = (GameObject)Object.Instantiate(settingObj_);
+				settingClone.SetActiveRecursively(true);
+				setObj = settingClone;
+				postSettingObject po = settingClone.GetComponent<postSettingObject>();
 				if(po != null)
 				{
 					// Child sprites of the clone copy the template's current animation so markers
@@ -112,7 +112,7 @@ public class CharacterConflatePost : MonoBehaviour {
 					for(int i=0;i<settingObj_.transform.childCount;++i)
 					{
 						PackedSprite cloneSprite , templateSprite;
-						cloneSprite = ins.transform.GetChild(i).GetComponent<PackedSprite>();
+						cloneSprite = settingClone.transform.GetChild(i).GetComponent<PackedSprite>();
 						templateSprite = settingObj_.transform.GetChild(i).GetComponent<PackedSprite>();
 						if(cloneSprite != null && templateSprite != null)
 						{
@@ -121,7 +121,7 @@ public class CharacterConflatePost : MonoBehaviour {
 					}
 				}
 				// Add throws if the same card is placed twice without being returned first.
-				settingList_.Add(fablic , ins);
+				settingList_.Add(fablic , settingClone);
 			}
 		}
 		if(setObj != null)

@@ -73,11 +73,11 @@ public class Deck2Item : MonoBehaviour
 			}
 
 			// Sc上のアイテム領域の計算
-			Vector3 vc = itemView_.transform.position;
+			Vector3 viewPos = itemView_.transform.position;
 			// Bust x is the midpoint between the screen's right half-width and the item view's
 			// left edge allowance; e.g. width 640, view x 300, type width 100: (320 + 300 - 150) /
 			// 2 = 235.
-			float area = (ServiceLocator<Configs>.Instance.ScreenWidth/2 + (vc.x - (itemView_.typeObj_ as DeckUseItem_typeSelect).Width*1.5f))/2;
+			float area = (ServiceLocator<Configs>.Instance.ScreenWidth/2 + (viewPos.x - (itemView_.typeObj_ as DeckUseItem_typeSelect).Width*1.5f))/2;
 
 			// ビューサイズ
 			if (close_)
@@ -114,12 +114,12 @@ public class Deck2Item : MonoBehaviour
 
 			// アイテムビューの効果座標をバストと合わせる
 			Vector3 offset = characterBustPos_.transform.position - gameObject.transform.position;
-			DeckUseItem_result dur = itemView_.resultObj_.GetComponent<DeckUseItem_result>();
-			pos = dur.effectBase_.localPosition;
+			DeckUseItem_result resultView = itemView_.resultObj_.GetComponent<DeckUseItem_result>();
+			pos = resultView.effectBase_.localPosition;
 			// Only x is copied, so the result effect lines up horizontally with the bust while
 			// keeping its own height.
 			pos.x = offset.x;
-			dur.effectBase_.localPosition = pos;
+			resultView.effectBase_.localPosition = pos;
 
 			// キャラ名の表示
 			pos = characterNamePos_.transform.localPosition;
