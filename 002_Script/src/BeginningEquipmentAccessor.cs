@@ -25,8 +25,7 @@ public class BeginningEquipmentAccessor : TableAccessorCore
 		if( null == table )
 			return 0;
 		
-		int retGold = (int)table[ "gold" ];
-		return retGold;
+		return (int)table[ "gold" ];
 	}
 	
 	public int getfood( string key )
@@ -35,8 +34,7 @@ public class BeginningEquipmentAccessor : TableAccessorCore
 		if( null == table )
 			return 0;
 		
-		int retfood = (int)table[ "food" ];
-		return retfood;
+		return (int)table[ "food" ];
 	}
 	
 	public int getWood( string key )
@@ -45,8 +43,7 @@ public class BeginningEquipmentAccessor : TableAccessorCore
 		if( null == table )
 			return 0;
 		
-		int retWood = (int)table[ "wood" ];
-		return retWood;
+		return (int)table[ "wood" ];
 	}
 	
 	public int getIron( string key )
@@ -55,8 +52,7 @@ public class BeginningEquipmentAccessor : TableAccessorCore
 		if( null == table )
 			return 0;
 		
-		int retIron = (int)table[ "iron" ];
-		return retIron;
+		return (int)table[ "iron" ];
 	}
 	
 	public int getZeny( string key )
@@ -65,8 +61,7 @@ public class BeginningEquipmentAccessor : TableAccessorCore
 		if( null == table )
 			return 0;
 		
-		int retZeny = (int)table[ "zeny" ];
-		return retZeny;
+		return (int)table[ "zeny" ];
 	}
 	
 	/// <summary>

@@ -112,8 +112,7 @@ public class CharacterTableAccessor : TableAccessorCore
 		};
 		
 		// Unboxing throws if the attribute string is not one of the three keys.
-		AttributeType attr = ( AttributeType )convertTable[ value ];
-		return attr;
+		return ( AttributeType )convertTable[ value ];
 	}
 
 	// 画像名(type: _1_01=アバター, _1_02=カード小, _1_03=カード大, _3_01=大, _5_01=武将名)
@@ -182,8 +181,7 @@ public class CharacterTableAccessor : TableAccessorCore
 		};
 		
 		// Throws if "sex" is missing or not one of the three listed values.
-		SexType gender = ( SexType )convertTable[ returnValue[ "sex" ].ToString() ];
-		return gender;
+		return ( SexType )convertTable[ returnValue[ "sex" ].ToString() ];
 	}
 
 	// 攻撃.

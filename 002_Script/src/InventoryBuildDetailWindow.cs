@@ -208,8 +208,7 @@ public class InventoryBuildDetailWindow : WindowBase
 		// The message key is built from the enum name in upper case, so the value manual reads
 		// "SHOP_MSG_PRODUCT_MANUAL". Each ProduceType value needs a matching message entry.
 		msgKey = "SHOP_MSG_PRODUCT_" + produceType.ToString ().ToUpper ();
-		string message = Singleton<MessageTableAccessor>.Instance.getMessage (msgKey);
-		return message;
+		return Singleton<MessageTableAccessor>.Instance.getMessage (msgKey);
 	}
 
 	string productTime (BuildingsTableAccessor buildingAccessor, BuildingsTableAccessor.ProduceType produceType)
