@@ -37,46 +37,46 @@ public class DeckSortAndRefineCharacter : DeckSortAndRefine
 		// Maps each sort or refine button kind to the handler that fills its slot. Every
 		// SortRefine value a button can send needs an entry here, and Dictionary.Add throws on a
 		// duplicate key.
-		Dictionary<SortRefine, DeckSortAndRefine.SortCall> dictionary = new Dictionary<SortRefine, DeckSortAndRefine.SortCall>();
-		dictionary.Add(SortRefine.IdDec, new DeckSortAndRefine.SortCall(this.setSortIdDec));
-		dictionary.Add(SortRefine.NameAcc, new DeckSortAndRefine.SortCall(this.setSortNameAcc));
-		dictionary.Add(SortRefine.NameDec, new DeckSortAndRefine.SortCall(this.setSortNameDec));
-		dictionary.Add(SortRefine.AtkDec, new DeckSortAndRefine.SortCall(this.setSortAtkDec));
-		dictionary.Add(SortRefine.AtkAcc, new DeckSortAndRefine.SortCall(this.setSortAtkAcc));
-		dictionary.Add(SortRefine.DefDec, new DeckSortAndRefine.SortCall(this.setSortDefDec));
-		dictionary.Add(SortRefine.DefAcc, new DeckSortAndRefine.SortCall(this.setSortDefAcc));
-		dictionary.Add(SortRefine.IntDec, new DeckSortAndRefine.SortCall(this.setSortIntDec));
-		dictionary.Add(SortRefine.IntAcc, new DeckSortAndRefine.SortCall(this.setSortIntAcc));
-		dictionary.Add(SortRefine.AroundDec, new DeckSortAndRefine.SortCall(this.setSortAroundDec));
-		dictionary.Add(SortRefine.AroundAcc, new DeckSortAndRefine.SortCall(this.setSortAroundAcc));
-		dictionary.Add(SortRefine.GradeDec, new DeckSortAndRefine.SortCall(this.setSortGradeDec));
-		dictionary.Add(SortRefine.GradeAcc, new DeckSortAndRefine.SortCall(this.setSortGradeAcc));
-		dictionary.Add(SortRefine.LevelDec, new DeckSortAndRefine.SortCall(this.setSortLevelDec));
-		dictionary.Add(SortRefine.LevelAcc, new DeckSortAndRefine.SortCall(this.setSortLevelAcc));
-		dictionary.Add(SortRefine.NumberAcc, new DeckSortAndRefine.SortCall(this.setSortNumberAcc));
-        dictionary.Add(SortRefine.NumberDec, new DeckSortAndRefine.SortCall(this.setSortNumberDec));
-        dictionary.Add(SortRefine.AllRefAttribute, new DeckSortAndRefine.SortCall(this.setRefineAll));
-		dictionary.Add(SortRefine.HumRef, new DeckSortAndRefine.SortCall(this.setRefineHum));
-		dictionary.Add(SortRefine.OniRef, new DeckSortAndRefine.SortCall(this.setRefineOni));
-		dictionary.Add(SortRefine.EvilRef, new DeckSortAndRefine.SortCall(this.setRefineEvil));
-        dictionary.Add(SortRefine.AllRefOther, new DeckSortAndRefine.SortCall(this.setRefineAll));
-		dictionary.Add(SortRefine.MaleRef, new DeckSortAndRefine.SortCall(this.setRefineMale));
-		dictionary.Add(SortRefine.FemaleRef, new DeckSortAndRefine.SortCall(this.setRefineFemale));
-		dictionary.Add(SortRefine.UnknownRef, new DeckSortAndRefine.SortCall(this.setRefineUnknown));
-		dictionary.Add(SortRefine.ProtectRef, new DeckSortAndRefine.SortCall(this.setRefineProtect));
-		dictionary.Add(SortRefine.NonProtectRef, new DeckSortAndRefine.SortCall(this.setRefineNoProtect));
-		dictionary.Add(SortRefine.BladeRef, new DeckSortAndRefine.SortCall(this.setRefineBlade));
-		dictionary.Add(SortRefine.SpearRef, new DeckSortAndRefine.SortCall(this.setRefineSpear));
-		dictionary.Add(SortRefine.BowRef, new DeckSortAndRefine.SortCall(this.setRefineBow));
-		dictionary.Add(SortRefine.TroopRef, new DeckSortAndRefine.SortCall(this.setRefineTroop));
-		dictionary.Add(SortRefine.GunRef, new DeckSortAndRefine.SortCall(this.setRefineGun));
-		dictionary.Add(SortRefine.NavyRef, new DeckSortAndRefine.SortCall(this.setRefineNavy));
-        dictionary.Add(SortRefine.PowerUpCardRef, new DeckSortAndRefine.SortCall(this.setRefinePowerUpCard));
-		dictionary.Add(SortRefine.WildCardRef, new DeckSortAndRefine.SortCall(this.setRefineWildCard));
-		dictionary.Add(SortRefine.SkillCardRef, new DeckSortAndRefine.SortCall(this.setRefineSkillCard));
+		Dictionary<SortRefine, DeckSortAndRefine.SortCall> callList = new Dictionary<SortRefine, DeckSortAndRefine.SortCall>();
+		callList.Add(SortRefine.IdDec, new DeckSortAndRefine.SortCall(this.setSortIdDec));
+		callList.Add(SortRefine.NameAcc, new DeckSortAndRefine.SortCall(this.setSortNameAcc));
+		callList.Add(SortRefine.NameDec, new DeckSortAndRefine.SortCall(this.setSortNameDec));
+		callList.Add(SortRefine.AtkDec, new DeckSortAndRefine.SortCall(this.setSortAtkDec));
+		callList.Add(SortRefine.AtkAcc, new DeckSortAndRefine.SortCall(this.setSortAtkAcc));
+		callList.Add(SortRefine.DefDec, new DeckSortAndRefine.SortCall(this.setSortDefDec));
+		callList.Add(SortRefine.DefAcc, new DeckSortAndRefine.SortCall(this.setSortDefAcc));
+		callList.Add(SortRefine.IntDec, new DeckSortAndRefine.SortCall(this.setSortIntDec));
+		callList.Add(SortRefine.IntAcc, new DeckSortAndRefine.SortCall(this.setSortIntAcc));
+		callList.Add(SortRefine.AroundDec, new DeckSortAndRefine.SortCall(this.setSortAroundDec));
+		callList.Add(SortRefine.AroundAcc, new DeckSortAndRefine.SortCall(this.setSortAroundAcc));
+		callList.Add(SortRefine.GradeDec, new DeckSortAndRefine.SortCall(this.setSortGradeDec));
+		callList.Add(SortRefine.GradeAcc, new DeckSortAndRefine.SortCall(this.setSortGradeAcc));
+		callList.Add(SortRefine.LevelDec, new DeckSortAndRefine.SortCall(this.setSortLevelDec));
+		callList.Add(SortRefine.LevelAcc, new DeckSortAndRefine.SortCall(this.setSortLevelAcc));
+		callList.Add(SortRefine.NumberAcc, new DeckSortAndRefine.SortCall(this.setSortNumberAcc));
+        callList.Add(SortRefine.NumberDec, new DeckSortAndRefine.SortCall(this.setSortNumberDec));
+        callList.Add(SortRefine.AllRefAttribute, new DeckSortAndRefine.SortCall(this.setRefineAll));
+		callList.Add(SortRefine.HumRef, new DeckSortAndRefine.SortCall(this.setRefineHum));
+		callList.Add(SortRefine.OniRef, new DeckSortAndRefine.SortCall(this.setRefineOni));
+		callList.Add(SortRefine.EvilRef, new DeckSortAndRefine.SortCall(this.setRefineEvil));
+        callList.Add(SortRefine.AllRefOther, new DeckSortAndRefine.SortCall(this.setRefineAll));
+		callList.Add(SortRefine.MaleRef, new DeckSortAndRefine.SortCall(this.setRefineMale));
+		callList.Add(SortRefine.FemaleRef, new DeckSortAndRefine.SortCall(this.setRefineFemale));
+		callList.Add(SortRefine.UnknownRef, new DeckSortAndRefine.SortCall(this.setRefineUnknown));
+		callList.Add(SortRefine.ProtectRef, new DeckSortAndRefine.SortCall(this.setRefineProtect));
+		callList.Add(SortRefine.NonProtectRef, new DeckSortAndRefine.SortCall(this.setRefineNoProtect));
+		callList.Add(SortRefine.BladeRef, new DeckSortAndRefine.SortCall(this.setRefineBlade));
+		callList.Add(SortRefine.SpearRef, new DeckSortAndRefine.SortCall(this.setRefineSpear));
+		callList.Add(SortRefine.BowRef, new DeckSortAndRefine.SortCall(this.setRefineBow));
+		callList.Add(SortRefine.TroopRef, new DeckSortAndRefine.SortCall(this.setRefineTroop));
+		callList.Add(SortRefine.GunRef, new DeckSortAndRefine.SortCall(this.setRefineGun));
+		callList.Add(SortRefine.NavyRef, new DeckSortAndRefine.SortCall(this.setRefineNavy));
+        callList.Add(SortRefine.PowerUpCardRef, new DeckSortAndRefine.SortCall(this.setRefinePowerUpCard));
+		callList.Add(SortRefine.WildCardRef, new DeckSortAndRefine.SortCall(this.setRefineWildCard));
+		callList.Add(SortRefine.SkillCardRef, new DeckSortAndRefine.SortCall(this.setRefineSkillCard));
 		// The map is assigned before startUp so that setup in the base class can dispatch through
 		// it.
-		deckSortAndRefineCharacter.callList_ = dictionary;
+		deckSortAndRefineCharacter.callList_ = callList;
 		this.startUp();
     }
 	protected override void sort()
