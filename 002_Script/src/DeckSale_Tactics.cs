@@ -556,19 +556,19 @@ public class DeckSale_Tactics : MonoBehaviour
 					{
 						// Amounts are copied out before the rows are cleared, because removing the
 						// rows resets them.
-						Dictionary<CharacterConflateBase, int> dictionary = new Dictionary<CharacterConflateBase, int>();
+						Dictionary<CharacterConflateBase, int> deliveredAmounts = new Dictionary<CharacterConflateBase, int>();
 						onDeliveryDeleting_ = true;
 						UnityEngine.Debug.Log("onDeliveryDeliting true");
 						foreach (CharacterConflateBase tacticsBase in tacticsList)
 						{
 							int amount = nameList_[saleTacticsIndex_[tacticsBase]].Amount;
-							dictionary.Add(tacticsBase, amount);
+							deliveredAmounts.Add(tacticsBase, amount);
 						}
 						for (int rowIndex = nameList_.Count - 1; rowIndex > -1; rowIndex--)
 						{
 							nameList_[rowIndex].removeTactics(true);
 						}
-						foreach (KeyValuePair<CharacterConflateBase, int> deliveredEntry in dictionary)
+						foreach (KeyValuePair<CharacterConflateBase, int> deliveredEntry in deliveredAmounts)
 						{
 							TacticsStatus tacticsStatus = new TacticsStatus((TacticsStatus)deliveredEntry.Key.Status);
 							tacticsStatus.Amount -= deliveredEntry.Value;
