@@ -34,16 +34,16 @@ public class Deck2SkillReincar : MonoBehaviour
 			gameObject_ = parent;
 			
 			// Either text child may be absent; Name and Desc then stay null and updates skip them.
-			Transform tsfm = gameObject_.transform.FindChild("name");
-			if (null != tsfm)
+			Transform child = gameObject_.transform.FindChild("name");
+			if (null != child)
 			{
-				Name = tsfm.GetComponent<SpriteText>();
+				Name = child.GetComponent<SpriteText>();
 			}
 
-			tsfm = gameObject_.transform.FindChild("desc");
-			if (null != tsfm)
+			child = gameObject_.transform.FindChild("desc");
+			if (null != child)
 			{
-				Desc = tsfm.GetComponent<SpriteText>();
+				Desc = child.GetComponent<SpriteText>();
 			}
 
 			SkillType = gameObject_.GetComponentInChildren<CharacterConflatePreviewSkillType>();
@@ -191,17 +191,17 @@ public class Deck2SkillReincar : MonoBehaviour
 
 		if (0 < grade)
 		{
-			ReincarSkillTableAccessor ra = Singleton<ReincarSkillTableAccessor>.Instance;
-			MessageTableAccessor mta = Singleton<MessageTableAccessor>.Instance;
+			ReincarSkillTableAccessor reincarTable = Singleton<ReincarSkillTableAccessor>.Instance;
+			MessageTableAccessor msgTable = Singleton<MessageTableAccessor>.Instance;
 
-			foreach (string key in ra.Keys)
+			foreach (string key in reincarTable.Keys)
 			{
-				int no = ra.indexOf(key, grade);
+				int no = reincarTable.indexOf(key, grade);
 				if (-1 != no)
 				{
-					string name = mta.getMessage(ra.getNameId(key));
-					string desc = string.Format(mta.getMessage(ra.getDescId(key)), ra.getParam(key, no));
-					ArrayList battleType = ra.getBattleTypeArray(key);
+					string name = msgTable.getMessage(reincarTable.getNameId(key));
+					string desc = string.Format(msgTable.getMessage(reincarTable.getDescId(key)), reincarTable.getParam(key, no));
+					ArrayList battleType = reincarTable.getBattleTypeArray(key);
 
 					items.Add(new Item(name, desc, battleType));
 				}
@@ -295,11 +295,11 @@ public class Deck2SkillReincar : MonoBehaviour
 	{
 		// Plate slot i on page p shows item p*plates.Count+i; slots past the end of the list are
 		// hidden.
-		int bas = Page * plates.Count;
-		int cnt = 0;
+		int pageIndex = Page * plates.Count;
+		int count = 0;
 		foreach (Plate plate in plates)
 		{
-			int index = bas + cnt++;
+			int index = pageIndex + count++;
 
 			if (index < items.Count)
 			{
