@@ -153,16 +153,16 @@ public class DeckReincarInfo : MonoBehaviour
 		items.Clear();
 		
 		if(0 < grade){
-			var rsa = Singleton<ReincarSkillTableAccessor>.Instance;
-			var mt = Singleton<MessageTableAccessor>.Instance;
-			foreach(var key in rsa.Keys){
-				int index = rsa.indexOf(key, grade);
+			var reincarTable = Singleton<ReincarSkillTableAccessor>.Instance;
+			var msgTable = Singleton<MessageTableAccessor>.Instance;
+			foreach(var key in reincarTable.Keys){
+				int index = reincarTable.indexOf(key, grade);
 				// -1 means the skill has no entry for this grade and is skipped.
 				if(-1 != index){
-					string name = mt.getMessage(rsa.getNameId(key));
-					string desc = string.Format(mt.getMessage(rsa.getDescId(key)),
-					                            rsa.getParam(key, index));
-					var battleType = rsa.getBattleTypeArray(key);
+					string name = msgTable.getMessage(reincarTable.getNameId(key));
+					string desc = string.Format(msgTable.getMessage(reincarTable.getDescId(key)),
+					                            reincarTable.getParam(key, index));
+					var battleType = reincarTable.getBattleTypeArray(key);
 					items.Add(new Item(name, desc, battleType));
 				}
 			}
