@@ -699,8 +699,7 @@ public class DeckConflate_Evo : DeckConflate
     private int getCost()
     {
         CharacterStatus rootCard = (CharacterStatus)rootFablic_.ParentBase.Status;
-        CharacterGradeTableAccessor cga = Singleton<CharacterGradeTableAccessor>.Instance;
-        return cga.getGradeUpCost(rootCard.Grade);
+        return Singleton<CharacterGradeTableAccessor>.Instance.getGradeUpCost(rootCard.Grade);
     }
 
     /// <summary>
@@ -719,8 +718,7 @@ public class DeckConflate_Evo : DeckConflate
             grade = 65536 - food.CharacterCode + 1;
         }
 
-        CharacterGradeTableAccessor cga = Singleton<CharacterGradeTableAccessor>.Instance;
-        return cga.getSuccessPercentageMin(root.Grade, grade);
+        return Singleton<CharacterGradeTableAccessor>.Instance.getSuccessPercentageMin(root.Grade, grade);
     }
 
     /// <summary>
