@@ -29,17 +29,17 @@ public class EquipTableAccessor : TableAccessorCore
 	public string getName(string key, int grade)
 	{
         // Names come via the item table; grade is ignored.
-        ItemsTableAccessor ita = Singleton<ItemsTableAccessor>.Instance;
+        ItemsTableAccessor itemsTable = Singleton<ItemsTableAccessor>.Instance;
 
         // アイテムIDを取得
-		string itemId = ita.getEquip2ItemId(key);
+		string itemId = itemsTable.getEquip2ItemId(key);
 		if (itemId == null)
 		{
 			return (string.Empty);
 		}
 
 		// アイテム名を取得
-		return (ita.getName(itemId));
+		return (itemsTable.getName(itemId));
 	}
 
 	/*--------------------------------------------------------------------------------*/

@@ -28,13 +28,13 @@ public class InventoryItemInventoryItem : InventoryItem
         MessageTableAccessor msgTA = Singleton<MessageTableAccessor>.Instance;
         if (possessionTitle_) possessionTitle_.Text = msgTA.getMessage("SYSTEM_MSG_NUMPOSSESIONS");
         
-		PotionTableAccessor pTA = Singleton<PotionTableAccessor>.Instance;
-		potionObj_ = pTA.getPotionObject(obj.PotionId);
+		PotionTableAccessor potionTable = Singleton<PotionTableAccessor>.Instance;
+		potionObj_ = potionTable.getPotionObject(obj.PotionId);
 		itemName_g.Text = potionObj_.name;
 		
         desc_g.Text = Singleton<ItemsTableAccessor>.Instance.getDesc(itemObj_.ItemId);
 		
-        category_ = pTA.getCategory(obj.PotionId);
+        category_ = potionTable.getCategory(obj.PotionId);
         
         update();
         
