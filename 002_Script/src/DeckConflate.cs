@@ -299,21 +299,21 @@ public abstract class DeckConflate : DeckModeObject
 	// ポスト追加
 	protected	void	createPostMark(DeckMode.Mode	mode)
 	{
-		Color	red = new Color32(214, 152, 025, 255);
-		Color	green = new Color32(124, 135, 080, 255);
+		Color	rootColor = new Color32(214, 152, 025, 255);
+		Color	leafColor = new Color32(124, 135, 080, 255);
 
-		GameObject	src = SceneResources.load<GameObject>("settingBase2");
-		GameObject	rootMark = (GameObject)GameObject.Instantiate(src);
+		GameObject	markPrefab = SceneResources.load<GameObject>("settingBase2");
+		GameObject	rootMark = (GameObject)GameObject.Instantiate(markPrefab);
 		rootMark.transform.parent = transform;
 		// Placed far out of view until the post puts it in place.
 		rootMark.transform.position = Vector3.one * 1000;
-		rootMark.GetComponent<postSettingObject>().initConflate(PostType.CharacterConflateBase, mode, red);
+		rootMark.GetComponent<postSettingObject>().initConflate(PostType.CharacterConflateBase, mode, rootColor);
 		this.rootPost.settingObj_ = rootMark;
 
-		GameObject	leafMark = (GameObject)GameObject.Instantiate(src);
+		GameObject	leafMark = (GameObject)GameObject.Instantiate(markPrefab);
 		leafMark.transform.parent = transform;
 		leafMark.transform.position = Vector3.one * 1000;
-		leafMark.GetComponent<postSettingObject>().initConflate(PostType.CharacterConflateLeaf, mode, green);
+		leafMark.GetComponent<postSettingObject>().initConflate(PostType.CharacterConflateLeaf, mode, leafColor);
 		this.leafPost.settingObj_ = leafMark;
 	}
 
