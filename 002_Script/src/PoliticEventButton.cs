@@ -20,7 +20,7 @@ public class PoliticEventButton : MonoBehaviour
 		}	
 	}
 	
-	protected virtual void setValid(bool flag)
+	protected virtual void setValid(bool valid)
 	{
 		
 	}

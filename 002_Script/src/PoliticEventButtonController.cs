@@ -13,15 +13,15 @@ public class PoliticEventButtonController : MonoBehaviour
 	/// outside eventButton_ throws. All buttons change only if the chosen one is open, and then
 	/// only it receives the flag.
 	/// </summary>
-	public void setValid(bool flag, int eventType)
+	public void setValid(bool valid, int eventType)
 	{
 		if(eventType_ == eventType &&
-		   isValid_ == flag &&
+		   isValid_ == valid &&
 		   !isFirst_)
 			return;
 		
 		eventType_ = eventType;
-		isValid_ = flag;
+		isValid_ = valid;
 		
 		if(null == eventButton_[eventType]) 
 			return;
@@ -33,7 +33,7 @@ public class PoliticEventButtonController : MonoBehaviour
 				if(null != item)
 					item.Valid = false;
 			}
-			eventButton_[eventType].Valid = flag;
+			eventButton_[eventType].Valid = valid;
 		}
 		isFirst_ = false;
 	}

@@ -54,13 +54,13 @@ public class PoliticEventGiganticRaidBossButton : PoliticEventButton {
 		return true;
 	}
 	
-	protected override void setValid(bool flag)
+	protected override void setValid(bool valid)
 	{	
 		setAllDisable();
 		
-		if(!flag || isEndTime_)
+		if(!valid || isEndTime_)
 		{
-			if(!flag)
+			if(!valid)
 			{
 				StopCoroutine("checkEndTime");
 				StopCoroutine("checkCloseTime");

@@ -48,11 +48,11 @@ public class PoliticEventSiegeButton : PoliticEventButton {
 		return true;		
 	}
 	
-	protected override void setValid(bool flag)
+	protected override void setValid(bool valid)
 	{	
 		setAllDisable();
 		
-		if(!flag)
+		if(!valid)
 		{
 			StopCoroutine("checkEndTime");
 			StopCoroutine("checkCloseTime");
@@ -60,7 +60,7 @@ public class PoliticEventSiegeButton : PoliticEventButton {
 			isValid_ = false;
 		}
 		
-		if(!flag || isEndTime_)
+		if(!valid || isEndTime_)
 			return;
 		
 		// イベント情報が取得できているか		

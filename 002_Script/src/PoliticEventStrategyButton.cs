@@ -53,11 +53,11 @@ public class PoliticEventStrategyButton : PoliticEventButton {
 		return true;
 	}
 	
-	protected override void setValid(bool flag)
+	protected override void setValid(bool valid)
 	{	
 		setAllDisable();
 		
-		if(!flag)
+		if(!valid)
 		{
 			StopCoroutine("checkEndTime");
 			StopCoroutine("checkCloseTime");
@@ -65,7 +65,7 @@ public class PoliticEventStrategyButton : PoliticEventButton {
 			isValid_ = false;
 		}
 		
-		if(!flag || isEndTime_)
+		if(!valid || isEndTime_)
 			return;
 		
 		// イベント情報が取得できているか		

@@ -119,12 +119,12 @@ public class PoliticEventTurfWarButton : PoliticEventButton
         }
     }
     
-	protected override void setValid(bool flag)
+	protected override void setValid(bool valid)
 	{
 		// Every call starts from all hidden, so each status shows only its own badges.
 		setAllDisable();
 		
-		if(!flag)
+		if(!valid)
 		{
 			StopCoroutine("checkEndTime");
 			StopCoroutine("checkCloseTime");
