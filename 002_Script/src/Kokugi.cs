@@ -283,11 +283,11 @@ public class KokugiScene : UnityEngine.MonoBehaviour
 	{
 	}
 	
-	public void EnableButtonAll(bool flag)
+	public void EnableButtonAll(bool enable)
 	{
-		backButton_.controlIsEnabled= flag;
-		explain_.controlIsEnabled= flag;
-		delivery_.controlIsEnabled= flag;
+		backButton_.controlIsEnabled= enable;
+		explain_.controlIsEnabled= enable;
+		delivery_.controlIsEnabled= enable;
 	}
 
 	public static void commonSe()

@@ -20,11 +20,11 @@ public class MightOfNationDedicate : WindowBase
 
     int goldValue_ = 1000;
 
-    void setAllButtonEnable(bool flag) {
-        addButton_.controlIsEnabled = flag;
-        subButton_.controlIsEnabled = flag;
-        dedicateButton_.controlIsEnabled = flag;
-        maxButton_.controlIsEnabled = flag;
+    void setAllButtonEnable(bool enable) {
+        addButton_.controlIsEnabled = enable;
+        subButton_.controlIsEnabled = enable;
+        dedicateButton_.controlIsEnabled = enable;
+        maxButton_.controlIsEnabled = enable;
     }
 
     /// <summary>

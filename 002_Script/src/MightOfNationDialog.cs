@@ -59,19 +59,19 @@ public class MightOfNationDialog : WindowBase {
 	/// on_ always ends up as the inverse of flag. bbsButton_ ignores flag and follows
 	/// hasSiegeResult_, so it stays enabled during a transition whenever a siege log exists.
 	/// </summary>
-	private void setAllButtonEnable( bool flag ) {
+	private void setAllButtonEnable( bool enable ) {
 		bool a = true;
-		on_ = ( flag ? !a : a );
+		on_ = ( enable ? !a : a );
 
-		achivementButton_.controlIsEnabled = flag;
-		dedicateButton_.controlIsEnabled = flag;
-		if( null != backButton_ ) backButton_.controlIsEnabled = flag;
+		achivementButton_.controlIsEnabled = enable;
+		dedicateButton_.controlIsEnabled = enable;
+		if( null != backButton_ ) backButton_.controlIsEnabled = enable;
 		bbsButton_.controlIsEnabled = hasSiegeResult_;
 
-		ranking1Button_.controlIsEnabled = flag;
-		ranking2Button_.controlIsEnabled = flag;
-		deckButton_.controlIsEnabled = flag;
-		if( null != kokugiButton_ ) kokugiButton_.controlIsEnabled = flag;
+		ranking1Button_.controlIsEnabled = enable;
+		ranking2Button_.controlIsEnabled = enable;
+		deckButton_.controlIsEnabled = enable;
+		if( null != kokugiButton_ ) kokugiButton_.controlIsEnabled = enable;
 	}
 
 	/// <summary>

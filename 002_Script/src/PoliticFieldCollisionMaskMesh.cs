@@ -73,7 +73,7 @@ public class PoliticFieldCollisionMaskMesh : MonoBehaviour
 		tiledMesh_.setColor( x, y, color );
 	}
 
-	public void setMask( int x, int y, bool flag )
+	public void setMask( int x, int y, bool occupied )
 	{
 		if( tiledMesh_ == null )
 		{
@@ -82,7 +82,7 @@ public class PoliticFieldCollisionMaskMesh : MonoBehaviour
 
 		// Occupied cells show the black chip and free cells show none. The change is only visible
 		// after refresh.
-		tiledMesh_.put( x, y, flag ? (int)ChipId.black : (int)ChipId.none, false );
+		tiledMesh_.put( x, y, occupied ? (int)ChipId.black : (int)ChipId.none, false );
 	}
 
 	public void fillClear()
