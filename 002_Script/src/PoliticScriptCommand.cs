@@ -707,11 +707,11 @@ public class PoliticScriptCommand
 			setVisibleMessageName(false);
 		}
 
-		GameObject go = menu.createRewardMenu(msg0);
+		GameObject rewardMenu = menu.createRewardMenu(msg0);
 		// The reward menu is reparented under the layout tree and placed at the shared menu panel
 		// position.
-		go.transform.parent = player_.Layouter.LayoutTree.transform;
-		go.transform.localPosition = menuPanelPos_s;
+		rewardMenu.transform.parent = player_.Layouter.LayoutTree.transform;
+		rewardMenu.transform.localPosition = menuPanelPos_s;
 
 		while(!RewardMenu.isQuit_)
 		{
@@ -719,7 +719,7 @@ public class PoliticScriptCommand
 		}
 
 		// 本リソースを削除
-		UnityEngine.Object.Destroy(go);
+		UnityEngine.Object.Destroy(rewardMenu);
 
 		// ユーザーメッセージ再生
 		if(player_ != null && player_.Layouter != null)
@@ -759,9 +759,9 @@ public class PoliticScriptCommand
 			setVisibleMessageName(false);
 		}
 
-		GameObject go = menu.createRewardMenu(msg0);
-		go.transform.parent = player_.Layouter.LayoutTree.transform;
-		go.transform.localPosition = menuPanelPos_s;
+		GameObject rewardMenu = menu.createRewardMenu(msg0);
+		rewardMenu.transform.parent = player_.Layouter.LayoutTree.transform;
+		rewardMenu.transform.localPosition = menuPanelPos_s;
 
 		while(!RewardMenu.isQuit_)
 		{
@@ -769,7 +769,7 @@ public class PoliticScriptCommand
 		}
 
 		// 本リソースを削除
-		UnityEngine.Object.Destroy(go);
+		UnityEngine.Object.Destroy(rewardMenu);
 
 		// ユーザーメッセージ再生
 		if(player_ != null && player_.Layouter != null)
@@ -1247,11 +1247,11 @@ public class PoliticScriptCommand
 	{
 		// The reward state has to be started before the menu is built from the mission code.
 		manager_.CurrentStatus.startReward();
-		GameObject go;
-		go = RewardMenu.create4Mission(titleMessage, manager_.CurrentStatus.MissionCode, () => {});
-		go.transform.parent = player_.Layouter.LayoutTree.transform;
-		go.transform.localPosition = menuPanelPos_s;
-		return go;
+		GameObject rewardMenu;
+		rewardMenu = RewardMenu.create4Mission(titleMessage, manager_.CurrentStatus.MissionCode, () => {});
+		rewardMenu.transform.parent = player_.Layouter.LayoutTree.transform;
+		rewardMenu.transform.localPosition = menuPanelPos_s;
+		return rewardMenu;
 	}
 
 	/// <summary>
@@ -1588,8 +1588,8 @@ public class PoliticScriptCommand
 	private bool createErrantrySkipButton()
 	{
 		isErrantrySkip_g = false;
-		GameObject	obj = SceneResources.load<GameObject>("PoliticErrantrySkipButton");
-		errantrySkipButton_ = GameObject.Instantiate(obj) as GameObject;
+		GameObject	skipButtonPrefab = SceneResources.load<GameObject>("PoliticErrantrySkipButton");
+		errantrySkipButton_ = GameObject.Instantiate(skipButtonPrefab) as GameObject;
 
 		// プレハブ配置
 		GameObject win = GameObject.Find("talk_layout(Clone)");
@@ -2095,25 +2095,25 @@ public class PoliticScriptCommand
 	}
 #region ユーザ名出力
 	// メッセージウインドウネーム非表示設定
-	private void setVisibleMessageName(bool flag)
+	private void setVisibleMessageName(bool visible)
 	{
-		Transform	gameObj = player_.Layouter.findNode(messageNameNodeName_g);
-		if(null== gameObj)
+		Transform	nameNode = player_.Layouter.findNode(messageNameNodeName_g);
+		if(null== nameNode)
 		{
 			return;
 		}
 		// Saves the previous visibility before overwriting it. The wait* coroutines hide the name
 		// and later restore lastDispName_, which is the state that was in effect before the hide.
 		lastDispName_ = flagDispName_;	// 状態を保存
-		flagDispName_ = flag;
+		flagDispName_ = visible;
 		if(flagDispName_)
 		{
 			// In the name node, SetActiveRecursively does not unhide a PackedSprite that was
 			// hidden separately, so Hide(false) is called as well. It is only called when the
 			// sprite is hidden, to avoid a repeated toggle.
-			gameObj.gameObject.SetActiveRecursively(true);
+			nameNode.gameObject.SetActiveRecursively(true);
 		// ボタンは楽観的ロックがあるので、重複させたくない
-			PackedSprite	sprite	= gameObj.gameObject.GetComponent<PackedSprite>();
+			PackedSprite	sprite	= nameNode.gameObject.GetComponent<PackedSprite>();
 			if(null != sprite && sprite.IsHidden())
 			{
 				sprite.Hide(false);
@@ -2121,24 +2121,24 @@ public class PoliticScriptCommand
 		}
 		else
 		{
-			gameObj.gameObject.SetActiveRecursively(false);
+			nameNode.gameObject.SetActiveRecursively(false);
 		}
 	}
 	// メッセージウインドウネーム文字列設定
 	private void setMessageName(string name)
 	{
-		Transform	gameObj = player_.Layouter.findNode(messageNameNodeName_g);
-		if(null== gameObj)
+		Transform	nameNode = player_.Layouter.findNode(messageNameNodeName_g);
+		if(null== nameNode)
 		{
 			return;
 		}
-		Transform	textObj = gameObj.Find("text");
+		Transform	textObj = nameNode.Find("text");
 		if(null != textObj)
 		{
-			SpriteText	text = textObj.gameObject.GetComponent<SpriteText>();
-			if(null != text)
+			SpriteText	nameText = textObj.gameObject.GetComponent<SpriteText>();
+			if(null != nameText)
 			{
-				text.Text = name;
+				nameText.Text = name;
 			}
 		}
 	}
@@ -2149,8 +2149,8 @@ public class PoliticScriptCommand
 	private bool createLoginBounusMenu()
 	{
 		// bg
-		GameObject obj = SceneResources.load<GameObject>("LoginBG");
-		bg_ = GameObject.Instantiate(obj) as GameObject;
+		GameObject bgPrefab = SceneResources.load<GameObject>("LoginBG");
+		bg_ = GameObject.Instantiate(bgPrefab) as GameObject;
 		if(null != bg_)
 		{
 			// configから画面サイズ取得しセット
@@ -2251,16 +2251,16 @@ public class PoliticScriptCommand
 			return;
 		}
 		
-		GameObject obj = node.gameObject;
+		GameObject nodeObject = node.gameObject;
 
 		// Any running shake is stopped first so that shakes do not stack on the same node.
-		iTween.Stop(obj, "ShakePosition");
+		iTween.Stop(nodeObject, "ShakePosition");
 
 		Hashtable hash = iTween.Hash(
 			"x", x,
 			"y", y,
 			"time", Script.Layouter.IsSkip ? 0.0f : sec);
-		iTween.ShakePosition(obj, hash);
+		iTween.ShakePosition(nodeObject, hash);
 	}
 #endregion ユーザ名出力
 }
