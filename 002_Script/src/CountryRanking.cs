@@ -114,14 +114,14 @@ public class CountryRanking : MonoBehaviour
 		this.ownCountry_.SetAlignment(SpriteText.Alignment_Type.Left);
 		this.ownCountry_.SetAnchor(SpriteText.Anchor_Pos.Middle_Left);
 		MakeMiscComponent.changeSpriteText24to18(this.ownCountry_);
-		Transform transform = this.ownCountryAverage_.transform;
+		Transform node = this.ownCountryAverage_.transform;
 		// Only x is moved; y and z keep the scene values.
-		transform.localPosition = new Vector3(321f, transform.localPosition.y, transform.localPosition.z);
+		node.localPosition = new Vector3(321f, node.localPosition.y, node.localPosition.z);
 		// Removes a child named "GameObject" under this object, if one exists.
-		transform = base.transform.FindChild("GameObject");
-		if (transform != null)
+		node = base.transform.FindChild("GameObject");
+		if (node != null)
 		{
-			UnityEngine.Object.Destroy(transform.gameObject);
+			UnityEngine.Object.Destroy(node.gameObject);
 		}
 	}
 
@@ -138,9 +138,9 @@ public class CountryRanking : MonoBehaviour
 		this.bBuilder_ = true;
 		Transform ownRoot = GameObject.Find("/root/vsSetting/own").transform;
 		UnityEngine.Object rankingButtonPrefab = SceneResources.load<GameObject>("btnRanking");
-		GameObject gameObject = (GameObject)UnityEngine.Object.Instantiate(rankingButtonPrefab);
-		this.myHTMLTrigButton_ = gameObject;
-		EZScreenPlacement placement = MakeMiscComponent.makeEZScreenPlacement(gameObject.transform, "btnRankingLayout").GetComponent<EZScreenPlacement>();
+		GameObject created = (GameObject)UnityEngine.Object.Instantiate(rankingButtonPrefab);
+		this.myHTMLTrigButton_ = created;
+		EZScreenPlacement placement = MakeMiscComponent.makeEZScreenPlacement(created.transform, "btnRankingLayout").GetComponent<EZScreenPlacement>();
 		placement.relativeTo.horizontal = EZScreenPlacement.HORIZONTAL_ALIGN.SCREEN_LEFT;
 		placement.relativeTo.vertical = EZScreenPlacement.VERTICAL_ALIGN.NONE;
 		placement.ignoreZ = true;
@@ -157,21 +157,21 @@ public class CountryRanking : MonoBehaviour
 		{
 			placement.transform.localPosition = new Vector3(placement.transform.localPosition.x, -138f, placement.transform.localPosition.z);
 		}
-		UIButton rankingButton = gameObject.GetComponent<UIButton>();
+		UIButton rankingButton = created.GetComponent<UIButton>();
 		rankingButton.SetAnchor(SpriteRoot.ANCHOR_METHOD.BOTTOM_LEFT);
 		// The button calls onHTMLMenuOpen on this component by name, so renaming that method
 		// breaks the button silently.
 		rankingButton.scriptWithMethodToInvoke = this;
 		rankingButton.methodToInvoke = "onHTMLMenuOpen";
 		UnityEngine.Object htmlMenuPrefab = SceneResources.load<GameObject>("HTMLRankingMenu");
-		gameObject = (GameObject)UnityEngine.Object.Instantiate(htmlMenuPrefab);
-		this.myHTMLMenu_ = gameObject;
-		gameObject.transform.parent = ownRoot;
-		gameObject.transform.position = new Vector3(0f, 0f, -5f);
+		created = (GameObject)UnityEngine.Object.Instantiate(htmlMenuPrefab);
+		this.myHTMLMenu_ = created;
+		created.transform.parent = ownRoot;
+		created.transform.position = new Vector3(0f, 0f, -5f);
 		MonoBehaviour computeScriptWithMethodToInvoke = GameObject.Find("/root/vsSetting").GetComponent<MonoBehaviour>();
 		// Buttons inside the menu invoke their methods on the vsSetting root object, not on this
 		// component.
-		MakeMiscComponent.SetUIButtonMethodToInvokeRecursive(gameObject.transform, computeScriptWithMethodToInvoke, false);
+		MakeMiscComponent.SetUIButtonMethodToInvokeRecursive(created.transform, computeScriptWithMethodToInvoke, false);
 		this.myMainCamera_ = base.transform.Find("/MainCamera").GetComponent<Camera>();
 		Transform neighborRoot = this.neighboringPositionRoot_.transform;
 		// Shifts the root left by one column plus the 4-unit gap, so that column 0 of the
@@ -180,8 +180,8 @@ public class CountryRanking : MonoBehaviour
 		Transform neighborChild = neighborRoot.FindChild("GameObject");
 		neighborChild.localPosition = new Vector3(394f, 13f, neighborChild.localPosition.z);
 		UnityEngine.Object recordTitlePrefab = SceneResources.load<GameObject>("myRecordTitle");
-		gameObject = (GameObject)UnityEngine.Object.Instantiate(recordTitlePrefab);
-		Transform recordTitle = gameObject.transform;
+		created = (GameObject)UnityEngine.Object.Instantiate(recordTitlePrefab);
+		Transform recordTitle = created.transform;
 		recordTitle.parent = base.transform;
 		recordTitle.localPosition = new Vector3(0f, 132f, 0.1f);
 		base.transform.FindChild("myRecord").localPosition = new Vector3(36f, 138f, 0.05f);
