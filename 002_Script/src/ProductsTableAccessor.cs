@@ -21,25 +21,25 @@ public class ProductsTableAccessor : TableAccessorCore
     
     public string getName(string key)
     {
-        Hashtable obj = this.get(key);
-        if (obj == null) return string.Empty;
-        return (string)obj["name"];
+        Hashtable product = this.get(key);
+        if (product == null) return string.Empty;
+        return (string)product["name"];
     }
 
     public string getDesc(string key)
     {
-        Hashtable obj = this.get(key);
-        if (obj == null) return string.Empty;
-        return (string)obj["desc"];
+        Hashtable product = this.get(key);
+        if (product == null) return string.Empty;
+        return (string)product["desc"];
     }
 
     public Hashtable getCost(string key)
     {
-        Hashtable obj = this.get(key);
-        if (obj == null) return null;
+        Hashtable product = this.get(key);
+        if (product == null) return null;
 
-        ArrayList costTypes = (ArrayList)obj["costTypes"];
-        ArrayList costAmounts = (ArrayList)obj["costAmounts"];
+        ArrayList costTypes = (ArrayList)product["costTypes"];
+        ArrayList costAmounts = (ArrayList)product["costAmounts"];
 
         // Mismatched cost lists give an empty hash rather than null, unlike getGain.
         if (costTypes.Count != costAmounts.Count)
@@ -61,20 +61,20 @@ public class ProductsTableAccessor : TableAccessorCore
 
     public int getDueInterval(string key)
     {
-        Hashtable obj = this.get(key);
-        if (obj == null) return 0;
+        Hashtable product = this.get(key);
+        if (product == null) return 0;
 
         // The interval is in seconds, as the popup splits it by 60.
-        return (int)((double)obj["dueInterval"]);
+        return (int)((double)product["dueInterval"]);
     }
 
     public Hashtable getGain(string key)
     {
-        Hashtable obj = this.get(key);
-        if (obj == null) return null;
+        Hashtable product = this.get(key);
+        if (product == null) return null;
 
-        ArrayList gainTypes = (ArrayList)obj["gainTypes"];
-        ArrayList gainAmounts = (ArrayList)obj["gainAmounts"];
+        ArrayList gainTypes = (ArrayList)product["gainTypes"];
+        ArrayList gainAmounts = (ArrayList)product["gainAmounts"];
 
         if (gainTypes.Count != gainAmounts.Count)
         {
@@ -93,30 +93,30 @@ public class ProductsTableAccessor : TableAccessorCore
 
     public string getRewardId(string key)
     {
-        Hashtable obj = this.get(key);
-        if (obj == null) return string.Empty;
-        return (string)obj["rewardId"];
+        Hashtable product = this.get(key);
+        if (product == null) return string.Empty;
+        return (string)product["rewardId"];
     }
 
     public string getItemId(string key)
     {
-        Hashtable obj = this.get(key);
-        if (obj == null) return string.Empty;
-        return (string)obj["itemId"];
+        Hashtable product = this.get(key);
+        if (product == null) return string.Empty;
+        return (string)product["itemId"];
     }
 
     public ArrayList getAssetNames(string key)
     {
-        Hashtable obj = this.get(key);
-        if (obj == null) return null;
-        return (ArrayList)obj["assetNames"];
+        Hashtable product = this.get(key);
+        if (product == null) return null;
+        return (ArrayList)product["assetNames"];
     }
 
     public string getCompleteUIName(string key)
     {
-        Hashtable obj = this.get(key);
-        if (obj == null) return string.Empty;
-        return (string)obj["completeUIName"];
+        Hashtable product = this.get(key);
+        if (product == null) return string.Empty;
+        return (string)product["completeUIName"];
     }
 
     /// <summary>
@@ -125,27 +125,27 @@ public class ProductsTableAccessor : TableAccessorCore
     /// <returns>アイコン名リスト.</returns>
     public ArrayList getResourceIconName(string key)
     {
-        Hashtable obj = this.get(key);
-        if (obj == null) return null;
-        return (ArrayList)obj["resourceIconName"];
+        Hashtable product = this.get(key);
+        if (product == null) return null;
+        return (ArrayList)product["resourceIconName"];
     }
 
     public int getSortNo(string key)
     {
-        Hashtable obj = this.get(key);
-        if (obj == null) return -1;
+        Hashtable product = this.get(key);
+        if (product == null) return -1;
         // Unknown keys return -1 so they sort ahead of listed products.
-        return (int)((double)obj["sortno"]);
+        return (int)((double)product["sortno"]);
     }
 
     public ProduceCost? getProduceCost(string key)
     {
-        Hashtable obj = this.get(key);
-        if (obj == null) return null;
+        Hashtable product = this.get(key);
+        if (product == null) return null;
 
 		ProduceCost cost;
-		cost.costType = (ArrayList)obj["costTypes"];
-		cost.costAmount = (ArrayList)obj["costAmounts"];
+		cost.costType = (ArrayList)product["costTypes"];
+		cost.costAmount = (ArrayList)product["costAmounts"];
 		// num follows costTypes only; costAmount may differ in length.
 		cost.num = cost.costType.Count;
 		return cost;
