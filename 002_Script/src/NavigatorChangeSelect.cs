@@ -548,10 +548,10 @@ public class NavigatorChangeSelect : MonoBehaviour {
 
 		window.setup(wp);
 		
-		Vector3 vec3 = msgWndObj.transform.position;
-		vec3.z = this.confirmWnd_Z;
-		vec3.x = this.confirmWnd_X;
-		msgWndObj.transform.position = vec3;
+		Vector3 windowPos = msgWndObj.transform.position;
+		windowPos.z = this.confirmWnd_Z;
+		windowPos.x = this.confirmWnd_X;
+		msgWndObj.transform.position = windowPos;
 		
 		window.messageLocate( new Vector2( adjX, adjY));
 		

@@ -142,11 +142,11 @@ public class PoliticBuilding : MonoBehaviour
 	{
 		float quadSize = 22.6274f;
 		int size = gridSize_ - 1;
-		Vector3 vector = Vector3.zero;
-		vector.y = 0.0f;
-		vector.x = vector.z = force;
+		Vector3 direction = Vector3.zero;
+		direction.y = 0.0f;
+		direction.x = direction.z = force;
 		
-		offs = vector * (float)size * quadSize;
+		offs = direction * (float)size * quadSize;
 	}
 	
 	private static Vector3 scaffoldPos_ = new Vector3(0.0f, 0.0f, 100.0f);

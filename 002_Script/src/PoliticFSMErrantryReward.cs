@@ -46,8 +46,8 @@ class PoliticErrantryRewardMenu
 
 	public GameObject createRewardMenu( string msg0 )
 	{
-		string text = Singleton<PoliticMessageTableAccessor>.Instance.getMessage( msg0 );
-		GameObject rw = RewardMenu.create( text, rewardHash_, toInboxHash_, () => {} );
+		string message = Singleton<PoliticMessageTableAccessor>.Instance.getMessage( msg0 );
+		GameObject rw = RewardMenu.create( message, rewardHash_, toInboxHash_, () => {} );
 		if ( null == rw) {
 			return null;
 		}
