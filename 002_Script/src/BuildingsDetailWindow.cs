@@ -79,8 +79,8 @@ public class BuildingsDetailWindow : WindowBase {
         // load callbacks finishing later.
         disp();
         
-        GameObject obj = GlobalButton.CreateBackButton(transform, this, "onClose");
-        UIButton btn = GlobalButton.GetButton(obj);
+        GameObject backButton = GlobalButton.CreateBackButton(transform, this, "onClose");
+        UIButton btn = GlobalButton.GetButton(backButton);
         
         if (ServiceLocator<Configs>.Instance.Layout == Configs.LayoutType.Low)
         {

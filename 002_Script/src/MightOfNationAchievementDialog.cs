@@ -32,10 +32,10 @@ public class MightOfNationAchievementDialog : WindowBase
         int cellCount = Mathf.Min(getTotalCount(), posNodes_.Length);
         for (int i = 0; i < cellCount; i++)
         {
-            GameObject obj = Instantiate(SceneResources.load<GameObject>(prefabName_g)) as GameObject;
-            achievements_[i] = obj.GetComponent<MightOfNationAchievement>();
-            obj.transform.parent = posNodes_[i].transform;
-            obj.transform.localPosition = new Vector3(-65, 0, 0);
+            GameObject cell = Instantiate(SceneResources.load<GameObject>(prefabName_g)) as GameObject;
+            achievements_[i] = cell.GetComponent<MightOfNationAchievement>();
+            cell.transform.parent = posNodes_[i].transform;
+            cell.transform.localPosition = new Vector3(-65, 0, 0);
         }
 
         cursorPos_ = 0;

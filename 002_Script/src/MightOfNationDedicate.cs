@@ -195,8 +195,8 @@ public class MightOfNationDedicate : WindowBase
         // Slides the body up by half the screen height from its camera-corrected position.
         MoveObject(dialogBody, "y", dialogBody.transform.position.y + cameraObject.transform.localPosition.y, ServiceLocator<Configs>.Instance.ScreenHeight * 0.5f, 0.3f);
 
-        GameObject obj = GlobalButton.CreateBackButton(transform, this, "onClose");
-        GlobalButton.LayoutRightBottom(obj);
+        GameObject backButton = GlobalButton.CreateBackButton(transform, this, "onClose");
+        GlobalButton.LayoutRightBottom(backButton);
 
         updateInformation(winParam.hash);
         ServiceLocator<GestureEvent>.Instance.AddRayCamera(cameraObject);
