@@ -115,12 +115,12 @@ public class BuildingsUpdater {
 			pos.y = cntU * itemOffsetSizeY_g + itemBasePosY_g;
 
 			// アイテムの生成.
-			UnityEngine.GameObject obj = ( UnityEngine.GameObject )UnityEngine.Object.Instantiate( prefabItem_ );
-			obj.transform.parent = win_.transform;
-			obj.transform.localPosition = new UnityEngine.Vector3( pos.x, pos.y,  itemZ_g );
+			UnityEngine.GameObject itemObject = ( UnityEngine.GameObject )UnityEngine.Object.Instantiate( prefabItem_ );
+			itemObject.transform.parent = win_.transform;
+			itemObject.transform.localPosition = new UnityEngine.Vector3( pos.x, pos.y,  itemZ_g );
 
 			// アイテム情報の初期化.
-			BuildingsItem item = obj.GetComponent<BuildingsItem>();
+			BuildingsItem item = itemObject.GetComponent<BuildingsItem>();
 			// Once a third row is reached, the remaining items get shadowHide set to true.
 			item.init( i, sort_[ i ], shadowHide, false );
 
@@ -219,26 +219,26 @@ public class BuildingsUpdater {
 
 		// Keeps list_'s order, so filter_ stays in sort-number order.
 		for( int i = 0; i < list_.Count; ++i ) {
-			ShopItemObject obj = list_[ i ];
-			if( btbl.CanBuild( obj.BuildingTypeId, mapId_ ) ) {
-				BuildingFilter type = getFilterType( obj );
+			ShopItemObject shopItem = list_[ i ];
+			if( btbl.CanBuild( shopItem.BuildingTypeId, mapId_ ) ) {
+				BuildingFilter type = getFilterType( shopItem );
 				// 隣の建物は生産として絞り込む.
 				if( type == BuildingFilter.friend ) {
 					type = BuildingFilter.product;
 				}
 
 				if( filterType_ == type ) {
-					filter_.Add( obj );
+					filter_.Add( shopItem );
 				}
 			}
 		}
 	}
 
 	// 建物が属しているフィルタのIDを取得.
-	private BuildingFilter getFilterType( ShopItemObject obj ) {
+	private BuildingFilter getFilterType( ShopItemObject shopItem ) {
 		BuildingFilter type = BuildingFilter.none;
 		
-		type = buildingsTableAccessor_.getFilterType( obj.BuildingTypeId );
+		type = buildingsTableAccessor_.getFilterType( shopItem.BuildingTypeId );
 		
 		return type;
 	}
