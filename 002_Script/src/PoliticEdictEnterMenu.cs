@@ -192,10 +192,10 @@ public class PoliticEdictEnterMenu : MonoBehaviour
 	/// <param name="status">On/Off</param>
 	private void setDispAll( bool status )
 	{
-		Renderer[] objs = transform.GetComponentsInChildren<Renderer>();
-		foreach ( Renderer obj in objs )
+		Renderer[] renderers = transform.GetComponentsInChildren<Renderer>();
+		foreach ( Renderer childRenderer in renderers )
 		{
-			obj.enabled = status;
+			childRenderer.enabled = status;
 		}
 	}
 
@@ -210,14 +210,14 @@ public class PoliticEdictEnterMenu : MonoBehaviour
 		bool ret = false;
 
 		// Plates are children named "01", "02", "03", so index 0 maps to "BaseMenu/01".
-		GameObject obj = transform.FindChild( "BaseMenu/" + ( index + 1 ).ToString( "D2" ) + "/Plate/Check" ).gameObject;
-		if ( null == obj )
+		GameObject checkMark = transform.FindChild( "BaseMenu/" + ( index + 1 ).ToString( "D2" ) + "/Plate/Check" ).gameObject;
+		if ( null == checkMark )
 		{
 			return ret;
 		}
 
 		Renderer renderer;
-		renderer = obj.GetComponent<Renderer>();
+		renderer = checkMark.GetComponent<Renderer>();
 		if ( null != renderer )
 		{
 			renderer.enabled = status;
@@ -238,13 +238,13 @@ public class PoliticEdictEnterMenu : MonoBehaviour
 		bool ret = false;
 
 		string path = "BaseMenu/" + ( index + 1 ).ToString( "D2" ) + "/Plate/mess";
-		GameObject obj	= transform.FindChild( path ).gameObject;
-		if ( null == obj )
+		GameObject messageObject	= transform.FindChild( path ).gameObject;
+		if ( null == messageObject )
 		{
 			return ret;
 		}
 
-		Renderer renderer = obj.GetComponent<Renderer>();
+		Renderer renderer = messageObject.GetComponent<Renderer>();
 
 		// 条件設定
 		if ( null != renderer )
@@ -264,13 +264,13 @@ public class PoliticEdictEnterMenu : MonoBehaviour
 	{
 		bool ret = false;
 
-		GameObject obj = transform.FindChild( "BaseMenu/Name/mess" ).gameObject;
-		if ( null == obj )
+		GameObject nameObject = transform.FindChild( "BaseMenu/Name/mess" ).gameObject;
+		if ( null == nameObject )
 		{
 			return ret;
 		}
 
-		SpriteText spr = obj.GetComponent<SpriteText>();
+		SpriteText spr = nameObject.GetComponent<SpriteText>();
 		if ( null != spr )
 		{
 			spr.Text = message;
@@ -289,13 +289,13 @@ public class PoliticEdictEnterMenu : MonoBehaviour
 		bool ret = false;
 
 		string path = "BaseMenu/" + ( index + 1 ).ToString( "D2" ) + "/Plate/mess";
-		GameObject obj = transform.FindChild( path ).gameObject;
-		if ( null == obj )
+		GameObject messageObject = transform.FindChild( path ).gameObject;
+		if ( null == messageObject )
 		{
 			return ret;
 		}
 
-		SpriteText spr = obj.GetComponent<SpriteText>();
+		SpriteText spr = messageObject.GetComponent<SpriteText>();
 		// 条件設定
 		if ( null != spr )
 		{
