@@ -604,8 +604,8 @@ public class Politic : MonoBehaviour
 		{
 			// Looks up the object by name on every access, so a missing "politic" object gives
 			// null.
-			GameObject obj = GameObject.Find("politic");
-			return null == obj ? null : obj.GetComponent<Politic>();
+			GameObject politicObject = GameObject.Find("politic");
+			return null == politicObject ? null : politicObject.GetComponent<Politic>();
 		}
 	}
 

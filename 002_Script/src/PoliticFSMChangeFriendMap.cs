@@ -24,8 +24,8 @@ public class PoliticFSMChangeFriendMap : PoliticFSMBase
     private PoliticFSMChangeFriendMap(PoliticMap map)
 		: base(map)
     {
-    	GameObject obj = UnityEngine.GameObject.Find("politic");
-		politic_ = obj.GetComponent<Politic>();
+    	GameObject politicObject = UnityEngine.GameObject.Find("politic");
+		politic_ = politicObject.GetComponent<Politic>();
 		operator_ = map.Operator;
 		isDone_ = false;
 		// Missions stay off for the whole switch and are turned back on only after the fade-in

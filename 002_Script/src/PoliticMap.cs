@@ -67,11 +67,11 @@ public class PoliticMap : MonoBehaviour {
 			// Lazily looks up the GameObject named "map"; returns null when there is none, so
 			// callers must check.
 			if( null == instance_ ) {
-				GameObject obj = GameObject.Find("map");
-				if( null == obj ) {
+				GameObject mapObject = GameObject.Find("map");
+				if( null == mapObject ) {
 					return null;
 				}
-				instance_ = obj.GetComponent<PoliticMap>();
+				instance_ = mapObject.GetComponent<PoliticMap>();
 			}
 			return instance_;
 		}

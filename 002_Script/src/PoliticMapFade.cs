@@ -37,20 +37,20 @@ public class PoliticMapFade : MonoBehaviour {
 	 */
 	public static void create( Transform parent_ ) {
 		// ゲームオブジェクト生成.
-		GameObject obj = GameObject.CreatePrimitive( PrimitiveType.Quad );
-		obj.name = objectName_;
+		GameObject quad = GameObject.CreatePrimitive( PrimitiveType.Quad );
+		quad.name = objectName_;
 		// Instance looks the overlay up by this name, so only one object named this way should
 		// exist at a time.
-		obj.transform.parent = parent_;
+		quad.transform.parent = parent_;
 
 		// スクリプト追加.
-		obj.AddComponent<PoliticMapFade>();
+		quad.AddComponent<PoliticMapFade>();
 
 		// コリジョン削除.
-		if ( null != obj.collider ) {
+		if ( null != quad.collider ) {
 			// The quad's collider is removed so the overlay never takes raycasts; input is blocked
 			// through UIManager instead.
-			Destroy( obj.collider );
+			Destroy( quad.collider );
 		}
 	}
 
@@ -61,11 +61,11 @@ public class PoliticMapFade : MonoBehaviour {
 		get {
 			// GameObject.Find searches by name every time and skips inactive objects, so callers
 			// may get null and should cache the result.
-			GameObject obj = GameObject.Find( objectName_ );
-			if ( null == obj ) {
+			GameObject fadeObject = GameObject.Find( objectName_ );
+			if ( null == fadeObject ) {
 				return ( null );
 			}
-			PoliticMapFade fade = obj.GetComponent<PoliticMapFade>();
+			PoliticMapFade fade = fadeObject.GetComponent<PoliticMapFade>();
 			if ( null == fade ) {
 				return ( null );
 			}
