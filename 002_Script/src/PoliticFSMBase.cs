@@ -21,12 +21,12 @@ public class PoliticFSMBase : FSMBase
 	{
 		map_ = map;
 		
-		GameObject obj = Politic.PoliticButton;
-		if(null != obj)
+		GameObject buttonObject = Politic.PoliticButton;
+		if(null != buttonObject)
 		{
 			// button_ stays null if Politic.PoliticButton is missing; the lock and unlock helpers
 			// use it without a check.
-			button_ = obj.GetComponent<PoliticButton>();
+			button_ = buttonObject.GetComponent<PoliticButton>();
 		}
 	}
 
@@ -213,9 +213,9 @@ public class PoliticFSMBase : FSMBase
 	{
 		// Removes every floating resource pickup in the scene before a map change.
 		PoliticGainResourceObject[] objects = UnityEngine.Object.FindObjectsOfType(typeof(PoliticGainResourceObject)) as PoliticGainResourceObject[];
-		foreach(PoliticGainResourceObject obj in objects)
+		foreach(PoliticGainResourceObject pickup in objects)
 		{
-        	UnityEngine.Object.Destroy(obj.gameObject);
+        	UnityEngine.Object.Destroy(pickup.gameObject);
 		}
 	}
 	

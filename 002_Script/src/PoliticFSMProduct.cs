@@ -395,8 +395,8 @@ public class PoliticFSMProduct : PoliticFSMBase
 			ServiceLocator<SoundPlayer>.Instance.sePlay( seBuildingMenu_ );
 			ServiceLocator<WindowController>.Instance.setMaskCamera(WindowController.WindowMaskCamera.uiCamera);
 			{
-				GameObject obj = ServiceLocator<WindowController>.Instance.create("PoliticMenuWindow", "PoliticMenu", null, true, false, false, null);
-				menu_   = obj.GetComponent<PoliticMenuWindow>();
+				GameObject menuObject = ServiceLocator<WindowController>.Instance.create("PoliticMenuWindow", "PoliticMenu", null, true, false, false, null);
+				menu_   = menuObject.GetComponent<PoliticMenuWindow>();
 			}
 			menu_.Init( Map, operator_.SelectBuilding );
 			// Erratic 

@@ -339,8 +339,8 @@ public class PoliticFriendBoard : MonoBehaviour
 					on_ = false;
 				});
 			} else {
-				GameObject obj = new GameObject("friendWindowControll");
-				FriendWindowControll controll = obj.AddComponent<FriendWindowControll>();
+				GameObject controllerObject = new GameObject("friendWindowControll");
+				FriendWindowControll controll = controllerObject.AddComponent<FriendWindowControll>();
 				controll.startFriendWindow(string.Empty, delegate() {
 					if(map_) {
 						map_.Operator.unlockOperate();
@@ -350,8 +350,8 @@ public class PoliticFriendBoard : MonoBehaviour
 				});
 			}
 		} else {
-			GameObject obj = new GameObject("friendWindowControll");
-			FriendWindowControll controll = obj.AddComponent<FriendWindowControll>();
+			GameObject controllerObject = new GameObject("friendWindowControll");
+			FriendWindowControll controll = controllerObject.AddComponent<FriendWindowControll>();
 			controll.startFriendWindow(string.Empty, delegate() {
 				if(map_) {
 					map_.Operator.unlockOperate();
@@ -428,8 +428,8 @@ public class PoliticFriendBoard : MonoBehaviour
 		// ランチャーを開いて「閉じる動作が終了するまでの間は閉じるアニメが始まらない」ことに対処するためランチャーマネージャ自体を使って前面ＯＮ
 		ServiceLocator<LauncherManager>.Instance.Launcher.On = true;
 		ServiceLocator<SoundPlayer>.Instance.sePlay("se005");
-		GameObject obj = new GameObject("inbox");
-		InboxReader reader = obj.AddComponent<InboxReader>();
+		GameObject inboxObject = new GameObject("inbox");
+		InboxReader reader = inboxObject.AddComponent<InboxReader>();
 		reader.open("inbox_frame", delegate () {
 			Debug.Log("inbox close");
 			ServiceLocator<LauncherManager>.Instance.Launcher.On = false;

@@ -38,14 +38,14 @@ public class PoliticGainResourceCreate : MonoBehaviour
 		parentTarget.transform.parent = UICamera.transform;
 		foreach(PoliticGainResourceTarget target in targets)
 		{
-			GameObject obj = new GameObject(target.type.ToString() + "ResourceTarget");
+			GameObject targetObject = new GameObject(target.type.ToString() + "ResourceTarget");
 			// Keeps each target's offset from its own camera and applies it to the UI camera. This
 			// gives the icon a point in UI-camera space to fly to.
-			obj.transform.position = UICamera.transform.position + (target.transform.position - target.camera_.transform.position);
+			targetObject.transform.position = UICamera.transform.position + (target.transform.position - target.camera_.transform.position);
 			// A target that lists several types serves as the shared destination for all of them.
 			for(int i = 0; i < target.type.Length; i++)
-				targetList_[target.type[i]] = obj;
-			obj.transform.parent = parentTarget.transform;
+				targetList_[target.type[i]] = targetObject;
+			targetObject.transform.parent = parentTarget.transform;
 		}
 	}
 	
@@ -159,11 +159,11 @@ public class PoliticGainResourceCreate : MonoBehaviour
 		resource.TargetObj = targetList_[resourceType];
 		resource.status = Singleton<UserStatus>.Instance;
 		
-		PoliticGainResourceObject obj = ((GameObject)Instantiate(resource_, buildingPos, transform.rotation)).GetComponent<PoliticGainResourceObject>();
-		obj.UICamera_ = UICamera;
-		obj.MapCamera_ = MapCamera;
-		obj.Resource = resource;
-		obj.playAnim(resource.ResourcesAnimName);
-		obj.setPopTargetObj(PathPoints[pathNumber].point1_, PathPoints[pathNumber].point2_);
+		PoliticGainResourceObject resourceObject = ((GameObject)Instantiate(resource_, buildingPos, transform.rotation)).GetComponent<PoliticGainResourceObject>();
+		resourceObject.UICamera_ = UICamera;
+		resourceObject.MapCamera_ = MapCamera;
+		resourceObject.Resource = resource;
+		resourceObject.playAnim(resource.ResourcesAnimName);
+		resourceObject.setPopTargetObj(PathPoints[pathNumber].point1_, PathPoints[pathNumber].point2_);
 	}
 }

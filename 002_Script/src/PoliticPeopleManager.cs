@@ -143,8 +143,8 @@ public class PoliticPeopleManager : MonoBehaviour
             }
 
             // 生成処理
-            GameObject obj = Instantiate((GameObject)peoplePrefab_[type], transform.position, transform.rotation) as GameObject;
-            PoliticPeople people = obj.GetComponent<PoliticPeople>();
+            GameObject peopleObject = Instantiate((GameObject)peoplePrefab_[type], transform.position, transform.rotation) as GameObject;
+            PoliticPeople people = peopleObject.GetComponent<PoliticPeople>();
             people.transform.parent = transform;
 
             // グリッドから、場所設定

@@ -186,9 +186,9 @@ public class PoliticWaterTradePlayerWindow : WindowBase
 	//自分の情報
 	void createMyInfo (Hashtable hash)
 	{
-		GameObject obj = Instantiate (PlayerInfoBase_) as GameObject;
-		obj.name = "myPlayerInfo";
-		myInfo_ = obj.GetComponent<PoliticWaterTradePlayerInfo> ();
+		GameObject infoObject = Instantiate (PlayerInfoBase_) as GameObject;
+		infoObject.name = "myPlayerInfo";
+		myInfo_ = infoObject.GetComponent<PoliticWaterTradePlayerInfo> ();
 		if (null != myInfo_) {
 			myInfo_.transform.parent = this.transform;
 			myInfo_.transform.localPosition = new Vector3 (316f, 10f, -10f);
@@ -233,10 +233,10 @@ public class PoliticWaterTradePlayerWindow : WindowBase
 		// Four slots are always built; slots beyond playList_ get a null id and friend, so startup
 		// must cope with an empty slot.
 		for (int i = 0; i < 4; i++) {
-			GameObject obj = Instantiate (PlayerInfoBase_) as GameObject;
-			obj.name = "FriendProfile" + (i + 1).ToString ();
-			obj.SetActiveRecursively (true);
-			PoliticWaterTradePlayerInfo script = obj.GetComponent<PoliticWaterTradePlayerInfo> ();
+			GameObject infoObject = Instantiate (PlayerInfoBase_) as GameObject;
+			infoObject.name = "FriendProfile" + (i + 1).ToString ();
+			infoObject.SetActiveRecursively (true);
+			PoliticWaterTradePlayerInfo script = infoObject.GetComponent<PoliticWaterTradePlayerInfo> ();
 			if (null == script) {
 				continue;
 			}

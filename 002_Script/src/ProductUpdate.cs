@@ -193,16 +193,16 @@ public class ProductUpdate
         int cnt = 0;
         foreach (string key in hash.Keys)
         {
-            ShopItemObject obj = new ShopItemObject();
-            obj.Key = key;
-            obj.ProductId = key;
-            obj.ItemId = productTable.getItemId(key);
-            obj.BuildingTypeId = itemTable.getParameterId(obj.ItemId);
-            obj.No = productTable.getSortNo(key);
-            obj.Grade = grade_;
-            obj.Level = buildingLevel_;
+            ShopItemObject shopItem = new ShopItemObject();
+            shopItem.Key = key;
+            shopItem.ProductId = key;
+            shopItem.ItemId = productTable.getItemId(key);
+            shopItem.BuildingTypeId = itemTable.getParameterId(shopItem.ItemId);
+            shopItem.No = productTable.getSortNo(key);
+            shopItem.Grade = grade_;
+            shopItem.Level = buildingLevel_;
 
-            list_.Add(obj);
+            list_.Add(shopItem);
             cnt++;
         }
         
