@@ -33,12 +33,12 @@ public class PoliticFSMChangeMap : PoliticFSMBase
 
     public static PoliticFSMChangeMap create(PoliticMap map)
     {
-    	PoliticFSMChangeMap instance = new PoliticFSMChangeMap(map);
-    	if(null == instance)
+    	PoliticFSMChangeMap fsm = new PoliticFSMChangeMap(map);
+    	if(null == fsm)
     	{
         	Debug.LogError("create failed: PoliticFSMChangeMap");
     	}
-        return instance;
+        return fsm;
     }
     
     //////////////////////////////////////////////////////////////////////
