@@ -31,10 +31,10 @@ public class PoliticRaidBossIcon : PoliticMissionIconBase
         }
 
         GameObject iconObject = new GameObject(hierarchyName_);
-        PoliticRaidBossIcon script = iconObject.AddComponent<PoliticRaidBossIcon>();
-        instance_ = script;
+        PoliticRaidBossIcon icon = iconObject.AddComponent<PoliticRaidBossIcon>();
+        instance_ = icon;
 
-        script.setupFile(textureName_, callback);
+        icon.setupFile(textureName_, callback);
 
         return iconObject;
     }

@@ -100,7 +100,7 @@ public class PoliticWaterTradeWindow : WindowBase
 		}
 		UnityEngine.Transform info = base.transform.Find ("playerInfo");
 		UnityEngine.Transform bg = base.transform.Find ("bgTape");
-		UnityEngine.Transform _baseBg = bg.Find ("menu0");
+		UnityEngine.Transform menuTemplate = bg.Find ("menu0");
 
 		knowledge_ = deckTable_.calcParamIntAll (mapId_);
 		SpriteText text = info.GetComponent<SpriteText> ();
@@ -243,17 +243,17 @@ public class PoliticWaterTradeWindow : WindowBase
 		scrollList.ClearList (true);
 
 		for (int i = 0; i < displayMax_; i++) {
-			GameObject skeleton = _baseBg.gameObject;
+			GameObject skeleton = menuTemplate.gameObject;
 			GameObject baseBg = Instantiate (skeleton) as GameObject;
 			baseBg.transform.parent = bg;
 			baseBg.transform.localPosition = new Vector3 (-450 + offsetX_ * i, 0, -5);
 			baseBg.name = "menu_" + i.ToString ();
-			PoliticWaterTradeInfo script = baseBg.GetComponent<PoliticWaterTradeInfo> ();
-			if (null == script) {
+			PoliticWaterTradeInfo tradeInfo = baseBg.GetComponent<PoliticWaterTradeInfo> ();
+			if (null == tradeInfo) {
 				continue;
 			}
 			// Every panel gets the same map and building hash plus the time and gold rates.
-			script.startup (i, hash, timeCrunchRate_, goldSavingRate_);	//仮パラメータ
+			tradeInfo.startup (i, hash, timeCrunchRate_, goldSavingRate_);	//仮パラメータ
 
 			//項目が少ない時はスクロールリストに入れない
 			if (ServiceLocator<Configs> .Instance.ScreenWidth < (ItemWidth_g + scrollList.itemSpacing) * 6) {
@@ -266,7 +266,7 @@ public class PoliticWaterTradeWindow : WindowBase
 		scrollList.LateUpdate ();
 
 		// The template is removed only after all six copies are made.
-		Destroy (_baseBg.gameObject);
+		Destroy (menuTemplate.gameObject);
 
 		//情報テープウインドウ
 		UnityEngine.Transform infoTape = base.transform.Find ("infoTape");
