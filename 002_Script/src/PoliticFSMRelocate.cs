@@ -228,13 +228,13 @@ public class PoliticFSMRelocate : PoliticFSMBase
 			{
 				// Built now, before the queued call runs, so the layout sent is the one at the
 				// moment of the mode change.
-				Hashtable v = buildingList_.getBuildingPositionHashtable4Relocate();
+				Hashtable positions = buildingList_.getBuildingPositionHashtable4Relocate();
 				
 				ServiceLocator< RpcQueue >.Instance.reliable( 
 				delegate( object sender )
 				{
 					WebApiClient client = ( WebApiClient )sender;
-					client.relocateBuildings(v , 
+					client.relocateBuildings(positions , 
 					delegate( object response ) 
 		            {
 						return;

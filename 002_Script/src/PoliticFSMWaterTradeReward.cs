@@ -47,9 +47,9 @@ public class PoliticFSMWaterTradeReward : PoliticFSMBase
 				if (reward.ContainsKey(key)) {
 					// Values are cast to double, so a reward value of any other boxed type throws
 					// here.
-					double r = (double)reward[key];
-					r += (double)scriptReward[key];
-					reward[key] = r;
+					double sum = (double)reward[key];
+					sum += (double)scriptReward[key];
+					reward[key] = sum;
 				}
 				else {
 					reward[key] = (double)scriptReward[key];

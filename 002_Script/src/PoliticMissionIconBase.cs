@@ -216,9 +216,9 @@ public class PoliticMissionIconBase : MonoBehaviour, IComparable
                 gameObject.AddComponent<BoxCollider>();
                 // The collider and renderer settings are applied only after the load callback
                 // runs, so the icon cannot be hit before its sprite exists.
-                MeshRenderer r = gameObject.GetComponent<MeshRenderer>();
-                r.castShadows = false;
-                r.receiveShadows = false;
+                MeshRenderer meshRenderer = gameObject.GetComponent<MeshRenderer>();
+                meshRenderer.castShadows = false;
+                meshRenderer.receiveShadows = false;
 
                 SimpleSprite t_sprite = gameObject.GetComponent<SimpleSprite>();
                 t_sprite.RenderCamera = GameObject.Find("MissionCamera").camera;
@@ -227,10 +227,10 @@ public class PoliticMissionIconBase : MonoBehaviour, IComparable
                 isReady_ = true;
             });
 
-        GameObject p = GameObject.Find("MissionIconBase");
-        if (null != p)
+        GameObject iconBase = GameObject.Find("MissionIconBase");
+        if (null != iconBase)
         {
-            transform.parent = p.transform;
+            transform.parent = iconBase.transform;
         }
 
         transform.localScale = Vector3.one;

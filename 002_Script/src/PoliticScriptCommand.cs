@@ -1163,8 +1163,8 @@ public class PoliticScriptCommand
 				// Instances are spawned far from the origin at missionOffset_ plus the per-menu
 				// offset. The load-draw methods then reparent them under the layout tree and reset
 				// localPosition.
-				Vector3 _pos = missionOffset_ + paramOne.pos_;
-				GameObject go = (GameObject)GameObject.Instantiate((GameObject)resource["prefab"], _pos, Quaternion.identity);
+				Vector3 spawnPos = missionOffset_ + paramOne.pos_;
+				GameObject go = (GameObject)GameObject.Instantiate((GameObject)resource["prefab"], spawnPos, Quaternion.identity);
 				objectList_.Add(go);
 				break;
 			default:

@@ -124,8 +124,8 @@ namespace PoliticBuildingState {
 				return true;    // ステータス遷移の処理は完了しているため。状態は正常。
 			}
 			
-			var p = (System.Collections.Hashtable)producings[building_.buildingParameter.id_];
-			building_.buildingParameter.updateProduce(p);
+			var producing = (System.Collections.Hashtable)producings[building_.buildingParameter.id_];
+			building_.buildingParameter.updateProduce(producing);
 
 			return true;
 		}
