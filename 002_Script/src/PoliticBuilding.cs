@@ -1930,17 +1930,17 @@ public class PoliticBuilding : MonoBehaviour
 		
 		List<string> strList = new List<string>();
 		int keySwitch = 1;
-		string buf = LevelUpTableAccessor.createKey(levelUpType, grade, keySwitch);
+		string levelKey = LevelUpTableAccessor.createKey(levelUpType, grade, keySwitch);
 		
 		// Keys are collected while a level needs exp. The first key whose need is zero or less,
 		// the top level, is added as well, so the list is never empty.
-		while(Map.LevelUpTable.getNeedExp(buf) > 0)
+		while(Map.LevelUpTable.getNeedExp(levelKey) > 0)
 		{
-			strList.Add(buf);
-			buf = LevelUpTableAccessor.createKey(levelUpType, grade, ++keySwitch);
+			strList.Add(levelKey);
+			levelKey = LevelUpTableAccessor.createKey(levelUpType, grade, ++keySwitch);
 		}
 		
-		strList.Add(buf);
+		strList.Add(levelKey);
 		
 		return strList;
 	}

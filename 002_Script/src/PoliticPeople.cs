@@ -353,17 +353,17 @@ public class PoliticPeople : MonoBehaviour
     }
     private void actionWalk()
     {
-        // Scales per-frame movement to 60 fps. At 60 fps val is about 1, and at 30 fps about 2, so
+        // Scales per-frame movement to 60 fps. At 60 fps frameScale is about 1, and at 30 fps about 2, so
         // the distance per second stays the same.
-        float val = (60.0f * Time.deltaTime);
+        float frameScale = (60.0f * Time.deltaTime);
 
         // 次のグリッドを探す
-        float x = (transform.position.x) + (offset_.x * val);
+        float x = (transform.position.x) + (offset_.x * frameScale);
         if (x < 0.0f)
         {
             x = 0.0f;
         }
-        float z = (transform.position.z) + (offset_.y * val);
+        float z = (transform.position.z) + (offset_.y * frameScale);
         if (z < 0.0f)
         {
             z = 0.0f;
@@ -432,7 +432,7 @@ public class PoliticPeople : MonoBehaviour
                 // 今の場所を確認している（加算する前)
                 if (nextGrid == lastGrid_)   // 前回と同じ場所なら無視
                 {
-                    transform.localPosition += (dir_ * val);
+                    transform.localPosition += (dir_ * frameScale);
                 }
                 else
                 {
@@ -440,7 +440,7 @@ public class PoliticPeople : MonoBehaviour
                     if ((nextFlag & PoliticConnectBase.flagStopDir.active) != 0 &&
                         (nextFlag & move_) == 0)
                     {
-                        transform.localPosition += (dir_ * val);
+                        transform.localPosition += (dir_ * frameScale);
                     }
                     else    // それ以外
                     {
@@ -515,19 +515,19 @@ public class PoliticPeople : MonoBehaviour
     // グリッドのオフセット型を角度から
     private void calcCheckOffset(Vector3 dir)
     {
-        float val = 22.6274f;
+        float probeDistance = 22.6274f;
         float x = 0.0f;
         float z = 0.0f;
         // The probe offset points opposite to the movement sign on each axis. A zero component
         // gives no offset on that axis.
         if (0.0f < dir.x)
         {
-            x = -val;
+            x = -probeDistance;
         }
         else
         if (0.0f > dir.x)
         {
-            x = val;
+            x = probeDistance;
         }
         else
         {
@@ -536,12 +536,12 @@ public class PoliticPeople : MonoBehaviour
 
         if (0.0f < dir.z)
         {
-            z = -val;
+            z = -probeDistance;
         }
         else
         if (0.0f > dir.z)
         {
-            z = val;
+            z = probeDistance;
         }
         else
         {
