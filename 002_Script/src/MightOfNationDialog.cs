@@ -56,7 +56,7 @@ public class MightOfNationDialog : WindowBase {
 	private bool on_;
 
 	/// <summary>
-	/// on_ always ends up as the inverse of flag. bbsButton_ ignores flag and follows
+	/// on_ always ends up as the inverse of enable. bbsButton_ ignores enable and follows
 	/// hasSiegeResult_, so it stays enabled during a transition whenever a siege log exists.
 	/// </summary>
 	private void setAllButtonEnable( bool enable ) {

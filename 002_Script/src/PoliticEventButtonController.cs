@@ -9,9 +9,9 @@ public class PoliticEventButtonController : MonoBehaviour
 	private int eventType_ = -1;
 
 	/// <summary>
-	/// Repeated calls with the same type and flag are ignored after the first call. An eventType
+	/// Repeated calls with the same type and valid value are ignored after the first call. An eventType
 	/// outside eventButton_ throws. All buttons change only if the chosen one is open, and then
-	/// only it receives the flag.
+	/// only it receives valid.
 	/// </summary>
 	public void setValid(bool valid, int eventType)
 	{
