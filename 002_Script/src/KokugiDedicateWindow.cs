@@ -89,25 +89,25 @@ public class KokugiDedicateWindow : WindowBase
 		KokugiScene.setMessageById(this.transform, "textMypoint"    , "KOKUGI_MSG_DEDICATE_USABLE_POINT");
 		KokugiScene.setMessageById(this.transform, "textDevSkill"   , "KOKUGI_MSG_DEDICATE_TARGET");
 
-		Transform t = KokugiScene.findChild(transform, "devSkillName");
-		if (null != t) skillName = t.gameObject.GetComponent<SpriteText>();
-		t = KokugiScene.findChild(transform, "myPointValue");
-		if (null != t) possessionValue = t.gameObject.GetComponent<SpriteText>();
-		t = KokugiScene.findChild(transform, "value");
-		if (null != t) dedicateValue = t.gameObject.GetComponent<SpriteText>();
+		Transform child = KokugiScene.findChild(transform, "devSkillName");
+		if (null != child) skillName = child.gameObject.GetComponent<SpriteText>();
+		child = KokugiScene.findChild(transform, "myPointValue");
+		if (null != child) possessionValue = child.gameObject.GetComponent<SpriteText>();
+		child = KokugiScene.findChild(transform, "value");
+		if (null != child) dedicateValue = child.gameObject.GetComponent<SpriteText>();
 
 		SetupSp();
 
-		t = KokugiScene.findChild(transform, "sub");
-		if (null != t) decreaseButton = t.gameObject.GetComponent<UIButton>();
-		t = KokugiScene.findChild(transform, "add");
-		if (null != t) increaseButton = t.gameObject.GetComponent<UIButton>();
-		t = KokugiScene.findChild(transform, "max");
-		if (null != t) maximizeButton = t.gameObject.GetComponent<UIButton>();
-		t = KokugiScene.findChild(transform, "runButton");
-		if (null != t) dedicateButton = t.gameObject.GetComponent<UIButton>();
+		child = KokugiScene.findChild(transform, "sub");
+		if (null != child) decreaseButton = child.gameObject.GetComponent<UIButton>();
+		child = KokugiScene.findChild(transform, "add");
+		if (null != child) increaseButton = child.gameObject.GetComponent<UIButton>();
+		child = KokugiScene.findChild(transform, "max");
+		if (null != child) maximizeButton = child.gameObject.GetComponent<UIButton>();
+		child = KokugiScene.findChild(transform, "runButton");
+		if (null != child) dedicateButton = child.gameObject.GetComponent<UIButton>();
 		// The cancel button is taken from the back button created in SetupSp, not from this child.
-		t = KokugiScene.findChild(transform, "cancelButton");
+		child = KokugiScene.findChild(transform, "cancelButton");
 	}
 
     private void Start()

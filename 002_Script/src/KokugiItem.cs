@@ -80,36 +80,36 @@ public class KokugiItem : MonoBehaviour {
 		// ボタン
 		this.button = this.GetComponent<UIButton>();
 
-		Transform t = KokugiScene.findChild(this.transform, "maxlevel");
-		if (null != t) maxLevelRoot = t.gameObject;
+		Transform child = KokugiScene.findChild(this.transform, "maxlevel");
+		if (null != child) maxLevelRoot = child.gameObject;
 
-		t = KokugiScene.findChild(this.transform, "nextLevel");
-		if (null != t) nextLevelRoot = t.gameObject;
+		child = KokugiScene.findChild(this.transform, "nextLevel");
+		if (null != child) nextLevelRoot = child.gameObject;
 
-		t = KokugiScene.findChild(this.transform, "skillNameText");
-		if (null != t) skillName = t.gameObject.GetComponent<SpriteText>();
+		child = KokugiScene.findChild(this.transform, "skillNameText");
+		if (null != child) skillName = child.gameObject.GetComponent<SpriteText>();
 
-		t = KokugiScene.findChild(this.transform, "LevelValue");
-		if(t != null) levelValue = t.gameObject.GetComponent<SpriteText>();
+		child = KokugiScene.findChild(this.transform, "LevelValue");
+		if(child != null) levelValue = child.gameObject.GetComponent<SpriteText>();
 
-		t = KokugiScene.findChild(this.transform, "commentText");
-		if (null != t) skillDescription = t.gameObject.GetComponent<SpriteText>();
+		child = KokugiScene.findChild(this.transform, "commentText");
+		if (null != child) skillDescription = child.gameObject.GetComponent<SpriteText>();
 
-		t = KokugiScene.findChild(this.transform, "levelTitleText");
-		if (null != t) levelTitle = t.gameObject.GetComponent<SpriteText>();
+		child = KokugiScene.findChild(this.transform, "levelTitleText");
+		if (null != child) levelTitle = child.gameObject.GetComponent<SpriteText>();
 
-		t = KokugiScene.findChild(this.transform, "expBar");
-		if (null != t) progressBar = t.gameObject.GetComponent<UIProgressBar>();
+		child = KokugiScene.findChild(this.transform, "expBar");
+		if (null != child) progressBar = child.gameObject.GetComponent<UIProgressBar>();
 
-		t = KokugiScene.findChild(this.transform, "nextLvValue");
-		if (null != t) pointValue = t.gameObject.GetComponent<SpriteText>();
+		child = KokugiScene.findChild(this.transform, "nextLvValue");
+		if (null != child) pointValue = child.gameObject.GetComponent<SpriteText>();
 
-		t = KokugiScene.findChild(this.transform, "nextLvCommentText");
-		if (null != t) nextDescription = t.gameObject.GetComponent<SpriteText>();
+		child = KokugiScene.findChild(this.transform, "nextLvCommentText");
+		if (null != child) nextDescription = child.gameObject.GetComponent<SpriteText>();
 
-		t = KokugiScene.findChild(this.transform, "type");
-		if (null != t) {
-			foreach (PackedSprite sp in t.GetComponentsInChildren<PackedSprite>()) {
+		child = KokugiScene.findChild(this.transform, "type");
+		if (null != child) {
+			foreach (PackedSprite sp in child.GetComponentsInChildren<PackedSprite>()) {
 				// Sprites are keyed by GameObject name; setLamp looks up names like "vs" and
 				// "siege", and a missing name throws KeyNotFoundException.
 				this.types.Add(sp.name, sp);
