@@ -67,8 +67,8 @@ public class NavigatorChangeNode : MonoBehaviour {
             parent0.PositionOnScreen ();
 
             btn0.transform.parent = parent0.transform;
-            Vector3 v = btn0.transform.localPosition;
-            btn0.transform.localPosition = new Vector3(v.x, -30, 0);
+            Vector3 pos = btn0.transform.localPosition;
+            btn0.transform.localPosition = new Vector3(pos.x, -30, 0);
         }
     }
 

@@ -921,20 +921,20 @@ private void InitMenuPos() {
 	menuButton_.controlIsEnabled = true;
 
 	if(menuHorBase_.active) {
-		Vector3 v = menuHorBase_.transform.localPosition;
-		v.x = menuHorLocalPos_;
-		menuHorBase_.transform.localPosition = v;
+		Vector3 pos = menuHorBase_.transform.localPosition;
+		pos.x = menuHorLocalPos_;
+		menuHorBase_.transform.localPosition = pos;
 	}
 	if(menuVerBase_.active) {
-		Vector3 v = menuVerBase_.transform.localPosition;
-		v.y = menuVerLocalPos_;
-		menuVerBase_.transform.localPosition = v;
+		Vector3 pos = menuVerBase_.transform.localPosition;
+		pos.y = menuVerLocalPos_;
+		menuVerBase_.transform.localPosition = pos;
 	}
 	if(menuDiaBase_.active) {
-		Vector3 v = menuDiaBase_.transform.localPosition;
-		v.x = menuDiaLocalPosX_;
-		v.y = menuDiaLocalPosY_;
-		menuDiaBase_.transform.localPosition = v;
+		Vector3 pos = menuDiaBase_.transform.localPosition;
+		pos.x = menuDiaLocalPosX_;
+		pos.y = menuDiaLocalPosY_;
+		menuDiaBase_.transform.localPosition = pos;
 	}
 }
 

@@ -151,7 +151,7 @@ public class PoliticConnectBase : MonoBehaviour
     //  全領域を８分割
         int divide = height_/8;
 
-        int temp = tempHeight_;
+        int startRow = tempHeight_;
         if(0 == divide) {
             tempHeight_ = (height_ < 8) ? height_ : 8;
         }
@@ -163,7 +163,7 @@ public class PoliticConnectBase : MonoBehaviour
         }
 
     //  カウントする
-        for(int y = temp; y < tempHeight_; ++y) {
+        for(int y = startRow; y < tempHeight_; ++y) {
             for(int x = 0; x < width_; ++x) {
                 if(checkFlag(roadMap_[x,y], flagStopDir.active)) {
                     ++count;
