@@ -489,8 +489,7 @@ public class BuildingsTableAccessor : TableAccessorCore
         int maxLevel = grade * 10;
         float step = (float)(max - min) / (float)(maxLevel - 1);
         step = min + (level - 1) * step;
-        int kokudaka = Mathf.FloorToInt(step);
-        return kokudaka;
+        return Mathf.FloorToInt(step);
     }
 
     public int getDedication(String key)

@@ -1456,8 +1456,7 @@ public class PoliticScriptCommand
 		{
 			return string.Empty;
 		}
-		string name = deckTable_.getImageName(mapId_, index.ToString());
-		return name;
+		return deckTable_.getImageName(mapId_, index.ToString());
 	}
 	// 指定番号の援軍結果
 	private string getResultDeckCharacter(int index)
@@ -1495,8 +1494,7 @@ public class PoliticScriptCommand
 		}
 
 		string name = deckTable_.getName(mapId_, index.ToString());
-		string message = name + messTable_.getMessage(messageId);
-		return message;
+		return name + messTable_.getMessage(messageId);
 	}
 
 	// 指定番号の援軍結果ボイスファイル名
