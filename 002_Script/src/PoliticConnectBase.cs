@@ -225,7 +225,7 @@ public class PoliticConnectBase : MonoBehaviour
         clearInfo();
 
         //  グリッドメッシュの生成
-            float sideLength = 45.2548f;
+            float sideLength = PoliticFields.gridSideLength_g;
             float fieldStart = -sideLength/2;
             gridMesh_.transform.localPosition = new Vector3(fieldStart, 0, fieldStart);
             gridMesh_.transform.parent = transform;
@@ -254,7 +254,7 @@ public class PoliticConnectBase : MonoBehaviour
         //  グリッドメッシュの生成
         if (!useUV2_)
         {
-            float sideLength = 45.2548f;
+            float sideLength = PoliticFields.gridSideLength_g;
             float fieldStart = -sideLength/2;
             gridMesh_.transform.localPosition = new Vector3(fieldStart, 0, fieldStart);
             gridMesh_.transform.parent = transform;

@@ -148,9 +148,9 @@ public class PoliticPeopleManager : MonoBehaviour
             people.transform.parent = transform;
 
             // グリッドから、場所設定
-            float x = grid.x * 45.2548f;
+            float x = grid.x * PoliticFields.gridSideLength_g;
             float y = peopleParam_[type].yOffset_;
-            float z = grid.y * 45.2548f;
+            float z = grid.y * PoliticFields.gridSideLength_g;
             people.setup(uniqueId_++, new Vector3(x, y, z), peopleParam_[type]);
         }
     }
