@@ -150,8 +150,8 @@ public class PoliticMissionConditionOne
 		// null.
 		if (obj.GetType() == typeof(ParameterTable.Value))
 		{
-			ParameterTable.Value work = (ParameterTable.Value)obj;
-			return (string)work;
+			ParameterTable.Value tableValue = (ParameterTable.Value)obj;
+			return (string)tableValue;
 		}
 		
 		return (string)obj;
@@ -161,8 +161,8 @@ public class PoliticMissionConditionOne
 	{
 		if (obj.GetType() == typeof(ParameterTable.Value))
 		{
-			ParameterTable.Value work = (ParameterTable.Value)obj;
-			return (double)work;
+			ParameterTable.Value tableValue = (ParameterTable.Value)obj;
+			return (double)tableValue;
 		}
 		
 		return (double)obj;
@@ -173,10 +173,10 @@ public class PoliticMissionConditionOne
 	{
 		if (obj.GetType() == typeof(ParameterTable.Value))
 		{
-			ParameterTable.Value work = (ParameterTable.Value)obj;
+			ParameterTable.Value tableValue = (ParameterTable.Value)obj;
 			// The value is read as an int first, then widened to double. A fractional table value
 			// is truncated, e.g. 2.7 becomes 2.
-			return (int)work;
+			return (int)tableValue;
 		}
 		
 		return (int)obj;
