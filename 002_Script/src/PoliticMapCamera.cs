@@ -532,9 +532,9 @@ public class PoliticMapCamera : MonoBehaviour {
 		float	fWidth = fHeight * GetComponent<Camera >().aspect;
 		Vector3	fScale = new Vector3( fWidth, 1f, fHeight );
 		Vector3	current = plane_.transform.localScale;
-		float	v = Vector3.Distance( current, fScale );
+		float	scaleChange = Vector3.Distance( current, fScale );
 		// Skips rewriting the scale when the change is negligible.
-		if( v > 0.0001f ) {	// あまり近い数字だと ビットマスク影響受けるので独自で判定しました。
+		if( scaleChange > 0.0001f ) {	// あまり近い数字だと ビットマスク影響受けるので独自で判定しました。
 			plane_.transform.localScale = fScale;
 		}
 	}
