@@ -28,7 +28,7 @@ public class PoliticItemInventory :MonoBehaviour
 		itemDictionary_.Add (key, parameter);
 	}
 
-	public PoliticItemParameter addItem (string uniqueId, int num)
+	public PoliticItemParameter addItem (string uniqueId, int count)
 	{
 		uint key = CRC32.Compute (uniqueId);
 		if (!itemDictionary_.ContainsKey (key)) {
@@ -38,7 +38,7 @@ public class PoliticItemInventory :MonoBehaviour
 		PoliticItemParameter value = itemDictionary_ [key];
 		// An entry whose count reaches zero or below is removed, but it is still returned with
 		// that count.
-		if (value.addItem (num) <= 0) {
+		if (value.addItem (count) <= 0) {
 			itemDictionary_.Remove (key);
 		} else {
 			itemDictionary_ [key] = value;
@@ -46,7 +46,7 @@ public class PoliticItemInventory :MonoBehaviour
 		return value;
 	}
 	
-	public PoliticItemParameter getOut (string uniqueId, int num)
+	public PoliticItemParameter getOut (string uniqueId, int count)
 	{
 		uint key = CRC32.Compute (uniqueId);
 		if (!itemDictionary_.ContainsKey (key)) {
@@ -54,7 +54,7 @@ public class PoliticItemInventory :MonoBehaviour
 			return null;
 		}
 		PoliticItemParameter value = itemDictionary_ [key];
-		if (value.useItem (num) <= 0) {
+		if (value.useItem (count) <= 0) {
 			itemDictionary_.Remove (key);
 		} else {
 			itemDictionary_ [key] = value;

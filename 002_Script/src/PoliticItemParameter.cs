@@ -14,15 +14,15 @@ public class PoliticItemParameter
 	/// <summary>
 	/// No clamping, so Amount can go negative. The inventory removes the entry at zero or below.
 	/// </summary>
-	public int useItem (int num)
+	public int useItem (int count)
 	{
-		Amount -= num;
+		Amount -= count;
 		return Amount;
 	}
 
-	public int addItem (int num)
+	public int addItem (int count)
 	{
-		Amount += num;
+		Amount += count;
 		return Amount;
 	}
 }
