@@ -124,9 +124,9 @@ public class MightOfNationAchievementDialog : WindowBase
         StartCoroutine("close", 0.0f);
     }
 
-    void MoveObject(GameObject gameObject, string axis, float basePos, float delta, float sec)
+    void MoveObject(GameObject target, string axis, float basePos, float delta, float sec)
     {
-        iTween.Stop(gameObject, "MoveTo");
-        iTween.MoveTo(gameObject, iTween.Hash(new object[] { axis, basePos + delta, "time", sec }));
+        iTween.Stop(target, "MoveTo");
+        iTween.MoveTo(target, iTween.Hash(new object[] { axis, basePos + delta, "time", sec }));
     }
 }

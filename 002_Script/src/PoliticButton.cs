@@ -1020,14 +1020,14 @@ public void EnableMenuButton( bool enable ) {
 /// Any running MoveTo on the object is stopped first, so repeated taps do not stack tweens that
 /// fight over the target position.
 /// </summary>
-private void MoveObject ( GameObject gameObject,string axis, float basePos, float delta, float sec) {
-	iTween.Stop(gameObject, "MoveTo");
-	iTween.MoveTo(gameObject, iTween.Hash(axis, basePos+delta, "time", sec));
+private void MoveObject ( GameObject target,string axis, float basePos, float delta, float sec) {
+	iTween.Stop(target, "MoveTo");
+	iTween.MoveTo(target, iTween.Hash(axis, basePos+delta, "time", sec));
 }
 
-private void MoveObject2 ( GameObject gameObject, float basePosX, float deltaX, float basePosY, float deltaY, float sec) {
-	iTween.Stop(gameObject, "MoveTo");
-	iTween.MoveTo(gameObject, iTween.Hash("x", basePosX+deltaX, "y", basePosY+deltaY, "time", sec,
+private void MoveObject2 ( GameObject target, float basePosX, float deltaX, float basePosY, float deltaY, float sec) {
+	iTween.Stop(target, "MoveTo");
+	iTween.MoveTo(target, iTween.Hash("x", basePosX+deltaX, "y", basePosY+deltaY, "time", sec,
 	                                      "oncomplete", "CompleteHandler",
 	                                      "oncompletetarget", base.gameObject));
 }
