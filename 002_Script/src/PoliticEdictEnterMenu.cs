@@ -216,11 +216,11 @@ public class PoliticEdictEnterMenu : MonoBehaviour
 			return ret;
 		}
 
-		Renderer renderer;
-		renderer = checkMark.GetComponent<Renderer>();
-		if ( null != renderer )
+		Renderer checkRenderer;
+		checkRenderer = checkMark.GetComponent<Renderer>();
+		if ( null != checkRenderer )
 		{
-			renderer.enabled = status;
+			checkRenderer.enabled = status;
 			ret = true;
 		}
 
@@ -244,12 +244,12 @@ public class PoliticEdictEnterMenu : MonoBehaviour
 			return ret;
 		}
 
-		Renderer renderer = messageObject.GetComponent<Renderer>();
+		Renderer messageRenderer = messageObject.GetComponent<Renderer>();
 
 		// 条件設定
-		if ( null != renderer )
+		if ( null != messageRenderer )
 		{
-			renderer.enabled = status;
+			messageRenderer.enabled = status;
 			ret = true;
 		}
 

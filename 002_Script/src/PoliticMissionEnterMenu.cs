@@ -149,15 +149,15 @@ public class PoliticMissionEnterMenu : MonoBehaviour
 		bool ret = false;
 
 		// Plate names are 1-based and two digits, so index 0 becomes "BaseMenu/01".
-		GameObject workObject = transform.FindChild("BaseMenu/" + (index + 1).ToString("D2") + "/Plate/Check").gameObject;
-		if(null == workObject)
+		GameObject checkMark = transform.FindChild("BaseMenu/" + (index + 1).ToString("D2") + "/Plate/Check").gameObject;
+		if(null == checkMark)
 		{
 			return ret;
 		}
-		Renderer renderer = workObject.GetComponent<Renderer>();
-		if(null != renderer)
+		Renderer checkRenderer = checkMark.GetComponent<Renderer>();
+		if(null != checkRenderer)
 		{
-			renderer.enabled = status;
+			checkRenderer.enabled = status;
 			ret = true;
 		}
 		return ret;
@@ -168,15 +168,15 @@ public class PoliticMissionEnterMenu : MonoBehaviour
 	{
 		bool ret = false;
 		
-		GameObject workObject = transform.FindChild("BaseMenu/" + (index + 1).ToString("D2") + "/Plate/mess").gameObject;
-		if(null == workObject)
+		GameObject messageObject = transform.FindChild("BaseMenu/" + (index + 1).ToString("D2") + "/Plate/mess").gameObject;
+		if(null == messageObject)
 		{
 			return ret;
 		}
-		Renderer renderer = workObject.GetComponent<Renderer>();
-		if(null != renderer)
+		Renderer messageRenderer = messageObject.GetComponent<Renderer>();
+		if(null != messageRenderer)
 		{
-			renderer.enabled = status;
+			messageRenderer.enabled = status;
 			ret = true;
 		}
 		return ret;
@@ -188,12 +188,12 @@ public class PoliticMissionEnterMenu : MonoBehaviour
 	private bool setTextName(string message)
 	{
 		bool ret = false;
-		GameObject workObject = transform.FindChild("BaseMenu/Name/mess").gameObject;
-		if(null == workObject)
+		GameObject nameObject = transform.FindChild("BaseMenu/Name/mess").gameObject;
+		if(null == nameObject)
 		{
 			return ret;
 		}
-		SpriteText spText = workObject.GetComponent<SpriteText>();
+		SpriteText spText = nameObject.GetComponent<SpriteText>();
 		if(null != spText)
 		{
 			spText.Text = message;
@@ -207,12 +207,12 @@ public class PoliticMissionEnterMenu : MonoBehaviour
 	{
 		bool ret = false;
 		string findStr = "BaseMenu/" + (index + 1).ToString("D2") + "/Plate/mess";
-		GameObject workObject = transform.FindChild(findStr).gameObject;
-		if(null == workObject)
+		GameObject messageObject = transform.FindChild(findStr).gameObject;
+		if(null == messageObject)
 		{
 			return ret;
 		}
-		SpriteText spText = workObject.GetComponent<SpriteText>();
+		SpriteText spText = messageObject.GetComponent<SpriteText>();
 		if(null != spText)
 		{
 			spText.Text = message;
