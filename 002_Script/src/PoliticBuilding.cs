@@ -153,11 +153,11 @@ public class PoliticBuilding : MonoBehaviour
 	
 	private void setModelCoordinate()
 	{
-		Camera camera = map_.RenderCamera;
+		Camera renderCamera = map_.RenderCamera;
 		
 		// Turns the building to face the render camera. The rotation is then taken off the
 		// transform and put on the model alone.
-		transform.LookAt(transform.position + camera.transform.rotation * -Vector3.back,camera.transform.rotation * Vector3.up);
+		transform.LookAt(transform.position + renderCamera.transform.rotation * -Vector3.back,renderCamera.transform.rotation * Vector3.up);
 		
 		Quaternion rot = transform.rotation;
 		transform.rotation = Quaternion.identity;

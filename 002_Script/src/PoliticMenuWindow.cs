@@ -111,13 +111,13 @@ public class PoliticMenuWindow : WindowBase
         float menuZ = transform.position.z;
         mapCamera_ = map.mapCamera_;
         Camera baseCamera = ServiceLocator<GloabalObjectRead>.Instance.WinCameraObject.camera;
-        UnityEngine.Camera camera = ( ( MonoBehaviour ) mapCamera_ ).camera;
+        UnityEngine.Camera mapViewCamera = ( ( MonoBehaviour ) mapCamera_ ).camera;
         //  消去.
         popup.awayPopUp();
 
         mapCamera_.CanSwipe = false;
 
-        Vector3 screenPos = camera.WorldToScreenPoint( ( ( MonoBehaviour ) building ).transform.position );
+        Vector3 screenPos = mapViewCamera.WorldToScreenPoint( ( ( MonoBehaviour ) building ).transform.position );
         screenPos.x += windowOffset_.x;
         screenPos.y += windowOffset_.y;
         if ( ServiceLocator<Configs>.Instance.Layout == Configs.LayoutType.Low ) {

@@ -47,12 +47,12 @@ public class PoliticWaitingIcon : MonoBehaviour
 		endEffectShader_ = null;
 	}
 
-	public void play(Camera camera, Transform parent, Quaternion rotate)
+	public void play(Camera viewCamera, Transform parent, Quaternion rotate)
 	{
 		waitingIcon_ = ((GameObject)Instantiate(SceneResources.load<GameObject>("WaitingIcon"))).GetComponent<TimerIcon>();
 		waitingIcon_.setTimerRatio(defaultWaitTime_g);
 
-		Camera cameraTmp = camera;
+		Camera cameraTmp = viewCamera;
 		Vector3 screenPoint = cameraTmp.WorldToScreenPoint(parent.transform.position);
 		// A fixed screen depth of 1 keeps the icon just in front of the camera whatever the
 		// parent's distance.
