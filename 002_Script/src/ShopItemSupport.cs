@@ -41,11 +41,11 @@ public class ShopItemSupport : ShopItem
     public override void init(int no, ShopItemObject itemObj, bool isBottomLine, bool isRecommendedFlag)
     {
         base.init(no, itemObj, isBottomLine, isRecommendedFlag);
-        ShopItemTableAccessor exists = Singleton<ShopItemTableAccessor>.Instance;
-        Hashtable itemIds = exists.getItemIds(itemObj.ShopItemId);
-        foreach (string text in itemIds.Keys)
+        ShopItemTableAccessor shopItemTable = Singleton<ShopItemTableAccessor>.Instance;
+        Hashtable itemIds = shopItemTable.getItemIds(itemObj.ShopItemId);
+        foreach (string itemId in itemIds.Keys)
         {
-            string parameterId = Singleton<ItemsTableAccessor>.Instance.getParameterId(text);
+            string parameterId = Singleton<ItemsTableAccessor>.Instance.getParameterId(itemId);
             if (parameterId != null)
             {
                 this.category_ = Singleton<PotionTableAccessor>.Instance.getCategory(parameterId);
@@ -55,21 +55,21 @@ public class ShopItemSupport : ShopItem
                 this.category_ = Singleton<ShopItemTableAccessor>.Instance.getClassItemType(itemObj.ShopItemId);
             }
         }
-        this.isSale_ = exists.isNew(itemObj.ShopItemId);
+        this.isSale_ = shopItemTable.isNew(itemObj.ShopItemId);
         base.setAttention(itemObj.IsNewBuyable, this.isSale_, itemObj.IsInSaleState);
-        Hashtable costs = exists.getCosts(itemObj.ShopItemId);
-        int credit = exists.getCredit(itemObj.ShopItemId);
+        Hashtable costs = shopItemTable.getCosts(itemObj.ShopItemId);
+        int credit = shopItemTable.getCredit(itemObj.ShopItemId);
         this.setCost(costs, credit);
-        this.shopItemName_g.Text = exists.getName(itemObj.ShopItemId);
-        this.brief_g.Text = exists.getBrief(itemObj.ShopItemId);
+        this.shopItemName_g.Text = shopItemTable.getName(itemObj.ShopItemId);
+        this.brief_g.Text = shopItemTable.getBrief(itemObj.ShopItemId);
         // Owned count stays "-" unless the shop entry holds exactly one item id, since a bundle
         // has no single count to show.
         string possessionText = "-";
-        ArrayList itemIdsArray = exists.getItemIdsArray(itemObj.ShopItemId);
+        ArrayList itemIdsArray = shopItemTable.getItemIdsArray(itemObj.ShopItemId);
         if (itemIdsArray.Count == 1)
         {
-            string itemId = Singleton<ItemsTableAccessor>.Instance.getParameterId((string)itemIdsArray[0]);
-            PoliticItemParameter politicItemParameter = ServiceLocator<PoliticItemInventory>.Instance.get(itemId);
+            string parameterId = Singleton<ItemsTableAccessor>.Instance.getParameterId((string)itemIdsArray[0]);
+            PoliticItemParameter politicItemParameter = ServiceLocator<PoliticItemInventory>.Instance.get(parameterId);
             if (politicItemParameter != null)
             {
                 this.ammount = politicItemParameter.Amount;
@@ -100,13 +100,13 @@ public class ShopItemSupport : ShopItem
                 itemObj.Level = 1;
                 itemObj.Exp = 0;
                 itemObj.Remain = -1;
-                BuildingsTableAccessor instance = Singleton<BuildingsTableAccessor>.Instance;
-                itemObj.LevelupTypeId = instance.getLevelUpTypeId(itemObj.BuildingTypeId);
+                BuildingsTableAccessor buildingsTable = Singleton<BuildingsTableAccessor>.Instance;
+                itemObj.LevelupTypeId = buildingsTable.getLevelUpTypeId(itemObj.BuildingTypeId);
                 // The level-up key is built from the type id with grade and level, so Grade and
                 // Level must be set before this line.
                 itemObj.LevelupTypeId = LevelUpTableAccessor.createKey(itemObj.LevelupTypeId, itemObj.Grade, itemObj.Level);
                 itemObj.Price = this.setPrice(itemObj.ShopItemId);
-                Vector2 size = instance.getSize(itemObj.BuildingTypeId);
+                Vector2 size = buildingsTable.getSize(itemObj.BuildingTypeId);
                 itemObj.Size = (int)size.x;
                 BuildingDrafts.BuildingDraft draft = ServiceLocator<BuildingDrafts>.Instance.getDraft(itemObj.DraftId);
                 this.ammount = 0;
@@ -122,8 +122,8 @@ public class ShopItemSupport : ShopItem
         ArrayList quantities = Singleton<ShopItemTableAccessor>.Instance.getQuantities(this.itemObj_.ShopItemId);
         int quantity = (int)((double)quantities[0]);
         this.maxAmmount = this.ammount + quantity;
-        UserStatus instance3 = Singleton<UserStatus>.Instance;
-        int resourceValue = instance3.getResourceValue(UserStatus.resourcesCreditKeyName_g);
+        UserStatus userStatus = Singleton<UserStatus>.Instance;
+        int resourceValue = userStatus.getResourceValue(UserStatus.resourcesCreditKeyName_g);
         // Not enough credit hides the buy buttons and blocks buying; otherwise the top-up buttons
         // are hidden, so only one pair is ever visible.
         if (resourceValue < credit)
@@ -138,7 +138,7 @@ public class ShopItemSupport : ShopItem
             this.creditButton2_g.gameObject.SetActiveRecursively(false);
         }
         this.popup(false);
-        base.loadIcon(exists, itemObj.ShopItemId);
+        base.loadIcon(shopItemTable, itemObj.ShopItemId);
     }
 
     /// <summary>
@@ -147,43 +147,43 @@ public class ShopItemSupport : ShopItem
     /// </summary>
     protected virtual int setPrice(string shopItemId)
     {
-        ShopItemTableAccessor instance = Singleton<ShopItemTableAccessor>.Instance;
-        Hashtable costs = instance.getCosts(shopItemId);
-        int num = 0;
+        ShopItemTableAccessor shopItemTable = Singleton<ShopItemTableAccessor>.Instance;
+        Hashtable costs = shopItemTable.getCosts(shopItemId);
+        int price = 0;
         if (costs != null)
         {
-            int num2 = 0;
+            int discountRate = 0;
             // Discount applies only while isNew is true, matching the sale flag set in init.
-            if (instance.isNew(shopItemId))
+            if (shopItemTable.isNew(shopItemId))
             {
-                num2 = instance.getDiscountRate(shopItemId);
+                discountRate = shopItemTable.getDiscountRate(shopItemId);
             }
-            foreach (string text in costs.Keys)
+            foreach (string costKey in costs.Keys)
             {
-                int num3 = (int)costs[text];
-                if (text == UserStatus.resourcesGoldKeyName_g)
+                int cost = (int)costs[costKey];
+                if (costKey == UserStatus.resourcesGoldKeyName_g)
                 {
-                    num = num3;
-                    if (num2 != 0)
+                    price = cost;
+                    if (discountRate != 0)
                     {
-                        num = Singleton<UserStatus>.Instance.calcPrice(num3, num2);
+                        price = Singleton<UserStatus>.Instance.calcPrice(cost, discountRate);
                     }
                     break;
                 }
-                if (text == UserStatus.resourcesCreditKeyName_g)
+                if (costKey == UserStatus.resourcesCreditKeyName_g)
                 {
-                    num = Singleton<ShopItemTableAccessor>.Instance.getCredit(shopItemId);
+                    price = Singleton<ShopItemTableAccessor>.Instance.getCredit(shopItemId);
                     break;
                 }
             }
         }
-        return num;
+        return price;
     }
     
     /// <summary>
-    /// Ignores flag and always hides the popup.
+    /// Ignores visible and always hides the popup.
     /// </summary>
-    public override void popup(bool flag)
+    public override void popup(bool visible)
     {
         this.popup_g.SetActiveRecursively(false);
     }
@@ -198,8 +198,8 @@ public class ShopItemSupport : ShopItem
         {
             return;
         }
-        ShopWindow component = base.transform.parent.GetComponent<ShopWindow>();
-        component.minoOyajiVoice(NavigatorVoiceTableAccessor.VoiceScene.EventStart);
+        ShopWindow shopWindow = base.transform.parent.GetComponent<ShopWindow>();
+        shopWindow.minoOyajiVoice(NavigatorVoiceTableAccessor.VoiceScene.EventStart);
         Hashtable argv = new Hashtable
         {
             {
@@ -211,8 +211,8 @@ public class ShopItemSupport : ShopItem
                 this.isBuy_
             }
         };
-        ShopItemTableAccessor instance = Singleton<ShopItemTableAccessor>.Instance;
-        if (instance.getCategoryType(this.itemObj_.ShopItemId) == ShopItemTableAccessor.CategoryType.setitem)
+        ShopItemTableAccessor shopItemTable = Singleton<ShopItemTableAccessor>.Instance;
+        if (shopItemTable.getCategoryType(this.itemObj_.ShopItemId) == ShopItemTableAccessor.CategoryType.setitem)
         {
             ServiceLocator<WindowController>.Instance.create("ShopSaleSetSupportWindow", "Item", argv, true, false, false, new WindowController.WindowResultCallback(this.saleWindowResult));
             return;
@@ -227,8 +227,8 @@ public class ShopItemSupport : ShopItem
     private void onCreditButtonClicked()
     {
         ServiceLocator<SoundPlayer>.Instance.sePlay("se005");
-        WindowController instance = ServiceLocator<WindowController>.Instance;
-        string text = CreditChargeDialog.prefabName_g;
+        WindowController windowController = ServiceLocator<WindowController>.Instance;
+        string prefabName = CreditChargeDialog.prefabName_g;
         string reopenType = CreditChargeDialog.prefabName_g;
         Hashtable argv = null;
         bool registReopen = true;
@@ -238,13 +238,13 @@ public class ShopItemSupport : ShopItem
         {
             this.setCredit();
         };
-        instance.create(text, reopenType, argv, registReopen, playOpenSE, userLock, pResultCB);
+        windowController.create(prefabName, reopenType, argv, registReopen, playOpenSE, userLock, pResultCB);
     }
     
     public void setCredit()
     {
-        ShopWindow component = base.transform.parent.GetComponent<ShopWindow>();
-        component.update();
+        ShopWindow shopWindow = base.transform.parent.GetComponent<ShopWindow>();
+        shopWindow.update();
     }
 
     private void onDetailButtonClicked()
@@ -288,8 +288,8 @@ public class ShopItemSupport : ShopItem
                     this.maxAmmount
                 }
             };
-            ShopItemTableAccessor instance = Singleton<ShopItemTableAccessor>.Instance;
-            if (instance.getCategoryType(this.itemObj_.ShopItemId) == ShopItemTableAccessor.CategoryType.setitem)
+            ShopItemTableAccessor shopItemTable = Singleton<ShopItemTableAccessor>.Instance;
+            if (shopItemTable.getCategoryType(this.itemObj_.ShopItemId) == ShopItemTableAccessor.CategoryType.setitem)
             {
                 ServiceLocator<WindowController>.Instance.create("ShopItemSetSupportDetailWIndow", "shop", argv, true, false, false, new WindowController.WindowResultCallback(this.detailWindowResult));
                 return;
@@ -310,8 +310,8 @@ public class ShopItemSupport : ShopItem
                 this.onBuyButtonClicked();
                 break;
             case WindowController.WindowResultId.close:
-                ShopWindow component = base.transform.parent.GetComponent<ShopWindow>();
-                component.minoOyajiVoice(NavigatorVoiceTableAccessor.VoiceScene.Wish);
+                ShopWindow shopWindow = base.transform.parent.GetComponent<ShopWindow>();
+                shopWindow.minoOyajiVoice(NavigatorVoiceTableAccessor.VoiceScene.Wish);
                 break;
         }
     }
@@ -322,15 +322,15 @@ public class ShopItemSupport : ShopItem
     /// </summary>
     protected override void saleWindowResult(WindowController.WindowResult winResult)
     {
-        ShopWindow component = base.transform.parent.GetComponent<ShopWindow>();
+        ShopWindow shopWindow = base.transform.parent.GetComponent<ShopWindow>();
         if (winResult.id == WindowController.WindowResultId.close)
         {
-            component.minoOyajiVoice(NavigatorVoiceTableAccessor.VoiceScene.Wish);
+            shopWindow.minoOyajiVoice(NavigatorVoiceTableAccessor.VoiceScene.Wish);
             return;
         }
         else if (winResult.id == WindowController.WindowResultId.buy)
         {
-            component.minoOyajiVoice(NavigatorVoiceTableAccessor.VoiceScene.Attack);
+            shopWindow.minoOyajiVoice(NavigatorVoiceTableAccessor.VoiceScene.Attack);
             // ItemIds and quantities are paired by index; each quantity is multiplied by the
             // bought count, e.g. 3 per set times 2 sets gives 6.
             int count = this.itemObj_.ItemIds.Count;
@@ -355,8 +355,8 @@ public class ShopItemSupport : ShopItem
                 }
                 else
                 {
-                    PoliticItemParameter politicItemParameter2 = new PoliticItemParameter(parameterId, amount);
-                    ServiceLocator<PoliticItemInventory>.Instance.putIn(politicItemParameter2);
+                    PoliticItemParameter newItemParameter = new PoliticItemParameter(parameterId, amount);
+                    ServiceLocator<PoliticItemInventory>.Instance.putIn(newItemParameter);
                     this.ammount = amount;
                 }
                 // With several item ids the label ends up showing the last item's count.
@@ -364,13 +364,13 @@ public class ShopItemSupport : ShopItem
             }
         }
         // Runs for any result id, close returns early so only buy and other ids reach here.
-        component.update();
+        shopWindow.update();
         ShopItem.isValidate_g = true;
-        ShopItemTableAccessor instance2 = Singleton<ShopItemTableAccessor>.Instance;
-        bool flag = instance2.isSet(this.itemObj_.ShopItemId);
+        ShopItemTableAccessor shopItemTable = Singleton<ShopItemTableAccessor>.Instance;
+        bool isSetItem = shopItemTable.isSet(this.itemObj_.ShopItemId);
         // Non-set items send index 0 and set items send -1.
         int index = -1;
-        if (!flag)
+        if (!isSetItem)
         {
             index = 0;
         }
@@ -380,26 +380,26 @@ public class ShopItemSupport : ShopItem
             WebApiClient webApiClient = (WebApiClient)sender;
             webApiClient.buyShopItem(this.itemObj_.ShopItemId, index, winResult.num, storeTable, delegate(object result)
             {
-                Hashtable hashtable = result as Hashtable;
+                Hashtable response = result as Hashtable;
                 // errorReason is shown in a dialog; isValidate_g is still cleared afterwards.
-                if (hashtable.Contains("errorReason"))
+                if (response.Contains("errorReason"))
                 {
-                    hashtable["SceneId"] = MessageWindow.MessageWindowSceneId.shop;
-                    hashtable["DialogCode"] = hashtable["errorReason"];
-                    ServiceLocator<WindowController>.Instance.createMessageWindow(MessageWindow.MessageWindowSize.s, MessageWindow.MessageWindowType.a, hashtable, true, false, false, null);
+                    response["SceneId"] = MessageWindow.MessageWindowSceneId.shop;
+                    response["DialogCode"] = response["errorReason"];
+                    ServiceLocator<WindowController>.Instance.createMessageWindow(MessageWindow.MessageWindowSize.s, MessageWindow.MessageWindowType.a, response, true, false, false, null);
                 }
                 else
                 {
                     // errorTable refreshes sale data and returns early, so isValidate_g is left
                     // true on this path.
-                    if (hashtable.Contains("errorTable"))
+                    if (response.Contains("errorTable"))
                     {
                         string message = Singleton<MessageTableAccessor>.Instance.getMessage("POLITIC_MSG_SHOPSALE_ERROR");
                         ServiceLocator<PoliticShopSaleManager>.Instance.AskGetShopSaleDataNow();
                         ServiceLocator<WindowController>.Instance.createMessageWindowCS(message, true, false, false, null);
                         return;
                     }
-                    this.updateResources(hashtable["resources"] as Hashtable);
+                    this.updateResources(response["resources"] as Hashtable);
                     Debug.Log(this.itemObj_.ShopItemId + ", " + index + ", " + winResult.num);
                 }
                 ShopItem.isValidate_g = false;
