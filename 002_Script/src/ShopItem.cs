@@ -116,9 +116,9 @@ public class ShopItem : MonoBehaviour
     {
     }
 
-    public virtual void popup(bool flag)
+    public virtual void popup(bool visible)
     {
-        this.popup_g.SetActiveRecursively(flag);
+        this.popup_g.SetActiveRecursively(visible);
     }
 
     public void popupText(string text)

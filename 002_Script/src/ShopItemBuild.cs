@@ -235,10 +235,10 @@ public class ShopItemBuild : ShopItem
         this.itemPopup_.init(this.itemObj_);
     }
 
-    public override void popup(bool flag)
+    public override void popup(bool visible)
     {
-        this.popup_g.SetActiveRecursively(flag);
-        if (flag) {
+        this.popup_g.SetActiveRecursively(visible);
+        if (visible) {
             this.itemPopup_.dispInfo(this.category_);
         }
     }

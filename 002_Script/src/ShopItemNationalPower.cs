@@ -278,11 +278,11 @@ public class ShopItemNationalPower : ShopItem
 		itemPopup_.init( itemObj_ );
 	}
 
-	public override void popup( bool flag)
+	public override void popup( bool visible)
 	{
 		// createPopup must run first, since popup_g and itemPopup_ are set there.
-		popup_g.SetActiveRecursively( flag );
-		if( flag )
+		popup_g.SetActiveRecursively( visible );
+		if( visible )
 		{
 			itemPopup_.dispInfo( category_ );
 		}
