@@ -45,32 +45,32 @@ public class ShopItemTableAccessor : TableAccessorCore
     
     public string getName(string key)
     {
-        Hashtable hashtable = base.get(key);
-        if (hashtable == null)
+        Hashtable row = base.get(key);
+        if (row == null)
         {
             return string.Empty;
         }
-        return this.getMessage((string)hashtable["name"]);
+        return this.getMessage((string)row["name"]);
     }
     
     public string getBrief(string key)
     {
-        Hashtable hashtable = base.get(key);
-        if (hashtable == null)
+        Hashtable row = base.get(key);
+        if (row == null)
         {
             return string.Empty;
         }
-        return this.getMessage((string)hashtable["brief"]);
+        return this.getMessage((string)row["brief"]);
     }
     
     public string getOpenedDesc(string key)
     {
-        Hashtable hashtable = base.get(key);
-        if (hashtable == null)
+        Hashtable row = base.get(key);
+        if (row == null)
         {
             return string.Empty;
         }
-        return (string)hashtable["openDesc"];
+        return (string)row["openDesc"];
     }
     
     /// <summary>
@@ -78,18 +78,18 @@ public class ShopItemTableAccessor : TableAccessorCore
     /// </summary>
     public bool getDiscount(string key)
     {
-        Hashtable hashtable = base.get(key);
-        return hashtable != null && (bool)hashtable["discount"];
+        Hashtable row = base.get(key);
+        return row != null && (bool)row["discount"];
     }
     
     public string getLockedDesc(string key)
     {
-        Hashtable hashtable = base.get(key);
-        if (hashtable == null)
+        Hashtable row = base.get(key);
+        if (row == null)
         {
             return string.Empty;
         }
-        return (string)hashtable["lockDesc"];
+        return (string)row["lockDesc"];
     }
 
     /// <summary>
@@ -98,8 +98,8 @@ public class ShopItemTableAccessor : TableAccessorCore
     /// </summary>
     public ShopItemTableAccessor.CategoryType getCategoryType(string key)
     {
-        Hashtable hashtable = base.get(key);
-        if (hashtable == null)
+        Hashtable row = base.get(key);
+        if (row == null)
         {
             return ShopItemTableAccessor.CategoryType.none;
         }
@@ -122,13 +122,13 @@ public class ShopItemTableAccessor : TableAccessorCore
                 ShopItemTableAccessor.CategoryType.setitem
             }
         };
-        return (ShopItemTableAccessor.CategoryType)((int)stringHash[hashtable["category"].ToString()]);
+        return (ShopItemTableAccessor.CategoryType)((int)stringHash[row["category"].ToString()]);
     }
 
     public BuildingCategory getClassBuildingType(string key)
     {
-        Hashtable hashtable = base.get(key);
-        if (hashtable == null)
+        Hashtable row = base.get(key);
+        if (row == null)
         {
             return BuildingCategory.none;
         }
@@ -244,18 +244,18 @@ public class ShopItemTableAccessor : TableAccessorCore
             }
         };
         // Unknown class strings are logged and mapped to none.
-        if (!stringHash.ContainsKey(hashtable["class"].ToString()))
+        if (!stringHash.ContainsKey(row["class"].ToString()))
         {
-            Debug.Log("ShopItemTableAccessor::getClassType() : illegal classType : " + hashtable["class"]);
+            Debug.Log("ShopItemTableAccessor::getClassType() : illegal classType : " + row["class"]);
             return BuildingCategory.none;
         }
-        return (BuildingCategory)((int)stringHash[hashtable["class"].ToString()]);
+        return (BuildingCategory)((int)stringHash[row["class"].ToString()]);
     }
 
     public ItemCategory getClassItemType(string key)
     {
-        Hashtable hashtable = base.get(key);
-        if (hashtable == null)
+        Hashtable row = base.get(key);
+        if (row == null)
         {
             return ItemCategory.none;
         }
@@ -294,18 +294,18 @@ public class ShopItemTableAccessor : TableAccessorCore
                 ItemCategory.special
             }
         };
-        if (!stringHash.ContainsKey(hashtable["class"].ToString()))
+        if (!stringHash.ContainsKey(row["class"].ToString()))
         {
-            Debug.Log("ShopItemTableAccessor::getClassType() : illegal classType : " + hashtable["class"]);
+            Debug.Log("ShopItemTableAccessor::getClassType() : illegal classType : " + row["class"]);
             return ItemCategory.none;
         }
-        return (ItemCategory)((int)stringHash[hashtable["class"].ToString()]);
+        return (ItemCategory)((int)stringHash[row["class"].ToString()]);
     }
 
     public bool isSet(string key)
     {
-        Hashtable hashtable = base.get(key);
-        return hashtable != null && (bool)hashtable["isSet"];
+        Hashtable row = base.get(key);
+        return row != null && (bool)row["isSet"];
     }
 
     /// <summary>
@@ -314,13 +314,13 @@ public class ShopItemTableAccessor : TableAccessorCore
     /// </summary>
     public Hashtable getItemIds(string key)
     {
-        Hashtable hashtable = base.get(key);
-        if (hashtable == null)
+        Hashtable row = base.get(key);
+        if (row == null)
         {
             return null;
         }
-        ArrayList itemIdsList = (ArrayList)hashtable["itemIds"];
-        ArrayList quantities = (ArrayList)hashtable["quantities"];
+        ArrayList itemIdsList = (ArrayList)row["itemIds"];
+        ArrayList quantities = (ArrayList)row["quantities"];
         if (itemIdsList.Count != quantities.Count)
         {
             return null;
@@ -356,22 +356,22 @@ public class ShopItemTableAccessor : TableAccessorCore
 
     public ArrayList getItemIdsArray(string key)
     {
-        Hashtable hashtable = base.get(key);
-        if (hashtable == null)
+        Hashtable row = base.get(key);
+        if (row == null)
         {
             return null;
         }
-        return (ArrayList)hashtable["itemIds"];
+        return (ArrayList)row["itemIds"];
     }
 
     public string getIconName(string key)
     {
-        Hashtable hashtable = base.get(key);
-        if (hashtable == null)
+        Hashtable row = base.get(key);
+        if (row == null)
         {
             return null;
         }
-        return (string)hashtable["iconName"];
+        return (string)row["iconName"];
     }
 
     /// <summary>
@@ -380,81 +380,81 @@ public class ShopItemTableAccessor : TableAccessorCore
     /// </summary>
     public Hashtable getCosts(string key)
     {
-        Hashtable hashtable = base.get(key);
-        if (hashtable == null)
+        Hashtable row = base.get(key);
+        if (row == null)
         {
             return null;
         }
-        ArrayList arrayList = (ArrayList)hashtable["costTypes"];
-        ArrayList arrayList2 = (ArrayList)hashtable["costAmounts"];
-        if (arrayList.Count != arrayList2.Count)
+        ArrayList costTypes = (ArrayList)row["costTypes"];
+        ArrayList costAmounts = (ArrayList)row["costAmounts"];
+        if (costTypes.Count != costAmounts.Count)
         {
             return null;
         }
-        Hashtable hashtable2 = new Hashtable();
-        for (int i = 0; i < arrayList.Count; i++)
+        Hashtable costs = new Hashtable();
+        for (int i = 0; i < costTypes.Count; i++)
         {
-            hashtable2.Add(arrayList[i].ToString(), (int)((double)arrayList2[i]));
+            costs.Add(costTypes[i].ToString(), (int)((double)costAmounts[i]));
         }
-        return hashtable2;
+        return costs;
     }
 
     public bool isOpenCondition(string key)
     {
-        Hashtable hashtable = base.get(key);
-        return hashtable != null && (bool)hashtable["openCondition"];
+        Hashtable row = base.get(key);
+        return row != null && (bool)row["openCondition"];
     }
 
     public bool isListingCondition(string key)
     {
-        Hashtable hashtable = base.get(key);
-        return hashtable != null && (bool)hashtable["listingCondition"];
+        Hashtable row = base.get(key);
+        return row != null && (bool)row["listingCondition"];
     }
 
     public bool isNew(string key)
     {
-        Hashtable hashtable = base.get(key);
-        return hashtable != null && (bool)hashtable["isNew"];
+        Hashtable row = base.get(key);
+        return row != null && (bool)row["isNew"];
     }
 
     public int getDiscountRate(string key)
     {
-        Hashtable hashtable = base.get(key);
-        if (hashtable == null)
+        Hashtable row = base.get(key);
+        if (row == null)
         {
             return 0;
         }
-        return (int)((double)hashtable["discount"]);
+        return (int)((double)row["discount"]);
     }
 
     public int getSortNo(string key)
     {
-        Hashtable hashtable = base.get(key);
-        if (hashtable == null)
+        Hashtable row = base.get(key);
+        if (row == null)
         {
             return -1;
         }
         // A missing row sorts as -1.
-        return (int)((double)hashtable["sortno"]);
+        return (int)((double)row["sortno"]);
     }
 
     public int getCredit(string key)
     {
-        Hashtable hashtable = base.get(key);
-        if (hashtable == null)
+        Hashtable row = base.get(key);
+        if (row == null)
         {
             return 0;
         }
-        return (int)((double)hashtable["credit"]);
+        return (int)((double)row["credit"]);
     }
 
     public ArrayList getQuantities(string key)
     {
-        Hashtable hashtable = base.get(key);
-        if (hashtable == null)
+        Hashtable row = base.get(key);
+        if (row == null)
         {
             return null;
         }
-        return (ArrayList)hashtable["quantities"];
+        return (ArrayList)row["quantities"];
     }
 }
