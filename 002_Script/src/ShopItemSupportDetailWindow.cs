@@ -41,14 +41,14 @@ public class ShopItemSupportDetailWindow : WindowBase
             button.transform.localPosition = new Vector3(390f, 136f, -1f);
             button.transform.localScale = new Vector3(0.95f, 0.95f, 1f);
         }
-        MessageTableAccessor instance = Singleton<MessageTableAccessor>.Instance;
+        MessageTableAccessor messageTable = Singleton<MessageTableAccessor>.Instance;
         if (this.descTitle_)
         {
-            this.descTitle_.Text = instance.getMessage("SP_MSG_SHOP_DESC");
+            this.descTitle_.Text = messageTable.getMessage("SP_MSG_SHOP_DESC");
         }
         if (this.priceTitle_)
         {
-            this.priceTitle_.Text = instance.getMessage("SP_MSG_SHOP_PRICE");
+            this.priceTitle_.Text = messageTable.getMessage("SP_MSG_SHOP_PRICE");
         }
         this.disp();
         return true;
@@ -56,15 +56,15 @@ public class ShopItemSupportDetailWindow : WindowBase
 
     private void disp()
     {
-        ShopItemTableAccessor instance = Singleton<ShopItemTableAccessor>.Instance;
-        this.name_g.Text = instance.getName(this.itemObj_.ShopItemId);
-        this.desc_g.Text = instance.getBrief(this.itemObj_.ShopItemId);
-        string iconName = instance.getIconName(this.itemObj_.ShopItemId);
+        ShopItemTableAccessor shopItemTable = Singleton<ShopItemTableAccessor>.Instance;
+        this.name_g.Text = shopItemTable.getName(this.itemObj_.ShopItemId);
+        this.desc_g.Text = shopItemTable.getBrief(this.itemObj_.ShopItemId);
+        string iconName = shopItemTable.getIconName(this.itemObj_.ShopItemId);
         // With no shop icon name, the first item id's icon is used; an empty id list leaves the
         // name null and the window shows no icon.
         if (iconName == null || iconName == string.Empty)
         {
-            ArrayList itemIdsArray = instance.getItemIdsArray(this.itemObj_.ShopItemId);
+            ArrayList itemIdsArray = shopItemTable.getItemIdsArray(this.itemObj_.ShopItemId);
             if (itemIdsArray != null && itemIdsArray.Count > 0)
             {
                 string itemId = (string)itemIdsArray[0];
@@ -125,8 +125,8 @@ public class ShopItemSupportDetailWindow : WindowBase
     private void onCreditButtonClicked()
     {
         ServiceLocator<SoundPlayer>.Instance.sePlay("se005");
-        WindowController instance = ServiceLocator<WindowController>.Instance;
-        string text = CreditChargeDialog.prefabName_g;
+        WindowController windowController = ServiceLocator<WindowController>.Instance;
+        string prefabName = CreditChargeDialog.prefabName_g;
         string reopenType = CreditChargeDialog.prefabName_g;
         Hashtable argv = null;
         bool registReopen = true;
@@ -136,6 +136,6 @@ public class ShopItemSupportDetailWindow : WindowBase
         {
             this.onClose();
         };
-        instance.create(text, reopenType, argv, registReopen, playOpenSE, userLock, pResultCB);
+        windowController.create(prefabName, reopenType, argv, registReopen, playOpenSE, userLock, pResultCB);
     }
 }
