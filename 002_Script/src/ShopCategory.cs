@@ -143,17 +143,17 @@ public class ShopCategory : MonoBehaviour {
     /// <summary>
     /// The hidden categories are left out so they are never shown again.
     /// </summary>
-    private void enableCategoryButtonAll(bool flg) {
-        draft_g.gameObject.SetActiveRecursively(flg);
-        support_g.gameObject.SetActiveRecursively(flg);
-        nationalPower_g.gameObject.SetActiveRecursively(flg);
+    private void enableCategoryButtonAll(bool visible) {
+        draft_g.gameObject.SetActiveRecursively(visible);
+        support_g.gameObject.SetActiveRecursively(visible);
+        nationalPower_g.gameObject.SetActiveRecursively(visible);
     }
 
-    private void enableCategoryButton(UIButton button, bool flg) {
-        button.gameObject.SetActiveRecursively(flg);
+    private void enableCategoryButton(UIButton button, bool visible) {
+        button.gameObject.SetActiveRecursively(visible);
     }
 
-    private void enableClassifyAll(bool flg) {
+    private void enableClassifyAll(bool visible) {
         for (int i = 0; i < classTable_.Count; i++) {
             // Skips the hidden categories so switching tabs never brings them back.
             if (i == ShopCategoryID.paid_draft.GetHashCode() ||
@@ -161,32 +161,32 @@ public class ShopCategory : MonoBehaviour {
                 i == ShopCategoryID.bushou.GetHashCode()) {
                 continue;
             }
-            ShopClassify obj = classTable_[i];
-            obj.gameObject.SetActiveRecursively(flg);
+            ShopClassify classify = classTable_[i];
+            classify.gameObject.SetActiveRecursively(visible);
         }
     }
 
-    private void enableClassify(ShopCategoryID id, bool flg) {
-        classTable_[id.GetHashCode()].gameObject.SetActiveRecursively(flg);
+    private void enableClassify(ShopCategoryID id, bool visible) {
+        classTable_[id.GetHashCode()].gameObject.SetActiveRecursively(visible);
     }
 
-    private void enableSortAll(bool flg) {
+    private void enableSortAll(bool visible) {
         for (int i = 0; i < sortTable_.Count; i++) {
             if (i == ShopCategoryID.paid_draft.GetHashCode() ||
                 i == ShopCategoryID.etc.GetHashCode()        ||
                 i == ShopCategoryID.bushou.GetHashCode()) {
                 continue;
             }
-            GameObject obj = sortTable_[i];
-            obj.SetActiveRecursively(flg);
+            GameObject sortObject = sortTable_[i];
+            sortObject.SetActiveRecursively(visible);
         }
     }
 
     public bool enableSort() {
         // Uses the active category's value as the index, so the sort table must keep enum order.
-        GameObject obj = sortTable_[activeCategory_.GetHashCode()].gameObject;
-        obj.SetActiveRecursively(true);
-        ShopItemSort sort =  obj.GetComponent<ShopItemSort>();
+        GameObject sortObject = sortTable_[activeCategory_.GetHashCode()].gameObject;
+        sortObject.SetActiveRecursively(true);
+        ShopItemSort sort =  sortObject.GetComponent<ShopItemSort>();
         // Reinitialises the sort each time its category is selected.
         sort.init();
         return true;
@@ -196,7 +196,7 @@ public class ShopCategory : MonoBehaviour {
         return activeCategory_.GetHashCode();
     }
 
-    private void enableBodyAll(bool flg) {
+    private void enableBodyAll(bool visible) {
         for (int i = 0; i < bodyTable_.Count; i++) {
             if (i == ShopCategoryID.paid_draft.GetHashCode() ||
                 i == ShopCategoryID.etc.GetHashCode()        ||
@@ -204,13 +204,13 @@ public class ShopCategory : MonoBehaviour {
                 continue;
             }
             
-            GameObject obj = bodyTable_[i];
-            obj.SetActiveRecursively(flg);
+            GameObject body = bodyTable_[i];
+            body.SetActiveRecursively(visible);
         }
     }
 
-    private void enableBody(ShopCategoryID id, bool flg) {
-        bodyTable_[id.GetHashCode()].SetActiveRecursively(flg);
+    private void enableBody(ShopCategoryID id, bool visible) {
+        bodyTable_[id.GetHashCode()].SetActiveRecursively(visible);
     }
 
 }
