@@ -151,15 +151,15 @@ public class ShopUpdateBuild : ShopUpdate
                 (baseNo * itemOffsetSizeX_g) + itemBasePosX_g + offset.x,
                 (offsetNo * itemOffsetSizeY_g) + itemBasePosY_g + offset.y, 0.0f);
 			// 表示個数増やしながら位置計算
-		    GameObject obj = (GameObject)UnityEngine.Object.Instantiate(prefabItem_); 
+		    GameObject card = (GameObject)UnityEngine.Object.Instantiate(prefabItem_); 
 		    // Kept in dispItem_ so the window can track the cards created for this page.
-		    dispItem_.Add(obj);
-		    obj.transform.parent = win_.transform;
-		    obj.transform.localPosition = new Vector3(
+		    dispItem_.Add(card);
+		    card.transform.parent = win_.transform;
+		    card.transform.localPosition = new Vector3(
                     pos.x,
                     pos.y,
                     itemZ_g);
-		    ShopItemBuild item = obj.GetComponent<ShopItemBuild>(); 
+		    ShopItemBuild item = card.GetComponent<ShopItemBuild>(); 
 		    item.init(i, sort_[i],bottomLine,false);
             item.SelectedFunction = win_.onSelectedItemFunc;
             // Lets the card report amount changes and build requests back through updateDraft.
@@ -199,19 +199,19 @@ public class ShopUpdateBuild : ShopUpdate
             }
             topPos.x = (Count * recommendedItemOffsetSizeX_g) + recommendedItemBasePosX_g;
             topPos.y = recommendedItemBasePosY_g;
-            ShopItemObject obj = recommendedList_[Count];
+            ShopItemObject shopItem = recommendedList_[Count];
 
             // サポートアイテムスクリプトの生成
-            string itemType = Singleton<ItemsTableAccessor>.Instance.getCategory(obj.ItemId);
+            string itemType = Singleton<ItemsTableAccessor>.Instance.getCategory(shopItem.ItemId);
             if (itemType == "consumable") {
-                GameObject go = (GameObject)UnityEngine.Object.Instantiate(prefabConsumable_);
-                dispItemRecommended_.Add(go);
-                go.transform.parent = win_.transform;
-                go.transform.localPosition = new Vector3(
+                GameObject card = (GameObject)UnityEngine.Object.Instantiate(prefabConsumable_);
+                dispItemRecommended_.Add(card);
+                card.transform.parent = win_.transform;
+                card.transform.localPosition = new Vector3(
                     topPos.x,
                     topPos.y,
                     itemZ_g);
-                ShopItemSupport itemSupport = go.GetComponent<ShopItemSupport>();
+                ShopItemSupport itemSupport = card.GetComponent<ShopItemSupport>();
                 itemSupport.init(Count, recommendedList_[Count], bottomLine, false);
                 itemSupport.SelectedFunction = win_.onSelectedItemFunc;
             }
@@ -238,19 +238,19 @@ public class ShopUpdateBuild : ShopUpdate
             }
             topPos.x = (Count * recommendedItemOffsetSizeX_g) + recommendedItemBasePosX_g;
             topPos.y = recommendedItemBasePosY_g;
-            ShopItemObject obj = recommendedList_[Count];
+            ShopItemObject shopItem = recommendedList_[Count];
 
             // サポートアイテムはスキップする
-            string itemType = Singleton<ItemsTableAccessor>.Instance.getCategory(obj.ItemId);
+            string itemType = Singleton<ItemsTableAccessor>.Instance.getCategory(shopItem.ItemId);
             if (itemType != "consumable") {
-                GameObject go = (GameObject)UnityEngine.Object.Instantiate(prefabItem_);
-                dispItemRecommended_.Add(go);
-                go.transform.parent = win_.transform;
-                go.transform.localPosition = new Vector3(
+                GameObject card = (GameObject)UnityEngine.Object.Instantiate(prefabItem_);
+                dispItemRecommended_.Add(card);
+                card.transform.parent = win_.transform;
+                card.transform.localPosition = new Vector3(
                     topPos.x,
                     topPos.y,
                     itemZ_g);
-                ShopItemBuild item = go.GetComponent<ShopItemBuild>();
+                ShopItemBuild item = card.GetComponent<ShopItemBuild>();
                 item.init(Count, recommendedList_[Count], bottomLine,false);
                 item.SelectedFunction = win_.onSelectedItemFunc;
                 item.UpdateDraft = updateDraft;
@@ -267,41 +267,41 @@ public class ShopUpdateBuild : ShopUpdate
         var shopTable = Singleton<ShopItemTableAccessor>.Instance;
         var buildTable = Singleton<BuildingsTableAccessor>.Instance;
         var hashItem = new HashAccessor(item);
-        ShopItemObject obj = new ShopItemObject();
-        obj.Key = key;
-        obj.ShopItemId = key;
-        obj.State = hashItem.getString("state");
-        obj.IsNewBuyable = hashItem.getBool("isNewBuyable");
-        obj.IsInSaleState = hashItem.getBool("discount");
-        obj.Price = setPrice(obj.ShopItemId);
-        obj.No = shopTable.getSortNo(key);
+        ShopItemObject shopItem = new ShopItemObject();
+        shopItem.Key = key;
+        shopItem.ShopItemId = key;
+        shopItem.State = hashItem.getString("state");
+        shopItem.IsNewBuyable = hashItem.getBool("isNewBuyable");
+        shopItem.IsInSaleState = hashItem.getBool("discount");
+        shopItem.Price = setPrice(shopItem.ShopItemId);
+        shopItem.No = shopTable.getSortNo(key);
 
-        obj.Grade = 1;
-        obj.Level = 1;
-        obj.Exp = 0;
-        obj.Remain = -1;
-        obj.ItemIds = convShopIdToItemId(key);
+        shopItem.Grade = 1;
+        shopItem.Level = 1;
+        shopItem.Exp = 0;
+        shopItem.Remain = -1;
+        shopItem.ItemIds = convShopIdToItemId(key);
         // The first mapped item id is the one shown and built.
-        obj.ItemId = obj.ItemIds[0];
+        shopItem.ItemId = shopItem.ItemIds[0];
         // Items whose id starts with "country" are resolved to the user's country variant, and
         // ItemIds[0] is kept equal.
-        if (obj.ItemId.StartsWith("country")) {
+        if (shopItem.ItemId.StartsWith("country")) {
             string country = Singleton<UserStatus>.Instance.Entry.country_;
-            obj.ItemId = Singleton<ShopItemCountryTableAccessor>.Instance.getItemId(obj.ItemId, country);
-            obj.ItemIds[0] = obj.ItemId;
+            shopItem.ItemId = Singleton<ShopItemCountryTableAccessor>.Instance.getItemId(shopItem.ItemId, country);
+            shopItem.ItemIds[0] = shopItem.ItemId;
         }
 
         // 建物の建設に必要なドラフトのID
-        obj.DraftId = Singleton<ItemsTableAccessor>.Instance.getParameterId(obj.ItemId);
-        obj.BuildingTypeId = Singleton<DraftTableAccessor>.Instance.getBuildType(obj.DraftId);
-        Vector2 buildSize = buildTable.getSize(obj.BuildingTypeId);
+        shopItem.DraftId = Singleton<ItemsTableAccessor>.Instance.getParameterId(shopItem.ItemId);
+        shopItem.BuildingTypeId = Singleton<DraftTableAccessor>.Instance.getBuildType(shopItem.DraftId);
+        Vector2 buildSize = buildTable.getSize(shopItem.BuildingTypeId);
         // 建物の一辺のマス数
-        obj.Size = (int)buildSize.x;
+        shopItem.Size = (int)buildSize.x;
         // 建物のレベルアップタイプ
-        obj.LevelupTypeId = buildTable.getLevelUpTypeId(obj.BuildingTypeId);
+        shopItem.LevelupTypeId = buildTable.getLevelUpTypeId(shopItem.BuildingTypeId);
         // The raw level-up type is replaced by a key combining it with grade and level.
-        obj.LevelupTypeId = LevelUpTableAccessor.createKey(obj.LevelupTypeId, obj.Grade, obj.Level);
-        return obj;
+        shopItem.LevelupTypeId = LevelUpTableAccessor.createKey(shopItem.LevelupTypeId, shopItem.Grade, shopItem.Level);
+        return shopItem;
     }
 
      // ローカルリストの更新
@@ -318,10 +318,10 @@ public class ShopUpdateBuild : ShopUpdate
         foreach(string key in hash.Keys) {
             Hashtable item = (Hashtable)hash[key];
             var hashItem = new HashAccessor(item);
-            var obj = createItemObject(key, item);
+            var shopItem = createItemObject(key, item);
 
             // ローカルリストに追加
-            list.Add(obj);
+            list.Add(shopItem);
         }
         // 表示優先度でソート
         list.Sort((l, r) => l.No - r.No);
@@ -366,11 +366,11 @@ public class ShopUpdateBuild : ShopUpdate
 	 /// Overwrites the entry's DraftId and Amount with the draft held in BuildingDrafts for its
 	 /// item.
 	 /// </summary>
-	 private ShopItemObject setDraftInfo(ShopItemObject obj) {
-        BuildingDrafts.BuildingDraft draft = ServiceLocator<BuildingDrafts>.Instance.getDraft(convItemIdToParameterId(obj.ItemId));
-        obj.DraftId = draft.id;
-        obj.Amount = draft.amount;
-		return obj;
+	 private ShopItemObject setDraftInfo(ShopItemObject shopItem) {
+        BuildingDrafts.BuildingDraft draft = ServiceLocator<BuildingDrafts>.Instance.getDraft(convItemIdToParameterId(shopItem.ItemId));
+        shopItem.DraftId = draft.id;
+        shopItem.Amount = draft.amount;
+		return shopItem;
 	}
 
     /// <summary>
@@ -462,14 +462,14 @@ public class ShopUpdateBuild : ShopUpdate
         var building = Singleton<BuildingsTableAccessor>.Instance;
         filter_.Clear();
         for (int i = 0; i < list_.Count; ++i) {
-            ShopItemObject obj = list_[i];
-            if (!building.CanBuild(obj.BuildingTypeId, mapId_)) {
+            ShopItemObject shopItem = list_[i];
+            if (!building.CanBuild(shopItem.BuildingTypeId, mapId_)) {
                 continue;
             }
             var buidingFilter =
-                userStatus.getFilter(shopTableAccessor_.getClassBuildingType(obj.ShopItemId));
-            if (filterType_ == userStatus.getFilter(shopTableAccessor_.getClassBuildingType(obj.ShopItemId))) {
-                filter_.Add(obj);
+                userStatus.getFilter(shopTableAccessor_.getClassBuildingType(shopItem.ShopItemId));
+            if (filterType_ == userStatus.getFilter(shopTableAccessor_.getClassBuildingType(shopItem.ShopItemId))) {
+                filter_.Add(shopItem);
             }
         }
     }
@@ -480,11 +480,11 @@ public class ShopUpdateBuild : ShopUpdate
     public override bool IsNewItem() {
         var building = Singleton<BuildingsTableAccessor>.Instance;
         for (int i = 0; i < list_.Count; ++i) {
-            ShopItemObject obj = list_[i];
-            if (!obj.IsNewBuyable) {
+            ShopItemObject shopItem = list_[i];
+            if (!shopItem.IsNewBuyable) {
                 continue;
             }
-            if (building.CanBuild(obj.BuildingTypeId, mapId_)) {
+            if (building.CanBuild(shopItem.BuildingTypeId, mapId_)) {
                 return true;
             }
         }

@@ -203,13 +203,13 @@ public class ShopUpdateNationalPower : ShopUpdate {
             pos.x = column * itemOffsetSizeX_g + itemBasePosX_g + offset.x ;
             pos.y = line * itemOffsetSizeY_g + itemBasePosY_g + offset.y;
 
-            GameObject  obj = Object.Instantiate(prefabItem_) as GameObject;
-            dispItem_.Add(obj);
+            GameObject  card = Object.Instantiate(prefabItem_) as GameObject;
+            dispItem_.Add(card);
 
-            obj.transform.parent = win_.transform;
-            obj.transform.localPosition = new Vector3(pos.x, pos.y, itemZ_g);
+            card.transform.parent = win_.transform;
+            card.transform.localPosition = new Vector3(pos.x, pos.y, itemZ_g);
 
-            ShopItemNationalPower item = obj.GetComponent<ShopItemNationalPower>();
+            ShopItemNationalPower item = card.GetComponent<ShopItemNationalPower>();
             item.init(no, sort_[no], underLine, false);
             item.SelectedFunction = win_.onSelectedItemFunc;
             item.UpdateDraft = updateDraft;
@@ -254,13 +254,13 @@ public class ShopUpdateNationalPower : ShopUpdate {
             pos.x = i * recommendedItemOffsetSizeX_g + recommendedItemBasePosX_g;
             pos.y = recommendedItemBasePosY_g;
 
-            GameObject  obj = Object.Instantiate(prefabItem_) as GameObject ;
-            dispItemRecommended_.Add(obj);
+            GameObject  card = Object.Instantiate(prefabItem_) as GameObject ;
+            dispItemRecommended_.Add(card);
 
-            obj.transform.parent = win_.transform;
-            obj.transform.localPosition = new Vector3(pos.x, pos.y, itemZ_g);
+            card.transform.parent = win_.transform;
+            card.transform.localPosition = new Vector3(pos.x, pos.y, itemZ_g);
 
-            ShopItemNationalPower item = obj.GetComponent<ShopItemNationalPower>();
+            ShopItemNationalPower item = card.GetComponent<ShopItemNationalPower>();
             item.init(i, recommendedList_[i], underLine, false);
             item.SelectedFunction = win_.onSelectedItemFunc;
             item.UpdateDraft = updateDraft;
@@ -273,40 +273,40 @@ public class ShopUpdateNationalPower : ShopUpdate {
         BuildingsTableAccessor bta = Singleton<BuildingsTableAccessor>.Instance;
         HashAccessor ha = new HashAccessor(item);
         
-        ShopItemObject obj = new ShopItemObject();
-        obj.Key = key;
-        obj.ShopItemId = key;
-        obj.State = ha.getString("state");
-        obj.IsNewBuyable    = false;
-        obj.Price  = setPrice(obj.ShopItemId);
-        obj.No = npsta.getSortNo(key);
-        obj.Grade = 1;
-        obj.Level = 1;
-        obj.Exp = 0;
-        obj.Remain = ha.getInt("remain");
-        obj.ItemIds = convNpShopIdToItemId(key);
+        ShopItemObject shopItem = new ShopItemObject();
+        shopItem.Key = key;
+        shopItem.ShopItemId = key;
+        shopItem.State = ha.getString("state");
+        shopItem.IsNewBuyable    = false;
+        shopItem.Price  = setPrice(shopItem.ShopItemId);
+        shopItem.No = npsta.getSortNo(key);
+        shopItem.Grade = 1;
+        shopItem.Level = 1;
+        shopItem.Exp = 0;
+        shopItem.Remain = ha.getInt("remain");
+        shopItem.ItemIds = convNpShopIdToItemId(key);
         // Only the first mapped item ID is used for this shop entry.
-        obj.ItemId = obj.ItemIds[0];
+        shopItem.ItemId = shopItem.ItemIds[0];
         
         // Item IDs that start with "country" are resolved for the player's own country before the
         // draft and building lookups.
-        if (obj.ItemId.StartsWith("country")) {
+        if (shopItem.ItemId.StartsWith("country")) {
             string country = UserStatus.Instance.Entry.country_;
-            obj.ItemId = Singleton<ShopItemCountryTableAccessor>.Instance.getItemId(obj.ItemId, country);
+            shopItem.ItemId = Singleton<ShopItemCountryTableAccessor>.Instance.getItemId(shopItem.ItemId, country);
         }
         
-        obj.DraftId = Singleton<ItemsTableAccessor>.Instance.getParameterId(obj.ItemId);
+        shopItem.DraftId = Singleton<ItemsTableAccessor>.Instance.getParameterId(shopItem.ItemId);
 
-        obj.BuildingTypeId = Singleton<DraftTableAccessor>.Instance.getBuildType(obj.DraftId);
-        Vector2 size = bta.getSize(obj.BuildingTypeId);
-        obj.Size = (int)size.x;
+        shopItem.BuildingTypeId = Singleton<DraftTableAccessor>.Instance.getBuildType(shopItem.DraftId);
+        Vector2 size = bta.getSize(shopItem.BuildingTypeId);
+        shopItem.Size = (int)size.x;
         
-        obj.LevelupTypeId = bta.getLevelUpTypeId(obj.BuildingTypeId);
+        shopItem.LevelupTypeId = bta.getLevelUpTypeId(shopItem.BuildingTypeId);
         // The level-up type from the building table is combined with grade 1 and level 1 to form
         // the level-up key.
-        obj.LevelupTypeId = LevelUpTableAccessor.createKey(obj.LevelupTypeId, obj.Grade, obj.Level);
+        shopItem.LevelupTypeId = LevelUpTableAccessor.createKey(shopItem.LevelupTypeId, shopItem.Grade, shopItem.Level);
 
-        return obj;
+        return shopItem;
     }
     
     protected override int setPrice(string shopItemId) {
@@ -348,8 +348,8 @@ public class ShopUpdateNationalPower : ShopUpdate {
         foreach (string key in hash.Keys) {
             Hashtable ht = (Hashtable)hash[key];
             
-            ShopItemObject obj = createItemObject(key, ht);
-            list.Add(obj);
+            ShopItemObject shopItem = createItemObject(key, ht);
+            list.Add(shopItem);
         }
         
         list.Sort(delegate(ShopItemObject l, ShopItemObject r) {
@@ -390,15 +390,15 @@ public class ShopUpdateNationalPower : ShopUpdate {
         }
     }
     
-    private ShopItemObject setDraftInfo(ShopItemObject obj) {
+    private ShopItemObject setDraftInfo(ShopItemObject shopItem) {
         
         // Every entry's draft is looked up again, so amounts reflect the current drafts rather
         // than the server data.
-        BuildingDrafts.BuildingDraft draft = ServiceLocator<BuildingDrafts>.Instance.getDraft(convItemIdToParameterId(obj.ItemId));
-        obj.DraftId = draft.id;
-        obj.Amount = draft.amount;
+        BuildingDrafts.BuildingDraft draft = ServiceLocator<BuildingDrafts>.Instance.getDraft(convItemIdToParameterId(shopItem.ItemId));
+        shopItem.DraftId = draft.id;
+        shopItem.Amount = draft.amount;
         
-        return obj;
+        return shopItem;
     }
     
     /// <summary>
@@ -503,20 +503,20 @@ public class ShopUpdateNationalPower : ShopUpdate {
         filter_.Clear();
         // 商品読み込み
         for (int no = 0; no < list_.Count; no++) {
-            ShopItemObject obj = list_[no];
+            ShopItemObject shopItem = list_[no];
             // Buildings that cannot be built on the current map are hidden, so mapId_ must be set
             // in init before filtering.
-            if (!buildingTable_.CanBuild(obj.BuildingTypeId, mapId_)) {
+            if (!buildingTable_.CanBuild(shopItem.BuildingTypeId, mapId_)) {
                 continue;
             }
             
             // Remainが0より大きいものだけ表示する
-            if (obj.Remain > 0) {
-                BuildingFilter type = us.getFilter(shopTableAccessor_.getClassBuildingType(obj.ShopItemId));
+            if (shopItem.Remain > 0) {
+                BuildingFilter type = us.getFilter(shopTableAccessor_.getClassBuildingType(shopItem.ShopItemId));
                 // An item is shown only when its class matches the current filter, so the none
                 // entries in the table match only items whose class maps to none.
                 if (filterType_ == type) {
-                    filter_.Add(obj);
+                    filter_.Add(shopItem);
                 }
             }
         }

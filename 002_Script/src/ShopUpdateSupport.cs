@@ -164,14 +164,14 @@ public class ShopUpdateSupport : ShopUpdate {
                 (baseNo * itemOffsetSizeX_g) + itemBasePosX_g + offset.x,
                 (offsetNo * itemOffsetSizeY_g) + itemBasePosY_g + offset.y, 0.0f);
 			// 表示個数増やしながら位置計算
-		    GameObject obj = (GameObject)UnityEngine.Object.Instantiate(prefabItem_); 
-		    dispItem_.Add(obj);
-		    obj.transform.parent = win_.transform;
-		    obj.transform.localPosition = new Vector3(
+		    GameObject card = (GameObject)UnityEngine.Object.Instantiate(prefabItem_); 
+		    dispItem_.Add(card);
+		    card.transform.parent = win_.transform;
+		    card.transform.localPosition = new Vector3(
                     pos.x,
                     pos.y,
                     itemZ_g);
-			ShopItemSupport item = obj.GetComponent<ShopItemSupport>();
+			ShopItemSupport item = card.GetComponent<ShopItemSupport>();
             item.ParentWindow = win_;
 		    item.init(i, sort_[i],bottomLine,false);
             item.SelectedFunction = win_.onSelectedItemFunc;
@@ -211,14 +211,14 @@ public class ShopUpdateSupport : ShopUpdate {
             topPos.x = (Count * recommendedItemOffsetSizeX_g) + recommendedItemBasePosX_g;
             topPos.y = recommendedItemBasePosY_g;
 
-            GameObject go = (GameObject)UnityEngine.Object.Instantiate(prefabItem_);
-            dispItemRecommended_.Add(go);
-            go.transform.parent = win_.transform;
-            go.transform.localPosition = new Vector3(
+            GameObject card = (GameObject)UnityEngine.Object.Instantiate(prefabItem_);
+            dispItemRecommended_.Add(card);
+            card.transform.parent = win_.transform;
+            card.transform.localPosition = new Vector3(
                 topPos.x,
                 topPos.y,
                 itemZ_g);
-			ShopItemSupport item = go.GetComponent<ShopItemSupport>();
+			ShopItemSupport item = card.GetComponent<ShopItemSupport>();
 			item.init(Count, recommendedList_[Count],bottomLine,false);
             item.SelectedFunction = win_.onSelectedItemFunc;
         }
@@ -245,9 +245,9 @@ public class ShopUpdateSupport : ShopUpdate {
         var userStatus = Singleton<UserStatus>.Instance;
         filter_.Clear();
         for (int i = 0; i < list_.Count; ++i) {
-            ShopItemObject obj = list_[i];
-            if (filterType_ == userStatus.getFilter(shopTableAccessor_.getClassItemType(obj.ShopItemId))) {
-                filter_.Add(obj);
+            ShopItemObject shopItem = list_[i];
+            if (filterType_ == userStatus.getFilter(shopTableAccessor_.getClassItemType(shopItem.ShopItemId))) {
+                filter_.Add(shopItem);
             }
         }
     }
