@@ -112,11 +112,11 @@ public class BoosterPackObject : MonoBehaviour
 		GameObject specIconInstance = SceneResources.load<GameObject>("specIcon");
 		for( int i = 0; i < 4; ++i )
 		{
-			GameObject go = UnityEngine.Object.Instantiate(specIconInstance) as GameObject;
-			go.transform.parent = firstSpriteRoot_;
-			go.transform.localPosition = new Vector3(96f * i, 0f, -1f);
+			GameObject icon = UnityEngine.Object.Instantiate(specIconInstance) as GameObject;
+			icon.transform.parent = firstSpriteRoot_;
+			icon.transform.localPosition = new Vector3(96f * i, 0f, -1f);
 
-			specIcon_.Add(go.GetComponent<PackedSprite>());
+			specIcon_.Add(icon.GetComponent<PackedSprite>());
 		}
 
 		titleImage_.PlayAnim((int)type);
@@ -154,12 +154,12 @@ public class BoosterPackObject : MonoBehaviour
 			buttonTicket_.gameObject.SetActiveRecursively( false );
 			toWebList_.gameObject.SetActiveRecursively( false );
 
-			GameObject obj = UnityEngine.Object.Instantiate( SceneResources.load<GameObject>( "boosterPackImage" ) ) as GameObject;
-			obj.transform.parent = firstSpriteRoot_;
-			obj.transform.localPosition = Vector3.zero;
+			GameObject packImage = UnityEngine.Object.Instantiate( SceneResources.load<GameObject>( "boosterPackImage" ) ) as GameObject;
+			packImage.transform.parent = firstSpriteRoot_;
+			packImage.transform.localPosition = Vector3.zero;
 			if( ServiceLocator<Configs>.Instance.Layout != Configs.LayoutType.Low )
 			{
-				obj.transform.localScale = new Vector3( 1.1f, 1.1f, 1.0f );
+				packImage.transform.localScale = new Vector3( 1.1f, 1.1f, 1.0f );
 			}
 
 			return;
@@ -598,12 +598,12 @@ public class BoosterPackObject : MonoBehaviour
 			buttonTicket_.gameObject.SetActiveRecursively(false);
 			toWebList_.gameObject.SetActiveRecursively(false);
 
-			GameObject obj = UnityEngine.Object.Instantiate( SceneResources.load<GameObject>( "boosterPackImage" ) ) as GameObject;
-			obj.transform.parent = firstSpriteRoot_;
-			obj.transform.localPosition = Vector3.zero;
+			GameObject packImage = UnityEngine.Object.Instantiate( SceneResources.load<GameObject>( "boosterPackImage" ) ) as GameObject;
+			packImage.transform.parent = firstSpriteRoot_;
+			packImage.transform.localPosition = Vector3.zero;
 			if( ServiceLocator<Configs>.Instance.Layout != Configs.LayoutType.Low )
 			{
-				obj.transform.localScale = new Vector3( 1.1f, 1.1f, 1.0f );
+				packImage.transform.localScale = new Vector3( 1.1f, 1.1f, 1.0f );
 			}
 			return;
 		}
