@@ -175,12 +175,12 @@ public class BoosterPackObject : MonoBehaviour
 	{
 	}
 
-	public void EnableButtonAll(bool flag)
+	public void EnableButtonAll(bool enable)
 	{
-		toWebList_.controlIsEnabled = flag;
-		prevPackButton_.controlIsEnabled = flag;
-		nextPackButton_.controlIsEnabled = flag;
-		jumpURLButton_.controlIsEnabled = flag;
+		toWebList_.controlIsEnabled = enable;
+		prevPackButton_.controlIsEnabled = enable;
+		nextPackButton_.controlIsEnabled = enable;
+		jumpURLButton_.controlIsEnabled = enable;
 	}
 
 	/// <summary>
