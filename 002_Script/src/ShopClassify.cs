@@ -109,35 +109,35 @@ public class ShopClassify : MonoBehaviour {
     /// <summary>
     /// Each button is optional, so only the assigned ones are changed.
     /// </summary>
-    private void enableClassifyButtonAll(bool flg) {
+    private void enableClassifyButtonAll(bool visible) {
         if (class01_g != null) {
-            class01_g.gameObject.active = flg;
+            class01_g.gameObject.active = visible;
         }
         if (class02_g != null) {
-            class02_g.gameObject.active = flg;
+            class02_g.gameObject.active = visible;
         }
         if (class03_g != null) {
-            class03_g.gameObject.active = flg;
+            class03_g.gameObject.active = visible;
         }
         if (class04_g != null) {
-            class04_g.gameObject.active = flg;
+            class04_g.gameObject.active = visible;
         }
         if (class05_g != null) {
-            class05_g.gameObject.active = flg;
+            class05_g.gameObject.active = visible;
         }
         if (class06_g != null) {
-            class06_g.gameObject.active = flg;
+            class06_g.gameObject.active = visible;
         }
         if (class07_g != null) {
-            class07_g.gameObject.active = flg;
+            class07_g.gameObject.active = visible;
         }
         if (class99_g != null) {
-            class99_g.gameObject.active = flg;
+            class99_g.gameObject.active = visible;
         }
     }
 
-    private void enableClassifyButton(UIButton button, bool flg) {
-        button.gameObject.active = flg;
+    private void enableClassifyButton(UIButton button, bool visible) {
+        button.gameObject.active = visible;
     }
 
     //おすすめ商品による処理

@@ -48,30 +48,30 @@ public class ShopItemPopup : MonoBehaviour
 	}
 
 	//	costの表示をすべて切り替え
-	void enableCostAll(bool flg)
+	void enableCostAll(bool visible)
 	{
-		costS_g.gameObject.SetActiveRecursively(flg);
-		costSAS_g.gameObject.SetActiveRecursively(flg);
-		costSAP_g.gameObject.SetActiveRecursively(flg);
-		costSAII_g.gameObject.SetActiveRecursively(flg);
-		costSAIS_g.gameObject.SetActiveRecursively(flg);
+		costS_g.gameObject.SetActiveRecursively(visible);
+		costSAS_g.gameObject.SetActiveRecursively(visible);
+		costSAP_g.gameObject.SetActiveRecursively(visible);
+		costSAII_g.gameObject.SetActiveRecursively(visible);
+		costSAIS_g.gameObject.SetActiveRecursively(visible);
 	}
 
 	//	productの表示をすべて切り替え
-	void enableProductAll(bool flg)
+	void enableProductAll(bool visible)
 	{
-		productAS_g.gameObject.SetActiveRecursively(flg);
-		productSAI_g.gameObject.SetActiveRecursively(flg);
-		productSAP_g.gameObject.SetActiveRecursively(flg);
-		productSAS_g.gameObject.SetActiveRecursively(flg);
+		productAS_g.gameObject.SetActiveRecursively(visible);
+		productSAI_g.gameObject.SetActiveRecursively(visible);
+		productSAP_g.gameObject.SetActiveRecursively(visible);
+		productSAS_g.gameObject.SetActiveRecursively(visible);
 	}
 	
 	/// <summary>
 	/// SetActiveRecursively also flips every child, so labels inside a panel follow it.
 	/// </summary>
-	void enableParam(GameObject obj, bool flg)
+	void enableParam(GameObject panel, bool visible)
 	{
-		obj.SetActiveRecursively(flg);
+		panel.SetActiveRecursively(visible);
 	}
 	
 	// productIdを渡す
@@ -137,11 +137,11 @@ public class ShopItemPopup : MonoBehaviour
 	{
 		enableParam(costSAII_g, true);
 
-		ShopItemResource n1 = this.costSAII_g.transform.Find("resource1").GetComponent<ShopItemResource>();
-		n1.setIcon(res1);
+		ShopItemResource firstResource = this.costSAII_g.transform.Find("resource1").GetComponent<ShopItemResource>();
+		firstResource.setIcon(res1);
 		
-		ShopItemResource n2 = this.costSAII_g.transform.Find("resource2").GetComponent<ShopItemResource>();
-		n2.setIcon(res2);
+		ShopItemResource secondResource = this.costSAII_g.transform.Find("resource2").GetComponent<ShopItemResource>();
+		secondResource.setIcon(res2);
 	}
 
 	// costSAIS用表示

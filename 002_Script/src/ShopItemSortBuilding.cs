@@ -127,19 +127,19 @@ public class ShopItemSortBuilding : ShopItemSort {
 		setPosition();
 	}
 	
-	private void enableButton(UIButton uiButton, bool flg)
+	private void enableButton(UIButton uiButton, bool visible)
 	{
 		// Null check is needed: selected_ can be null if init's first-call setup was skipped.
 		if (uiButton != null) {
-			uiButton.gameObject.SetActiveRecursively(flg); 
+			uiButton.gameObject.SetActiveRecursively(visible); 
 		}
 	}
 	
-	private void enableButtonAll(bool flg)
+	private void enableButtonAll(bool visible)
 	{
-		normal_g.gameObject.SetActiveRecursively(flg);
-		price_g.gameObject.SetActiveRecursively(flg);
-		size_g.gameObject.SetActiveRecursively(flg);
+		normal_g.gameObject.SetActiveRecursively(visible);
+		price_g.gameObject.SetActiveRecursively(visible);
+		size_g.gameObject.SetActiveRecursively(visible);
 	}
 
 	private void onSortDraft()

@@ -106,16 +106,16 @@ public class ShopItemSortItem : ShopItemSort {
 		setPosition();
 	}
 	
-	private void enableButton(UIButton uiButton, bool flg)
+	private void enableButton(UIButton uiButton, bool visible)
 	{
 		// No null check, so a missing button throws.
-		uiButton.gameObject.SetActiveRecursively(flg); 
+		uiButton.gameObject.SetActiveRecursively(visible); 
 	}
 	
-	private void enableButtonAll(bool flg)
+	private void enableButtonAll(bool visible)
 	{
-		normal_g.gameObject.SetActiveRecursively(flg);
-		price_g.gameObject.SetActiveRecursively(flg);
+		normal_g.gameObject.SetActiveRecursively(visible);
+		price_g.gameObject.SetActiveRecursively(visible);
 	}
 
 	private void onSort()

@@ -68,15 +68,15 @@ public class ShopResource : MonoBehaviour
         }
     }
 
-    public void resourceEnabled(int no, bool flg)
+    public void resourceEnabled(int no, bool visible)
     {
         switch (no)
         {
             case 0:
-                this.res1_g.gameObject.SetActiveRecursively(flg);
+                this.res1_g.gameObject.SetActiveRecursively(visible);
                 break;
             case 1:
-                this.res2_g.gameObject.SetActiveRecursively(flg);
+                this.res2_g.gameObject.SetActiveRecursively(visible);
                 break;
         }
     }
