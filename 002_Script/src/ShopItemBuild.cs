@@ -209,10 +209,10 @@ public class ShopItemBuild : ShopItem
         }
     }
 
-    private void addDraft(int num, bool isBuild)
+    private void addDraft(int amount, bool isBuild)
     {
         // Raises the count only locally, by the amount bought.
-        itemObj_.Amount += num;
+        itemObj_.Amount += amount;
         this.posessionNum_g.Text = itemObj_.Amount.ToString();
         if (this.updateDraftCallback_ != null) {
             updateDraftCallback_(itemObj_, this.itemObj_.DraftId, isBuild);
