@@ -67,9 +67,9 @@ public class ShopSaleSetSupportWindow : WindowBase
 			MessageTableAccessor messageTableAccessor = Singleton<MessageTableAccessor>.Instance;
 			// The amount suffix is added only when the set holds two or more of the item; a single
 			// item shows its bare name.
-			string num = (amount >= 2) ? string.Format(messageTableAccessor.getMessage("SHOP_MSG_ITEM_AMOUNT"), amount.ToString()) : string.Empty;
+			string amountSuffix = (amount >= 2) ? string.Format(messageTableAccessor.getMessage("SHOP_MSG_ITEM_AMOUNT"), amount.ToString()) : string.Empty;
 			ItemsTableAccessor itemsTableAccess = Singleton<ItemsTableAccessor>.Instance;
-			name_g[i].Text = itemsTableAccess.getName(itemObj_.ItemIds[i].ToString()) + num;
+			name_g[i].Text = itemsTableAccess.getName(itemObj_.ItemIds[i].ToString()) + amountSuffix;
 
 			// 使用可能数
 			useText_g[i].Text = Singleton<MessageTableAccessor>.Instance.getMessage("SHOP_MSG_USE_COUNT");
@@ -307,7 +307,7 @@ public class ShopSaleSetSupportWindow : WindowBase
 	}
 
 	// 所持数を設定(アイテムごとに上限を変更させる)
-	private int checkPosessionNum(int num)
+	private int checkPosessionNum(int count)
 	{
 		// The cap counts owned items plus the new purchase. With Amount 97, asking for 5 is cut to
 		// 99 - 97 = 2.
@@ -317,28 +317,28 @@ public class ShopSaleSetSupportWindow : WindowBase
 		{
 			possesion = 1;
 		}
-		int itemValue = num + itemObj_.Amount;
+		int itemValue = count + itemObj_.Amount;
 		// The check is >= so reaching the cap exactly also marks the count red, even though it is
 		// left unchanged.
 		if (itemValue >= possesion)
 		{
 			// If Amount is already at or above the cap, this gives 0 or a negative count, and
 			// onDown's minimum of 1 is applied before this clamp, not after.
-			num = possesion - itemObj_.Amount;
+			count = possesion - itemObj_.Amount;
 			num_g.Color = colOver_;
 		}
 		else
 		{
 			num_g.Color = colBlack_;
 		}
-		return num;
+		return count;
 	}
 
 	// 建造物の作成費用に十分な金額があるか
 	private bool checkProduceCost(string draftId)
 	{
-		DraftTableAccessor draggon = Singleton<DraftTableAccessor>.Instance;
-		String type = draggon.getBuildType(draftId);
+		DraftTableAccessor draftTable = Singleton<DraftTableAccessor>.Instance;
+		String type = draftTable.getBuildType(draftId);
 		BuildingsTableAccessor building = Singleton<BuildingsTableAccessor>.Instance;
 		BuildingsTableAccessor.ProduceCost? cost = building.getProduceCost(type);
 		if (!cost.HasValue) {

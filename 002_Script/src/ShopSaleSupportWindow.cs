@@ -287,7 +287,7 @@ public class ShopSaleSupportWindow : WindowBase
 	}
 
 	// 所持数を設定(アイテムごとに上限を変更させる)
-	private int checkPosessionNum(int num)
+	private int checkPosessionNum(int count)
 	{
 		int possesion = max_buyItem_;
 		// アイテムごとに設定する値を変更。moat, route１に対して、それ以外は最大99個
@@ -295,25 +295,25 @@ public class ShopSaleSupportWindow : WindowBase
 		{
 			possesion = 1;
 		}
-		int itemValue = num + itemObj_.Amount;
+		int itemValue = count + itemObj_.Amount;
 		// Example: a road with Amount 0 gives a cap of 1, so any count is held at 1 and shown red.
 		if (itemValue >= possesion)
 		{
-			num = possesion - itemObj_.Amount;
+			count = possesion - itemObj_.Amount;
 			num_g.Color = colOver_;
 		}
 		else
 		{
 			num_g.Color = colBlack_;
 		}
-		return num;
+		return count;
 	}
 	
 	// 建造物の作成費用に十分な金額があるか
 	private bool checkProduceCost(string draftId)
 	{
-		DraftTableAccessor draggon = Singleton<DraftTableAccessor>.Instance;
-		String type = draggon.getBuildType(draftId);
+		DraftTableAccessor draftTable = Singleton<DraftTableAccessor>.Instance;
+		String type = draftTable.getBuildType(draftId);
 		BuildingsTableAccessor building = Singleton<BuildingsTableAccessor>.Instance;
 		BuildingsTableAccessor.ProduceCost? cost = building.getProduceCost(type);
 		if (!cost.HasValue) {

@@ -278,7 +278,7 @@ public class ShopSaleWindow : WindowBase
 
 
 	// 所持数を設定(アイテムごとに上限を変更させる)
-	private int checkPosessionNum(int num)
+	private int checkPosessionNum(int count)
 	{
 		// possesion_ is set in setup before the first call; its starting value of -1 is never
 		// used.
@@ -288,24 +288,24 @@ public class ShopSaleWindow : WindowBase
 		{
 			possesion = 1;
 		}
-		int itemValue = num + itemObj_.Amount;
+		int itemValue = count + itemObj_.Amount;
 		if (itemValue >= possesion)
 		{
-			num = possesion - itemObj_.Amount;
+			count = possesion - itemObj_.Amount;
 			num_g.Color = colOver_;
 		}
 		else
 		{
 			num_g.Color = colBlack_;
 		}
-		return num;
+		return count;
 	}
 
 	// 建造物の作成費用に十分な金額があるか
 	private bool checkProduceCost(string draftId)
 	{
-		DraftTableAccessor draggon = Singleton<DraftTableAccessor>.Instance;
-		String type = draggon.getBuildType(draftId);
+		DraftTableAccessor draftTable = Singleton<DraftTableAccessor>.Instance;
+		String type = draftTable.getBuildType(draftId);
 		BuildingsTableAccessor building = Singleton<BuildingsTableAccessor>.Instance;
 		BuildingsTableAccessor.ProduceCost? cost = building.getProduceCost(type);
 		if (!cost.HasValue) {
