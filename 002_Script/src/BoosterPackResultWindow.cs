@@ -316,16 +316,16 @@ public class BoosterPackResultWindow : WindowBase
         {
             for( int j = 0; j < pageHorizontalNum_; j++ )
             {
-                GameObject instance = ( GameObject )Instantiate( prefab );
-                GameObject special = instance.transform.FindChild( "special" ).gameObject;
+                GameObject slot = ( GameObject )Instantiate( prefab );
+                GameObject special = slot.transform.FindChild( "special" ).gameObject;
                 if( special && ( i * pageHorizontalNum_ + j ) < SpecialCount )
                 {
                     special.renderer.enabled = false;
                 }
-                instance.transform.parent = prizeRootObject_.transform;
-                instance.transform.localPosition = new Vector3( j * horizontalSize_, -i * verticalSize_, -1f );
+                slot.transform.parent = prizeRootObject_.transform;
+                slot.transform.localPosition = new Vector3( j * horizontalSize_, -i * verticalSize_, -1f );
 
-                prizeObjs_.Add( instance.GetComponent<BoosterPackResultObj>() );
+                prizeObjs_.Add( slot.GetComponent<BoosterPackResultObj>() );
 
                 // indexが最大数-1になったら生成終わり
                 if( prizeObjs_.Count == Count )

@@ -101,11 +101,11 @@ public class BoosterPackScene : MonoBehaviour
 				colliderObject_.gameObject.active = false;
 				
 				GameObject prefObj;
-				GameObject obj;
+				GameObject boosterObject;
 				prefObj = SceneResources.load<GameObject>("boosterObject");
-				obj = (GameObject)Instantiate(prefObj);
+				boosterObject = (GameObject)Instantiate(prefObj);
 					
-				character_ = obj.GetComponent<BoosterPackObject>();
+				character_ = boosterObject.GetComponent<BoosterPackObject>();
 				// remains["busho"] must exist in the response, or this indexer throws before the
 				// BGM and counts are set.
 				character_.setUpBooster(BoosterPackObject.BoosterType.Character, remains["busho"].ToString(), creditStepCount, giftExtra, worker_);
@@ -162,16 +162,16 @@ public class BoosterPackScene : MonoBehaviour
 		}
 
 		//メニュー 
-		GameObject obj_prefab = SceneResources.load<GameObject>("ButtonLayout");
-		GameObject obj = (GameObject)GameObject.Instantiate(obj_prefab);
-		obj.transform.parent = this.transform;
+		GameObject buttonLayoutPrefab = SceneResources.load<GameObject>("ButtonLayout");
+		GameObject buttonLayout = (GameObject)GameObject.Instantiate(buttonLayoutPrefab);
+		buttonLayout.transform.parent = this.transform;
 		
-		deckButton_ = obj.transform.Find("deckButtonLayout/deckButton").GetComponent<UIButton>();
+		deckButton_ = buttonLayout.transform.Find("deckButtonLayout/deckButton").GetComponent<UIButton>();
 		// The menu buttons invoke their handlers on this script, so buyCredit and onDeck must stay
 		// public with these names.
 		deckButton_.scriptWithMethodToInvoke = this;
 		
-		creditButton_ = obj.transform.Find("creditButtonLayout/creditButton").GetComponent<UIButton>();
+		creditButton_ = buttonLayout.transform.Find("creditButtonLayout/creditButton").GetComponent<UIButton>();
 		creditButton_.scriptWithMethodToInvoke = this;
 
 		// お知らせ
