@@ -456,12 +456,12 @@ public class ItemsTableAccessor {
 			var table = get(tableKey);
 
 			foreach (var itemKey in table.Keys) {
-				var obj = table.get(itemKey);
-				var category = (string)obj["category"];
+				var itemRow = table.get(itemKey);
+				var category = (string)itemRow["category"];
 
 				// Entries whose category is not one of the four mapped ones are skipped.
 				if (tables.ContainsKey (category)) {
-					tables [category] [(string)obj ["parameterId"]] = itemKey;
+					tables [category] [(string)itemRow ["parameterId"]] = itemKey;
 				}
 			}
 		}

@@ -63,14 +63,14 @@ public class LotteryTableAccessorCore : TableAccessorCore
 		string[] keys = this.Keys;
 		foreach (string key in keys)
 		{
-			var value = this.get(key);
-			if (value == null)
+			var row = this.get(key);
+			if (row == null)
 				continue;
 
 			var val = new Val();
 			// weight and secondSort must parse as int, or a FormatException is thrown.
-			val.w = int.Parse(value["weight"].ToString());
-			val.order = int.Parse(value["secondSort"].ToString());
+			val.w = int.Parse(row["weight"].ToString());
+			val.order = int.Parse(row["secondSort"].ToString());
 
 			this.weightSortedList.Add(new KeyPair<Val> (key, val));
 

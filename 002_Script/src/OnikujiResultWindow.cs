@@ -165,10 +165,10 @@ public class OnikujiResultWindow : WindowBase
 		{
 			for(int j = 0; j < pageHorizontalNum_; j++)
 			{
-				GameObject obj = GameObject.Instantiate(prizePrefab) as GameObject;
-				obj.transform.parent = prizeRootObject_.transform;
-				obj.transform.localPosition = new Vector3(j * horizontalSize_, -i * verticalSize_, -1);
-				prizeObjs_.Add(obj.GetComponent<OnikujiResultPrizeObj>());
+				GameObject cell = GameObject.Instantiate(prizePrefab) as GameObject;
+				cell.transform.parent = prizeRootObject_.transform;
+				cell.transform.localPosition = new Vector3(j * horizontalSize_, -i * verticalSize_, -1);
+				prizeObjs_.Add(cell.GetComponent<OnikujiResultPrizeObj>());
 				// This break leaves only the column loop, and the row loop keeps adding cells.
 				// Count stops equalling the list size after that, so only layouts with one column
 				// hold to the prize count.
