@@ -67,19 +67,19 @@ public class RewardMenu : MonoBehaviour {
   /// </summary>
   public static GameObject create(string message, Hashtable hash, Hashtable toInboxHash, Callback callback) {
     GameObject prefab = SceneResources.load<GameObject>("RewardMenu");
-    GameObject go = (GameObject)Instantiate(prefab);
+    GameObject menuObject = (GameObject)Instantiate(prefab);
     // Either null return means setup never ran, so the window stays hidden and its button is never
     // wired.
-    if (null == go) {
+    if (null == menuObject) {
       return null;
     }
-    RewardMenu menu = go.GetComponent<RewardMenu>();
+    RewardMenu menu = menuObject.GetComponent<RewardMenu>();
     if (null == menu) {
       return null;
     }
     menu.setup(hash, toInboxHash, message, callback);
 
-    return go;
+    return menuObject;
   }
 
   /// <summary>
@@ -87,17 +87,17 @@ public class RewardMenu : MonoBehaviour {
   /// </summary>
   public static GameObject create4Mission(string message, string missionCode, Callback callback) {
     GameObject prefab = SceneResources.load<GameObject>("RewardMenu");
-    GameObject go = (GameObject)Instantiate(prefab);
-    if (null == go) {
+    GameObject menuObject = (GameObject)Instantiate(prefab);
+    if (null == menuObject) {
       return null;
     }
-    RewardMenu menu = go.GetComponent<RewardMenu>();
+    RewardMenu menu = menuObject.GetComponent<RewardMenu>();
     if (null == menu) {
       return null;
     }
     menu.setup(missionCode, message, callback);
 
-    return go;
+    return menuObject;
   }
 
   /// <summary>
@@ -333,14 +333,14 @@ public class RewardMenu : MonoBehaviour {
   /// </summary>
   private bool setTextName(string message) {
     bool    ret = false;
-    GameObject  go;
-    go = transform.FindChild("BaseMenu/Name/mess").gameObject;
-    if (null == go) {
+    GameObject  titleObject;
+    titleObject = transform.FindChild("BaseMenu/Name/mess").gameObject;
+    if (null == titleObject) {
       return ret;
     }
-    SpriteText    text = go.GetComponent<SpriteText>();
-    if (null != text) {
-      text.Text = message;
+    SpriteText    titleText = titleObject.GetComponent<SpriteText>();
+    if (null != titleText) {
+      titleText.Text = message;
       ret = true;
     }
     return ret;
@@ -398,20 +398,20 @@ public class RewardMenu : MonoBehaviour {
   /// <summary>
   /// 表示.
   /// </summary>
-  private bool setTextMessage(int index, string itemName, int num) {
+  private bool setTextMessage(int index, string itemName, int count) {
     bool    ret = false;
-    string  name = "BaseMenu/" + (index + 1).ToString("D2");
-    Transform parent = transform.FindChild(name);
+    string  platePath = "BaseMenu/" + (index + 1).ToString("D2");
+    Transform parent = transform.FindChild(platePath);
     if (null == parent) {
       return ret;
     }
-    SpriteText text = parent.FindChild("item").GetComponent<SpriteText>();
-    if (null != text) {
-      text.Text = itemName;
+    SpriteText label = parent.FindChild("item").GetComponent<SpriteText>();
+    if (null != label) {
+      label.Text = itemName;
     }
-    text = parent.FindChild("count").GetComponent<SpriteText>();
-    if (null != text) {
-      text.Text = num.ToString();
+    label = parent.FindChild("count").GetComponent<SpriteText>();
+    if (null != label) {
+      label.Text = count.ToString();
     }
     ret = true;
     return ret;
