@@ -47,9 +47,9 @@ public class ShopItemSetSupportDetailWIndow : WindowBase {
 	//////////////////////////////////////////////////////////////
 	private void SetupSp()
 	{
-		GameObject go = GlobalButton.CreateBackButton(this.gameObject.transform, this, "onClose");
+		GameObject backButton = GlobalButton.CreateBackButton(this.gameObject.transform, this, "onClose");
 		
-		UIButton button = GlobalButton.GetButton(go);
+		UIButton button = GlobalButton.GetButton(backButton);
 		Configs config = ServiceLocator<Configs>.Instance;
 		// The back button is 25 units lower on the Low layout.
 		if (config.Layout == Configs.LayoutType.Low) {
