@@ -324,18 +324,18 @@ public class BoosterPackScene : MonoBehaviour
 
 	}
 	//ボタン操作設定 
-	public void EnableButtonAll( bool flag)
+	public void EnableButtonAll( bool enable)
 	{
 		// worker_.on_ doubles as the lock: disabling buttons sets it, which makes every handler
 		// above return early.
-		worker_.on_ = !flag;
-		backButton_.controlIsEnabled = flag;
-		deckButton_.controlIsEnabled = flag;
-		creditButton_.controlIsEnabled = flag;
-		noticeButton_.controlIsEnabled = flag;
+		worker_.on_ = !enable;
+		backButton_.controlIsEnabled = enable;
+		deckButton_.controlIsEnabled = enable;
+		creditButton_.controlIsEnabled = enable;
+		noticeButton_.controlIsEnabled = enable;
 
 		//親子スクリプトで呼ばれてるので関数内で設定可能
-		character_.EnableButtonAll(flag);
+		character_.EnableButtonAll(enable);
 	}
 	// Utility音楽のロード、再生 
 	private void startBgm()

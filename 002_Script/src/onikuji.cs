@@ -154,8 +154,8 @@ public class onikuji : MonoBehaviour {
 			notesBase_.transform.localPosition = new Vector3(-164f, NotesYMid_g, -6.0f);
 		}
 
-		SpriteText text = notesBase_.transform.FindChild("notesText").GetComponent<SpriteText>();
-		text.Text = Singleton<MessageTableAccessor>.Instance.getMessage("SP_MSG_ONI_NOTES");
+		SpriteText notesText = notesBase_.transform.FindChild("notesText").GetComponent<SpriteText>();
+		notesText.Text = Singleton<MessageTableAccessor>.Instance.getMessage("SP_MSG_ONI_NOTES");
 		notesBase_.SetActiveRecursively(false);
 
 		AdjustEffCountNum(effOnikuji_Count_Num_);
@@ -177,12 +177,12 @@ public class onikuji : MonoBehaviour {
 	//
 	// 魂情報の読み込み完了
 	//
-	private void callbackLoadSoul(bool flg) {
+	private void callbackLoadSoul(bool loaded) {
 		Debug.Log("@ onikuji::callbackLoadSoul");
 		//
-		GameObject go = (GameObject)Instantiate(prefabMenu01_);
-		go.transform.parent = transform;
-		master_ = go.GetComponent<onikujiMaster>();
+		GameObject masterObject = (GameObject)Instantiate(prefabMenu01_);
+		masterObject.transform.parent = transform;
+		master_ = masterObject.GetComponent<onikujiMaster>();
 
 		master_.init(this, work);
 
@@ -436,29 +436,29 @@ public class onikuji : MonoBehaviour {
 		backSceneButton_g.methodToInvoke = callback;
 	}
 	
-	void enableSceneButtonAll(bool flg) {
-		backSceneButton_g.gameObject.active = flg;
-		deckButton_g.gameObject.active = flg;
-		menuItemListButton_g.gameObject.active     = flg;
+	void enableSceneButtonAll(bool visible) {
+		backSceneButton_g.gameObject.active = visible;
+		deckButton_g.gameObject.active = visible;
+		menuItemListButton_g.gameObject.active     = visible;
 
-		menuLot1Button_g.gameObject.SetActiveRecursively(flg);
-		menuLot5Button_g.gameObject.SetActiveRecursively(flg);
-		menuLot100Button_g.gameObject.SetActiveRecursively(flg);
+		menuLot1Button_g.gameObject.SetActiveRecursively(visible);
+		menuLot5Button_g.gameObject.SetActiveRecursively(visible);
+		menuLot100Button_g.gameObject.SetActiveRecursively(visible);
 
 	}
 
-	public void EnableButtonAll(bool flag) {
-		on_ = !flag;
-		backSceneButton_g.controlIsEnabled      = flag;
-		deckButton_g.controlIsEnabled           = flag;
-		menuItemListButton_g.controlIsEnabled     = flag;
-		menuLot1Button_g.controlIsEnabled        = flag;
-		menuLot5Button_g.controlIsEnabled        = flag;
+	public void EnableButtonAll(bool enable) {
+		on_ = !enable;
+		backSceneButton_g.controlIsEnabled      = enable;
+		deckButton_g.controlIsEnabled           = enable;
+		menuItemListButton_g.controlIsEnabled     = enable;
+		menuLot1Button_g.controlIsEnabled        = enable;
+		menuLot5Button_g.controlIsEnabled        = enable;
 	}
 
-	void enableSceneButton(UIButton button, bool flg) {
-		button.gameObject.active = flg;
-		button.gameObject.SetActiveRecursively(flg);
+	void enableSceneButton(UIButton button, bool visible) {
+		button.gameObject.active = visible;
+		button.gameObject.SetActiveRecursively(visible);
 	}
 
 	private bool onBackButton_ = false;

@@ -158,14 +158,14 @@ public class onikujiMaster : MonoBehaviour {
         onikuji_.onMenuSelect( type );
     }
     //ガチャ詳細に入ったので、一時的にテキストを非表示にする
-    public void setMenuText( bool flag ) {
+    public void setMenuText( bool visible ) {
         for( int i = 0; i < menus_.Length; ++i ) {
-            menus_[i].soulLimitText_.gameObject.SetActiveRecursively( flag );
+            menus_[i].soulLimitText_.gameObject.SetActiveRecursively( visible );
         }
-        soul_limit_message_g.gameObject.SetActiveRecursively( flag );
-        onikuji_.soulLimitMessage_.gameObject.SetActiveRecursively( flag );
+        soul_limit_message_g.gameObject.SetActiveRecursively( visible );
+        onikuji_.soulLimitMessage_.gameObject.SetActiveRecursively( visible );
         // The notes are always in the opposite state to the menu texts.
-        onikuji_.notesBase_.SetActiveRecursively( !flag );
+        onikuji_.notesBase_.SetActiveRecursively( !visible );
     }
 
     string select_ = "";
