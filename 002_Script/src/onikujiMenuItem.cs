@@ -26,9 +26,9 @@ public class onikujiMenuItem : MonoBehaviour {
 
         //値設定
         if( this.fixedString_g != null ) {
-            int value = worker.getSoul( onikujiType_ );
-            Debug.Log( "@@@@ " + value.ToString() );
-            fixedString_g.changeStr( value.ToString() );
+            int soulCount = worker.getSoul( onikujiType_ );
+            Debug.Log( "@@@@ " + soulCount.ToString() );
+            fixedString_g.changeStr( soulCount.ToString() );
         }
     }
 
@@ -74,8 +74,8 @@ public class onikujiMenuItem : MonoBehaviour {
 
     public void update() {
         if( this.fixedString_g != null ) {
-            int value = worker_.getSoul( onikujiType_ );
-            fixedString_g.changeStr( value.ToString() );
+            int soulCount = worker_.getSoul( onikujiType_ );
+            fixedString_g.changeStr( soulCount.ToString() );
         }
     }
 }

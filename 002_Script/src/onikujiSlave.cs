@@ -57,7 +57,7 @@ public class onikujiSlave : MonoBehaviour {
     }
 
     public void update() {
-        int value = worker_.getSoul( type_ );
-        fixedString_g.changeStr( value.ToString() );
+        int soulCount = worker_.getSoul( type_ );
+        fixedString_g.changeStr( soulCount.ToString() );
     }
 }
