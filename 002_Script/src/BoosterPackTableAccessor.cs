@@ -75,11 +75,11 @@ public class BoosterPackTableAccessor : TableAccessorCore
 	/// </summary>
 	public string getPackSheet(string key)
 	{
-		Hashtable h = get(key);
-		if (h == null) {
+		Hashtable row = get(key);
+		if (row == null) {
 			return string.Empty;
 		}
-		return (string)h["packSheet"];
+		return (string)row["packSheet"];
 	}
 
 	/// <summary>
@@ -87,11 +87,11 @@ public class BoosterPackTableAccessor : TableAccessorCore
 	/// </summary>
 	public string getCategory(string key)
 	{
-		Hashtable h = get(key);
-		if (h == null) {
+		Hashtable row = get(key);
+		if (row == null) {
 			return string.Empty;
 		}
-		return (string)h["category"];
+		return (string)row["category"];
 	}
 
 	/// <summary>
@@ -99,11 +99,11 @@ public class BoosterPackTableAccessor : TableAccessorCore
 	/// </summary>
 	public string getStartPeriod(string key)
 	{
-		Hashtable h = get(key);
-		if (h == null) {
+		Hashtable row = get(key);
+		if (row == null) {
 			return string.Empty;
 		}
-		return (string)h["startPeriod"];
+		return (string)row["startPeriod"];
 	}
 
 	/// <summary>
@@ -112,11 +112,11 @@ public class BoosterPackTableAccessor : TableAccessorCore
 	public string getEndPeriod(string key)
 	{
 		// Unlike the start period, a missing key here gives null rather than an empty string.
-		Hashtable h = get(key);
-		if (h == null) {
+		Hashtable row = get(key);
+		if (row == null) {
 			return null;
 		}
-		return (string)h["endPeriod"];
+		return (string)row["endPeriod"];
 	}
 
 
@@ -125,11 +125,11 @@ public class BoosterPackTableAccessor : TableAccessorCore
 	/// </summary>
 	public int getCredit(string key)
 	{
-		Hashtable h = get(key);
-		if (h == null) {
+		Hashtable row = get(key);
+		if (row == null) {
 			return 0;
 		}
-		return (int)(double)h["credit"];
+		return (int)(double)row["credit"];
 	}
 
 	/// <summary>
@@ -137,11 +137,11 @@ public class BoosterPackTableAccessor : TableAccessorCore
 	/// </summary>
 	public int getCredit(string key, string priceRankKey)
 	{
-		Hashtable h = get(key);
-		if (h == null) {
+		Hashtable row = get(key);
+		if (row == null) {
 			return 0;
 		}
-		return (int)(double)h[ "creditSingle" + priceRankKey];
+		return (int)(double)row[ "creditSingle" + priceRankKey];
 	}
 
 	/// <summary>
@@ -149,11 +149,11 @@ public class BoosterPackTableAccessor : TableAccessorCore
 	/// </summary>
 	public ArrayList getContentTypes(string key)
 	{
-		Hashtable h = get(key);
-		if (h == null) {
+		Hashtable row = get(key);
+		if (row == null) {
 			return null;
 		}
-		return (ArrayList)h["contentTypes"];
+		return (ArrayList)row["contentTypes"];
 	}
 
 	/// <summary>
@@ -161,11 +161,11 @@ public class BoosterPackTableAccessor : TableAccessorCore
 	/// </summary>
 	public ArrayList getContentAmount(string key)
 	{
-		Hashtable h = get(key);
-		if (h == null) {
+		Hashtable row = get(key);
+		if (row == null) {
 			return null;
 		}
-		return (ArrayList)h["contentAmount"];
+		return (ArrayList)row["contentAmount"];
 	}
 
 	/// <summary>
@@ -173,11 +173,11 @@ public class BoosterPackTableAccessor : TableAccessorCore
 	/// </summary>
 	public ArrayList getGiftContentAmount(string key)
 	{
-		Hashtable h = get(key);
-		if (h == null) {
+		Hashtable row = get(key);
+		if (row == null) {
 			return null;
 		}
-		return (ArrayList)h["giftContentAmount"];
+		return (ArrayList)row["giftContentAmount"];
 	}
 
 
@@ -186,11 +186,11 @@ public class BoosterPackTableAccessor : TableAccessorCore
 	/// </summary>
 	public int getGiftQuantity(string key)
 	{
-		Hashtable h = get(key);
-		if (h == null) {
+		Hashtable row = get(key);
+		if (row == null) {
 			return 0;
 		}
-		return (int)(double)h["giftQuantity"];
+		return (int)(double)row["giftQuantity"];
 	}
 
 	/// <summary>
@@ -198,11 +198,11 @@ public class BoosterPackTableAccessor : TableAccessorCore
 	/// </summary>
 	public string getGiftExtraPack(string key)
 	{
-		Hashtable h = get(key);
-		if (h == null) {
+		Hashtable row = get(key);
+		if (row == null) {
 			return string.Empty;
 		}
-		return (string)h["giftExtraPack"];
+		return (string)row["giftExtraPack"];
 	}
 
 	/// <summary>
@@ -210,11 +210,11 @@ public class BoosterPackTableAccessor : TableAccessorCore
 	/// </summary>
 	public int getGiftCredit(string key)
 	{
-		Hashtable h = get(key);
-		if (h == null) {
+		Hashtable row = get(key);
+		if (row == null) {
 			return 0;
 		}
-		return (int)(double)h["giftCredit"];
+		return (int)(double)row["giftCredit"];
 	}
 
 	/// <summary>
@@ -222,11 +222,11 @@ public class BoosterPackTableAccessor : TableAccessorCore
 	/// </summary>
 	public int getGiftCredit(string key, string priceRankKey)
 	{
-		Hashtable h = get(key);
-		if (h == null) {
+		Hashtable row = get(key);
+		if (row == null) {
 			return 0;
 		}
-		return (int)(double)h[ "creditGift" + priceRankKey];
+		return (int)(double)row[ "creditGift" + priceRankKey];
 	}
 
 	/// <summary>
@@ -234,11 +234,11 @@ public class BoosterPackTableAccessor : TableAccessorCore
 	/// </summary>
 	public bool isDisCount(string key)
 	{
-		Hashtable h = get(key);
-		if (h == null) {
+		Hashtable row = get(key);
+		if (row == null) {
 			return false;
 		}
-		return (bool)h["isDiscount"];
+		return (bool)row["isDiscount"];
 	}
 
 	/// <summary>
@@ -246,11 +246,11 @@ public class BoosterPackTableAccessor : TableAccessorCore
 	/// </summary>
 	public bool isNew(string key)
 	{
-		Hashtable h = get(key);
-		if (h == null) {
+		Hashtable row = get(key);
+		if (row == null) {
 			return false;
 		}
-		return (bool)h["isNew"];
+		return (bool)row["isNew"];
 	}
 
 	/// <summary>
@@ -258,11 +258,11 @@ public class BoosterPackTableAccessor : TableAccessorCore
 	/// </summary>
 	public bool isRenewal(string key)
 	{
-		Hashtable h = get(key);
-		if (h == null) {
+		Hashtable row = get(key);
+		if (row == null) {
 			return false;
 		}
-		return (bool)h["isRenewal"];
+		return (bool)row["isRenewal"];
 	}
 
 
@@ -271,11 +271,11 @@ public class BoosterPackTableAccessor : TableAccessorCore
 	/// </summary>
 	public string getPackName(string key)
 	{
-		Hashtable h = get(key);
-		if (h == null) {
+		Hashtable row = get(key);
+		if (row == null) {
 			return string.Empty;
 		}
-		return Singleton<MessageTableAccessor>.Instance.getMessage((string)h["packName"]);
+		return Singleton<MessageTableAccessor>.Instance.getMessage((string)row["packName"]);
 	}
 
 	/// <summary>
@@ -283,11 +283,11 @@ public class BoosterPackTableAccessor : TableAccessorCore
 	/// </summary>
 	public string getPackDesc(string key)
 	{
-		Hashtable h = get(key);
-		if (h == null) {
+		Hashtable row = get(key);
+		if (row == null) {
 			return string.Empty;
 		}
-		return Singleton<MessageTableAccessor>.Instance.getMessage((string)h["packDesc"]);
+		return Singleton<MessageTableAccessor>.Instance.getMessage((string)row["packDesc"]);
 	}
 
 
@@ -296,11 +296,11 @@ public class BoosterPackTableAccessor : TableAccessorCore
 	/// </summary>
 	public string getAssetName(string key)
 	{
-		Hashtable h = get(key);
-		if (h == null) {
+		Hashtable row = get(key);
+		if (row == null) {
 			return string.Empty;
 		}
-		return (string)h["assetName"];
+		return (string)row["assetName"];
 	}
 
 
@@ -309,11 +309,11 @@ public class BoosterPackTableAccessor : TableAccessorCore
 	/// </summary>
 	public string getFileName(string key)
 	{
-		Hashtable h = get(key);
-		if (h == null) {
+		Hashtable row = get(key);
+		if (row == null) {
 			return string.Empty;
 		}
-		return (string)h["fileName"];
+		return (string)row["fileName"];
 	}
 
 	/// <summary>
@@ -322,8 +322,8 @@ public class BoosterPackTableAccessor : TableAccessorCore
 	public bool isLimitTime(string key)
 	{
 		// The result is false whether or not the key exists; no field is read.
-		Hashtable h = get(key);
-		if (h == null) {
+		Hashtable row = get(key);
+		if (row == null) {
 			return false;
 		}
 		return false;
@@ -334,11 +334,11 @@ public class BoosterPackTableAccessor : TableAccessorCore
 	/// </summary>
 	public int getSortNo(string key)
 	{
-		Hashtable h = get(key);
-		if (h == null) {
+		Hashtable row = get(key);
+		if (row == null) {
 			return 0;
 		}
-		return (int)(double)h["sortNo"];
+		return (int)(double)row["sortNo"];
 	}
 
 	/// <summary>
@@ -346,11 +346,11 @@ public class BoosterPackTableAccessor : TableAccessorCore
 	/// </summary>
 	public int getGiftCountLimit(string key)
 	{
-		Hashtable h = get(key);
-		if (h == null) {
+		Hashtable row = get(key);
+		if (row == null) {
 			return 0;
 		}
-		return (int)(double)h["giftExtraCountLimit"];
+		return (int)(double)row["giftExtraCountLimit"];
 	}
 
 	/// <summary>
@@ -358,10 +358,10 @@ public class BoosterPackTableAccessor : TableAccessorCore
 	/// </summary>
 	public string getURL(string key)
 	{
-		Hashtable h = get(key);
-		if (h == null) {
+		Hashtable row = get(key);
+		if (row == null) {
 			return string.Empty;
 		}
-		return (string)h["url"];
+		return (string)row["url"];
 	}
 }

@@ -25,15 +25,15 @@ public class BoosterPack_InfoTableAccessor : TableAccessorCore
 	public string getImageChara(int slot)
 	{
 		// 情報を取得
-		var val = get(key_g);
+		var row = get(key_g);
 		// A missing entry or missing slot key yields an empty string, never null.
-		if(val == null)
+		if(row == null)
 			return string.Empty;
 		
 		// スロットの情報にが含まれているか
-		if(val.ContainsKey( "slot_img"+slot.ToString() ))
+		if(row.ContainsKey( "slot_img"+slot.ToString() ))
 		{
-			return (string)val["slot_img"+slot.ToString()];
+			return (string)row["slot_img"+slot.ToString()];
 		}
 		return string.Empty;
 	}
@@ -42,17 +42,17 @@ public class BoosterPack_InfoTableAccessor : TableAccessorCore
 	public int getImageGrade(int slot)
 	{
 		// 情報を取得
-		var val = get(key_g);
-		if(val == null)
+		var row = get(key_g);
+		if(row == null)
 			return -1;
 		
 		// スロットの情報にが含まれているか
-		if(val.ContainsKey( "slot_grade"+slot.ToString() ))
+		if(row.ContainsKey( "slot_grade"+slot.ToString() ))
 		{
 			int grade = -1;
 			// An unparsable value also gives -1 here, since the out value is set to 0 on failure
 			// and then... is returned as 0.
-			int.TryParse(val["slot_grade"+slot.ToString()].ToString(),out grade);
+			int.TryParse(row["slot_grade"+slot.ToString()].ToString(),out grade);
 			return grade;
 		}
 		return -1;
@@ -62,16 +62,16 @@ public class BoosterPack_InfoTableAccessor : TableAccessorCore
 	public System.Collections.ArrayList getPosition(int slot)
 	{
 		// 情報を取得
-		var val = get(key_g);
+		var row = get(key_g);
 		// null means no position; callers must check it before reading coordinates.
-		if(val == null)
+		if(row == null)
 			return null;
 		
 		// スロットの情報にが含まれているか
-		if(val.ContainsKey("slot_pos"+slot.ToString()))
+		if(row.ContainsKey("slot_pos"+slot.ToString()))
 		{
 			// The cast throws if the slot value is not an array.
-			return (System.Collections.ArrayList)val["slot_pos"+slot.ToString()];
+			return (System.Collections.ArrayList)row["slot_pos"+slot.ToString()];
 		}
 		return null;
 	}
@@ -79,15 +79,15 @@ public class BoosterPack_InfoTableAccessor : TableAccessorCore
 	public System.Collections.ArrayList getRotation(int slot)
 	{
 		// 情報を取得
-		var val = get(key_g);
+		var row = get(key_g);
 		// null means no rotation, same as getPosition.
-		if(val == null)
+		if(row == null)
 			return null;
 		
 		// スロットの情報にが含まれているか
-		if(val.ContainsKey("slot_rot"+slot.ToString()))
+		if(row.ContainsKey("slot_rot"+slot.ToString()))
 		{
-			return (System.Collections.ArrayList)val["slot_rot"+slot.ToString()];
+			return (System.Collections.ArrayList)row["slot_rot"+slot.ToString()];
 		}
 		return null;
 	}

@@ -303,9 +303,9 @@ public class ItemsTableAccessor {
 	/// <param name="key">アイテムＩＤ</param>
 	/// <returns>カテゴリ</returns>
 	public string getCategory(string key) {
-		TableAccessor ta = get(key);
-		if ( ta == null ) return string.Empty;
-		return ta.getCategory(key);
+		TableAccessor table = get(key);
+		if ( table == null ) return string.Empty;
+		return table.getCategory(key);
 	}
 
 	/// <summary>
@@ -314,9 +314,9 @@ public class ItemsTableAccessor {
 	/// <param name="key">アイテムＩＤ</param>
 	/// <returns></returns>
 	public bool isCirculate(string key) {
-		TableAccessor ta = get(key);
-		if ( ta == null ) return false;
-		return ta.isCirculate(key);
+		TableAccessor table = get(key);
+		if ( table == null ) return false;
+		return table.isCirculate(key);
 	}
 
 	/// <summary>
@@ -325,9 +325,9 @@ public class ItemsTableAccessor {
 	/// <param name="key">アイテムＩＤ</param>
 	/// <returns></returns>
 	public bool isGift(string key) {
-		TableAccessor ta = get(key);
-		if ( ta == null ) return false;
-		return ta.isGift(key);
+		TableAccessor table = get(key);
+		if ( table == null ) return false;
+		return table.isGift(key);
 	}
 	
 	/// <summary>
@@ -336,9 +336,9 @@ public class ItemsTableAccessor {
 	/// <param name="key">アイテムＩＤ</param>
 	/// <returns></returns>
 	public bool isAuction(string key) {
-		TableAccessor ta = get(key);
-		if ( ta == null ) return false;
-		return ta.isAuction(key);
+		TableAccessor table = get(key);
+		if ( table == null ) return false;
+		return table.isAuction(key);
 	}	
 	
 	/// <summary>
@@ -350,9 +350,9 @@ public class ItemsTableAccessor {
 		string key,
 		string id
 	){
-		TableAccessor ta = get(key);
-		if ( ta == null ) return string.Empty;
-		return ta.getMessage(key, id);
+		TableAccessor table = get(key);
+		if ( table == null ) return string.Empty;
+		return table.getMessage(key, id);
 	}
 
 	/// <summary>
@@ -384,9 +384,9 @@ public class ItemsTableAccessor {
 	/// </summary>
 	/// <param name="key">アイテムＩＤ</param>
 	public string getIconName(string key) {
-		TableAccessor ta = get(key);
-		if ( ta == null ) return string.Empty;
-		return ta.getIconName(key);
+		TableAccessor table = get(key);
+		if ( table == null ) return string.Empty;
+		return table.getIconName(key);
 	}
 
 	/// <summary>
@@ -394,9 +394,9 @@ public class ItemsTableAccessor {
 	/// </summary>
 	/// <param name="key">アイテムＩＤ</param>
 	public string getParameterId(string key) {
-		TableAccessor ta = get(key);
-		if ( ta == null ) return string.Empty;
-		return ta.getParameterId(key);
+		TableAccessor table = get(key);
+		if ( table == null ) return string.Empty;
+		return table.getParameterId(key);
 	}
 
 	/// <summary>
@@ -404,9 +404,9 @@ public class ItemsTableAccessor {
 	/// </summary>
 	/// <param name="key">アイテムＩＤ</param>
 	public int getValue(string key) {
-		TableAccessor ta = get(key);
-		if ( ta == null ) return 0;
-		return ta.getValue(key);
+		TableAccessor table = get(key);
+		if ( table == null ) return 0;
+		return table.getValue(key);
 	}
 
 	/// <summary>
@@ -414,9 +414,9 @@ public class ItemsTableAccessor {
 	/// </summary>
 	/// <param name="key">アイテムＩＤ</param>
 	public int getPrice(string key) {
-		TableAccessor ta = get(key);
-		if ( ta == null ) return 0;
-		return ta.getPrice(key);
+		TableAccessor table = get(key);
+		if ( table == null ) return 0;
+		return table.getPrice(key);
 	}
 
 	/// <summary>
@@ -424,9 +424,9 @@ public class ItemsTableAccessor {
 	/// </summary>
 	/// <param name="key">アイテムＩＤ</param>
 	public bool getEnable(string key) {
-		TableAccessor ta = get(key);
-		if ( ta == null ) return false;
-		return ta.getEnable(key);
+		TableAccessor table = get(key);
+		if ( table == null ) return false;
+		return table.getEnable(key);
 	}
 
 	/// <summary>
@@ -511,9 +511,9 @@ public class ItemsTableAccessor {
 	/// <param name="suffix">アイコンファイル名接尾辞</param>
 	/// <returns></returns>
 	public string getWebIconPath(string key, string suffix) {
-		TableAccessor ta = get(key);
-		if ( ta == null ) return string.Empty;
-		return ta.getWebIconPath(key, suffix);
+		TableAccessor table = get(key);
+		if ( table == null ) return string.Empty;
+		return table.getWebIconPath(key, suffix);
 	}
 
 	/// <summary>
@@ -522,9 +522,9 @@ public class ItemsTableAccessor {
 	/// <param name="key">アイテムＩＤ</param>
 	/// <returns></returns>
 	public string getWebImagePath(string key){
-		TableAccessor ta = get(key);
-		if ( ta == null ) return string.Empty;
-		return ta.getWebImagePath(key);
+		TableAccessor table = get(key);
+		if ( table == null ) return string.Empty;
+		return table.getWebImagePath(key);
 	}
 	
 	// >>> 2012/08/08 迷宮レイド.
@@ -535,10 +535,10 @@ public class ItemsTableAccessor {
 	/// <param name='key'>アイテムID.</param>
 	public int getDamageValue( string key ){
 		// 取得出来なければ無ダメージ値.
-		TableAccessor ta = get(key);
+		TableAccessor table = get(key);
 		// A prefix with no table gives 0, the same result as a non-cannon item.
-		if ( ta == null ) return 0;
-		return ta.getDamageValue(key);
+		if ( table == null ) return 0;
+		return table.getDamageValue(key);
 	}
 	//2012/08/08 <<<
 }
