@@ -124,8 +124,8 @@ public class ShopSaleSetSupportWindow : WindowBase
 	// UIButtonの一つをCloseボタンとして配置
 	private void SetupSp()
 	{
-		GameObject sp = GlobalButton.CreateBackButton(this.transform, this, "onClose");
-		UIButton button = GlobalButton.GetButton(sp);
+		GameObject backButton = GlobalButton.CreateBackButton(this.transform, this, "onClose");
+		UIButton button = GlobalButton.GetButton(backButton);
 
 		if(ServiceLocator<Configs>.Instance.Layout == Configs.LayoutType.Low)
 		{	

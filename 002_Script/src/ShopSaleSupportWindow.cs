@@ -106,8 +106,8 @@ public class ShopSaleSupportWindow : WindowBase
 	// UIButtonの一つをCloseボタンとして配置
 	private void SetupSp()
 	{
-		GameObject sp = GlobalButton.CreateBackButton(this.transform, this, "onClose");
-		UIButton button = GlobalButton.GetButton(sp);
+		GameObject backButton = GlobalButton.CreateBackButton(this.transform, this, "onClose");
+		UIButton button = GlobalButton.GetButton(backButton);
 		if(ServiceLocator<Configs>.Instance.Layout == Configs.LayoutType.Low)
 		{	
 			// 左下
