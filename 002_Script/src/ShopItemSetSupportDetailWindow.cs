@@ -62,12 +62,12 @@ public class ShopItemSetSupportDetailWIndow : WindowBase {
 
 	private void disp()
 	{
-		ItemsTableAccessor it = Singleton<ItemsTableAccessor>.Instance;
+		ItemsTableAccessor itemsTable = Singleton<ItemsTableAccessor>.Instance;
 		// One frame per item. More items than frames throws an index error.
 		for (int i = itemObj_.ItemIds.Count, j = 0; j < i; j++) {
 			frame_g[j].SetActiveRecursively(true);
-			name_g[j].Text = it.getName(itemObj_.ItemIds[j].ToString());
-			desc_g[j].Text = it.getDesc(itemObj_.ItemIds[j].ToString());
+			name_g[j].Text = itemsTable.getName(itemObj_.ItemIds[j].ToString());
+			desc_g[j].Text = itemsTable.getDesc(itemObj_.ItemIds[j].ToString());
 			loadIcon(j, itemObj_.ItemIds[j].ToString());
 		}
 

@@ -365,8 +365,8 @@ public class ShopUpdate
 				// Only reached when min <= price < max, so a larger entry always exists and the
 				// item is always inserted.
 				for (int j = 0; j < sort_list.Count; j++) {
-					ShopItemObject it = sort_list[j];
-					if (it.Price > item.Price) {
+					ShopItemObject sortedItem = sort_list[j];
+					if (sortedItem.Price > item.Price) {
 						sort_list.Insert(j, item);
 						break;
 					}
@@ -404,8 +404,8 @@ public class ShopUpdate
 				max = item.Size;
 			} else {
 				for (int j = 0; j < sort_list.Count; j++) {
-					ShopItemObject it = sort_list[j];
-					if (it.Size > item.Size) {
+					ShopItemObject sortedItem = sort_list[j];
+					if (sortedItem.Size > item.Size) {
 						sort_list.Insert(j, item);
 						break;
 					}
