@@ -1183,17 +1183,17 @@ public class BoosterPack_Work : MonoBehaviour
 	/// <summary>
 	/// キャラクター数位置調整
 	/// </summary>
-	private void AdjustEffCountNum(GameObject go)
+	private void AdjustEffCountNum(GameObject countObject)
 	{
 		// 1.7777778 is a 16:9 aspect; narrower screens give a positive value and shift the badge
 		// left. At 4:3 the shift is about 0.444 × 230 ≈ 102.
 		float scale_ = 1.7777778f - (float)Screen.width / (float)Screen.height;
 		if( 0 < scale_)
 		{
-			Vector3		position		= go.transform.localPosition;
+			Vector3		position		= countObject.transform.localPosition;
 			position.x				-= scale_ * 230;
 			position.y				= -20;
-			go.transform.localPosition	= position;
+			countObject.transform.localPosition	= position;
 		}
 	}
 }

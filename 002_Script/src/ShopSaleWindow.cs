@@ -80,10 +80,10 @@ public class ShopSaleWindow : WindowBase
 		{
 			// 建設場所設定　※今回はなし
 			buyToBuildButton_g.gameObject.SetActiveRecursively(false);
-			Vector3 vec = buyButton_g.transform.localPosition;
+			Vector3 buyButtonPos = buyButton_g.transform.localPosition;
 			// With the build button hidden, the buy button is centred.
-			vec.x = 0;
-			buyButton_g.transform.localPosition = vec;
+			buyButtonPos.x = 0;
+			buyButton_g.transform.localPosition = buyButtonPos;
 			buildingCategory_ = BuildingCategory.none;
 			break;
 		}

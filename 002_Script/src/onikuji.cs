@@ -229,11 +229,11 @@ public class onikuji : MonoBehaviour {
 		// menuHash_ is filled in callbackLoadSoul, so no menu can be created before the soul data
 		// has loaded; an unlisted type throws.
 		activeMenu_ = ((GameObject)Instantiate(menuHash_[type])).GetComponent<onikujiSlave>();
-		Vector3 p = activeMenu_.transform.localPosition;
+		Vector3 menuPos = activeMenu_.transform.localPosition;
 		// Shifts the new menu slightly so it is not placed exactly on top of built-in objects of
 		// the work frame.
-		p.x += 0.1f; // ワークフレームのビルドインオブジェクトとの差別化
-		activeMenu_.transform.localPosition = p;
+		menuPos.x += 0.1f; // ワークフレームのビルドインオブジェクトとの差別化
+		activeMenu_.transform.localPosition = menuPos;
 		activeMenu_.init(type, work);
 	}
 
@@ -350,12 +350,12 @@ public class onikuji : MonoBehaviour {
 		lot100Price_g.Text =string.Empty;
 		if (onikujiWork.Mode_ == onikujiWork.OnikujiMode.sel) {
 
-			MessageTableAccessor a = Singleton<MessageTableAccessor>.Instance;
+			MessageTableAccessor messageTable = Singleton<MessageTableAccessor>.Instance;
 
 			// 1連抽選
 			lot1_g.color = lot1Price_g.color = (work.isLot(onikujiWork.Type_, 1)) ? work.enableLot_g : work.disableLot_g;
 			menuLot1Button_g.controlIsEnabled        = (work.isLot(onikujiWork.Type_, 1))     ? true : false;
-			lot1_g.Text = a.getMessage("ONIKUJI_MSG_LOT_1");
+			lot1_g.Text = messageTable.getMessage("ONIKUJI_MSG_LOT_1");
 			lot1Price_g.Text = master_.getLotPriceText(1);
 
 			drawCnt_ = work.getMaxDraw(onikujiWork.Type_);
@@ -369,13 +369,13 @@ public class onikuji : MonoBehaviour {
 			menuLot5Button_g.controlIsEnabled      = (work.isLot(onikujiWork.Type_, drawCnt_))   ? true : false;
 			// The label key is built from the count, so a message "ONIKUJI_MSG_LOT_<n>" must exist
 			// for every n from 2 to 10.
-			lot5_g.Text = a.getMessage("ONIKUJI_MSG_LOT_" + drawCnt_.ToString());
+			lot5_g.Text = messageTable.getMessage("ONIKUJI_MSG_LOT_" + drawCnt_.ToString());
 			lot5Price_g.Text = master_.getLotPriceText(drawCnt_);
 
 			// The 100-draw button is only recoloured here; its enabled state is never set, so
 			// onLot100 rechecks both conditions itself.
 			lot100_g.color = lot100Price_g.color = (work.isLot(onikujiWork.Type_, lot100Count_)) && (enable100Lot_) ? work.enableLot_g : work.disableLot_g;
-			lot100_g.Text = a.getMessage("ONIKUJI_MSG_LOT_100");
+			lot100_g.Text = messageTable.getMessage("ONIKUJI_MSG_LOT_100");
 			lot100Price_g.Text = master_.getLotPriceText(lot100Count_);
 
 			// activeMenu_ must be set whenever the mode is sel; onMenuSelect creates it before
@@ -478,9 +478,9 @@ public class onikuji : MonoBehaviour {
 		activeMenu_.term();
 		// Undoes the x offset the slave menu applied to the soul limit label, so it must run
 		// before the menu is cleared and only once per menu.
-		Vector3 v = master_.soul_limit_normal_g.transform.localPosition;
-		v.x -= onikujiSlave.MenuOffsetX;
-		master_.soul_limit_normal_g.transform.localPosition = v;
+		Vector3 labelPos = master_.soul_limit_normal_g.transform.localPosition;
+		labelPos.x -= onikujiSlave.MenuOffsetX;
+		master_.soul_limit_normal_g.transform.localPosition = labelPos;
 		clearActiveMenu();
 		master_.soul_limit_normal_g.gameObject.SetActiveRecursively(false);
 		master_.setMenuText(true);
@@ -857,14 +857,14 @@ public class onikuji : MonoBehaviour {
 	}
 
 	// 抽選数表示の解像度調整
-	public static void AdjustEffCountNum(GameObject go) {
+	public static void AdjustEffCountNum(GameObject countObject) {
 		// Positive only when the screen is narrower than 16:9; e.g. 4:3 gives 1.7778 - 1.3333 =
 		// 0.4444, shifting the counter left by about 102 units. Wider screens leave it in place.
 		float deff = 1.7777778f - (float)Screen.width/(float)Screen.height;
 		if (0 < deff) {
-			Vector3 v = go.transform.localPosition;
-			v.x -= deff * 230.0f;
-			go.transform.localPosition = v;
+			Vector3 pos = countObject.transform.localPosition;
+			pos.x -= deff * 230.0f;
+			countObject.transform.localPosition = pos;
 		}
 	}
 
