@@ -1187,11 +1187,11 @@ public class BoosterPack_Work : MonoBehaviour
 	{
 		// 1.7777778 is a 16:9 aspect; narrower screens give a positive value and shift the badge
 		// left. At 4:3 the shift is about 0.444 × 230 ≈ 102.
-		float scale_ = 1.7777778f - (float)Screen.width / (float)Screen.height;
-		if( 0 < scale_)
+		float aspectGap = 1.7777778f - (float)Screen.width / (float)Screen.height;
+		if( 0 < aspectGap)
 		{
 			Vector3		position		= countObject.transform.localPosition;
-			position.x				-= scale_ * 230;
+			position.x				-= aspectGap * 230;
 			position.y				= -20;
 			countObject.transform.localPosition	= position;
 		}

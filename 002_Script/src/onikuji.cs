@@ -860,10 +860,10 @@ public class onikuji : MonoBehaviour {
 	public static void AdjustEffCountNum(GameObject countObject) {
 		// Positive only when the screen is narrower than 16:9; e.g. 4:3 gives 1.7778 - 1.3333 =
 		// 0.4444, shifting the counter left by about 102 units. Wider screens leave it in place.
-		float deff = 1.7777778f - (float)Screen.width/(float)Screen.height;
-		if (0 < deff) {
+		float aspectGap = 1.7777778f - (float)Screen.width/(float)Screen.height;
+		if (0 < aspectGap) {
 			Vector3 pos = countObject.transform.localPosition;
-			pos.x -= deff * 230.0f;
+			pos.x -= aspectGap * 230.0f;
 			countObject.transform.localPosition = pos;
 		}
 	}
