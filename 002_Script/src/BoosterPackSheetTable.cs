@@ -172,8 +172,7 @@ public class BoosterPackSheetTable : TableAccessorCore
 		if( 0 == allRatio )
 			return 0.0f;
 		
-		float retProb = ( (float) val ) / allRatio;
-		return retProb;
+		return ( (float) val ) / allRatio;
 	}
 	
 	public string getKeyFromWeightOrder( int group , int order )
