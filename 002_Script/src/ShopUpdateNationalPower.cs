@@ -122,8 +122,8 @@ public class ShopUpdateNationalPower : ShopUpdate {
 
         // The classify id is used as an index into the filter table; c99 is 7, which must stay
         // within that table's seven entries or the lookup throws.
-        int n = (int)id;
-        filterType_ = filterTable_[n];
+        int filterIndex = (int)id;
+        filterType_ = filterTable_[filterIndex];
 
         // Filtering must come before sorting, because sorting works on the filtered result.
         filterItems();  // 設備種類にっよるフィルター
