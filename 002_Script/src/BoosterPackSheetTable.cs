@@ -109,8 +109,7 @@ public class BoosterPackSheetTable : TableAccessorCore
 		if( null == table )
 			return string.Empty;
 			
-		string retVal = (string)table[ "itemId"];
-		return retVal;
+		return (string)table[ "itemId"];
 	}
 	
 	public int getGroup( string key )
@@ -119,8 +118,7 @@ public class BoosterPackSheetTable : TableAccessorCore
 		if( null == table )
 			return 0;
 		
-		int retVal = int.Parse( table[ "group" ].ToString() );
-		return retVal;
+		return int.Parse( table[ "group" ].ToString() );
 	}
 	
 	public List<int> getGroupList()
@@ -142,8 +140,7 @@ public class BoosterPackSheetTable : TableAccessorCore
 		if( null == table )
 			return 0;
 		
-		int retVal = int.Parse( table[ "ratio" ].ToString() );
-		return retVal;
+		return int.Parse( table[ "ratio" ].ToString() );
 	}
 	
 	public int getAmount( string key )
@@ -152,8 +149,7 @@ public class BoosterPackSheetTable : TableAccessorCore
 		if( null == table )
 			return 0;
 		
-		int retVal = int.Parse( table[ "amount"].ToString() );
-		return retVal;
+		return int.Parse( table[ "amount"].ToString() );
 	}
 	
 	/// <summary>
