@@ -171,12 +171,11 @@ public class onikujiMaster : MonoBehaviour {
     string select_ = "";
     public string getLotPriceText( int num ) {
         string message_data = "ONIKUJI_MSG_SOUL_" + select_.ToUpper();
-        string name = ( ( onikujiWork.OnikujiLot )onikujiWork.Type_ ).ToString();
+        string lotName = ( ( onikujiWork.OnikujiLot )onikujiWork.Type_ ).ToString();
         // Total cost is the per-draw cost times num, e.g. 300 per draw with num 10 gives "3000"
         // followed by the unit message.
-        int cost = Singleton<LotteryTableAccessor>.Instance.getCost( name ) * num;
-        string ret = cost.ToString() + Singleton<MessageTableAccessor>.Instance.getMessage( message_data );
-        return ret;
+        int cost = Singleton<LotteryTableAccessor>.Instance.getCost( lotName ) * num;
+        return cost.ToString() + Singleton<MessageTableAccessor>.Instance.getMessage( message_data );
     }
 
     //boosterガチャを始める
