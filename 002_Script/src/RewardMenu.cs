@@ -378,8 +378,8 @@ public class RewardMenu : MonoBehaviour {
   private bool setDispMessage(int index, bool status) {
     bool    ret = false;
     // Plates are named with two digits from 1, so index 0 maps to "BaseMenu/01".
-    string  name = "BaseMenu/" + (index + 1).ToString("D2");
-    Transform parent = transform.FindChild(name);
+    string  platePath = "BaseMenu/" + (index + 1).ToString("D2");
+    Transform parent = transform.FindChild(platePath);
     if (null == parent) {
       return ret;
     }
@@ -431,7 +431,7 @@ public class RewardMenu : MonoBehaviour {
       if (index >= plateMax_) {
         break;
       }
-      string name = Singleton<ItemsTableAccessor>.Instance.getIconName(itemId);
+      string iconName = Singleton<ItemsTableAccessor>.Instance.getIconName(itemId);
       Transform parent = transform.FindChild("BaseMenu/" + (index + 1).ToString("D2"));
       icon_[index] = new GameObject("icon");
       icon_[index].transform.parent = parent;
@@ -443,7 +443,7 @@ public class RewardMenu : MonoBehaviour {
       }
       icon_[index].transform.localRotation = Quaternion.identity;
       AsyncLoadSprite sprite = icon_[index].AddComponent<AsyncLoadSprite>();
-      sprite.load(AssetPathConverter.convertUnity3dUrl(name));
+      sprite.load(AssetPathConverter.convertUnity3dUrl(iconName));
       // Icons are always drawn at 64 by 64, whatever their source size.
       sprite.setSize(64.0f, 64.0f);
       ++index;
@@ -488,9 +488,9 @@ public class RewardMenu : MonoBehaviour {
     setDispAll(true);
     int plateIndex = 0;
     foreach (string itemId in itemCounts_.Keys) {
-      string name = Singleton<ItemsTableAccessor>.Instance.getName(itemId);
+      string itemName = Singleton<ItemsTableAccessor>.Instance.getName(itemId);
 
-      setTextMessage(plateIndex, name, itemCounts_[itemId]);
+      setTextMessage(plateIndex, itemName, itemCounts_[itemId]);
       ++plateIndex;
     }
     // Hides the unused plates, so three rewards leave plates 04 to 08 empty.
@@ -514,8 +514,8 @@ public class RewardMenu : MonoBehaviour {
     setDispAll(true);
     int plateIndex = 0;
     foreach (string itemId in itemCounts_.Keys) {
-      string name = Singleton<ItemsTableAccessor>.Instance.getName(itemId);
-      setTextMessage(plateIndex, name, itemCounts_[itemId]);
+      string itemName = Singleton<ItemsTableAccessor>.Instance.getName(itemId);
+      setTextMessage(plateIndex, itemName, itemCounts_[itemId]);
       ++plateIndex;
     }
     for (; plateIndex < plateMax_; ++plateIndex) {

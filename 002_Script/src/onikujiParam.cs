@@ -93,12 +93,12 @@ public class onikujiParam : MonoBehaviour {
 
     void loadSkill( SkillTableAccessor accessor, GameObject obj, string id ) {
         string bundle = accessor.getAssetName( id );
-        string name = accessor.getImages( id, SkillTableAccessor.ImageType.Small );
+        string imageName = accessor.getImages( id, SkillTableAccessor.ImageType.Small );
 
         // Counted before loading so IsSkillLoading knows at least one request started.
         ++validSkillCount_;
         uint loadId;
-        loadId = ServiceLocator<AsyncAssetLoader>.Instance.load( bundle, name, string.Empty, ( Texture2D texture ) => {
+        loadId = ServiceLocator<AsyncAssetLoader>.Instance.load( bundle, imageName, string.Empty, ( Texture2D texture ) => {
             // The count goes down before the null checks, so failed or orphaned loads still end
             // the loading state.
             --skillCnt_;
