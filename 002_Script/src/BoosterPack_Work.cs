@@ -369,12 +369,12 @@ public class BoosterPack_Work : MonoBehaviour
 				foreach(DictionaryEntry entry in potions)
 				{
 					string	      itemInst = (string)	  entry.Key;
-					Hashtable per      = (Hashtable) entry.Value;
+					Hashtable potion      = (Hashtable) entry.Value;
 						
 					string		itemId = potionTA.getItemId(itemInst);
 					// The response carries numbers as double, so the cast goes through double
 					// before int; a direct unbox to int would throw.
-					int			amount = (int)(double) per["amount"];
+					int			amount = (int)(double) potion["amount"];
 						
 					ItemData user = new ItemData(itemId, amount);
 					
