@@ -197,11 +197,11 @@ public class onikujiWork : MonoBehaviour {
 		// Clearing first keeps types the server no longer returns from lingering; Add would
 		// otherwise throw on duplicate keys.
 		souls_.Clear();
-		foreach (DictionaryEntry work in hash) {
-			Debug.Log("> " + work.Key.ToString() + ", " + work.Value.ToString());
+		foreach (DictionaryEntry soulEntry in hash) {
+			Debug.Log("> " + soulEntry.Key.ToString() + ", " + soulEntry.Value.ToString());
 
 			// 魂を登録
-			souls_.Add(work.Key.ToString(), (int)(double)work.Value);
+			souls_.Add(soulEntry.Key.ToString(), (int)(double)soulEntry.Value);
 		}
 	}
 
@@ -386,12 +386,12 @@ public class onikujiWork : MonoBehaviour {
 		lot_.charaList.Clear();
 	
 		int charaIndex = 0;
-		foreach (DictionaryEntry work in prizeHash) {
+		foreach (DictionaryEntry prizeEntry in prizeHash) {
 			// 報酬データ
 			PrizeData prize = new PrizeData();
 
 			// パラメータを一個だけ取得する
-			Hashtable paramHash = (Hashtable)work.Value;
+			Hashtable paramHash = (Hashtable)prizeEntry.Value;
 			// Each prize entry is expected to hold a single id/amount pair; only the first key is
 			// read.
 			foreach (string id in paramHash.Keys) {
@@ -414,12 +414,12 @@ public class onikujiWork : MonoBehaviour {
 		}
 		if (charaHash != null) {
 			// 武将データ
-			foreach (DictionaryEntry work in charaHash) {
+			foreach (DictionaryEntry charaEntry in charaHash) {
 				CharaData charaData = new CharaData();
 
-				Hashtable tempHash = (Hashtable)work.Value;
+				Hashtable charaParams = (Hashtable)charaEntry.Value;
 
-				HashAccessor charaAccessor = new HashAccessor(tempHash);						// hashの内容を取得してくれる
+				HashAccessor charaAccessor = new HashAccessor(charaParams);						// hashの内容を取得してくれる
 
 				charaData.baseId = charaAccessor.getString("baseId");
 				charaData.atk_ = charaAccessor.getInt("atk");
@@ -430,9 +430,9 @@ public class onikujiWork : MonoBehaviour {
 				Hashtable skillcheck = charaAccessor.getHash("skills");
 				if (skillcheck != null) {
 					int skillCount = 0;
-					foreach (DictionaryEntry tmp in skillcheck) {
-						Hashtable temp = (Hashtable)tmp.Value;
-						string skillid = (string)temp["id"];
+					foreach (DictionaryEntry skillEntry in skillcheck) {
+						Hashtable skill = (Hashtable)skillEntry.Value;
+						string skillid = (string)skill["id"];
 						// The first placeholder id ends the skill list; any real skills listed
 						// after it are dropped.
 						if ((skillid == "empty") || (skillid == "none") || (skillid == string.Empty)) {
