@@ -85,18 +85,18 @@ public class ItemsTableAccessor {
 			Hashtable entry = get(key);
 			if ( entry == null ) return string.Empty;
 
-			MessageTableAccessor mta = Singleton<MessageTableAccessor>.Instance;
+			MessageTableAccessor messageTable = Singleton<MessageTableAccessor>.Instance;
 			// An entry missing this field yields a null messageId, and the StartsWith call below
 			// would then throw.
 			string messageId = (string)entry[id];
-			string retStr = mta.getMessage( messageId );
+			string retStr = messageTable.getMessage( messageId );
 			//聖宝説明文対策(説明文は拡張臨界力の数値を差し込む)
 			if (messageId.StartsWith("ITEM_MSG_09_")){
 				string value = (string)entry["value"];
 				// "none" and empty are passed through as they are. Any other value is treated as a
 				// message ID and resolved first.
 				if (value!=string.Empty && value != "none"){
-					value = mta.getMessage(value);
+					value = messageTable.getMessage(value);
 				}
 				// The entry's value is read as a string here, while getValue casts the same field
 				// through double, so one item uses only one of the two forms.

@@ -369,9 +369,9 @@ public class ShopItem : MonoBehaviour
             break;
         }
 
-        MessageTableAccessor mta = Singleton<MessageTableAccessor>.Instance;
+        MessageTableAccessor messageTable = Singleton<MessageTableAccessor>.Instance;
 
-        return mta.getMessage(msgKey);
+        return messageTable.getMessage(msgKey);
     }
 
     // 作るか作らないかのボタン制御

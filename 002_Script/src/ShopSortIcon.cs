@@ -109,14 +109,14 @@ public class ShopSortIcon : WindowBase
 		}
 		
 		// メッセージ取得.
-		MessageTableAccessor msg = Singleton<MessageTableAccessor>.Instance;
+		MessageTableAccessor messageTable = Singleton<MessageTableAccessor>.Instance;
 		
 		// テキスト割り当て.
-		normalText_.Text 		= msg.getMessage("SP_MSG_SHOP_SORT_NORMAL");
-		priceText_.Text 		= msg.getMessage("SP_MSG_SHOP_SORT_PRICE");
-		sizeText_.Text 			= msg.getMessage("SP_MSG_SHOP_SORT_SIZE");
-		possessionText_.Text	= msg.getMessage("SYSTEM_MSG_NUMPOSSESIONS");
-		gradeText_.Text			= msg.getMessage("SP_MSG_SHOP_SORT_GRADE");
+		normalText_.Text 		= messageTable.getMessage("SP_MSG_SHOP_SORT_NORMAL");
+		priceText_.Text 		= messageTable.getMessage("SP_MSG_SHOP_SORT_PRICE");
+		sizeText_.Text 			= messageTable.getMessage("SP_MSG_SHOP_SORT_SIZE");
+		possessionText_.Text	= messageTable.getMessage("SYSTEM_MSG_NUMPOSSESIONS");
+		gradeText_.Text			= messageTable.getMessage("SP_MSG_SHOP_SORT_GRADE");
 		
 		// オブジェクト非アクティブ.
 		normal_.gameObject.SetActiveRecursively(false);

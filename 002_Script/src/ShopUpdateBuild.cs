@@ -410,7 +410,7 @@ public class ShopUpdateBuild : ShopUpdate
         }
         draftManager.updateAmount(itemObj.DraftId, itemObj.Amount);
         if (isBuild) {
-            MessageTableAccessor msg = Singleton<MessageTableAccessor>.Instance;
+            MessageTableAccessor messageTable = Singleton<MessageTableAccessor>.Instance;
             var user = Singleton<UserStatus>.Instance;
             // Zero political action points shows the cost-empty window and skips the resource
             // check and the build.
@@ -419,9 +419,9 @@ public class ShopUpdateBuild : ShopUpdate
                     return;
                 });
             } else if (!checkBuildingResource(itemObj.BuildingTypeId)) {
-                string combinedMessage = msg.getMessage("POLITIC_MSG_ERROR_LACK_OF_BUILDING_RESOURCE") +
-                                         msg.getMessage("SYSTEM_MSG_CRLF") +
-                                         msg.getMessage("POLITIC_MSG_CANT_BUILDING");
+                string combinedMessage = messageTable.getMessage("POLITIC_MSG_ERROR_LACK_OF_BUILDING_RESOURCE") +
+                                         messageTable.getMessage("SYSTEM_MSG_CRLF") +
+                                         messageTable.getMessage("POLITIC_MSG_CANT_BUILDING");
                 ServiceLocator<WindowController>.Instance.createInstantWindowDirect(combinedMessage, null);
             } else {
                 // Only reached with action points left and every resource cost covered.

@@ -270,20 +270,20 @@ public class ShopUpdateNationalPower : ShopUpdate {
 
     private ShopItemObject createItemObject(string key, Hashtable item) {
         NationalPowerShopTableAccessor npsta = Singleton<NationalPowerShopTableAccessor>.Instance;
-        BuildingsTableAccessor bta = Singleton<BuildingsTableAccessor>.Instance;
-        HashAccessor ha = new HashAccessor(item);
+        BuildingsTableAccessor buildingsTable = Singleton<BuildingsTableAccessor>.Instance;
+        HashAccessor hashItem = new HashAccessor(item);
         
         ShopItemObject shopItem = new ShopItemObject();
         shopItem.Key = key;
         shopItem.ShopItemId = key;
-        shopItem.State = ha.getString("state");
+        shopItem.State = hashItem.getString("state");
         shopItem.IsNewBuyable    = false;
         shopItem.Price  = setPrice(shopItem.ShopItemId);
         shopItem.No = npsta.getSortNo(key);
         shopItem.Grade = 1;
         shopItem.Level = 1;
         shopItem.Exp = 0;
-        shopItem.Remain = ha.getInt("remain");
+        shopItem.Remain = hashItem.getInt("remain");
         shopItem.ItemIds = convNpShopIdToItemId(key);
         // Only the first mapped item ID is used for this shop entry.
         shopItem.ItemId = shopItem.ItemIds[0];
@@ -298,10 +298,10 @@ public class ShopUpdateNationalPower : ShopUpdate {
         shopItem.DraftId = Singleton<ItemsTableAccessor>.Instance.getParameterId(shopItem.ItemId);
 
         shopItem.BuildingTypeId = Singleton<DraftTableAccessor>.Instance.getBuildType(shopItem.DraftId);
-        Vector2 size = bta.getSize(shopItem.BuildingTypeId);
+        Vector2 size = buildingsTable.getSize(shopItem.BuildingTypeId);
         shopItem.Size = (int)size.x;
         
-        shopItem.LevelupTypeId = bta.getLevelUpTypeId(shopItem.BuildingTypeId);
+        shopItem.LevelupTypeId = buildingsTable.getLevelUpTypeId(shopItem.BuildingTypeId);
         // The level-up type from the building table is combined with grade 1 and level 1 to form
         // the level-up key.
         shopItem.LevelupTypeId = LevelUpTableAccessor.createKey(shopItem.LevelupTypeId, shopItem.Grade, shopItem.Level);
@@ -410,11 +410,11 @@ public class ShopUpdateNationalPower : ShopUpdate {
         
         bool ret = true;
         
-        UserStatus us = UserStatus.Instance;
-        BuildingsTableAccessor bta = Singleton<BuildingsTableAccessor>.Instance;
+        UserStatus userStatus = UserStatus.Instance;
+        BuildingsTableAccessor buildingsTable = Singleton<BuildingsTableAccessor>.Instance;
         
         // No cost entry means nothing is required, and the check passes.
-        BuildingsTableAccessor.ProduceCost? cost = bta.getProduceCost(buildingTypeId);
+        BuildingsTableAccessor.ProduceCost? cost = buildingsTable.getProduceCost(buildingTypeId);
         if (cost != null) {
             for (int i = 0; i < cost.Value.num; ++i) {
                 // Each cost amount is stored as a double and truncated to int before comparing.
@@ -422,7 +422,7 @@ public class ShopUpdateNationalPower : ShopUpdate {
                 string type = (string)cost.Value.costType[i];
                 // Fails on the first resource that is below its requirement; the remaining ones
                 // are not checked.
-                if (us.getResourceValue(type) < amount) {
+                if (userStatus.getResourceValue(type) < amount) {
                     ret = false;
                     break;
                 }
@@ -445,12 +445,12 @@ public class ShopUpdateNationalPower : ShopUpdate {
         drafts.updateAmount(itemObj.DraftId, itemObj.Amount);
 
         if (isBuild) {
-            MessageTableAccessor mta = Singleton<MessageTableAccessor>.Instance;
-            UserStatus us = UserStatus.Instance;
+            MessageTableAccessor messageTable = Singleton<MessageTableAccessor>.Instance;
+            UserStatus userStatus = UserStatus.Instance;
             
             // Zero political action points stops the build before resources are checked; the
             // dialog callback does nothing.
-            if (us.getActionPointValue(UserStatus.politicActionPointkeyName_g) == 0) {
+            if (userStatus.getActionPointValue(UserStatus.politicActionPointkeyName_g) == 0) {
                 PoliticCostEmptyMsg.costEmptyWindowFromResourceName(
                     "pp", 
                     PoliticCostEmptyMsg.ErrorType.Building,
@@ -459,9 +459,9 @@ public class ShopUpdateNationalPower : ShopUpdate {
                     });
                 
             } else if (!checkBuildingResource(itemObj.BuildingTypeId)) {
-                string message = mta.getMessage("POLITIC_MSG_ERROR_LACK_OF_BUILDING_RESOURCE") +
-                    mta.getMessage("SYSTEM_MSG_CRLF") +
-                    mta.getMessage("POLITIC_MSG_CANT_BUILDING");
+                string message = messageTable.getMessage("POLITIC_MSG_ERROR_LACK_OF_BUILDING_RESOURCE") +
+                    messageTable.getMessage("SYSTEM_MSG_CRLF") +
+                    messageTable.getMessage("POLITIC_MSG_CANT_BUILDING");
                 ServiceLocator<WindowController>.Instance.createInstantWindowDirect(message, null);
             } else {
                 // Building happens only when action points are above zero and every required
@@ -498,7 +498,7 @@ public class ShopUpdateNationalPower : ShopUpdate {
     /// 商品のフィルター処理
     /// </summary>
     public override void filterItems() {
-        UserStatus us = UserStatus.Instance;
+        UserStatus userStatus = UserStatus.Instance;
 
         filter_.Clear();
         // 商品読み込み
@@ -512,7 +512,7 @@ public class ShopUpdateNationalPower : ShopUpdate {
             
             // Remainが0より大きいものだけ表示する
             if (shopItem.Remain > 0) {
-                BuildingFilter type = us.getFilter(shopTableAccessor_.getClassBuildingType(shopItem.ShopItemId));
+                BuildingFilter type = userStatus.getFilter(shopTableAccessor_.getClassBuildingType(shopItem.ShopItemId));
                 // An item is shown only when its class matches the current filter, so the none
                 // entries in the table match only items whose class maps to none.
                 if (filterType_ == type) {

@@ -181,9 +181,9 @@ public class ShopWindow : WindowBase
 	{
 		_updatePage(now, max);
 		itemCnt_ = shopUpdate_.update(pageObj_, offset_, recommendedUpdate);
-		UserStatus us = Singleton<UserStatus>.Instance;
-		int count = us.TotalBuildingCount;
-		int maxBuildingCount = us.MaxBuildingCount;
+		UserStatus userStatus = Singleton<UserStatus>.Instance;
+		int count = userStatus.TotalBuildingCount;
+		int maxBuildingCount = userStatus.MaxBuildingCount;
 		updateBuildCount( count, maxBuildingCount);
 
 		//支援施設のアイテム取得
