@@ -30,8 +30,8 @@ public class ShopItemNationalPower : ShopItem
 
 		setAttention( itemObj.IsNewBuyable, isSale_, itemObj.IsInSaleState );
 
-		Hashtable draftId  = shopTable.getCosts( itemObj.ShopItemId );
-		setCost( draftId, itemObj.Price );
+		Hashtable costs  = shopTable.getCosts( itemObj.ShopItemId );
+		setCost( costs, itemObj.Price );
 
 		checkResource();
 		
@@ -254,9 +254,9 @@ public class ShopItemNationalPower : ShopItem
 		}
 	}
 	
-	private void addDraft( int num, bool isBuild )
+	private void addDraft( int amount, bool isBuild )
 	{
-		itemObj_.Amount += num;
+		itemObj_.Amount += amount;
 		posessionNum_g.Text = itemObj_.Amount.ToString();
 		if ( null != updateDraftCallback_ ) {
 			updateDraftCallback_( itemObj_, itemObj_.DraftId, isBuild );
