@@ -23,9 +23,9 @@ public class ShopItemPopup : MonoBehaviour
 
 	ShopItemObject	itemObj_;
 
-	public void init(ShopItemObject obj)
+	public void init(ShopItemObject itemObj)
 	{
-		itemObj_ = obj;
+		itemObj_ = itemObj;
 	}
 	
 	/// <summary>
@@ -102,16 +102,16 @@ public class ShopItemPopup : MonoBehaviour
 	private void costS(string text)
 	{
 		enableParam(costS_g, true);
-		SpriteText txt = this.costS_g.transform.Find("key").gameObject.GetComponent<SpriteText>();
-		txt.Text = text;
+		SpriteText label = this.costS_g.transform.Find("key").gameObject.GetComponent<SpriteText>();
+		label.Text = text;
 	}
 
 	// costSAS用表示
 	private void costSAS(string text)
 	{
 		enableParam(costSAS_g, true);
-		SpriteText txt = this.costSAS_g.transform.Find("value").gameObject.GetComponent<SpriteText>();
-		txt.Text = text;
+		SpriteText label = this.costSAS_g.transform.Find("value").gameObject.GetComponent<SpriteText>();
+		label.Text = text;
 	}
 
 	/// <summary>
@@ -148,8 +148,8 @@ public class ShopItemPopup : MonoBehaviour
 	private void costSAIS(string text)
 	{
 		enableParam(costSAIS_g, true);
-		SpriteText txt = this.costSAIS_g.transform.Find("value").gameObject.GetComponent<SpriteText>();
-		txt.Text = text;
+		SpriteText label = this.costSAIS_g.transform.Find("value").gameObject.GetComponent<SpriteText>();
+		label.Text = text;
 	}
 	#endregion
 	#endregion
@@ -159,8 +159,8 @@ public class ShopItemPopup : MonoBehaviour
 	private void productAS(string text)
 	{
 		enableParam(productAS_g, true);
-		SpriteText txt = this.productAS_g.transform.Find("value").gameObject.GetComponent<SpriteText>();
-		txt.Text = text;
+		SpriteText label = this.productAS_g.transform.Find("value").gameObject.GetComponent<SpriteText>();
+		label.Text = text;
 	}
 
 	private void productSAI(string key)
@@ -188,8 +188,8 @@ public class ShopItemPopup : MonoBehaviour
 	private void productSAS(string text)
 	{
 		enableParam(productSAS_g, true);
-		SpriteText txt = this.productSAS_g.transform.Find("value").gameObject.GetComponent<SpriteText>();
-		txt.Text = text;
+		SpriteText label = this.productSAS_g.transform.Find("value").gameObject.GetComponent<SpriteText>();
+		label.Text = text;
 	}
 	#endregion
 	#endregion
