@@ -56,14 +56,14 @@ public class ShopItemResource : MonoBehaviour {
 	
 	public bool isResource()
 	{
-		bool flg = true;
+		bool affordable = true;
 		// key_ stays empty until setIcon is given a key; while empty, the check returns true.
 		if (key_ != string.Empty) {
 			UserStatus.Resource resource = StatusView.Status.getResource(key_);
 			if (resource.amount_ < amount_) {
-				flg = false;
+				affordable = false;
 			}
 		}
-		return flg;
+		return affordable;
 	}
 }

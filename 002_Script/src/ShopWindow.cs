@@ -471,9 +471,9 @@ public class ShopWindow : WindowBase
 		
 		// Resource gain effects left on screen are destroyed before the scene change.
 		PoliticGainResourceObject[] gainResource = FindObjectsOfType(typeof(PoliticGainResourceObject)) as PoliticGainResourceObject[];
-		foreach(PoliticGainResourceObject obj in gainResource)
+		foreach(PoliticGainResourceObject gainEffect in gainResource)
 		{
-			Destroy(obj.gameObject); //リソース取得演出非表示
+			Destroy(gainEffect.gameObject); //リソース取得演出非表示
 		}
 		
 		if(stopBGM)

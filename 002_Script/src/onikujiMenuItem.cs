@@ -14,11 +14,11 @@ public class onikujiMenuItem : MonoBehaviour {
     private onikujiWork worker_;
 
     //初期化
-    public void init( onikujiWork.OnikujiType onikujiType, string mouseOverPrefabName, bool flg, onikujiWork worker, System.Action<onikujiWork.OnikujiType> callback ) {
+    public void init( onikujiWork.OnikujiType onikujiType, string mouseOverPrefabName, bool isOpen, onikujiWork worker, System.Action<onikujiWork.OnikujiType> callback ) {
         worker_ = worker;
         // Despite the name, true means the item is open and takes clicks; Update returns at once
         // when it is false.
-        bDisable_ = flg;
+        bDisable_ = isOpen;
         onikujiType_ = onikujiType;
 
         //コールバック登録
