@@ -376,9 +376,9 @@ public class BoosterPack_Work : MonoBehaviour
 					// before int; a direct unbox to int would throw.
 					int			amount = (int)(double) potion["amount"];
 						
-					ItemData user = new ItemData(itemId, amount);
+					ItemData potionItem = new ItemData(itemId, amount);
 					
-					potionList_.Add(user);
+					potionList_.Add(potionItem);
 				}
 				return;
 			});
@@ -742,11 +742,11 @@ public class BoosterPack_Work : MonoBehaviour
 		// The count badge appears only when more than one regular prize was received.
 		if(0 < count && 1 < itemsList_.Count)
 		{
-			GameObject obj_ = (GameObject) GameObject.Instantiate(charcterCountObj_);		//キャラクター数オブジェクト
-			obj_.GetComponentInChildren<BattleFixedString>().changeStr(count.ToString());
-			obj_.transform.parent = paramObj_.transform;
-			AdjustEffCountNum(obj_);
-			obj_.SetActiveRecursively(false);
+			GameObject countBadge = (GameObject) GameObject.Instantiate(charcterCountObj_);		//キャラクター数オブジェクト
+			countBadge.GetComponentInChildren<BattleFixedString>().changeStr(count.ToString());
+			countBadge.transform.parent = paramObj_.transform;
+			AdjustEffCountNum(countBadge);
+			countBadge.SetActiveRecursively(false);
 		}
 	}
 	
@@ -901,9 +901,9 @@ public class BoosterPack_Work : MonoBehaviour
 		// Effect number 2 adds the rare decoration on top of the parameter panel.
 		if (prizeTable_.getEffectNumber(itemData.itemId_) == 2)
 		{
-			GameObject decorateObj_ = (GameObject)GameObject.Instantiate(parameterDecorateRareObj_);
+			GameObject rareDecoration = (GameObject)GameObject.Instantiate(parameterDecorateRareObj_);
 			//作成したパラメータ装飾に親オブジェクトを渡す
-			decorateObj_.transform.parent = paramObj_.transform;
+			rareDecoration.transform.parent = paramObj_.transform;
 		}
 
 		paramObj_.SetActiveRecursively(false);
