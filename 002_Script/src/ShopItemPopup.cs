@@ -79,11 +79,11 @@ public class ShopItemPopup : MonoBehaviour
 	{
 		// Two or more cost resources show only the first two icons, without amounts. One resource
 		// shows its icon and amount. An empty table throws on keys[0].
-		Hashtable list = Singleton<ProductsTableAccessor>.Instance.getCost(productId);
+		Hashtable costs = Singleton<ProductsTableAccessor>.Instance.getCost(productId);
 		List<string> keys = new List<string>();
 		List<int> values = new List<int>();
 		// Hashtable order is not fixed, so which two resources are shown can vary.
-		foreach (DictionaryEntry data in list){
+		foreach (DictionaryEntry data in costs){
 			keys.Add (data.Key.ToString());
 			values.Add((int)data.Value);
 		}
@@ -403,10 +403,10 @@ public class ShopItemPopup : MonoBehaviour
 		ArrayList productIds = Singleton<BuildingsTableAccessor>.Instance.getProducts(itemObj_.BuildingTypeId);
 		string item = (string)productIds[0];
 		
-		Hashtable list = Singleton<ProductsTableAccessor>.Instance.getCost(item);
+		Hashtable costs = Singleton<ProductsTableAccessor>.Instance.getCost(item);
 		List<string> keys = new List<string>();
 		List<int> values = new List<int>();
-		foreach (DictionaryEntry data in list){
+		foreach (DictionaryEntry data in costs){
 			keys.Add (data.Key.ToString());
 			values.Add((int)data.Value);
 		}
