@@ -383,13 +383,13 @@ public class RewardMenu : MonoBehaviour {
     if (null == parent) {
       return ret;
     }
-    Renderer[]  list = parent.GetComponentsInChildren<Renderer>();
-    foreach (Renderer renderer in list) {
+    Renderer[]  renderers = parent.GetComponentsInChildren<Renderer>();
+    foreach (Renderer childRenderer in renderers) {
       // The plate's own renderer stays on; only its child text and icon are hidden.
-      if (renderer == parent.renderer) {
+      if (childRenderer == parent.renderer) {
         continue;
       }
-      renderer.enabled = status;
+      childRenderer.enabled = status;
     }
     ret = true;
     return ret;
