@@ -346,9 +346,9 @@ public class ShopUpdateNationalPower : ShopUpdate {
 
         //        ハッシュのキー（アイテムキー）が文字列
         foreach (string key in hash.Keys) {
-            Hashtable ht = (Hashtable)hash[key];
+            Hashtable item = (Hashtable)hash[key];
             
-            ShopItemObject shopItem = createItemObject(key, ht);
+            ShopItemObject shopItem = createItemObject(key, item);
             list.Add(shopItem);
         }
         
