@@ -842,15 +842,15 @@ public class onikuji : MonoBehaviour {
 		// GlobalCamera、WinCamera、MainCamera 以外の OrthoGraphic カメラのサイズを変更する
 		Camera[] cameras = FindObjectsOfType(typeof(Camera)) as Camera[];
 		
-		foreach(Camera camera in cameras)
+		foreach(Camera sceneCamera in cameras)
 		{
 			// Only orthographic cameras other than these three shared ones are resized.
-			if(camera.isOrthoGraphic
-				&&(camera.name != "GlobalCamera")
-				&&(camera.name != "WinCamera")
-				&&(camera.name != "MainCamera"))
+			if(sceneCamera.isOrthoGraphic
+				&&(sceneCamera.name != "GlobalCamera")
+				&&(sceneCamera.name != "WinCamera")
+				&&(sceneCamera.name != "MainCamera"))
 			{
-				camera.orthographicSize = orthoSize;
+				sceneCamera.orthographicSize = orthoSize;
 
 			}
 		}
