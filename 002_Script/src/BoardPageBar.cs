@@ -389,10 +389,10 @@ public class BoardPageBar : MonoBehaviour
                     int i = pageDispNum;
                     while (i-- > 0)
                     {
-                        GameObject obj = pageNumObj_[i];
-                        if (obj != null)
+                        GameObject pageNumObj = pageNumObj_[i];
+                        if (pageNumObj != null)
                         {
-                            obj.GetComponent<BoardDigitButton>().resetStatus();
+                            pageNumObj.GetComponent<BoardDigitButton>().resetStatus();
                         }
                     }
                 }
@@ -548,30 +548,30 @@ public class BoardPageBar : MonoBehaviour
     {
         int i               = 0;
         int beginItemNo     = pageControlObj_.BeginItemNo;
-        int topaz           = pageControlObj_.DispItemNum;
+        int dispItemNum     = pageControlObj_.DispItemNum;
 
-        for (; i < topaz; i++)
+        for (; i < dispItemNum; i++)
         {
-            GameObject obj  = pageNumObj_[i];
+            GameObject pageNumObj  = pageNumObj_[i];
 
             // A disabled item leaves its slot reset and without a number.
             if (bPageNumObj_[beginItemNo+i])
             {
-                obj.active = true;
+                pageNumObj.active = true;
                 // Shown numbers are one-based and zero-padded, so item 7 displays as 008.
-                obj.GetComponent<SpriteText>().Text = string.Format("{0:000}",(beginItemNo+1+i));
+                pageNumObj.GetComponent<SpriteText>().Text = string.Format("{0:000}",(beginItemNo+1+i));
             }
             else
             {
-                obj.GetComponent<BoardDigitButton>().resetStatus();
+                pageNumObj.GetComponent<BoardDigitButton>().resetStatus();
             }
         }
         
         // Slots beyond the last page's item count are reset.
         for (; i < pageDispNum; i++)
         {
-            GameObject obj  = pageNumObj_[i];
-            obj.GetComponent<BoardDigitButton>().resetStatus();
+            GameObject pageNumObj  = pageNumObj_[i];
+            pageNumObj.GetComponent<BoardDigitButton>().resetStatus();
         }
 
         if (ClickCursorUpdateAtPageButton)
@@ -617,10 +617,10 @@ public class BoardPageBar : MonoBehaviour
         int pageIndex = pageDispNum;
         while (pageIndex-- > 0)
         {
-            GameObject obj = pageNumObj_[pageIndex];
-            if (obj != null)
+            GameObject pageNumObj = pageNumObj_[pageIndex];
+            if (pageNumObj != null)
             {
-                obj.GetComponent<BoardDigitButton>().resetStatus();
+                pageNumObj.GetComponent<BoardDigitButton>().resetStatus();
             }
         }
         
