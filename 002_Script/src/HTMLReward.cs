@@ -172,9 +172,9 @@ public class HTMLReward : MonoBehaviour {
 	/// page to close its frame.
 	/// </summary>
 	public static void close() {
-		var obj = GameObject.Find("__HTMLRewardMediatorObject__");
-		if(obj != null) {
-			GameObject.Destroy(obj);
+		var mediatorObject = GameObject.Find("__HTMLRewardMediatorObject__");
+		if(mediatorObject != null) {
+			GameObject.Destroy(mediatorObject);
 		}
 		
 		AppWrapper.ExternalCall("closeFrame", string.Empty);

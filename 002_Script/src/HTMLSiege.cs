@@ -31,10 +31,10 @@ public class HTMLSiege
     /// </summary>
     public static void close()
     {
-        GameObject obj = GameObject.Find("__HTMLSiegeMediatorObject__");
-        if (obj != null)
+        GameObject mediatorObject = GameObject.Find("__HTMLSiegeMediatorObject__");
+        if (mediatorObject != null)
         {
-            GameObject.Destroy(obj);
+            GameObject.Destroy(mediatorObject);
             AppWrapper.ExternalCall("closeFrame", string.Empty);
         }
     }

@@ -152,10 +152,10 @@ public class HTMLStrategy : MonoBehaviour
     /// </summary>
     public static void close()
     {
-        GameObject obj = GameObject.Find("__HTMLStrategyMediatorObject__");
-        if (obj != null)
+        GameObject mediatorObject = GameObject.Find("__HTMLStrategyMediatorObject__");
+        if (mediatorObject != null)
         {
-            GameObject.Destroy(obj);
+            GameObject.Destroy(mediatorObject);
             AppWrapper.ExternalCall("closeFrame", string.Empty);
         }
     }

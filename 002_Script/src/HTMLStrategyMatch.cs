@@ -16,8 +16,8 @@ public class HTMLStrategyMatch
 		helper.setCallback(
 			()=>{
 
-				var obj = new GameObject("__HTMLStrategyMatchMediatorObject__");
-				HTMLStrategyMatchMediator mediator = obj.AddComponent<HTMLStrategyMatchMediator>();
+				var mediatorObject = new GameObject("__HTMLStrategyMatchMediatorObject__");
+				HTMLStrategyMatchMediator mediator = mediatorObject.AddComponent<HTMLStrategyMatchMediator>();
 				mediator.register(callback);
 				mediator.setDebug(bDebug);
 			});
@@ -31,8 +31,8 @@ public class HTMLStrategyMatch
 		var helper = new GameObject("HTMLOpener").AddComponent<HTMLOpener>();
 		helper.setCallback(
 			()=>{
-				var obj = new GameObject("__HTMLStrategyMatchMediatorObject__");
-				HTMLStrategyMatchMediator mediator = obj.AddComponent<HTMLStrategyMatchMediator>();
+				var mediatorObject = new GameObject("__HTMLStrategyMatchMediatorObject__");
+				HTMLStrategyMatchMediator mediator = mediatorObject.AddComponent<HTMLStrategyMatchMediator>();
 				mediator.register(callback);
 				mediator.setDebug(true);
 			});
@@ -43,8 +43,8 @@ public class HTMLStrategyMatch
 		var helper = new GameObject("HTMLOpener").AddComponent<HTMLOpener>();
 		helper.setCallback(
 			()=>{
-				var obj = new GameObject("__HTMLStrategyMatchMediatorObject__");
-				HTMLStrategyMatchMediator_History mediator = obj.AddComponent<HTMLStrategyMatchMediator_History>();
+				var mediatorObject = new GameObject("__HTMLStrategyMatchMediatorObject__");
+				HTMLStrategyMatchMediator_History mediator = mediatorObject.AddComponent<HTMLStrategyMatchMediator_History>();
 				mediator.register(callback);
 				mediator.setDebug(bDebug);
 			});
@@ -55,8 +55,8 @@ public class HTMLStrategyMatch
 		var helper = new GameObject("HTMLOpener").AddComponent<HTMLOpener>();
 		helper.setCallback(
 			()=>{
-				var obj = new GameObject("__HTMLStrategyMatchMediatorObject__");
-				HTMLStrategyMatchMediator_History mediator = obj.AddComponent<HTMLStrategyMatchMediator_History>();
+				var mediatorObject = new GameObject("__HTMLStrategyMatchMediatorObject__");
+				HTMLStrategyMatchMediator_History mediator = mediatorObject.AddComponent<HTMLStrategyMatchMediator_History>();
 				mediator.register(callback);
 				mediator.setDebug(true);
 			});

@@ -11,8 +11,8 @@ public class HTMLTitle
 		var helper = new GameObject("HTMLOpener").AddComponent<HTMLOpener>();
 		helper.setCallback(
 			()=>{
-				var obj = new GameObject("__HTMLTitleMediatorObject__");
-				HTMLTitleMediator mediator = obj.AddComponent<HTMLTitleMediator>();
+				var mediatorObject = new GameObject("__HTMLTitleMediatorObject__");
+				HTMLTitleMediator mediator = mediatorObject.AddComponent<HTMLTitleMediator>();
 				mediator.register(callback);
 				mediator.setDebug(bDebug);
 			});

@@ -38,8 +38,8 @@ public class HTMLToppage {
 
 		
 		DestroyHTML();
-		GameObject mob = new GameObject("__HTMLToppageMediatorObject__");
-		mediator = mob.AddComponent<HTMLToppageMediator>();
+		GameObject mediatorObject = new GameObject("__HTMLToppageMediatorObject__");
+		mediator = mediatorObject.AddComponent<HTMLToppageMediator>();
 		mediator.register(type,callback);
 		mediator.setDebug(bDebug);
 
