@@ -250,11 +250,11 @@ public class BoardSpDisplay : MonoBehaviour {
                 // スレッド・コメント名表示プレハブを配置しなおす
                 // スレッド表示の時は表示しておき切り替え時には表示しない、というのがめんどかったので…
                 if (controlObject_[(int)BoardControl.DisplayBoard.UpperBoard] == null) {
-                    GameObject obj = Instantiate(prefab_[(int)Prefab.TopViewComment]) as GameObject;
-                    controlObject_[(int)BoardControl.DisplayBoard.UpperBoard] = obj;
-                    obj.GetComponent<BoardSpTopViewComment>().boardControl_ = boardControl_;
-                    obj.transform.parent = transform;
-                    obj.transform.localPosition = new Vector3(0, displayBaseY, 0);
+                    GameObject topViewCommentObj = Instantiate(prefab_[(int)Prefab.TopViewComment]) as GameObject;
+                    controlObject_[(int)BoardControl.DisplayBoard.UpperBoard] = topViewCommentObj;
+                    topViewCommentObj.GetComponent<BoardSpTopViewComment>().boardControl_ = boardControl_;
+                    topViewCommentObj.transform.parent = transform;
+                    topViewCommentObj.transform.localPosition = new Vector3(0, displayBaseY, 0);
                 }
                 displayBaseY -= gPrefabHeight_[(int)Prefab.TopViewComment];
                 break;

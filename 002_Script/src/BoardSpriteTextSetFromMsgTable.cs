@@ -20,11 +20,11 @@ public class BoardSpriteTextSetFromMsgTable : MonoBehaviour {
     /// </summary>
     void Awake() {
         GameObject fontObj = SceneResources.load<GameObject>(fontPrefab_);
-        GameObject obj = Instantiate(fontObj) as GameObject;
-        obj.transform.parent = transform;
-        obj.transform.localPosition = new Vector3(0, 0, -1);
-        obj.transform.localRotation = Quaternion.identity;
-        spriteText_ = obj.GetComponent<SpriteText>();
+        GameObject textObj = Instantiate(fontObj) as GameObject;
+        textObj.transform.parent = transform;
+        textObj.transform.localPosition = new Vector3(0, 0, -1);
+        textObj.transform.localRotation = Quaternion.identity;
+        spriteText_ = textObj.GetComponent<SpriteText>();
         spriteText_.SetAnchor(anchor_);
         spriteText_.SetAlignment(alignment_);
         spriteText_.multiline = multiline_;

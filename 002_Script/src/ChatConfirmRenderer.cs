@@ -18,8 +18,8 @@ public class ChatConfirmRenderer : BrowserProxy {
 	
 	public static void open(CloseCallback callback) {
 		// Each call creates a new GameObject with its own renderer.
-		GameObject gameObject = new GameObject("ChatConfirmRenderer");
-		ChatConfirmRenderer renderer = gameObject.AddComponent<ChatConfirmRenderer>();
+		GameObject rendererObject = new GameObject("ChatConfirmRenderer");
+		ChatConfirmRenderer renderer = rendererObject.AddComponent<ChatConfirmRenderer>();
 	
 		renderer.openImpl(callback);
 	}

@@ -234,9 +234,9 @@ public class HTMLToppageMediator : HTMLToppageMediatorBase
 	private string GetMobileIMEI()
 	{
 		AndroidJavaObject contextObj = new AndroidJavaClass("com.unity3d.player.UnityPlayer").GetStatic<AndroidJavaObject>("currentActivity");
-		AndroidJavaObject serviceShip = contextObj.Call<AndroidJavaObject>("getSystemService", "phone");
+		AndroidJavaObject telephonyManager = contextObj.Call<AndroidJavaObject>("getSystemService", "phone");
 		contextObj.Dispose();
-		string ret = serviceShip.Call<string>("getDeviceId");
+		string ret = telephonyManager.Call<string>("getDeviceId");
 
 		if (ret == null)
 		{

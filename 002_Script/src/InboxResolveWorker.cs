@@ -35,11 +35,11 @@ public class InboxResolveWorker : MonoBehaviour
 
 		Hashtable successful = (Hashtable)res["successful"];
 		foreach (DictionaryEntry it in successful) {
-			Hashtable sit = (Hashtable)it.Value;
-			if (!sit.ContainsKey("rewards")) {
+			Hashtable successEntry = (Hashtable)it.Value;
+			if (!successEntry.ContainsKey("rewards")) {
 				continue;
 			}
-			Hashtable rewards = (Hashtable)sit["rewards"];
+			Hashtable rewards = (Hashtable)successEntry["rewards"];
 			RewardProcessor.processAll(rewards, null);
 		}
 	}
