@@ -198,8 +198,8 @@ public class mypage : MonoBehaviour
 			string prefab = prefabName_[i];
 			if ( prefab != string.Empty )
 			{
-				GameObject obj = Instantiate( SceneResources.load<GameObject>( prefab ) ) as GameObject;
-				mypageTask task = obj.GetComponent<mypageTask>();
+				GameObject taskObj = Instantiate( SceneResources.load<GameObject>( prefab ) ) as GameObject;
+				mypageTask task = taskObj.GetComponent<mypageTask>();
 				// Every sub-screen is parented here at z = -0.5 before setup.
 				task.transform.parent = transform;
 				task.transform.localPosition = new Vector3( 0.0f, 0.0f, -0.5f );

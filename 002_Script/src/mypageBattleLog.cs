@@ -369,14 +369,14 @@ public class mypageBattleLog : mypageTask
 		for(int i=pageObj_.BeginItemNo; i<=pageObj_.EndItemNo; i++)
 		{
 			// アイテム生成
-			GameObject obj = (GameObject)Instantiate(prefabObj_);
+			GameObject itemObj = (GameObject)Instantiate(prefabObj_);
 
 			// 親と位置の設定
-			obj.transform.parent		= parentItem_g;
+			itemObj.transform.parent		= parentItem_g;
 			// A z of -0.1 draws the item just in front of its parent.
-			obj.transform.localPosition	= new Vector3(itemBasex_g, itemBasey_g-itemOffsety_g*cnt, -0.1f);
+			itemObj.transform.localPosition	= new Vector3(itemBasex_g, itemBasey_g-itemOffsety_g*cnt, -0.1f);
 
-			mypageBattleLogItem item = obj.GetComponent<mypageBattleLogItem>();
+			mypageBattleLogItem item = itemObj.GetComponent<mypageBattleLogItem>();
 
 			item.setup(list_[i], category_);
 
@@ -651,8 +651,8 @@ public class mypageBattleLog : mypageTask
 		// message must contain a newline, or Substring gets -1 and throws.
 		if (category == BattleLogCategory.battleDefense || category == BattleLogCategory.tenkawakemeDefense || category == BattleLogCategory.siegeDefense)
 		{
-			string text = messageTable.getMessage(text2category[category_]);
-			message_g.Text = text.Substring(0, text.IndexOf("\n"));
+			string categoryMessage = messageTable.getMessage(text2category[category_]);
+			message_g.Text = categoryMessage.Substring(0, categoryMessage.IndexOf("\n"));
 		}
 		else
 		{

@@ -221,9 +221,9 @@ public class mypageCollection : mypageTask {
 			isSelected_ = false;
 			m = param[ i ];
 				// オブジェクト生成
-				GameObject obj = (GameObject)Instantiate( prefabObj_ );
-				obj.transform.parent = parentItem_g;
-				mypageCollectionItem item = obj.GetComponent<mypageCollectionItem>();
+				GameObject itemObj = (GameObject)Instantiate( prefabObj_ );
+				itemObj.transform.parent = parentItem_g;
+				mypageCollectionItem item = itemObj.GetComponent<mypageCollectionItem>();
 				item.setup( i, m, itemType_, isSelected_ );
 				// Lays items out in rows of widthNum_g: the fourth item (x=0, y=1) on the Low
 				// layout sits at (-235, 76 - 112) = (-235, -36).
@@ -318,8 +318,8 @@ public class mypageCollection : mypageTask {
 		clearButtonList();
 		// アイテムの開放
 		for( int i = 0; i < list_.Count; i++ ) {
-			mypageCollectionItem obj = list_[ i ];
-			Destroy( obj.gameObject );
+			mypageCollectionItem collectionItem = list_[ i ];
+			Destroy( collectionItem.gameObject );
 		}
 		list_.Clear();
 	}
@@ -465,8 +465,8 @@ public class mypageCollection : mypageTask {
 	// すべてのアイテムを削除
 	private void deleteItemAll() {
 		for( int i = 0; i < list_.Count; i++ ) {
-			mypageCollectionItem obj = list_[ i ];
-			Destroy( obj.gameObject );
+			mypageCollectionItem collectionItem = list_[ i ];
+			Destroy( collectionItem.gameObject );
 		}
         list_.Clear();
 	}
@@ -576,8 +576,8 @@ public class mypageCollection : mypageTask {
 	/// <param name="flg">If set to <c>true</c> flg.</param>
 	/// <param name="callback">Callback.</param>
 	private void createButtonListItem( int listno, int no, Transform parent, bool flg, Action<int> callback ) {
-		GameObject obj = (GameObject)Instantiate( imageButton_ );
-		mypageItemButton item = obj.GetComponent<mypageItemButton>();
+		GameObject buttonObj = (GameObject)Instantiate( imageButton_ );
+		mypageItemButton item = buttonObj.GetComponent<mypageItemButton>();
 		item.transform.parent = parent;
 		// Fills left to right, then wraps to a new row every SortButtonColumn_g buttons.
 		int x = listno % SortButtonColumn_g;
@@ -607,8 +607,8 @@ public class mypageCollection : mypageTask {
 	/// </summary>
 	private void clearButtonList() {
 		for( int i = 0; i < sortlist_.Count; i++ ) {
-			mypageItemButton obj = sortlist_[ i ];
-			Destroy( obj.gameObject );
+			mypageItemButton sortButton = sortlist_[ i ];
+			Destroy( sortButton.gameObject );
 		}
 		sortlist_.Clear();
 	}

@@ -103,11 +103,11 @@ public class mypageCollectionSeriesParam {
 			}
 
 			// Counts arrive as doubles from the decoded server hash.
-			int num = (int)(double)p.Value;
-			num += addNum;
+			int itemCount = (int)(double)p.Value;
+			itemCount += addNum;
 
 			mypageCollectionItemParam param = new mypageCollectionItemParam();
-			param.setup( id, num, No );
+			param.setup( id, itemCount, No );
 			list_.Add(param);
 		}
 

@@ -91,12 +91,12 @@ public class mypageCollectionWork : MonoBehaviour {
 		int	ret = -1;
 
 		if( CollectionType.jewel == type ) {
-			ArrayList array = jewelAccessor_.getItems(seriesId);
-			ret = array.Count;
+			ArrayList items = jewelAccessor_.getItems(seriesId);
+			ret = items.Count;
 		}
 		else if( CollectionType.artifact == type ) {
-			ArrayList array = artifactAccessor_.getItems(seriesId);
-			ret = array.Count;
+			ArrayList items = artifactAccessor_.getItems(seriesId);
+			ret = items.Count;
 		}
 		return	ret;
 	}

@@ -126,11 +126,11 @@ public class mypageEmigrateUpdate : mypageUpdate
 					return;
 				}
 
-				Hashtable hashtable = ((Hashtable)result);
+				Hashtable resultHash = ((Hashtable)result);
 				// The number arrives as a double in the hashtable, so it is unboxed as double
 				// before converting to long.
-				long migratableTime = (long)((double)hashtable["migratableTime"]);
-				Hashtable plans = (Hashtable)(hashtable["migratePlans"]);
+				long migratableTime = (long)((double)resultHash["migratableTime"]);
+				Hashtable plans = (Hashtable)(resultHash["migratePlans"]);
 
 				// Exactly one row is kept; the loop below also breaks after the first plan.
 				int count = 1;
@@ -140,10 +140,10 @@ public class mypageEmigrateUpdate : mypageUpdate
 					int rest = count - emigrateObjes_.Count;
 					for (int i = 0; i < rest; i++)
 					{
-						GameObject obj = (GameObject)Instantiate(SceneResources.load<GameObject>(emigrateObjName_));
-						emigrateObjes_.Add(obj.GetComponent<mypageEmigrateObject>());
-						obj.transform.parent = emigrateObjRoot_;
-						obj.transform.localPosition = Vector3.zero;
+						GameObject emigrateObj = (GameObject)Instantiate(SceneResources.load<GameObject>(emigrateObjName_));
+						emigrateObjes_.Add(emigrateObj.GetComponent<mypageEmigrateObject>());
+						emigrateObj.transform.parent = emigrateObjRoot_;
+						emigrateObj.transform.localPosition = Vector3.zero;
 					}
 				}
 				else if (count < emigrateObjes_.Count)

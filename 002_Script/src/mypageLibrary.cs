@@ -1225,8 +1225,8 @@ public class mypageLibrary : mypageTask
         List<int> numlist = new List<int>();
         foreach (string item in list)
         {
-            int num = int.Parse(item.Substring(7));
-            numlist.Add(num);
+            int itemNumber = int.Parse(item.Substring(7));
+            numlist.Add(itemNumber);
         }
         numlist.Sort();
         for (int i = 0; i < numlist.Count; ++i )
@@ -1472,7 +1472,7 @@ public class mypageLibrary : mypageTask
             //ソート並び順.
             //---------------------------
             Dictionary<string, int> dic = new Dictionary<string, int>();
-            Dictionary<string, int[]> dicfloat = new Dictionary<string, int[]>();
+            Dictionary<string, int[]> statAndKanaById = new Dictionary<string, int[]>();
             switch ((sortType)order)
             {
                 case sortType.nameacc:
@@ -1503,9 +1503,9 @@ public class mypageLibrary : mypageTask
                             //--------------------
                             int charAttack = int.Parse( charaTable.getAttack( parameterId ) );
                             int charKana = charaTable.getKanaSortId( parameterId );
-                            int[] array = new int[2] { charAttack, charKana};
+                            int[] statAndKana = new int[2] { charAttack, charKana};
 
-                            dicfloat.Add(list[i], array);//最大攻撃＋かな順
+                            statAndKanaById.Add(list[i], statAndKana);//最大攻撃＋かな順
                         }
                         break;
 
@@ -1521,9 +1521,9 @@ public class mypageLibrary : mypageTask
                             //--------------------
                             int charDefence = int.Parse( charaTable.getDefence( parameterId ) );
                             int charKana = charaTable.getKanaSortId( parameterId );
-                            int[] array = new int[2] { charDefence, charKana};
+                            int[] statAndKana = new int[2] { charDefence, charKana};
 
-                            dicfloat.Add(list[i], array);//最大防御＋かな順
+                            statAndKanaById.Add(list[i], statAndKana);//最大防御＋かな順
                         }
                         break;
                 case sortType.intacc:
@@ -1539,9 +1539,9 @@ public class mypageLibrary : mypageTask
                             //--------------------
                             int charIntel = int.Parse( charaTable.getIntel( parameterId ) );
                             int charKana = charaTable.getKanaSortId( parameterId );
-                            int[] array = new int[2] { charIntel, charKana};
+                            int[] statAndKana = new int[2] { charIntel, charKana};
 
-                            dicfloat.Add(list[i], array);//最大知略＋かな順
+                            statAndKanaById.Add(list[i], statAndKana);//最大知略＋かな順
                         }
                         break;
 
@@ -1562,9 +1562,9 @@ public class mypageLibrary : mypageTask
                             // example, 80 + 70 + 60 gives 210.
                             int around = charAttack + charDefence + charIntel;
                             int charKana = charaTable.getKanaSortId(parameterId);
-                            int[] array = new int[2] { around, charKana };
+                            int[] statAndKana = new int[2] { around, charKana };
 
-                            dicfloat.Add(list[i], array);//総合値＋かな順
+                            statAndKanaById.Add(list[i], statAndKana);//総合値＋かな順
                         }
                         break;
 
@@ -1589,7 +1589,7 @@ public class mypageLibrary : mypageTask
             // Only one of the two lists is filled for a given order; the other stays empty. An
             // order outside sortType leaves filter_ empty.
             List<KeyValuePair<string, int>> kvpList = new List<KeyValuePair<string, int>>(dic);
-            List<KeyValuePair<string, int[]>> kvpList2 = new List<KeyValuePair<string, int[]>>(dicfloat);
+            List<KeyValuePair<string, int[]>> statAndKanaList = new List<KeyValuePair<string, int[]>>(statAndKanaById);
 
             switch ((sortType)order)
             {
@@ -1599,7 +1599,7 @@ public class mypageLibrary : mypageTask
                 case sortType.aroundacc:
 
                     // 昇順
-                    kvpList2.Sort(
+                    statAndKanaList.Sort(
                     delegate(KeyValuePair<string, int[]> kvp1, KeyValuePair<string, int[]> kvp2)
                     {
                         // Subtraction serves as the comparison and relies on stats that stay far
@@ -1610,9 +1610,9 @@ public class mypageLibrary : mypageTask
                     }
                     );
 
-                    for (int i = 0; i < kvpList2.Count; i++)
+                    for (int i = 0; i < statAndKanaList.Count; i++)
                     {
-                        filter_.Add(kvpList2[i].Key);
+                        filter_.Add(statAndKanaList[i].Key);
                     }
                     break;
                 case sortType.nameacc:
@@ -1633,7 +1633,7 @@ public class mypageLibrary : mypageTask
                 case sortType.defdec:
                 case sortType.intdec:
                 case sortType.arounddec:
-                    kvpList2.Sort(
+                    statAndKanaList.Sort(
                     delegate(KeyValuePair<string, int[]> kvp1, KeyValuePair<string, int[]> kvp2)
                     {
                         int res = kvp2.Value[0] - kvp1.Value[0];
@@ -1643,9 +1643,9 @@ public class mypageLibrary : mypageTask
                     }
                     );
 
-                    for (int i = 0; i < kvpList2.Count; i++)
+                    for (int i = 0; i < statAndKanaList.Count; i++)
                     {
-                        filter_.Add(kvpList2[i].Key);
+                        filter_.Add(statAndKanaList[i].Key);
                     }
                     break;
 

@@ -94,20 +94,20 @@ public class mypageRankingUpdateTenkawakeme : mypageUpdate
 				posY++;
 			}
 
-			UnityEngine.GameObject obj = (UnityEngine.GameObject)Instantiate(prefabObj_);
-			obj.transform.parent = parent_.parentItem_g;
+			UnityEngine.GameObject itemObj = (UnityEngine.GameObject)Instantiate(prefabObj_);
+			itemObj.transform.parent = parent_.parentItem_g;
 			
 			if (ServiceLocator<Configs>.Instance.Layout == Configs.LayoutType.Low)
 			{
 				// Low layout: columns at -220, 0, 220; rows step down 157 from 101.
-				obj.transform.localPosition = new Vector3(-220 + 220 * posX, 101 - 157 * posY, -0.1f);
+				itemObj.transform.localPosition = new Vector3(-220 + 220 * posX, 101 - 157 * posY, -0.1f);
 			}
 			else
 			{
-				obj.transform.localPosition = new Vector3(-270 + 245 * posX, 162 - 157 * posY, -0.1f);
+				itemObj.transform.localPosition = new Vector3(-270 + 245 * posX, 162 - 157 * posY, -0.1f);
 			}
 
-			mypageRankingItem item = obj.GetComponent<mypageRankingItem>();
+			mypageRankingItem item = itemObj.GetComponent<mypageRankingItem>();
 			// idTable is indexed by the absolute item number, so BeginItemNo..EndItemNo must stay
 			// within idTable.Length.
 			item.setup(mypage_, mypageRanking.RankingCategory.vs, idTable[i], i, onSelectCallback);

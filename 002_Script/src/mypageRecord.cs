@@ -364,14 +364,14 @@ public class mypageRecord : mypageTask {
 			switch(category_) {
 			case RecordCategory.friend:
 				if(i < visitlist_.Count) {
-					GameObject obj = (GameObject)Instantiate(prefabObj_);
-					obj.transform.parent = parentItem_g;
+					GameObject itemObj = (GameObject)Instantiate(prefabObj_);
+					itemObj.transform.parent = parentItem_g;
 					// idx counts rows actually placed, so each row sits 70 units below the
 					// previous one, e.g. the third row at Y = 136 - 140 = -4.
-					obj.transform.localPosition = new Vector3(itemBasex_g,
+					itemObj.transform.localPosition = new Vector3(itemBasex_g,
 					                                          itemBasey_g - itemOffsety_g * idx,
 					                                          -0.1f);
-					mypageRecordItem item = obj.GetComponent<mypageRecordItem>();
+					mypageRecordItem item = itemObj.GetComponent<mypageRecordItem>();
 					mypageRecordVisit visit = visitlist_[i];
 					message = visit.userName + accessor.getMessage("MYPAGE_MSG_VISIT_MESSAGE");
 					date = visit.date;
@@ -382,12 +382,12 @@ public class mypageRecord : mypageTask {
 				break;
 			case RecordCategory.koban:
 				if(i < kobanlist_.Count) {
-					GameObject obj = (GameObject)Instantiate(prefabObj_);
-					obj.transform.parent = parentItem_g;
-					obj.transform.localPosition = new Vector3(itemBasex_g,
+					GameObject itemObj = (GameObject)Instantiate(prefabObj_);
+					itemObj.transform.parent = parentItem_g;
+					itemObj.transform.localPosition = new Vector3(itemBasex_g,
 					                                          itemBasey_g - itemOffsety_g * idx,
 					                                          -0.1f);
-					mypageRecordItem item = obj.GetComponent<mypageRecordItem>();
+					mypageRecordItem item = itemObj.GetComponent<mypageRecordItem>();
 					mypageRecordKoban koban = kobanlist_[i];
 					message = setKobanString(koban);
 					date = TimeFuncs.convEpochToDateStr(koban.date, "yyyy/M/d HH:mm:ss");

@@ -250,12 +250,12 @@ public class mypageSerialCode : mypageTask
 				{
 					break;
 				}
-				GameObject obj = (GameObject)GameObject.Instantiate( this.prefabObj_ );
-				obj.transform.parent = this.parentItem_g;
+				GameObject itemObj = (GameObject)GameObject.Instantiate( this.prefabObj_ );
+				itemObj.transform.parent = this.parentItem_g;
 				// Rows stack downward from the base position, one offset per row drawn on this
 				// page.
-				obj.transform.localPosition = new Vector3( itemBasex_g , itemBasey_g - itemOffsety_g * index, -0.1f );
-				mypageSerialCodeRecordItem item = obj.GetComponent<mypageSerialCodeRecordItem>();
+				itemObj.transform.localPosition = new Vector3( itemBasex_g , itemBasey_g - itemOffsety_g * index, -0.1f );
+				mypageSerialCodeRecordItem item = itemObj.GetComponent<mypageSerialCodeRecordItem>();
 				
 				mypageSerialCodeRecord rec = this.recordlist_[i];
 				

@@ -26,8 +26,8 @@ public class mypageTrophyItem : MonoBehaviour
  	
 	void Awake()
 	{
-		SpriteText text = itemIcon_g.GetComponentInChildren<SpriteText>();
-		text.Text = string.Empty;
+		SpriteText iconText = itemIcon_g.GetComponentInChildren<SpriteText>();
+		iconText.Text = string.Empty;
 	}
 		
 	public void init(mypageTrophyUpdate trophyUpdate, string id, string status, int level, int nowLevel, int maxLevel)
@@ -112,8 +112,8 @@ public class mypageTrophyItem : MonoBehaviour
 									itemIcon_g.MainColor = colItemIconNotComplete_;
 								}
 		
-								SpriteText text = itemIcon_g.GetComponentInChildren<SpriteText>();
-								text.Text = level_.ToString();
+								SpriteText iconText = itemIcon_g.GetComponentInChildren<SpriteText>();
+								iconText.Text = level_.ToString();
 		
 								return;
 							} //

@@ -124,15 +124,15 @@ public class mypageTrophyUpdate : mypageUpdate
 			// "totalWin_003".
 			for (int j=0; j<maxLevel; j++)
 			{
-				TrophyObject obj = new TrophyObject();
+				TrophyObject trophyRow = new TrophyObject();
 				string id = trophyId + "_" + string.Format("{0,0:D3}", j+1);
-				obj.init(	trophyId,
+				trophyRow.init(	trophyId,
 							id,
 							nowStatus,
 							j+1,
 							nowLevel,
 							maxLevel);
-				list_.Add(obj);
+				list_.Add(trophyRow);
 				
 			}
 			i++;
@@ -202,7 +202,7 @@ public class mypageTrophyUpdate : mypageUpdate
 		
 		for (int i = pageObj_.BeginItemNo; i <= pageObj_.EndItemNo; i++)
 	    {
-			TrophyObject obj = list_[j];
+			TrophyObject trophyRow = list_[j];
 			
 			GameObject trophyGo = (GameObject)Instantiate(prefab_);
 			
@@ -210,7 +210,7 @@ public class mypageTrophyUpdate : mypageUpdate
 			trophyGo.transform.localPosition = new Vector3(itemX_g, itemY_g + offset, -0.1f);
 			
 			mypageTrophyItem cs = trophyGo.GetComponent<mypageTrophyItem>();
-			cs.init(this, obj.id, obj.status, obj.level, obj.nowLevel, obj.maxLevel);
+			cs.init(this, trophyRow.id, trophyRow.status, trophyRow.level, trophyRow.nowLevel, trophyRow.maxLevel);
 			dispItems_.Add(cs);
 			offset -= itemOffsetY_g;
 			j++;
