@@ -132,13 +132,13 @@ public class BoardMessage
 		// int.Parse rejects.
 		string ns = string.Format( "{0:0000000000}", no );
 
-		string text = string.Empty;
-		text += getMessage( Code.Number );
+		string threadNoText = string.Empty;
+		threadNoText += getMessage( Code.Number );
 		foreach( char c in ns )
 		{
-			text += h2z[int.Parse( c.ToString() )].ToString();
+			threadNoText += h2z[int.Parse( c.ToString() )].ToString();
 		}
-		return text;
+		return threadNoText;
 	}
 	
 	public static string getMessage( Code code )

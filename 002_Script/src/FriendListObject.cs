@@ -111,15 +111,15 @@ public class FriendListObject : MonoBehaviour {
 			// Centres the row on the parent: with count 3 the offsets are -1, 0 and +1 times
 			// ListObjWidth.
 			go.transform.localPosition = Vector3.right*(ListObjWidth*(i-count/2.0f+0.5f));
-			RenderedFriendListObj obj = go.GetComponent<RenderedFriendListObj>();
+			RenderedFriendListObj renderedObj = go.GetComponent<RenderedFriendListObj>();
 			if(startId+i < playerDatas_.Count){
-				obj.setPlayerData(playerDatas_[startId+i],delegate() {
+				renderedObj.setPlayerData(playerDatas_[startId+i],delegate() {
 					++endCount;
 				});
 			}else{
 				// Slots past the end of the data still get a render object with null data, so
 				// every slot reports completion and the wait below can finish.
-				obj.setPlayerData(null,delegate() {
+				renderedObj.setPlayerData(null,delegate() {
 					++endCount;
 				});
 			}
