@@ -226,14 +226,14 @@ public class mypageCollectionWork : MonoBehaviour {
 			}
 		}
 
-		Hashtable hash2 = new Hashtable() {
+		Hashtable rewardWindowArgs = new Hashtable() {
 			{ "ItemId", itemId},
 			{ "SereisId", seriesId},
 			{ "Payable", payable},
 			{ "Receive", receive},
 		};
 
-		ServiceLocator<WindowController>.Instance.create("mypageCollectionReward", "collectionReward", hash2, true, false, false, rewardWindowCloseCallback);
+		ServiceLocator<WindowController>.Instance.create("mypageCollectionReward", "collectionReward", rewardWindowArgs, true, false, false, rewardWindowCloseCallback);
 	}
 
 	private	void	rewardWindowCloseCallback(WindowController.WindowResult result) {

@@ -88,48 +88,48 @@ public class mypageColorMask : MonoBehaviour {
 				LoginDebug.Log(" Hit! : rgb = " + hitBlock.r +", " + hitBlock.g +", " + hitBlock.b, 1);
 
 				if( curHitBlock != null ) {
-					Hashtable hash = new Hashtable();
-					hash["region_left"]		 = curHitBlock.left;
-					hash["region_top"]		 = curHitBlock.top;
+					Hashtable unfocusHash = new Hashtable();
+					unfocusHash["region_left"]		 = curHitBlock.left;
+					unfocusHash["region_top"]		 = curHitBlock.top;
 
 					foreach( LoginObserver observer in observers ) {
-						observer.handler("unfocuscolor", curHitBlock.r, curHitBlock.g, curHitBlock.b, hash);
+						observer.handler("unfocuscolor", curHitBlock.r, curHitBlock.g, curHitBlock.b, unfocusHash);
 					}
 				}
 
-				Hashtable hash2 = new Hashtable();
-				hash2["region_left"]		 = hitBlock.left;
-				hash2["region_top"]		 = hitBlock.top;
-				hash2["world_x"]			 = (int)this.transform.position.x ;
-				hash2["world_y"]			 = (int)this.transform.position.y ;
-				hash2["src_width"]			 = (int)maskInfo.srcWidth;
-				hash2["src_height"]			 = (int)maskInfo.srcHeight;
+				Hashtable hitHash = new Hashtable();
+				hitHash["region_left"]		 = hitBlock.left;
+				hitHash["region_top"]		 = hitBlock.top;
+				hitHash["world_x"]			 = (int)this.transform.position.x ;
+				hitHash["world_y"]			 = (int)this.transform.position.y ;
+				hitHash["src_width"]			 = (int)maskInfo.srcWidth;
+				hitHash["src_height"]			 = (int)maskInfo.srcHeight;
 
 				foreach( LoginObserver observer in observers ) {
-					observer.handler("hitcolor", hitBlock.r, hitBlock.g, hitBlock.b, hash2);
+					observer.handler("hitcolor", hitBlock.r, hitBlock.g, hitBlock.b, hitHash);
 				}
 			}
 			else if( Input.GetButtonDown("Fire1") ) {
-				Hashtable hash = new Hashtable();
-				hash["region_left"]		 = hitBlock.left;
-				hash["region_top"]		 = hitBlock.top;
-				hash["world_x"]			 = (int)this.transform.position.x ;
-				hash["world_y"]			 = (int)this.transform.position.y ;
-				hash["src_width"]			 = (int)maskInfo.srcWidth;
-				hash["src_height"]			 = (int)maskInfo.srcHeight;
+				Hashtable decideHash = new Hashtable();
+				decideHash["region_left"]		 = hitBlock.left;
+				decideHash["region_top"]		 = hitBlock.top;
+				decideHash["world_x"]			 = (int)this.transform.position.x ;
+				decideHash["world_y"]			 = (int)this.transform.position.y ;
+				decideHash["src_width"]			 = (int)maskInfo.srcWidth;
+				decideHash["src_height"]			 = (int)maskInfo.srcHeight;
 
 				foreach( LoginObserver observer in observers ) {
-					observer.handler("decidecolor", hitBlock.r, hitBlock.g, hitBlock.b, hash);
+					observer.handler("decidecolor", hitBlock.r, hitBlock.g, hitBlock.b, decideHash);
 				}
 			}
 		}
 		else if( curHitBlock != null ) {
-			Hashtable hash2 = new Hashtable();
-			hash2["region_left"]		 = curHitBlock.left;
-			hash2["region_top"]		 = curHitBlock.top;
+			Hashtable unfocusHash = new Hashtable();
+			unfocusHash["region_left"]		 = curHitBlock.left;
+			unfocusHash["region_top"]		 = curHitBlock.top;
 
 			foreach( LoginObserver observer in observers ) {
-				observer.handler("unfocuscolor", curHitBlock.r, curHitBlock.g, curHitBlock.b, hash2);
+				observer.handler("unfocuscolor", curHitBlock.r, curHitBlock.g, curHitBlock.b, unfocusHash);
 			}
 		}
 
