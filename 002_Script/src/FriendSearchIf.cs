@@ -288,8 +288,8 @@ public class FriendSearchIf : MonoBehaviour {
 			int y = (i) / 4;
 
 			// 横に並べて中央で配置して行く
-			Vector3 localposition = new Vector3(sortButtonBaseX_ + ((int)SortButtonW_g + sortButtonOffsetW_) * x,
-						sortButtonBaseY_ - ((int)SortButtonH_g + sortButtonOffsetH_) * y,
+			Vector3 localposition = new Vector3(sortButtonBaseX_ + (SortButtonW_g + sortButtonOffsetW_) * x,
+						sortButtonBaseY_ - (SortButtonH_g + sortButtonOffsetH_) * y,
 						-0.25f);
 			
 			// 選択肢ボタン化
@@ -362,8 +362,8 @@ public class FriendSearchIf : MonoBehaviour {
 			int y = (i) / 4;
 
 			// 横に並べて中央で配置して行く
-			Vector3 localposition = new Vector3(sortButtonBaseX_ + ((int)SortButtonW_g + sortButtonOffsetW_) * x,
-				                                sortButtonBaseY_ - ((int)SortButtonH_g + sortButtonOffsetH_) * y,
+			Vector3 localposition = new Vector3(sortButtonBaseX_ + (SortButtonW_g + sortButtonOffsetW_) * x,
+				                                sortButtonBaseY_ - (SortButtonH_g + sortButtonOffsetH_) * y,
 						                        -0.25f);
 
 			GameObject button = createSelectButton(countryTable_.getNewCountryName(countryId), countryButtonsRoot_.transform, localposition, buttonObj_Middle);
@@ -424,8 +424,8 @@ public class FriendSearchIf : MonoBehaviour {
 			int y = (i) / 4;
 
 			// 横に並べて中央で配置して行く
-			Vector3 localposition = new Vector3(sortButtonBaseX_ + ((int)SortButtonW_g + sortButtonOffsetW_) * x,
-				                                sortButtonBaseY_ - ((int)SortButtonH_g + sortButtonOffsetH_) * y,
+			Vector3 localposition = new Vector3(sortButtonBaseX_ + (SortButtonW_g + sortButtonOffsetW_) * x,
+				                                sortButtonBaseY_ - (SortButtonH_g + sortButtonOffsetH_) * y,
 						                        -0.25f);
 
 			// The level button id is the boxed int index. The callback casts it back to int, so
@@ -487,8 +487,8 @@ public class FriendSearchIf : MonoBehaviour {
 			int y = (i) / 4;
 
 			// 横に並べて中央で配置して行く
-			Vector3 localposition = new Vector3(sortButtonBaseX_ + ((int)SortButtonW_g + sortButtonOffsetW_) * x,
-				                                sortButtonBaseY_ - ((int)SortButtonH_g + sortButtonOffsetH_) * y,
+			Vector3 localposition = new Vector3(sortButtonBaseX_ + (SortButtonW_g + sortButtonOffsetW_) * x,
+				                                sortButtonBaseY_ - (SortButtonH_g + sortButtonOffsetH_) * y,
 						                        -0.25f);
 
 			// ボタン生成
@@ -558,8 +558,8 @@ public class FriendSearchIf : MonoBehaviour {
 			int y = (i) / 4;
 
 			// 横に並べて中央で配置して行く
-			Vector3 localposition = new Vector3(sortButtonBaseX_ + ((int)SortButtonW_g + sortButtonOffsetW_) * x,
-				                                sortButtonBaseY_ - ((int)SortButtonH_g + sortButtonOffsetH_) * y,
+			Vector3 localposition = new Vector3(sortButtonBaseX_ + (SortButtonW_g + sortButtonOffsetW_) * x,
+				                                sortButtonBaseY_ - (SortButtonH_g + sortButtonOffsetH_) * y,
 						                        -0.25f);
 
 			GameObject button = createSelectButton(habitTable_.getName(habitId), playButtonsRoot_.transform, localposition, buttonObj_Large);

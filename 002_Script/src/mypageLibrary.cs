@@ -501,7 +501,7 @@ public class mypageLibrary : mypageTask
 
         countryMaxRegion = Singleton<RegionTableAccessor>.Instance.Count;
         // Region keys are "region" plus a two-digit number, so 1 becomes "region01".
-        string keycode = "region" + string.Format("{0,0:D2}", (int)(1));
+        string keycode = "region" + string.Format("{0,0:D2}", 1);
         countryStartNo = 1;
         countryMaxCount = Singleton<RegionTableAccessor>.Instance.getCountryIds(keycode).Count;
 
@@ -1171,7 +1171,7 @@ public class mypageLibrary : mypageTask
 
             // One-based position of the country inside its region. For example, start 5 and
             // country 7 give 3.
-            ValueIndex = (int)(countryNo_ - countryStartNo + 1);
+            ValueIndex = countryNo_ - countryStartNo + 1;
 
             on_ = false;
         }
@@ -1783,7 +1783,7 @@ public class mypageLibrary : mypageTask
 
         // Buttons fill left to right, four per row. For example, slot 5 goes to column 1 of row 1.
         int c =  listno % SortButtonColumn_g;
-        int r = (int)(listno / SortButtonColumn_g);// 切り捨て
+        int r = listno / SortButtonColumn_g;// 切り捨て
 
         Vector3 localPos = new Vector3( sortButtonBaseX_ + ( ( SortButtonW_g + sortButtonOffsetW_ ) * c ), sortButtonBaseY_ - ( ( SortButtonH_g + sortButtonOffsetH_ ) * r ), -0.25f );
 		list.transform.localPosition = localPos;
@@ -1807,11 +1807,11 @@ public class mypageLibrary : mypageTask
         {
             // Region keys use two digits; for example, region 3 gives "COUNTRY_MSG_REGION_03", and
             // country 12 gives "NEWCOUNTRY_MSG_12_NAME".
-            buttonName = "COUNTRY_MSG_REGION_" + string.Format("{0,0:D2}", (int)(no));
+            buttonName = "COUNTRY_MSG_REGION_" + string.Format("{0,0:D2}", no);
         }
         else
         {
-            buttonName = "NEWCOUNTRY_MSG_" + string.Format("{0,0:D2}", (int)(no)) + "_NAME";
+            buttonName = "NEWCOUNTRY_MSG_" + string.Format("{0,0:D2}", no) + "_NAME";
         }
         Debug.Log(buttonName);
         return mes.getMessage(buttonName);
@@ -1937,7 +1937,7 @@ public class mypageLibrary : mypageTask
         list.transform.parent = parent;
 
         int c = no % SortButtonColumn_g;
-        int r = (int)(no / SortButtonColumn_g);// 切り捨て
+        int r = no / SortButtonColumn_g;// 切り捨て
 
         Vector3 localPos = new Vector3(sortButtonBaseX_ + ((SortButtonW_g + sortButtonOffsetW_) * c), sortButtonBaseY_ - ((SortButtonH_g + sortButtonOffsetH_) * r), -0.25f);
         list.transform.localPosition = localPos;
@@ -2001,7 +2001,7 @@ public class mypageLibrary : mypageTask
             //--------------------
             //  地方No.のStart, Fin. countryの番号取得
             //-------------------
-            string base4CountryId = "region" + string.Format("{0,0:D2}", (int)(no));
+            string base4CountryId = "region" + string.Format("{0,0:D2}", no);
             
             //--------------------
             //  選択用国リストの表示制限　常に初期化が優先
@@ -2019,7 +2019,7 @@ public class mypageLibrary : mypageTask
             spriteCountrySortValue_g.Text = createName(countryStartNo, false);
             on_ = false;
             KeyIndex = no;
-            ValueIndex = (int)(1);
+            ValueIndex = 1;
             countryNo_ = countryStartNo;
 
             // In the place view the list is filtered to the first country of the new region.
@@ -2041,7 +2041,7 @@ public class mypageLibrary : mypageTask
         on_ = false;
         // Stores the one-based position of the country in its region, as the next value popup
         // expects for leaving it out.
-        ValueIndex = (int)(no - countryStartNo + 1);
+        ValueIndex = no - countryStartNo + 1;
         countryNo_ = no;
 
         filterItem((int)listType.country, countryNo_);
@@ -2059,7 +2059,7 @@ public class mypageLibrary : mypageTask
         Debug.Log("onDeckTypeButtonClicked");
         spriteDeckType_g.Text = createListBoxItemName(no,true);
         on_ = false;
-        KeyIndex = (int)(no);
+        KeyIndex = no;
         filterItem(KeyIndex, ValueIndex);
         pageObj_.init(filter_.Count, dispItemOnPage_g);
         update();
@@ -2075,7 +2075,7 @@ public class mypageLibrary : mypageTask
         Debug.Log("onDeckSortButtonClicked");
         spriteDeckSort_g.Text = createListBoxItemName(no,false);
         on_ = false;
-        ValueIndex = (int)(no);
+        ValueIndex = no;
 
         filterItem(KeyIndex, ValueIndex);
         pageObj_.init(filter_.Count, dispItemOnPage_g);
