@@ -368,8 +368,7 @@ public class mypageSelfIntroductionTendencyItem : MonoBehaviour
 	public string getValueText()
 	{
 		// An empty string stands for "no value chosen".
-		string str = this.ValueIndex == -1 ? string.Empty : this.createName( this.ValueIndex, false ) ;
-		return str ;
+		return this.ValueIndex == -1 ? string.Empty : this.createName( this.ValueIndex, false ) ;
 	}
 	
 	public void clear()
