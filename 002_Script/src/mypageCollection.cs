@@ -524,9 +524,9 @@ public class mypageCollection : mypageTask {
 	/// <param name="parent">Parent.</param>
 	/// <param name="no">No.</param>
 	/// <param name="max">Max count.</param>
-	/// <param name="flg">If set to <c>true</c> flg.</param>
+	/// <param name="isRegion">If set to <c>true</c> isRegion.</param>
 	/// <param name="callback">Callback.</param>
-	private void createButtonList( int activeId, Transform parent, int no, int max, bool flg, Action<int> callback ) {
+	private void createButtonList( int activeId, Transform parent, int no, int max, bool isRegion, Action<int> callback ) {
 		Debug.Log( "@@ ID: " + activeId.ToString() + "MAX: " + max.ToString() );
 		clearButtonList();
 		// The active region is skipped, so max-1 buttons are drawn; cn is that count.
@@ -561,7 +561,7 @@ public class mypageCollection : mypageTask {
 		// actually made, so there is no gap where the active region was.
 		for( int i = 1; i <= max; ++i ) {
 			if( activeId != i ) {
-				createButtonListItem( listNo, no, parent, flg, callback );
+				createButtonListItem( listNo, no, parent, isRegion, callback );
 				listNo++;
 			}
 			no++;
@@ -573,9 +573,9 @@ public class mypageCollection : mypageTask {
 	/// <param name="listno">Listno.</param>
 	/// <param name="parent">Parent.</param>
 	/// <param name="no">No.</param>
-	/// <param name="flg">If set to <c>true</c> flg.</param>
+	/// <param name="isRegion">If set to <c>true</c> isRegion.</param>
 	/// <param name="callback">Callback.</param>
-	private void createButtonListItem( int listno, int no, Transform parent, bool flg, Action<int> callback ) {
+	private void createButtonListItem( int listno, int no, Transform parent, bool isRegion, Action<int> callback ) {
 		GameObject buttonObj = (GameObject)Instantiate( imageButton_ );
 		mypageItemButton item = buttonObj.GetComponent<mypageItemButton>();
 		item.transform.parent = parent;
@@ -584,15 +584,15 @@ public class mypageCollection : mypageTask {
 		int y = listno / SortButtonColumn_g;
 		Vector3 pos = new Vector3( sortButtonBaseX_ + ( ( SortButtonW_g + sortButtonOffsetW_ ) * x ), sortButtonBaseY_ - ( ( SortButtonH_g + sortButtonOffsetH_ ) * y ), -0.25f );
 		item.transform.localPosition = pos;
-		string message = createName( no, flg );
+		string message = createName( no, isRegion );
 		item.init( no, message, callback );
 		sortlist_.Add( item );
 	}
-	private string createName( int no, bool flg ) {
+	private string createName( int no, bool isRegion ) {
 		MessageTableAccessor mta = Singleton<MessageTableAccessor>.Instance;
 		string label = string.Empty;
-		if( flg ) {
-			// flg picks the region label key; otherwise the country name key, e.g. 5 gives
+		if( isRegion ) {
+			// isRegion picks the region label key; otherwise the country name key, e.g. 5 gives
 			// "NEWCOUNTRY_MSG_05_NAME".
 			label = "COUNTRY_MSG_REGION_" + string.Format( "{0,0:D2}" , no);
 		} else {

@@ -1712,7 +1712,7 @@ public class mypageLibrary : mypageTask
     /// current choice is not listed. For example, max 4, no 1 and activeId 2 give buttons 1, 3 and
     /// 4 in slots 0, 1 and 2.
     /// </summary>
-    private void createButtonList( int activeId,Transform parent, int no, int max,bool flg, System.Action<int> callback )
+    private void createButtonList( int activeId,Transform parent, int no, int max,bool isRegion, System.Action<int> callback )
     {
         Debug.Log("@@ ID: " + activeId.ToString() + "MAX: " + max.ToString());
 		clearButtonList();
@@ -1757,7 +1757,7 @@ public class mypageLibrary : mypageTask
 		{
             if (activeId != i)
             {
-                createButtonListItem(listno, no, parent, flg, callback);
+                createButtonListItem(listno, no, parent, isRegion, callback);
                 listno++;
             }
             // no advances even for the skipped button, so every button keeps its real number.
@@ -1765,7 +1765,7 @@ public class mypageLibrary : mypageTask
         }
 	}
 
-    private void createButtonListItem( int listno, int no, Transform parent, bool flg, System.Action<int> callback )
+    private void createButtonListItem( int listno, int no, Transform parent, bool isRegion, System.Action<int> callback )
     {
 		
 		//--------------------
@@ -1788,7 +1788,7 @@ public class mypageLibrary : mypageTask
         Vector3 localPos = new Vector3( sortButtonBaseX_ + ( ( SortButtonW_g + sortButtonOffsetW_ ) * c ), sortButtonBaseY_ - ( ( SortButtonH_g + sortButtonOffsetH_ ) * r ), -0.25f );
 		list.transform.localPosition = localPos;
 
-        string buttonName = createName(no, flg);
+        string buttonName = createName(no, isRegion);
         list.init(no, buttonName, callback);
         sortlist_.Add(list);
 	}
@@ -1799,11 +1799,11 @@ public class mypageLibrary : mypageTask
      * 
      */
     //-------------------------
-    private string createName( int no, bool flg )
+    private string createName( int no, bool isRegion )
     {
         var mes = Singleton<MessageTableAccessor>.Instance;
         string buttonName = string.Empty;
-        if (flg)
+        if (isRegion)
         {
             // Region keys use two digits; for example, region 3 gives "COUNTRY_MSG_REGION_03", and
             // country 12 gives "NEWCOUNTRY_MSG_12_NAME".
@@ -1872,7 +1872,7 @@ public class mypageLibrary : mypageTask
     /// Builds the type or sort list-box. activeId -1 lists every entry; otherwise the current entry
     /// is left out and max drops by one.
     /// </summary>
-    private void createListBox(int activeId, Transform parent, int max, bool flg, System.Action<int> callback)
+    private void createListBox(int activeId, Transform parent, int max, bool isDeckType, System.Action<int> callback)
     {
         Debug.Log("@@ ID: " + activeId.ToString() + "MAX: " + max.ToString());
         clearListBox();
@@ -1917,11 +1917,11 @@ public class mypageLibrary : mypageTask
             // Ids at or past the current one move up by one, skipping it. For example, activeId 3
             // makes slot 3 show id 4.
             if ((activeId != -1) && (idno >= activeId)) ++idno;
-            createListBoxItem(idno, i, parent, max, flg, callback);
+            createListBoxItem(idno, i, parent, max, isDeckType, callback);
         }
     }
 
-    private void createListBoxItem(int id, int no, Transform parent, int max, bool flg, System.Action<int> callback)
+    private void createListBoxItem(int id, int no, Transform parent, int max, bool isDeckType, System.Action<int> callback)
     {
 
         //--------------------
@@ -1942,7 +1942,7 @@ public class mypageLibrary : mypageTask
         Vector3 localPos = new Vector3(sortButtonBaseX_ + ((SortButtonW_g + sortButtonOffsetW_) * c), sortButtonBaseY_ - ((SortButtonH_g + sortButtonOffsetH_) * r), -0.25f);
         list.transform.localPosition = localPos;
 
-        string buttonName = createListBoxItemName(id,flg);
+        string buttonName = createListBoxItemName(id,isDeckType);
         list.init(id, buttonName, callback);
         listbox_.Add(list);
     }
@@ -1953,11 +1953,11 @@ public class mypageLibrary : mypageTask
      * 
      */
     //-------------------------
-    private string createListBoxItemName(int no, bool flg)
+    private string createListBoxItemName(int no, bool isDeckType)
     {
         var mes = Singleton<MessageTableAccessor>.Instance;
         string buttonName = string.Empty;
-        if (flg)
+        if (isDeckType)
         {
             // An id larger than the list is clamped to the list count.
             if (no > decktype_.Count)

@@ -207,7 +207,7 @@ public class mypageSelfIntroductionTendencyItem : MonoBehaviour
 	/// Builds the grid, leaving out the current choice; ids past the skipped one move up by one so
 	/// they still match real indices.
 	/// </summary>
-	private void createButtonList( int activeId, Vector3 pos, int max, bool flg, System.Action<int> callback, Transform parent ) 
+	private void createButtonList( int activeId, Vector3 pos, int max, bool isKey, System.Action<int> callback, Transform parent ) 
 	{
 		Debug.Log( "@@ ID: " + activeId.ToString() + "MAX: " + max.ToString() ) ;
 		this.clearButtonList() ;
@@ -265,11 +265,11 @@ public class mypageSelfIntroductionTendencyItem : MonoBehaviour
 					no = i + 1 ;
 				}
 			}
-			createButtonListItem( no, i, pos, max, flg, callback, parent) ;
+			createButtonListItem( no, i, pos, max, isKey, callback, parent) ;
 		}
 	}
 	
-	private void createButtonListItem( int id, int no, Vector3 pos, int max, bool flg, System.Action<int> callback, Transform parent)
+	private void createButtonListItem( int id, int no, Vector3 pos, int max, bool isKey, System.Action<int> callback, Transform parent)
 	{
 		GameObject prefabObj = (GameObject)GameObject.Instantiate( this.prefab_) ;
 		mypageItemButton button = prefabObj.GetComponent<mypageItemButton>() ;
@@ -281,7 +281,7 @@ public class mypageSelfIntroductionTendencyItem : MonoBehaviour
 		Vector3 offset = new Vector3( this.sortButtonBaseX_ + ( SortButtonW_g + this.sortButtonOffsetW_ ) * idx, this.sortButtonBaseY_ - ( SortButtonH_g + this.sortButtonOffsetH_) * idy, -0.25f ) ;
 		button.transform.localPosition = offset ;
 		
-		string txt = createName( id, flg ) ;
+		string txt = createName( id, isKey ) ;
 		button.init( id, txt, callback ) ;
 		
 		this.list_.Add( button ) ;
@@ -320,11 +320,11 @@ public class mypageSelfIntroductionTendencyItem : MonoBehaviour
 	}
 
 
-	private string createName( int no, bool flg )
+	private string createName( int no, bool isKey )
 	{
 		MessageTableAccessor msgTbl = Singleton<MessageTableAccessor>.Instance;
 		string txt = string.Empty ;
-		if ( flg == true )
+		if ( isKey == true )
 		{
 			// Key names use the 0-based index as is.
 			txt = tendencyKeyId_g + string.Format( "{0,0:D2}", no ) ;
