@@ -475,21 +475,21 @@ public class mypageProfileUpdate : mypageUpdate
 	/// 自己紹介を受け取った際にバックアップを取っておく。
 	/// </summary>
 	/// <param name="msg">自己紹介文</param>
-	/// <param name="t1">自己紹介左</param>
-	/// <param name="t2">自己紹介真ん中</param>
-	/// <param name="t3">自己紹介右</param>
-	private void bkupTendencyData(string msg,string t1,string t2,string t3)
+	/// <param name="leftHabitId">自己紹介左</param>
+	/// <param name="middleHabitId">自己紹介真ん中</param>
+	/// <param name="rightHabitId">自己紹介右</param>
+	private void bkupTendencyData(string msg,string leftHabitId,string middleHabitId,string rightHabitId)
 	{
 		HabitTableAccessor hta = Singleton<HabitTableAccessor>.Instance;
 		message_ = msg;
-		key1_ = hta.getCategory(t1).GetHashCode();	//enumで渡すと日本語になるのでHashCodeを渡してやる
-		key2_ = hta.getCategory(t2).GetHashCode();	//enumで渡すと日本語になるのでHashCodeを渡してやる
-		key3_ = hta.getCategory(t3).GetHashCode();	//enumで渡すと日本語になるのでHashCodeを渡してやる
+		key1_ = hta.getCategory(leftHabitId).GetHashCode();	//enumで渡すと日本語になるのでHashCodeを渡してやる
+		key2_ = hta.getCategory(middleHabitId).GetHashCode();	//enumで渡すと日本語になるのでHashCodeを渡してやる
+		key3_ = hta.getCategory(rightHabitId).GetHashCode();	//enumで渡すと日本語になるのでHashCodeを渡してやる
 		// Skips the first 8 characters and reads the rest as a number, then maps it to (n - 1) /
 		// 100. For "habit0000101", n = 101 gives 1, and n = 1 to 100 gives 0. "none" gives 0.
-		value1_ = (t1=="none")?0:(int.Parse(t1.Substring(8))-1)/100;
-		value2_ = (t2=="none")?0:(int.Parse(t2.Substring(8))-1)/100;
-		value3_ = (t3=="none")?0:(int.Parse(t3.Substring(8))-1)/100;
+		value1_ = (leftHabitId=="none")?0:(int.Parse(leftHabitId.Substring(8))-1)/100;
+		value2_ = (middleHabitId=="none")?0:(int.Parse(middleHabitId.Substring(8))-1)/100;
+		value3_ = (rightHabitId=="none")?0:(int.Parse(rightHabitId.Substring(8))-1)/100;
 	}
 
 	/// <summary>
