@@ -285,8 +285,8 @@ public class HTMLBoosterMediator : HTMLBoosterMediatorBase {
 	/// Expects "callback,startRow,displayRow". A missing field throws an index error, and a
 	/// non-numeric field throws a format error.
 	/// </summary>
-	public void request(string str) {
-		string[] param = str.Split(',');
+	public void request(string strFromHTML) {
+		string[] param = strFromHTML.Split(',');
 		
 		string callbackFuncName = param[0];
 		int	startRow = int.Parse(param[1]);
@@ -311,7 +311,7 @@ public class HTMLBoosterMediator : HTMLBoosterMediatorBase {
 	/// The callback runs before Destroy; Destroy takes effect at frame end, and HTMLCore.OnDestroy
 	/// then restores the background UI.
 	/// </summary>
-	public void closeFrame(string str) {
+	public void closeFrame(string strFromHTML) {
 		if(callback != null) {
 			callback(bError);
 		}

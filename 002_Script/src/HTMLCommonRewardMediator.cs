@@ -101,8 +101,8 @@ public class HTMLCommonRewardMediator : HTMLRewardMediator {
 		normTable = new NormRewardTableAccessor(normTableType[type]).getTable();
 	}
 
-	protected override void requestCore(string str) {
-		string[] split = str.Split(',');
+	protected override void requestCore(string strFromHTML) {
+		string[] split = strFromHTML.Split(',');
 		var func = split[0];
 
 		var info = new Hashtable {

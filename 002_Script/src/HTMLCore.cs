@@ -8,9 +8,9 @@ public class HTMLCore : MonoBehaviour {
 		HTMLOpener.openBackUI();
 	}
 	
-	public void playSound(string str){
+	public void playSound(string strFromHTML){
 		// Expects "callback,sound"; an empty sound name plays nothing.
-		string[] param = str.Split(',');
+		string[] param = strFromHTML.Split(',');
 		string callbackFuncName	= param[0];
 		string soundName = param[1];
 		

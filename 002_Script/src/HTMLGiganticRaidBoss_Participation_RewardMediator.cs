@@ -21,8 +21,8 @@ public class HTMLGiganticRaidBoss_Participation_RewardMediator : HTMLRewardMedia
 		base.register(RankingRewardTableAccessor.Category.Battle_Personal, callback);
 	}
 
-	protected override void requestCore(string str) {
-		var split = str.Split(',');
+	protected override void requestCore(string strFromHTML) {
+		var split = strFromHTML.Split(',');
 		var func = split[0];
 
 		var info = new Hashtable {

@@ -22,8 +22,8 @@ public class HTMLGiganticRaidBoss_Point_RewardMediator : HTMLRewardMediator
 		this.point = point;
 	}
 
-	protected override void requestCore(string str) {
-		string[] split = str.Split(',');
+	protected override void requestCore(string strFromHTML) {
+		string[] split = strFromHTML.Split(',');
 		var func = split[0];
 
 		var info = new Hashtable {

@@ -199,8 +199,8 @@ public class HTMLMailMediator : HTMLMailMediatorBase {
 		AppWrapper.ExternalCall("startMail", "mail");
 	}
 	
-	public void request(string str) {
-		string[] param = str.Split(',');
+	public void request(string strFromHTML) {
+		string[] param = strFromHTML.Split(',');
 		
 		string callbackFuncName = param[0];
 
@@ -222,7 +222,7 @@ public class HTMLMailMediator : HTMLMailMediatorBase {
 		HTMLMailCore.sendMails(inJson);
 	}
 	
-	public void closeFrame(string str) {
+	public void closeFrame(string strFromHTML) {
 		// Restores the background UI here; destroying this object also restores it through
 		// HTMLCore.OnDestroy.
 		HTMLOpener.openBackUI();

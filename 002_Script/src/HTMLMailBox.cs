@@ -47,11 +47,11 @@ public class HTMLMailBoxMediator : HTMLMailMediatorBase
         AppWrapper.ExternalCall("startMailBox", new object[]{ "mailbox" });
     }
 
-    public void request(string str)
+    public void request(string strFromHTML)
     {
 		// Only the first comma-separated field is used, as the function name echoed back to the
 		// page; a string with no comma still yields one element.
-		string[] tempParam = str.Split(',');
+		string[] tempParam = strFromHTML.Split(',');
         string func = tempParam[0];
         // This writes into the caller's registered Hashtable, so the caller sees "myname" added
         // after the first request.
@@ -99,7 +99,7 @@ public class HTMLMailBoxMediator : HTMLMailMediatorBase
     }
 
     // UnityのHTML5メディエータでの終了処理
-	public void closeFrame(string str)
+	public void closeFrame(string strFromHTML)
 	{
 		// The unread count is fetched on the queue after close; the mediator is destroyed before
 		// the result arrives, so the handler touches only UserStatus and nothing on this object.

@@ -127,9 +127,9 @@ public class HTMLOnikuziMediator : HTMLOnikuziMediatorBase
     }
 
 
-    public void request(string str)
+    public void request(string strFromHTML)
     {
-		string[] tempParam = str.Split(',');
+		string[] tempParam = strFromHTML.Split(',');
         string func = tempParam[0];
         // The request is "func,cur,num", with cur a 1-based page number; a missing or non-numeric
         // field throws here.
@@ -184,7 +184,7 @@ public class HTMLOnikuziMediator : HTMLOnikuziMediatorBase
     }
 
     // UnityのHTML5メディエータでの終了処理
-    public void closeFrame(string str)
+    public void closeFrame(string strFromHTML)
     {
         if (callback != null)
         {

@@ -26,8 +26,8 @@ public class HTMLRaidBossRewardMediator : HTMLRewardMediator
 	/// The first comma-separated field of the page's request is echoed back as "func" so the page
 	/// can match the reply to its call.
 	/// </summary>
-	protected override void requestCore(string str) {
-		string[] split = str.Split(',');
+	protected override void requestCore(string strFromHTML) {
+		string[] split = strFromHTML.Split(',');
 		var func = split[0];
 
 		var info = new Hashtable {

@@ -112,14 +112,14 @@ public abstract class HTMLRankingMediator : HTMLCore
 	/// The first request (the page's opening load) plays no sound; every later request plays the
 	/// click sound.
 	/// </summary>
-	public void requestRanking( string str )
+	public void requestRanking( string strFromHTML )
 	{
 		if ( bFirst == false )
 		{
 			ServiceLocator<SoundPlayer>.Instance.sePlay("se005");
 		}
 		bFirst = false;
-		requestRankingInChild(str);
+		requestRankingInChild(strFromHTML);
 	}
 
 	/// <summary>
@@ -599,7 +599,7 @@ public abstract class HTMLRankingMediator : HTMLCore
 	/// Runs the callback before destroying the object. "requestFriendMap,&lt;id&gt;" also switches
 	/// to the friend's map scene.
 	/// </summary>
-	public void closeFrame( string str )
+	public void closeFrame( string strFromHTML )
 	{
 		if ( callback != null )
 		{
@@ -608,7 +608,7 @@ public abstract class HTMLRankingMediator : HTMLCore
 
 		GameObject.Destroy(this.gameObject);
 
-		var param = str.Split(',');
+		var param = strFromHTML.Split(',');
 		if ( 2 <= param.Length )
 		{
 			if ( param[0] == "requestFriendMap" )
@@ -677,7 +677,7 @@ public abstract class HTMLRankingMediator : HTMLCore
 	}
 
 
-	protected abstract void requestRankingInChild( string str );
+	protected abstract void requestRankingInChild( string strFromHTML );
 	protected abstract void getCurRank(WebApiClient client, HTMLRanking.Turn turn, RankCallback callback);
 	protected abstract void getDistributeMsgCore( Hashtable hash );
 

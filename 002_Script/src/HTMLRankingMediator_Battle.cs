@@ -114,7 +114,7 @@ public class HTMLRankingMediator_Battle : HTMLRankingMediator
 		});
 	}
 
-	protected override void requestRankingInChild (string str)
+	protected override void requestRankingInChild (string strFromHTML)
 	{
 		Hashtable args	= new Hashtable ();
 
@@ -163,6 +163,6 @@ public class HTMLRankingMediator_Battle : HTMLRankingMediator
 			HTMLRanking.Turn.Pre),
 			new Functor (args, getRankersAroundMeInBattleDaily));
 
-		requestRankingCore (str, args, funcdic);
+		requestRankingCore (strFromHTML, args, funcdic);
 	}
 }

@@ -55,7 +55,7 @@ public class HTMLRankingMediator_Country : HTMLRankingMediator
 		return "countries";
 	}
 
-	protected override void requestRankingInChild (string str)
+	protected override void requestRankingInChild (string strFromHTML)
 	{
 		Hashtable args	= new Hashtable ();
 
@@ -72,7 +72,7 @@ public class HTMLRankingMediator_Country : HTMLRankingMediator
 			HTMLRanking.Turn.Pre),
 			new Functor (args, getRankingOfCountriesInBattle));
 
-		requestRankingCore (str, args, funcdic);
+		requestRankingCore (strFromHTML, args, funcdic);
 	}
 	
 	/// <summary>

@@ -128,7 +128,7 @@ public class HTMLRankingMediator_Debug : HTMLRankingMediator
 	}
 
 
-	protected override void requestRankingInChild(string str)
+	protected override void requestRankingInChild(string strFromHTML)
 	{
 		Hashtable inHash = new Hashtable();
 		
@@ -141,6 +141,6 @@ public class HTMLRankingMediator_Debug : HTMLRankingMediator
 			{toStr(HTMLRanking.Region.Prefecture, HTMLRanking.Order.Around, HTMLRanking.Span.noSpan, HTMLRanking.Turn.Pre), new Functor(inHash, getRankersAroundMeInDebug)}
 		};
 		
-		requestRankingCore( str, inHash, dic );
+		requestRankingCore( strFromHTML, inHash, dic );
 	}
 }

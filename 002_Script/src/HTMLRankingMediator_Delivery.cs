@@ -135,7 +135,7 @@ public class HTMLRankingMediator_Delivery : HTMLRankingMediator
 			}
 		);
 	}
-	protected override void requestRankingInChild (string str)
+	protected override void requestRankingInChild (string strFromHTML)
 	{
 		Hashtable args = new Hashtable();
 		
@@ -188,7 +188,7 @@ public class HTMLRankingMediator_Delivery : HTMLRankingMediator
 				new Functor(args,getRankersAroundMeInDeliveryMonthly)
 			},
 		};
-		requestRankingCore(str,args,funcs);
+		requestRankingCore(strFromHTML,args,funcs);
 		
 	}
 }

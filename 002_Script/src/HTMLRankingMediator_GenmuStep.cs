@@ -73,7 +73,7 @@ public class HTMLRankingMediator_GenmuStep : HTMLRankingMediator
 			});
 		});
 	}
-	protected override void requestRankingInChild (string str)
+	protected override void requestRankingInChild (string strFromHTML)
 	{
 		Hashtable args = new Hashtable();
 		
@@ -101,6 +101,6 @@ public class HTMLRankingMediator_GenmuStep : HTMLRankingMediator
 				new Functor(args,getRankersAroundMeInGenmuStep)
 			},
 		};
-		requestRankingCore(str,args,funcs);
+		requestRankingCore(strFromHTML,args,funcs);
 	}
 }

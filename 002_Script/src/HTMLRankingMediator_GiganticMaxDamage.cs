@@ -82,7 +82,7 @@ public class HTMLRankingMediator_GiganticMaxDamage : HTMLRankingMediator
 		});
 	}
 
-	protected override void requestRankingInChild (string str)
+	protected override void requestRankingInChild (string strFromHTML)
 	{
 		Hashtable args	= new Hashtable ();
 
@@ -112,6 +112,6 @@ public class HTMLRankingMediator_GiganticMaxDamage : HTMLRankingMediator
 			new Functor (args, getAroundRankersInMaxDamageGiganticRaidBoss));
 
 
-		requestRankingCore (str, args, funcdic);
+		requestRankingCore (strFromHTML, args, funcdic);
 	}
 }

@@ -76,7 +76,7 @@ public class HTMLRankingMediator_GiganticRaidBoss : HTMLRankingMediator
 		});
 	}
 
-	protected override void requestRankingInChild (string str)
+	protected override void requestRankingInChild (string strFromHTML)
 	{
 		Hashtable args	= new Hashtable ();
 
@@ -105,6 +105,6 @@ public class HTMLRankingMediator_GiganticRaidBoss : HTMLRankingMediator
 			HTMLRanking.Turn.Pre),
 			new Functor (args, getAroundRankersInGiganticRaidBoss));
 
-		requestRankingCore (str, args, funcdic);
+		requestRankingCore (strFromHTML, args, funcdic);
 	}
 }

@@ -75,7 +75,7 @@ public class HTMLRankingMediator_Kokudaka : HTMLRankingMediator
 			});
 	}
 	
-	protected override void requestRankingInChild( string str )
+	protected override void requestRankingInChild( string strFromHTML )
 	{
 		Hashtable inHash = new Hashtable();
 		
@@ -89,7 +89,7 @@ public class HTMLRankingMediator_Kokudaka : HTMLRankingMediator
 			{toStr(HTMLRanking.Region.Prefecture, HTMLRanking.Order.Around, HTMLRanking.Span.noSpan, HTMLRanking.Turn.Pre), new Functor(inHash, getAroundRankersInKokudaka)}
 		};
 		
-		requestRankingCore( str, inHash, dic );
+		requestRankingCore( strFromHTML, inHash, dic );
 	}
 
 	protected override void getDistributeMsgCore( Hashtable hash )

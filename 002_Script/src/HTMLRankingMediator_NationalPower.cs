@@ -132,7 +132,7 @@ public class HTMLRankingMediator_NationalPower : HTMLRankingMediator
 		});
 	}
 	
-	protected override void requestRankingInChild( string str )
+	protected override void requestRankingInChild( string strFromHTML )
 	{
 		Hashtable inHash = new Hashtable();
 		Dictionary<string,Functor> _dic = new Dictionary<string,Functor>();
@@ -144,7 +144,7 @@ public class HTMLRankingMediator_NationalPower : HTMLRankingMediator
 		_dic.Add(toStr(HTMLRanking.Region.All, HTMLRanking.Order.Around, HTMLRanking.Span.noSpan, HTMLRanking.Turn.Pre), new Functor(inHash, getRankersAroundMeInNationalPower));
 		
 		
-		requestRankingCore(str, inHash, _dic);
+		requestRankingCore(strFromHTML, inHash, _dic);
 	}
 
 	protected override void send(object result, Hashtable inHash)

@@ -91,7 +91,7 @@ class HTMLRankingMediator_NationalRanking : HTMLRankingMediator
         } );
     }
 
-    protected override void requestRankingInChild(string str)
+    protected override void requestRankingInChild(string strFromHTML)
     {
         Hashtable args = new Hashtable();
 
@@ -116,7 +116,7 @@ class HTMLRankingMediator_NationalRanking : HTMLRankingMediator
         };
 
         // The request string must match one of the four keys built above to find a handler.
-        requestRankingCore(str, args, funcMap);
+        requestRankingCore(strFromHTML, args, funcMap);
 
     }
 

@@ -90,7 +90,7 @@ class HTMLRankingMediator_WeeklyNationalRanking : HTMLRankingMediator
         } );
     }
 
-    protected override void requestRankingInChild(string str)
+    protected override void requestRankingInChild(string strFromHTML)
     {
         Hashtable args = new Hashtable();
 
@@ -115,7 +115,7 @@ class HTMLRankingMediator_WeeklyNationalRanking : HTMLRankingMediator
         };
 
         // Requests that match none of the keys get no handler from this map.
-        requestRankingCore(str, args, funcMap);
+        requestRankingCore(strFromHTML, args, funcMap);
 
     }
 

@@ -129,7 +129,7 @@ public class HTMLRankingMediator_RaidBoss : HTMLRankingMediator
 		});
 	}
 
-	protected override void requestRankingInChild (string str)
+	protected override void requestRankingInChild (string strFromHTML)
 	{
 		// Every Functor shares this one args table, so requestRankingCore can fill it once for
 		// whichever entry is selected.
@@ -182,6 +182,6 @@ public class HTMLRankingMediator_RaidBoss : HTMLRankingMediator
 			HTMLRanking.Turn.Pre),
 			new Functor (args, getDailyAroundRankersInRaidBoss));
 		
-		requestRankingCore (str, args, funcdic);
+		requestRankingCore (strFromHTML, args, funcdic);
 	}
 }

@@ -89,7 +89,7 @@ public class HTMLRankingMediator_RaidBossNational : HTMLRankingMediator
         } );
     }
 
-    protected override void requestRankingInChild(string str)
+    protected override void requestRankingInChild(string strFromHTML)
     {
         Hashtable args = new Hashtable();        
 
@@ -117,7 +117,7 @@ public class HTMLRankingMediator_RaidBossNational : HTMLRankingMediator
     
         // All four functors share the one args table, so whatever requestRankingCore puts into it
         // reaches the handler that is picked.
-        requestRankingCore(str, args, funcMap);
+        requestRankingCore(strFromHTML, args, funcMap);
     }
 
 }

@@ -75,7 +75,7 @@ public class HTMLRankingMediator_Saga : HTMLRankingMediator
 			});
 		});
 	}
-	protected override void requestRankingInChild (string str)
+	protected override void requestRankingInChild (string strFromHTML)
 	{
 		Hashtable args = new Hashtable();
 		
@@ -103,6 +103,6 @@ public class HTMLRankingMediator_Saga : HTMLRankingMediator
 				new Functor(args,getAroundRankersInSaga)
 			},
 		};
-		requestRankingCore(str,args,funcs);
+		requestRankingCore(strFromHTML,args,funcs);
 	}
 }

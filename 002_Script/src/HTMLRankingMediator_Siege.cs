@@ -129,7 +129,7 @@ public class HTMLRankingMediator_Siege : HTMLRankingMediator
 		});
 	}
 	
-	protected override void requestRankingInChild (string str)
+	protected override void requestRankingInChild (string strFromHTML)
 	{
 		Hashtable args = new Hashtable();
 		
@@ -155,6 +155,6 @@ public class HTMLRankingMediator_Siege : HTMLRankingMediator
 				new Functor(args,getAroundRankersInSiege)
 			},
 		};
-		requestRankingCore(str,args,funcs);
+		requestRankingCore(strFromHTML,args,funcs);
 	}
 }

@@ -178,7 +178,7 @@ public class HTMLRankingMediator_Strategy : HTMLRankingMediator
 			}
 		});
 	}
-	protected override void requestRankingInChild (string str)
+	protected override void requestRankingInChild (string strFromHTML)
 	{
 		Hashtable args = new Hashtable();
 		
@@ -204,6 +204,6 @@ public class HTMLRankingMediator_Strategy : HTMLRankingMediator
 				new Functor(args,getAroundRankersInStrategy)
 			},
 		};
-		requestRankingCore(str,args,funcs);
+		requestRankingCore(strFromHTML,args,funcs);
 	}
 }

@@ -59,14 +59,14 @@ public class HTMLRankingMediator_StrategyRate : HTMLRankingMediator
 		return "rankers";
 	}
 	
-	protected override void requestRankingInChild( string str )
+	protected override void requestRankingInChild( string strFromHTML )
 	{
 		Hashtable inHash = new Hashtable();
 		Dictionary<string,Functor> _dic = new Dictionary<string,Functor>();
 		_dic.Add(toStr(HTMLRanking.Region.All, HTMLRanking.Order.Top,    HTMLRanking.Span.noSpan, HTMLRanking.Turn.Latest), 	new Functor(inHash, getRankingOfStrategyRateInBattle));
 		_dic.Add(toStr(HTMLRanking.Region.All, HTMLRanking.Order.Top,    HTMLRanking.Span.noSpan, HTMLRanking.Turn.Pre), 		new Functor(inHash, getRankingOfStrategyRateInBattle));
 		
-		requestRankingCore(str, inHash, _dic);
+		requestRankingCore(strFromHTML, inHash, _dic);
 	}
 
 	protected override void send(object result, Hashtable inHash)

@@ -277,7 +277,7 @@ public class HTMLRankingMediator_Tenka : HTMLRankingMediator
 		});
 	}
 	
-	protected override void requestRankingInChild( string str )
+	protected override void requestRankingInChild( string strFromHTML )
 	{
 		Hashtable inHash = new Hashtable();
 		Dictionary<string,Functor> _dic = new Dictionary<string,Functor>();
@@ -292,7 +292,7 @@ public class HTMLRankingMediator_Tenka : HTMLRankingMediator
 		_dic.Add(toStr(HTMLRanking.Region.Prefecture, HTMLRanking.Order.Around, HTMLRanking.Span.noSpan, HTMLRanking.Turn.Pre), 		new Functor(inHash, getRankersAroundMeInTenka));
 		_dic.Add(toStr(HTMLRanking.Region.Prefecture, HTMLRanking.Order.Around, HTMLRanking.Span.daily, HTMLRanking.Turn.Pre), 		new Functor(inHash, getRankersAroundMeInTenkaDaily));
 		
-		requestRankingCore(str, inHash, _dic);
+		requestRankingCore(strFromHTML, inHash, _dic);
 	}
 
 	

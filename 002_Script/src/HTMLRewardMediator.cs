@@ -179,7 +179,7 @@ public class HTMLRewardMediator : HTMLRewardMediatorBase
 	/// In debug mode, holding the right mouse button during a request calls setCurrent before the
 	/// request is sent.
 	/// </summary>
-	public void request(string str)
+	public void request(string strFromHTML)
 	{
 		var isDebug = ServiceLocator<Configs>.Instance.IsDebugMode;
 		if (isDebug)
@@ -188,7 +188,7 @@ public class HTMLRewardMediator : HTMLRewardMediatorBase
 				setCurrent();
 		}
 
-		requestCore(str);
+		requestCore(strFromHTML);
 	}
 
 	/// <summary>
@@ -196,7 +196,7 @@ public class HTMLRewardMediator : HTMLRewardMediatorBase
 	/// callback. Personal categories use the category's table rows, while national ones use the
 	/// rows of the rankingId returned by the server.
 	/// </summary>
-	protected virtual void requestCore(string str)
+	protected virtual void requestCore(string strFromHTML)
 	{
 		ServiceLocator<RpcQueue>.Instance.reliable(sender =>
 		{
@@ -209,7 +209,7 @@ public class HTMLRewardMediator : HTMLRewardMediatorBase
 					{
 						var hash = (Hashtable)result;
 						hash["unit"] = string.Empty;
-						requestFromRankingRewardTable(str, hash);
+						requestFromRankingRewardTable(strFromHTML, hash);
 					});
 					break;
 
@@ -218,7 +218,7 @@ public class HTMLRewardMediator : HTMLRewardMediatorBase
 					{
 						var hash = (Hashtable)result;
 						hash["unit"] = string.Empty;
-						requestFromRankingRewardTable(str, hash);
+						requestFromRankingRewardTable(strFromHTML, hash);
 					});
 					break;
 
@@ -227,7 +227,7 @@ public class HTMLRewardMediator : HTMLRewardMediatorBase
 					{
 						var hash = (Hashtable)result;
 						hash["unit"] = string.Empty;
-						requestFromRankingRewardTable(str, hash);
+						requestFromRankingRewardTable(strFromHTML, hash);
 					});
 					break;
 
@@ -236,7 +236,7 @@ public class HTMLRewardMediator : HTMLRewardMediatorBase
 					{
 						var hash = (Hashtable)result;
 						hash["unit"] = string.Empty;
-						requestFromRankingRewardTable(str, hash);
+						requestFromRankingRewardTable(strFromHTML, hash);
 					});
 					break;
 
@@ -245,7 +245,7 @@ public class HTMLRewardMediator : HTMLRewardMediatorBase
 					{
 						var hash = (Hashtable)result;
 						hash["unit"] = string.Empty;
-						requestFromRankingRewardTable(str, hash);
+						requestFromRankingRewardTable(strFromHTML, hash);
 					});
 					break;
 
@@ -254,7 +254,7 @@ public class HTMLRewardMediator : HTMLRewardMediatorBase
 					{
 						var hash = (Hashtable)result;
 						hash["unit"] = string.Empty;
-						requestFromRankingRewardTable(str, hash);
+						requestFromRankingRewardTable(strFromHTML, hash);
 					});
 					break;
 
@@ -263,7 +263,7 @@ public class HTMLRewardMediator : HTMLRewardMediatorBase
 					{
 						var hash = (Hashtable)result;
 						hash["unit"] = string.Empty;
-						requestFromRankingRewardTable(str, hash);
+						requestFromRankingRewardTable(strFromHTML, hash);
 					});
 					break;
 
@@ -272,7 +272,7 @@ public class HTMLRewardMediator : HTMLRewardMediatorBase
 					{
 						var hash = (Hashtable)result;
 						hash["unit"] = string.Empty;
-						requestFromRankingRewardTable(str, hash);
+						requestFromRankingRewardTable(strFromHTML, hash);
 					});
 					break;
 
@@ -281,7 +281,7 @@ public class HTMLRewardMediator : HTMLRewardMediatorBase
 					{
 						var hash = (Hashtable)result;
 						hash["unit"] = string.Empty;
-						requestFromRankingRewardTable(str, hash);
+						requestFromRankingRewardTable(strFromHTML, hash);
 					});
 					break;
 
@@ -299,7 +299,7 @@ public class HTMLRewardMediator : HTMLRewardMediatorBase
 							var hash = (Hashtable)result;
 							getRankingInfoFromRankers(hash);
 							hash["unit"] = string.Empty;
-							requestFromRankingRewardTable(str, hash);
+							requestFromRankingRewardTable(strFromHTML, hash);
 						});
 					break;
 
@@ -315,7 +315,7 @@ public class HTMLRewardMediator : HTMLRewardMediatorBase
 							var hash = (Hashtable)result;
 							getRankingInfoFromRankers(hash);
 							hash["unit"] = string.Empty;
-							requestFromRankingRewardTable(str, hash);
+							requestFromRankingRewardTable(strFromHTML, hash);
 						});
 					break;
 
@@ -328,7 +328,7 @@ public class HTMLRewardMediator : HTMLRewardMediatorBase
 							var hash = (Hashtable)result;
 							getRankingInfoFromRankers(hash);
 							hash["unit"] = string.Empty;
-							requestFromRankingRewardTable(str, hash);
+							requestFromRankingRewardTable(strFromHTML, hash);
 						});
 					break;
 
@@ -341,7 +341,7 @@ public class HTMLRewardMediator : HTMLRewardMediatorBase
 							var hash = (Hashtable)result;
 							getRankingInfoFromRankers(hash);
 							hash["unit"] = string.Empty;
-							requestFromRankingRewardTable(str, hash);
+							requestFromRankingRewardTable(strFromHTML, hash);
 						});
 					break;
 				
@@ -350,7 +350,7 @@ public class HTMLRewardMediator : HTMLRewardMediatorBase
 						result =>
 					{
 						var hash = (Hashtable)result;	
-						requestFromRankingRewardTableByRankingId(str, hash);
+						requestFromRankingRewardTableByRankingId(strFromHTML, hash);
 					});
 					break;
 
@@ -363,7 +363,7 @@ public class HTMLRewardMediator : HTMLRewardMediatorBase
 						result =>
 					{
 						var hash = (Hashtable)result;
-						requestFromRankingRewardTableByRankingId(str, hash);
+						requestFromRankingRewardTableByRankingId(strFromHTML, hash);
 					});
 					break;
 			}
@@ -464,11 +464,11 @@ public class HTMLRewardMediator : HTMLRewardMediatorBase
 	/// always from the current reward table, and they are sorted by low rank before being added to
 	/// the output.
 	/// </summary>
-	private void requestFromRankingRewardTableByRankingId(string str, Hashtable res)
+	private void requestFromRankingRewardTableByRankingId(string strFromHTML, Hashtable res)
 	{
 		// Only the first comma-separated field of the page's request is used; it is echoed back as
 		// "func".
-		var param = str.Split(new[] { ',' });
+		var param = strFromHTML.Split(new[] { ',' });
 		string unit = param[0];
 
 		Hashtable briefHash = HashAccessFuncs.getHash(res, "brief");
@@ -571,9 +571,9 @@ public class HTMLRewardMediator : HTMLRewardMediatorBase
 	/// Variant for personal rankings. Bands come from the category in table order, unsorted, and
 	/// the reward table depends on bShowCurrent.
 	/// </summary>
-	private void requestFromRankingRewardTable(string str, Hashtable res)
+	private void requestFromRankingRewardTable(string strFromHTML, Hashtable res)
 	{
-		var param = str.Split(new[] { ',' });
+		var param = strFromHTML.Split(new[] { ',' });
 		string unit = param[0];
 
 		Hashtable briefHash = HashAccessFuncs.getHash(res, "brief");
@@ -693,7 +693,7 @@ public class HTMLRewardMediator : HTMLRewardMediatorBase
 	/// Reports bError to the callback, then destroys this object; the sound still plays after the
 	/// destroy call, as Unity destroys objects at frame end.
 	/// </summary>
-	public void closeFrame(string str)
+	public void closeFrame(string strFromHTML)
 	{
 		if (callback != null)
 		{

@@ -36,9 +36,9 @@ public class HTMLRewardMediatorWeekly : HTMLRewardMediator
 	/// Also hidden, not an override, so only requestCore in this class reaches this version with
 	/// the weekly band table.
 	/// </summary>
-	private void requestFromRankingRewardTable(string str, Hashtable res)
+	private void requestFromRankingRewardTable(string strFromHTML, Hashtable res)
 	{
-		var param = str.Split(new[] { ',' });
+		var param = strFromHTML.Split(new[] { ',' });
 		string unit = param[0];
 
 		Hashtable briefHash = HashAccessFuncs.getHash(res, "brief");
@@ -133,7 +133,7 @@ public class HTMLRewardMediatorWeekly : HTMLRewardMediator
 	/// <summary>
 	/// No per-category branch here, so the category must have an entry in ids_.
 	/// </summary>
-	protected override void requestCore(string str)
+	protected override void requestCore(string strFromHTML)
 	{
 		ServiceLocator<RpcQueue>.Instance.reliable(sender =>
 		{
@@ -145,7 +145,7 @@ public class HTMLRewardMediatorWeekly : HTMLRewardMediator
 				result =>
 			{
 				var hash = (Hashtable)result;
-				requestFromRankingRewardTable(str, hash);
+				requestFromRankingRewardTable(strFromHTML, hash);
 			});
 		});
 	}

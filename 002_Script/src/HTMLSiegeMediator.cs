@@ -192,7 +192,7 @@ public class HTMLSiegeMediator : HTMLSiegeMediatorBase
     /// The caller hears bError before the object is destroyed; the string from the page is not
     /// used.
     /// </summary>
-    public void closeFrame(string str)
+    public void closeFrame(string strFromHTML)
     {
         if (callback != null)
             callback(bError);

@@ -282,7 +282,7 @@ public class HTMLStrategyMatchMediator : HTMLStrategyMatchMediatorBase
 	/// The callback runs before the object is destroyed. bError is never set here, so the callback
 	/// always gets false.
 	/// </summary>
-	public void closeFrame(string str)
+	public void closeFrame(string strFromHTML)
 	{ 
 		if (callback != null){
 			callback(bError);

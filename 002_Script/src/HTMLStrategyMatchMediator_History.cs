@@ -317,7 +317,7 @@ public class HTMLStrategyMatchMediator_History : HTMLStrategyMatchMediatorBase
 	/// <summary>
 	/// Plays the same close sound as the pairings page, and bError is always false here as well.
 	/// </summary>
-	public void closeFrame(string str)
+	public void closeFrame(string strFromHTML)
 	{ 
 		if (callback != null){
 			callback(bError);

@@ -104,11 +104,11 @@ public class HTMLStrategyMediatorBase : HTMLCore
     /// The caller gets only the text before the first comma of the page's string; an empty string
     /// gives an empty result.
     /// </summary>
-    public void closeFrame(string str)
+    public void closeFrame(string strFromHTML)
     {
         if (callback != null)
         {
-            string[] split = str.Split(',');
+            string[] split = strFromHTML.Split(',');
             callback(split[0]);
         }
 

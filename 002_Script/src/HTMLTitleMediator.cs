@@ -34,7 +34,7 @@ public class HTMLTitleMediator : HTMLTitleMediatorBase
 		AppWrapper.ExternalCall("startTitle", "title");
 	}
 
-	public void closeFrame(string str)
+	public void closeFrame(string strFromHTML)
 	{ 
 		if (callback != null){
 			callback(bError);

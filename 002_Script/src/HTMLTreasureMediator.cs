@@ -88,9 +88,9 @@ public class HTMLTreasureMediator : HTMLTreasureMediatorBase {
 	}
 
 	//JSから呼び出し
-	public void request(string str) {
+	public void request(string strFromHTML) {
 		// The first comma-separated field names the JS function; it is echoed back as "func".
-		string[] vars = str.Split(',');
+		string[] vars = strFromHTML.Split(',');
 		string func = vars[0];
 
 		Hashtable outHash = new Hashtable();
@@ -182,7 +182,7 @@ public class HTMLTreasureMediator : HTMLTreasureMediatorBase {
 	/// <summary>
 	/// The callback runs before the object is destroyed, so it always gets the final bError.
 	/// </summary>
-	public void closeFrame(string str) {
+	public void closeFrame(string strFromHTML) {
 		if (callback != null) {
 			callback(bError);
 		}
