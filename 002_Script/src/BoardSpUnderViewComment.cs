@@ -153,9 +153,9 @@ public class BoardSpUnderViewComment : MonoBehaviour {
 //--------------------------------------------------
 	public bool setPageBarStatus(bool bEnable) {
 		BoardPageBar pagebar = ctrlPageBar_.GetComponent<BoardPageBar>();
-		bool bret = pagebar.IsActiveNotify;
+		bool wasActiveNotify = pagebar.IsActiveNotify;
 		pagebar.IsActiveNotify = bEnable;
-		return bret;
+		return wasActiveNotify;
 	}
 
 //--------------------------------------------------
