@@ -1164,11 +1164,11 @@ public class BoardBody {
     /// One slot per category value from 0 to 8. All slots start disabled until setBbsRole is
     /// called.
     /// </summary>
-    bool[] bBbsRole = new bool[9];
+    bool[] bBbsRole = new bool[(int)BoardHeader.Category.Num];
     
     public void setBbsRole( BoardHeader.Category ctg, bool bEnable ) {
         // Out-of-range categories are ignored rather than stored.
-        if( (int)ctg < 9 )
+        if( ctg < BoardHeader.Category.Num )
         bBbsRole[ (int)ctg ] = bEnable;
     }
 

@@ -35,7 +35,7 @@ public class mypageCollectionSeriesItem : MonoBehaviour {
     }
 
     // Type 0 moves the amount text 16 to the right to fit its longer label.
-    if ( (int)itemType_ == 0 ) {
+    if ( itemType_ == CollectionType.jewel ) {
       Vector3 pos = amount_g.gameObject.transform.localPosition;
       pos.x += 16.0f;
       amount_g.gameObject.transform.localPosition = pos;

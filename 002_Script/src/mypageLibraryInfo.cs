@@ -324,7 +324,7 @@ public class mypageLibraryInfo : WindowBase {
 		
 		Configs config = ServiceLocator<Configs>.Instance;
 		// With voice off, a warning is shown and the button stays enabled, with nothing loaded.
-		if((int)config.VoiceSetting == 0) {
+		if(config.VoiceSetting == Configs.SwitchType.Off) {
 			playVoiceButton_g.SetControlState(UIButton.CONTROL_STATE.NORMAL);
 			playVoiceText_.SetColor(Color.white);
 			MessageTableAccessor msg = Singleton<MessageTableAccessor>.Instance;
