@@ -132,9 +132,9 @@ public class BoardSpUnderViewComment : MonoBehaviour {
 	}
 
 //--------------------------------------------------
-	public void setCommentNum(int num,int idx = -1,bool[] bEnableObject = null) {
+	public void setCommentNum(int commentNum,int idx = -1,bool[] bEnableObject = null) {
 		BoardPageBar pagebar = ctrlPageBar_.GetComponent<BoardPageBar>();
-		pagebar.init(num,idx,bEnableObject);
+		pagebar.init(commentNum,idx,bEnableObject);
 		// Reset after every init, so clicking a page button never moves the cursor.
 		pagebar.ClickCursorUpdateAtPageButton = false;
 	}

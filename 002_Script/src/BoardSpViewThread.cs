@@ -78,16 +78,16 @@ public class BoardSpViewThread : MonoBehaviour {
 	/// <summary>
 	/// One page bar item per thread; currentItemNo selects the shown one.
 	/// </summary>
-	public void setItemNum(int num, int currentItemNo) {
+	public void setItemNum(int itemNum, int currentItemNo) {
 		BoardPageBar pagebar = ctrlPageBar_.GetComponent<BoardPageBar>();
-		pagebar.init(num, currentItemNo);
+		pagebar.init(itemNum, currentItemNo);
 	}
 
 	public bool setPageBarStatus(bool bEnable) {
 		BoardPageBar pagebar = ctrlPageBar_.GetComponent<BoardPageBar>();
-		bool bret = pagebar.IsActiveNotify;
+		bool wasActiveNotify = pagebar.IsActiveNotify;
 		pagebar.IsActiveNotify = bEnable;
-		return bret;
+		return wasActiveNotify;
 	}
 
 	public void setBtnStatusSubmit(bool bEnable) {

@@ -72,7 +72,7 @@ public class BoardWebView : BrowserProxy {
         Hashtable data = new Hashtable();
         sendDirect("board.openThreadPage", data);
     }
-    public void appendThread(int itemNo, int rank, string name, string writer, string dateTime, int num, bool bLock) {
+    public void appendThread(int itemNo, int rank, string name, string writer, string dateTime, int commentNum, bool bLock) {
         Hashtable data = new Hashtable();
         data.Add("itemNo", itemNo.ToString());
         data.Add("rank", rank.ToString());
@@ -80,7 +80,7 @@ public class BoardWebView : BrowserProxy {
         data.Add("name", escapeHTML(name));
         data.Add("writer", escapeHTML(writer));
         data.Add("dateTime", escapeHTML(dateTime));
-        data.Add("num", num.ToString());
+        data.Add("num", commentNum.ToString());
         data.Add("bLock", (bLock == true) ? "1" : "0");
         sendDirect("board.appendThread", data);
     }
