@@ -357,24 +357,24 @@ public class mypageSelfIntroduction : WindowBase {
 			List<string> textList = new List<string>();
 			// A "\r\n" pair yields an empty piece between the two characters, which also counts as
 			// a line.
-			string[] ss = text_.Split(enters);	// 改行で区切る
-			for (int i = 0; i < ss.Length; i++) {
-				string str = ss[i];
+			string[] paragraphs = text_.Split(enters);	// 改行で区切る
+			for (int i = 0; i < paragraphs.Length; i++) {
+				string paragraph = paragraphs[i];
 
 				int addIndex = 0;
 
 				// addIndex is always 0, so each pass takes the first 40 characters; 95 characters
 				// give lines of 40, 40 and 15.
-				while (str.Length > oneLineLength_g) {
-						string data = str.Substring(addIndex, oneLineLength_g);
+				while (paragraph.Length > oneLineLength_g) {
+						string data = paragraph.Substring(addIndex, oneLineLength_g);
 				    textList.Add(data);
-				    str = str.Substring(oneLineLength_g, str.Length - oneLineLength_g);
-				    Debug.Log( data + " : " + str);
+				    paragraph = paragraph.Substring(oneLineLength_g, paragraph.Length - oneLineLength_g);
+				    Debug.Log( data + " : " + paragraph);
 				}
 				
-				textList.Add(str);
+				textList.Add(paragraph);
 
-				Debug.Log(str);
+				Debug.Log(paragraph);
 			}
 
 			// 文章を詰め直し
