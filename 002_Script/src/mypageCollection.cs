@@ -399,10 +399,9 @@ public class mypageCollection : mypageTask {
 
 		// 地域情報の取得
 		string regionId = csa.getRegionId( countryId_ );
-		string str = regionId.ToString();
 		// Expects an id like "region03": the text after "region" is parsed as the region number
 		// (3). An id without that prefix makes regionParts[1] throw.
-		string[] regionParts = str.Split( new string[] {  "region" }, StringSplitOptions.None );//region部分を削除して余りの数だけを返す。
+		string[] regionParts = regionId.ToString().Split( new string[] {  "region" }, StringSplitOptions.None );//region部分を削除して余りの数だけを返す。
 		int regionNo = int.Parse( regionParts[1], NumberStyles.AllowThousands ); // countryNoに数字以外が混じると...
 
 		// ソートキーの地域名と地域IDを更新
