@@ -560,14 +560,14 @@ public class mypageLibrary : mypageTask
             string id = d.Key.ToString();
             // Left-pads the key to seven digits. Longer keys are not cut, and keys of seven or
             // more digits get no padding.
-            int cen = 7 - id.Length;
-            string e = string.Empty;
-            for (int ii = 0; ii < cen; ii++)
+            int padCount = 7 - id.Length;
+            string padding = string.Empty;
+            for (int ii = 0; ii < padCount; ii++)
             {
-                e += "0";
+                padding += "0";
             }
 
-            id = e + id;
+            id = padding + id;
 
             // For example, key "12301" becomes "0012301" and then "chara1_00123_01". Insert(5)
             // throws if the padded id has fewer than five characters, which cannot happen after
