@@ -162,7 +162,7 @@ public class HTMLToppageMediator : HTMLToppageMediatorBase
 		dataHash.Add("loginurl", Configs.pubLoginUrl);
 		dataHash.Add("os", "android");
 		dataHash.Add("server", "2");
-		dataHash.Add("ip", GetMacAddress());
+		dataHash.Add("ip", GetIpAddress());
 		dataHash.Add("os_version", SystemInfo.operatingSystem);
 		dataHash.Add("device_name", SystemInfo.deviceModel);
 
@@ -204,7 +204,7 @@ public class HTMLToppageMediator : HTMLToppageMediatorBase
 		executing_ = false;
 	}
 
-	private string GetMacAddress() {
+	private string GetIpAddress() {
 		string ip = string.Empty;
 		
 		IPAddress[] addrList = Dns.GetHostAddresses(Dns.GetHostName());
