@@ -28,7 +28,7 @@ public class mypageEmigrateObject : MonoBehaviour
 		{"closeEvents", "MYPAGE_MSG_EMIGRATE_CLOSEEVENT"}
 	};
 
-	public void setUp(mypageEmigrateUpdate updateObj, string name, Hashtable hashtable, long canTime)
+	public void setUp(mypageEmigrateUpdate updateObj, string name, Hashtable planHash, long canTime)
 	{
 		if (ServiceLocator<Configs>.Instance.Layout == Configs.LayoutType.Low)
 		{
@@ -42,7 +42,7 @@ public class mypageEmigrateObject : MonoBehaviour
 		// The price shown is always 300 here, not taken from the plan data.
 		priceText_.Text = string.Format(msgAccessor.getMessage("MYPAGE_MSG_EMIGRATE_PRICE"), 300);
 
-		HashAccessor accessor = new HashAccessor(hashtable);
+		HashAccessor accessor = new HashAccessor(planHash);
 		bool enable = accessor.getBool("executable");
 
 		if (enable == true)
