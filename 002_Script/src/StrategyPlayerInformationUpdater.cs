@@ -38,13 +38,13 @@ public class StrategyPlayerInformationUpdater : MonoBehaviour {
 		setRecruital( 5 );
 	}
 	
-	private void setTroop( int num , int limit ) {
+	private void setTroop( int forceSize , int limit ) {
 		
 		// For testing only
 		// ------------------
 		if (testTroopBarNumOverride_ != -1)
 		{
-			num = testTroopBarNumOverride_;
+			forceSize = testTroopBarNumOverride_;
 		}
 		if (testTroopBarLimitOverride_ != -1)
 		{
@@ -53,9 +53,9 @@ public class StrategyPlayerInformationUpdater : MonoBehaviour {
 		// ------------------
 		
 		MessageTableAccessor messageTableAccessor = Singleton<MessageTableAccessor>.Instance;
-		troopValue_.Text = string.Format("{0:N0}/{1:N0}",num , limit);
+		troopValue_.Text = string.Format("{0:N0}/{1:N0}",forceSize , limit);
 		
-		float valueAsPercent = num;
+		float valueAsPercent = forceSize;
 		float limitAsPercent = limit;
 		
 		float troopSectionAsPercent = LimitScalingUntilTroopValueMax_;
@@ -85,7 +85,7 @@ public class StrategyPlayerInformationUpdater : MonoBehaviour {
 		
 		troopBarContainer_.Value = containerPercent;
 		
-		// A zero limit gives a division by zero here; num above the limit overfills the container.
+		// A zero limit gives a division by zero here; forceSize above the limit overfills the container.
 		float troopPercent = valueAsPercent/limitAsPercent;
 		
 		// Convert percent value (0 - 100%) to a percent that will work with the UI element (progress of sizedStretchSprite at 0 - containerPercent%)
@@ -103,24 +103,24 @@ public class StrategyPlayerInformationUpdater : MonoBehaviour {
 	}
 	
 	
-	private void setTraining( int num ) {
+	private void setTraining( int proficiency ) {
 		MessageTableAccessor messageTableAccessor = Singleton<MessageTableAccessor>.Instance;
-		trainingValue_.Text = string.Format("{0:N0}/{1:N0}", num, MaxTrainingValue_);
-		float barValue = (float)num/(float)MaxTrainingValue_;
+		trainingValue_.Text = string.Format("{0:N0}/{1:N0}", proficiency, MaxTrainingValue_);
+		float barValue = (float)proficiency/(float)MaxTrainingValue_;
 		trainingBar_.Value = barValue;
 	}
 	
-	private void setRecord( int num ) {
+	private void setRecord( int battleRecord ) {
 		MessageTableAccessor messageTableAccessor = Singleton<MessageTableAccessor>.Instance;
-		recordValue_.Text = string.Format("{0:N0}",num);
+		recordValue_.Text = string.Format("{0:N0}",battleRecord);
 	}
 	
 	/*
 	 * 補充
 	 */
-	private void setRecruital( int num ) {
+	private void setRecruital( int recruital ) {
 		MessageTableAccessor messageTableAccessor = Singleton<MessageTableAccessor>.Instance;
-		recruitalValue_.Text = string.Format("{0:N0}",num);
+		recruitalValue_.Text = string.Format("{0:N0}",recruital);
 	}
 	
 	
