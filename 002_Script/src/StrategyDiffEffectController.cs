@@ -123,12 +123,12 @@ public class StrategyDiffEffectController : MonoBehaviour
 
         string terrainDir;
 
-        string buildingName2 = param["buildingId"].ToString();
-        if ("none" == buildingName2)
+        string buildingOrTerrain = param["buildingId"].ToString();
+        if ("none" == buildingOrTerrain)
         {
-            buildingName2 = param["terrainId"].ToString();
+            buildingOrTerrain = param["terrainId"].ToString();
         }
-        if (terrainToCommand_.ContainsKey(buildingName2))
+        if (terrainToCommand_.ContainsKey(buildingOrTerrain))
         {
             terrainDir = "_1";
         }

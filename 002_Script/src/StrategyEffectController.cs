@@ -284,9 +284,9 @@ public class StrategyEffectController : MonoBehaviour
                 //StatusObject自体
                 GameObject globalStatus = ServiceLocator<GloabalObjectRead>.Instance.StatusObject.gameObject;
                 waitingEffIcon_.transform.parent = globalStatus.transform;
-                Vector3 pos2 = Vector3.zero;
-                pos2.z = priorityZ_[command];
-                waitingEffIcon_.transform.localPosition = pos2;
+                Vector3 statusPos = Vector3.zero;
+                statusPos.z = priorityZ_[command];
+                waitingEffIcon_.transform.localPosition = statusPos;
                 // The HUD has a fixed height and a variable width, so the scale follows the screen
                 // height relative to a 720-pixel base. For example, 1080 gives 1.5.
                 float HeightRate = ServiceLocator<Configs>.Instance.ScreenHeight / 720.0f;         //幅が可変で高さ固定なので高さを基準にする
