@@ -528,11 +528,11 @@ public class StrategyCommandSelector : StrategyFSMBase
 						
 						message = "STRATEGY_MSG_COMMAND_CHANGEBASE_INFO0";
 						
-						string base1 = (string)selfData["base"];
+						string selfBase = (string)selfData["base"];
 						// When the current cell already is the player's base, the base-change
 						// confirmation switches to the "already here" message and NotAlreadyAtBase
 						// is false.
-						if (atBasePosition == base1)
+						if (atBasePosition == selfBase)
 						{
 							notAlreadyAtBase = false;
 							message = "STRATEGY_MSG_COMMAND_CHANGEBASE_INFO1";
