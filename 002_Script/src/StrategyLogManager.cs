@@ -885,10 +885,10 @@ public class StrategyLogManager : MonoBehaviour
         if(logWindow == null)
         {
             GameObject prefab = SceneResources.load<GameObject>("TextLogWindow");
-            GameObject instance = (GameObject)GameObject.Instantiate(prefab);
-            instance.transform.parent = logWindowBG.transform;
-            instance.transform.localPosition = new Vector3(10f, -10f, -20f);
-            logWindow = instance.GetComponent<TextLogWindow>();
+            GameObject logWindowObject = (GameObject)GameObject.Instantiate(prefab);
+            logWindowObject.transform.parent = logWindowBG.transform;
+            logWindowObject.transform.localPosition = new Vector3(10f, -10f, -20f);
+            logWindow = logWindowObject.GetComponent<TextLogWindow>();
             logWindow.visibleHeight = 236;
             logWindow.setSliderPos(new Vector3(1100f, 11f, 0f));
         }
@@ -1460,12 +1460,12 @@ public class StrategyLogManager : MonoBehaviour
         float aniInterval = 0.08f;
         for(int j=0; j<rowNum; j++)
         {
-            GameObject instance = (GameObject)GameObject.Instantiate(attackOrderPrefab);
-            instance.transform.parent = attackOrderRoot.transform;
+            GameObject attackOrderObject = (GameObject)GameObject.Instantiate(attackOrderPrefab);
+            attackOrderObject.transform.parent = attackOrderRoot.transform;
             // Since j < rowNum always holds, j/rowNum is 0 and all ten slots sit on one row, each
             // 110 units apart; for example j=3 gives x=330.
-            instance.transform.localPosition = new Vector3(j%rowNum*width, -1f*(j/rowNum)*height, 0);
-            StrategyResultAttackOrder info = instance.GetComponent<StrategyResultAttackOrder>();
+            attackOrderObject.transform.localPosition = new Vector3(j%rowNum*width, -1f*(j/rowNum)*height, 0);
+            StrategyResultAttackOrder info = attackOrderObject.GetComponent<StrategyResultAttackOrder>();
             float aniOfsTime = j*aniInterval;
 
             // ログがない
