@@ -1469,7 +1469,7 @@ public class StrategyLogManager : MonoBehaviour
             float aniOfsTime = j*aniInterval;
 
             // ログがない
-            if( (int)log.flags.teamCount < 2 )
+            if( log.flags.teamCount < 2 )
             {
                 info.setupNull(0f, false);
             }
