@@ -60,17 +60,17 @@ public class TurfWarResultRenderer : BrowserProxy
     if (val < 0) { /* 不正値: DBにLogが無いなどでAPIが-1が返ることがあり得る */
       return "---";
     }
-    string temp = string.Empty;
+    string pointText = string.Empty;
     // "{0,8:N0}" right-aligns to eight characters, e.g. 1234 becomes "   1,234", so columns line
     // up in the lists.
     if (alignWidth) { /* 表示幅を揃えたいときは半角8文字のスペースに */
-      temp = string.Format("{0,8:N0}", val);
+      pointText = string.Format("{0,8:N0}", val);
     }
     else {
-      temp = string.Format("{0:N0}", val);
+      pointText = string.Format("{0:N0}", val);
     }
     MessageTableAccessor msgTable = Singleton<MessageTableAccessor>.Instance;
-    return string.Format(msgTable.getMessage("TURFWAR_MSG_HTML_RESULT_POINT_FORMAT"), temp);
+    return string.Format(msgTable.getMessage("TURFWAR_MSG_HTML_RESULT_POINT_FORMAT"), pointText);
   }
 
   /* 決戦結果用の HTML の描画用の変換を行う */
@@ -130,27 +130,27 @@ public class TurfWarResultRenderer : BrowserProxy
     Hashtable bonuses = (Hashtable)res["bonuses"];
     MessageTableAccessor msgTable = Singleton<MessageTableAccessor>.Instance;
 
-    ArrayList text = new ArrayList();
+    ArrayList bonusTexts = new ArrayList();
     // "victory" is set to false first so the page always finds the key, even when there are no
     // bonuses.
     res.Add("victory", false);
     // With no bonuses the list holds only the no-bonus message and "victory" stays false.
     if (bonuses.Count == 0) {
-      text.Add(msgTable.getMessage("TURFWAR_MSG_HTML_RESULT_BONUS_INVALID"));
-      res["bonuses"] = text;
+      bonusTexts.Add(msgTable.getMessage("TURFWAR_MSG_HTML_RESULT_BONUS_INVALID"));
+      res["bonuses"] = bonusTexts;
       return;
     }
     if (bonuses.ContainsKey("fieldWon")) {
-      text.Add(string.Format(msgTable.getMessage("TURFWAR_MSG_HTML_RESULT_BONUS_WINNING"),
+      bonusTexts.Add(string.Format(msgTable.getMessage("TURFWAR_MSG_HTML_RESULT_BONUS_WINNING"),
         (double)bonuses["fieldWon"]));
     }
     if (bonuses.ContainsKey("teamWon")) {
-      text.Add(string.Format(msgTable.getMessage("TURFWAR_MSG_HTML_RESULT_BONUS_SIDE"),
+      bonusTexts.Add(string.Format(msgTable.getMessage("TURFWAR_MSG_HTML_RESULT_BONUS_SIDE"),
         (double)bonuses["teamWon"]));
       // Only a side win marks the result as a victory; a field win alone does not.
       res["victory"] = true;
     }
-    res["bonuses"] = text;
+    res["bonuses"] = bonusTexts;
   }
 
   /* リストを変換する */
@@ -312,9 +312,9 @@ public class TurfWarResultRenderer : BrowserProxy
           webApiClient.getTurfWarResultLog(
             (result) =>
             {
-              Hashtable temp = (Hashtable)result;
-              convertHtmlParameter(ref temp);
-              callback(temp);
+              Hashtable resultHash = (Hashtable)result;
+              convertHtmlParameter(ref resultHash);
+              callback(resultHash);
             });
         });
     }
@@ -325,9 +325,9 @@ public class TurfWarResultRenderer : BrowserProxy
           webApiClient.getTurnfWarRceiveTurfWarReward(
             (result) =>
             {
-              Hashtable temp = (Hashtable)result;
-              convertHtmlParameter(ref temp);
-              callback(temp);
+              Hashtable resultHash = (Hashtable)result;
+              convertHtmlParameter(ref resultHash);
+              callback(resultHash);
             });
         });
     }
