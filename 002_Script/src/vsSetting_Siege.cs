@@ -699,9 +699,9 @@ public class vsSetting_Siege : MonoBehaviour {
         
         t = ((GameObject)Instantiate(restTime_.gameObject)).transform;
         t.parent = fieldRoot;
-        SpriteText text = t.GetComponent<SpriteText>();
-        text.Text = restTime_.Text;
-        situation.restTime_ = text;
+        SpriteText restTimeText = t.GetComponent<SpriteText>();
+        restTimeText.Text = restTime_.Text;
+        situation.restTime_ = restTimeText;
         
         return situation;
     }
@@ -817,8 +817,8 @@ public class vsSetting_Siege : MonoBehaviour {
 
         // 【wp8】敵関連のカード作成
         GameObject prefab = SceneResources.load<GameObject>(cardIcomObjName);
-        GameObject obj = (GameObject)Instantiate(prefab);
-        obj.transform.parent = enemyCharacter_.transform;
+        GameObject enemyCard = (GameObject)Instantiate(prefab);
+        enemyCard.transform.parent = enemyCharacter_.transform;
         
         Vector3 vl;
         Configs.LayoutType layoutOffsetSetting = ServiceLocator<Configs>.Instance.Layout;
@@ -826,7 +826,7 @@ public class vsSetting_Siege : MonoBehaviour {
             case Configs.LayoutType.Low: vl = new Vector3(0f, 8f, 0f); break;
             default: vl = new Vector3(0, 16, 0); break;
         }
-        obj.transform.localPosition = vl;
+        enemyCard.transform.localPosition = vl;
         
         // The rival card object is created before the null check, so an empty rival still leaves a
         // blank card in place.
@@ -845,7 +845,7 @@ public class vsSetting_Siege : MonoBehaviour {
         }
 
         /* 敵 */
-        SettingCardObj settingCardObj = obj.GetComponent<SettingCardObj>();
+        SettingCardObj settingCardObj = enemyCard.GetComponent<SettingCardObj>();
         settingCardObj.setCardCharacter(player.cardBaseId_, player.cardGrade_);
 
         // 【wp8】敵名を表示
@@ -932,7 +932,7 @@ public class vsSetting_Siege : MonoBehaviour {
         }
         playerCardObjs_ = new List<GameObject>();
         vsSetting_Siege.Player player;
-        GameObject prefab = SceneResources.load<GameObject>(cardObjName), obj;
+        GameObject prefab = SceneResources.load<GameObject>(cardObjName), playerCard;
         GameObject playerNameObj = SceneResources.load<GameObject>("playerName");
         
         /* 味方 */
@@ -949,17 +949,17 @@ public class vsSetting_Siege : MonoBehaviour {
         // card, so the spacing stays fixed.
         for (int i = 0; i < 5; ++i) {
             Hashtable entryData = (Hashtable)charactersTable[i.ToString()];
-            obj = (GameObject)Instantiate(prefab);
-            obj.transform.parent = playerCharacters_.transform;
+            playerCard = (GameObject)Instantiate(prefab);
+            playerCard.transform.parent = playerCharacters_.transform;
             // Cards are spaced by card width, plus cardXMargin_g (24) on the larger layout.
-            obj.transform.localPosition = Vector3.right * vl * i;
+            playerCard.transform.localPosition = Vector3.right * vl * i;
             if (entryData == null)
                 continue;
             player = new vsSetting_Siege.Player(entryData);
             if (player.name_ == "empty")
                 continue;
             
-            SettingCardObj settingCardObj = obj.GetComponent<SettingCardObj>();
+            SettingCardObj settingCardObj = playerCard.GetComponent<SettingCardObj>();
             settingCardObj.setCardCharacter(player.cardBaseId_, player.cardGrade_);
             
             // 合計パラメータ計算
@@ -971,7 +971,7 @@ public class vsSetting_Siege : MonoBehaviour {
             // plate.
             if (i == 4) {
                 setBattleCost(player.cardGrade_, player.cardLevel_, realCostTable);
-                playerCardObjs_.Add(obj);
+                playerCardObjs_.Add(playerCard);
                 continue;
             }
 
@@ -983,7 +983,7 @@ public class vsSetting_Siege : MonoBehaviour {
             sysfontEnemyName.startSysfont(new Rect(nameT.localPosition.x, nameT.localPosition.y, fontSize * 11, fontSize + 2), nameT.localPosition.z, fontSize, Color.white, SysFontText.PivotAlignment.Bottom, false);
             sysfontEnemyName.sysFontText().IsBold = true;
             
-            playerNameInstance.transform.parent = obj.transform;
+            playerNameInstance.transform.parent = playerCard.transform;
             playerNameInstance.transform.localPosition = Vector3.up * 84f;
             // The friend mark is shown only for deck members whose playerId is in the friend list.
             if (!friendIdList_.Contains(player.playerId_)) {
@@ -992,7 +992,7 @@ public class vsSetting_Siege : MonoBehaviour {
 
             sysfontEnemyName.updateSysfont(player.name_);
             
-            playerCardObjs_.Add(obj);
+            playerCardObjs_.Add(playerCard);
         }
         setParamText(playerParamObject_, totalAtk, totalDef, totalPol);
     }
@@ -1007,20 +1007,20 @@ public class vsSetting_Siege : MonoBehaviour {
 
         GameObject prefab = SceneResources.load<GameObject>(cardObjName);
         for (int i = 0; i < 5; ++i) {
-            GameObject obj = (GameObject)Instantiate(prefab);
+            GameObject tacticsCard = (GameObject)Instantiate(prefab);
             // Every slot "0" to "4" must be present in the table. Tactics the user no longer owns
             // show with amount 0.
             string id = tacticsTable[i.ToString()].ToString();
             if (tacticses_.ContainsKey(id)) {
-                obj.GetComponent<SettingCardObj>().setCardTactics(id, tacticses_[id]);
+                tacticsCard.GetComponent<SettingCardObj>().setCardTactics(id, tacticses_[id]);
             } else {
-                obj.GetComponent<SettingCardObj>().setCardTactics(id, 0);
+                tacticsCard.GetComponent<SettingCardObj>().setCardTactics(id, 0);
             }
 
-            obj.transform.parent = playerTacticses_.transform;
-            obj.transform.localPosition = Vector3.right * vl * i;
+            tacticsCard.transform.parent = playerTacticses_.transform;
+            tacticsCard.transform.localPosition = Vector3.right * vl * i;
             // Tactics and equip cards are drawn at three quarters size.
-            obj.transform.localScale = Vector3.one * 0.75f;
+            tacticsCard.transform.localScale = Vector3.one * 0.75f;
         }
     }
 
@@ -1422,16 +1422,16 @@ public class vsSetting_Siege : MonoBehaviour {
     public void setAttackSpace(string fieldName) {
         attackField_ = fieldName;
         soundPlayer_.sePlay("se314");
-        GameObject obj = ServiceLocator<WindowController>.Instance.create("exchangeeResourceWindow_sp", "resourceWindow", null, true, false, true, null);
+        GameObject resourceWindow = ServiceLocator<WindowController>.Instance.create("exchangeeResourceWindow_sp", "resourceWindow", null, true, false, true, null);
         Vector3 vePos;
-        Transform tempTransform = obj.transform;
+        Transform tempTransform = resourceWindow.transform;
         Configs.LayoutType layoutOffsetSetting = ServiceLocator<Configs>.Instance.Layout;
         switch (layoutOffsetSetting) {
             case Configs.LayoutType.Low: vePos = new Vector3(tempTransform.localPosition.x, 17f, tempTransform.localPosition.z); break;
             default: vePos = tempTransform.localPosition; break;
         }
         tempTransform.localPosition = vePos;
-        obj.GetComponent<vsSetting_SiegeResouceWindow>().setDecideCallback(
+        resourceWindow.GetComponent<vsSetting_SiegeResouceWindow>().setDecideCallback(
             delegate(int food, int wood, int iron) {
                 setExchangeResource(food, wood, iron);
                 visibleAttackGroupButton(true);
@@ -1469,10 +1469,10 @@ public class vsSetting_Siege : MonoBehaviour {
                         return;
                     
                     Debug.Log(food + " : " + wood + " : " + iron);
-                    UserStatus instance = Singleton<UserStatus>.Instance;
-                    instance.addResourceValue(UserStatus.resourcesFoodKeyName_g, -food);
-                    instance.addResourceValue(UserStatus.resourcesWoodKeyName_g, -wood);
-                    instance.addResourceValue(UserStatus.resourcesIronKeyName_g, -iron);
+                    UserStatus userStatus = Singleton<UserStatus>.Instance;
+                    userStatus.addResourceValue(UserStatus.resourcesFoodKeyName_g, -food);
+                    userStatus.addResourceValue(UserStatus.resourcesWoodKeyName_g, -wood);
+                    userStatus.addResourceValue(UserStatus.resourcesIronKeyName_g, -iron);
                     // Local resources are reduced only after the server accepts the bet, by the
                     // same amounts that were sent.
                     setCharge((Hashtable)((Hashtable)res)["charge"]);
