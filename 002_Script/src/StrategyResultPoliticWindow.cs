@@ -90,30 +90,30 @@ public class StrategyResultPoliticWindow : WindowBase
 	private void setTeamPointText(TeamTexts texts, Hashtable countries, Hashtable rates, long points, long player, long soldier)
 	{
 		CountrySettingAccessor accessor = Singleton<CountrySettingAccessor>.Instance;
-		Hashtable h1 = (Hashtable)countries["0"];
-		string countryId = h1["countryId"].ToString();
+		Hashtable firstCountry = (Hashtable)countries["0"];
+		string countryId = firstCountry["countryId"].ToString();
 		string ownCountryId = Singleton<UserStatus>.Instance.Entry.country_;
 
 		// When the team holds two countries, the player's own country goes in the upper text.
 		// countryId is switched so the own-country marker check below sees it.
 		if (countries.Count > 1) {
-			Hashtable h2 = (Hashtable)countries["1"];
-			string countryId2 = h2["countryId"].ToString();
-			if(countryId2 == ownCountryId) {
+			Hashtable secondCountry = (Hashtable)countries["1"];
+			string secondCountryId = secondCountry["countryId"].ToString();
+			if(secondCountryId == ownCountryId) {
 				// 二つの国データがあり、どちらかが自分の国の場合は自分の国を上にする
-				texts.countryText_.Text = string.Format(msgTable_.getMessage("STRATEGY_MSG_RESULT_COUNTRY"), accessor.getDoubleCountryNameMessage(countryId2), h2["rank"]);
-				texts.addCountryText_.Text = string.Format(msgTable_.getMessage("STRATEGY_MSG_RESULT_COUNTRY"), accessor.getDoubleCountryNameMessage(countryId), h1["rank"]);
-				countryId = countryId2;
+				texts.countryText_.Text = string.Format(msgTable_.getMessage("STRATEGY_MSG_RESULT_COUNTRY"), accessor.getDoubleCountryNameMessage(secondCountryId), secondCountry["rank"]);
+				texts.addCountryText_.Text = string.Format(msgTable_.getMessage("STRATEGY_MSG_RESULT_COUNTRY"), accessor.getDoubleCountryNameMessage(countryId), firstCountry["rank"]);
+				countryId = secondCountryId;
 			}
 			else
 			{
-				texts.countryText_.Text = string.Format(msgTable_.getMessage("STRATEGY_MSG_RESULT_COUNTRY"), accessor.getDoubleCountryNameMessage(countryId), h1["rank"]);
-				texts.addCountryText_.Text = string.Format(msgTable_.getMessage("STRATEGY_MSG_RESULT_COUNTRY"), accessor.getDoubleCountryNameMessage(countryId2), h2["rank"]);
+				texts.countryText_.Text = string.Format(msgTable_.getMessage("STRATEGY_MSG_RESULT_COUNTRY"), accessor.getDoubleCountryNameMessage(countryId), firstCountry["rank"]);
+				texts.addCountryText_.Text = string.Format(msgTable_.getMessage("STRATEGY_MSG_RESULT_COUNTRY"), accessor.getDoubleCountryNameMessage(secondCountryId), secondCountry["rank"]);
 			}
 		}
 		else
 		{
-			texts.countryText_.Text = string.Format(msgTable_.getMessage("STRATEGY_MSG_RESULT_COUNTRY"), accessor.getDoubleCountryNameMessage(countryId), h1["rank"]);
+			texts.countryText_.Text = string.Format(msgTable_.getMessage("STRATEGY_MSG_RESULT_COUNTRY"), accessor.getDoubleCountryNameMessage(countryId), firstCountry["rank"]);
 			texts.addCountryText_.Text = string.Empty;
 		}
 
