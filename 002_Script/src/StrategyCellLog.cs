@@ -173,8 +173,8 @@ public class StrategyCellLog : MonoBehaviour
 			return;
 		}
 		
-		GUISysfontReplacer text = logTexts_[logIndex_++ % logTexts_.Length];
-		text.updateSysfont(msg);
+		GUISysfontReplacer logText = logTexts_[logIndex_++ % logTexts_.Length];
+		logText.updateSysfont(msg);
 	}
 	
 	private Hashtable getLog()

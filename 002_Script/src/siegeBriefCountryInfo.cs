@@ -81,9 +81,9 @@ public class siegeBriefCountryInfo : MonoBehaviour {
 		if (null != subCountryId && string.Empty != subCountryId) {
 			Transform last = transform.FindChild("lastTeam");
 			if (null != last) {
-				SpriteText text = last.GetComponentInChildren<SpriteText>();
-				text.Text = Singleton<CountrySettingAccessor>.Instance.getShortCountryNameMessage(subCountryId);	// 攻城戦出陣国テキスト
-				text.renderer.enabled = true;
+				SpriteText lastTeamText = last.GetComponentInChildren<SpriteText>();
+				lastTeamText.Text = Singleton<CountrySettingAccessor>.Instance.getShortCountryNameMessage(subCountryId);	// 攻城戦出陣国テキスト
+				lastTeamText.renderer.enabled = true;
 				last.renderer.enabled = true;
 				// The label sits on the side toward the screen centre: a country on the right gets
 				// a negative x offset.
