@@ -318,12 +318,12 @@ public class StrategyCommandButtonReceiver
 		}
 	}
 
-	private void MoveObject(GameObject gameObject, string axis, float basePos, float delta, float sec)
+	private void MoveObject(GameObject movedObject, string axis, float basePos, float delta, float sec)
 	{
 		// Stopping any running MoveTo first keeps a quick open, close, open sequence from stacking
 		// tweens on the same object.
-		iTween.Stop(gameObject, "MoveTo");
-		iTween.MoveTo(gameObject, iTween.Hash(axis, basePos + delta,
+		iTween.Stop(movedObject, "MoveTo");
+		iTween.MoveTo(movedObject, iTween.Hash(axis, basePos + delta,
 			                                            "time", sec,
 		                                            "oncomplete", "CompleteHandler",
 		                                            "oncompletetarget", this.gameObject));
