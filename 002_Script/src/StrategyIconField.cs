@@ -39,10 +39,10 @@ public class StrategyIconField : UnityEngine.MonoBehaviour
 
     static StrategyIconField() {
         cursorOffset_g = new UnityEngine.Vector3(102f, 0, 102f);
-        var temp = new HashSet<string>();
-        temp.Add("forest");
-        temp.Add("mountain");
-        buildingTerrainIds_g = temp;
+        var buildingTerrainIds = new HashSet<string>();
+        buildingTerrainIds.Add("forest");
+        buildingTerrainIds.Add("mountain");
+        buildingTerrainIds_g = buildingTerrainIds;
     }
 
     private void Awake() {
