@@ -563,16 +563,16 @@ public class StrategyLogAnalizer {
 			{ PartyType.preGun, "F_GUN" },
 			{ PartyType.postGun, "B_GUN" },
 		};
-		string temp = "STRATEGY_MSG_LOG_PARTY_";
+		string messageKey = "STRATEGY_MSG_LOG_PARTY_";
 		if( posHash.ContainsKey(type) )
 		{
-			temp = temp + posHash[type];
+			messageKey = messageKey + posHash[type];
 		}
 		else
 		{
-			temp = temp + "F_SWORD";
+			messageKey = messageKey + "F_SWORD";
 		}
-		return msg.getMessage( temp );
+		return msg.getMessage( messageKey );
 	}
 	
 	/// <summary>
@@ -743,19 +743,19 @@ public class StrategyLogAnalizer {
 		{
 			// only one team, no battle, just result area
 			
-			Log.TeamResult tr0 = log.teamResults[0];
+			Log.TeamResult teamResult = log.teamResults[0];
 			
 			Hashtable result0Hash = new Hashtable();
-			result0Hash["team"] = tr0.team;
-			result0Hash["teamName"] = tr0.teamName;
-			result0Hash["state"] = tr0.resultState.ToString();
-			result0Hash["forcePre"] = tr0.prevForceSize;
-			result0Hash["forcePost"] = tr0.afterForceSize;
-			result0Hash["charcterPre"] = tr0.prevCharacterCount;
-			result0Hash["charcterPost"] = tr0.afterCharacterCount;
-			result0Hash["playerPre"] = tr0.playerCount;
-			result0Hash["playerPost"] = tr0.afterPlayerCount;
-			result0Hash["palms"] = tr0.palms;
+			result0Hash["team"] = teamResult.team;
+			result0Hash["teamName"] = teamResult.teamName;
+			result0Hash["state"] = teamResult.resultState.ToString();
+			result0Hash["forcePre"] = teamResult.prevForceSize;
+			result0Hash["forcePost"] = teamResult.afterForceSize;
+			result0Hash["charcterPre"] = teamResult.prevCharacterCount;
+			result0Hash["charcterPost"] = teamResult.afterCharacterCount;
+			result0Hash["playerPre"] = teamResult.playerCount;
+			result0Hash["playerPost"] = teamResult.afterPlayerCount;
+			result0Hash["palms"] = teamResult.palms;
 			
 			dataHash["team0"] = result0Hash;
 		}
@@ -827,14 +827,14 @@ public class StrategyLogAnalizer {
 					// are skipped.
 					List<Log.Contributor> cList = log.getContributeList( ao );
 					foreach( Log.Contributor c in cList ){
-						string temp = createContributeText( c );
-						if( temp != string.Empty ){
-							cb.Add(temp);
+						string contributeText = createContributeText( c );
+						if( contributeText != string.Empty ){
+							cb.Add(contributeText);
 						}
 
-						temp = createMassiveAttackText( c );
-						if( temp != string.Empty ){
-							cb.Add( temp );
+						contributeText = createMassiveAttackText( c );
+						if( contributeText != string.Empty ){
+							cb.Add( contributeText );
 						}
 					}
 					aoHash["contribute"] = cb;
@@ -909,46 +909,46 @@ public class StrategyLogAnalizer {
 		};
 		
 		MessageTableAccessor msg = Singleton<MessageTableAccessor>.Instance;
-		string temp = string.Empty; 
+		string template = string.Empty; 
 		// bFirst marks the firstAttack entry. damageRank entries use the LOW templates.
 		if( c.bFirst ){
 			if( c.skillNum == 0 ){
 				if( c.criticalType == CriticalType.none ){
-					temp = msg.getMessage("STRATEGY_MSG_LOG_VAN_NOSK_NOCRI");
+					template = msg.getMessage("STRATEGY_MSG_LOG_VAN_NOSK_NOCRI");
 				}else{
-					temp = msg.getMessage("STRATEGY_MSG_LOG_VAN_NOSK_CRI");
+					template = msg.getMessage("STRATEGY_MSG_LOG_VAN_NOSK_CRI");
 				}
 			}else if( c.skillNum == 1 ){
 				if( c.criticalType == CriticalType.none ){
-					temp = msg.getMessage("STRATEGY_MSG_LOG_VAN_1SK_NOCRI");
+					template = msg.getMessage("STRATEGY_MSG_LOG_VAN_1SK_NOCRI");
 				}else{
-					temp = msg.getMessage("STRATEGY_MSG_LOG_VAN_1SK_CRI");
+					template = msg.getMessage("STRATEGY_MSG_LOG_VAN_1SK_CRI");
 				}
 			}else{
 				if( c.criticalType == CriticalType.none ){
-					temp = msg.getMessage("STRATEGY_MSG_LOG_VAN_2SK_NOCRI");
+					template = msg.getMessage("STRATEGY_MSG_LOG_VAN_2SK_NOCRI");
 				}else{
-					temp = msg.getMessage("STRATEGY_MSG_LOG_VAN_2SK_CRI");
+					template = msg.getMessage("STRATEGY_MSG_LOG_VAN_2SK_CRI");
 				}
 			}
 		}else{
 			if( c.skillNum == 0 ){
 				if( c.criticalType == CriticalType.none ){
-					temp = msg.getMessage("STRATEGY_MSG_LOG_LOW_NOSK_NOCRI");
+					template = msg.getMessage("STRATEGY_MSG_LOG_LOW_NOSK_NOCRI");
 				}else{
-					temp = msg.getMessage("STRATEGY_MSG_LOG_LOW_NOSK_CRI");
+					template = msg.getMessage("STRATEGY_MSG_LOG_LOW_NOSK_CRI");
 				}
 			}else if( c.skillNum == 1 ){
 				if( c.criticalType == CriticalType.none ){
-					temp = msg.getMessage("STRATEGY_MSG_LOG_LOW_1SK_NOCRI");
+					template = msg.getMessage("STRATEGY_MSG_LOG_LOW_1SK_NOCRI");
 				}else{
-					temp = msg.getMessage("STRATEGY_MSG_LOG_LOW_1SK_CRI");
+					template = msg.getMessage("STRATEGY_MSG_LOG_LOW_1SK_CRI");
 				}
 			}else{
 				if( c.criticalType == CriticalType.none ){
-					temp = msg.getMessage("STRATEGY_MSG_LOG_LOW_2SK_NOCRI");
+					template = msg.getMessage("STRATEGY_MSG_LOG_LOW_2SK_NOCRI");
 				}else{
-					temp = msg.getMessage("STRATEGY_MSG_LOG_LOW_2SK_CRI");
+					template = msg.getMessage("STRATEGY_MSG_LOG_LOW_2SK_CRI");
 				}
 			}
 		}
@@ -956,7 +956,7 @@ public class StrategyLogAnalizer {
 		string text = string.Empty;
 		// Only the text of each piece is kept. Style information such as the damage colour is
 		// dropped when the pieces are joined.
-		List<TextInfo> list = createTextInfoList( infoHash, replaceTextHash, temp );
+		List<TextInfo> list = createTextInfoList( infoHash, replaceTextHash, template );
 		foreach( TextInfo info in list ){
 			text += info.text;
 		}
@@ -1129,22 +1129,22 @@ public class StrategyLogAnalizer {
 		// Example: total 7000 against an enemy force of 10000 gives ratio 0.7, which is at least
 		// 2/3 and below 1, so the GREAT text is used. Below 1/3 no line is produced.
 		float ratio = (float)c.total / (float)enemyTotal;
-		string temp = string.Empty;
+		string template = string.Empty;
 		
 		if( ratio >= 1.0f ){
-			temp = msg.getMessage("STRATEGY_MSG_LOG_HIGH_AWESOME");
+			template = msg.getMessage("STRATEGY_MSG_LOG_HIGH_AWESOME");
 		}else if( ratio >= 2.0f / 3.0f ){
-			temp = msg.getMessage("STRATEGY_MSG_LOG_HIGH_GREAT");
+			template = msg.getMessage("STRATEGY_MSG_LOG_HIGH_GREAT");
 		}else if( ratio >= 0.5f ){
-			temp = msg.getMessage("STRATEGY_MSG_LOG_HIGH_GOOD");
+			template = msg.getMessage("STRATEGY_MSG_LOG_HIGH_GOOD");
 		}else if( ratio >= 1.0f / 3.0f ){
-			temp = msg.getMessage("STRATEGY_MSG_LOG_HIGH_OK");
+			template = msg.getMessage("STRATEGY_MSG_LOG_HIGH_OK");
 		}else{
 			return string.Empty;
 		}
 		
 		string text = string.Empty;
-		List<TextInfo> list = createTextInfoList( infoHash, replaceTextHash, temp );
+		List<TextInfo> list = createTextInfoList( infoHash, replaceTextHash, template );
 		foreach( TextInfo info in list ){
 			text += info.text;
 		}
@@ -1170,16 +1170,16 @@ public class StrategyLogAnalizer {
 		
 		MessageTableAccessor msg = Singleton<MessageTableAccessor>.Instance;
 		string tempText = string.Empty;
-		string temp = string.Empty;
+		string template = string.Empty;
 		// Only an exact zero remaining force counts as destroyed. Any positive remainder uses the
 		// ALIVE text.
 		if( c.afterForceSize == 0 ){
-			temp = msg.getMessage("STRATEGY_MSG_LOG_STATE_DEAD");
+			template = msg.getMessage("STRATEGY_MSG_LOG_STATE_DEAD");
 		}else{
-			temp = msg.getMessage("STRATEGY_MSG_LOG_STATE_ALIVE");
+			template = msg.getMessage("STRATEGY_MSG_LOG_STATE_ALIVE");
 		}
 		
-		List<TextInfo> list = createTextInfoList( infoHash, replaceTextHash, temp );
+		List<TextInfo> list = createTextInfoList( infoHash, replaceTextHash, template );
 		foreach( TextInfo info in list ){
 			tempText += info.text;
 		}
@@ -1200,9 +1200,9 @@ public class StrategyLogAnalizer {
 		
 		MessageTableAccessor msg = Singleton<MessageTableAccessor>.Instance;
 		string tempText = string.Empty;
-		string temp = msg.getMessage("STRATEGY_MSG_LOG_MERIT");
+		string template = msg.getMessage("STRATEGY_MSG_LOG_MERIT");
 		
-		List<TextInfo> list = createTextInfoList( infoHash, replaceTextHash, temp );
+		List<TextInfo> list = createTextInfoList( infoHash, replaceTextHash, template );
 		foreach( TextInfo info in list ){
 			tempText += info.text;
 		}
@@ -1533,12 +1533,12 @@ public class StrategyLogAnalizer {
 				messages[j] = createDebugPlayer2LogHash_MsgSet( messageSet );
 			}
 			
-			Hashtable hash0 = new Hashtable() {
+			Hashtable turnEntry = new Hashtable() {
 				{ "turn", i },
 				{ "messages", messages },
 			};
 			
-			hash[cnt] = hash0;
+			hash[cnt] = turnEntry;
 			cnt++;
 		}
 	
@@ -1786,15 +1786,15 @@ public class StrategyLogAnalizer {
 			
 			Hashtable enemy = HashAccessFuncs.getHash(round, otherType); // "defender"
 			
-			Hashtable outHash0 = new Hashtable();
+			Hashtable roundEntry = new Hashtable();
 			
 			string charaId = HashAccessFuncs.getStr(friendly, "baseId");
 			int grade = HashAccessFuncs.getInt(friendly, "grade");
-			outHash0["charaId"] = charaId;
-			outHash0["bushoIcon"] = getIconURL(charaId, grade);
+			roundEntry["charaId"] = charaId;
+			roundEntry["bushoIcon"] = getIconURL(charaId, grade);
 			string name = Singleton<CharacterTableAccessor>.Instance.getName(charaId);
-			outHash0["name"] = name;
-			outHash0["type"] = convToPartyNameToWeaponName( HashAccessFuncs.getStr(friendly, "troopClass") );
+			roundEntry["name"] = name;
+			roundEntry["type"] = convToPartyNameToWeaponName( HashAccessFuncs.getStr(friendly, "troopClass") );
 			int damage = HashAccessFuncs.getInt(friendly, "damage");
 			// A round where this side dealt nothing shows the damage taken instead, as a negative
 			// number, and does not count as a win. Example: friendly 0 and enemy 300 show as -300.
@@ -1803,9 +1803,9 @@ public class StrategyLogAnalizer {
 			}else{
 				winCount++;
 			}
-			outHash0["damage"] = damage;
+			roundEntry["damage"] = damage;
 			
-			outHash0["critical"] = HashAccessFuncs.getBool(friendly, "critical");
+			roundEntry["critical"] = HashAccessFuncs.getBool(friendly, "critical");
 			bushoList.Add( new Busho(name, damage) );
 			// seed sums the shown values, so lost rounds lower it.
 			seed += damage;
@@ -1823,10 +1823,10 @@ public class StrategyLogAnalizer {
 					
 				}
 			}
-			outHash0["skillNum"] = skillNum;
-			outHash0["skill"] = skillNames;
+			roundEntry["skillNum"] = skillNum;
+			roundEntry["skill"] = skillNames;
 			
-			outHash[cnt] = outHash0;
+			outHash[cnt] = roundEntry;
 			cnt++;
 		}
 		
@@ -1873,64 +1873,64 @@ public class StrategyLogAnalizer {
 				break;
 			}
 			
-			Hashtable log0 = new Hashtable();
-			log0["turn"] = HashAccessFuncs.getInt(log, "turn");
-			log0["command"] = HashAccessFuncs.getStr(log, "command");
+			Hashtable logEntry = new Hashtable();
+			logEntry["turn"] = HashAccessFuncs.getInt(log, "turn");
+			logEntry["command"] = HashAccessFuncs.getStr(log, "command");
 			if( HashAccessFuncs.getStr(log, "battleRule") != string.Empty ){
 				string id = HashAccessFuncs.getStr(log, "battleRule");
-				log0["battleRuleTarget"] = Singleton<CommonEffectTableAccessor>.Instance.getCondition1B(id);
-				log0["battleRule"] = Singleton<CommonEffectTableAccessor>.Instance.getDesc(id);
+				logEntry["battleRuleTarget"] = Singleton<CommonEffectTableAccessor>.Instance.getCondition1B(id);
+				logEntry["battleRule"] = Singleton<CommonEffectTableAccessor>.Instance.getDesc(id);
 			}
 			
 			// The player's side is "attacker" only when type is "attack". Every other value,
 			// including missing, makes the player the defender.
 			string party = HashAccessFuncs.getStr(log, "type") == "attack" ? "attacker" : "defender";
 			string other = HashAccessFuncs.getStr(log, "type") != "attack" ? "attacker" : "defender";
-			log0["party"] = party;
+			logEntry["party"] = party;
 			string posId = HashAccessFuncs.getStr(log, "cell");
-			log0["posid"] = posId;
-			log0["posName"] = convToTerrainName( personalBattleFieldId, posId );
+			logEntry["posid"] = posId;
+			logEntry["posName"] = convToTerrainName( personalBattleFieldId, posId );
 			int posX = 1, posY = 1;
 			// The cell id must have the "x<col>y<row>" form, or the parse throws.
 			convToTerrainPos(posId, out posX, out posY);
-			log0["posX"] = posX;
-			log0["posY"] = posY;
-			log0["consumeResources"] = HashAccessFuncs.getHash(log, "consumeResources");
-			log0["proficiencies"] = HashAccessFuncs.getHash(log, "proficiencies");
-			log0["contributionRatios"] = HashAccessFuncs.getHash(log, "contributionRatios");
+			logEntry["posX"] = posX;
+			logEntry["posY"] = posY;
+			logEntry["consumeResources"] = HashAccessFuncs.getHash(log, "consumeResources");
+			logEntry["proficiencies"] = HashAccessFuncs.getHash(log, "proficiencies");
+			logEntry["contributionRatios"] = HashAccessFuncs.getHash(log, "contributionRatios");
 			
 			Hashtable friendly = HashAccessFuncs.getHash(log, party);
 			Hashtable enemy = HashAccessFuncs.getHash(log, other);
 			Hashtable roundDetail = HashAccessFuncs.getHash(log, "roundDetail");
 			
-			log0["other"] = HashAccessFuncs.getStr(enemy, "playerName");
-			log0["blueSoul"] = HashAccessFuncs.getInt(friendly, "gainBlueSoul");
+			logEntry["other"] = HashAccessFuncs.getStr(enemy, "playerName");
+			logEntry["blueSoul"] = HashAccessFuncs.getInt(friendly, "gainBlueSoul");
 			// These fields are fixed placeholders for server data, so skill-related display stays
 			// empty.
-			log0["skill"] = false;
-			log0["skillBusho"] = string.Empty;
-			log0["skillId"] = string.Empty;
-			log0["total"] = HashAccessFuncs.getInt(friendly, "totalDamage");
-			log0["palms"] = HashAccessFuncs.getInt(friendly, "prize");
+			logEntry["skill"] = false;
+			logEntry["skillBusho"] = string.Empty;
+			logEntry["skillId"] = string.Empty;
+			logEntry["total"] = HashAccessFuncs.getInt(friendly, "totalDamage");
+			logEntry["palms"] = HashAccessFuncs.getInt(friendly, "prize");
 			
 			int before = HashAccessFuncs.getInt(friendly, "prevTroopCount");
 			int after = HashAccessFuncs.getInt(friendly, "afterTroopCount");
 			
-			log0["preForceSize"] = HashAccessFuncs.getInt(friendly, "prevTroopCount");
-			log0["afterForceSize"] = HashAccessFuncs.getInt(friendly, "afterTroopCount");
-			log0["otherDamage"] = HashAccessFuncs.getInt(friendly, "injure");
-			log0["otherPreForceSize"] = HashAccessFuncs.getInt(enemy, "prevTroopCount");
-			log0["otherAfterForceSize"] = HashAccessFuncs.getInt(enemy, "afterTroopCount");
-			log0["friends"] = HashAccessFuncs.getHash(friendly, "friends");
+			logEntry["preForceSize"] = HashAccessFuncs.getInt(friendly, "prevTroopCount");
+			logEntry["afterForceSize"] = HashAccessFuncs.getInt(friendly, "afterTroopCount");
+			logEntry["otherDamage"] = HashAccessFuncs.getInt(friendly, "injure");
+			logEntry["otherPreForceSize"] = HashAccessFuncs.getInt(enemy, "prevTroopCount");
+			logEntry["otherAfterForceSize"] = HashAccessFuncs.getInt(enemy, "afterTroopCount");
+			logEntry["friends"] = HashAccessFuncs.getHash(friendly, "friends");
 			
 			// 戦闘詳細
 			Hashtable round = new Hashtable();
 			// procNum is the count returned by createPlayerBattleRoundDetail, matching the int
 			// keys it wrote into round.
-			log0["procNum"] = createPlayerBattleRoundDetail( party, other, roundDetail, ref round );
-			log0["proc"] = round;
+			logEntry["procNum"] = createPlayerBattleRoundDetail( party, other, roundDetail, ref round );
+			logEntry["proc"] = round;
 			
-			outHash[i] = log0;
+			outHash[i] = logEntry;
 		}
 		
 		return outHash;
