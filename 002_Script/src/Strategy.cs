@@ -305,8 +305,8 @@ public class Strategy : MonoBehaviour
 				{
 					continue;
 				}
-				int  h = (int)(double)ent.Value;
-				idList.Add(h);
+				int  characterId = (int)(double)ent.Value;
+				idList.Add(characterId);
 			}
 		}
 		
