@@ -113,16 +113,16 @@ public class SiegeResultRenderer : BrowserProxy {
 		MessageTableAccessor messageAccessor = Singleton<MessageTableAccessor>.Instance;
 		CountrySettingAccessor countrySettingAccessor = Singleton<CountrySettingAccessor>.Instance;
 		
-		string ret = string.Empty;
+		string countryNames = string.Empty;
 		for(int i = 0;i < res.Count;i++)
 		{
 			string key = i.ToString();
 			if(!res.ContainsKey(key))
 				continue;
-			ret += (i > 0) ? " " : string.Empty;
-			ret += messageAccessor.getMessage(countrySettingAccessor.getShortCountryName((string)res[key]));
+			countryNames += (i > 0) ? " " : string.Empty;
+			countryNames += messageAccessor.getMessage(countrySettingAccessor.getShortCountryName((string)res[key]));
 		}
-		return ret;
+		return countryNames;
 	}
 
 	///<summary>結果表示。成功時はhtmlFileの結果を開く</summary>
