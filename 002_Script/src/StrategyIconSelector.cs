@@ -120,14 +120,14 @@ public class StrategyIconSelector : StrategyFSMBase
 	{
 		if(null == icon){return false;}
 
-		bool ret = false;
+		bool selectable = false;
 		if(strategizeMode_){
-			ret = isStrategizeSelectableIcon(icon);
+			selectable = isStrategizeSelectableIcon(icon);
 		}
 		else{
-			ret = isMarchSelectableIcon(icon);
+			selectable = isMarchSelectableIcon(icon);
 		}
-		return ret;
+		return selectable;
 	}
 
 	bool isMarchSelectableIcon(StrategyBuildingIcon icon)
@@ -191,11 +191,11 @@ public class StrategyIconSelector : StrategyFSMBase
 		Vector2 gridPos = icon.GridPosition;
 		string targetPos = string.Format("x{0}y{1}", gridPos.x, gridPos.y);
 		//自分の拠点を避ける
-		bool ret = targetPos != currentStrategizePos;
+		bool selectable = targetPos != currentStrategizePos;
 		if(revengeMode_){
-			ret = true;
+			selectable = true;
 		}
-		return ret;
+		return selectable;
 	}
 
 	bool isCanOccupy(Vector2 center, string team)
