@@ -986,13 +986,13 @@ public class StrategyLogManager : MonoBehaviour
         StringReader sReader = new StringReader(xmlPath);
         XmlTextReader xReader = new XmlTextReader(sReader);
 
-        string str = string.Empty;
+        string pendingText = string.Empty;
         while(xReader.Read())
         {
             switch(xReader.NodeType)
             {
                 case XmlNodeType.Text:
-                    str += xReader.Value;//テキストを読込む
+                    pendingText += xReader.Value;//テキストを読込む
                     break;
 
                 case XmlNodeType.Element:
@@ -1003,12 +1003,12 @@ public class StrategyLogManager : MonoBehaviour
                     else
                     {
                         //エレメントなら文章をパネルにセットして初期化
-                        if(str.Length != 0)
+                        if(pendingText.Length != 0)
                         {
                             TextInfo info = new TextInfo();
-                            info.text = str;
+                            info.text = pendingText;
                             infos.Add(info);
-                            str = string.Empty;
+                            pendingText = string.Empty;
                         }
 
                         // An unknown tag still adds an entry with default style and empty text, so
@@ -1038,10 +1038,10 @@ public class StrategyLogManager : MonoBehaviour
             }
         }
         // Text after the last tag is flushed here, since no later element would trigger the flush.
-        if(str.Length != 0)
+        if(pendingText.Length != 0)
         {
             TextInfo info = new TextInfo();
-            info.text = str;
+            info.text = pendingText;
             infos.Add(info);
         }
 

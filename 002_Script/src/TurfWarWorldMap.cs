@@ -506,13 +506,13 @@ public class TurfWarWorldMap : MonoBehaviour
 	{
 		MessageTableAccessor msga = Singleton<MessageTableAccessor>.Instance;
 		
-		string str = msga.getMessage("TURFWAR_MSG_END_TIME_FORMAT");
+		string timeFormat = msga.getMessage("TURFWAR_MSG_END_TIME_FORMAT");
 		
 		long min = time / 60;
 		long hou = min / 60;
 		min -= hou * 60; // 分単位以下
 		
-		return string.Format(str, hou, min);
+		return string.Format(timeFormat, hou, min);
 	}
 
 	private long getUpdateTime()
