@@ -288,13 +288,13 @@ public class StrategyWorldInformationUpdater : MonoBehaviour
 			{
 				team = "b";
 			}
-			Hashtable ary = (Hashtable)countryPairings[team];
-			Hashtable rel0 = (Hashtable)ary["0"];
+			Hashtable teamCountries = (Hashtable)countryPairings[team];
+			Hashtable rel0 = (Hashtable)teamCountries["0"];
 			// The second entry is read before the count check, so a side with one country gives
 			// null here; it is used only when count is above 1.
-			Hashtable rel1 = (Hashtable)ary["1"];
+			Hashtable rel1 = (Hashtable)teamCountries["1"];
 
-			int count = ary.Count;
+			int count = teamCountries.Count;
 			// A count of 0 changes nothing, so the row keeps its earlier text and position.
 			if (1 == count)
 			{
