@@ -639,11 +639,11 @@ public class StrategyBuildingIcon : UnityEngine.MonoBehaviour
 			return;
 		}
 
-		// Progress runs from 1 down to 0, so it is inverted. With 4 nodes and 60% elapsed, f is
+		// Progress runs from 1 down to 0, so it is inverted. With 4 nodes and 60% elapsed, routeProgress is
 		// 2.4, the troop goes from node "1" to node "2", and it is 0.4 of the way there.
 		var marchTimeProgress = 1 - strategy_.hudController_.coolTimeDialogUpdater_.progress_;
-		var f = marchTimeProgress * (float)nodesInRoute_;
-		var routeIndex = UnityEngine.Mathf.FloorToInt(f);
+		var routeProgress = marchTimeProgress * (float)nodesInRoute_;
+		var routeIndex = UnityEngine.Mathf.FloorToInt(routeProgress);
 
 		string from = null;
 
@@ -667,7 +667,7 @@ public class StrategyBuildingIcon : UnityEngine.MonoBehaviour
 
 			if (fromIcon != null && toIcon != null)
 			{
-				float lerp = f - routeIndex;
+				float lerp = routeProgress - routeIndex;
 
 				ProgressAlongNodes(fromIcon, toIcon, lerp);
 			}

@@ -235,12 +235,12 @@ public class StrategyBuildingIconList : UnityEngine.MonoBehaviour
 			key = i;
 		}
 
-		StrategyBuildingIcon t = null;
-		troopLists_.TryGetValue(key, out t);
+		StrategyBuildingIcon troop = null;
+		troopLists_.TryGetValue(key, out troop);
 
-		if (t != null)
+		if (troop != null)
 		{
-			t.StartMarching(rute);
+			troop.StartMarching(rute);
 		}
 
 		// The goal is the last route entry. It flashes while the troop walks toward it.
