@@ -31,10 +31,10 @@ public class SiegeBetRateTableAccessor : TableAccessorCore
 	/// <returns>レート。該当keyが無い場合は、-1を返す</returns>
 	public int getRate(string key)
 	{
-		Hashtable e = get(key);
-		if(e == null)
+		Hashtable rateEntry = get(key);
+		if(rateEntry == null)
 			return -1;
-		return (int)((double)e["rate"]);
+		return (int)((double)rateEntry["rate"]);
 	}
 
 	/// <summary>
@@ -44,9 +44,9 @@ public class SiegeBetRateTableAccessor : TableAccessorCore
 	/// <returns>上限 該当keyが無い場合は、-1を返す</returns>
 	public int getLimit(string key)
 	{
-		Hashtable e = get(key);
-		if(e == null)
+		Hashtable rateEntry = get(key);
+		if(rateEntry == null)
 			return -1;
-		return (int)((double)e["limit"]);
+		return (int)((double)rateEntry["limit"]);
 	}
 }
