@@ -55,18 +55,18 @@ public class StrategyBuildingIconPicker {
 		});
 
 		foreach (RaycastHit hit in hits) {
-			StrategyBuildingIcon tt = findStrategyBuilding(hit);
-			if (null == tt) {
+			StrategyBuildingIcon building = findStrategyBuilding(hit);
+			if (null == building) {
 				continue;
 			}
 			// A hit on the pick box alone is not enough; the icon checks the texture coordinate as
 			// well.
-			if (tt.isHit(hit.textureCoord)) {
-				targetCache_.Target = tt;
+			if (building.isHit(hit.textureCoord)) {
+				targetCache_.Target = building;
 				// The frame is stored only on a hit, so a miss is computed again on the next call
 				// in the same frame.
 				lastFrameCount_ = Time.frameCount;
-				return tt;
+				return building;
 			}
 		}
 		return null;
@@ -104,14 +104,14 @@ public class StrategyBuildingIconPicker {
 		});
 
 		foreach (RaycastHit hit in hits) {
-			StrategyBuildingIcon tt = findStrategyBuilding(hit);
-			if (null == tt) {
+			StrategyBuildingIcon building = findStrategyBuilding(hit);
+			if (null == building) {
 				continue;
 			}
-			if (tt.isHit(hit.textureCoord)) {
-				targetCache2_.Target = tt;
+			if (building.isHit(hit.textureCoord)) {
+				targetCache2_.Target = building;
 				lastFrameCount2_ = Time.frameCount;
-				return tt;
+				return building;
 			}
 		}
 		return null;
@@ -161,15 +161,15 @@ public class StrategyBuildingIconPicker {
 		int length = hits.Length;
 		for (int i = 0; i < length; i++) {
 			RaycastHit hit = hits[i];
-			StrategyBuildingIcon tt = findStrategyBuilding(hit);
-			if (null == tt) {
+			StrategyBuildingIcon building = findStrategyBuilding(hit);
+			if (null == building) {
 				continue;
 			}
 
-			if (tt.isHit(hit.textureCoord)) {
-				targetCache_.Target = tt;
+			if (building.isHit(hit.textureCoord)) {
+				targetCache_.Target = building;
 				lastFrameCount_ = Time.frameCount;
-				return tt;
+				return building;
 			}
 		}
 		return null;
@@ -198,14 +198,14 @@ public class StrategyBuildingIconPicker {
 		// Walks the nearest-first array backwards so the farthest icon is tried first.
 		for (int i = hits.Length - 1; 0 <= i; i--) {
 			RaycastHit hit = hits[i];
-			StrategyBuildingIcon tt = findStrategyBuilding(hit);
-			if (null == tt) {
+			StrategyBuildingIcon building = findStrategyBuilding(hit);
+			if (null == building) {
 				continue;
 			}
-			if (tt.isHit(hit.textureCoord)) {
-				targetCache2_.Target = tt;
+			if (building.isHit(hit.textureCoord)) {
+				targetCache2_.Target = building;
 				lastFrameCount2_ = Time.frameCount;
-				return tt;
+				return building;
 			}
 		}
 		
@@ -213,7 +213,7 @@ public class StrategyBuildingIconPicker {
 	}
 
 	private StrategyBuildingIcon findStrategyBuilding(RaycastHit hit) {
-		StrategyBuildingIcon tt = null;
+		StrategyBuildingIcon building = null;
 		// A collider with no parent cannot sit under an icon.
 		if (null == hit.transform.parent) { return null; }
 		
@@ -226,12 +226,12 @@ public class StrategyBuildingIconPicker {
 		}
 		GameObject go = hit.transform.gameObject;
 		for( Transform trans = go.transform.parent; null != trans; trans = trans.parent ) {
-			tt = trans.gameObject.GetComponent<StrategyBuildingIcon>();
-			if( null != tt ) {
+			building = trans.gameObject.GetComponent<StrategyBuildingIcon>();
+			if( null != building ) {
 				break;
 			}
 		}
-		return tt;
+		return building;
 	}
 
 	// 前に発火したやつがほしいので
