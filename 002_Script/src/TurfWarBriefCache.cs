@@ -255,8 +255,8 @@ public class TurfWarBriefCache
 	    }
 		Hashtable situation = (Hashtable)warSituation_ [ "situation" ];
 		Hashtable battlefields = (Hashtable)situation [ "battlefields" ];
-		Hashtable thFiled = (Hashtable)battlefields [ field ];
-		return (string)thFiled [ "advantage" ];
+		Hashtable fieldEntry = (Hashtable)battlefields [ field ];
+		return (string)fieldEntry [ "advantage" ];
 	}
 
 	/// <summary>
