@@ -291,14 +291,14 @@ public class Strategy : MonoBehaviour
 
 		List<int> idList = new List<int>();
 		Hashtable strategy = (Hashtable)deck["strategy"];
-		Hashtable[] comps = new Hashtable[2]
+		Hashtable[] idTables = new Hashtable[2]
 		{
 			(Hashtable)((Hashtable)strategy["0"])["ids"],
 			(Hashtable)((Hashtable)strategy["1"])["ids"]
 		};
-		foreach (Hashtable comp in comps)
+		foreach (Hashtable idTable in idTables)
 		{
-			foreach (DictionaryEntry ent in comp)
+			foreach (DictionaryEntry ent in idTable)
 			{
 				// JSON numbers arrive as double; other value types are skipped.
 				if (typeof(double) != ent.Value.GetType())
