@@ -42,34 +42,34 @@ public static class StrategyCommandResultProcessor
 	private static void setExecuted(object result)
 	{
 		Hashtable selfData = Singleton<StrategyDataCache>.Instance.SelfData;
-		Hashtable tmpRes = (Hashtable)result;
+		Hashtable resultHash = (Hashtable)result;
 
-		if (tmpRes.ContainsKey("isExecuted"))
+		if (resultHash.ContainsKey("isExecuted"))
 		{
 			if(!selfData.ContainsKey("isExecuted"))
 			{
-				selfData.Add("isExecuted",tmpRes["isExecuted"]);
+				selfData.Add("isExecuted",resultHash["isExecuted"]);
 			}
 			else
 			{
-				selfData["isExecuted"] = tmpRes["isExecuted"];
+				selfData["isExecuted"] = resultHash["isExecuted"];
 			}
 		}
-		if (tmpRes.ContainsKey("rivalId"))
+		if (resultHash.ContainsKey("rivalId"))
 		{
-			selfData["rivalId"] = tmpRes["rivalId"];
+			selfData["rivalId"] = resultHash["rivalId"];
 		}
 		else
 		{
 			// A missing rivalId is stored as the string "none" rather than removed.
 			selfData["rivalId"] = "none";
 		}
-		selfData["isAlive"] = tmpRes["isAlive"];
+		selfData["isAlive"] = resultHash["isAlive"];
 
 		Hashtable cellData = Singleton<StrategyDataCache>.Instance.CellData;
-		if (tmpRes.ContainsKey("playerCounts"))
+		if (resultHash.ContainsKey("playerCounts"))
 		{
-			cellData["playerCounts"] = tmpRes["playerCounts"];
+			cellData["playerCounts"] = resultHash["playerCounts"];
 		}
 
 	}
@@ -98,16 +98,16 @@ public static class StrategyCommandResultProcessor
 	
 	public static bool isDead(Strategy strategy, object result)
 	{
-		Hashtable tmpRes = (Hashtable)result;
+		Hashtable resultHash = (Hashtable)result;
 		// This throws if isAlive is missing or is not a boxed bool.
-		bool isAlive = (bool)tmpRes["isAlive"];
+		bool isAlive = (bool)resultHash["isAlive"];
 		return (!isAlive);
 	}
 	
 	public static bool isCommandFailed(Strategy strategy, object result)
 	{
-		Hashtable tmpRes = (Hashtable)result;
-		bool isExecuted = (bool)tmpRes["isExecuted"];
+		Hashtable resultHash = (Hashtable)result;
+		bool isExecuted = (bool)resultHash["isExecuted"];
 		return (!isExecuted);
 	}
 	
@@ -118,8 +118,8 @@ public static class StrategyCommandResultProcessor
 	
 	private static void useResource(object  result)
 	{
-		Hashtable tmpRes = (Hashtable)result;
-		Hashtable resources = (Hashtable)tmpRes["resources"];
+		Hashtable resultHash = (Hashtable)result;
+		Hashtable resources = (Hashtable)resultHash["resources"];
 		UserStatus userStatus = Singleton<UserStatus>.Instance;
 		if(userStatus == null)
 		{
@@ -144,20 +144,20 @@ public static class StrategyCommandResultProcessor
 	private static bool processCommonUpdate(Strategy strategy, int cmdId, object result)
 	{
 		string cmdStr = getCommandText(cmdId);
-		Hashtable tmpRes = (Hashtable)result;
+		Hashtable resultHash = (Hashtable)result;
 		
 		Hashtable	selfData = Singleton<StrategyDataCache>.Instance.SelfData;
-		selfData["isAlive"] = tmpRes["isAlive"];
-		selfData["isExecuted"] = tmpRes["isExecuted"];
-		selfData["nextOperableTime"] = tmpRes["nextOperableTime"];
-		selfData["operatedTime"] = tmpRes["operatedTime"];
-		selfData["proficiency"] = tmpRes["proficiency"];
-		selfData["currentForceSize"] = tmpRes["currentForceSize"];
+		selfData["isAlive"] = resultHash["isAlive"];
+		selfData["isExecuted"] = resultHash["isExecuted"];
+		selfData["nextOperableTime"] = resultHash["nextOperableTime"];
+		selfData["operatedTime"] = resultHash["operatedTime"];
+		selfData["proficiency"] = resultHash["proficiency"];
+		selfData["currentForceSize"] = resultHash["currentForceSize"];
 
 		selfData["command"] = cmdStr;
 		
 		Hashtable	cellData = Singleton<StrategyDataCache>.Instance.CellData;
-		cellData["aroundEffect"] = tmpRes["aroundEffect"];
+		cellData["aroundEffect"] = resultHash["aroundEffect"];
 		
 		useResource(result);
 	
@@ -168,25 +168,25 @@ public static class StrategyCommandResultProcessor
 	
 	private static void processCancel(Strategy strategy, int cmdId, object result)
 	{
-		Hashtable tmpRes = (Hashtable)result;
+		Hashtable resultHash = (Hashtable)result;
 	}
 
 	private static void processMarch(Strategy strategy, int cmdId, object result)
 	{
-		Hashtable tmpRes = (Hashtable)result;
+		Hashtable resultHash = (Hashtable)result;
 		ServiceLocator<SoundPlayer>.Instance.sePlay("se300");
 
 		Hashtable selfData = Singleton<StrategyDataCache>.Instance.SelfData;
-		selfData["position"] = tmpRes["position"];
-		selfData["base"] = tmpRes["base"];
+		selfData["position"] = resultHash["position"];
+		selfData["base"] = resultHash["base"];
 
-		if (tmpRes.ContainsKey("route"))
+		if (resultHash.ContainsKey("route"))
 		{
-			selfData["route"] = tmpRes["route"];
+			selfData["route"] = resultHash["route"];
 		}
 
 		// The cast throws if position is not a string; mc is computed but not used.
-		string destination = (string)tmpRes["position"];
+		string destination = (string)resultHash["position"];
 
 		Regex r = new Regex("([0-9]+)");
 
@@ -196,108 +196,108 @@ public static class StrategyCommandResultProcessor
 
 	private static void processRush(Strategy strategy, int cmdId, object result)
 	{
-		Hashtable tmpRes = (Hashtable)result;
+		Hashtable resultHash = (Hashtable)result;
 		ServiceLocator<SoundPlayer>.Instance.sePlay("dgs_cmd_totsugeki");
 	}
 
 	private static void processBattle(Strategy strategy, int cmdId, object result)
 	{
-		Hashtable tmpRes = (Hashtable)result;
+		Hashtable resultHash = (Hashtable)result;
 	}
 
 	private static void processTraining(Strategy strategy, int cmdId, object result)
 	{
-		Hashtable tmpRes = (Hashtable)result;
+		Hashtable resultHash = (Hashtable)result;
 		ServiceLocator<SoundPlayer>.Instance.sePlay("se302");
 	}
 
 	private static void processRecruit(Strategy strategy, int cmdId, object result)
 	{
-		Hashtable tmpRes = (Hashtable)result;
+		Hashtable resultHash = (Hashtable)result;
 		ServiceLocator<SoundPlayer>.Instance.sePlay("se303");
 	}
 	
 	private static void processCastellation(Strategy strategy, int cmdId, object result)
 	{
-		Hashtable tmpRes = (Hashtable)result;
+		Hashtable resultHash = (Hashtable)result;
 		ServiceLocator<SoundPlayer>.Instance.sePlay("se313");
 	}
 	
 	private static void processResupply(Strategy strategy, int cmdId, object result)
 	{
-		Hashtable tmpRes = (Hashtable)result;
+		Hashtable resultHash = (Hashtable)result;
 		ServiceLocator<SoundPlayer>.Instance.sePlay("se304");
 	}
 
 	private static void processForcedMarch(Strategy strategy, int cmdId, object result)
 	{
-		Hashtable tmpRes = (Hashtable)result;
+		Hashtable resultHash = (Hashtable)result;
 		ServiceLocator<SoundPlayer>.Instance.sePlay("dgs_cmd_shingun");
 	}
 
 	private static void processAmbush(Strategy strategy, int cmdId, object result)
 	{
-		Hashtable tmpRes = (Hashtable)result;
+		Hashtable resultHash = (Hashtable)result;
 		ServiceLocator<SoundPlayer>.Instance.sePlay("dgs_cmd_shingun");
 	}
 
 	private static void processSiege(Strategy strategy, int cmdId, object result)
 	{
-		Hashtable tmpRes = (Hashtable)result;
+		Hashtable resultHash = (Hashtable)result;
 		ServiceLocator<SoundPlayer>.Instance.sePlay("dgs_cmd_fukuhei");
 	}
 
 	private static void processRefuge(Strategy strategy, int cmdId, object result)
 	{
-		Hashtable tmpRes = (Hashtable)result;
+		Hashtable resultHash = (Hashtable)result;
 		ServiceLocator<SoundPlayer>.Instance.sePlay("dgs_cmd_renpei");
 	}
 
 	private static void processDisconcertion(Strategy strategy, int cmdId, object result)
 	{
-		Hashtable tmpRes = (Hashtable)result;
+		Hashtable resultHash = (Hashtable)result;
 		ServiceLocator<SoundPlayer>.Instance.sePlay("dgs_cmd_hojyu");
 	}
 
 	private static void processEmploy(Strategy strategy, int cmdId, object result)
 	{
-		Hashtable tmpRes = (Hashtable)result;
+		Hashtable resultHash = (Hashtable)result;
 		ServiceLocator<SoundPlayer>.Instance.sePlay("dgs_cmd_hojyu");
 	}
 
 
 	private static void processIdle(Strategy strategy, int cmdId, object result)
 	{
-		Hashtable tmpRes = (Hashtable)result;
+		Hashtable resultHash = (Hashtable)result;
 	}
 
 	private static void processChangeBase(Strategy strategy, int cmdId, object result)
 	{
-		Hashtable tmpRes = (Hashtable)result;
+		Hashtable resultHash = (Hashtable)result;
 		ServiceLocator<SoundPlayer>.Instance.sePlay("dgs_cmd_hojyu");
 	}
 
 	private static void processAssault(Strategy strategy, int cmdId, object result)
 	{
-		Hashtable tmpRes = (Hashtable)result;
+		Hashtable resultHash = (Hashtable)result;
 		ServiceLocator<SoundPlayer>.Instance.sePlay("dgs_cmd_hojyu");
 	}
 
 	private static void processStrategize(Strategy strategy, int cmdId, object result)
 	{
-		Hashtable tmpRes = (Hashtable)result;
+		Hashtable resultHash = (Hashtable)result;
 		ServiceLocator<SoundPlayer>.Instance.sePlay("se314");
 	}
 
 	private static void processRevenge(Strategy strategy, int cmdId, object result)
 	{
-		Hashtable tmpRes = (Hashtable)result;
+		Hashtable resultHash = (Hashtable)result;
 		ServiceLocator<SoundPlayer>.Instance.sePlay("se314");
 	}
 
 	private static void processInformation(Strategy strategy, int cmdId, object result)
 	{
-		Hashtable tmpRes = (Hashtable)result;
+		Hashtable resultHash = (Hashtable)result;
 		ServiceLocator<SoundPlayer>.Instance.sePlay("dgs_cmd_hojyu");
 	}
 }
