@@ -345,11 +345,11 @@ public class StrategyBuildingIcon : UnityEngine.MonoBehaviour
 			return;
 		}
 
-		UnityEngine.GameObject inst = UnityEngine.Object.Instantiate(SceneResources.load<UnityEngine.GameObject>(strategyCellComplexionIconPrefabName_g)) as UnityEngine.GameObject;
-		StrategyCellComplexionIcon cellComplexionIcon = inst.GetComponent<StrategyCellComplexionIcon>();
+		UnityEngine.GameObject complexionIconObject = UnityEngine.Object.Instantiate(SceneResources.load<UnityEngine.GameObject>(strategyCellComplexionIconPrefabName_g)) as UnityEngine.GameObject;
+		StrategyCellComplexionIcon cellComplexionIcon = complexionIconObject.GetComponent<StrategyCellComplexionIcon>();
 		cellComplexionIcon.setup(parameter_, strategy_);
-		inst.transform.parent = base.transform;
-		inst.transform.localPosition = new UnityEngine.Vector3(0, 0, ComplexIconZOffset_);
+		complexionIconObject.transform.parent = base.transform;
+		complexionIconObject.transform.localPosition = new UnityEngine.Vector3(0, 0, ComplexIconZOffset_);
 
 		this.complexionIcon_ = cellComplexionIcon;
 	}
@@ -371,10 +371,10 @@ public class StrategyBuildingIcon : UnityEngine.MonoBehaviour
 			return;
 		}
 
-		UnityEngine.GameObject inst = UnityEngine.Object.Instantiate(SceneResources.load<UnityEngine.GameObject>(castleBuildingIconPrefabName_g)) as UnityEngine.GameObject;
-		StrategyCastleBuildingIcon castleBuildingIcon = inst.GetComponent<StrategyCastleBuildingIcon>();
-		inst.transform.parent = base.transform;
-		inst.transform.localPosition = CastleBuildingIconOffset_;
+		UnityEngine.GameObject castleIconObject = UnityEngine.Object.Instantiate(SceneResources.load<UnityEngine.GameObject>(castleBuildingIconPrefabName_g)) as UnityEngine.GameObject;
+		StrategyCastleBuildingIcon castleBuildingIcon = castleIconObject.GetComponent<StrategyCastleBuildingIcon>();
+		castleIconObject.transform.parent = base.transform;
+		castleIconObject.transform.localPosition = CastleBuildingIconOffset_;
 
 		this.castleBuildingIcon_ = castleBuildingIcon;
 		this.castleBuildingIcon_.refreshIconData(targetLevel, targetCompletion);
@@ -431,10 +431,10 @@ public class StrategyBuildingIcon : UnityEngine.MonoBehaviour
 		float delay = UnityEngine.Random.Range(0f, battleEffectDelay_g) * 0.01f;
 		yield return new UnityEngine.WaitForSeconds(delay);
 
-		UnityEngine.GameObject inst = UnityEngine.Object.Instantiate(SceneResources.load<UnityEngine.GameObject>(battleEffectPrefabName_g)) as UnityEngine.GameObject;
-		inst.transform.parent = base.transform;
-		inst.transform.localPosition = new UnityEngine.Vector3(0, 0, -2);
-		battleEffect_ = inst;
+		UnityEngine.GameObject battleEffectObject = UnityEngine.Object.Instantiate(SceneResources.load<UnityEngine.GameObject>(battleEffectPrefabName_g)) as UnityEngine.GameObject;
+		battleEffectObject.transform.parent = base.transform;
+		battleEffectObject.transform.localPosition = new UnityEngine.Vector3(0, 0, -2);
+		battleEffect_ = battleEffectObject;
 	}
 
 	const float battleEffectDelay_g = 500f;
