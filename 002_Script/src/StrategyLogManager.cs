@@ -1533,12 +1533,12 @@ public class StrategyLogManager : MonoBehaviour
     {
         for(int i=0; i<maxLogNum_g; i++)
         {
-            Hashtable hashTmp = HashAccessFuncs.getHash(hash, i.ToString());
-            if(hashTmp != null && hashTmp.Count > 0)
+            Hashtable logHash = HashAccessFuncs.getHash(hash, i.ToString());
+            if(logHash != null && logHash.Count > 0)
             {
-                Log logTmp = new Log();
-                logTmp.setup(hashTmp, positionStr);
-                logList.Add(logTmp);
+                Log parsedLog = new Log();
+                parsedLog.setup(logHash, positionStr);
+                logList.Add(parsedLog);
             }
         }
 
