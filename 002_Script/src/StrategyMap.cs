@@ -87,8 +87,8 @@ public class StrategyMap : MonoBehaviour
 
 		StrategyBuildingIcon playerTroop = buildingIconList_.createTroop(null, playerTeam_, playerPosition_);
 		
-		GameObject tempObj = SceneResources.load<GameObject>("strategy_player_marker");
-		playerMarker_ = Instantiate(tempObj, Vector3.zero, Quaternion.identity) as GameObject;
+		GameObject markerPrefab = SceneResources.load<GameObject>("strategy_player_marker");
+		playerMarker_ = Instantiate(markerPrefab, Vector3.zero, Quaternion.identity) as GameObject;
 		playerMarker_.transform.parent = playerTroop.transform;
 		playerMarker_.transform.localPosition = playerMarkerOffset_;
 		

@@ -357,8 +357,8 @@ public class StrategyResultWindow2 : WindowBase
 		ServiceLocator<RpcQueue>.Instance.reliable( (object sender) => {
 			WebApiClient webApiClient = (WebApiClient)sender;
 			webApiClient.getStrategyPromptReport( HashAccessFuncs.getStr (hash, "position"), (object result) => {
-				Hashtable retval = result as Hashtable;
-				setupParams( hash, retval );
+				Hashtable reportHash = result as Hashtable;
+				setupParams( hash, reportHash );
 				isSetup_ = true;
 			});
 		});
