@@ -1041,7 +1041,7 @@ public class StrategyLogAnalizer {
 	/// </summary>
 	private List<TextInfo> createTextInfoList( Hashtable textInfoHash, Hashtable replaceTextHash, string src )
 	{
-		List<TextInfo> tempList = new List<TextInfo>();
+		List<TextInfo> infos = new List<TextInfo>();
 		
 		// Templates are fragments that may hold several tags at top level, so they are wrapped in
 		// one root element to form a well-formed document.
@@ -1049,13 +1049,13 @@ public class StrategyLogAnalizer {
 		
 		XmlTextReader xml = new XmlTextReader(new System.IO.StringReader(xmlStr));
 		
-		string text = string.Empty;
+		string pendingText = string.Empty;
 		while( xml.Read() )
 		{
 			switch( xml.NodeType )
 			{
 			case XmlNodeType.Text:
-				text += xml.Value;
+				pendingText += xml.Value;
 				break;
 			case XmlNodeType.Element: 
 			{
@@ -1065,11 +1065,11 @@ public class StrategyLogAnalizer {
 				
 				// Pending plain text is flushed before each tag so the pieces keep the template's
 				// order.
-				if( text.Length != 0 ){
+				if( pendingText.Length != 0 ){
 					TextInfo info = new TextInfo();
-					info.text = text;
-					tempList.Add( info );
-					text = string.Empty;
+					info.text = pendingText;
+					infos.Add( info );
+					pendingText = string.Empty;
 				}
 				
 				TextInfo textInfo = new TextInfo();
@@ -1083,7 +1083,7 @@ public class StrategyLogAnalizer {
 					textInfo.text = replaceTextHash[xml.Name].ToString();
 				}
 				
-				tempList.Add( textInfo );
+				infos.Add( textInfo );
 				
 				break;
 			}
@@ -1091,13 +1091,13 @@ public class StrategyLogAnalizer {
 		}
 		
 		// Text after the last tag is flushed here.
-		if( text.Length != 0 ){
+		if( pendingText.Length != 0 ){
 			TextInfo info = new TextInfo();
-			info.text = text;
-			tempList.Add( info );
+			info.text = pendingText;
+			infos.Add( info );
 		}
 		
-		return tempList;
+		return infos;
 	}
 	
 	/// <summary>
