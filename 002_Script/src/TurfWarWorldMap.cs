@@ -191,11 +191,11 @@ public class TurfWarWorldMap : MonoBehaviour
         Transform timex = transform.FindChild("endTime");
         timex.localPosition = new Vector3(-188f,122f,-5f);
         Transform time = timex;
-        Transform en = time.transform.FindChild("name");
-        en.localPosition = new Vector3(0f,6f,0f);
-        Transform et = time.transform.FindChild("time");
-        MakeMiscComponent.changeSpriteTextTo18(et.GetComponent<SpriteText>(),false);
-        et.localPosition = new Vector3(-116f,-15f,0f);
+        Transform nameLabel = time.transform.FindChild("name");
+        nameLabel.localPosition = new Vector3(0f,6f,0f);
+        Transform timeLabel = time.transform.FindChild("time");
+        MakeMiscComponent.changeSpriteTextTo18(timeLabel.GetComponent<SpriteText>(),false);
+        timeLabel.localPosition = new Vector3(-116f,-15f,0f);
         te = time.transform.FindChild("moveable");
         te.localPosition = new Vector3(-82f,-42f,0f);
         MakeMiscComponent.changeSpriteTextTo18(te.GetComponent<SpriteText>(),true);
@@ -213,31 +213,31 @@ public class TurfWarWorldMap : MonoBehaviour
         MakeMiscComponent.changeSpriteTextTo18(te.GetComponent<SpriteText>(),true);
 
         // ランキング
-        Transform rr = MakeMiscComponent.instantiateButton(
+        Transform rankingButton = MakeMiscComponent.instantiateButton(
             informationRoot_.transform,
             SceneResources.load<GameObject>("btnRanking"),
             SceneResources.load<GameObject>("font18"));
-        rr.localPosition = Vector3.zero;
+        rankingButton.localPosition = Vector3.zero;
         EZScreenPlacement ep = MakeMiscComponent.makeEZScreenPlacement(
-            rr,
-            rr.name + "_Placement"
+            rankingButton,
+            rankingButton.name + "_Placement"
             ).GetComponent<EZScreenPlacement>();
         ep.relativeTo.horizontal = EZScreenPlacement.HORIZONTAL_ALIGN.SCREEN_RIGHT;
         ep.relativeTo.vertical = EZScreenPlacement.VERTICAL_ALIGN.SCREEN_TOP;
-        Camera cv = transform.FindChild("/root/turfWarBrief/Camera").GetComponent<Camera>();
-        ep.SetCamera(cv);
+        Camera briefCamera = transform.FindChild("/root/turfWarBrief/Camera").GetComponent<Camera>();
+        ep.SetCamera(briefCamera);
         ep.PositionOnScreen();
-        UIButton btn = rr.GetComponent<UIButton>();
+        UIButton btn = rankingButton.GetComponent<UIButton>();
         MessageTableAccessor msga = Singleton<MessageTableAccessor>.Instance;
         Vector3 pos = new Vector3(-btn.width/2f,-btn.height/2f + ((layout == Configs.LayoutType.Low)?-40:-70),0f);
-        rr.localPosition = pos;
+        rankingButton.localPosition = pos;
         btn.spriteText.Text = btn.spriteText.text = msga.getMessage("SP_MSG_TURFWAR_MSG_RANKING");
         btn.scriptWithMethodToInvoke = this;
         btn.methodToInvoke = "OnRankingVisible";
 
         // 戻る
         ep = GlobalButton.GetScreenPlacement(layoutBackButton_);
-        GlobalButton.LayoutRightBottom(layoutBackButton_,cv);
+        GlobalButton.LayoutRightBottom(layoutBackButton_,briefCamera);
 	}
 
     private void OnRankingVisible()
