@@ -245,10 +245,10 @@ public class StrategyHUDController : MonoBehaviour
     /// <returns>コルーチンの結果。</returns>
     private IEnumerator updateAll()
     {
-        RankingPicker rp = FindObjectOfType(typeof(RankingPicker)) as RankingPicker;
-        if (null != rp)
+        RankingPicker rankingPicker = FindObjectOfType(typeof(RankingPicker)) as RankingPicker;
+        if (null != rankingPicker)
         {
-            rp.reload();
+            rankingPicker.reload();
         }
         GameObject turnEnd = Instantiate(SceneResources.load<GameObject>("eff_Daikassen_Map_black_Scene_Change")) as GameObject;
         turnEnd.transform.parent = hudCameraEff_.transform;
@@ -1625,12 +1625,12 @@ public class StrategyHUDController : MonoBehaviour
 
         bool NowOpen = false;
 
-        foreach(DictionaryEntry all in comData){
-            string com = (string)all.Value;
+        foreach(DictionaryEntry commandEntry in comData){
+            string commandName = (string)commandEntry.Value;
 
-            if ("strategize" == com){
+            if ("strategize" == commandName){
                 NowOpen = true;
-            }else if ("revenge" == com){
+            }else if ("revenge" == commandName){
                 NowOpen = true;
             }
         }
