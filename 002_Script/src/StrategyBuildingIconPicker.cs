@@ -76,8 +76,8 @@ public class StrategyBuildingIconPicker {
 	public StrategyBuildingIcon pickFar(Vector2 cursorPos) {
 		// Separate cache from pickNear, so a move and a down in the same frame do not share a
 		// result.
-		if (lastFrameCount2_ == Time.frameCount) {
-			return (StrategyBuildingIcon)targetCache2_.Target;
+		if (farLastFrameCount_ == Time.frameCount) {
+			return (StrategyBuildingIcon)farTargetCache_.Target;
 		}
 		// 何かにあたっていたらUI領域
 		farHitUILastPoll = uiManager_.DidAnyPointerHitUI();
@@ -109,8 +109,8 @@ public class StrategyBuildingIconPicker {
 				continue;
 			}
 			if (building.isHit(hit.textureCoord)) {
-				targetCache2_.Target = building;
-				lastFrameCount2_ = Time.frameCount;
+				farTargetCache_.Target = building;
+				farLastFrameCount_ = Time.frameCount;
 				return building;
 			}
 		}
@@ -179,8 +179,8 @@ public class StrategyBuildingIconPicker {
 	/// フィールド上にあるStrategyBuildingIconを返す
 	/// </summary>
 	public StrategyBuildingIcon pickFar(Vector2 cursorPos, RaycastHit[] hits) {
-		if (lastFrameCount2_ == Time.frameCount) {
-			return (StrategyBuildingIcon)targetCache2_.Target;
+		if (farLastFrameCount_ == Time.frameCount) {
+			return (StrategyBuildingIcon)farTargetCache_.Target;
 		}
 
 		// 何かにあたっていたらUI領域
@@ -203,8 +203,8 @@ public class StrategyBuildingIconPicker {
 				continue;
 			}
 			if (building.isHit(hit.textureCoord)) {
-				targetCache2_.Target = building;
-				lastFrameCount2_ = Time.frameCount;
+				farTargetCache_.Target = building;
+				farLastFrameCount_ = Time.frameCount;
 				return building;
 			}
 		}
@@ -236,9 +236,9 @@ public class StrategyBuildingIconPicker {
 
 	// 前に発火したやつがほしいので
 	private int lastFrameCount_ = -1;
-	private int lastFrameCount2_ = -1;
+	private int farLastFrameCount_ = -1;
 	private WeakReference targetCache_ = new WeakReference (null);
-	private WeakReference targetCache2_ = new WeakReference (null);
+	private WeakReference farTargetCache_ = new WeakReference (null);
 
 	//前回呼び出し時にUIにあたっていたか
 	private bool nearHitUILastPoll = false;

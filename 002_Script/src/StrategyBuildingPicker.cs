@@ -15,13 +15,13 @@ public class StrategyBuildingPicker
 	public Camera	camera_;
 	
 	int lastFrameCount_ = -1;
-	int lastFrameCount2_ = -1;
+	int farLastFrameCount_ = -1;
 	/// <summary>
 	/// Weak references, so a cached building that gets destroyed is not kept alive; Target then
 	/// reads back as null.
 	/// </summary>
 	System.WeakReference targetCache_ = new System.WeakReference(null);
-	System.WeakReference targetCache2_ = new System.WeakReference(null);
+	System.WeakReference farTargetCache_ = new System.WeakReference(null);
 	
 	public void setup(Camera camera)
 	{
@@ -98,9 +98,9 @@ public class StrategyBuildingPicker
 	/// </summary>
 	public StrategyBuilding pickFar(Vector2 cursorPos)
 	{
-		if (lastFrameCount2_ == Time.frameCount)
+		if (farLastFrameCount_ == Time.frameCount)
 		{
-			return targetCache2_.Target as StrategyBuilding;
+			return farTargetCache_.Target as StrategyBuilding;
 		}
 		
 		if (null != uiManager_)
@@ -140,8 +140,8 @@ public class StrategyBuildingPicker
 			//	クリッピング判定
 			if (building.isHit(hit.textureCoord))
 			{
-				targetCache2_.Target = building;
-				lastFrameCount2_ = Time.frameCount;
+				farTargetCache_.Target = building;
+				farLastFrameCount_ = Time.frameCount;
 				return building;
 			}
 		}
@@ -221,9 +221,9 @@ public class StrategyBuildingPicker
 
 	public StrategyBuilding pickFar(Vector2 cursorPos, RaycastHit[] hits)
 	{
-		if (lastFrameCount2_ == Time.frameCount)
+		if (farLastFrameCount_ == Time.frameCount)
 		{
-			return targetCache2_.Target as StrategyBuilding;
+			return farTargetCache_.Target as StrategyBuilding;
 		}
 		
 		if (null != uiManager_)
@@ -253,8 +253,8 @@ public class StrategyBuildingPicker
 			//	クリッピング判定
 			if (building.isHit(hit.textureCoord))
 			{
-				targetCache2_.Target = building;
-				lastFrameCount2_ = Time.frameCount;
+				farTargetCache_.Target = building;
+				farLastFrameCount_ = Time.frameCount;
 				return building;
 			}
 		}
