@@ -821,7 +821,7 @@ public class StrategyLogAnalizer {
 					aoHash["order"] = ao.order;
 
 					// Contribute
-					ArrayList cb = new ArrayList();
+					ArrayList contributeTexts = new ArrayList();
 					// Contributors are matched to an attack by team and party type. Each
 					// contributor can add a normal line and a massive-attack line, and empty texts
 					// are skipped.
@@ -829,16 +829,16 @@ public class StrategyLogAnalizer {
 					foreach( Log.Contributor c in cList ){
 						string contributeText = createContributeText( c );
 						if( contributeText != string.Empty ){
-							cb.Add(contributeText);
+							contributeTexts.Add(contributeText);
 						}
 
 						contributeText = createMassiveAttackText( c );
 						if( contributeText != string.Empty ){
-							cb.Add( contributeText );
+							contributeTexts.Add( contributeText );
 						}
 					}
-					aoHash["contribute"] = cb;
-					aoHash["contributeNum"] = cb.Count;
+					aoHash["contribute"] = contributeTexts;
+					aoHash["contributeNum"] = contributeTexts.Count;
 						
 					detail[i.ToString()] = aoHash;
 				}
