@@ -248,8 +248,8 @@ public class siegeBriefMenu : MonoBehaviour
 
 	private bool setupDayInfo()
 	{
-		GameObject p = SceneResources.load<GameObject>("infoDay");
-		dayInfo_ = Instantiate(p, new Vector3(0.0f, 0.0f, 0.0f), Quaternion.identity) as GameObject;
+		GameObject dayInfoPrefab = SceneResources.load<GameObject>("infoDay");
+		dayInfo_ = Instantiate(dayInfoPrefab, new Vector3(0.0f, 0.0f, 0.0f), Quaternion.identity) as GameObject;
 		dayInfo_.transform.parent = this.transform;
 
 		string name = "";
@@ -321,11 +321,11 @@ public class siegeBriefMenu : MonoBehaviour
 		bg_.requestLoadTexture(desc_.Stage);
 
 		// 攻防ステージによって変わる.
-		GameObject p = SceneResources.load<GameObject>("eff_Siege_Back_Fire_Root");
-		if (null == p) {
+		GameObject effectPrefab = SceneResources.load<GameObject>("eff_Siege_Back_Fire_Root");
+		if (null == effectPrefab) {
 			return false;
 		}
-		effect_ = Instantiate(p) as GameObject;
+		effect_ = Instantiate(effectPrefab) as GameObject;
 		effect_.transform.parent = transform;
 		// Shifts the effect vertically by half the difference from a 720-high screen. Integer
 		// division applies, so a ScreenHeight of 640 gives (720-640)/2 = 40.

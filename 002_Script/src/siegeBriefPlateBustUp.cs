@@ -45,9 +45,9 @@ public class siegeBriefPlateBustUp : MonoBehaviour
 		string cardId = questCharacters[0];
 		string bushoId = Singleton<ItemsTableAccessor>.Instance.getParameterId(cardId);
 
-		CharacterTableAccessor it = Singleton<CharacterTableAccessor>.Instance;
-		string packName = it.getAssetName(bushoId, bushoGrade_);
-		string imageName = it.getImageName(bushoId, bushoGrade_, "_3_01");
+		CharacterTableAccessor characterTable = Singleton<CharacterTableAccessor>.Instance;
+		string packName = characterTable.getAssetName(bushoId, bushoGrade_);
+		string imageName = characterTable.getImageName(bushoId, bushoGrade_, "_3_01");
 
 		AsyncLoadSprite asyncLoad = gameObject.AddComponent<AsyncLoadSprite>();
 		asyncLoad.load(packName, imageName, delegate() {
