@@ -132,11 +132,11 @@ public class StrategyResultWindow2 : WindowBase
 	// 1フレーム直後に起動
 	void Start()
 	{
-		Camera camera = ServiceLocator<GloabalObjectRead>.Instance.WinCameraObject.camera;
+		Camera winCamera = ServiceLocator<GloabalObjectRead>.Instance.WinCameraObject.camera;
 		EZScreenPlacement matchingListPlacement = transform.FindChild("matchingListBtnLayout").GetComponent<EZScreenPlacement> ();
-		matchingListPlacement.SetCamera(camera);
+		matchingListPlacement.SetCamera(winCamera);
 		EZScreenPlacement battleRankPlacement = transform.FindChild("battleRankLayout").GetComponent<EZScreenPlacement> ();
-		battleRankPlacement.SetCamera(camera);
+		battleRankPlacement.SetCamera(winCamera);
 
 		// コンソールのセットアップ
 		{

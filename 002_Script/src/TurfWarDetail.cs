@@ -142,7 +142,7 @@ public class TurfWarDetail : WindowBase
         turfWarDetailSideEast.gameObject.transform.parent = east_.transform;
         turfWarDetailSideEast.gameObject.transform.localPosition = Vector3.zero;
 
-        Camera camera = ServiceLocator<GloabalObjectRead>.Instance.WinCameraObject.gameObject.GetComponent<Camera>();
+        Camera winCamera = ServiceLocator<GloabalObjectRead>.Instance.WinCameraObject.gameObject.GetComponent<Camera>();
 
         TurfWarBattleFieldCatalogTableAccessor catalogueDbAccessor = Singleton<TurfWarBattleFieldCatalogTableAccessor>.Instance;
         string assetName = catalogueDbAccessor.getAssetName(field);
