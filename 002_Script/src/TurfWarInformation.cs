@@ -64,7 +64,7 @@ public class TurfWarInformation
 	/// Fields missing from the brief cache are skipped and left as they are. Tiles are spaced 272
 	/// apart, starting from index 1 at x 0: index 3 sits at 544 and index 0 at -272.
 	/// </summary>
-	public void setupModule(string fieldName, Camera camera, int index)
+	public void setupModule(string fieldName, Camera mapCamera, int index)
 	{
 		updateFont();
 		
@@ -85,7 +85,7 @@ public class TurfWarInformation
 		fieldAge_.Text = catAcc.getAge(fieldName);
 
 		// Only the z value of the catalog position is used, and it is then set to 10.
-		Vector3 pos = catAcc.getInformationPosition(fieldName, camera, 0.0f);
+		Vector3 pos = catAcc.getInformationPosition(fieldName, mapCamera, 0.0f);
 		pos.z = 10;
 		transform.localPosition = new Vector3((float)(272 * (index - 1)), 0.0f, pos.z);
 	}
@@ -114,7 +114,7 @@ public class TurfWarInformation
 	/// The flag is parented two levels up, so it belongs to the shared map rather than to this
 	/// tile.
 	/// </summary>
-	private void setFlag(string fieldName, Camera camera, float z)
+	private void setFlag(string fieldName, Camera mapCamera, float z)
 	{
 	    GameObject flag = GameObject.Instantiate(SceneResources.load<GameObject>(flagPrefabName_g)) as GameObject;
 		flag.transform.parent = base.transform.parent.parent;
@@ -122,7 +122,7 @@ public class TurfWarInformation
 
 		TurfWarBattleFieldCatalogTableAccessor catAcc = Singleton<TurfWarBattleFieldCatalogTableAccessor>.Instance;
 
-		Vector3 pos = catAcc.getFlagPosition(fieldName, camera, 0.0f);
+		Vector3 pos = catAcc.getFlagPosition(fieldName, mapCamera, 0.0f);
 		pos.z = z;
 		flag.transform.localPosition = pos;
 	}

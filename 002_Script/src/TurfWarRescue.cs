@@ -45,7 +45,7 @@ public class TurfWarRescue : MonoBehaviour
 		timePlate_.transform.localPosition = localPosition;
 	}
 
-	public void setup(Camera camera, float z, int index)
+	public void setup(Camera mapCamera, float z, int index)
 	{
 		buildHierachy();
 		setAllDisable();

@@ -36,7 +36,7 @@ public class TurfWarRescueAll : MonoBehaviour
 		this.transform.FindChild("base").localScale = scale;
     }
 	
-	public void setup(Camera camera, float z, Callback callback)
+	public void setup(Camera mapCamera, float z, Callback callback)
 	{
 		TurfWarBriefCache cache = Singleton<TurfWarBriefCache>.Instance;
 		
