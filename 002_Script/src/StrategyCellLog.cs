@@ -120,14 +120,14 @@ public class StrategyCellLog : MonoBehaviour
 	
 	private void addAttackLog(Hashtable log)
 	{
-		string name = (string)log["name"];
+		string attackerName = (string)log["name"];
 		string team = (string)log["team"];
 		int score = (int)(double)log["score"];
 		Color color = (team == "a") ? aTeamColor_g : bTeamColor_g;
 		MessageTableAccessor message = Singleton<MessageTableAccessor>.Instance;
 		string fmt = message.getMessage("STRATEGY_MSG_CELL_LOG_ATTACK_FORMAT");
 		
-		addLogText(string.Format(fmt, name, score), color);
+		addLogText(string.Format(fmt, attackerName, score), color);
 	}
 	
 	//	ランキングログを追加
@@ -155,10 +155,10 @@ public class StrategyCellLog : MonoBehaviour
 		for (int i = 0; i < ranker.Count; i++)
 		{
 			Hashtable rankerData  = (Hashtable)ranker[i.ToString()];
-			string name 	= (string)rankerData["name"];
+			string rankerName 	= (string)rankerData["name"];
 			int score		= (int)(double)rankerData["score"];
 			
-			addLogText(string.Format(message.getMessage("STRATEGY_MSG_CELL_LOG_RANKING_FORMAT"), i+1, name, score), color);
+			addLogText(string.Format(message.getMessage("STRATEGY_MSG_CELL_LOG_RANKING_FORMAT"), i+1, rankerName, score), color);
 		}
 		addLogText(message.getMessage("STRATEGY_MSG_LOG_RECEIVED_PRIZE"), color);
 	}
