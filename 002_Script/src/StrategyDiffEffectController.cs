@@ -152,7 +152,7 @@ public class StrategyDiffEffectController : MonoBehaviour
 		
 	}
 
-    public void playStrategizeEffect(Strategy stragegy, Transform parent, string name) {
+    public void playStrategizeEffect(Strategy stragegy, Transform parent, string cellName) {
         StrategyDataCache data = Singleton<StrategyDataCache>.Instance;
         Hashtable battle = data.BattlefieldData;
         Hashtable selfData = data.SelfData;
@@ -173,7 +173,7 @@ public class StrategyDiffEffectController : MonoBehaviour
         // strategizePositions maps team to cell name. Only the player's own team entry matching
         // this cell plays, and only once.
         foreach (string key in strategizePos.Keys) {
-            if (key.ToString() == selfData["team"].ToString() && name == strategizePos[key].ToString()) { 
+            if (key.ToString() == selfData["team"].ToString() && cellName == strategizePos[key].ToString()) { 
                 //自分のチームでかつ書き込まれたcell
                 string command;
                 // Uses the revenge effect when the player's team is the one flagged for revenge,

@@ -145,9 +145,9 @@ public class StrategyResultTeamInfo : MonoBehaviour {
 		}
 	}
 	
-	public void setTeamFromName( string name)
+	public void setTeamFromName( string teamName)
 	{
-		switch( name ){
+		switch( teamName ){
 		case "east":
 			setTeam( Team.East );
 			break;
