@@ -252,7 +252,7 @@ public class siegeBriefMenu : MonoBehaviour
 		dayInfo_ = Instantiate(dayInfoPrefab, new Vector3(0.0f, 0.0f, 0.0f), Quaternion.identity) as GameObject;
 		dayInfo_.transform.parent = this.transform;
 
-		string name = "";
+		string childPath = "";
 		Transform ct;
 		PackedSprite sp;
 
@@ -276,16 +276,16 @@ public class siegeBriefMenu : MonoBehaviour
 		// other slots show desc_.Winner[i]. For example, with Day = 1, day0 shows Winner[0], day1
 		// shows "fighting" and day2 shows Winner[2].
 		for (int i = 0; i < 3; ++i) {
-			name = string.Format("day{0}/dayName", i);
-			ct = dayInfo_.transform.FindChild(name);
+			childPath = string.Format("day{0}/dayName", i);
+			ct = dayInfo_.transform.FindChild(childPath);
 			if (null != ct) {
 				sp = ct.GetComponent<PackedSprite>();
 				if (null != sp) {
 					sp.PlayAnim(i);
 				}
 			}
-			name = string.Format("day{0}/dayResult", i);
-			ct = dayInfo_.transform.FindChild(name);
+			childPath = string.Format("day{0}/dayResult", i);
+			ct = dayInfo_.transform.FindChild(childPath);
 			if (null != ct) {
 				sp = ct.GetComponent<PackedSprite>();
 				if (null != sp) {

@@ -28,8 +28,8 @@ public class siegeBriefPlateCountry : MonoBehaviour {
 		// Characters 7-8 of the id are parsed as the number, so "country01" gives 1 and the
 		// texture "ui7_030_001_1"; a shorter id throws here and leaves IsSetup false.
 		int		intId = int.Parse( strId );
-		string	name = string.Format( formatName, intId );
-		Texture	tex = SceneResources.load<Texture>( name );
+		string	textureName = string.Format( formatName, intId );
+		Texture	tex = SceneResources.load<Texture>( textureName );
 		renderer.material.mainTexture	= tex;
 
 		isSetup_ = true;
