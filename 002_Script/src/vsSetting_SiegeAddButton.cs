@@ -25,8 +25,8 @@ public class vsSetting_SiegeAddButton : MonoBehaviour {
 
 	void Awake()
 	{
-        ColliderCallbackRepeat collider = transform.gameObject.AddComponent<ColliderCallbackRepeat>();
-        collider.RayCamera = GameObject.Find("/ServiceLocatorRoot/WinCamera").GetComponent<Camera>();
+        ColliderCallbackRepeat repeatCallback = transform.gameObject.AddComponent<ColliderCallbackRepeat>();
+        repeatCallback.RayCamera = GameObject.Find("/ServiceLocatorRoot/WinCamera").GetComponent<Camera>();
 	}
 
 	// Use this for initialization
