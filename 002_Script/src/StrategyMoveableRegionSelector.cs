@@ -175,10 +175,10 @@ public class StrategyMoveableRegionSelector : StrategyFSMBase
 						// the march succeeds.
 						selfData["route"] = hash["route"];
 						
-						Hashtable aryData = (Hashtable)hash["route"];
-						for (uint i = 0; i < (uint)aryData.Count; i++)
+						Hashtable route = (Hashtable)hash["route"];
+						for (uint i = 0; i < (uint)route.Count; i++)
 						{
-							string point = (string)aryData[i.ToString()];
+							string point = (string)route[i.ToString()];
 							point += string.Empty;
 						}
 						

@@ -133,13 +133,13 @@ public class StrategyPeopleManager : MonoBehaviour
 		
 		StrategyDataCache cache = Singleton<StrategyDataCache>.Instance;
 		
-		Hashtable hashtableMap = cache.MapData;
+		Hashtable mapData = cache.MapData;
 		string key = StrategyBuildingIcon.getGridPositionString(target);
-		Hashtable hashtableMapData = (Hashtable)hashtableMap[key];
-		if (hashtableMapData != null)
+		Hashtable cellData = (Hashtable)mapData[key];
+		if (cellData != null)
 		{
-			string	occupied = hashtableMapData["occupied"].ToString();
-			Hashtable	forceSensitive = (Hashtable)hashtableMapData["diffForceSizes"];
+			string	occupied = cellData["occupied"].ToString();
+			Hashtable	forceSensitive = (Hashtable)cellData["diffForceSizes"];
 			// The diff values are written only when map data exists, so otherwise the caller's
 			// previous values remain.
 			diff_a = int.Parse(forceSensitive["a"].ToString());
@@ -165,10 +165,10 @@ public class StrategyPeopleManager : MonoBehaviour
 		}
 		
 		StrategyDataCache cache = Singleton<StrategyDataCache>.Instance;
-		Hashtable hashtableMap = cache.MapData;
+		Hashtable mapData = cache.MapData;
 		string key = StrategyBuildingIcon.getGridPositionString(src);
-		Hashtable hashtableMapData = (Hashtable)hashtableMap[key];
-		if (hashtableMapData != null)
+		Hashtable cellData = (Hashtable)mapData[key];
+		if (cellData != null)
 		{
 			Debug.Log("-----------------forceSize:" +forceSize +" maxforceSize: " +maxforceSizes[team]);
 			float rate = 0;
