@@ -82,11 +82,11 @@ public class StrategyCellComplexionIcon : MonoBehaviour {
 			selfCounterAttack_.Value = 0;
 			selfStrategize_.Value = ratio;
 		}
-		foreach (StrategyCellTeamStrategize value in teamStrategizes_) {
-			value.Value = 0.0f;
+		foreach (StrategyCellTeamStrategize teamStrategize in teamStrategizes_) {
+			teamStrategize.Value = 0.0f;
 		}
-		foreach (StrategyCellTeamCounterAttack value in teamCounterAttack_) {
-			value.Value = 0.0f;
+		foreach (StrategyCellTeamCounterAttack counterAttack in teamCounterAttack_) {
+			counterAttack.Value = 0.0f;
 		}
 	}
 	
@@ -156,10 +156,10 @@ public class StrategyCellComplexionIcon : MonoBehaviour {
 	/// </summary>
 	public void setZoomFadeAlpha(float newAlpha) {
 		// 拠点の人数
-		foreach(StrategyCellSquadCount value in squads_) {
-			Color squadColor = value.icon_.renderer.material.color;
+		foreach(StrategyCellSquadCount squad in squads_) {
+			Color squadColor = squad.icon_.renderer.material.color;
 			squadColor.a = newAlpha;
-			value.icon_.renderer.material.color = squadColor;
+			squad.icon_.renderer.material.color = squadColor;
 		}
 
 		// ランキングアイコン
