@@ -398,16 +398,16 @@ public class StrategyCommandButtonReceiver
 
 		foreach (DictionaryEntry entry in exeCmd)
 		{
-			string value = (string)entry.Value;
-			int idx = cmdNameAry_g.IndexOf(value);
+			string commandName = (string)entry.Value;
+			int idx = cmdNameAry_g.IndexOf(commandName);
 			if ( (0 <= idx) && (buttons_[idx] != null) )
 			{
 				buttons_[idx].controlIsEnabled = true;
-				if ("strategize" == value)
+				if ("strategize" == commandName)
 				{
 					displayStrategizeTrue = true;
 				}
-				else if ("revenge" == value)
+				else if ("revenge" == commandName)
 				{
 					displayStrategizeFalse = true;
 				}

@@ -128,12 +128,12 @@ public static class StrategyCommandResultProcessor
 		foreach(DictionaryEntry pair in resources)
 		{
 			//名前、アマウント
-			string name = (string)pair.Key;	
-			Hashtable value = (Hashtable)pair.Value;
+			string resourceName = (string)pair.Key;	
+			Hashtable resource = (Hashtable)pair.Value;
 			// Amounts are read as double, as parsed from JSON, and then truncated; for example,
 			// 12.9 becomes 12.
-			int amount = (int)((double)value["amount"]);
-			userStatus.setResourceValue(name, amount);
+			int amount = (int)((double)resource["amount"]);
+			userStatus.setResourceValue(resourceName, amount);
 		}
 	}
 	

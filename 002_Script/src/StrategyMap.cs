@@ -126,8 +126,8 @@ public class StrategyMap : MonoBehaviour
 		{
 			if((string)forceSize.Key != team)
 			{
-				int value = (int)(double)forceSize.Value;
-				if(0 < value){
+				int enemyForceSize = (int)(double)forceSize.Value;
+				if(0 < enemyForceSize){
 					bgmType_ = BgmType.battle;
 					break;
 				}
