@@ -64,17 +64,17 @@ public class TurfWarBrief : MonoBehaviour
 		StopAllCoroutines ();
 
 
-		Transform t_camera1 = transform.Find( "/ServiceLocatorRoot/WinCamera" );
-		Transform t_camera2 = transform.Find( "/ServiceLocatorRoot/GlobalCamera" );
+		Transform winCameraTransform = transform.Find( "/ServiceLocatorRoot/WinCamera" );
+		Transform globalCameraTransform = transform.Find( "/ServiceLocatorRoot/GlobalCamera" );
 
 		// The swap runs only when both cameras are found, but the depth restore below still uses
 		// the first camera even when only the second is missing.
-		if( t_camera1 != null && t_camera2 != null )
+		if( winCameraTransform != null && globalCameraTransform != null )
 		{
-			GlobalCamera.swapUIManagerCamera (t_camera1.GetComponent<Camera> (), t_camera2.GetComponent<Camera> ());
+			GlobalCamera.swapUIManagerCamera (winCameraTransform.GetComponent<Camera> (), globalCameraTransform.GetComponent<Camera> ());
 		}
 
-		t_camera1.GetComponent<Camera>().depth = saveWinCameraDepth_;
+		winCameraTransform.GetComponent<Camera>().depth = saveWinCameraDepth_;
 	}
 
 
