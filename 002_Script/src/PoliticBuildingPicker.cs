@@ -16,12 +16,12 @@ public class PoliticBuildingPicker {
 	/// returns the cached building and skips the raycast.
 	/// </summary>
 	private int lastFrameCount_ = -1;
-	private int lastFrameCount2_ = -1;
+	private int farLastFrameCount_ = -1;
 	/// <summary>
 	/// Held weakly so that the cache does not keep a destroyed building alive.
 	/// </summary>
 	private WeakReference targetCache_ = new WeakReference(null);
-	private WeakReference targetCache2_ = new WeakReference(null);
+	private WeakReference farTargetCache_ = new WeakReference(null);
 	private int lastFrameCount3_ = -1;
 	private WeakReference targetCache3_ = new WeakReference(null);
 
@@ -84,8 +84,8 @@ public class PoliticBuildingPicker {
 	}
 
 	public PoliticBuilding pickFar(Vector2 cursorPos) {
-		if (lastFrameCount2_ == Time.frameCount) {
-			return (PoliticBuilding)targetCache2_.Target;
+		if (farLastFrameCount_ == Time.frameCount) {
+			return (PoliticBuilding)farTargetCache_.Target;
 		}
 		
 		if(null != uiManager_) {
@@ -120,8 +120,8 @@ public class PoliticBuildingPicker {
 			}
 			
 			if (building.isHit(hit.textureCoord)) {
-				targetCache2_.Target = building;
-				lastFrameCount2_ = Time.frameCount;
+				farTargetCache_.Target = building;
+				farLastFrameCount_ = Time.frameCount;
 				return building;
 			}
 		}
@@ -191,8 +191,8 @@ public class PoliticBuildingPicker {
 	// building detail view から撤去処理のpickng.
 	public PoliticBuilding pickFar(Vector2 cursorPos, RaycastHit[] hits) {
 		
-		if (lastFrameCount2_ == Time.frameCount) {
-			return (PoliticBuilding)targetCache2_.Target;
+		if (farLastFrameCount_ == Time.frameCount) {
+			return (PoliticBuilding)farTargetCache_.Target;
 		}
 		
 		if(null != uiManager_) {
@@ -215,8 +215,8 @@ public class PoliticBuildingPicker {
 			}
 			
 			if (building.isHit(hit.textureCoord)) {
-				targetCache2_.Target = building;
-				lastFrameCount2_ = Time.frameCount;
+				farTargetCache_.Target = building;
+				farLastFrameCount_ = Time.frameCount;
 				return building;
 			}
 		}
