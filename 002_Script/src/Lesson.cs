@@ -114,14 +114,14 @@ public class Lesson : MonoBehaviour {
 	}
 	
 	/// <summary>
-	/// on_ is the reverse of flag: while the buttons are disabled, on_ is true and both scene
+	/// on_ is the reverse of enable: while the buttons are disabled, on_ is true and both scene
 	/// buttons ignore presses.
 	/// </summary>
-	public void EnableButtonAll(bool flag) {
-		on_ = !flag;
-		backButton_.controlIsEnabled = flag;
-		politicButton_.controlIsEnabled = flag;
-		lessonMissionSimpleStatusManager_.EnableButtonAll(flag);
+	public void EnableButtonAll(bool enable) {
+		on_ = !enable;
+		backButton_.controlIsEnabled = enable;
+		politicButton_.controlIsEnabled = enable;
+		lessonMissionSimpleStatusManager_.EnableButtonAll(enable);
 	}
 	
 	/// <summary>

@@ -299,10 +299,10 @@ public class LessonMissionSimpleStatusManager : MonoBehaviour
 		this.lesson_.EnableButtonAll( true );
 	}
 	
-	public void EnableButtonAll( bool flag )
+	public void EnableButtonAll( bool enable )
 	{
-		this.categoryFilterButton_.setControlEnabled( flag );
-		this.arrivalFilterButton_.setControlEnabled( flag );
+		this.categoryFilterButton_.setControlEnabled( enable );
+		this.arrivalFilterButton_.setControlEnabled( enable );
 	}
 	
 	private void updateCategoryFilterButtonText( string category )

@@ -739,12 +739,12 @@ using System.Collections.Generic;
 	/// <summary>
 	/// ボタンを一括で無効にする
 	/// </summary>
-	public void EnableButtonAll(bool flag)
+	public void EnableButtonAll(bool enable)
 	{
-		on_ = !flag;
-		deckButton_.controlIsEnabled = flag;
-		kujiButton_.controlIsEnabled = flag;
-		rankButton_.controlIsEnabled = flag;
-		rewardButton_.controlIsEnabled = flag;
+		on_ = !enable;
+		deckButton_.controlIsEnabled = enable;
+		kujiButton_.controlIsEnabled = enable;
+		rankButton_.controlIsEnabled = enable;
+		rewardButton_.controlIsEnabled = enable;
 	}
 }
