@@ -307,22 +307,22 @@ public class LessonMissionSimpleStatusManager : MonoBehaviour
 	
 	private void updateCategoryFilterButtonText( string category )
 	{
-		string text =
+		string categoryText =
 			Singleton<MessageTableAccessor>.Instance.getMessage( "LESSON_MSG_CATEGORY_" + category.ToUpperInvariant() );
 		
 		if( "all" != category ) {
-			text += Singleton<MessageTableAccessor>.Instance.getMessage( "LESSON_MSG_CATEGORY_ONLY_SUFFIX" );
+			categoryText += Singleton<MessageTableAccessor>.Instance.getMessage( "LESSON_MSG_CATEGORY_ONLY_SUFFIX" );
 		}
 		
-		this.categoryFilterButton_.setText( text );
+		this.categoryFilterButton_.setText( categoryText );
 	}
 	
 	private void updateArrivalFilterButtonText( string arrival )
 	{
-		string text =
+		string arrivalText =
 			Singleton<MessageTableAccessor>.Instance.getMessage( "LESSON_MSG_ARRIVAL_" + arrival.ToUpperInvariant() );
 		
-		this.arrivalFilterButton_.setText( text );
+		this.arrivalFilterButton_.setText( arrivalText );
 	}
 	
 	public void setPageButton()

@@ -142,12 +142,12 @@ public class LessonSortFilterParentButton : MonoBehaviour
 		filterButton.manager_ = manager;
 		filterButton.sortFilterSubType_ = sortFilterSubType;
 		
-		string text = Singleton<MessageTableAccessor>.Instance.getMessage(
+		string label = Singleton<MessageTableAccessor>.Instance.getMessage(
 			"LESSON_MSG_" + this.sortFilterType_.ToUpperInvariant() + "_" + sortFilterSubType.ToUpperInvariant() );
 		if( "category" == this.sortFilterType_ && "all" != sortFilterSubType ) {
-			text += Singleton<MessageTableAccessor>.Instance.getMessage( "LESSON_MSG_CATEGORY_ONLY_SUFFIX" );
+			label += Singleton<MessageTableAccessor>.Instance.getMessage( "LESSON_MSG_CATEGORY_ONLY_SUFFIX" );
 		}
-		filterButton.spriteText_.Text = text;
+		filterButton.spriteText_.Text = label;
 		
 		// Routes clicks to LessonSortFilterButton.category or .arrival by the filter type name.
 		filterButton.GetComponent<UIButton>().methodToInvoke = this.sortFilterType_.ToString();
