@@ -278,10 +278,10 @@ public class LessonScriptCommand {
 	}
 	
 	// ミッションメニュー周りの操作 //////////////////////////////
-	private void displayMenu( bool flag )
+	private void displayMenu( bool visible )
 	{
-		lesson_.missionMenu_.Hidden = (!flag);
-		lesson_.showHideSceneTransitionButtons( flag );
+		lesson_.missionMenu_.Hidden = (!visible);
+		lesson_.showHideSceneTransitionButtons( visible );
 	}
 	
 	/// <summary>
