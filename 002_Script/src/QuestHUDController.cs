@@ -467,20 +467,20 @@ public class QuestHUDController : MonoBehaviour {
 	/// <summary>
 	/// 表示するかどうかを設定する
 	/// </summary>
-	public void setVisibleStatus( bool flag ) {
+	public void setVisibleStatus( bool visible ) {
 		GloabalObjectRead objectRead = ServiceLocator<GloabalObjectRead>.Instance;
 		// The status display is always made visible here, whatever the flag is.
 		objectRead.setStatusVisible( true );
 		
 		MeshRenderer[] renderers = this.transform.GetComponentsInChildren<MeshRenderer>( true );
 		foreach ( MeshRenderer renderer in renderers ) {
-			renderer.enabled = flag;
+			renderer.enabled = visible;
 		}
 		
-		this.backButton_.active = flag;
-		this.backPoliticButton_.active = flag;
-		this.deckButton_.active = flag;
-		if ( flag ) {
+		this.backButton_.active = visible;
+		this.backPoliticButton_.active = visible;
+		this.deckButton_.active = visible;
+		if ( visible ) {
 			// Once a raid boss has been met through setActiveRaidBossButton, the button shows
 			// whenever the HUD is shown, even if the list is not enabled.
 			if ( this.isMetRaidBoss_ || true == raidBossList_.IsEnable ) {
@@ -496,12 +496,12 @@ public class QuestHUDController : MonoBehaviour {
 	/// <summary>
 	/// 無効化にする
 	/// </summary>
-	public void setValidButtons( bool flag ) {
-		this.backButton_.controlIsEnabled = flag;
-		this.backPoliticButton_.controlIsEnabled = flag;
-		this.itemButton_.controlIsEnabled = flag;
-		this.deckButton_.controlIsEnabled = flag;
-		this.raidBossButton_.controlIsEnabled = flag;
+	public void setValidButtons( bool valid ) {
+		this.backButton_.controlIsEnabled = valid;
+		this.backPoliticButton_.controlIsEnabled = valid;
+		this.itemButton_.controlIsEnabled = valid;
+		this.deckButton_.controlIsEnabled = valid;
+		this.raidBossButton_.controlIsEnabled = valid;
 	}
 	
 	public UIButton QuestButton

@@ -2720,22 +2720,22 @@ public class QuestScriptCommand
 	/// <summary>
 	/// ステータス表示の切り替え
 	/// </summary>
-	public void setVisibleStatus(bool flag)
+	public void setVisibleStatus(bool visible)
 	{
 		if(null != hudController_)
 		{
-			hudController_.setVisibleStatus(flag);
+			hudController_.setVisibleStatus(visible);
 		}
 	}
 
 	/// <summary>
 	/// ボタンの有効無効の切り替え
 	/// </summary>
-	public void setValidButtons(bool flag)
+	public void setValidButtons(bool valid)
 	{
 		if(null != hudController_)
 		{
-			hudController_.setValidButtons(flag);
+			hudController_.setValidButtons(valid);
 		}
 	}
 
@@ -3301,7 +3301,7 @@ public class QuestScriptCommand
 	/// <summary>
 	/// 名前の表示制御
 	/// </summary>
-	private void setVisibleMessageName(bool flag)
+	private void setVisibleMessageName(bool visible)
 	{
 		Transform msgName = layouter_.findNode(messageNameNodeName_g);
 		if(null == msgName)
@@ -3309,7 +3309,7 @@ public class QuestScriptCommand
 			return;
 		}
 
-		if(flag)
+		if(visible)
 		{
 			// When shown, a hidden PackedSprite is also unhidden, since activating the object
 			// alone leaves it hidden.
