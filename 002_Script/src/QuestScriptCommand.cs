@@ -1917,35 +1917,35 @@ public class QuestScriptCommand
 		int rewardItem = 0;
 		if(null != rewardInfo_)
 		{
-			foreach(DictionaryEntry i in rewardInfo_)
+			foreach(DictionaryEntry reward in rewardInfo_)
 			{
 				// The total of every reward count is summed only to test for more than zero, and
 				// the values are truncated to int first.
-				rewardItem += (int)(double)i.Value;
+				rewardItem += (int)(double)reward.Value;
 			}
 		}
 
 		if(null != completeRewardInfo_)
 		{
-			foreach(DictionaryEntry i in completeRewardInfo_)
+			foreach(DictionaryEntry reward in completeRewardInfo_)
 			{
-				rewardItem += (int)(double)i.Value;
+				rewardItem += (int)(double)reward.Value;
 			}
 		}
 
 		if(null != areaRewardInfo_)
 		{
-			foreach(DictionaryEntry i in areaRewardInfo_)
+			foreach(DictionaryEntry reward in areaRewardInfo_)
 			{
-				rewardItem += (int)(double)i.Value;
+				rewardItem += (int)(double)reward.Value;
 			}
 		}
 
 		if(null != chapterRewardInfo_)
 		{
-			foreach(DictionaryEntry i in chapterRewardInfo_)
+			foreach(DictionaryEntry reward in chapterRewardInfo_)
 			{
-				rewardItem += (int)(double)i.Value;
+				rewardItem += (int)(double)reward.Value;
 			}
 		}
 
@@ -1999,10 +1999,10 @@ public class QuestScriptCommand
 		questItemGainPopup_.gameObject.SetActiveRecursively(true);
 
 		ItemsTableAccessor itemTable = Singleton<ItemsTableAccessor>.Instance;
-		foreach(DictionaryEntry de in rewardInfo)
+		foreach(DictionaryEntry reward in rewardInfo)
 		{
-			string itemId = (string)de.Key;
-			int itemCount = (int)(double)de.Value;
+			string itemId = (string)reward.Key;
+			int itemCount = (int)(double)reward.Value;
 			// Empty ids, "none" and non-positive counts are skipped.
 			if(string.Empty == itemId
 			|| "none" == itemId
