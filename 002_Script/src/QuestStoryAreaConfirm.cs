@@ -720,7 +720,7 @@ public class QuestStoryAreaConfirm : WindowBase
             QuestIndexTableAccessor questTable = Singleton<QuestIndexTableAccessor>.Instance;
             GUILayout.BeginArea(new Rect(950, 200, 256, 768));
 
-            string text = string.Empty;
+            string periodsText = string.Empty;
 
             string[] periods = questTable.debug_getPeriods(questCache.CurrentQuestType, param.questId_);
             string[] datas = new string[] { };
@@ -738,9 +738,9 @@ public class QuestStoryAreaConfirm : WindowBase
                     continue;
                 }
 
-                text += (i).ToString() + ":" + periods[i].ToString() + "\n";
+                periodsText += (i).ToString() + ":" + periods[i].ToString() + "\n";
             }
-            GUILayout.Box(text);
+            GUILayout.Box(periodsText);
             GUILayout.EndArea();
         }
     }
