@@ -406,11 +406,11 @@ public static class AssetPathConverter
 			// レイアウトによってフォルダが変わる
 			int layout = ( int )ServiceLocator<Configs>.Instance.Layout;
 
-			var value = keyValue.Value;
+			var folder = keyValue.Value;
 			// The folder comes from the mapped value, not from the key. "item15_0000001" becomes
 			// "assets/item/item15_0000001.unity3d", and a name starting with "skill" goes under
 			// "assets/skillplate/".
-			return value.Value[ layout ] + value.Key +  "/" + filename;
+			return folder.Value[ layout ] + folder.Key +  "/" + filename;
 		}
 
 		// With no matching prefix, the bare file name is returned without a folder.
@@ -450,8 +450,8 @@ public static class AssetPathConverter
 			// レイアウトによってフォルダが変わる
 			int layout = ( int )ServiceLocator<Configs>.Instance.Layout;
 
-			var value = keyValue.Value;
-			return value.Value[ layout ] + value.Key + "/" + filename;
+			var folder = keyValue.Value;
+			return folder.Value[ layout ] + folder.Key + "/" + filename;
 		}
 
 		return filename;
@@ -472,8 +472,8 @@ public static class AssetPathConverter
 			// レイアウトによってフォルダが変わる
 			int layout = ( int )ServiceLocator<Configs>.Instance.Layout;
 
-			var value = keyValue.Value;
-			return value.Value[ layout ] + value.Key +  "/" + filename;
+			var folder = keyValue.Value;
+			return folder.Value[ layout ] + folder.Key +  "/" + filename;
 		}
 
 		return filename;
@@ -495,8 +495,8 @@ public static class AssetPathConverter
 			// レイアウトによってフォルダが変わる
 			int layout = ( int )ServiceLocator<Configs>.Instance.Layout;
 
-			var value = keyValue.Value;
-			return value.Value[ layout ] + value.Key + "/" + filename;
+			var folder = keyValue.Value;
+			return folder.Value[ layout ] + folder.Key + "/" + filename;
 		}
 
 		return filename;
@@ -1005,13 +1005,13 @@ public class BadWordsFilter
 			// この時、単語と文章を比べるのが距離が遠い所から比べると速度向上します
 			// A cat と ic A cat を比べる場合
 			// "A cat" と "ic A cat"を比べるのは最初に計算したから比べなくていいよね。
-			int cc = compare( badWordsDictionary_[ mid ] , text , pos , endPos );
+			int comparison = compare( badWordsDictionary_[ mid ] , text , pos , endPos );
 
-			if( 0 < cc )
+			if( 0 < comparison )
 			{
 				last = mid - 1;
 			}
-			else if( cc < 0 )
+			else if( comparison < 0 )
 			{
 				first = mid + 1;
 			}
