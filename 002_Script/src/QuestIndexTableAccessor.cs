@@ -477,8 +477,8 @@ public class QuestIndexTableAccessor : TableAccessorCore
             }
             else
             {
-                ArrayList list = (ArrayList)item["periods"];
-                return (string[])list.ToArray(typeof(string));
+                ArrayList periods = (ArrayList)item["periods"];
+                return (string[])periods.ToArray(typeof(string));
             }
         }
 
@@ -584,8 +584,8 @@ public class QuestIndexTableAccessor : TableAccessorCore
             Hashtable item = get(key);
             if (null == item) return null;
 
-            ArrayList list = (ArrayList)item["periods"];
-            return (string[])list.ToArray(typeof(string));
+            ArrayList periods = (ArrayList)item["periods"];
+            return (string[])periods.ToArray(typeof(string));
         }
 
         /**
