@@ -56,9 +56,9 @@ public class RaidBossNorm : MonoBehaviour
 			item.transform.parent = rewardRoot_;
 			// Makes two rows of four. With a Low width of 68 the columns are at x = -204, -68, 68,
 			// 204 and the rows at y = 64.5 and -64.5.
-			int j = i % (rewardNum / 2);
-			int k = i / (rewardNum / 2);
-			item.transform.localPosition = Vector3.right * rewardWidth_ * ((j - 2) * 2 + 1) + Vector3.down * (k - 0.5f) * 129;
+			int column = i % (rewardNum / 2);
+			int row = i / (rewardNum / 2);
+			item.transform.localPosition = Vector3.right * rewardWidth_ * ((column - 2) * 2 + 1) + Vector3.down * (row - 0.5f) * 129;
 			rewards_.Add(item.GetComponent<RaidBossNormReward>());
 		}
 	}
@@ -139,7 +139,7 @@ public class RaidBossNorm : MonoBehaviour
 				return;
 		}
 
-		List<RewardTableAccessor.RewardData> list = new List<RewardTableAccessor.RewardData>();
+		List<RewardTableAccessor.RewardData> rewardDataList = new List<RewardTableAccessor.RewardData>();
 		for (int i = 0; i < rewards_.Count; i++)
 		{
 			// Reward slots are numbered from 1, and entries marked "none" are skipped so the
@@ -147,15 +147,15 @@ public class RaidBossNorm : MonoBehaviour
 			RewardTableAccessor.RewardData data = rta.getReward(key, i + 1);
 			if (data.itemId != "none")
 			{
-				list.Add(data);
+				rewardDataList.Add(data);
 			}
 		}
 
 		for (int i = 0; i < rewards_.Count; i++)
 		{
-			if (i < list.Count)
+			if (i < rewardDataList.Count)
 			{
-				rewards_[i].setData(list[i]);
+				rewards_[i].setData(rewardDataList[i]);
 			}
 			else
 			{
@@ -219,9 +219,9 @@ public class RaidBossNorm : MonoBehaviour
 			maskSp_.SetSize(0, 0);
 		}
 	}
-	void MoveObject(GameObject gameObject, string axis, float basePos, float delta, float sec)
+	void MoveObject(GameObject target, string axis, float basePos, float delta, float sec)
 	{
-		iTween.Stop(gameObject, "MoveTo");
-		iTween.MoveTo(gameObject, iTween.Hash(axis, basePos + delta, "time", sec));
+		iTween.Stop(target, "MoveTo");
+		iTween.MoveTo(target, iTween.Hash(axis, basePos + delta, "time", sec));
 	}
 }
