@@ -86,8 +86,8 @@ public class QuestStorySelector : MonoBehaviour {
     /// </summary>
     private void setNextButtonDisable() {
         UIButton[] controlList = new UIButton[] { next_, prev_ };
-        foreach (UIButton c in controlList) {
-            c.controlIsEnabled = false;
+        foreach (UIButton button in controlList) {
+            button.controlIsEnabled = false;
         }
         nextQuestId_ = -1;
         nextSkipQuestId_ = -1;
@@ -251,8 +251,8 @@ public class QuestStorySelector : MonoBehaviour {
         questDescText_.Text = questIndex.getQuestDetail(type, id);
         questDescText_.gameObject.SetActiveRecursively(true);
 
-        UIScrollList list = buttons_.gameObject.GetComponent<UIScrollList>();
-        list.ClearList(false);
+        UIScrollList scrollList = buttons_.gameObject.GetComponent<UIScrollList>();
+        scrollList.ClearList(false);
         for (int i = 0; i < listItems_.Length; i++)
         {
             // Items are reparented to the scroll list's root before being hidden, so
@@ -314,7 +314,7 @@ public class QuestStorySelector : MonoBehaviour {
 
         for (int i = 0; i < count; i++)
         {
-            list.AddItem(listItems_[i]);
+            scrollList.AddItem(listItems_[i]);
             
             pos = listItems_[i].transform.localPosition;
             pos.x = basex_g;
@@ -324,9 +324,9 @@ public class QuestStorySelector : MonoBehaviour {
 
         // Otherwise the list would update a frame later and cull the items. Forcing the update now
         // refreshes only the visible range.
-        list.LateUpdate();  //1フレーム後に実行され、カリングしてしまうので強制実行して見える範囲だけを更新させる。
+        scrollList.LateUpdate();  //1フレーム後に実行され、カリングしてしまうので強制実行して見える範囲だけを更新させる。
 
-        list.UpdateClipItems();
+        scrollList.UpdateClipItems();
 
         // Paging is recalculated for every quest shown, because the flags and the current id may
         // have changed.
