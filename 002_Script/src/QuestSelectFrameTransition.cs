@@ -92,9 +92,9 @@ public class QuestSelectFrameTransition : MonoBehaviour
 
 		// All backgrounds start hidden; setup or onComplete turns on the one for the current
 		// frame.
-		foreach (GameObject obj in bgImage_)
+		foreach (GameObject bgImage in bgImage_)
 		{
-			obj.active = false;
+			bgImage.active = false;
 		}
 	}
 	
@@ -106,9 +106,9 @@ public class QuestSelectFrameTransition : MonoBehaviour
 			callback_ = null;
 		}
 
-		foreach (GameObject obj in bgImage_)
+		foreach (GameObject bgImage in bgImage_)
 		{
-			obj.active = false;
+			bgImage.active = false;
 		}
 
 		// Runs after callback_, so it uses currentFrameType_ as it stands once the slide ends,
@@ -131,9 +131,9 @@ public class QuestSelectFrameTransition : MonoBehaviour
 		navigator_.transform.position = GetNavigatorPosSp( type );
 		eventNavigator_.transform.position = eventNavigatorPositions_g[(int)type];
 
-		foreach (GameObject obj in bgImage_)
+		foreach (GameObject bgImage in bgImage_)
 		{
-			obj.active = false;
+			bgImage.active = false;
 		}
 
 		bgImage_[bgImageIndex_g[(int)type]].active = true;
