@@ -57,10 +57,10 @@ public class QuestEmergencyNoticeChecker
   /// <summary>
   /// 緊急クエストの時間レンジを集める
   /// </summary>
-  /// <param name="list"></param>
-  private void collectRanges(List<TimeRange> list)
+  /// <param name="timeRanges"></param>
+  private void collectRanges(List<TimeRange> timeRanges)
   {
-    list.Clear();
+    timeRanges.Clear();
     Hashtable ranges = Singleton<UserStatus>.Instance.EmergencyQuestTimes;
     // Without loaded times the list stays empty and isInRange always returns false.
     if (null == ranges) // ※正常系とは言いにくいが、ロード前にNULLが帰ってくることが考えられるのでチェック
@@ -75,7 +75,7 @@ public class QuestEmergencyNoticeChecker
       Hashtable param = (Hashtable)range.Value;
       long start = baseDateTime.AddSeconds((double)param["start"]).Ticks;
       long end = baseDateTime.AddSeconds((double)param["end"]).Ticks;
-      list.Add(new TimeRange(start, end));
+      timeRanges.Add(new TimeRange(start, end));
     }
   }
 
