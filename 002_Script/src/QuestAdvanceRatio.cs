@@ -120,8 +120,8 @@ public class QuestAdvanceRatio : MonoBehaviour
         QuestIndexTableAccessor indexTable = Singleton<QuestIndexTableAccessor>.Instance;
         // A step of -1 marks an endless event area; the text is fixed and the gauge never
         // animates.
-        int areaStep1 = indexTable.getAreaStep((QuestIndexTableAccessor.Type)param.getQuestType(), param.questId_, 1, 1);
-        if(areaStep1==-1)
+        int firstAreaStep = indexTable.getAreaStep((QuestIndexTableAccessor.Type)param.getQuestType(), param.questId_, 1, 1);
+        if(firstAreaStep==-1)
         {
         	MessageTableAccessor msgTable = Singleton<MessageTableAccessor>.Instance;
 	        ratioText_.Text = msgTable.getMessage( "QUEST_MSG_TYPE_EVENT_INFINITY" );
