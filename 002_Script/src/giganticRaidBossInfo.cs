@@ -110,12 +110,12 @@ public class giganticRaidBossInfo : MonoBehaviour {
 		string chainStr = string.Format( msgTable.getMessage( "RAIDBOSS_MSG_GIGANTIC_VALUECOLOR" ), accessor.getInt( "chain" ) );
 		string luckyStr = string.Format( msgTable.getMessage( "RAIDBOSS_MSG_GIGANTIC_VALUECOLOR" ), accessor.getInt( "nextLuckyCount" ) );
 		string	rankStr = string.Empty;
-		int tempRank = accessor.getInt( "contributeRank" );
+		int contributeRank = accessor.getInt( "contributeRank" );
 		// A negative rank means the player is unranked and shows "---".
-		if( 0 > tempRank ) {
+		if( 0 > contributeRank ) {
 			rankStr = "---";
 		} else {
-			rankStr = tempRank.ToString();
+			rankStr = contributeRank.ToString();
 		}
 		long punishPoint = accessor.getLong( "punishPoint" );
 

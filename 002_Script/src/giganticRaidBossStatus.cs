@@ -28,8 +28,8 @@ public class giganticRaidBossStatus : MonoBehaviour {
 
 	void buildStartHierachy () {
 		if( !bStart_ ) {
-			Transform t;
-			t = transform.FindChild ("bossStatusBG");
+			Transform statusBackground;
+			statusBackground = transform.FindChild ("bossStatusBG");
 
 			Vector2 maskSize;
 			bool hasSetCharaSize;
@@ -60,8 +60,8 @@ public class giganticRaidBossStatus : MonoBehaviour {
 				break;
 			}
 
-			t.GetComponent<PackedSprite> ().SetSize (maskSize.x, maskSize.y);
-			t.localPosition = maskPos;
+			statusBackground.GetComponent<PackedSprite> ().SetSize (maskSize.x, maskSize.y);
+			statusBackground.localPosition = maskPos;
 			hpRoot_.localPosition = hpBarPos;
 			needPointText_.transform.localPosition = notePos;
 			timeLeftText_.transform.localPosition = timeLimitPos;
