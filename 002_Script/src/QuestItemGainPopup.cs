@@ -235,10 +235,10 @@ public class QuestItemGainPopup : MonoBehaviour
 
 		List<GameObject> nodes = command_.HUDController.itemBinder_.ItemNodes;
 		List<GameObject> effects = new List<GameObject>();
-		foreach (GameObject it in nodes)
+		foreach (GameObject node in nodes)
 		{
 			GameObject effect = playEffect(showIconEffectPrefab_);
-			effect.transform.parent = it.gameObject.transform;
+			effect.transform.parent = node.gameObject.transform;
 			effect.transform.localPosition = new Vector3(0, 0, -1);
 			effects.Add(effect);
 		}
@@ -257,9 +257,9 @@ public class QuestItemGainPopup : MonoBehaviour
 			IEnumerator e = waitSec(0.87f * ratio);
 			while( e.MoveNext() ) { yield return null; }
 		}
-		foreach (GameObject it in effects)
+		foreach (GameObject effect in effects)
 		{
-			Destroy(it.gameObject);
+			Destroy(effect.gameObject);
 		}
 
 		showIconSprite_ = null;
