@@ -188,9 +188,9 @@ public class RaidBossBattleInfoList : MonoBehaviour
 
 	void createList(Hashtable attackerTable)
 	{
-		foreach (DictionaryEntry d in attackerTable)
+		foreach (DictionaryEntry attacker in attackerTable)
 		{
-			attackerData_.Add(new AttackData(d.Key.ToString(), (Hashtable)d.Value));
+			attackerData_.Add(new AttackData(attacker.Key.ToString(), (Hashtable)attacker.Value));
 		}
 		// Sorts by damage, highest first. Damage arrives as a double and is cut to int, so
 		// fractions are dropped before comparing.
