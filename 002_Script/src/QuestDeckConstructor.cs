@@ -90,13 +90,13 @@ public class QuestDeckConstructor : MonoBehaviour
     setValue(node, nameNodeName_g, accessor.getName(baseId));
   }
 
-  private void setValue(Transform root, string nodeName, string str)
+  private void setValue(Transform root, string nodeName, string text)
   {
     Transform node = root.FindChild(nodeName);
     if (null == node)
       return;
-    SpriteText text = node.gameObject.GetComponent<SpriteText>();
-    text.Text = str;
+    SpriteText spriteText = node.gameObject.GetComponent<SpriteText>();
+    spriteText.Text = text;
   }
 
   /// <summary>
