@@ -297,19 +297,19 @@ public class QuestStoryAreaConfirm : WindowBase
 			System.Collections.Hashtable area1Data = (System.Collections.Hashtable)chapterData["area1"];
 			// JSON numbers arrive as double, so they are unboxed as double before the int cast; a
 			// direct int unbox would throw.
-			var step_ = (int)(double)area1Data["step"];
-			var maxStep_ = (int)(double)area1Data["maxStep"];
+			var progressStep = (int)(double)area1Data["step"];
+			var progressMaxStep = (int)(double)area1Data["maxStep"];
 			// An area step of -1 in the table marks an endless event, shown with the infinity
 			// message instead of step/maxStep.
-			int infinity = tbl.getAreaStep((QuestIndexTableAccessor.Type)questParam.type_, questParam.questId_, 1, 1);
+			int firstAreaStep = tbl.getAreaStep((QuestIndexTableAccessor.Type)questParam.type_, questParam.questId_, 1, 1);
 			
-			if (infinity == -1)
+			if (firstAreaStep == -1)
 			{
 				eventQuestProgressionRatio_.Text = mtbl.getMessage("QUEST_SELECT_MSG_TYPE_EVENT_INFINITY");
 			}
 			else 
 			{
-				eventQuestProgressionRatio_.Text = string.Format(ratioTextFormatBase_g, step_, maxStep_);
+				eventQuestProgressionRatio_.Text = string.Format(ratioTextFormatBase_g, progressStep, progressMaxStep);
 			}
 			
 			// 規定周回数制限付きなら周回数を表示します.
