@@ -53,7 +53,7 @@ public class RaidBossMonsterInfo : MonoBehaviour
 			return;
 		}
 		//*戦闘中は非表示に変更
-		RaidBossScene rbs = transform.parent.GetComponent<RaidBossScene>();
+		RaidBossScene scene = transform.parent.GetComponent<RaidBossScene>();
 		// For a boss that is finished or has escaped, only the end-of-battle buttons are shown,
 		// with no status and no HP bar.
 		if (boss.Status == "punish" || boss.Status == "escape")
@@ -96,11 +96,11 @@ public class RaidBossMonsterInfo : MonoBehaviour
 		{
 			// The extra button is turned off only for the player's own boss, which can still be
 			// fought.
-			rbs.EnablePoliticButton(false);
+			scene.EnablePoliticButton(false);
 		}
 		else
 		{
-			rbs.EnablePoliticButton(true);
+			scene.EnablePoliticButton(true);
 		}
 
 		levelText_.Text = boss.enemyLevelText.text;
