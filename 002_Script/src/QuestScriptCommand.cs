@@ -2138,14 +2138,14 @@ public class QuestScriptCommand
 			yield break;
 		}
 
-		bool isQuit_ = false;
+		bool isQuit = false;
 
 		ServiceLocator<SoundPlayer>.Instance.sePlay("se028");
 		
 		string msg = Singleton<MessageTableAccessor>.Instance.getMessage("QUEST_MSG_RESULT_TITLE_NAME");
 		GameObject go = RewardMenu.create(msg, rewardInfo, toInboxHash, delegate()
 		{
-			isQuit_ = true;
+			isQuit = true;
 		});
 		go.transform.parent = hudController_.transform;
 		go.transform.localPosition = new Vector3(0.0f, -30.0f, 150.0f);
@@ -2193,7 +2193,7 @@ public class QuestScriptCommand
 			}
 		}
 		// The popup is destroyed only after its close callback has fired.
-		while(!isQuit_)
+		while(!isQuit)
 		{
 			yield return null;
 		}
@@ -2502,7 +2502,7 @@ public class QuestScriptCommand
 		// 報酬ポップアップ
 		Hashtable rewardHash = battleResult.getRewardHash();
 		Hashtable bonusRewardHash = battleResult.getBonusRewardHash();
-		ItemsTableAccessor itemTable_ = Singleton<ItemsTableAccessor>.Instance;
+		ItemsTableAccessor itemTable = Singleton<ItemsTableAccessor>.Instance;
 		Hashtable mergedRewardHash = new Hashtable();
 		if(null != mergedRewardHash)
 		{
