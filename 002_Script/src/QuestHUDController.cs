@@ -473,8 +473,8 @@ public class QuestHUDController : MonoBehaviour {
 		objectRead.setStatusVisible( true );
 		
 		MeshRenderer[] renderers = this.transform.GetComponentsInChildren<MeshRenderer>( true );
-		foreach ( MeshRenderer renderer in renderers ) {
-			renderer.enabled = visible;
+		foreach ( MeshRenderer meshRenderer in renderers ) {
+			meshRenderer.enabled = visible;
 		}
 		
 		this.backButton_.active = visible;

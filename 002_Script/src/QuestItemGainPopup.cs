@@ -154,7 +154,7 @@ public class QuestItemGainPopup : MonoBehaviour
 
 	IEnumerator load(string itemId)
 	{
-		MeshRenderer renderer = null;
+		MeshRenderer iconRenderer = null;
 		{
 			// open() returns the slot sprite plus a completion flag. A temporary iconImage covers
 			// the slot until showOpen or showCompleteOpen destroys it.
@@ -173,10 +173,10 @@ public class QuestItemGainPopup : MonoBehaviour
 		bool popupIconLoaded = false;
 		{//ポップアップアイコン
 			popupIconSprite_ = new GameObject().AddComponent<AsyncLoadSprite>();
-			renderer = popupIconSprite_.gameObject.GetComponent<MeshRenderer>();
+			iconRenderer = popupIconSprite_.gameObject.GetComponent<MeshRenderer>();
 			// The icon stays hidden until popup() attaches it to the effect, so it never flashes
 			// at the origin.
-			renderer.enabled = false;
+			iconRenderer.enabled = false;
 			QuestShowItemBinder.loadImm(itemId, ref popupIconSprite_,
 			() =>
 			{
@@ -277,8 +277,8 @@ public class QuestItemGainPopup : MonoBehaviour
 			popupIconSprite_.transform.parent = node;
 			popupIconSprite_.transform.localPosition = Vector3.zero;
 
-			MeshRenderer renderer = popupIconSprite_.gameObject.GetComponent<MeshRenderer>();
-			renderer.enabled = true;
+			MeshRenderer iconRenderer = popupIconSprite_.gameObject.GetComponent<MeshRenderer>();
+			iconRenderer.enabled = true;
 		}
 		{// メッセージ
 			command_.Layouter.setVisibleMessage(true);
