@@ -125,9 +125,9 @@ public class QuestEventStorySelector : MonoBehaviour
     }
   }
 
-  private void OffsetYObject(string name)
+  private void OffsetYObject(string nodePath)
   {
-    Transform node = this.transform.FindChild(name);
+    Transform node = this.transform.FindChild(nodePath);
     Vector3 pos = node.localPosition;
     // Shifts the node up by 50 local units; called once per Start, so calling it again would add
     // another 50.

@@ -244,8 +244,8 @@ public class QuestSelect : MonoBehaviour
 		else
 		{
 			string markNodeName = (type != QuestSelect.CompliteType.finish) ? QuestSelect.compliteBoxNodeName_g : QuestSelect.finishkBoxNodeName_g;
-			string name = QuestSelect.checkBoxNodeName_g + "/" + markNodeName;
-			node = root.transform.FindChild(name);
+			string markNodePath = QuestSelect.checkBoxNodeName_g + "/" + markNodeName;
+			node = root.transform.FindChild(markNodePath);
 			node.active = true;
 			QuestSelect.enableObject(node.gameObject, true);
 			root.active = true;

@@ -154,8 +154,8 @@ public class QuestShowItemBinder : MonoBehaviour
 	public static string loadImm(string id, ref AsyncLoadSprite sprite, AsyncLoadSprite.Callback callback )
 	{
 		ItemsTableAccessor accessor = Singleton<ItemsTableAccessor>.Instance;
-		string name = accessor.getIconName( id );
-		string imagePath = AssetPathConverter.convertUnity3dUrl(name);
+		string iconName = accessor.getIconName( id );
+		string imagePath = AssetPathConverter.convertUnity3dUrl(iconName);
 
 		sprite.load( imagePath, AsyncLoadSprite.getAssetName(imagePath,1), callback );
 

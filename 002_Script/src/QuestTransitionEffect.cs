@@ -22,8 +22,8 @@ public class QuestTransitionEffect : MonoBehaviour {
         // previous one.
         Texture[] textureList = new Texture[] { nextTexture, prevTexture };
         for (int i = 0; i < targaetNodeCount_g; ++i) {
-            string name = string.Format(targetNodeName_g, i + 1);
-            Transform trans = activeObject_.transform.Find(name);
+            string nodeName = string.Format(targetNodeName_g, i + 1);
+            Transform trans = activeObject_.transform.Find(nodeName);
             MeshRenderer meshRenderer = trans.gameObject.GetComponent<MeshRenderer>();
             meshRenderer.material.SetTexture("_MainTex", textureList[i]);
         }
