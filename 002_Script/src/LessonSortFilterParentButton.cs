@@ -36,9 +36,9 @@ public class LessonSortFilterParentButton : MonoBehaviour
 		this.parentButton_.spriteText.Text = text;
 	}
 	
-	public void setControlEnabled( bool enabled )
+	public void setControlEnabled( bool enable )
 	{
-		if( enabled ) {
+		if( enable ) {
 			this.parentButton_.spriteText.Color = Color.white;
 			this.parentButton_.SetControlState( UIButton.CONTROL_STATE.NORMAL );
 		} else {
