@@ -446,7 +446,7 @@ public class giganticRaidBossScene : MonoBehaviour {
 			yield return 0;
 		}
 		int difficulty = ServiceLocator<WebApiClient>.Instance.Difficulty;
-		int close = 3;
+		int close = (int)giganticRaidBossDifficulty.MenuMode.Close;
 		if( difficulty != close ) {
 			gotoBattle ();
 		}
