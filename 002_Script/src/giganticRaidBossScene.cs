@@ -457,10 +457,10 @@ public class giganticRaidBossScene : MonoBehaviour {
 	public void gotoBattle() {
 
 		UserStatus userStatus = Singleton<UserStatus>.Instance;
-		int diff = ServiceLocator<WebApiClient>.Instance.Difficulty;
+		int difficulty = ServiceLocator<WebApiClient>.Instance.Difficulty;
 		// Difficulty is used as an index into the three values set by setBossStatus; any other
 		// value throws.
-		int battleStaminas = Singleton<BattleGiganticRaidBossCache>.Instance.battlePointDifficulty[diff];
+		int battleStaminas = Singleton<BattleGiganticRaidBossCache>.Instance.battlePointDifficulty[difficulty];
 		Singleton<BattleGiganticRaidBossCache>.Instance.battlePoint = battleStaminas;
 
 		int loginUserPointValue =  userStatus.getActionPointValue( UserStatus.battleActionPointkeyName_g );

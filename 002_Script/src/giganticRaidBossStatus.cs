@@ -77,14 +77,14 @@ public class giganticRaidBossStatus : MonoBehaviour {
 		HashAccessor info = new HashAccessor( hash );
 		msgTable_ = Singleton<MessageTableAccessor>.Instance;
 
-		HashAccessor punishPoint = new HashAccessor( (Hashtable)hash ["needPoint"] );
+		HashAccessor needPoint = new HashAccessor( (Hashtable)hash ["needPoint"] );
 		// Stamina costs for difficulties 0 to 2, which gotoBattle indexes by the selected
 		// difficulty.
-		int [] diff = new int [3];
-		diff [0] = punishPoint.getInt ("0");
-		diff [1] = punishPoint.getInt ("1");
-		diff [2] = punishPoint.getInt ("2");
-		Singleton<BattleGiganticRaidBossCache>.Instance.battlePointDifficulty = diff;
+		int [] staminaCosts = new int [3];
+		staminaCosts [0] = needPoint.getInt ("0");
+		staminaCosts [1] = needPoint.getInt ("1");
+		staminaCosts [2] = needPoint.getInt ("2");
+		Singleton<BattleGiganticRaidBossCache>.Instance.battlePointDifficulty = staminaCosts;
 
 		if (ServiceLocator<WebApiClient>.Instance.BuildingTypeId.Length > 0) {
 			needPointText_.Text = msgTable_.getMessage ("RAIDBOSS_MSG_GIGANTIC_DIFFICULTY_CANNON");
