@@ -994,13 +994,13 @@ public class QuestScriptCommand
 	{
 		Hashtable encountInfo = (Hashtable)table["encountInfo"];
 		
-		string characterName = (string)encountInfo["monsterId"];
+		string monsterId = (string)encountInfo["monsterId"];
 		
 		MonsterTableAccessor monsterTable = Singleton<MonsterTableAccessor>.Instance;
 		
 		// characterId から charaName 取得
 		// imageName のみのテーブルから取得のためこの実装しか無い
-		string imageName = Singleton<MonsterTableAccessor>.Instance.getImageName(characterName, 1, imageNameSufix_g);
+		string imageName = Singleton<MonsterTableAccessor>.Instance.getImageName(monsterId, 1, imageNameSufix_g);
 		
 		// imageName から characterName 切り出し
 		string cnaName = string.Empty;
@@ -1012,7 +1012,7 @@ public class QuestScriptCommand
 		// The encounter id is kept so that skipBattleScene can send it to the battle API.
 		questDataCache.EncountId = (int)(double)encountInfo["encountId"];
 
-		targetName_ = monsterTable.getName(characterName);
+		targetName_ = monsterTable.getName(monsterId);
 	}
 
 	/// <summary>
@@ -1022,10 +1022,10 @@ public class QuestScriptCommand
 	{
 		Hashtable encountInfo = (Hashtable)table["encountInfo"];
 		
-		string characterName = (string)encountInfo["monsterId"];
+		string monsterId = (string)encountInfo["monsterId"];
 		
 		RaidBossTableAccessor	raidBossTable = Singleton<RaidBossTableAccessor>.Instance;
-		string imageName = raidBossTable.getImageName(characterName, 1, imageNameSufix_g);
+		string imageName = raidBossTable.getImageName(monsterId, 1, imageNameSufix_g);
 		
 		// imageName から characterName 切り出し
 		string cnaName = string.Empty;
@@ -1033,13 +1033,13 @@ public class QuestScriptCommand
 		QuestDataCache questDataCache = Singleton<QuestDataCache>.Instance;
 		QuestDataCache.getCharacterNameToImageName(imageName, ref targetCharacterName_, ref cnaName);
 
-		int pointCost = Singleton<RaidBossTableAccessor>.Instance.getPlayerPointCost(characterName);
+		int pointCost = Singleton<RaidBossTableAccessor>.Instance.getPlayerPointCost(monsterId);
 		// The entry table is stored with the normal point cost, which the raid transitions and the
 		// battle point check read back.
 		questDataCache.RaidBossEntry = new KeyValuePair<Hashtable, int>((Hashtable)encountInfo["entry"], pointCost);
-		questDataCache.RaidBossId = characterName;
+		questDataCache.RaidBossId = monsterId;
 
-		targetName_ = raidBossTable.getName(characterName);
+		targetName_ = raidBossTable.getName(monsterId);
 
 		targetLevel_ = (int)(double)encountInfo["monsterLevel"];
 
@@ -1051,7 +1051,7 @@ public class QuestScriptCommand
 		{
 			return;
 		}
-		string defVoice = raidBossTable.getVoiceName(characterName);
+		string defVoice = raidBossTable.getVoiceName(monsterId);
 		VoiceTableAccessor.VoiceScene voiceScene = VoiceTableAccessor.VoiceScene.RaidBossEncount;
 		ArrayList voices = Singleton<VoiceTableAccessor>.Instance.getVoiceFileNames(defVoice, voiceScene);
 		if (voices != null)
