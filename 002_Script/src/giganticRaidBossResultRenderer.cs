@@ -99,8 +99,8 @@ public class GiganticRaidBossResultRenderer : BrowserProxy
 		string rank = string.Empty;
 		// An empty top name means nobody holds first place, and the no-rank message receives only
 		// the rank.
-		string selfName = top["name"].ToString();
-		if (string.Empty ==  selfName){
+		string topName = top["name"].ToString();
+		if (string.Empty ==  topName){
 			rank += string.Format(
 					msgTable.getMessage("RAIDBOSS_MSG_GIGANTIC_RESULT_ATTACKER_NORANK_1ST"),
 					(int)(double)top["rank"]);
@@ -108,7 +108,7 @@ public class GiganticRaidBossResultRenderer : BrowserProxy
 			rank += string.Format(
 					msgTable.getMessage("RAIDBOSS_MSG_GIGANTIC_RESULT_ATTACKER_RANK_1ST"),
 					(int)(double)top["rank"],
-					selfName,
+					topName,
 					(long)(double)top["value"]);
 		}
 		// The result is HTML, so the top line and the self line are separated by a break tag.
@@ -135,13 +135,13 @@ public class GiganticRaidBossResultRenderer : BrowserProxy
 	private static void appendContributeRank(ref Hashtable res)
 	{
 		MessageTableAccessor msgTable =  Singleton<MessageTableAccessor>.Instance;
-		Hashtable damage = (Hashtable)res["contribute"];
-		Hashtable top =  (Hashtable)damage["top"];
-		Hashtable self = (Hashtable)damage["self"];
+		Hashtable contribute = (Hashtable)res["contribute"];
+		Hashtable top =  (Hashtable)contribute["top"];
+		Hashtable self = (Hashtable)contribute["self"];
 		string rank = string.Empty;
 		// An empty top name is treated the same way as in the attacker ranking.
-		var selfName = top["name"].ToString();
-		if (string.Empty ==  selfName){
+		var topName = top["name"].ToString();
+		if (string.Empty ==  topName){
 			rank += string.Format(
 					msgTable.getMessage("RAIDBOSS_MSG_GIGANTIC_RESULT_CONTRIBUTION_NORANK_1ST"),
 					(int)(double)top["rank"]);
@@ -149,7 +149,7 @@ public class GiganticRaidBossResultRenderer : BrowserProxy
 			rank += string.Format(
 					msgTable.getMessage("RAIDBOSS_MSG_GIGANTIC_RESULT_CONTRIBUTION_RANK_1ST"),
 					(int)(double)top["rank"],
-					selfName,
+					topName,
 					(long)(double)top["value"]);
 		}
 		rank += "<br />";
