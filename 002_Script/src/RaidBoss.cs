@@ -163,7 +163,7 @@ public class RaidBoss : MonoBehaviour
 		
 		HashAccessor	accessor = new HashAccessor(raidBossData);
 		Hashtable		owner = accessor.getHash( "ownerInfo" );
-		Hashtable 		hash = accessor.getHash( "raidBossInfo" );
+		Hashtable 		bossHash = accessor.getHash( "raidBossInfo" );
 		entryData =  accessor.getHash( "entry" );
 		// From here on, the avatar and grade are read from the owner hash, not the boss hash.
 		accessor = new HashAccessor( owner );
@@ -201,17 +201,17 @@ public class RaidBoss : MonoBehaviour
 		string itemId = itemAccessor.getChara2ItemId( avatar );
 		ornerAvatar.load( AssetPathConverter.convertUnity3dUrl( itemAccessor.getIconName( itemId ) ) , grade );
 		
-		setRaidBossData ( now , hash );
+		setRaidBossData ( now , bossHash );
 		isOwn_ = own;
 		// The cost uses the player-point table for your own raid and the friend-point table for
 		// anyone else's.
 		if( own )
 		{
-			cost_ = Singleton<RaidBossTableAccessor>.Instance.getPlayerPointCost( hash[ MonsterKey_g].ToString() );
+			cost_ = Singleton<RaidBossTableAccessor>.Instance.getPlayerPointCost( bossHash[ MonsterKey_g].ToString() );
 		}
 		else
 		{
-			cost_ = Singleton<RaidBossTableAccessor>.Instance.getFriendPointCost( hash[ MonsterKey_g].ToString() );
+			cost_ = Singleton<RaidBossTableAccessor>.Instance.getFriendPointCost( bossHash[ MonsterKey_g].ToString() );
 		}
 		
 		nonSelecting();
@@ -298,14 +298,14 @@ public class RaidBoss : MonoBehaviour
 	public static ExpObject createHpBar ( long hp , long max )
 	{
 		// The HP percentage is taken as a float. A max of 0 gives an Infinity or NaN percentage.
-		float deg = (float)hp / (float)max * 100;
+		float percent = (float)hp / (float)max * 100;
 		string spriteName = string.Empty;
-		if( deg > 66 )
+		if( percent > 66 )
 		{
 			//1/3点灯
 			spriteName = "HpBar_01";
 		}
-		else if( deg > 33 )
+		else if( percent > 33 )
 		{
 			//2/3点灯
 			spriteName = "HpBar_02";
@@ -319,7 +319,7 @@ public class RaidBoss : MonoBehaviour
 		ExpObject bar = null;
 		bar =  ( ( GameObject )( GameObject.Instantiate ( SceneResources.load<GameObject> ( spriteName ) ) ) ).GetComponent<ExpObject>();
 		// The gauge uses a scale of 0-1000, so 50% gives Exp 500.
-		bar.Exp = (int)(deg * 10);
+		bar.Exp = (int)(percent * 10);
 		bar.Max = 1000;
 		return bar;
 	}
