@@ -55,11 +55,11 @@ public class RaidBossList : MonoBehaviour
 
 	void SetupSp()
 	{
-		GameObject buttonRoot_ = (GameObject)Instantiate(SceneResources.load<GameObject>("pageButtons"));
-		buttonRoot_.transform.parent = transform;
-		buttonRoot_.transform.localPosition = new Vector3(190, -83, 0);
-		pageButtonRoot_ = buttonRoot_.GetComponent<RaidBossPageButton>();
-		buttonRoot_.SetActiveRecursively(false);
+		GameObject buttonRoot = (GameObject)Instantiate(SceneResources.load<GameObject>("pageButtons"));
+		buttonRoot.transform.parent = transform;
+		buttonRoot.transform.localPosition = new Vector3(190, -83, 0);
+		pageButtonRoot_ = buttonRoot.GetComponent<RaidBossPageButton>();
+		buttonRoot.SetActiveRecursively(false);
 		//*レイアウトのチェック
 		if(ServiceLocator<Configs>.Instance.Layout==Configs.LayoutType.Low)
 		{
