@@ -78,11 +78,11 @@ using System.Collections.Generic;
 		
 		ServiceLocator<Fader>.Instance.play(0.0f, 0.5f);
 		
-		GlobalCamera sceneDragObject = ServiceLocator<GloabalObjectRead>.Instance.StatusObject;
-		if(sceneDragObject != null){
-			StatusView scene =  sceneDragObject.GetComponent<StatusView>();
-			scene.enableGotoMypage(false);
-			scene.setTimerView(true);
+		GlobalCamera statusObject = ServiceLocator<GloabalObjectRead>.Instance.StatusObject;
+		if(statusObject != null){
+			StatusView statusView =  statusObject.GetComponent<StatusView>();
+			statusView.enableGotoMypage(false);
+			statusView.setTimerView(true);
 		}
 
 		createList ();
