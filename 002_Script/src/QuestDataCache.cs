@@ -924,13 +924,13 @@ public class QuestDataCache
 			ids.Add((int) (double) id.Value);
 		}
 
-		int index = ids[Random.Range(0, ids.Count)];
-		if (index < 0)
+		int charaId = ids[Random.Range(0, ids.Count)];
+		if (charaId < 0)
 		{
 			return playerAvatorParam_;
 		}
 
-		return (Hashtable) characters[index.ToString()];
+		return (Hashtable) characters[charaId.ToString()];
 	}
 
 	/// <summary>
