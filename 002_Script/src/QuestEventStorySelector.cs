@@ -206,11 +206,11 @@ public class QuestEventStorySelector : MonoBehaviour
   private void createReleaseQuestTable()
   {
     QuestDataCache cache = Singleton<QuestDataCache>.Instance;
-    Hashtable questTable = cache.getCompleteFlags(cache.CurrentQuestType);
+    Hashtable completeFlags = cache.getCompleteFlags(cache.CurrentQuestType);
     QuestIndexTableAccessor accessor = Singleton<QuestIndexTableAccessor>.Instance;
     list_.Clear();
     // Every key in the complete-flag table becomes a list entry, cleared or not.
-    foreach (DictionaryEntry questPack in questTable)
+    foreach (DictionaryEntry questPack in completeFlags)
     {
       int questId = getQuestWorkIdToQuestId((string)questPack.Key);
       EventQuestListItem item = new EventQuestListItem();
@@ -335,8 +335,8 @@ public class QuestEventStorySelector : MonoBehaviour
   public static bool getPeriodDateTime(out System.DateTime start, out System.DateTime end,
       System.DateTime now, QuestIndexTableAccessor.Type type, int questid)
   {
-    QuestIndexTableAccessor indexs = Singleton<QuestIndexTableAccessor>.Instance;
-    string[] periods = indexs.getPeriods(type, questid);
+    QuestIndexTableAccessor questIndex = Singleton<QuestIndexTableAccessor>.Instance;
+    string[] periods = questIndex.getPeriods(type, questid);
     string[] sp = new string[0];
     for (int i = 0, max = periods.Length; i < max; ++i)
     {
@@ -390,7 +390,7 @@ public class QuestEventStorySelector : MonoBehaviour
       bannerItems_[i].gameObject.active = false;
     }
 
-    Hashtable questTable = cache.getCompleteFlags(type);
+    Hashtable completeFlags = cache.getCompleteFlags(type);
     QuestSelect.CompliteType complite = QuestSelect.CompliteType.none;
 
     // Sized for five slots, matching the five fixed callbacks, while numBanner_ is at most four.
@@ -459,9 +459,9 @@ public class QuestEventStorySelector : MonoBehaviour
         string listKey = string.Format("quest_{0}_{1:D4}", (int)type, list_[i].questId);
         bool isComplite = true;
         // A missing table or key counts as not cleared.
-        if (null == questTable)
+        if (null == completeFlags)
           isComplite = false;
-        else if (!questTable.ContainsKey(listKey) || !((bool)questTable[listKey]))
+        else if (!completeFlags.ContainsKey(listKey) || !((bool)completeFlags[listKey]))
           isComplite = false;
         complite = QuestSelect.CompliteType.none;
         if (isComplite)
