@@ -44,16 +44,16 @@ public class QuestRandomSelector : MonoBehaviour
 
         // There are exactly two callbacks, so bannerItems_ must not exceed two entries and
         // questTexts_ must be at least as long as bannerItems_.
-        AsyncLoadSprite.Callback[] callback = new AsyncLoadSprite.Callback[2];
-        callback[0] = bannerLoadCallback1;
-        callback[1] = bannerLoadCallback2;
+        AsyncLoadSprite.Callback[] callbacks = new AsyncLoadSprite.Callback[2];
+        callbacks[0] = bannerLoadCallback1;
+        callbacks[1] = bannerLoadCallback2;
         for(int i = 0; i < bannerItems_.Length; i++)
         {
             bannerItems_[i].gameObject.active = true;
             // Each banner stays hidden until its asynchronous load callback enables the renderer.
             bannerItems_[i].gameObject.renderer.enabled = false;
 
-            AsyncLoadSprite item = bannerItems_[i];
+            AsyncLoadSprite bannerSprite = bannerItems_[i];
             SpriteText questText = questTexts_[i];
             
             // The banner key is "<Random type value>_<slot>", so slot 0 uses "2_1" and slot 1 uses
@@ -63,10 +63,10 @@ public class QuestRandomSelector : MonoBehaviour
             string questBanner = qbta.getBanner(key);
             
             string bannerName = questBanner + "_01";
-            item.setSize(200.0f, 200.0f);
-            item.load(AssetPathConverter.convertUnity3dUrl(questBanner, AssetCategory.Quest),
+            bannerSprite.setSize(200.0f, 200.0f);
+            bannerSprite.load(AssetPathConverter.convertUnity3dUrl(questBanner, AssetCategory.Quest),
                       bannerName,
-                      callback[i]);
+                      callbacks[i]);
             
             questText.Text = mta.getMessage(qbta.getDesc(key));
         }
