@@ -579,10 +579,10 @@ public class QuestScriptCommand
 				// name.
 				string monsterId = (string)eventParam[3];
 				MonsterTableAccessor monsterTable = Singleton<MonsterTableAccessor>.Instance;
-				string charaName = monsterTable.getImageName(monsterId, 1, imageNameSufix_g);
+				string imageName = monsterTable.getImageName(monsterId, 1, imageNameSufix_g);
 				string cnaName = string.Empty;
 
-				QuestDataCache.getCharacterNameToImageName(charaName, ref targetCharacterName_, ref cnaName);
+				QuestDataCache.getCharacterNameToImageName(imageName, ref targetCharacterName_, ref cnaName);
 
 				lastEventId_ = (int)QuestAreaTableAccessor.EventType.boss;
 				// The name is cached so that the next getBGImageName call returns this background
@@ -951,22 +951,22 @@ public class QuestScriptCommand
 	/// </summary>
 	private void onEventFriend(Hashtable table)
 	{
-		Hashtable encountInfo = (Hashtable)table["friendInfo"];
+		Hashtable friendInfo = (Hashtable)table["friendInfo"];
 		// An empty friend table leaves the target fields as they were.
-		if(0 == encountInfo.Count)
+		if(0 == friendInfo.Count)
 		{
 			return;
 		}
 		
-		string characterName = QuestDataCache.getCharacterName(encountInfo);
+		string characterName = QuestDataCache.getCharacterName(friendInfo);
 		string cnaName = string.Empty;
 		QuestDataCache.getCharacterNameToImageName(characterName, ref this.targetCharacterName_, ref cnaName);
 		
-		this.targetName_ = (string)encountInfo["name"];
+		this.targetName_ = (string)friendInfo["name"];
 
-		this.targetPlayerId_ = (string)encountInfo["playerId"];
+		this.targetPlayerId_ = (string)friendInfo["playerId"];
 
-		this.targetMessage_ = (string)encountInfo["message"];
+		this.targetMessage_ = (string)friendInfo["message"];
 	}
 	
 	/// <summary>
@@ -3768,10 +3768,10 @@ public class QuestScriptCommand
 		};
 
 		// A column is picked at random from the chosen material's row.
-		int type = UnityEngine.Random.Range(0, sesheet.GetLength(1));
+		int column = UnityEngine.Random.Range(0, sesheet.GetLength(1));
 		
 		//前ページの指定から、各シートを参照し効果音再生
-		ServiceLocator<SoundPlayer>.Instance.sePlay(sesheet[materialId - 1, type]);
+		ServiceLocator<SoundPlayer>.Instance.sePlay(sesheet[materialId - 1, column]);
 	}
 
 	/// <summary>
