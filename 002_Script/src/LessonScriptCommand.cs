@@ -143,9 +143,9 @@ public class LessonScriptCommand {
 		
 		GameObject titleObject = null;
 		if ( null == titlePosCast ) {
-			GameObject res = SceneResources.load<GameObject>( titleObjectName_g );
-			titleObject = (GameObject)GameObject.Instantiate( res );
-			titleObject.name = res.name;
+			GameObject prefab = SceneResources.load<GameObject>( titleObjectName_g );
+			titleObject = (GameObject)GameObject.Instantiate( prefab );
+			titleObject.name = prefab.name;
 			titleObject.transform.parent = this.layouter_.LayoutTree.transform.FindChild( "titleLayout/title" ).transform;
 			titleObject.transform.localPosition = Vector3.zero;
 		} else {
@@ -175,9 +175,9 @@ public class LessonScriptCommand {
 		// キャラクター名の用意
 		GameObject nameObject = null;
 		if ( null == characterPosCast ) {
-			GameObject res = SceneResources.load<GameObject>( characterNameObjectName_g );
-			nameObject = (GameObject)GameObject.Instantiate( res );
-			nameObject.name = res.name;
+			GameObject prefab = SceneResources.load<GameObject>( characterNameObjectName_g );
+			nameObject = (GameObject)GameObject.Instantiate( prefab );
+			nameObject.name = prefab.name;
 			
 			nameObject.transform.parent = this.layouter_.LayoutTree.transform.FindChild( "messageLayout/characterName" ).transform;
 			nameObject.transform.localPosition = Vector3.zero;
