@@ -23,10 +23,10 @@ public class QuestDeckConstructor : MonoBehaviour
   {
     QuestDataCache cache = Singleton<QuestDataCache>.Instance;
     Hashtable charas = cache.Characters;
-    int index = 0;
+    int deckIndex = 0;
     // Only deck "0" of the active deck entry is read; a missing entry makes the cast yield null
     // and the next line throws.
-    Hashtable deck = (Hashtable)((Hashtable)cache.Decks[QuestDataCache.activeDeckName_g])[index.ToString()];
+    Hashtable deck = (Hashtable)((Hashtable)cache.Decks[QuestDataCache.activeDeckName_g])[deckIndex.ToString()];
     Hashtable ids = (Hashtable)deck["ids"];
     // The trigger is sized to the deck slots that will start a load, so loadedSprites runs once
     // every one of their callbacks arrives.
@@ -106,14 +106,14 @@ public class QuestDeckConstructor : MonoBehaviour
   {
     // The copy takes this object's name, parent and local position so it stands where the live
     // panel stood.
-    AsyncLoadSprite snapshots = (new GameObject(this.gameObject.name)).AddComponent<AsyncLoadSprite>();
-    snapshots.setSize(488.0f, 117.0f);
-    snapshots.gameObject.transform.parent = this.gameObject.transform.parent;
-    snapshots.gameObject.transform.localPosition = this.gameObject.transform.localPosition;
+    AsyncLoadSprite snapshot = (new GameObject(this.gameObject.name)).AddComponent<AsyncLoadSprite>();
+    snapshot.setSize(488.0f, 117.0f);
+    snapshot.gameObject.transform.parent = this.gameObject.transform.parent;
+    snapshot.gameObject.transform.localPosition = this.gameObject.transform.localPosition;
     // The live panel is moved out of view before the snapshot is taken.
     this.gameObject.transform.position = new Vector3(-512.0f, 128.0f, 100.0f);
-    snapshots.mappedSnapshot(this.gameObject, 1024, 256, delegate() {
-      snapshots.transform.localPosition = new Vector3(241.0f, 61.0f, 100.0f);
+    snapshot.mappedSnapshot(this.gameObject, 1024, 256, delegate() {
+      snapshot.transform.localPosition = new Vector3(241.0f, 61.0f, 100.0f);
     });
     Singleton<PlayerDeckCache>.Instance.saveAssetCache();
   }
