@@ -152,8 +152,8 @@ public class LessonMissionSimpleStatusManager : MonoBehaviour
 			missionStatus.setup( missionID, (string)pair.Value );
 			
 			// 作ったステータス情報をリストに登録
-			string category = accessor.getGrade( missionID );
-			this.addList( category, missionStatus );
+			string grade = accessor.getGrade( missionID );
+			this.addList( grade, missionStatus );
 		}
 		
 		// グレードボタンのコールバックをセットアップ
