@@ -407,8 +407,8 @@ public class QuestStoryAreaConfirm : WindowBase
             synthesisStatus_[2].Text = deck.intPoint_.ToString();
 
             // デッキに設定されているボスの情報表示
-            string[] atbls = { "preAtk", "preDef", "preInt" };
-            int id = 0;
+            string[] parameterKeys = { "preAtk", "preDef", "preInt" };
+            int statusIndex = 0;
 
             System.Collections.Hashtable areaParameter = atbl.getParameter(
                 (QuestIndexTableAccessor.Type)questParam.type_, questParam.questId_, questParam.chapterId_, questParam.areaId_, 1);
@@ -421,15 +421,15 @@ public class QuestStoryAreaConfirm : WindowBase
                 return false;
             }
 
-            foreach (string key in atbls)
+            foreach (string key in parameterKeys)
             {
                 if (! areaParameter.ContainsKey(key))
                 {
                     // 未収録
-                    preferredStatus_[id].Text = "?";
-                    // id is advanced on every path so each key stays paired with its own
+                    preferredStatus_[statusIndex].Text = "?";
+                    // statusIndex is advanced on every path so each key stays paired with its own
                     // preferredStatus_ slot.
-                    id++;
+                    statusIndex++;
 
                     continue;
                 }
@@ -441,17 +441,17 @@ public class QuestStoryAreaConfirm : WindowBase
                 if (string.Empty == rawValue.ToString())
                 {
                     // 未設定扱い
-                    preferredStatus_[id].Text = "?";
-                    id++;
+                    preferredStatus_[statusIndex].Text = "?";
+                    statusIndex++;
 
                     continue;
                 }
 
                 int statusValue = (int)(double)rawValue;
 
-                preferredStatus_[id].Text = statusValue.ToString();
+                preferredStatus_[statusIndex].Text = statusValue.ToString();
 
-                id++;
+                statusIndex++;
             }
         }
 
