@@ -154,12 +154,12 @@ public class GameScriptCommand
 			return;
 		}
 		
-		// Picks the n-th key in dictionary order; with 3 clips, rand is 0, 1 or 2.
-		uint rand = ( uint )UnityEngine.Random.Range( 0, voiceList_.Count );
+		// Picks the n-th key in dictionary order; with 3 clips, chosenIndex is 0, 1 or 2.
+		uint chosenIndex = ( uint )UnityEngine.Random.Range( 0, voiceList_.Count );
 		int i = 0;
 		foreach( uint handle in voiceList_.Keys )
 		{
-			if( rand != i++ )
+			if( chosenIndex != i++ )
 			{
 				continue;
 			}
