@@ -35,8 +35,8 @@ public class QuestCharacterTableAccessor : TableAccessorCore
 	{
 		Hashtable item = get(characterId);
 		if (null == item) return null;
-		string name = item["voice" + (int)scene] as string;
-		if (string.IsNullOrEmpty(name) || "none" == name) return null;
-		return name;
+		string voiceFileName = item["voice" + (int)scene] as string;
+		if (string.IsNullOrEmpty(voiceFileName) || "none" == voiceFileName) return null;
+		return voiceFileName;
 	}
 }
