@@ -84,11 +84,11 @@ public class giganticRaidBossLogs : MonoBehaviour {
 			
 			if( i < logs.Count ) {
 				string damageStr	= Singleton<GiganticTextLogTableAccessor>.Instance.getDamageLogMessage( logs[i].damage_ );
-				string mes			= string.Format( msgTable.getMessage( "RAIDBOSS_MSG_GIGANTIC_LOGBASE" ),	logs[i].playerName_, logs[i].chain_ );
+				string attackerText			= string.Format( msgTable.getMessage( "RAIDBOSS_MSG_GIGANTIC_LOGBASE" ),	logs[i].playerName_, logs[i].chain_ );
 				// Width limit is font size times character count so the name line never wraps.
-				sysfont.MaxWidthPixels	= sysfont.FontSize * mes.Length;
+				sysfont.MaxWidthPixels	= sysfont.FontSize * attackerText.Length;
 				sysfont.MaxHeightPixels		= sysfont.FontSize + 4;
-				sysfont.Text			= mes;
+				sysfont.Text			= attackerText;
 				spriteText.Text			= string.Format( msgTable.getMessage( "RAIDBOSS_MSG_GIGANTIC_LOGBASE02" ), damageStr );
 
 				spriteText.transform.localPosition		= new Vector3( sysfont.TextWidthPixels , 0f, 0f );
