@@ -754,7 +754,7 @@ public class BGMTestWindow : MonoBehaviour
 			return;
 		}
 
-		int worldCount = table.Count;
+		int trackCount = table.Count;
 		bool bLoop = false;
 		id_ = keyList_[ index_ ];
 		string fileName = table.getFileName( id_ ).Replace( "\n", string.Empty );;
@@ -764,10 +764,10 @@ public class BGMTestWindow : MonoBehaviour
 		GUILayout.Label( "name: " + fileName );
 
 
-		int worldIndex = index_;
+		int previousIndex = index_;
 		// The slider returns a float, and the cast truncates it to an index from 0 to Count - 1.
-		index_ = ( int )GUILayout.HorizontalSlider( index_, 0, worldCount - 1 );
-		if( index_ != worldIndex )
+		index_ = ( int )GUILayout.HorizontalSlider( index_, 0, trackCount - 1 );
+		if( index_ != previousIndex )
 		{
 			// Saves the volume of the track being left before switching. The table stores 0 to 1
 			// and the window shows 0 to 100.
