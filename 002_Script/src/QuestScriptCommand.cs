@@ -2300,7 +2300,7 @@ public class QuestScriptCommand
 	/// <summary>
 	/// レベルアップ可能な間、レベルアップ演出を繰り返す
 	/// </summary>
-	private void checkUserLevelUp(CheckDelegate ret)
+	private void checkUserLevelUp(CheckDelegate onFinished)
 	{
 		StatusView statusView = StatusView.Instance;
 		// Level-up animations are chained through the callback until no further level-up is
@@ -2309,12 +2309,12 @@ public class QuestScriptCommand
 		{
 			statusView.startLevelup(false, delegate()
 			{
-				checkUserLevelUp(ret);
+				checkUserLevelUp(onFinished);
 			});
 		}
 		else
 		{
-			ret();
+			onFinished();
 		}
 	}
 
