@@ -257,7 +257,7 @@ public class QuestSelectFrameTransition : MonoBehaviour
 		playFadeAlpha(targetObject, 1.0f, sec);
 	}
 
-	private void setBgChange(Type next, int paturn)
+	private void setBgChange(Type next, int pattern)
 	{
 		// Runs only when the two frames use different backgrounds, which with bgImageIndex_g means
 		// only moves to or from typeSelect.
@@ -276,7 +276,7 @@ public class QuestSelectFrameTransition : MonoBehaviour
 			pos.z = 101.0f;
 			bgCurrent.transform.position = pos;
 			
-			playTransition(bgNext, paturn, targetTransitionTime_g);		
+			playTransition(bgNext, pattern, targetTransitionTime_g);		
 		}
 	}
 
