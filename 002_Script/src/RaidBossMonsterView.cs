@@ -27,11 +27,11 @@ public class RaidBossMonsterView : MonoBehaviour
 		{
 			sprites_ = transform.GetComponentsInChildren<SimpleSprite>();
 		}
-		foreach (SimpleSprite item in sprites_)
+		foreach (SimpleSprite sprite in sprites_)
 		{
 			// The sprites stay hidden until the texture arrives, so an old image is never shown
 			// for a new boss.
-			item.gameObject.active = false;
+			sprite.gameObject.active = false;
 		}
 		if (null == monsterTable_)
 		{
@@ -55,11 +55,11 @@ public class RaidBossMonsterView : MonoBehaviour
 			(Texture2D texture) =>
 			{
 				isLoading_ = false;
-				foreach (SimpleSprite item in sprites_)
+				foreach (SimpleSprite sprite in sprites_)
 				{
-					item.gameObject.active = true;
-					item.renderer.material.mainTexture = texture;
-					if (item.name == "monsterBase")
+					sprite.gameObject.active = true;
+					sprite.renderer.material.mainTexture = texture;
+					if (sprite.name == "monsterBase")
 					{
 						Vector2 textureSize;
 						Vector2 size;
@@ -69,8 +69,8 @@ public class RaidBossMonsterView : MonoBehaviour
 						textureSize.x = size.x = 1024f * rate;
 						textureSize.y = 1024f * rate;
 						size.y = 896 * rate;
-						item.supposedTextureSize = textureSize;
-						item.Setup(size.x, size.y, new Vector2(0, textureSize.y), size);
+						sprite.supposedTextureSize = textureSize;
+						sprite.Setup(size.x, size.y, new Vector2(0, textureSize.y), size);
 					}
 				}
 			});
@@ -102,9 +102,9 @@ public class RaidBossMonsterView : MonoBehaviour
 			ServiceLocator<AsyncAssetLoader>.Instance.cancel<Texture2D>(handle_);
 		}
 		// sprites_ is set only by setView, so this must not run before setView has been called.
-		foreach(SimpleSprite item in sprites_)
+		foreach(SimpleSprite sprite in sprites_)
 		{
-			item.gameObject.active = false;
+			sprite.gameObject.active = false;
 		}
 	}
 	void OnDestroy()
