@@ -420,9 +420,9 @@ public static class AssetPathConverter
 
 	private static bool hasLongerPrefix( string name, string key )
 	{
-		foreach( var k in prefixNames_g.Keys )
+		foreach( var prefix in prefixNames_g.Keys )
 		{
-			if( k.Length > key.Length && name.StartsWith( k ) )
+			if( prefix.Length > key.Length && name.StartsWith( prefix ) )
 			{
 				return true;
 			}
