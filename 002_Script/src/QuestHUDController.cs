@@ -222,22 +222,22 @@ public class QuestHUDController : MonoBehaviour {
 	}
 	
 	void Start() {
-		GameObject go = GlobalButton.CreateBackButton( this.transform, this, "onPushBackButton" );
-		GlobalButton.LayoutRightBottom( go );
-		backButton_ = GlobalButton.GetButton( go );
-		GameObject go_politic = GlobalButton.CreatePoliticButton( this.transform, this, "onPushBackPoliticButton" );
-		GlobalButton.LayoutLeftTop( go_politic, Camera.main );
-		this.backPoliticButton_ = GlobalButton.GetButton( go_politic );
+		GameObject backButtonObject = GlobalButton.CreateBackButton( this.transform, this, "onPushBackButton" );
+		GlobalButton.LayoutRightBottom( backButtonObject );
+		backButton_ = GlobalButton.GetButton( backButtonObject );
+		GameObject politicButtonObject = GlobalButton.CreatePoliticButton( this.transform, this, "onPushBackPoliticButton" );
+		GlobalButton.LayoutLeftTop( politicButtonObject, Camera.main );
+		this.backPoliticButton_ = GlobalButton.GetButton( politicButtonObject );
 		
 		if( ServiceLocator<Configs>.Instance.Layout == Configs.LayoutType.Low )
 		{
-			GlobalButton.SetPos( go_politic, new Vector3( 0.0f, -62.0f, 400.0f ) );
+			GlobalButton.SetPos( politicButtonObject, new Vector3( 0.0f, -62.0f, 400.0f ) );
 			skipSizeW_ = SkipSizeWLow_g;
 			skipSizeH_ = SkipSizeHLow_g;
 		}
 		else
 		{
-			GlobalButton.SetPos( go_politic, new Vector3( -4.0f, -58.0f, 400.0f ) );
+			GlobalButton.SetPos( politicButtonObject, new Vector3( -4.0f, -58.0f, 400.0f ) );
 			skipSizeW_ = SkipSizeWMid_g;
 			skipSizeH_ = SkipSizeHMid_g;
 		}
