@@ -169,8 +169,8 @@ public class NoahHandlerObject : MonoBehaviour, NoahUnity.NoahHandlerInterface {
 						// The decoded object must hold a "result" whose text is an integer; a
 						// missing key throws NullReferenceException and other text makes int.Parse
 						// throw FormatException.
-						string strTmp = ht["result"].ToString ();
-						NoahUnity.Noah.ResultState state = NoahUnity.Noah.ConvertResultState (int.Parse (strTmp));
+						string statusCode = ht["result"].ToString ();
+						NoahUnity.Noah.ResultState state = NoahUnity.Noah.ConvertResultState (int.Parse (statusCode));
 
 						switch (state) {
 						case NoahUnity.Noah.ResultState.Unconnected:
@@ -292,11 +292,11 @@ public class NoahHandlerObject : MonoBehaviour, NoahUnity.NoahHandlerInterface {
 			bool bResult = true;
 			Hashtable ht = MiniJSON.JsonDecode( arg ) as Hashtable;
 			if( null != ht ) {
-				string strTmp = ht["result"].ToString();
+				string statusCode = ht["result"].ToString();
 				switch (cbkind) {
 				case CallbackKind.OnCommit:
 					// 組が成功しているか、別経緯で組が失敗しているかなのでコールバック割り込ませる
-					switch (NoahUnity.Noah.ConvertResultState(int.Parse(strTmp))) {
+					switch (NoahUnity.Noah.ConvertResultState(int.Parse(statusCode))) {
 						case NoahUnity.Noah.ResultState.Unconnected:
 						// 割り込ませない
 							break;
@@ -317,7 +317,7 @@ public class NoahHandlerObject : MonoBehaviour, NoahUnity.NoahHandlerInterface {
 				case CallbackKind.OnConnect:
 					// 組が成功すれば、組に対するコールバックは不要とコールバック割り込ませない
 					// 組が失敗しているならコールバック割り込ませる
-					switch (NoahUnity.Noah.ConvertResultState(int.Parse(strTmp))) {
+					switch (NoahUnity.Noah.ConvertResultState(int.Parse(statusCode))) {
 						case NoahUnity.Noah.ResultState.Unconnected:
 							// 割り込ませない
 							break;
@@ -390,8 +390,8 @@ public class NoahHandlerObject : MonoBehaviour, NoahUnity.NoahHandlerInterface {
 			bool bResult = true;
 			Hashtable ht = MiniJSON.JsonDecode( arg ) as Hashtable;
 			if( null != ht ) {
-				string strTmp = ht["result"].ToString();
-				switch (NoahUnity.Noah.ConvertResultState(int.Parse(strTmp))) {
+				string statusCode = ht["result"].ToString();
+				switch (NoahUnity.Noah.ConvertResultState(int.Parse(statusCode))) {
 					case NoahUnity.Noah.ResultState.Unconnected:
 					// バナー表示失敗なのでリトライ必要
 						break;
@@ -482,8 +482,8 @@ public class NoahHandlerObject : MonoBehaviour, NoahUnity.NoahHandlerInterface {
 			// Only Close ends the offer request; every other decoded result keeps it queued, and
 			// each one is still passed to the caller.
 			bool bResult = false;
-			string strTmp = ht["result"].ToString();
-			switch (NoahUnity.Noah.ConvertResultState(int.Parse(strTmp))) {
+			string statusCode = ht["result"].ToString();
+			switch (NoahUnity.Noah.ConvertResultState(int.Parse(statusCode))) {
 				case NoahUnity.Noah.ResultState.Success:
 					//	処理成功
 					break;
@@ -887,14 +887,14 @@ public class NoahHandlerObject : MonoBehaviour, NoahUnity.NoahHandlerInterface {
 	public void Start () {
 	}
 
-	public void OnApplicationPause ( bool flag ) {
+	public void OnApplicationPause ( bool paused ) {
 		// Pause handling runs only after init and a successful connect; bConnect_ is set in
 		// OnConnect and cleared only in Awake.
 		if( ( bInit_ ) && ( bConnect_ ) ) {
-			if( flag ) {
+			if( paused ) {
 				// Listeners hear the pause first, with an empty arg, before the banner is closed
 				// and the SDK suspended.
-				this.cbApplicationPauseNotifer_( flag , string.Empty );
+				this.cbApplicationPauseNotifer_( paused , string.Empty );
 				
 				// interstitialを閉じる
 				NoahUnity.Noah.Instance.CloseBanner();
@@ -913,28 +913,28 @@ public class NoahHandlerObject : MonoBehaviour, NoahUnity.NoahHandlerInterface {
 						// to listeners directly. An undecodable result notifies nobody.
 						Hashtable ht = MiniJSON.JsonDecode( arg ) as Hashtable;
 						if( null != ht ) {
-							string strTmp = ht["result"].ToString();
-							NoahUnity.Noah.ResultState state = NoahUnity.Noah.ConvertResultState(int.Parse(strTmp));
+							string statusCode = ht["result"].ToString();
+							NoahUnity.Noah.ResultState state = NoahUnity.Noah.ConvertResultState(int.Parse(statusCode));
 							switch( state ) {
 								case NoahUnity.Noah.ResultState.Unconnected:
 								// コネクト失敗
-								this.cbApplicationPauseNotifer_( flag , arg );
+								this.cbApplicationPauseNotifer_( paused , arg );
 								break;
 								case NoahUnity.Noah.ResultState.Failure:
 								// コネクト失敗
-								this.cbApplicationPauseNotifer_( flag , arg );
+								this.cbApplicationPauseNotifer_( paused , arg );
 								break;
 								case NoahUnity.Noah.ResultState.Success:
 								{
 									// コネクト成功
 									// commit
-									this.commit( action_id , delegate( string arg2 ) {
-											this.cbApplicationPauseNotifer_( flag , arg2);
+									this.commit( action_id , delegate( string commitArg ) {
+											this.cbApplicationPauseNotifer_( paused , commitArg);
 										});
 									break;
 								}
 								default:
-								this.cbApplicationPauseNotifer_( flag , arg );
+								this.cbApplicationPauseNotifer_( paused , arg );
 								break;
 							}
 						}
@@ -943,7 +943,7 @@ public class NoahHandlerObject : MonoBehaviour, NoahUnity.NoahHandlerInterface {
 		}
 	}
 	
-	static void onPause( bool flag , string arg ) {
+	static void onPause( bool paused , string arg ) {
 		return;
 	}
 	
@@ -966,8 +966,8 @@ public class NoahHandlerObject : MonoBehaviour, NoahUnity.NoahHandlerInterface {
 	public void OnConnect( string arg ) {
 		Hashtable ht = MiniJSON.JsonDecode( arg ) as Hashtable;
 		if( null != ht ) {
-			string strTmp = ht["result"].ToString();
-			switch (NoahUnity.Noah.ConvertResultState(int.Parse(strTmp))) {
+			string statusCode = ht["result"].ToString();
+			switch (NoahUnity.Noah.ConvertResultState(int.Parse(statusCode))) {
 				case NoahUnity.Noah.ResultState.Unconnected:
 					break;
 				case NoahUnity.Noah.ResultState.Failure:

@@ -406,11 +406,11 @@ public static class AssetPathConverter
 			// レイアウトによってフォルダが変わる
 			int layout = ( int )ServiceLocator<Configs>.Instance.Layout;
 
-			var value = keyValue.Value;
+			var folder = keyValue.Value;
 			// The folder comes from the mapped value, not from the key. "item15_0000001" becomes
 			// "assets/item/item15_0000001.unity3d", and a name starting with "skill" goes under
 			// "assets/skillplate/".
-			return value.Value[ layout ] + value.Key +  "/" + filename;
+			return folder.Value[ layout ] + folder.Key +  "/" + filename;
 		}
 
 		// With no matching prefix, the bare file name is returned without a folder.
@@ -420,9 +420,9 @@ public static class AssetPathConverter
 
 	private static bool hasLongerPrefix( string name, string key )
 	{
-		foreach( var k in prefixNames_g.Keys )
+		foreach( var prefix in prefixNames_g.Keys )
 		{
-			if( k.Length > key.Length && name.StartsWith( k ) )
+			if( prefix.Length > key.Length && name.StartsWith( prefix ) )
 			{
 				return true;
 			}
@@ -450,8 +450,8 @@ public static class AssetPathConverter
 			// レイアウトによってフォルダが変わる
 			int layout = ( int )ServiceLocator<Configs>.Instance.Layout;
 
-			var value = keyValue.Value;
-			return value.Value[ layout ] + value.Key + "/" + filename;
+			var folder = keyValue.Value;
+			return folder.Value[ layout ] + folder.Key + "/" + filename;
 		}
 
 		return filename;
@@ -472,8 +472,8 @@ public static class AssetPathConverter
 			// レイアウトによってフォルダが変わる
 			int layout = ( int )ServiceLocator<Configs>.Instance.Layout;
 
-			var value = keyValue.Value;
-			return value.Value[ layout ] + value.Key +  "/" + filename;
+			var folder = keyValue.Value;
+			return folder.Value[ layout ] + folder.Key +  "/" + filename;
 		}
 
 		return filename;
@@ -495,8 +495,8 @@ public static class AssetPathConverter
 			// レイアウトによってフォルダが変わる
 			int layout = ( int )ServiceLocator<Configs>.Instance.Layout;
 
-			var value = keyValue.Value;
-			return value.Value[ layout ] + value.Key + "/" + filename;
+			var folder = keyValue.Value;
+			return folder.Value[ layout ] + folder.Key + "/" + filename;
 		}
 
 		return filename;
@@ -754,7 +754,7 @@ public class BGMTestWindow : MonoBehaviour
 			return;
 		}
 
-		int worldCount = table.Count;
+		int trackCount = table.Count;
 		bool bLoop = false;
 		id_ = keyList_[ index_ ];
 		string fileName = table.getFileName( id_ ).Replace( "\n", string.Empty );;
@@ -764,10 +764,10 @@ public class BGMTestWindow : MonoBehaviour
 		GUILayout.Label( "name: " + fileName );
 
 
-		int worldIndex = index_;
+		int previousIndex = index_;
 		// The slider returns a float, and the cast truncates it to an index from 0 to Count - 1.
-		index_ = ( int )GUILayout.HorizontalSlider( index_, 0, worldCount - 1 );
-		if( index_ != worldIndex )
+		index_ = ( int )GUILayout.HorizontalSlider( index_, 0, trackCount - 1 );
+		if( index_ != previousIndex )
 		{
 			// Saves the volume of the track being left before switching. The table stores 0 to 1
 			// and the window shows 0 to 100.
@@ -1005,13 +1005,13 @@ public class BadWordsFilter
 			// この時、単語と文章を比べるのが距離が遠い所から比べると速度向上します
 			// A cat と ic A cat を比べる場合
 			// "A cat" と "ic A cat"を比べるのは最初に計算したから比べなくていいよね。
-			int cc = compare( badWordsDictionary_[ mid ] , text , pos , endPos );
+			int comparison = compare( badWordsDictionary_[ mid ] , text , pos , endPos );
 
-			if( 0 < cc )
+			if( 0 < comparison )
 			{
 				last = mid - 1;
 			}
-			else if( cc < 0 )
+			else if( comparison < 0 )
 			{
 				first = mid + 1;
 			}

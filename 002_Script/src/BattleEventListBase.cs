@@ -79,22 +79,22 @@ public class BattleEventListBase {
             // Two sides by five card orders, every counter starting at 0; both constructors must
             // build the same shape or getCurVoiceId indexes out of range.
             for (int i = 0; i < 2; ++i) {
-                List<int> v = new List<int>();
+                List<int> sideVoices = new List<int>();
                 for (int j = 0; j < 5; ++j) {
-                    v.Add(0);
+                    sideVoices.Add(0);
                 }
-                curVoice.Add(v);
+                curVoice.Add(sideVoices);
             }
         }
         public Info(bool isBoss, BattleLogManager logManager) {
             this.isBoss = isBoss;
             this.logManager = logManager;
             for (int i = 0; i < 2; ++i) {
-                List<int> v = new List<int>();
+                List<int> sideVoices = new List<int>();
                 for (int j = 0; j < 5; ++j) {
-                    v.Add(0);
+                    sideVoices.Add(0);
                 }
-                curVoice.Add(v);
+                curVoice.Add(sideVoices);
             }
         }
         private string convHeikaStrToInitial(string troopStr){
@@ -237,11 +237,11 @@ public class BattleEventListBase {
             // BattleNums is looked up every frame until it exists; the task returns false
             // meanwhile and retries.
             if(battleNums == null) {
-                GameObject obj = GameObject.Find("BattleNums");
-                if(obj == null) {
+                GameObject battleNumsObject = GameObject.Find("BattleNums");
+                if(battleNumsObject == null) {
                     return false;
                 }
-                battleNums = obj.GetComponent<BattleNums>();
+                battleNums = battleNumsObject.GetComponent<BattleNums>();
                 if(battleNums == null) {
                     return false;
                 }
@@ -293,11 +293,11 @@ public class BattleEventListBase {
 
         protected override bool innerExecute() {
             if(battleNums == null) {
-                GameObject obj = GameObject.Find("BattleNums");
-                if(obj == null) {
+                GameObject battleNumsObject = GameObject.Find("BattleNums");
+                if(battleNumsObject == null) {
                     return false;
                 }   
-                battleNums = obj.GetComponent<BattleNums>();
+                battleNums = battleNumsObject.GetComponent<BattleNums>();
                 if(battleNums == null) {
                     return false;
                 }
@@ -326,11 +326,11 @@ public class BattleEventListBase {
 
         protected override bool innerExecute() {
             if(battleNums == null) {
-                GameObject obj = GameObject.Find("BattleNums");
-                if(obj == null) {
+                GameObject battleNumsObject = GameObject.Find("BattleNums");
+                if(battleNumsObject == null) {
                     return false;
                 }
-                battleNums = obj.GetComponent<BattleNums>();
+                battleNums = battleNumsObject.GetComponent<BattleNums>();
                 if(battleNums == null) {
                     return false;
                 }
@@ -372,22 +372,22 @@ public class BattleEventListBase {
             this.hp = -1;
         }
         protected override bool innerExecute() {
-            GameObject obj = GameObject.Find("BattleHPGaugeManager");            
+            GameObject gaugeManagerObject = GameObject.Find("BattleHPGaugeManager");            
 
             // The task waits until the gauge manager exists.
-            if(obj == null) { 
+            if(gaugeManagerObject == null) { 
                 return false; 
             }
-            BattleHPGaugeManager m = obj.GetComponent<BattleHPGaugeManager>();
+            BattleHPGaugeManager gaugeManager = gaugeManagerObject.GetComponent<BattleHPGaugeManager>();
             if(flag == Flag.toMax) {
-                m.setHP(target, m.getMaxHP(target));
+                gaugeManager.setHP(target, gaugeManager.getMaxHP(target));
             }else{                    
                 // -1 means keep the current maximum; set the maximum before HP so the new HP is
                 // measured against it.
                 if(maxHp != -1) {
-                    m.setMaxHP(target, maxHp);
+                    gaugeManager.setMaxHP(target, maxHp);
                 }
-                m.setHP(target, hp);
+                gaugeManager.setHP(target, hp);
             }
             return true;
         }
@@ -403,13 +403,13 @@ public class BattleEventListBase {
             this.color = color;
         }
         protected override bool innerExecute() {
-            GameObject obj = GameObject.Find("BattleHPGaugeManager");            
+            GameObject gaugeManagerObject = GameObject.Find("BattleHPGaugeManager");            
 
-            if(obj == null) {
+            if(gaugeManagerObject == null) {
                 return false;
             }
-            BattleHPGaugeManager m = obj.GetComponent<BattleHPGaugeManager>();
-            m.setColor(target, color);
+            BattleHPGaugeManager gaugeManager = gaugeManagerObject.GetComponent<BattleHPGaugeManager>();
+            gaugeManager.setColor(target, color);
             return true;
         }
     }   
@@ -516,10 +516,10 @@ public class BattleEventListBase {
 
         //---------------------------------------------------------------------
         private bool play() {                        
-            GameObject obj = GameObject.Find("BattleVoiceManager");
-            if(obj == null){ return true; }
+            GameObject voiceManagerObject = GameObject.Find("BattleVoiceManager");
+            if(voiceManagerObject == null){ return true; }
 
-            BattleVoiceManager mgr = obj.GetComponent<BattleVoiceManager>();
+            BattleVoiceManager mgr = voiceManagerObject.GetComponent<BattleVoiceManager>();
             if(mgr == null) { return true; }
 
             // Any target other than 0 is treated as the second side.
@@ -556,10 +556,10 @@ public class BattleEventListBase {
                 }
                 return true;
             }
-            GameObject obj = GameObject.Find("BattleVoiceManager");
-            if(obj == null){ return true; }
+            GameObject voiceManagerObject = GameObject.Find("BattleVoiceManager");
+            if(voiceManagerObject == null){ return true; }
             
-            BattleVoiceManager mgr = obj.GetComponent<BattleVoiceManager>();
+            BattleVoiceManager mgr = voiceManagerObject.GetComponent<BattleVoiceManager>();
             if(mgr == null) { return true; }
 
             voice = mgr.getVoice(BattleFixedTables.getFriendVoiceName(order, voiceType));
@@ -591,7 +591,7 @@ public class BattleEventListBase {
     public class NamePlateTextureChange : BattleTask {
         BattleLogManager.Target target;
         int             order;
-        BattleTextureManager m;
+        BattleTextureManager texManager;
         State state;
         delegate bool State();
 
@@ -614,10 +614,10 @@ public class BattleEventListBase {
             // The texture arrives later; it is applied only if this request's right-of-use id is
             // still at least the current one for the renderer, so an older, slower request cannot
             // overwrite a newer nameplate.
-            m.requestTexture(BattleFixedTables.getNameplateName(target, order), delegate(Texture tex) {
-                GameObject obj = GameObject.Find("RightOfUseManager"); 
-                if(obj != null) {
-                    BattleRightOfUseManager mgr = obj.GetComponent<BattleRightOfUseManager>();
+            texManager.requestTexture(BattleFixedTables.getNameplateName(target, order), delegate(Texture tex) {
+                GameObject rightOfUseObject = GameObject.Find("RightOfUseManager"); 
+                if(rightOfUseObject != null) {
+                    BattleRightOfUseManager mgr = rightOfUseObject.GetComponent<BattleRightOfUseManager>();
                     
                     if((mgr != null) && (renderer != null) && (id >= mgr.getCurrentId(renderer.name))){
                         renderer.renderer.material.mainTexture = tex;
@@ -627,17 +627,17 @@ public class BattleEventListBase {
             return true;
         }
 
-        private int moveRightOfUse(GameObject obj) {
-            GameObject m = GameObject.Find("RightOfUseManager");
-            if(m == null) {
+        private int moveRightOfUse(GameObject claimedObject) {
+            GameObject rightOfUseObject = GameObject.Find("RightOfUseManager");
+            if(rightOfUseObject == null) {
                 // Created on first use so the right-of-use counter lives for the whole scene.
-                m = new GameObject("RightOfUseManager");
-                m.AddComponent<BattleRightOfUseManager>();
+                rightOfUseObject = new GameObject("RightOfUseManager");
+                rightOfUseObject.AddComponent<BattleRightOfUseManager>();
             }
 
-            BattleRightOfUseManager mgr = m.GetComponent<BattleRightOfUseManager>();
+            BattleRightOfUseManager mgr = rightOfUseObject.GetComponent<BattleRightOfUseManager>();
             if(mgr != null) {
-                return mgr.getRightOfUse(obj.name);
+                return mgr.getRightOfUse(claimedObject.name);
             }
             return -1;
         }
@@ -645,10 +645,10 @@ public class BattleEventListBase {
         protected override bool innerExecute() {
             // Once the texture manager is cached the lookup is skipped; if it has no
             // BattleTextureManager component the task ends without changing the nameplate.
-            if(m == null) {
-                GameObject obj = GameObject.Find("BattleTextureManager");
-                m = (obj != null) ? obj.GetComponent<BattleTextureManager>() : null;
-                if(m == null) {
+            if(texManager == null) {
+                GameObject texManagerObject = GameObject.Find("BattleTextureManager");
+                texManager = (texManagerObject != null) ? texManagerObject.GetComponent<BattleTextureManager>() : null;
+                if(texManager == null) {
                     return true;
                 }
             }
@@ -667,9 +667,9 @@ public class BattleEventListBase {
 
         protected override bool innerExecute() {
             GameObject env = GameObject.Find("BattleEnvironment");
-            var m = env.GetComponent<BattleEnvironment>();
+            var environment = env.GetComponent<BattleEnvironment>();
             // With sound off the task finishes without touching the music.
-            if(m.soundOff) { return true; }
+            if(environment.soundOff) { return true; }
 
             String sound = "music_versus";
             // Category checks come first, so a boss battle inside these categories still gets the
@@ -704,9 +704,9 @@ public class BattleEventListBase {
             this.list = list;
             // The icon manager is looked up once at construction; if it is absent then, execution
             // attaches nothing.
-            GameObject obj = GameObject.Find("BattleCardIconManager");
-            if(obj != null){
-                iconManager = obj.GetComponent<BattleCardIconManager>();
+            GameObject iconManagerObject = GameObject.Find("BattleCardIconManager");
+            if(iconManagerObject != null){
+                iconManager = iconManagerObject.GetComponent<BattleCardIconManager>();
             }
         }
         protected override bool innerExecute() {
@@ -722,8 +722,8 @@ public class BattleEventListBase {
             return true;
         }
 
-        int convOrder(string s){
-            Dictionary<string, int> m = new Dictionary<string, int>{
+        int convOrder(string position){
+            Dictionary<string, int> orderByPosition = new Dictionary<string, int>{
                 {"1st",  0},
                 {"2nd",  1},
                 {"3rd",  2},
@@ -731,8 +731,8 @@ public class BattleEventListBase {
                 {"5th",  4}
             };
             // Unknown position strings fall back to the first slot, 0.
-            if(!m.ContainsKey(s)){ return 0; }
-            return m[s];
+            if(!orderByPosition.ContainsKey(position)){ return 0; }
+            return orderByPosition[position];
         }
 
     }// end ShowStaticParamIcon class

@@ -150,15 +150,15 @@ public class BattleEventList_Friend : BattleEventListBase {
 		/// Creates the RightOfUseManager on first use and takes a new claim id for the object's
 		/// name; -1 means no manager component was found.
 		/// </summary>
-		private int moveRightOfUse(GameObject obj) {
+		private int moveRightOfUse(GameObject claimedObject) {
 			GameObject rightOfUseObject = GameObject.Find("RightOfUseManager");
 			if (rightOfUseObject == null) {
 				rightOfUseObject = new GameObject("RightOfUseManager");
 				rightOfUseObject.AddComponent<BattleRightOfUseManager>();
 			}
-			BattleRightOfUseManager component = rightOfUseObject.GetComponent<BattleRightOfUseManager>();
-			if (component != null)
-				return component.getRightOfUse(obj.name);
+			BattleRightOfUseManager rightOfUseManager = rightOfUseObject.GetComponent<BattleRightOfUseManager>();
+			if (rightOfUseManager != null)
+				return rightOfUseManager.getRightOfUse(claimedObject.name);
 			else
 				return -1;
 		}	
@@ -168,17 +168,17 @@ public class BattleEventList_Friend : BattleEventListBase {
 			BattleDebug.drawLog("BustUp Texture Change", 0.4f);
 
 			GameObject texManagerObject = GameObject.Find("BattleTextureManager");
-			// Find returns null when BattleTextureManager is absent, and m is then left null for
-			// the check below.
-			BattleTextureManager m = (texManagerObject != null) ? texManagerObject.GetComponent<BattleTextureManager>() : null;
-			if (m == null) {
+			// Find returns null when BattleTextureManager is absent, and texManager is then left
+			// null for the check below.
+			BattleTextureManager texManager = (texManagerObject != null) ? texManagerObject.GetComponent<BattleTextureManager>() : null;
+			if (texManager == null) {
 				// play例外的に終了させる
 				return true;
 			}
 
 			// Right.
 			string rTexName = BattleFixedTables.getDefaultTextureName("_3_01");
-			m.requestTexture(rTexName, delegate(Texture defaultTex) {
+			texManager.requestTexture(rTexName, delegate(Texture defaultTex) {
 				GameObject obj_L = GameObject.Find("chara_L_001");
 				if (obj_L != null) {
 					obj_L.renderer.material.mainTexture = defaultTex;
@@ -223,7 +223,7 @@ public class BattleEventList_Friend : BattleEventListBase {
 				int rightOfUseId = moveRightOfUse(obj_L);
 				// あとから左上書き
 				string texName = BattleFixedTables.getFiendTextureName(order);
-				m.requestTexture(texName, delegate(Texture tex) {
+				texManager.requestTexture(texName, delegate(Texture tex) {
 					GameObject rightOfUseObject = GameObject.Find("RightOfUseManager");
 					if (rightOfUseObject != null) {
 						BattleRightOfUseManager managerComponent = rightOfUseObject.GetComponent<BattleRightOfUseManager>();
@@ -251,7 +251,7 @@ public class BattleEventList_Friend : BattleEventListBase {
 
 		private delegate bool State();
 		private int order;
-		private BattleTextureManager m;
+		private BattleTextureManager texManager;
 		private State state;
 
 		public NamePlateTextureChange(int order) : base("NamePlateTextureChange") {
@@ -274,7 +274,7 @@ public class BattleEventList_Friend : BattleEventListBase {
 			int rightOfUseId = moveRightOfUse(plateObject);
 			// The plate texture is always requested for attacker slot 4, whatever this instance's
 			// order is.
-			m.requestTexture(BattleFixedTables.getNameplateName(BattleLogManager.Target.Attacker, 4)
+			texManager.requestTexture(BattleFixedTables.getNameplateName(BattleLogManager.Target.Attacker, 4)
 							, delegate(Texture tex) {
 				
 								GameObject rightOfUseObject = GameObject.Find("RightOfUseManager");
@@ -292,15 +292,15 @@ public class BattleEventList_Friend : BattleEventListBase {
 			return true;
 		}
 
-		private int moveRightOfUse(GameObject obj) {
+		private int moveRightOfUse(GameObject claimedObject) {
 			GameObject rightOfUseObject = GameObject.Find("RightOfUseManager");
 			if (rightOfUseObject == null) {
 				rightOfUseObject = new GameObject("RightOfUseManager");
 				rightOfUseObject.AddComponent<BattleRightOfUseManager>();
 			}
-			BattleRightOfUseManager component = rightOfUseObject.GetComponent<BattleRightOfUseManager>();
-			if (component != null)
-				return component.getRightOfUse(obj.name);
+			BattleRightOfUseManager rightOfUseManager = rightOfUseObject.GetComponent<BattleRightOfUseManager>();
+			if (rightOfUseManager != null)
+				return rightOfUseManager.getRightOfUse(claimedObject.name);
 			else
 				return -1;
 		}
@@ -308,10 +308,10 @@ public class BattleEventList_Friend : BattleEventListBase {
 		protected override bool innerExecute()
 		{
 			// The texture manager is looked up once and cached across retries of the state.
-			if (m == null) {
+			if (texManager == null) {
 				GameObject texManagerObject = GameObject.Find("BattleTextureManager");
-				m = (texManagerObject != null) ? texManagerObject.GetComponent<BattleTextureManager>() : null;
-				if (m == null) {
+				texManager = (texManagerObject != null) ? texManagerObject.GetComponent<BattleTextureManager>() : null;
+				if (texManager == null) {
 					// play例外的に終了させる
 					return true;
 				}

@@ -112,11 +112,11 @@ public class BoosterPackObject : MonoBehaviour
 		GameObject specIconInstance = SceneResources.load<GameObject>("specIcon");
 		for( int i = 0; i < 4; ++i )
 		{
-			GameObject go = UnityEngine.Object.Instantiate(specIconInstance) as GameObject;
-			go.transform.parent = firstSpriteRoot_;
-			go.transform.localPosition = new Vector3(96f * i, 0f, -1f);
+			GameObject icon = UnityEngine.Object.Instantiate(specIconInstance) as GameObject;
+			icon.transform.parent = firstSpriteRoot_;
+			icon.transform.localPosition = new Vector3(96f * i, 0f, -1f);
 
-			specIcon_.Add(go.GetComponent<PackedSprite>());
+			specIcon_.Add(icon.GetComponent<PackedSprite>());
 		}
 
 		titleImage_.PlayAnim((int)type);
@@ -154,12 +154,12 @@ public class BoosterPackObject : MonoBehaviour
 			buttonTicket_.gameObject.SetActiveRecursively( false );
 			toWebList_.gameObject.SetActiveRecursively( false );
 
-			GameObject obj = UnityEngine.Object.Instantiate( SceneResources.load<GameObject>( "boosterPackImage" ) ) as GameObject;
-			obj.transform.parent = firstSpriteRoot_;
-			obj.transform.localPosition = Vector3.zero;
+			GameObject packImage = UnityEngine.Object.Instantiate( SceneResources.load<GameObject>( "boosterPackImage" ) ) as GameObject;
+			packImage.transform.parent = firstSpriteRoot_;
+			packImage.transform.localPosition = Vector3.zero;
 			if( ServiceLocator<Configs>.Instance.Layout != Configs.LayoutType.Low )
 			{
-				obj.transform.localScale = new Vector3( 1.1f, 1.1f, 1.0f );
+				packImage.transform.localScale = new Vector3( 1.1f, 1.1f, 1.0f );
 			}
 
 			return;
@@ -175,12 +175,12 @@ public class BoosterPackObject : MonoBehaviour
 	{
 	}
 
-	public void EnableButtonAll(bool flag)
+	public void EnableButtonAll(bool enable)
 	{
-		toWebList_.controlIsEnabled = flag;
-		prevPackButton_.controlIsEnabled = flag;
-		nextPackButton_.controlIsEnabled = flag;
-		jumpURLButton_.controlIsEnabled = flag;
+		toWebList_.controlIsEnabled = enable;
+		prevPackButton_.controlIsEnabled = enable;
+		nextPackButton_.controlIsEnabled = enable;
+		jumpURLButton_.controlIsEnabled = enable;
 	}
 
 	/// <summary>
@@ -598,12 +598,12 @@ public class BoosterPackObject : MonoBehaviour
 			buttonTicket_.gameObject.SetActiveRecursively(false);
 			toWebList_.gameObject.SetActiveRecursively(false);
 
-			GameObject obj = UnityEngine.Object.Instantiate( SceneResources.load<GameObject>( "boosterPackImage" ) ) as GameObject;
-			obj.transform.parent = firstSpriteRoot_;
-			obj.transform.localPosition = Vector3.zero;
+			GameObject packImage = UnityEngine.Object.Instantiate( SceneResources.load<GameObject>( "boosterPackImage" ) ) as GameObject;
+			packImage.transform.parent = firstSpriteRoot_;
+			packImage.transform.localPosition = Vector3.zero;
 			if( ServiceLocator<Configs>.Instance.Layout != Configs.LayoutType.Low )
 			{
-				obj.transform.localScale = new Vector3( 1.1f, 1.1f, 1.0f );
+				packImage.transform.localScale = new Vector3( 1.1f, 1.1f, 1.0f );
 			}
 			return;
 		}

@@ -101,11 +101,11 @@ public class BoosterPackScene : MonoBehaviour
 				colliderObject_.gameObject.active = false;
 				
 				GameObject prefObj;
-				GameObject obj;
+				GameObject boosterObject;
 				prefObj = SceneResources.load<GameObject>("boosterObject");
-				obj = (GameObject)Instantiate(prefObj);
+				boosterObject = (GameObject)Instantiate(prefObj);
 					
-				character_ = obj.GetComponent<BoosterPackObject>();
+				character_ = boosterObject.GetComponent<BoosterPackObject>();
 				// remains["busho"] must exist in the response, or this indexer throws before the
 				// BGM and counts are set.
 				character_.setUpBooster(BoosterPackObject.BoosterType.Character, remains["busho"].ToString(), creditStepCount, giftExtra, worker_);
@@ -162,16 +162,16 @@ public class BoosterPackScene : MonoBehaviour
 		}
 
 		//メニュー 
-		GameObject obj_prefab = SceneResources.load<GameObject>("ButtonLayout");
-		GameObject obj = (GameObject)GameObject.Instantiate(obj_prefab);
-		obj.transform.parent = this.transform;
+		GameObject buttonLayoutPrefab = SceneResources.load<GameObject>("ButtonLayout");
+		GameObject buttonLayout = (GameObject)GameObject.Instantiate(buttonLayoutPrefab);
+		buttonLayout.transform.parent = this.transform;
 		
-		deckButton_ = obj.transform.Find("deckButtonLayout/deckButton").GetComponent<UIButton>();
+		deckButton_ = buttonLayout.transform.Find("deckButtonLayout/deckButton").GetComponent<UIButton>();
 		// The menu buttons invoke their handlers on this script, so buyCredit and onDeck must stay
 		// public with these names.
 		deckButton_.scriptWithMethodToInvoke = this;
 		
-		creditButton_ = obj.transform.Find("creditButtonLayout/creditButton").GetComponent<UIButton>();
+		creditButton_ = buttonLayout.transform.Find("creditButtonLayout/creditButton").GetComponent<UIButton>();
 		creditButton_.scriptWithMethodToInvoke = this;
 
 		// お知らせ
@@ -324,18 +324,18 @@ public class BoosterPackScene : MonoBehaviour
 
 	}
 	//ボタン操作設定 
-	public void EnableButtonAll( bool flag)
+	public void EnableButtonAll( bool enable)
 	{
 		// worker_.on_ doubles as the lock: disabling buttons sets it, which makes every handler
 		// above return early.
-		worker_.on_ = !flag;
-		backButton_.controlIsEnabled = flag;
-		deckButton_.controlIsEnabled = flag;
-		creditButton_.controlIsEnabled = flag;
-		noticeButton_.controlIsEnabled = flag;
+		worker_.on_ = !enable;
+		backButton_.controlIsEnabled = enable;
+		deckButton_.controlIsEnabled = enable;
+		creditButton_.controlIsEnabled = enable;
+		noticeButton_.controlIsEnabled = enable;
 
 		//親子スクリプトで呼ばれてるので関数内で設定可能
-		character_.EnableButtonAll(flag);
+		character_.EnableButtonAll(enable);
 	}
 	// Utility音楽のロード、再生 
 	private void startBgm()

@@ -369,16 +369,16 @@ public class BoosterPack_Work : MonoBehaviour
 				foreach(DictionaryEntry entry in potions)
 				{
 					string	      itemInst = (string)	  entry.Key;
-					Hashtable per      = (Hashtable) entry.Value;
+					Hashtable potion      = (Hashtable) entry.Value;
 						
 					string		itemId = potionTA.getItemId(itemInst);
 					// The response carries numbers as double, so the cast goes through double
 					// before int; a direct unbox to int would throw.
-					int			amount = (int)(double) per["amount"];
+					int			amount = (int)(double) potion["amount"];
 						
-					ItemData user = new ItemData(itemId, amount);
+					ItemData potionItem = new ItemData(itemId, amount);
 					
-					potionList_.Add(user);
+					potionList_.Add(potionItem);
 				}
 				return;
 			});
@@ -742,11 +742,11 @@ public class BoosterPack_Work : MonoBehaviour
 		// The count badge appears only when more than one regular prize was received.
 		if(0 < count && 1 < itemsList_.Count)
 		{
-			GameObject obj_ = (GameObject) GameObject.Instantiate(charcterCountObj_);		//キャラクター数オブジェクト
-			obj_.GetComponentInChildren<BattleFixedString>().changeStr(count.ToString());
-			obj_.transform.parent = paramObj_.transform;
-			AdjustEffCountNum(obj_);
-			obj_.SetActiveRecursively(false);
+			GameObject countBadge = (GameObject) GameObject.Instantiate(charcterCountObj_);		//キャラクター数オブジェクト
+			countBadge.GetComponentInChildren<BattleFixedString>().changeStr(count.ToString());
+			countBadge.transform.parent = paramObj_.transform;
+			AdjustEffCountNum(countBadge);
+			countBadge.SetActiveRecursively(false);
 		}
 	}
 	
@@ -901,9 +901,9 @@ public class BoosterPack_Work : MonoBehaviour
 		// Effect number 2 adds the rare decoration on top of the parameter panel.
 		if (prizeTable_.getEffectNumber(itemData.itemId_) == 2)
 		{
-			GameObject decorateObj_ = (GameObject)GameObject.Instantiate(parameterDecorateRareObj_);
+			GameObject rareDecoration = (GameObject)GameObject.Instantiate(parameterDecorateRareObj_);
 			//作成したパラメータ装飾に親オブジェクトを渡す
-			decorateObj_.transform.parent = paramObj_.transform;
+			rareDecoration.transform.parent = paramObj_.transform;
 		}
 
 		paramObj_.SetActiveRecursively(false);
@@ -1183,17 +1183,17 @@ public class BoosterPack_Work : MonoBehaviour
 	/// <summary>
 	/// キャラクター数位置調整
 	/// </summary>
-	private void AdjustEffCountNum(GameObject go)
+	private void AdjustEffCountNum(GameObject countObject)
 	{
 		// 1.7777778 is a 16:9 aspect; narrower screens give a positive value and shift the badge
 		// left. At 4:3 the shift is about 0.444 × 230 ≈ 102.
-		float scale_ = 1.7777778f - (float)Screen.width / (float)Screen.height;
-		if( 0 < scale_)
+		float aspectGap = 1.7777778f - (float)Screen.width / (float)Screen.height;
+		if( 0 < aspectGap)
 		{
-			Vector3		position		= go.transform.localPosition;
-			position.x				-= scale_ * 230;
+			Vector3		position		= countObject.transform.localPosition;
+			position.x				-= aspectGap * 230;
 			position.y				= -20;
-			go.transform.localPosition	= position;
+			countObject.transform.localPosition	= position;
 		}
 	}
 }

@@ -185,10 +185,10 @@ public class DeckConflate_Skill : DeckConflate
 		// Ten markers are placed 29 units apart and centred on the root. The offsets run from 29 *
 		// (0 - 4.5) = -130.5 to 29 * (9 - 4.5) = 130.5.
 		for(int i=0; i<10; i++) {
-			PackedSprite p = ((GameObject)Instantiate(targetObj)).GetComponent<PackedSprite>();
-			p.transform.parent = accessPointRoot_.transform;
-			p.transform.localPosition = Vector3.right * 29.0f * (i - 4.5f);
-			pointObj_.Add(p);
+			PackedSprite pointSprite = ((GameObject)Instantiate(targetObj)).GetComponent<PackedSprite>();
+			pointSprite.transform.parent = accessPointRoot_.transform;
+			pointSprite.transform.localPosition = Vector3.right * 29.0f * (i - 4.5f);
+			pointObj_.Add(pointSprite);
 		}
 		// The template child is removed after cloning, so only the ten markers remain under the
 		// root.
@@ -431,7 +431,7 @@ public class DeckConflate_Skill : DeckConflate
 			common.moneyObj.HaveMoney, msgTable_.getMessage("DECK_MSG_ARROW"),
 			common.moneyObj.HaveMoney - moneyCost_, "\n",
 			msgTable_.getMessage("DECK_MSG_CONFLATE_RIGHT"));
-		GameObject obj = ServiceLocator<WindowController>.Instance.create("skillAccessionConfimationWindow",
+		GameObject confirmationWindow = ServiceLocator<WindowController>.Instance.create("skillAccessionConfimationWindow",
 			"confimation", null, true, false, true, delegate (WindowController.WindowResult result) {
 			// Only an OK result starts the request. The buttons are locked so that the transfer
 			// cannot be sent twice or the screen left while it runs.
@@ -448,7 +448,7 @@ public class DeckConflate_Skill : DeckConflate
 		// root skills untouched.
 		Skill[] tmp = (Skill[])rootStatus.Skill.Clone();
 		tmp[leafSkill_.SelectSkillIndex] = leafStatus.Skill[leafSkill_.SelectSkillIndex];
-		obj.GetComponent<SkillConfimationWindow>().setUp(rootStatus.Grade, rootStatus.Skill, tmp, windowMessage);
+		confirmationWindow.GetComponent<SkillConfimationWindow>().setUp(rootStatus.Grade, rootStatus.Skill, tmp, windowMessage);
 	}
 
 	/// <summary>
@@ -541,8 +541,8 @@ public class DeckConflate_Skill : DeckConflate
 						// 新しいステータスを反映する
 						CharacterStatus newStat = (CharacterStatus)setNewStatus(accessor.getHash("destCharacter"));
 						// ウィンドウ生成
-						GameObject obj = ServiceLocator<WindowController>.Instance.create("skillAccessionSuccessWindow", "skill", null, true, false, true, null);
-						SkillSuccessWindow sWindow = obj.GetComponent<SkillSuccessWindow>();
+						GameObject successWindow = ServiceLocator<WindowController>.Instance.create("skillAccessionSuccessWindow", "skill", null, true, false, true, null);
+						SkillSuccessWindow sWindow = successWindow.GetComponent<SkillSuccessWindow>();
 						sWindow.setUp(status.Grade, status.Skill, newStat.Skill, rootSkill_.SelectSkillIndex, isDestroy, itemName);
 						sWindow.CardTexture = rootCard;
 						ServiceLocator<SoundPlayer>.Instance.sePlay("se063");

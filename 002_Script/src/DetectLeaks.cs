@@ -9,21 +9,21 @@ public class DetectLeaks : MonoBehaviour
 		// debugging.
 		var objects = FindObjectsOfType(typeof(Object));
 		var dict = new Dictionary<string, int>();
-		foreach (var o in objects)
+		foreach (var loaded in objects)
 		{
-			var t = o.GetType().ToString();
-			if (dict.ContainsKey(t))
-				dict[t]++;
+			var typeName = loaded.GetType().ToString();
+			if (dict.ContainsKey(typeName))
+				dict[typeName]++;
 			else
-				dict[t] = 1;
+				dict[typeName] = 1;
 		}
-		var apt = new List<KeyValuePair<string, int>>(dict);
+		var sortedCounts = new List<KeyValuePair<string, int>>(dict);
 		// Sorts by count, highest first.
-		apt.Sort(delegate(KeyValuePair<string, int> firstPair, KeyValuePair<string, int> nextPair)
+		sortedCounts.Sort(delegate(KeyValuePair<string, int> firstPair, KeyValuePair<string, int> nextPair)
 		{
 				return nextPair.Value.CompareTo(firstPair.Value);
 		});
-		foreach (var k in apt)
-			GUILayout.Label(k.Key + ": " + k.Value);
+		foreach (var entry in sortedCounts)
+			GUILayout.Label(entry.Key + ": " + entry.Value);
 	}
 }

@@ -236,11 +236,11 @@ public class InventoryEvolutionItem : InventoryItem {
 
     //-------------------------------------------------------
     //!< ゲームオブジェクトと有効状態を渡して有効状態に変更する
-    //!< @param  gameObject  ゲームオブジェクト
+    //!< @param  itemObject  ゲームオブジェクト
     //!< @param  flg         有効状態
-    private void enableItem( GameObject gameObject, bool flg )
+    private void enableItem( GameObject itemObject, bool flg )
     {
-        gameObject.SetActiveRecursively( flg );
+        itemObject.SetActiveRecursively( flg );
     }
 
     //-------------------------------------------------------
@@ -344,11 +344,11 @@ public class InventoryEvolutionItem : InventoryItem {
 
     //-------------------------------------------------------
     //!< 表示・非表示
-    public override void popup(bool flag)
+    public override void popup(bool show)
     {
-        popup_g.SetActiveRecursively(flag);
+        popup_g.SetActiveRecursively(show);
 
-        if (flag)
+        if (show)
         {
             itemPopup_.dispInfo( category_ );
         }

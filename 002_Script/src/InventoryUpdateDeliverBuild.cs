@@ -222,9 +222,8 @@ public class InventoryUpdateDeliverBuild : InventoryUpdate
         for (int i = 0; i < list.Length; i++)
         {
             PoliticBuildingParameter param = ServiceLocator<PoliticBuildingInventory>.Instance.get(list[i]);
-            InventoryItemObject obj = createItemObject( param, list[i] );
 
-            list_.Add(obj);
+            list_.Add(createItemObject( param, list[i] ));
         }
 
         // アイテム表示IDでソート
@@ -265,8 +264,8 @@ public class InventoryUpdateDeliverBuild : InventoryUpdate
         {
             for (int i = 0; i < sellList_.Count; i++)
             {
-                InventoryItemObject obj = sellList_[i];
-                if (obj.BuildId == buildId)
+                InventoryItemObject item = sellList_[i];
+                if (item.BuildId == buildId)
                 {
                     return true;
                 }

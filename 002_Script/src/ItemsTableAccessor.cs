@@ -85,18 +85,18 @@ public class ItemsTableAccessor {
 			Hashtable entry = get(key);
 			if ( entry == null ) return string.Empty;
 
-			MessageTableAccessor mta = Singleton<MessageTableAccessor>.Instance;
+			MessageTableAccessor messageTable = Singleton<MessageTableAccessor>.Instance;
 			// An entry missing this field yields a null messageId, and the StartsWith call below
 			// would then throw.
 			string messageId = (string)entry[id];
-			string retStr = mta.getMessage( messageId );
+			string retStr = messageTable.getMessage( messageId );
 			//聖宝説明文対策(説明文は拡張臨界力の数値を差し込む)
 			if (messageId.StartsWith("ITEM_MSG_09_")){
 				string value = (string)entry["value"];
 				// "none" and empty are passed through as they are. Any other value is treated as a
 				// message ID and resolved first.
 				if (value!=string.Empty && value != "none"){
-					value = mta.getMessage(value);
+					value = messageTable.getMessage(value);
 				}
 				// The entry's value is read as a string here, while getValue casts the same field
 				// through double, so one item uses only one of the two forms.
@@ -303,9 +303,9 @@ public class ItemsTableAccessor {
 	/// <param name="key">アイテムＩＤ</param>
 	/// <returns>カテゴリ</returns>
 	public string getCategory(string key) {
-		TableAccessor ta = get(key);
-		if ( ta == null ) return string.Empty;
-		return ta.getCategory(key);
+		TableAccessor table = get(key);
+		if ( table == null ) return string.Empty;
+		return table.getCategory(key);
 	}
 
 	/// <summary>
@@ -314,9 +314,9 @@ public class ItemsTableAccessor {
 	/// <param name="key">アイテムＩＤ</param>
 	/// <returns></returns>
 	public bool isCirculate(string key) {
-		TableAccessor ta = get(key);
-		if ( ta == null ) return false;
-		return ta.isCirculate(key);
+		TableAccessor table = get(key);
+		if ( table == null ) return false;
+		return table.isCirculate(key);
 	}
 
 	/// <summary>
@@ -325,9 +325,9 @@ public class ItemsTableAccessor {
 	/// <param name="key">アイテムＩＤ</param>
 	/// <returns></returns>
 	public bool isGift(string key) {
-		TableAccessor ta = get(key);
-		if ( ta == null ) return false;
-		return ta.isGift(key);
+		TableAccessor table = get(key);
+		if ( table == null ) return false;
+		return table.isGift(key);
 	}
 	
 	/// <summary>
@@ -336,9 +336,9 @@ public class ItemsTableAccessor {
 	/// <param name="key">アイテムＩＤ</param>
 	/// <returns></returns>
 	public bool isAuction(string key) {
-		TableAccessor ta = get(key);
-		if ( ta == null ) return false;
-		return ta.isAuction(key);
+		TableAccessor table = get(key);
+		if ( table == null ) return false;
+		return table.isAuction(key);
 	}	
 	
 	/// <summary>
@@ -350,9 +350,9 @@ public class ItemsTableAccessor {
 		string key,
 		string id
 	){
-		TableAccessor ta = get(key);
-		if ( ta == null ) return string.Empty;
-		return ta.getMessage(key, id);
+		TableAccessor table = get(key);
+		if ( table == null ) return string.Empty;
+		return table.getMessage(key, id);
 	}
 
 	/// <summary>
@@ -384,9 +384,9 @@ public class ItemsTableAccessor {
 	/// </summary>
 	/// <param name="key">アイテムＩＤ</param>
 	public string getIconName(string key) {
-		TableAccessor ta = get(key);
-		if ( ta == null ) return string.Empty;
-		return ta.getIconName(key);
+		TableAccessor table = get(key);
+		if ( table == null ) return string.Empty;
+		return table.getIconName(key);
 	}
 
 	/// <summary>
@@ -394,9 +394,9 @@ public class ItemsTableAccessor {
 	/// </summary>
 	/// <param name="key">アイテムＩＤ</param>
 	public string getParameterId(string key) {
-		TableAccessor ta = get(key);
-		if ( ta == null ) return string.Empty;
-		return ta.getParameterId(key);
+		TableAccessor table = get(key);
+		if ( table == null ) return string.Empty;
+		return table.getParameterId(key);
 	}
 
 	/// <summary>
@@ -404,9 +404,9 @@ public class ItemsTableAccessor {
 	/// </summary>
 	/// <param name="key">アイテムＩＤ</param>
 	public int getValue(string key) {
-		TableAccessor ta = get(key);
-		if ( ta == null ) return 0;
-		return ta.getValue(key);
+		TableAccessor table = get(key);
+		if ( table == null ) return 0;
+		return table.getValue(key);
 	}
 
 	/// <summary>
@@ -414,9 +414,9 @@ public class ItemsTableAccessor {
 	/// </summary>
 	/// <param name="key">アイテムＩＤ</param>
 	public int getPrice(string key) {
-		TableAccessor ta = get(key);
-		if ( ta == null ) return 0;
-		return ta.getPrice(key);
+		TableAccessor table = get(key);
+		if ( table == null ) return 0;
+		return table.getPrice(key);
 	}
 
 	/// <summary>
@@ -424,9 +424,9 @@ public class ItemsTableAccessor {
 	/// </summary>
 	/// <param name="key">アイテムＩＤ</param>
 	public bool getEnable(string key) {
-		TableAccessor ta = get(key);
-		if ( ta == null ) return false;
-		return ta.getEnable(key);
+		TableAccessor table = get(key);
+		if ( table == null ) return false;
+		return table.getEnable(key);
 	}
 
 	/// <summary>
@@ -456,12 +456,12 @@ public class ItemsTableAccessor {
 			var table = get(tableKey);
 
 			foreach (var itemKey in table.Keys) {
-				var obj = table.get(itemKey);
-				var category = (string)obj["category"];
+				var itemRow = table.get(itemKey);
+				var category = (string)itemRow["category"];
 
 				// Entries whose category is not one of the four mapped ones are skipped.
 				if (tables.ContainsKey (category)) {
-					tables [category] [(string)obj ["parameterId"]] = itemKey;
+					tables [category] [(string)itemRow ["parameterId"]] = itemKey;
 				}
 			}
 		}
@@ -511,9 +511,9 @@ public class ItemsTableAccessor {
 	/// <param name="suffix">アイコンファイル名接尾辞</param>
 	/// <returns></returns>
 	public string getWebIconPath(string key, string suffix) {
-		TableAccessor ta = get(key);
-		if ( ta == null ) return string.Empty;
-		return ta.getWebIconPath(key, suffix);
+		TableAccessor table = get(key);
+		if ( table == null ) return string.Empty;
+		return table.getWebIconPath(key, suffix);
 	}
 
 	/// <summary>
@@ -522,9 +522,9 @@ public class ItemsTableAccessor {
 	/// <param name="key">アイテムＩＤ</param>
 	/// <returns></returns>
 	public string getWebImagePath(string key){
-		TableAccessor ta = get(key);
-		if ( ta == null ) return string.Empty;
-		return ta.getWebImagePath(key);
+		TableAccessor table = get(key);
+		if ( table == null ) return string.Empty;
+		return table.getWebImagePath(key);
 	}
 	
 	// >>> 2012/08/08 迷宮レイド.
@@ -535,10 +535,10 @@ public class ItemsTableAccessor {
 	/// <param name='key'>アイテムID.</param>
 	public int getDamageValue( string key ){
 		// 取得出来なければ無ダメージ値.
-		TableAccessor ta = get(key);
+		TableAccessor table = get(key);
 		// A prefix with no table gives 0, the same result as a non-cannon item.
-		if ( ta == null ) return 0;
-		return ta.getDamageValue(key);
+		if ( table == null ) return 0;
+		return table.getDamageValue(key);
 	}
 	//2012/08/08 <<<
 }

@@ -152,8 +152,8 @@ public class LessonMissionSimpleStatusManager : MonoBehaviour
 			missionStatus.setup( missionID, (string)pair.Value );
 			
 			// 作ったステータス情報をリストに登録
-			string category = accessor.getGrade( missionID );
-			this.addList( category, missionStatus );
+			string grade = accessor.getGrade( missionID );
+			this.addList( grade, missionStatus );
 		}
 		
 		// グレードボタンのコールバックをセットアップ
@@ -299,30 +299,30 @@ public class LessonMissionSimpleStatusManager : MonoBehaviour
 		this.lesson_.EnableButtonAll( true );
 	}
 	
-	public void EnableButtonAll( bool flag )
+	public void EnableButtonAll( bool enable )
 	{
-		this.categoryFilterButton_.setControlEnabled( flag );
-		this.arrivalFilterButton_.setControlEnabled( flag );
+		this.categoryFilterButton_.setControlEnabled( enable );
+		this.arrivalFilterButton_.setControlEnabled( enable );
 	}
 	
 	private void updateCategoryFilterButtonText( string category )
 	{
-		string text =
+		string categoryText =
 			Singleton<MessageTableAccessor>.Instance.getMessage( "LESSON_MSG_CATEGORY_" + category.ToUpperInvariant() );
 		
 		if( "all" != category ) {
-			text += Singleton<MessageTableAccessor>.Instance.getMessage( "LESSON_MSG_CATEGORY_ONLY_SUFFIX" );
+			categoryText += Singleton<MessageTableAccessor>.Instance.getMessage( "LESSON_MSG_CATEGORY_ONLY_SUFFIX" );
 		}
 		
-		this.categoryFilterButton_.setText( text );
+		this.categoryFilterButton_.setText( categoryText );
 	}
 	
 	private void updateArrivalFilterButtonText( string arrival )
 	{
-		string text =
+		string arrivalText =
 			Singleton<MessageTableAccessor>.Instance.getMessage( "LESSON_MSG_ARRIVAL_" + arrival.ToUpperInvariant() );
 		
-		this.arrivalFilterButton_.setText( text );
+		this.arrivalFilterButton_.setText( arrivalText );
 	}
 	
 	public void setPageButton()

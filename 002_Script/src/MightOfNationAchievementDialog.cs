@@ -32,10 +32,10 @@ public class MightOfNationAchievementDialog : WindowBase
         int cellCount = Mathf.Min(getTotalCount(), posNodes_.Length);
         for (int i = 0; i < cellCount; i++)
         {
-            GameObject obj = Instantiate(SceneResources.load<GameObject>(prefabName_g)) as GameObject;
-            achievements_[i] = obj.GetComponent<MightOfNationAchievement>();
-            obj.transform.parent = posNodes_[i].transform;
-            obj.transform.localPosition = new Vector3(-65, 0, 0);
+            GameObject cell = Instantiate(SceneResources.load<GameObject>(prefabName_g)) as GameObject;
+            achievements_[i] = cell.GetComponent<MightOfNationAchievement>();
+            cell.transform.parent = posNodes_[i].transform;
+            cell.transform.localPosition = new Vector3(-65, 0, 0);
         }
 
         cursorPos_ = 0;
@@ -124,9 +124,9 @@ public class MightOfNationAchievementDialog : WindowBase
         StartCoroutine("close", 0.0f);
     }
 
-    void MoveObject(GameObject gameObject, string axis, float basePos, float delta, float sec)
+    void MoveObject(GameObject target, string axis, float basePos, float delta, float sec)
     {
-        iTween.Stop(gameObject, "MoveTo");
-        iTween.MoveTo(gameObject, iTween.Hash(new object[] { axis, basePos + delta, "time", sec }));
+        iTween.Stop(target, "MoveTo");
+        iTween.MoveTo(target, iTween.Hash(new object[] { axis, basePos + delta, "time", sec }));
     }
 }

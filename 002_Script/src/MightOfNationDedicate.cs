@@ -20,11 +20,11 @@ public class MightOfNationDedicate : WindowBase
 
     int goldValue_ = 1000;
 
-    void setAllButtonEnable(bool flag) {
-        addButton_.controlIsEnabled = flag;
-        subButton_.controlIsEnabled = flag;
-        dedicateButton_.controlIsEnabled = flag;
-        maxButton_.controlIsEnabled = flag;
+    void setAllButtonEnable(bool enable) {
+        addButton_.controlIsEnabled = enable;
+        subButton_.controlIsEnabled = enable;
+        dedicateButton_.controlIsEnabled = enable;
+        maxButton_.controlIsEnabled = enable;
     }
 
     /// <summary>
@@ -195,8 +195,8 @@ public class MightOfNationDedicate : WindowBase
         // Slides the body up by half the screen height from its camera-corrected position.
         MoveObject(dialogBody, "y", dialogBody.transform.position.y + cameraObject.transform.localPosition.y, ServiceLocator<Configs>.Instance.ScreenHeight * 0.5f, 0.3f);
 
-        GameObject obj = GlobalButton.CreateBackButton(transform, this, "onClose");
-        GlobalButton.LayoutRightBottom(obj);
+        GameObject backButton = GlobalButton.CreateBackButton(transform, this, "onClose");
+        GlobalButton.LayoutRightBottom(backButton);
 
         updateInformation(winParam.hash);
         ServiceLocator<GestureEvent>.Instance.AddRayCamera(cameraObject);
@@ -215,9 +215,9 @@ public class MightOfNationDedicate : WindowBase
         StartCoroutine("close", 0.0f);
     }
 
-    void MoveObject(GameObject gameObject, string axis, float basePos, float delta, float sec)
+    void MoveObject(GameObject target, string axis, float basePos, float delta, float sec)
     {
-        iTween.Stop(gameObject, "MoveTo");
-        iTween.MoveTo(gameObject, iTween.Hash(new object[] { axis, basePos + delta, "time", sec }));
+        iTween.Stop(target, "MoveTo");
+        iTween.MoveTo(target, iTween.Hash(new object[] { axis, basePos + delta, "time", sec }));
     }
 }

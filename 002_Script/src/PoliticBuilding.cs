@@ -142,22 +142,22 @@ public class PoliticBuilding : MonoBehaviour
 	{
 		float quadSize = 22.6274f;
 		int size = gridSize_ - 1;
-		Vector3 vector = Vector3.zero;
-		vector.y = 0.0f;
-		vector.x = vector.z = force;
+		Vector3 direction = Vector3.zero;
+		direction.y = 0.0f;
+		direction.x = direction.z = force;
 		
-		offs = vector * (float)size * quadSize;
+		offs = direction * (float)size * quadSize;
 	}
 	
 	private static Vector3 scaffoldPos_ = new Vector3(0.0f, 0.0f, 100.0f);
 	
 	private void setModelCoordinate()
 	{
-		Camera camera = map_.RenderCamera;
+		Camera renderCamera = map_.RenderCamera;
 		
 		// Turns the building to face the render camera. The rotation is then taken off the
 		// transform and put on the model alone.
-		transform.LookAt(transform.position + camera.transform.rotation * -Vector3.back,camera.transform.rotation * Vector3.up);
+		transform.LookAt(transform.position + renderCamera.transform.rotation * -Vector3.back,renderCamera.transform.rotation * Vector3.up);
 		
 		Quaternion rot = transform.rotation;
 		transform.rotation = Quaternion.identity;
@@ -1930,17 +1930,17 @@ public class PoliticBuilding : MonoBehaviour
 		
 		List<string> strList = new List<string>();
 		int keySwitch = 1;
-		string buf = LevelUpTableAccessor.createKey(levelUpType, grade, keySwitch);
+		string levelKey = LevelUpTableAccessor.createKey(levelUpType, grade, keySwitch);
 		
 		// Keys are collected while a level needs exp. The first key whose need is zero or less,
 		// the top level, is added as well, so the list is never empty.
-		while(Map.LevelUpTable.getNeedExp(buf) > 0)
+		while(Map.LevelUpTable.getNeedExp(levelKey) > 0)
 		{
-			strList.Add(buf);
-			buf = LevelUpTableAccessor.createKey(levelUpType, grade, ++keySwitch);
+			strList.Add(levelKey);
+			levelKey = LevelUpTableAccessor.createKey(levelUpType, grade, ++keySwitch);
 		}
 		
-		strList.Add(buf);
+		strList.Add(levelKey);
 		
 		return strList;
 	}

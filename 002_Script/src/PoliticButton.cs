@@ -921,20 +921,20 @@ private void InitMenuPos() {
 	menuButton_.controlIsEnabled = true;
 
 	if(menuHorBase_.active) {
-		Vector3 v = menuHorBase_.transform.localPosition;
-		v.x = menuHorLocalPos_;
-		menuHorBase_.transform.localPosition = v;
+		Vector3 pos = menuHorBase_.transform.localPosition;
+		pos.x = menuHorLocalPos_;
+		menuHorBase_.transform.localPosition = pos;
 	}
 	if(menuVerBase_.active) {
-		Vector3 v = menuVerBase_.transform.localPosition;
-		v.y = menuVerLocalPos_;
-		menuVerBase_.transform.localPosition = v;
+		Vector3 pos = menuVerBase_.transform.localPosition;
+		pos.y = menuVerLocalPos_;
+		menuVerBase_.transform.localPosition = pos;
 	}
 	if(menuDiaBase_.active) {
-		Vector3 v = menuDiaBase_.transform.localPosition;
-		v.x = menuDiaLocalPosX_;
-		v.y = menuDiaLocalPosY_;
-		menuDiaBase_.transform.localPosition = v;
+		Vector3 pos = menuDiaBase_.transform.localPosition;
+		pos.x = menuDiaLocalPosX_;
+		pos.y = menuDiaLocalPosY_;
+		menuDiaBase_.transform.localPosition = pos;
 	}
 }
 
@@ -1020,14 +1020,14 @@ public void EnableMenuButton( bool enable ) {
 /// Any running MoveTo on the object is stopped first, so repeated taps do not stack tweens that
 /// fight over the target position.
 /// </summary>
-private void MoveObject ( GameObject gameObject,string axis, float basePos, float delta, float sec) {
-	iTween.Stop(gameObject, "MoveTo");
-	iTween.MoveTo(gameObject, iTween.Hash(axis, basePos+delta, "time", sec));
+private void MoveObject ( GameObject target,string axis, float basePos, float delta, float sec) {
+	iTween.Stop(target, "MoveTo");
+	iTween.MoveTo(target, iTween.Hash(axis, basePos+delta, "time", sec));
 }
 
-private void MoveObject2 ( GameObject gameObject, float basePosX, float deltaX, float basePosY, float deltaY, float sec) {
-	iTween.Stop(gameObject, "MoveTo");
-	iTween.MoveTo(gameObject, iTween.Hash("x", basePosX+deltaX, "y", basePosY+deltaY, "time", sec,
+private void MoveObject2 ( GameObject target, float basePosX, float deltaX, float basePosY, float deltaY, float sec) {
+	iTween.Stop(target, "MoveTo");
+	iTween.MoveTo(target, iTween.Hash("x", basePosX+deltaX, "y", basePosY+deltaY, "time", sec,
 	                                      "oncomplete", "CompleteHandler",
 	                                      "oncompletetarget", base.gameObject));
 }

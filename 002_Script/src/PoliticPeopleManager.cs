@@ -143,14 +143,14 @@ public class PoliticPeopleManager : MonoBehaviour
             }
 
             // 生成処理
-            GameObject obj = Instantiate((GameObject)peoplePrefab_[type], transform.position, transform.rotation) as GameObject;
-            PoliticPeople people = obj.GetComponent<PoliticPeople>();
+            GameObject peopleObject = Instantiate((GameObject)peoplePrefab_[type], transform.position, transform.rotation) as GameObject;
+            PoliticPeople people = peopleObject.GetComponent<PoliticPeople>();
             people.transform.parent = transform;
 
             // グリッドから、場所設定
-            float x = grid.x * 45.2548f;
+            float x = grid.x * PoliticFields.gridSideLength_g;
             float y = peopleParam_[type].yOffset_;
-            float z = grid.y * 45.2548f;
+            float z = grid.y * PoliticFields.gridSideLength_g;
             people.setup(uniqueId_++, new Vector3(x, y, z), peopleParam_[type]);
         }
     }

@@ -222,22 +222,22 @@ public class QuestHUDController : MonoBehaviour {
 	}
 	
 	void Start() {
-		GameObject go = GlobalButton.CreateBackButton( this.transform, this, "onPushBackButton" );
-		GlobalButton.LayoutRightBottom( go );
-		backButton_ = GlobalButton.GetButton( go );
-		GameObject go_politic = GlobalButton.CreatePoliticButton( this.transform, this, "onPushBackPoliticButton" );
-		GlobalButton.LayoutLeftTop( go_politic, Camera.main );
-		this.backPoliticButton_ = GlobalButton.GetButton( go_politic );
+		GameObject backButtonObject = GlobalButton.CreateBackButton( this.transform, this, "onPushBackButton" );
+		GlobalButton.LayoutRightBottom( backButtonObject );
+		backButton_ = GlobalButton.GetButton( backButtonObject );
+		GameObject politicButtonObject = GlobalButton.CreatePoliticButton( this.transform, this, "onPushBackPoliticButton" );
+		GlobalButton.LayoutLeftTop( politicButtonObject, Camera.main );
+		this.backPoliticButton_ = GlobalButton.GetButton( politicButtonObject );
 		
 		if( ServiceLocator<Configs>.Instance.Layout == Configs.LayoutType.Low )
 		{
-			GlobalButton.SetPos( go_politic, new Vector3( 0.0f, -62.0f, 400.0f ) );
+			GlobalButton.SetPos( politicButtonObject, new Vector3( 0.0f, -62.0f, 400.0f ) );
 			skipSizeW_ = SkipSizeWLow_g;
 			skipSizeH_ = SkipSizeHLow_g;
 		}
 		else
 		{
-			GlobalButton.SetPos( go_politic, new Vector3( -4.0f, -58.0f, 400.0f ) );
+			GlobalButton.SetPos( politicButtonObject, new Vector3( -4.0f, -58.0f, 400.0f ) );
 			skipSizeW_ = SkipSizeWMid_g;
 			skipSizeH_ = SkipSizeHMid_g;
 		}
@@ -467,20 +467,20 @@ public class QuestHUDController : MonoBehaviour {
 	/// <summary>
 	/// 表示するかどうかを設定する
 	/// </summary>
-	public void setVisibleStatus( bool flag ) {
+	public void setVisibleStatus( bool visible ) {
 		GloabalObjectRead objectRead = ServiceLocator<GloabalObjectRead>.Instance;
 		// The status display is always made visible here, whatever the flag is.
 		objectRead.setStatusVisible( true );
 		
 		MeshRenderer[] renderers = this.transform.GetComponentsInChildren<MeshRenderer>( true );
-		foreach ( MeshRenderer renderer in renderers ) {
-			renderer.enabled = flag;
+		foreach ( MeshRenderer meshRenderer in renderers ) {
+			meshRenderer.enabled = visible;
 		}
 		
-		this.backButton_.active = flag;
-		this.backPoliticButton_.active = flag;
-		this.deckButton_.active = flag;
-		if ( flag ) {
+		this.backButton_.active = visible;
+		this.backPoliticButton_.active = visible;
+		this.deckButton_.active = visible;
+		if ( visible ) {
 			// Once a raid boss has been met through setActiveRaidBossButton, the button shows
 			// whenever the HUD is shown, even if the list is not enabled.
 			if ( this.isMetRaidBoss_ || true == raidBossList_.IsEnable ) {
@@ -496,12 +496,12 @@ public class QuestHUDController : MonoBehaviour {
 	/// <summary>
 	/// 無効化にする
 	/// </summary>
-	public void setValidButtons( bool flag ) {
-		this.backButton_.controlIsEnabled = flag;
-		this.backPoliticButton_.controlIsEnabled = flag;
-		this.itemButton_.controlIsEnabled = flag;
-		this.deckButton_.controlIsEnabled = flag;
-		this.raidBossButton_.controlIsEnabled = flag;
+	public void setValidButtons( bool valid ) {
+		this.backButton_.controlIsEnabled = valid;
+		this.backPoliticButton_.controlIsEnabled = valid;
+		this.itemButton_.controlIsEnabled = valid;
+		this.deckButton_.controlIsEnabled = valid;
+		this.raidBossButton_.controlIsEnabled = valid;
 	}
 	
 	public UIButton QuestButton

@@ -579,10 +579,10 @@ public class QuestScriptCommand
 				// name.
 				string monsterId = (string)eventParam[3];
 				MonsterTableAccessor monsterTable = Singleton<MonsterTableAccessor>.Instance;
-				string charaName = monsterTable.getImageName(monsterId, 1, imageNameSufix_g);
+				string imageName = monsterTable.getImageName(monsterId, 1, imageNameSufix_g);
 				string cnaName = string.Empty;
 
-				QuestDataCache.getCharacterNameToImageName(charaName, ref targetCharacterName_, ref cnaName);
+				QuestDataCache.getCharacterNameToImageName(imageName, ref targetCharacterName_, ref cnaName);
 
 				lastEventId_ = (int)QuestAreaTableAccessor.EventType.boss;
 				// The name is cached so that the next getBGImageName call returns this background
@@ -951,22 +951,22 @@ public class QuestScriptCommand
 	/// </summary>
 	private void onEventFriend(Hashtable table)
 	{
-		Hashtable encountInfo = (Hashtable)table["friendInfo"];
+		Hashtable friendInfo = (Hashtable)table["friendInfo"];
 		// An empty friend table leaves the target fields as they were.
-		if(0 == encountInfo.Count)
+		if(0 == friendInfo.Count)
 		{
 			return;
 		}
 		
-		string characterName = QuestDataCache.getCharacterName(encountInfo);
+		string characterName = QuestDataCache.getCharacterName(friendInfo);
 		string cnaName = string.Empty;
 		QuestDataCache.getCharacterNameToImageName(characterName, ref this.targetCharacterName_, ref cnaName);
 		
-		this.targetName_ = (string)encountInfo["name"];
+		this.targetName_ = (string)friendInfo["name"];
 
-		this.targetPlayerId_ = (string)encountInfo["playerId"];
+		this.targetPlayerId_ = (string)friendInfo["playerId"];
 
-		this.targetMessage_ = (string)encountInfo["message"];
+		this.targetMessage_ = (string)friendInfo["message"];
 	}
 	
 	/// <summary>
@@ -994,13 +994,13 @@ public class QuestScriptCommand
 	{
 		Hashtable encountInfo = (Hashtable)table["encountInfo"];
 		
-		string characterName = (string)encountInfo["monsterId"];
+		string monsterId = (string)encountInfo["monsterId"];
 		
 		MonsterTableAccessor monsterTable = Singleton<MonsterTableAccessor>.Instance;
 		
 		// characterId から charaName 取得
 		// imageName のみのテーブルから取得のためこの実装しか無い
-		string imageName = Singleton<MonsterTableAccessor>.Instance.getImageName(characterName, 1, imageNameSufix_g);
+		string imageName = Singleton<MonsterTableAccessor>.Instance.getImageName(monsterId, 1, imageNameSufix_g);
 		
 		// imageName から characterName 切り出し
 		string cnaName = string.Empty;
@@ -1012,7 +1012,7 @@ public class QuestScriptCommand
 		// The encounter id is kept so that skipBattleScene can send it to the battle API.
 		questDataCache.EncountId = (int)(double)encountInfo["encountId"];
 
-		targetName_ = monsterTable.getName(characterName);
+		targetName_ = monsterTable.getName(monsterId);
 	}
 
 	/// <summary>
@@ -1022,10 +1022,10 @@ public class QuestScriptCommand
 	{
 		Hashtable encountInfo = (Hashtable)table["encountInfo"];
 		
-		string characterName = (string)encountInfo["monsterId"];
+		string monsterId = (string)encountInfo["monsterId"];
 		
 		RaidBossTableAccessor	raidBossTable = Singleton<RaidBossTableAccessor>.Instance;
-		string imageName = raidBossTable.getImageName(characterName, 1, imageNameSufix_g);
+		string imageName = raidBossTable.getImageName(monsterId, 1, imageNameSufix_g);
 		
 		// imageName から characterName 切り出し
 		string cnaName = string.Empty;
@@ -1033,13 +1033,13 @@ public class QuestScriptCommand
 		QuestDataCache questDataCache = Singleton<QuestDataCache>.Instance;
 		QuestDataCache.getCharacterNameToImageName(imageName, ref targetCharacterName_, ref cnaName);
 
-		int pointCost = Singleton<RaidBossTableAccessor>.Instance.getPlayerPointCost(characterName);
+		int pointCost = Singleton<RaidBossTableAccessor>.Instance.getPlayerPointCost(monsterId);
 		// The entry table is stored with the normal point cost, which the raid transitions and the
 		// battle point check read back.
 		questDataCache.RaidBossEntry = new KeyValuePair<Hashtable, int>((Hashtable)encountInfo["entry"], pointCost);
-		questDataCache.RaidBossId = characterName;
+		questDataCache.RaidBossId = monsterId;
 
-		targetName_ = raidBossTable.getName(characterName);
+		targetName_ = raidBossTable.getName(monsterId);
 
 		targetLevel_ = (int)(double)encountInfo["monsterLevel"];
 
@@ -1051,7 +1051,7 @@ public class QuestScriptCommand
 		{
 			return;
 		}
-		string defVoice = raidBossTable.getVoiceName(characterName);
+		string defVoice = raidBossTable.getVoiceName(monsterId);
 		VoiceTableAccessor.VoiceScene voiceScene = VoiceTableAccessor.VoiceScene.RaidBossEncount;
 		ArrayList voices = Singleton<VoiceTableAccessor>.Instance.getVoiceFileNames(defVoice, voiceScene);
 		if (voices != null)
@@ -1917,35 +1917,35 @@ public class QuestScriptCommand
 		int rewardItem = 0;
 		if(null != rewardInfo_)
 		{
-			foreach(DictionaryEntry i in rewardInfo_)
+			foreach(DictionaryEntry reward in rewardInfo_)
 			{
 				// The total of every reward count is summed only to test for more than zero, and
 				// the values are truncated to int first.
-				rewardItem += (int)(double)i.Value;
+				rewardItem += (int)(double)reward.Value;
 			}
 		}
 
 		if(null != completeRewardInfo_)
 		{
-			foreach(DictionaryEntry i in completeRewardInfo_)
+			foreach(DictionaryEntry reward in completeRewardInfo_)
 			{
-				rewardItem += (int)(double)i.Value;
+				rewardItem += (int)(double)reward.Value;
 			}
 		}
 
 		if(null != areaRewardInfo_)
 		{
-			foreach(DictionaryEntry i in areaRewardInfo_)
+			foreach(DictionaryEntry reward in areaRewardInfo_)
 			{
-				rewardItem += (int)(double)i.Value;
+				rewardItem += (int)(double)reward.Value;
 			}
 		}
 
 		if(null != chapterRewardInfo_)
 		{
-			foreach(DictionaryEntry i in chapterRewardInfo_)
+			foreach(DictionaryEntry reward in chapterRewardInfo_)
 			{
-				rewardItem += (int)(double)i.Value;
+				rewardItem += (int)(double)reward.Value;
 			}
 		}
 
@@ -1999,10 +1999,10 @@ public class QuestScriptCommand
 		questItemGainPopup_.gameObject.SetActiveRecursively(true);
 
 		ItemsTableAccessor itemTable = Singleton<ItemsTableAccessor>.Instance;
-		foreach(DictionaryEntry de in rewardInfo)
+		foreach(DictionaryEntry reward in rewardInfo)
 		{
-			string itemId = (string)de.Key;
-			int itemCount = (int)(double)de.Value;
+			string itemId = (string)reward.Key;
+			int itemCount = (int)(double)reward.Value;
 			// Empty ids, "none" and non-positive counts are skipped.
 			if(string.Empty == itemId
 			|| "none" == itemId
@@ -2138,14 +2138,14 @@ public class QuestScriptCommand
 			yield break;
 		}
 
-		bool isQuit_ = false;
+		bool isQuit = false;
 
 		ServiceLocator<SoundPlayer>.Instance.sePlay("se028");
 		
 		string msg = Singleton<MessageTableAccessor>.Instance.getMessage("QUEST_MSG_RESULT_TITLE_NAME");
 		GameObject go = RewardMenu.create(msg, rewardInfo, toInboxHash, delegate()
 		{
-			isQuit_ = true;
+			isQuit = true;
 		});
 		go.transform.parent = hudController_.transform;
 		go.transform.localPosition = new Vector3(0.0f, -30.0f, 150.0f);
@@ -2193,7 +2193,7 @@ public class QuestScriptCommand
 			}
 		}
 		// The popup is destroyed only after its close callback has fired.
-		while(!isQuit_)
+		while(!isQuit)
 		{
 			yield return null;
 		}
@@ -2300,7 +2300,7 @@ public class QuestScriptCommand
 	/// <summary>
 	/// レベルアップ可能な間、レベルアップ演出を繰り返す
 	/// </summary>
-	private void checkUserLevelUp(CheckDelegate ret)
+	private void checkUserLevelUp(CheckDelegate onFinished)
 	{
 		StatusView statusView = StatusView.Instance;
 		// Level-up animations are chained through the callback until no further level-up is
@@ -2309,12 +2309,12 @@ public class QuestScriptCommand
 		{
 			statusView.startLevelup(false, delegate()
 			{
-				checkUserLevelUp(ret);
+				checkUserLevelUp(onFinished);
 			});
 		}
 		else
 		{
-			ret();
+			onFinished();
 		}
 	}
 
@@ -2502,7 +2502,7 @@ public class QuestScriptCommand
 		// 報酬ポップアップ
 		Hashtable rewardHash = battleResult.getRewardHash();
 		Hashtable bonusRewardHash = battleResult.getBonusRewardHash();
-		ItemsTableAccessor itemTable_ = Singleton<ItemsTableAccessor>.Instance;
+		ItemsTableAccessor itemTable = Singleton<ItemsTableAccessor>.Instance;
 		Hashtable mergedRewardHash = new Hashtable();
 		if(null != mergedRewardHash)
 		{
@@ -2720,22 +2720,22 @@ public class QuestScriptCommand
 	/// <summary>
 	/// ステータス表示の切り替え
 	/// </summary>
-	public void setVisibleStatus(bool flag)
+	public void setVisibleStatus(bool visible)
 	{
 		if(null != hudController_)
 		{
-			hudController_.setVisibleStatus(flag);
+			hudController_.setVisibleStatus(visible);
 		}
 	}
 
 	/// <summary>
 	/// ボタンの有効無効の切り替え
 	/// </summary>
-	public void setValidButtons(bool flag)
+	public void setValidButtons(bool valid)
 	{
 		if(null != hudController_)
 		{
-			hudController_.setValidButtons(flag);
+			hudController_.setValidButtons(valid);
 		}
 	}
 
@@ -3301,7 +3301,7 @@ public class QuestScriptCommand
 	/// <summary>
 	/// 名前の表示制御
 	/// </summary>
-	private void setVisibleMessageName(bool flag)
+	private void setVisibleMessageName(bool visible)
 	{
 		Transform msgName = layouter_.findNode(messageNameNodeName_g);
 		if(null == msgName)
@@ -3309,7 +3309,7 @@ public class QuestScriptCommand
 			return;
 		}
 
-		if(flag)
+		if(visible)
 		{
 			// When shown, a hidden PackedSprite is also unhidden, since activating the object
 			// alone leaves it hidden.
@@ -3768,10 +3768,10 @@ public class QuestScriptCommand
 		};
 
 		// A column is picked at random from the chosen material's row.
-		int type = UnityEngine.Random.Range(0, sesheet.GetLength(1));
+		int column = UnityEngine.Random.Range(0, sesheet.GetLength(1));
 		
 		//前ページの指定から、各シートを参照し効果音再生
-		ServiceLocator<SoundPlayer>.Instance.sePlay(sesheet[materialId - 1, type]);
+		ServiceLocator<SoundPlayer>.Instance.sePlay(sesheet[materialId - 1, column]);
 	}
 
 	/// <summary>

@@ -297,19 +297,19 @@ public class QuestStoryAreaConfirm : WindowBase
 			System.Collections.Hashtable area1Data = (System.Collections.Hashtable)chapterData["area1"];
 			// JSON numbers arrive as double, so they are unboxed as double before the int cast; a
 			// direct int unbox would throw.
-			var step_ = (int)(double)area1Data["step"];
-			var maxStep_ = (int)(double)area1Data["maxStep"];
+			var progressStep = (int)(double)area1Data["step"];
+			var progressMaxStep = (int)(double)area1Data["maxStep"];
 			// An area step of -1 in the table marks an endless event, shown with the infinity
 			// message instead of step/maxStep.
-			int infinity = tbl.getAreaStep((QuestIndexTableAccessor.Type)questParam.type_, questParam.questId_, 1, 1);
+			int firstAreaStep = tbl.getAreaStep((QuestIndexTableAccessor.Type)questParam.type_, questParam.questId_, 1, 1);
 			
-			if (infinity == -1)
+			if (firstAreaStep == -1)
 			{
 				eventQuestProgressionRatio_.Text = mtbl.getMessage("QUEST_SELECT_MSG_TYPE_EVENT_INFINITY");
 			}
 			else 
 			{
-				eventQuestProgressionRatio_.Text = string.Format(ratioTextFormatBase_g, step_, maxStep_);
+				eventQuestProgressionRatio_.Text = string.Format(ratioTextFormatBase_g, progressStep, progressMaxStep);
 			}
 			
 			// 規定周回数制限付きなら周回数を表示します.
@@ -407,8 +407,8 @@ public class QuestStoryAreaConfirm : WindowBase
             synthesisStatus_[2].Text = deck.intPoint_.ToString();
 
             // デッキに設定されているボスの情報表示
-            string[] atbls = { "preAtk", "preDef", "preInt" };
-            int id = 0;
+            string[] parameterKeys = { "preAtk", "preDef", "preInt" };
+            int statusIndex = 0;
 
             System.Collections.Hashtable areaParameter = atbl.getParameter(
                 (QuestIndexTableAccessor.Type)questParam.type_, questParam.questId_, questParam.chapterId_, questParam.areaId_, 1);
@@ -421,15 +421,15 @@ public class QuestStoryAreaConfirm : WindowBase
                 return false;
             }
 
-            foreach (string key in atbls)
+            foreach (string key in parameterKeys)
             {
                 if (! areaParameter.ContainsKey(key))
                 {
                     // 未収録
-                    preferredStatus_[id].Text = "?";
-                    // id is advanced on every path so each key stays paired with its own
+                    preferredStatus_[statusIndex].Text = "?";
+                    // statusIndex is advanced on every path so each key stays paired with its own
                     // preferredStatus_ slot.
-                    id++;
+                    statusIndex++;
 
                     continue;
                 }
@@ -441,17 +441,17 @@ public class QuestStoryAreaConfirm : WindowBase
                 if (string.Empty == rawValue.ToString())
                 {
                     // 未設定扱い
-                    preferredStatus_[id].Text = "?";
-                    id++;
+                    preferredStatus_[statusIndex].Text = "?";
+                    statusIndex++;
 
                     continue;
                 }
 
                 int statusValue = (int)(double)rawValue;
 
-                preferredStatus_[id].Text = statusValue.ToString();
+                preferredStatus_[statusIndex].Text = statusValue.ToString();
 
-                id++;
+                statusIndex++;
             }
         }
 
@@ -720,7 +720,7 @@ public class QuestStoryAreaConfirm : WindowBase
             QuestIndexTableAccessor questTable = Singleton<QuestIndexTableAccessor>.Instance;
             GUILayout.BeginArea(new Rect(950, 200, 256, 768));
 
-            string text = string.Empty;
+            string periodsText = string.Empty;
 
             string[] periods = questTable.debug_getPeriods(questCache.CurrentQuestType, param.questId_);
             string[] datas = new string[] { };
@@ -738,9 +738,9 @@ public class QuestStoryAreaConfirm : WindowBase
                     continue;
                 }
 
-                text += (i).ToString() + ":" + periods[i].ToString() + "\n";
+                periodsText += (i).ToString() + ":" + periods[i].ToString() + "\n";
             }
-            GUILayout.Box(text);
+            GUILayout.Box(periodsText);
             GUILayout.EndArea();
         }
     }

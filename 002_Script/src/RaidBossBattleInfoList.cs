@@ -71,11 +71,11 @@ public class RaidBossBattleInfoList : MonoBehaviour
 
 	void SetupSp()
 	{
-		GameObject buttonRoot_ = (GameObject)Instantiate(SceneResources.load<GameObject>("pageButtons"));
-		buttonRoot_.transform.parent = transform;
-		buttonRoot_.transform.localPosition = new Vector3(190, -83, 0);
-		pageButtonRoot_ = buttonRoot_.GetComponent<RaidBossPageButton>();
-		buttonRoot_.SetActiveRecursively(false);
+		GameObject buttonRoot = (GameObject)Instantiate(SceneResources.load<GameObject>("pageButtons"));
+		buttonRoot.transform.parent = transform;
+		buttonRoot.transform.localPosition = new Vector3(190, -83, 0);
+		pageButtonRoot_ = buttonRoot.GetComponent<RaidBossPageButton>();
+		buttonRoot.SetActiveRecursively(false);
 		//*レイアウトのチェック
 		if(ServiceLocator<Configs>.Instance.Layout==Configs.LayoutType.Low)
 		{
@@ -188,9 +188,9 @@ public class RaidBossBattleInfoList : MonoBehaviour
 
 	void createList(Hashtable attackerTable)
 	{
-		foreach (DictionaryEntry d in attackerTable)
+		foreach (DictionaryEntry attacker in attackerTable)
 		{
-			attackerData_.Add(new AttackData(d.Key.ToString(), (Hashtable)d.Value));
+			attackerData_.Add(new AttackData(attacker.Key.ToString(), (Hashtable)attacker.Value));
 		}
 		// Sorts by damage, highest first. Damage arrives as a double and is cut to int, so
 		// fractions are dropped before comparing.

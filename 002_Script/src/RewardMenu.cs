@@ -67,19 +67,19 @@ public class RewardMenu : MonoBehaviour {
   /// </summary>
   public static GameObject create(string message, Hashtable hash, Hashtable toInboxHash, Callback callback) {
     GameObject prefab = SceneResources.load<GameObject>("RewardMenu");
-    GameObject go = (GameObject)Instantiate(prefab);
+    GameObject menuObject = (GameObject)Instantiate(prefab);
     // Either null return means setup never ran, so the window stays hidden and its button is never
     // wired.
-    if (null == go) {
+    if (null == menuObject) {
       return null;
     }
-    RewardMenu menu = go.GetComponent<RewardMenu>();
+    RewardMenu menu = menuObject.GetComponent<RewardMenu>();
     if (null == menu) {
       return null;
     }
     menu.setup(hash, toInboxHash, message, callback);
 
-    return go;
+    return menuObject;
   }
 
   /// <summary>
@@ -87,17 +87,17 @@ public class RewardMenu : MonoBehaviour {
   /// </summary>
   public static GameObject create4Mission(string message, string missionCode, Callback callback) {
     GameObject prefab = SceneResources.load<GameObject>("RewardMenu");
-    GameObject go = (GameObject)Instantiate(prefab);
-    if (null == go) {
+    GameObject menuObject = (GameObject)Instantiate(prefab);
+    if (null == menuObject) {
       return null;
     }
-    RewardMenu menu = go.GetComponent<RewardMenu>();
+    RewardMenu menu = menuObject.GetComponent<RewardMenu>();
     if (null == menu) {
       return null;
     }
     menu.setup(missionCode, message, callback);
 
-    return go;
+    return menuObject;
   }
 
   /// <summary>
@@ -333,14 +333,14 @@ public class RewardMenu : MonoBehaviour {
   /// </summary>
   private bool setTextName(string message) {
     bool    ret = false;
-    GameObject  go;
-    go = transform.FindChild("BaseMenu/Name/mess").gameObject;
-    if (null == go) {
+    GameObject  titleObject;
+    titleObject = transform.FindChild("BaseMenu/Name/mess").gameObject;
+    if (null == titleObject) {
       return ret;
     }
-    SpriteText    text = go.GetComponent<SpriteText>();
-    if (null != text) {
-      text.Text = message;
+    SpriteText    titleText = titleObject.GetComponent<SpriteText>();
+    if (null != titleText) {
+      titleText.Text = message;
       ret = true;
     }
     return ret;
@@ -378,18 +378,18 @@ public class RewardMenu : MonoBehaviour {
   private bool setDispMessage(int index, bool status) {
     bool    ret = false;
     // Plates are named with two digits from 1, so index 0 maps to "BaseMenu/01".
-    string  name = "BaseMenu/" + (index + 1).ToString("D2");
-    Transform parent = transform.FindChild(name);
+    string  platePath = "BaseMenu/" + (index + 1).ToString("D2");
+    Transform parent = transform.FindChild(platePath);
     if (null == parent) {
       return ret;
     }
-    Renderer[]  list = parent.GetComponentsInChildren<Renderer>();
-    foreach (Renderer renderer in list) {
+    Renderer[]  renderers = parent.GetComponentsInChildren<Renderer>();
+    foreach (Renderer childRenderer in renderers) {
       // The plate's own renderer stays on; only its child text and icon are hidden.
-      if (renderer == parent.renderer) {
+      if (childRenderer == parent.renderer) {
         continue;
       }
-      renderer.enabled = status;
+      childRenderer.enabled = status;
     }
     ret = true;
     return ret;
@@ -398,20 +398,20 @@ public class RewardMenu : MonoBehaviour {
   /// <summary>
   /// 表示.
   /// </summary>
-  private bool setTextMessage(int index, string itemName, int num) {
+  private bool setTextMessage(int index, string itemName, int count) {
     bool    ret = false;
-    string  name = "BaseMenu/" + (index + 1).ToString("D2");
-    Transform parent = transform.FindChild(name);
+    string  platePath = "BaseMenu/" + (index + 1).ToString("D2");
+    Transform parent = transform.FindChild(platePath);
     if (null == parent) {
       return ret;
     }
-    SpriteText text = parent.FindChild("item").GetComponent<SpriteText>();
-    if (null != text) {
-      text.Text = itemName;
+    SpriteText label = parent.FindChild("item").GetComponent<SpriteText>();
+    if (null != label) {
+      label.Text = itemName;
     }
-    text = parent.FindChild("count").GetComponent<SpriteText>();
-    if (null != text) {
-      text.Text = num.ToString();
+    label = parent.FindChild("count").GetComponent<SpriteText>();
+    if (null != label) {
+      label.Text = count.ToString();
     }
     ret = true;
     return ret;
@@ -431,7 +431,7 @@ public class RewardMenu : MonoBehaviour {
       if (index >= plateMax_) {
         break;
       }
-      string name = Singleton<ItemsTableAccessor>.Instance.getIconName(itemId);
+      string iconName = Singleton<ItemsTableAccessor>.Instance.getIconName(itemId);
       Transform parent = transform.FindChild("BaseMenu/" + (index + 1).ToString("D2"));
       icon_[index] = new GameObject("icon");
       icon_[index].transform.parent = parent;
@@ -443,7 +443,7 @@ public class RewardMenu : MonoBehaviour {
       }
       icon_[index].transform.localRotation = Quaternion.identity;
       AsyncLoadSprite sprite = icon_[index].AddComponent<AsyncLoadSprite>();
-      sprite.load(AssetPathConverter.convertUnity3dUrl(name));
+      sprite.load(AssetPathConverter.convertUnity3dUrl(iconName));
       // Icons are always drawn at 64 by 64, whatever their source size.
       sprite.setSize(64.0f, 64.0f);
       ++index;
@@ -488,9 +488,9 @@ public class RewardMenu : MonoBehaviour {
     setDispAll(true);
     int plateIndex = 0;
     foreach (string itemId in itemCounts_.Keys) {
-      string name = Singleton<ItemsTableAccessor>.Instance.getName(itemId);
+      string itemName = Singleton<ItemsTableAccessor>.Instance.getName(itemId);
 
-      setTextMessage(plateIndex, name, itemCounts_[itemId]);
+      setTextMessage(plateIndex, itemName, itemCounts_[itemId]);
       ++plateIndex;
     }
     // Hides the unused plates, so three rewards leave plates 04 to 08 empty.
@@ -514,8 +514,8 @@ public class RewardMenu : MonoBehaviour {
     setDispAll(true);
     int plateIndex = 0;
     foreach (string itemId in itemCounts_.Keys) {
-      string name = Singleton<ItemsTableAccessor>.Instance.getName(itemId);
-      setTextMessage(plateIndex, name, itemCounts_[itemId]);
+      string itemName = Singleton<ItemsTableAccessor>.Instance.getName(itemId);
+      setTextMessage(plateIndex, itemName, itemCounts_[itemId]);
       ++plateIndex;
     }
     for (; plateIndex < plateMax_; ++plateIndex) {

@@ -116,9 +116,9 @@ public class ShopItem : MonoBehaviour
     {
     }
 
-    public virtual void popup(bool flag)
+    public virtual void popup(bool visible)
     {
-        this.popup_g.SetActiveRecursively(flag);
+        this.popup_g.SetActiveRecursively(visible);
     }
 
     public void popupText(string text)
@@ -369,9 +369,9 @@ public class ShopItem : MonoBehaviour
             break;
         }
 
-        MessageTableAccessor mta = Singleton<MessageTableAccessor>.Instance;
+        MessageTableAccessor messageTable = Singleton<MessageTableAccessor>.Instance;
 
-        return mta.getMessage(msgKey);
+        return messageTable.getMessage(msgKey);
     }
 
     // 作るか作らないかのボタン制御

@@ -209,10 +209,10 @@ public class ShopItemBuild : ShopItem
         }
     }
 
-    private void addDraft(int num, bool isBuild)
+    private void addDraft(int amount, bool isBuild)
     {
         // Raises the count only locally, by the amount bought.
-        itemObj_.Amount += num;
+        itemObj_.Amount += amount;
         this.posessionNum_g.Text = itemObj_.Amount.ToString();
         if (this.updateDraftCallback_ != null) {
             updateDraftCallback_(itemObj_, this.itemObj_.DraftId, isBuild);
@@ -235,10 +235,10 @@ public class ShopItemBuild : ShopItem
         this.itemPopup_.init(this.itemObj_);
     }
 
-    public override void popup(bool flag)
+    public override void popup(bool visible)
     {
-        this.popup_g.SetActiveRecursively(flag);
-        if (flag) {
+        this.popup_g.SetActiveRecursively(visible);
+        if (visible) {
             this.itemPopup_.dispInfo(this.category_);
         }
     }

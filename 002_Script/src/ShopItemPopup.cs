@@ -23,9 +23,9 @@ public class ShopItemPopup : MonoBehaviour
 
 	ShopItemObject	itemObj_;
 
-	public void init(ShopItemObject obj)
+	public void init(ShopItemObject itemObj)
 	{
-		itemObj_ = obj;
+		itemObj_ = itemObj;
 	}
 	
 	/// <summary>
@@ -48,30 +48,30 @@ public class ShopItemPopup : MonoBehaviour
 	}
 
 	//	costの表示をすべて切り替え
-	void enableCostAll(bool flg)
+	void enableCostAll(bool visible)
 	{
-		costS_g.gameObject.SetActiveRecursively(flg);
-		costSAS_g.gameObject.SetActiveRecursively(flg);
-		costSAP_g.gameObject.SetActiveRecursively(flg);
-		costSAII_g.gameObject.SetActiveRecursively(flg);
-		costSAIS_g.gameObject.SetActiveRecursively(flg);
+		costS_g.gameObject.SetActiveRecursively(visible);
+		costSAS_g.gameObject.SetActiveRecursively(visible);
+		costSAP_g.gameObject.SetActiveRecursively(visible);
+		costSAII_g.gameObject.SetActiveRecursively(visible);
+		costSAIS_g.gameObject.SetActiveRecursively(visible);
 	}
 
 	//	productの表示をすべて切り替え
-	void enableProductAll(bool flg)
+	void enableProductAll(bool visible)
 	{
-		productAS_g.gameObject.SetActiveRecursively(flg);
-		productSAI_g.gameObject.SetActiveRecursively(flg);
-		productSAP_g.gameObject.SetActiveRecursively(flg);
-		productSAS_g.gameObject.SetActiveRecursively(flg);
+		productAS_g.gameObject.SetActiveRecursively(visible);
+		productSAI_g.gameObject.SetActiveRecursively(visible);
+		productSAP_g.gameObject.SetActiveRecursively(visible);
+		productSAS_g.gameObject.SetActiveRecursively(visible);
 	}
 	
 	/// <summary>
 	/// SetActiveRecursively also flips every child, so labels inside a panel follow it.
 	/// </summary>
-	void enableParam(GameObject obj, bool flg)
+	void enableParam(GameObject panel, bool visible)
 	{
-		obj.SetActiveRecursively(flg);
+		panel.SetActiveRecursively(visible);
 	}
 	
 	// productIdを渡す
@@ -79,11 +79,11 @@ public class ShopItemPopup : MonoBehaviour
 	{
 		// Two or more cost resources show only the first two icons, without amounts. One resource
 		// shows its icon and amount. An empty table throws on keys[0].
-		Hashtable list = Singleton<ProductsTableAccessor>.Instance.getCost(productId);
+		Hashtable costs = Singleton<ProductsTableAccessor>.Instance.getCost(productId);
 		List<string> keys = new List<string>();
 		List<int> values = new List<int>();
 		// Hashtable order is not fixed, so which two resources are shown can vary.
-		foreach (DictionaryEntry data in list){
+		foreach (DictionaryEntry data in costs){
 			keys.Add (data.Key.ToString());
 			values.Add((int)data.Value);
 		}
@@ -102,16 +102,16 @@ public class ShopItemPopup : MonoBehaviour
 	private void costS(string text)
 	{
 		enableParam(costS_g, true);
-		SpriteText txt = this.costS_g.transform.Find("key").gameObject.GetComponent<SpriteText>();
-		txt.Text = text;
+		SpriteText label = this.costS_g.transform.Find("key").gameObject.GetComponent<SpriteText>();
+		label.Text = text;
 	}
 
 	// costSAS用表示
 	private void costSAS(string text)
 	{
 		enableParam(costSAS_g, true);
-		SpriteText txt = this.costSAS_g.transform.Find("value").gameObject.GetComponent<SpriteText>();
-		txt.Text = text;
+		SpriteText label = this.costSAS_g.transform.Find("value").gameObject.GetComponent<SpriteText>();
+		label.Text = text;
 	}
 
 	/// <summary>
@@ -137,19 +137,19 @@ public class ShopItemPopup : MonoBehaviour
 	{
 		enableParam(costSAII_g, true);
 
-		ShopItemResource n1 = this.costSAII_g.transform.Find("resource1").GetComponent<ShopItemResource>();
-		n1.setIcon(res1);
+		ShopItemResource firstResource = this.costSAII_g.transform.Find("resource1").GetComponent<ShopItemResource>();
+		firstResource.setIcon(res1);
 		
-		ShopItemResource n2 = this.costSAII_g.transform.Find("resource2").GetComponent<ShopItemResource>();
-		n2.setIcon(res2);
+		ShopItemResource secondResource = this.costSAII_g.transform.Find("resource2").GetComponent<ShopItemResource>();
+		secondResource.setIcon(res2);
 	}
 
 	// costSAIS用表示
 	private void costSAIS(string text)
 	{
 		enableParam(costSAIS_g, true);
-		SpriteText txt = this.costSAIS_g.transform.Find("value").gameObject.GetComponent<SpriteText>();
-		txt.Text = text;
+		SpriteText label = this.costSAIS_g.transform.Find("value").gameObject.GetComponent<SpriteText>();
+		label.Text = text;
 	}
 	#endregion
 	#endregion
@@ -159,8 +159,8 @@ public class ShopItemPopup : MonoBehaviour
 	private void productAS(string text)
 	{
 		enableParam(productAS_g, true);
-		SpriteText txt = this.productAS_g.transform.Find("value").gameObject.GetComponent<SpriteText>();
-		txt.Text = text;
+		SpriteText label = this.productAS_g.transform.Find("value").gameObject.GetComponent<SpriteText>();
+		label.Text = text;
 	}
 
 	private void productSAI(string key)
@@ -188,8 +188,8 @@ public class ShopItemPopup : MonoBehaviour
 	private void productSAS(string text)
 	{
 		enableParam(productSAS_g, true);
-		SpriteText txt = this.productSAS_g.transform.Find("value").gameObject.GetComponent<SpriteText>();
-		txt.Text = text;
+		SpriteText label = this.productSAS_g.transform.Find("value").gameObject.GetComponent<SpriteText>();
+		label.Text = text;
 	}
 	#endregion
 	#endregion
@@ -403,10 +403,10 @@ public class ShopItemPopup : MonoBehaviour
 		ArrayList productIds = Singleton<BuildingsTableAccessor>.Instance.getProducts(itemObj_.BuildingTypeId);
 		string item = (string)productIds[0];
 		
-		Hashtable list = Singleton<ProductsTableAccessor>.Instance.getCost(item);
+		Hashtable costs = Singleton<ProductsTableAccessor>.Instance.getCost(item);
 		List<string> keys = new List<string>();
 		List<int> values = new List<int>();
-		foreach (DictionaryEntry data in list){
+		foreach (DictionaryEntry data in costs){
 			keys.Add (data.Key.ToString());
 			values.Add((int)data.Value);
 		}

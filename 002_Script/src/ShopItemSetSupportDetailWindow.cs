@@ -47,9 +47,9 @@ public class ShopItemSetSupportDetailWIndow : WindowBase {
 	//////////////////////////////////////////////////////////////
 	private void SetupSp()
 	{
-		GameObject go = GlobalButton.CreateBackButton(this.gameObject.transform, this, "onClose");
+		GameObject backButton = GlobalButton.CreateBackButton(this.gameObject.transform, this, "onClose");
 		
-		UIButton button = GlobalButton.GetButton(go);
+		UIButton button = GlobalButton.GetButton(backButton);
 		Configs config = ServiceLocator<Configs>.Instance;
 		// The back button is 25 units lower on the Low layout.
 		if (config.Layout == Configs.LayoutType.Low) {
@@ -62,12 +62,12 @@ public class ShopItemSetSupportDetailWIndow : WindowBase {
 
 	private void disp()
 	{
-		ItemsTableAccessor it = Singleton<ItemsTableAccessor>.Instance;
+		ItemsTableAccessor itemsTable = Singleton<ItemsTableAccessor>.Instance;
 		// One frame per item. More items than frames throws an index error.
 		for (int i = itemObj_.ItemIds.Count, j = 0; j < i; j++) {
 			frame_g[j].SetActiveRecursively(true);
-			name_g[j].Text = it.getName(itemObj_.ItemIds[j].ToString());
-			desc_g[j].Text = it.getDesc(itemObj_.ItemIds[j].ToString());
+			name_g[j].Text = itemsTable.getName(itemObj_.ItemIds[j].ToString());
+			desc_g[j].Text = itemsTable.getDesc(itemObj_.ItemIds[j].ToString());
 			loadIcon(j, itemObj_.ItemIds[j].ToString());
 		}
 

@@ -122,8 +122,8 @@ public class ShopUpdateNationalPower : ShopUpdate {
 
         // The classify id is used as an index into the filter table; c99 is 7, which must stay
         // within that table's seven entries or the lookup throws.
-        int n = (int)id;
-        filterType_ = filterTable_[n];
+        int filterIndex = (int)id;
+        filterType_ = filterTable_[filterIndex];
 
         // Filtering must come before sorting, because sorting works on the filtered result.
         filterItems();  // 設備種類にっよるフィルター
@@ -203,13 +203,13 @@ public class ShopUpdateNationalPower : ShopUpdate {
             pos.x = column * itemOffsetSizeX_g + itemBasePosX_g + offset.x ;
             pos.y = line * itemOffsetSizeY_g + itemBasePosY_g + offset.y;
 
-            GameObject  obj = Object.Instantiate(prefabItem_) as GameObject;
-            dispItem_.Add(obj);
+            GameObject  card = Object.Instantiate(prefabItem_) as GameObject;
+            dispItem_.Add(card);
 
-            obj.transform.parent = win_.transform;
-            obj.transform.localPosition = new Vector3(pos.x, pos.y, itemZ_g);
+            card.transform.parent = win_.transform;
+            card.transform.localPosition = new Vector3(pos.x, pos.y, itemZ_g);
 
-            ShopItemNationalPower item = obj.GetComponent<ShopItemNationalPower>();
+            ShopItemNationalPower item = card.GetComponent<ShopItemNationalPower>();
             item.init(no, sort_[no], underLine, false);
             item.SelectedFunction = win_.onSelectedItemFunc;
             item.UpdateDraft = updateDraft;
@@ -254,13 +254,13 @@ public class ShopUpdateNationalPower : ShopUpdate {
             pos.x = i * recommendedItemOffsetSizeX_g + recommendedItemBasePosX_g;
             pos.y = recommendedItemBasePosY_g;
 
-            GameObject  obj = Object.Instantiate(prefabItem_) as GameObject ;
-            dispItemRecommended_.Add(obj);
+            GameObject  card = Object.Instantiate(prefabItem_) as GameObject ;
+            dispItemRecommended_.Add(card);
 
-            obj.transform.parent = win_.transform;
-            obj.transform.localPosition = new Vector3(pos.x, pos.y, itemZ_g);
+            card.transform.parent = win_.transform;
+            card.transform.localPosition = new Vector3(pos.x, pos.y, itemZ_g);
 
-            ShopItemNationalPower item = obj.GetComponent<ShopItemNationalPower>();
+            ShopItemNationalPower item = card.GetComponent<ShopItemNationalPower>();
             item.init(i, recommendedList_[i], underLine, false);
             item.SelectedFunction = win_.onSelectedItemFunc;
             item.UpdateDraft = updateDraft;
@@ -270,43 +270,43 @@ public class ShopUpdateNationalPower : ShopUpdate {
 
     private ShopItemObject createItemObject(string key, Hashtable item) {
         NationalPowerShopTableAccessor npsta = Singleton<NationalPowerShopTableAccessor>.Instance;
-        BuildingsTableAccessor bta = Singleton<BuildingsTableAccessor>.Instance;
-        HashAccessor ha = new HashAccessor(item);
+        BuildingsTableAccessor buildingsTable = Singleton<BuildingsTableAccessor>.Instance;
+        HashAccessor hashItem = new HashAccessor(item);
         
-        ShopItemObject obj = new ShopItemObject();
-        obj.Key = key;
-        obj.ShopItemId = key;
-        obj.State = ha.getString("state");
-        obj.IsNewBuyable    = false;
-        obj.Price  = setPrice(obj.ShopItemId);
-        obj.No = npsta.getSortNo(key);
-        obj.Grade = 1;
-        obj.Level = 1;
-        obj.Exp = 0;
-        obj.Remain = ha.getInt("remain");
-        obj.ItemIds = convNpShopIdToItemId(key);
+        ShopItemObject shopItem = new ShopItemObject();
+        shopItem.Key = key;
+        shopItem.ShopItemId = key;
+        shopItem.State = hashItem.getString("state");
+        shopItem.IsNewBuyable    = false;
+        shopItem.Price  = setPrice(shopItem.ShopItemId);
+        shopItem.No = npsta.getSortNo(key);
+        shopItem.Grade = 1;
+        shopItem.Level = 1;
+        shopItem.Exp = 0;
+        shopItem.Remain = hashItem.getInt("remain");
+        shopItem.ItemIds = convNpShopIdToItemId(key);
         // Only the first mapped item ID is used for this shop entry.
-        obj.ItemId = obj.ItemIds[0];
+        shopItem.ItemId = shopItem.ItemIds[0];
         
         // Item IDs that start with "country" are resolved for the player's own country before the
         // draft and building lookups.
-        if (obj.ItemId.StartsWith("country")) {
+        if (shopItem.ItemId.StartsWith("country")) {
             string country = UserStatus.Instance.Entry.country_;
-            obj.ItemId = Singleton<ShopItemCountryTableAccessor>.Instance.getItemId(obj.ItemId, country);
+            shopItem.ItemId = Singleton<ShopItemCountryTableAccessor>.Instance.getItemId(shopItem.ItemId, country);
         }
         
-        obj.DraftId = Singleton<ItemsTableAccessor>.Instance.getParameterId(obj.ItemId);
+        shopItem.DraftId = Singleton<ItemsTableAccessor>.Instance.getParameterId(shopItem.ItemId);
 
-        obj.BuildingTypeId = Singleton<DraftTableAccessor>.Instance.getBuildType(obj.DraftId);
-        Vector2 size = bta.getSize(obj.BuildingTypeId);
-        obj.Size = (int)size.x;
+        shopItem.BuildingTypeId = Singleton<DraftTableAccessor>.Instance.getBuildType(shopItem.DraftId);
+        Vector2 size = buildingsTable.getSize(shopItem.BuildingTypeId);
+        shopItem.Size = (int)size.x;
         
-        obj.LevelupTypeId = bta.getLevelUpTypeId(obj.BuildingTypeId);
+        shopItem.LevelupTypeId = buildingsTable.getLevelUpTypeId(shopItem.BuildingTypeId);
         // The level-up type from the building table is combined with grade 1 and level 1 to form
         // the level-up key.
-        obj.LevelupTypeId = LevelUpTableAccessor.createKey(obj.LevelupTypeId, obj.Grade, obj.Level);
+        shopItem.LevelupTypeId = LevelUpTableAccessor.createKey(shopItem.LevelupTypeId, shopItem.Grade, shopItem.Level);
 
-        return obj;
+        return shopItem;
     }
     
     protected override int setPrice(string shopItemId) {
@@ -346,10 +346,10 @@ public class ShopUpdateNationalPower : ShopUpdate {
 
         //        ハッシュのキー（アイテムキー）が文字列
         foreach (string key in hash.Keys) {
-            Hashtable ht = (Hashtable)hash[key];
+            Hashtable item = (Hashtable)hash[key];
             
-            ShopItemObject obj = createItemObject(key, ht);
-            list.Add(obj);
+            ShopItemObject shopItem = createItemObject(key, item);
+            list.Add(shopItem);
         }
         
         list.Sort(delegate(ShopItemObject l, ShopItemObject r) {
@@ -390,15 +390,15 @@ public class ShopUpdateNationalPower : ShopUpdate {
         }
     }
     
-    private ShopItemObject setDraftInfo(ShopItemObject obj) {
+    private ShopItemObject setDraftInfo(ShopItemObject shopItem) {
         
         // Every entry's draft is looked up again, so amounts reflect the current drafts rather
         // than the server data.
-        BuildingDrafts.BuildingDraft draft = ServiceLocator<BuildingDrafts>.Instance.getDraft(convItemIdToParameterId(obj.ItemId));
-        obj.DraftId = draft.id;
-        obj.Amount = draft.amount;
+        BuildingDrafts.BuildingDraft draft = ServiceLocator<BuildingDrafts>.Instance.getDraft(convItemIdToParameterId(shopItem.ItemId));
+        shopItem.DraftId = draft.id;
+        shopItem.Amount = draft.amount;
         
-        return obj;
+        return shopItem;
     }
     
     /// <summary>
@@ -410,11 +410,11 @@ public class ShopUpdateNationalPower : ShopUpdate {
         
         bool ret = true;
         
-        UserStatus us = UserStatus.Instance;
-        BuildingsTableAccessor bta = Singleton<BuildingsTableAccessor>.Instance;
+        UserStatus userStatus = UserStatus.Instance;
+        BuildingsTableAccessor buildingsTable = Singleton<BuildingsTableAccessor>.Instance;
         
         // No cost entry means nothing is required, and the check passes.
-        BuildingsTableAccessor.ProduceCost? cost = bta.getProduceCost(buildingTypeId);
+        BuildingsTableAccessor.ProduceCost? cost = buildingsTable.getProduceCost(buildingTypeId);
         if (cost != null) {
             for (int i = 0; i < cost.Value.num; ++i) {
                 // Each cost amount is stored as a double and truncated to int before comparing.
@@ -422,7 +422,7 @@ public class ShopUpdateNationalPower : ShopUpdate {
                 string type = (string)cost.Value.costType[i];
                 // Fails on the first resource that is below its requirement; the remaining ones
                 // are not checked.
-                if (us.getResourceValue(type) < amount) {
+                if (userStatus.getResourceValue(type) < amount) {
                     ret = false;
                     break;
                 }
@@ -445,12 +445,12 @@ public class ShopUpdateNationalPower : ShopUpdate {
         drafts.updateAmount(itemObj.DraftId, itemObj.Amount);
 
         if (isBuild) {
-            MessageTableAccessor mta = Singleton<MessageTableAccessor>.Instance;
-            UserStatus us = UserStatus.Instance;
+            MessageTableAccessor messageTable = Singleton<MessageTableAccessor>.Instance;
+            UserStatus userStatus = UserStatus.Instance;
             
             // Zero political action points stops the build before resources are checked; the
             // dialog callback does nothing.
-            if (us.getActionPointValue(UserStatus.politicActionPointkeyName_g) == 0) {
+            if (userStatus.getActionPointValue(UserStatus.politicActionPointkeyName_g) == 0) {
                 PoliticCostEmptyMsg.costEmptyWindowFromResourceName(
                     "pp", 
                     PoliticCostEmptyMsg.ErrorType.Building,
@@ -459,9 +459,9 @@ public class ShopUpdateNationalPower : ShopUpdate {
                     });
                 
             } else if (!checkBuildingResource(itemObj.BuildingTypeId)) {
-                string message = mta.getMessage("POLITIC_MSG_ERROR_LACK_OF_BUILDING_RESOURCE") +
-                    mta.getMessage("SYSTEM_MSG_CRLF") +
-                    mta.getMessage("POLITIC_MSG_CANT_BUILDING");
+                string message = messageTable.getMessage("POLITIC_MSG_ERROR_LACK_OF_BUILDING_RESOURCE") +
+                    messageTable.getMessage("SYSTEM_MSG_CRLF") +
+                    messageTable.getMessage("POLITIC_MSG_CANT_BUILDING");
                 ServiceLocator<WindowController>.Instance.createInstantWindowDirect(message, null);
             } else {
                 // Building happens only when action points are above zero and every required
@@ -498,25 +498,25 @@ public class ShopUpdateNationalPower : ShopUpdate {
     /// 商品のフィルター処理
     /// </summary>
     public override void filterItems() {
-        UserStatus us = UserStatus.Instance;
+        UserStatus userStatus = UserStatus.Instance;
 
         filter_.Clear();
         // 商品読み込み
         for (int no = 0; no < list_.Count; no++) {
-            ShopItemObject obj = list_[no];
+            ShopItemObject shopItem = list_[no];
             // Buildings that cannot be built on the current map are hidden, so mapId_ must be set
             // in init before filtering.
-            if (!buildingTable_.CanBuild(obj.BuildingTypeId, mapId_)) {
+            if (!buildingTable_.CanBuild(shopItem.BuildingTypeId, mapId_)) {
                 continue;
             }
             
             // Remainが0より大きいものだけ表示する
-            if (obj.Remain > 0) {
-                BuildingFilter type = us.getFilter(shopTableAccessor_.getClassBuildingType(obj.ShopItemId));
+            if (shopItem.Remain > 0) {
+                BuildingFilter type = userStatus.getFilter(shopTableAccessor_.getClassBuildingType(shopItem.ShopItemId));
                 // An item is shown only when its class matches the current filter, so the none
                 // entries in the table match only items whose class maps to none.
                 if (filterType_ == type) {
-                    filter_.Add(obj);
+                    filter_.Add(shopItem);
                 }
             }
         }

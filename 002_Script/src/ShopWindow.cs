@@ -181,9 +181,9 @@ public class ShopWindow : WindowBase
 	{
 		_updatePage(now, max);
 		itemCnt_ = shopUpdate_.update(pageObj_, offset_, recommendedUpdate);
-		UserStatus us = Singleton<UserStatus>.Instance;
-		int count = us.TotalBuildingCount;
-		int maxBuildingCount = us.MaxBuildingCount;
+		UserStatus userStatus = Singleton<UserStatus>.Instance;
+		int count = userStatus.TotalBuildingCount;
+		int maxBuildingCount = userStatus.MaxBuildingCount;
 		updateBuildCount( count, maxBuildingCount);
 
 		//支援施設のアイテム取得
@@ -471,9 +471,9 @@ public class ShopWindow : WindowBase
 		
 		// Resource gain effects left on screen are destroyed before the scene change.
 		PoliticGainResourceObject[] gainResource = FindObjectsOfType(typeof(PoliticGainResourceObject)) as PoliticGainResourceObject[];
-		foreach(PoliticGainResourceObject obj in gainResource)
+		foreach(PoliticGainResourceObject gainEffect in gainResource)
 		{
-			Destroy(obj.gameObject); //リソース取得演出非表示
+			Destroy(gainEffect.gameObject); //リソース取得演出非表示
 		}
 		
 		if(stopBGM)

@@ -345,11 +345,11 @@ public class StrategyBuildingIcon : UnityEngine.MonoBehaviour
 			return;
 		}
 
-		UnityEngine.GameObject inst = UnityEngine.Object.Instantiate(SceneResources.load<UnityEngine.GameObject>(strategyCellComplexionIconPrefabName_g)) as UnityEngine.GameObject;
-		StrategyCellComplexionIcon cellComplexionIcon = inst.GetComponent<StrategyCellComplexionIcon>();
+		UnityEngine.GameObject complexionIconObject = UnityEngine.Object.Instantiate(SceneResources.load<UnityEngine.GameObject>(strategyCellComplexionIconPrefabName_g)) as UnityEngine.GameObject;
+		StrategyCellComplexionIcon cellComplexionIcon = complexionIconObject.GetComponent<StrategyCellComplexionIcon>();
 		cellComplexionIcon.setup(parameter_, strategy_);
-		inst.transform.parent = base.transform;
-		inst.transform.localPosition = new UnityEngine.Vector3(0, 0, ComplexIconZOffset_);
+		complexionIconObject.transform.parent = base.transform;
+		complexionIconObject.transform.localPosition = new UnityEngine.Vector3(0, 0, ComplexIconZOffset_);
 
 		this.complexionIcon_ = cellComplexionIcon;
 	}
@@ -371,10 +371,10 @@ public class StrategyBuildingIcon : UnityEngine.MonoBehaviour
 			return;
 		}
 
-		UnityEngine.GameObject inst = UnityEngine.Object.Instantiate(SceneResources.load<UnityEngine.GameObject>(castleBuildingIconPrefabName_g)) as UnityEngine.GameObject;
-		StrategyCastleBuildingIcon castleBuildingIcon = inst.GetComponent<StrategyCastleBuildingIcon>();
-		inst.transform.parent = base.transform;
-		inst.transform.localPosition = CastleBuildingIconOffset_;
+		UnityEngine.GameObject castleIconObject = UnityEngine.Object.Instantiate(SceneResources.load<UnityEngine.GameObject>(castleBuildingIconPrefabName_g)) as UnityEngine.GameObject;
+		StrategyCastleBuildingIcon castleBuildingIcon = castleIconObject.GetComponent<StrategyCastleBuildingIcon>();
+		castleIconObject.transform.parent = base.transform;
+		castleIconObject.transform.localPosition = CastleBuildingIconOffset_;
 
 		this.castleBuildingIcon_ = castleBuildingIcon;
 		this.castleBuildingIcon_.refreshIconData(targetLevel, targetCompletion);
@@ -431,10 +431,10 @@ public class StrategyBuildingIcon : UnityEngine.MonoBehaviour
 		float delay = UnityEngine.Random.Range(0f, battleEffectDelay_g) * 0.01f;
 		yield return new UnityEngine.WaitForSeconds(delay);
 
-		UnityEngine.GameObject inst = UnityEngine.Object.Instantiate(SceneResources.load<UnityEngine.GameObject>(battleEffectPrefabName_g)) as UnityEngine.GameObject;
-		inst.transform.parent = base.transform;
-		inst.transform.localPosition = new UnityEngine.Vector3(0, 0, -2);
-		battleEffect_ = inst;
+		UnityEngine.GameObject battleEffectObject = UnityEngine.Object.Instantiate(SceneResources.load<UnityEngine.GameObject>(battleEffectPrefabName_g)) as UnityEngine.GameObject;
+		battleEffectObject.transform.parent = base.transform;
+		battleEffectObject.transform.localPosition = new UnityEngine.Vector3(0, 0, -2);
+		battleEffect_ = battleEffectObject;
 	}
 
 	const float battleEffectDelay_g = 500f;
@@ -639,11 +639,11 @@ public class StrategyBuildingIcon : UnityEngine.MonoBehaviour
 			return;
 		}
 
-		// Progress runs from 1 down to 0, so it is inverted. With 4 nodes and 60% elapsed, f is
+		// Progress runs from 1 down to 0, so it is inverted. With 4 nodes and 60% elapsed, routeProgress is
 		// 2.4, the troop goes from node "1" to node "2", and it is 0.4 of the way there.
 		var marchTimeProgress = 1 - strategy_.hudController_.coolTimeDialogUpdater_.progress_;
-		var f = marchTimeProgress * (float)nodesInRoute_;
-		var routeIndex = UnityEngine.Mathf.FloorToInt(f);
+		var routeProgress = marchTimeProgress * (float)nodesInRoute_;
+		var routeIndex = UnityEngine.Mathf.FloorToInt(routeProgress);
 
 		string from = null;
 
@@ -667,7 +667,7 @@ public class StrategyBuildingIcon : UnityEngine.MonoBehaviour
 
 			if (fromIcon != null && toIcon != null)
 			{
-				float lerp = f - routeIndex;
+				float lerp = routeProgress - routeIndex;
 
 				ProgressAlongNodes(fromIcon, toIcon, lerp);
 			}

@@ -55,18 +55,18 @@ public class StrategyBuildingIconPicker {
 		});
 
 		foreach (RaycastHit hit in hits) {
-			StrategyBuildingIcon tt = findStrategyBuilding(hit);
-			if (null == tt) {
+			StrategyBuildingIcon building = findStrategyBuilding(hit);
+			if (null == building) {
 				continue;
 			}
 			// A hit on the pick box alone is not enough; the icon checks the texture coordinate as
 			// well.
-			if (tt.isHit(hit.textureCoord)) {
-				targetCache_.Target = tt;
+			if (building.isHit(hit.textureCoord)) {
+				targetCache_.Target = building;
 				// The frame is stored only on a hit, so a miss is computed again on the next call
 				// in the same frame.
 				lastFrameCount_ = Time.frameCount;
-				return tt;
+				return building;
 			}
 		}
 		return null;
@@ -76,8 +76,8 @@ public class StrategyBuildingIconPicker {
 	public StrategyBuildingIcon pickFar(Vector2 cursorPos) {
 		// Separate cache from pickNear, so a move and a down in the same frame do not share a
 		// result.
-		if (lastFrameCount2_ == Time.frameCount) {
-			return (StrategyBuildingIcon)targetCache2_.Target;
+		if (farLastFrameCount_ == Time.frameCount) {
+			return (StrategyBuildingIcon)farTargetCache_.Target;
 		}
 		// 何かにあたっていたらUI領域
 		farHitUILastPoll = uiManager_.DidAnyPointerHitUI();
@@ -104,14 +104,14 @@ public class StrategyBuildingIconPicker {
 		});
 
 		foreach (RaycastHit hit in hits) {
-			StrategyBuildingIcon tt = findStrategyBuilding(hit);
-			if (null == tt) {
+			StrategyBuildingIcon building = findStrategyBuilding(hit);
+			if (null == building) {
 				continue;
 			}
-			if (tt.isHit(hit.textureCoord)) {
-				targetCache2_.Target = tt;
-				lastFrameCount2_ = Time.frameCount;
-				return tt;
+			if (building.isHit(hit.textureCoord)) {
+				farTargetCache_.Target = building;
+				farLastFrameCount_ = Time.frameCount;
+				return building;
 			}
 		}
 		return null;
@@ -161,15 +161,15 @@ public class StrategyBuildingIconPicker {
 		int length = hits.Length;
 		for (int i = 0; i < length; i++) {
 			RaycastHit hit = hits[i];
-			StrategyBuildingIcon tt = findStrategyBuilding(hit);
-			if (null == tt) {
+			StrategyBuildingIcon building = findStrategyBuilding(hit);
+			if (null == building) {
 				continue;
 			}
 
-			if (tt.isHit(hit.textureCoord)) {
-				targetCache_.Target = tt;
+			if (building.isHit(hit.textureCoord)) {
+				targetCache_.Target = building;
 				lastFrameCount_ = Time.frameCount;
-				return tt;
+				return building;
 			}
 		}
 		return null;
@@ -179,8 +179,8 @@ public class StrategyBuildingIconPicker {
 	/// フィールド上にあるStrategyBuildingIconを返す
 	/// </summary>
 	public StrategyBuildingIcon pickFar(Vector2 cursorPos, RaycastHit[] hits) {
-		if (lastFrameCount2_ == Time.frameCount) {
-			return (StrategyBuildingIcon)targetCache2_.Target;
+		if (farLastFrameCount_ == Time.frameCount) {
+			return (StrategyBuildingIcon)farTargetCache_.Target;
 		}
 
 		// 何かにあたっていたらUI領域
@@ -198,14 +198,14 @@ public class StrategyBuildingIconPicker {
 		// Walks the nearest-first array backwards so the farthest icon is tried first.
 		for (int i = hits.Length - 1; 0 <= i; i--) {
 			RaycastHit hit = hits[i];
-			StrategyBuildingIcon tt = findStrategyBuilding(hit);
-			if (null == tt) {
+			StrategyBuildingIcon building = findStrategyBuilding(hit);
+			if (null == building) {
 				continue;
 			}
-			if (tt.isHit(hit.textureCoord)) {
-				targetCache2_.Target = tt;
-				lastFrameCount2_ = Time.frameCount;
-				return tt;
+			if (building.isHit(hit.textureCoord)) {
+				farTargetCache_.Target = building;
+				farLastFrameCount_ = Time.frameCount;
+				return building;
 			}
 		}
 		
@@ -213,7 +213,7 @@ public class StrategyBuildingIconPicker {
 	}
 
 	private StrategyBuildingIcon findStrategyBuilding(RaycastHit hit) {
-		StrategyBuildingIcon tt = null;
+		StrategyBuildingIcon building = null;
 		// A collider with no parent cannot sit under an icon.
 		if (null == hit.transform.parent) { return null; }
 		
@@ -226,19 +226,19 @@ public class StrategyBuildingIconPicker {
 		}
 		GameObject go = hit.transform.gameObject;
 		for( Transform trans = go.transform.parent; null != trans; trans = trans.parent ) {
-			tt = trans.gameObject.GetComponent<StrategyBuildingIcon>();
-			if( null != tt ) {
+			building = trans.gameObject.GetComponent<StrategyBuildingIcon>();
+			if( null != building ) {
 				break;
 			}
 		}
-		return tt;
+		return building;
 	}
 
 	// 前に発火したやつがほしいので
 	private int lastFrameCount_ = -1;
-	private int lastFrameCount2_ = -1;
+	private int farLastFrameCount_ = -1;
 	private WeakReference targetCache_ = new WeakReference (null);
-	private WeakReference targetCache2_ = new WeakReference (null);
+	private WeakReference farTargetCache_ = new WeakReference (null);
 
 	//前回呼び出し時にUIにあたっていたか
 	private bool nearHitUILastPoll = false;

@@ -318,12 +318,12 @@ public class StrategyCommandButtonReceiver
 		}
 	}
 
-	private void MoveObject(GameObject gameObject, string axis, float basePos, float delta, float sec)
+	private void MoveObject(GameObject movedObject, string axis, float basePos, float delta, float sec)
 	{
 		// Stopping any running MoveTo first keeps a quick open, close, open sequence from stacking
 		// tweens on the same object.
-		iTween.Stop(gameObject, "MoveTo");
-		iTween.MoveTo(gameObject, iTween.Hash(axis, basePos + delta,
+		iTween.Stop(movedObject, "MoveTo");
+		iTween.MoveTo(movedObject, iTween.Hash(axis, basePos + delta,
 			                                            "time", sec,
 		                                            "oncomplete", "CompleteHandler",
 		                                            "oncompletetarget", this.gameObject));
@@ -398,16 +398,16 @@ public class StrategyCommandButtonReceiver
 
 		foreach (DictionaryEntry entry in exeCmd)
 		{
-			string value = (string)entry.Value;
-			int idx = cmdNameAry_g.IndexOf(value);
+			string commandName = (string)entry.Value;
+			int idx = cmdNameAry_g.IndexOf(commandName);
 			if ( (0 <= idx) && (buttons_[idx] != null) )
 			{
 				buttons_[idx].controlIsEnabled = true;
-				if ("strategize" == value)
+				if ("strategize" == commandName)
 				{
 					displayStrategizeTrue = true;
 				}
-				else if ("revenge" == value)
+				else if ("revenge" == commandName)
 				{
 					displayStrategizeFalse = true;
 				}

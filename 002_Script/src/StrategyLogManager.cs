@@ -885,10 +885,10 @@ public class StrategyLogManager : MonoBehaviour
         if(logWindow == null)
         {
             GameObject prefab = SceneResources.load<GameObject>("TextLogWindow");
-            GameObject instance = (GameObject)GameObject.Instantiate(prefab);
-            instance.transform.parent = logWindowBG.transform;
-            instance.transform.localPosition = new Vector3(10f, -10f, -20f);
-            logWindow = instance.GetComponent<TextLogWindow>();
+            GameObject logWindowObject = (GameObject)GameObject.Instantiate(prefab);
+            logWindowObject.transform.parent = logWindowBG.transform;
+            logWindowObject.transform.localPosition = new Vector3(10f, -10f, -20f);
+            logWindow = logWindowObject.GetComponent<TextLogWindow>();
             logWindow.visibleHeight = 236;
             logWindow.setSliderPos(new Vector3(1100f, 11f, 0f));
         }
@@ -986,13 +986,13 @@ public class StrategyLogManager : MonoBehaviour
         StringReader sReader = new StringReader(xmlPath);
         XmlTextReader xReader = new XmlTextReader(sReader);
 
-        string str = string.Empty;
+        string pendingText = string.Empty;
         while(xReader.Read())
         {
             switch(xReader.NodeType)
             {
                 case XmlNodeType.Text:
-                    str += xReader.Value;//テキストを読込む
+                    pendingText += xReader.Value;//テキストを読込む
                     break;
 
                 case XmlNodeType.Element:
@@ -1003,12 +1003,12 @@ public class StrategyLogManager : MonoBehaviour
                     else
                     {
                         //エレメントなら文章をパネルにセットして初期化
-                        if(str.Length != 0)
+                        if(pendingText.Length != 0)
                         {
                             TextInfo info = new TextInfo();
-                            info.text = str;
+                            info.text = pendingText;
                             infos.Add(info);
-                            str = string.Empty;
+                            pendingText = string.Empty;
                         }
 
                         // An unknown tag still adds an entry with default style and empty text, so
@@ -1038,10 +1038,10 @@ public class StrategyLogManager : MonoBehaviour
             }
         }
         // Text after the last tag is flushed here, since no later element would trigger the flush.
-        if(str.Length != 0)
+        if(pendingText.Length != 0)
         {
             TextInfo info = new TextInfo();
-            info.text = str;
+            info.text = pendingText;
             infos.Add(info);
         }
 
@@ -1460,16 +1460,16 @@ public class StrategyLogManager : MonoBehaviour
         float aniInterval = 0.08f;
         for(int j=0; j<rowNum; j++)
         {
-            GameObject instance = (GameObject)GameObject.Instantiate(attackOrderPrefab);
-            instance.transform.parent = attackOrderRoot.transform;
+            GameObject attackOrderObject = (GameObject)GameObject.Instantiate(attackOrderPrefab);
+            attackOrderObject.transform.parent = attackOrderRoot.transform;
             // Since j < rowNum always holds, j/rowNum is 0 and all ten slots sit on one row, each
             // 110 units apart; for example j=3 gives x=330.
-            instance.transform.localPosition = new Vector3(j%rowNum*width, -1f*(j/rowNum)*height, 0);
-            StrategyResultAttackOrder info = instance.GetComponent<StrategyResultAttackOrder>();
+            attackOrderObject.transform.localPosition = new Vector3(j%rowNum*width, -1f*(j/rowNum)*height, 0);
+            StrategyResultAttackOrder info = attackOrderObject.GetComponent<StrategyResultAttackOrder>();
             float aniOfsTime = j*aniInterval;
 
             // ログがない
-            if( (int)log.flags.teamCount < 2 )
+            if( log.flags.teamCount < 2 )
             {
                 info.setupNull(0f, false);
             }
@@ -1533,12 +1533,12 @@ public class StrategyLogManager : MonoBehaviour
     {
         for(int i=0; i<maxLogNum_g; i++)
         {
-            Hashtable hashTmp = HashAccessFuncs.getHash(hash, i.ToString());
-            if(hashTmp != null && hashTmp.Count > 0)
+            Hashtable logHash = HashAccessFuncs.getHash(hash, i.ToString());
+            if(logHash != null && logHash.Count > 0)
             {
-                Log logTmp = new Log();
-                logTmp.setup(hashTmp, positionStr);
-                logList.Add(logTmp);
+                Log parsedLog = new Log();
+                parsedLog.setup(logHash, positionStr);
+                logList.Add(parsedLog);
             }
         }
 

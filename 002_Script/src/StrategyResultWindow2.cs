@@ -132,11 +132,11 @@ public class StrategyResultWindow2 : WindowBase
 	// 1フレーム直後に起動
 	void Start()
 	{
-		Camera camera = ServiceLocator<GloabalObjectRead>.Instance.WinCameraObject.camera;
+		Camera winCamera = ServiceLocator<GloabalObjectRead>.Instance.WinCameraObject.camera;
 		EZScreenPlacement matchingListPlacement = transform.FindChild("matchingListBtnLayout").GetComponent<EZScreenPlacement> ();
-		matchingListPlacement.SetCamera(camera);
+		matchingListPlacement.SetCamera(winCamera);
 		EZScreenPlacement battleRankPlacement = transform.FindChild("battleRankLayout").GetComponent<EZScreenPlacement> ();
-		battleRankPlacement.SetCamera(camera);
+		battleRankPlacement.SetCamera(winCamera);
 
 		// コンソールのセットアップ
 		{
@@ -357,8 +357,8 @@ public class StrategyResultWindow2 : WindowBase
 		ServiceLocator<RpcQueue>.Instance.reliable( (object sender) => {
 			WebApiClient webApiClient = (WebApiClient)sender;
 			webApiClient.getStrategyPromptReport( HashAccessFuncs.getStr (hash, "position"), (object result) => {
-				Hashtable retval = result as Hashtable;
-				setupParams( hash, retval );
+				Hashtable reportHash = result as Hashtable;
+				setupParams( hash, reportHash );
 				isSetup_ = true;
 			});
 		});

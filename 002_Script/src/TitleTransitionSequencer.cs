@@ -17,13 +17,13 @@ public class TitleTransitionSequencer : MonoBehaviour
 	{
 		ServiceLocator<Fader>.Instance.play( 1.0f, 0.0f );
 		{
-			GameObject obj = new GameObject( "BackgroundLoad" );
-			backgroundLoad_ = obj.AddComponent<BackGroundTableLoad>();
+			GameObject loaderObject = new GameObject( "BackgroundLoad" );
+			backgroundLoad_ = loaderObject.AddComponent<BackGroundTableLoad>();
 		}
 		
-		foreach( TitleTransition value in sequence_ ) {
+		foreach( TitleTransition step in sequence_ ) {
 			// All steps start inactive; a step runs only when play is called on it.
-			value.gameObject.SetActiveRecursively( false );
+			step.gameObject.SetActiveRecursively( false );
 		}
 	}
 	

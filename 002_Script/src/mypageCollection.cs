@@ -221,9 +221,9 @@ public class mypageCollection : mypageTask {
 			isSelected_ = false;
 			m = param[ i ];
 				// オブジェクト生成
-				GameObject obj = (GameObject)Instantiate( prefabObj_ );
-				obj.transform.parent = parentItem_g;
-				mypageCollectionItem item = obj.GetComponent<mypageCollectionItem>();
+				GameObject itemObj = (GameObject)Instantiate( prefabObj_ );
+				itemObj.transform.parent = parentItem_g;
+				mypageCollectionItem item = itemObj.GetComponent<mypageCollectionItem>();
 				item.setup( i, m, itemType_, isSelected_ );
 				// Lays items out in rows of widthNum_g: the fourth item (x=0, y=1) on the Low
 				// layout sits at (-235, 76 - 112) = (-235, -36).
@@ -318,8 +318,8 @@ public class mypageCollection : mypageTask {
 		clearButtonList();
 		// アイテムの開放
 		for( int i = 0; i < list_.Count; i++ ) {
-			mypageCollectionItem obj = list_[ i ];
-			Destroy( obj.gameObject );
+			mypageCollectionItem collectionItem = list_[ i ];
+			Destroy( collectionItem.gameObject );
 		}
 		list_.Clear();
 	}
@@ -399,10 +399,9 @@ public class mypageCollection : mypageTask {
 
 		// 地域情報の取得
 		string regionId = csa.getRegionId( countryId_ );
-		string str = regionId.ToString();
 		// Expects an id like "region03": the text after "region" is parsed as the region number
 		// (3). An id without that prefix makes regionParts[1] throw.
-		string[] regionParts = str.Split( new string[] {  "region" }, StringSplitOptions.None );//region部分を削除して余りの数だけを返す。
+		string[] regionParts = regionId.ToString().Split( new string[] {  "region" }, StringSplitOptions.None );//region部分を削除して余りの数だけを返す。
 		int regionNo = int.Parse( regionParts[1], NumberStyles.AllowThousands ); // countryNoに数字以外が混じると...
 
 		// ソートキーの地域名と地域IDを更新
@@ -465,8 +464,8 @@ public class mypageCollection : mypageTask {
 	// すべてのアイテムを削除
 	private void deleteItemAll() {
 		for( int i = 0; i < list_.Count; i++ ) {
-			mypageCollectionItem obj = list_[ i ];
-			Destroy( obj.gameObject );
+			mypageCollectionItem collectionItem = list_[ i ];
+			Destroy( collectionItem.gameObject );
 		}
         list_.Clear();
 	}
@@ -524,9 +523,9 @@ public class mypageCollection : mypageTask {
 	/// <param name="parent">Parent.</param>
 	/// <param name="no">No.</param>
 	/// <param name="max">Max count.</param>
-	/// <param name="flg">If set to <c>true</c> flg.</param>
+	/// <param name="isRegion">If set to <c>true</c> isRegion.</param>
 	/// <param name="callback">Callback.</param>
-	private void createButtonList( int activeId, Transform parent, int no, int max, bool flg, Action<int> callback ) {
+	private void createButtonList( int activeId, Transform parent, int no, int max, bool isRegion, Action<int> callback ) {
 		Debug.Log( "@@ ID: " + activeId.ToString() + "MAX: " + max.ToString() );
 		clearButtonList();
 		// The active region is skipped, so max-1 buttons are drawn; cn is that count.
@@ -561,7 +560,7 @@ public class mypageCollection : mypageTask {
 		// actually made, so there is no gap where the active region was.
 		for( int i = 1; i <= max; ++i ) {
 			if( activeId != i ) {
-				createButtonListItem( listNo, no, parent, flg, callback );
+				createButtonListItem( listNo, no, parent, isRegion, callback );
 				listNo++;
 			}
 			no++;
@@ -573,26 +572,26 @@ public class mypageCollection : mypageTask {
 	/// <param name="listno">Listno.</param>
 	/// <param name="parent">Parent.</param>
 	/// <param name="no">No.</param>
-	/// <param name="flg">If set to <c>true</c> flg.</param>
+	/// <param name="isRegion">If set to <c>true</c> isRegion.</param>
 	/// <param name="callback">Callback.</param>
-	private void createButtonListItem( int listno, int no, Transform parent, bool flg, Action<int> callback ) {
-		GameObject obj = (GameObject)Instantiate( imageButton_ );
-		mypageItemButton item = obj.GetComponent<mypageItemButton>();
+	private void createButtonListItem( int listno, int no, Transform parent, bool isRegion, Action<int> callback ) {
+		GameObject buttonObj = (GameObject)Instantiate( imageButton_ );
+		mypageItemButton item = buttonObj.GetComponent<mypageItemButton>();
 		item.transform.parent = parent;
 		// Fills left to right, then wraps to a new row every SortButtonColumn_g buttons.
 		int x = listno % SortButtonColumn_g;
 		int y = listno / SortButtonColumn_g;
 		Vector3 pos = new Vector3( sortButtonBaseX_ + ( ( SortButtonW_g + sortButtonOffsetW_ ) * x ), sortButtonBaseY_ - ( ( SortButtonH_g + sortButtonOffsetH_ ) * y ), -0.25f );
 		item.transform.localPosition = pos;
-		string message = createName( no, flg );
+		string message = createName( no, isRegion );
 		item.init( no, message, callback );
 		sortlist_.Add( item );
 	}
-	private string createName( int no, bool flg ) {
+	private string createName( int no, bool isRegion ) {
 		MessageTableAccessor mta = Singleton<MessageTableAccessor>.Instance;
 		string label = string.Empty;
-		if( flg ) {
-			// flg picks the region label key; otherwise the country name key, e.g. 5 gives
+		if( isRegion ) {
+			// isRegion picks the region label key; otherwise the country name key, e.g. 5 gives
 			// "NEWCOUNTRY_MSG_05_NAME".
 			label = "COUNTRY_MSG_REGION_" + string.Format( "{0,0:D2}" , no);
 		} else {
@@ -607,8 +606,8 @@ public class mypageCollection : mypageTask {
 	/// </summary>
 	private void clearButtonList() {
 		for( int i = 0; i < sortlist_.Count; i++ ) {
-			mypageItemButton obj = sortlist_[ i ];
-			Destroy( obj.gameObject );
+			mypageItemButton sortButton = sortlist_[ i ];
+			Destroy( sortButton.gameObject );
 		}
 		sortlist_.Clear();
 	}

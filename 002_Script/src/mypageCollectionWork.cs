@@ -91,12 +91,12 @@ public class mypageCollectionWork : MonoBehaviour {
 		int	ret = -1;
 
 		if( CollectionType.jewel == type ) {
-			ArrayList array = jewelAccessor_.getItems(seriesId);
-			ret = array.Count;
+			ArrayList items = jewelAccessor_.getItems(seriesId);
+			ret = items.Count;
 		}
 		else if( CollectionType.artifact == type ) {
-			ArrayList array = artifactAccessor_.getItems(seriesId);
-			ret = array.Count;
+			ArrayList items = artifactAccessor_.getItems(seriesId);
+			ret = items.Count;
 		}
 		return	ret;
 	}
@@ -226,14 +226,14 @@ public class mypageCollectionWork : MonoBehaviour {
 			}
 		}
 
-		Hashtable hash2 = new Hashtable() {
+		Hashtable rewardWindowArgs = new Hashtable() {
 			{ "ItemId", itemId},
 			{ "SereisId", seriesId},
 			{ "Payable", payable},
 			{ "Receive", receive},
 		};
 
-		ServiceLocator<WindowController>.Instance.create("mypageCollectionReward", "collectionReward", hash2, true, false, false, rewardWindowCloseCallback);
+		ServiceLocator<WindowController>.Instance.create("mypageCollectionReward", "collectionReward", rewardWindowArgs, true, false, false, rewardWindowCloseCallback);
 	}
 
 	private	void	rewardWindowCloseCallback(WindowController.WindowResult result) {

@@ -501,7 +501,7 @@ public class mypageLibrary : mypageTask
 
         countryMaxRegion = Singleton<RegionTableAccessor>.Instance.Count;
         // Region keys are "region" plus a two-digit number, so 1 becomes "region01".
-        string keycode = "region" + string.Format("{0,0:D2}", (int)(1));
+        string keycode = "region" + string.Format("{0,0:D2}", 1);
         countryStartNo = 1;
         countryMaxCount = Singleton<RegionTableAccessor>.Instance.getCountryIds(keycode).Count;
 
@@ -560,14 +560,14 @@ public class mypageLibrary : mypageTask
             string id = d.Key.ToString();
             // Left-pads the key to seven digits. Longer keys are not cut, and keys of seven or
             // more digits get no padding.
-            int cen = 7 - id.Length;
-            string e = string.Empty;
-            for (int ii = 0; ii < cen; ii++)
+            int padCount = 7 - id.Length;
+            string padding = string.Empty;
+            for (int ii = 0; ii < padCount; ii++)
             {
-                e += "0";
+                padding += "0";
             }
 
-            id = e + id;
+            id = padding + id;
 
             // For example, key "12301" becomes "0012301" and then "chara1_00123_01". Insert(5)
             // throws if the padded id has fewer than five characters, which cannot happen after
@@ -1171,7 +1171,7 @@ public class mypageLibrary : mypageTask
 
             // One-based position of the country inside its region. For example, start 5 and
             // country 7 give 3.
-            ValueIndex = (int)(countryNo_ - countryStartNo + 1);
+            ValueIndex = countryNo_ - countryStartNo + 1;
 
             on_ = false;
         }
@@ -1225,8 +1225,8 @@ public class mypageLibrary : mypageTask
         List<int> numlist = new List<int>();
         foreach (string item in list)
         {
-            int num = int.Parse(item.Substring(7));
-            numlist.Add(num);
+            int itemNumber = int.Parse(item.Substring(7));
+            numlist.Add(itemNumber);
         }
         numlist.Sort();
         for (int i = 0; i < numlist.Count; ++i )
@@ -1472,7 +1472,7 @@ public class mypageLibrary : mypageTask
             //ソート並び順.
             //---------------------------
             Dictionary<string, int> dic = new Dictionary<string, int>();
-            Dictionary<string, int[]> dicfloat = new Dictionary<string, int[]>();
+            Dictionary<string, int[]> statAndKanaById = new Dictionary<string, int[]>();
             switch ((sortType)order)
             {
                 case sortType.nameacc:
@@ -1503,9 +1503,9 @@ public class mypageLibrary : mypageTask
                             //--------------------
                             int charAttack = int.Parse( charaTable.getAttack( parameterId ) );
                             int charKana = charaTable.getKanaSortId( parameterId );
-                            int[] array = new int[2] { charAttack, charKana};
+                            int[] statAndKana = new int[2] { charAttack, charKana};
 
-                            dicfloat.Add(list[i], array);//最大攻撃＋かな順
+                            statAndKanaById.Add(list[i], statAndKana);//最大攻撃＋かな順
                         }
                         break;
 
@@ -1521,9 +1521,9 @@ public class mypageLibrary : mypageTask
                             //--------------------
                             int charDefence = int.Parse( charaTable.getDefence( parameterId ) );
                             int charKana = charaTable.getKanaSortId( parameterId );
-                            int[] array = new int[2] { charDefence, charKana};
+                            int[] statAndKana = new int[2] { charDefence, charKana};
 
-                            dicfloat.Add(list[i], array);//最大防御＋かな順
+                            statAndKanaById.Add(list[i], statAndKana);//最大防御＋かな順
                         }
                         break;
                 case sortType.intacc:
@@ -1539,9 +1539,9 @@ public class mypageLibrary : mypageTask
                             //--------------------
                             int charIntel = int.Parse( charaTable.getIntel( parameterId ) );
                             int charKana = charaTable.getKanaSortId( parameterId );
-                            int[] array = new int[2] { charIntel, charKana};
+                            int[] statAndKana = new int[2] { charIntel, charKana};
 
-                            dicfloat.Add(list[i], array);//最大知略＋かな順
+                            statAndKanaById.Add(list[i], statAndKana);//最大知略＋かな順
                         }
                         break;
 
@@ -1562,9 +1562,9 @@ public class mypageLibrary : mypageTask
                             // example, 80 + 70 + 60 gives 210.
                             int around = charAttack + charDefence + charIntel;
                             int charKana = charaTable.getKanaSortId(parameterId);
-                            int[] array = new int[2] { around, charKana };
+                            int[] statAndKana = new int[2] { around, charKana };
 
-                            dicfloat.Add(list[i], array);//総合値＋かな順
+                            statAndKanaById.Add(list[i], statAndKana);//総合値＋かな順
                         }
                         break;
 
@@ -1589,7 +1589,7 @@ public class mypageLibrary : mypageTask
             // Only one of the two lists is filled for a given order; the other stays empty. An
             // order outside sortType leaves filter_ empty.
             List<KeyValuePair<string, int>> kvpList = new List<KeyValuePair<string, int>>(dic);
-            List<KeyValuePair<string, int[]>> kvpList2 = new List<KeyValuePair<string, int[]>>(dicfloat);
+            List<KeyValuePair<string, int[]>> statAndKanaList = new List<KeyValuePair<string, int[]>>(statAndKanaById);
 
             switch ((sortType)order)
             {
@@ -1599,7 +1599,7 @@ public class mypageLibrary : mypageTask
                 case sortType.aroundacc:
 
                     // 昇順
-                    kvpList2.Sort(
+                    statAndKanaList.Sort(
                     delegate(KeyValuePair<string, int[]> kvp1, KeyValuePair<string, int[]> kvp2)
                     {
                         // Subtraction serves as the comparison and relies on stats that stay far
@@ -1610,9 +1610,9 @@ public class mypageLibrary : mypageTask
                     }
                     );
 
-                    for (int i = 0; i < kvpList2.Count; i++)
+                    for (int i = 0; i < statAndKanaList.Count; i++)
                     {
-                        filter_.Add(kvpList2[i].Key);
+                        filter_.Add(statAndKanaList[i].Key);
                     }
                     break;
                 case sortType.nameacc:
@@ -1633,7 +1633,7 @@ public class mypageLibrary : mypageTask
                 case sortType.defdec:
                 case sortType.intdec:
                 case sortType.arounddec:
-                    kvpList2.Sort(
+                    statAndKanaList.Sort(
                     delegate(KeyValuePair<string, int[]> kvp1, KeyValuePair<string, int[]> kvp2)
                     {
                         int res = kvp2.Value[0] - kvp1.Value[0];
@@ -1643,9 +1643,9 @@ public class mypageLibrary : mypageTask
                     }
                     );
 
-                    for (int i = 0; i < kvpList2.Count; i++)
+                    for (int i = 0; i < statAndKanaList.Count; i++)
                     {
-                        filter_.Add(kvpList2[i].Key);
+                        filter_.Add(statAndKanaList[i].Key);
                     }
                     break;
 
@@ -1712,7 +1712,7 @@ public class mypageLibrary : mypageTask
     /// current choice is not listed. For example, max 4, no 1 and activeId 2 give buttons 1, 3 and
     /// 4 in slots 0, 1 and 2.
     /// </summary>
-    private void createButtonList( int activeId,Transform parent, int no, int max,bool flg, System.Action<int> callback )
+    private void createButtonList( int activeId,Transform parent, int no, int max,bool isRegion, System.Action<int> callback )
     {
         Debug.Log("@@ ID: " + activeId.ToString() + "MAX: " + max.ToString());
 		clearButtonList();
@@ -1757,7 +1757,7 @@ public class mypageLibrary : mypageTask
 		{
             if (activeId != i)
             {
-                createButtonListItem(listno, no, parent, flg, callback);
+                createButtonListItem(listno, no, parent, isRegion, callback);
                 listno++;
             }
             // no advances even for the skipped button, so every button keeps its real number.
@@ -1765,7 +1765,7 @@ public class mypageLibrary : mypageTask
         }
 	}
 
-    private void createButtonListItem( int listno, int no, Transform parent, bool flg, System.Action<int> callback )
+    private void createButtonListItem( int listno, int no, Transform parent, bool isRegion, System.Action<int> callback )
     {
 		
 		//--------------------
@@ -1783,12 +1783,12 @@ public class mypageLibrary : mypageTask
 
         // Buttons fill left to right, four per row. For example, slot 5 goes to column 1 of row 1.
         int c =  listno % SortButtonColumn_g;
-        int r = (int)(listno / SortButtonColumn_g);// 切り捨て
+        int r = listno / SortButtonColumn_g;// 切り捨て
 
         Vector3 localPos = new Vector3( sortButtonBaseX_ + ( ( SortButtonW_g + sortButtonOffsetW_ ) * c ), sortButtonBaseY_ - ( ( SortButtonH_g + sortButtonOffsetH_ ) * r ), -0.25f );
 		list.transform.localPosition = localPos;
 
-        string buttonName = createName(no, flg);
+        string buttonName = createName(no, isRegion);
         list.init(no, buttonName, callback);
         sortlist_.Add(list);
 	}
@@ -1799,19 +1799,19 @@ public class mypageLibrary : mypageTask
      * 
      */
     //-------------------------
-    private string createName( int no, bool flg )
+    private string createName( int no, bool isRegion )
     {
         var mes = Singleton<MessageTableAccessor>.Instance;
         string buttonName = string.Empty;
-        if (flg)
+        if (isRegion)
         {
             // Region keys use two digits; for example, region 3 gives "COUNTRY_MSG_REGION_03", and
             // country 12 gives "NEWCOUNTRY_MSG_12_NAME".
-            buttonName = "COUNTRY_MSG_REGION_" + string.Format("{0,0:D2}", (int)(no));
+            buttonName = "COUNTRY_MSG_REGION_" + string.Format("{0,0:D2}", no);
         }
         else
         {
-            buttonName = "NEWCOUNTRY_MSG_" + string.Format("{0,0:D2}", (int)(no)) + "_NAME";
+            buttonName = "NEWCOUNTRY_MSG_" + string.Format("{0,0:D2}", no) + "_NAME";
         }
         Debug.Log(buttonName);
         return mes.getMessage(buttonName);
@@ -1872,7 +1872,7 @@ public class mypageLibrary : mypageTask
     /// Builds the type or sort list-box. activeId -1 lists every entry; otherwise the current entry
     /// is left out and max drops by one.
     /// </summary>
-    private void createListBox(int activeId, Transform parent, int max, bool flg, System.Action<int> callback)
+    private void createListBox(int activeId, Transform parent, int max, bool isDeckType, System.Action<int> callback)
     {
         Debug.Log("@@ ID: " + activeId.ToString() + "MAX: " + max.ToString());
         clearListBox();
@@ -1917,11 +1917,11 @@ public class mypageLibrary : mypageTask
             // Ids at or past the current one move up by one, skipping it. For example, activeId 3
             // makes slot 3 show id 4.
             if ((activeId != -1) && (idno >= activeId)) ++idno;
-            createListBoxItem(idno, i, parent, max, flg, callback);
+            createListBoxItem(idno, i, parent, max, isDeckType, callback);
         }
     }
 
-    private void createListBoxItem(int id, int no, Transform parent, int max, bool flg, System.Action<int> callback)
+    private void createListBoxItem(int id, int no, Transform parent, int max, bool isDeckType, System.Action<int> callback)
     {
 
         //--------------------
@@ -1937,12 +1937,12 @@ public class mypageLibrary : mypageTask
         list.transform.parent = parent;
 
         int c = no % SortButtonColumn_g;
-        int r = (int)(no / SortButtonColumn_g);// 切り捨て
+        int r = no / SortButtonColumn_g;// 切り捨て
 
         Vector3 localPos = new Vector3(sortButtonBaseX_ + ((SortButtonW_g + sortButtonOffsetW_) * c), sortButtonBaseY_ - ((SortButtonH_g + sortButtonOffsetH_) * r), -0.25f);
         list.transform.localPosition = localPos;
 
-        string buttonName = createListBoxItemName(id,flg);
+        string buttonName = createListBoxItemName(id,isDeckType);
         list.init(id, buttonName, callback);
         listbox_.Add(list);
     }
@@ -1953,11 +1953,11 @@ public class mypageLibrary : mypageTask
      * 
      */
     //-------------------------
-    private string createListBoxItemName(int no, bool flg)
+    private string createListBoxItemName(int no, bool isDeckType)
     {
         var mes = Singleton<MessageTableAccessor>.Instance;
         string buttonName = string.Empty;
-        if (flg)
+        if (isDeckType)
         {
             // An id larger than the list is clamped to the list count.
             if (no > decktype_.Count)
@@ -2001,7 +2001,7 @@ public class mypageLibrary : mypageTask
             //--------------------
             //  地方No.のStart, Fin. countryの番号取得
             //-------------------
-            string base4CountryId = "region" + string.Format("{0,0:D2}", (int)(no));
+            string base4CountryId = "region" + string.Format("{0,0:D2}", no);
             
             //--------------------
             //  選択用国リストの表示制限　常に初期化が優先
@@ -2019,7 +2019,7 @@ public class mypageLibrary : mypageTask
             spriteCountrySortValue_g.Text = createName(countryStartNo, false);
             on_ = false;
             KeyIndex = no;
-            ValueIndex = (int)(1);
+            ValueIndex = 1;
             countryNo_ = countryStartNo;
 
             // In the place view the list is filtered to the first country of the new region.
@@ -2041,7 +2041,7 @@ public class mypageLibrary : mypageTask
         on_ = false;
         // Stores the one-based position of the country in its region, as the next value popup
         // expects for leaving it out.
-        ValueIndex = (int)(no - countryStartNo + 1);
+        ValueIndex = no - countryStartNo + 1;
         countryNo_ = no;
 
         filterItem((int)listType.country, countryNo_);
@@ -2059,7 +2059,7 @@ public class mypageLibrary : mypageTask
         Debug.Log("onDeckTypeButtonClicked");
         spriteDeckType_g.Text = createListBoxItemName(no,true);
         on_ = false;
-        KeyIndex = (int)(no);
+        KeyIndex = no;
         filterItem(KeyIndex, ValueIndex);
         pageObj_.init(filter_.Count, dispItemOnPage_g);
         update();
@@ -2075,7 +2075,7 @@ public class mypageLibrary : mypageTask
         Debug.Log("onDeckSortButtonClicked");
         spriteDeckSort_g.Text = createListBoxItemName(no,false);
         on_ = false;
-        ValueIndex = (int)(no);
+        ValueIndex = no;
 
         filterItem(KeyIndex, ValueIndex);
         pageObj_.init(filter_.Count, dispItemOnPage_g);

@@ -154,8 +154,8 @@ public class onikuji : MonoBehaviour {
 			notesBase_.transform.localPosition = new Vector3(-164f, NotesYMid_g, -6.0f);
 		}
 
-		SpriteText text = notesBase_.transform.FindChild("notesText").GetComponent<SpriteText>();
-		text.Text = Singleton<MessageTableAccessor>.Instance.getMessage("SP_MSG_ONI_NOTES");
+		SpriteText notesText = notesBase_.transform.FindChild("notesText").GetComponent<SpriteText>();
+		notesText.Text = Singleton<MessageTableAccessor>.Instance.getMessage("SP_MSG_ONI_NOTES");
 		notesBase_.SetActiveRecursively(false);
 
 		AdjustEffCountNum(effOnikuji_Count_Num_);
@@ -177,12 +177,12 @@ public class onikuji : MonoBehaviour {
 	//
 	// 魂情報の読み込み完了
 	//
-	private void callbackLoadSoul(bool flg) {
+	private void callbackLoadSoul(bool loaded) {
 		Debug.Log("@ onikuji::callbackLoadSoul");
 		//
-		GameObject go = (GameObject)Instantiate(prefabMenu01_);
-		go.transform.parent = transform;
-		master_ = go.GetComponent<onikujiMaster>();
+		GameObject masterObject = (GameObject)Instantiate(prefabMenu01_);
+		masterObject.transform.parent = transform;
+		master_ = masterObject.GetComponent<onikujiMaster>();
 
 		master_.init(this, work);
 
@@ -229,11 +229,11 @@ public class onikuji : MonoBehaviour {
 		// menuHash_ is filled in callbackLoadSoul, so no menu can be created before the soul data
 		// has loaded; an unlisted type throws.
 		activeMenu_ = ((GameObject)Instantiate(menuHash_[type])).GetComponent<onikujiSlave>();
-		Vector3 p = activeMenu_.transform.localPosition;
+		Vector3 menuPos = activeMenu_.transform.localPosition;
 		// Shifts the new menu slightly so it is not placed exactly on top of built-in objects of
 		// the work frame.
-		p.x += 0.1f; // ワークフレームのビルドインオブジェクトとの差別化
-		activeMenu_.transform.localPosition = p;
+		menuPos.x += 0.1f; // ワークフレームのビルドインオブジェクトとの差別化
+		activeMenu_.transform.localPosition = menuPos;
 		activeMenu_.init(type, work);
 	}
 
@@ -350,12 +350,12 @@ public class onikuji : MonoBehaviour {
 		lot100Price_g.Text =string.Empty;
 		if (onikujiWork.Mode_ == onikujiWork.OnikujiMode.sel) {
 
-			MessageTableAccessor a = Singleton<MessageTableAccessor>.Instance;
+			MessageTableAccessor messageTable = Singleton<MessageTableAccessor>.Instance;
 
 			// 1連抽選
 			lot1_g.color = lot1Price_g.color = (work.isLot(onikujiWork.Type_, 1)) ? work.enableLot_g : work.disableLot_g;
 			menuLot1Button_g.controlIsEnabled        = (work.isLot(onikujiWork.Type_, 1))     ? true : false;
-			lot1_g.Text = a.getMessage("ONIKUJI_MSG_LOT_1");
+			lot1_g.Text = messageTable.getMessage("ONIKUJI_MSG_LOT_1");
 			lot1Price_g.Text = master_.getLotPriceText(1);
 
 			drawCnt_ = work.getMaxDraw(onikujiWork.Type_);
@@ -369,13 +369,13 @@ public class onikuji : MonoBehaviour {
 			menuLot5Button_g.controlIsEnabled      = (work.isLot(onikujiWork.Type_, drawCnt_))   ? true : false;
 			// The label key is built from the count, so a message "ONIKUJI_MSG_LOT_<n>" must exist
 			// for every n from 2 to 10.
-			lot5_g.Text = a.getMessage("ONIKUJI_MSG_LOT_" + drawCnt_.ToString());
+			lot5_g.Text = messageTable.getMessage("ONIKUJI_MSG_LOT_" + drawCnt_.ToString());
 			lot5Price_g.Text = master_.getLotPriceText(drawCnt_);
 
 			// The 100-draw button is only recoloured here; its enabled state is never set, so
 			// onLot100 rechecks both conditions itself.
 			lot100_g.color = lot100Price_g.color = (work.isLot(onikujiWork.Type_, lot100Count_)) && (enable100Lot_) ? work.enableLot_g : work.disableLot_g;
-			lot100_g.Text = a.getMessage("ONIKUJI_MSG_LOT_100");
+			lot100_g.Text = messageTable.getMessage("ONIKUJI_MSG_LOT_100");
 			lot100Price_g.Text = master_.getLotPriceText(lot100Count_);
 
 			// activeMenu_ must be set whenever the mode is sel; onMenuSelect creates it before
@@ -436,29 +436,29 @@ public class onikuji : MonoBehaviour {
 		backSceneButton_g.methodToInvoke = callback;
 	}
 	
-	void enableSceneButtonAll(bool flg) {
-		backSceneButton_g.gameObject.active = flg;
-		deckButton_g.gameObject.active = flg;
-		menuItemListButton_g.gameObject.active     = flg;
+	void enableSceneButtonAll(bool visible) {
+		backSceneButton_g.gameObject.active = visible;
+		deckButton_g.gameObject.active = visible;
+		menuItemListButton_g.gameObject.active     = visible;
 
-		menuLot1Button_g.gameObject.SetActiveRecursively(flg);
-		menuLot5Button_g.gameObject.SetActiveRecursively(flg);
-		menuLot100Button_g.gameObject.SetActiveRecursively(flg);
+		menuLot1Button_g.gameObject.SetActiveRecursively(visible);
+		menuLot5Button_g.gameObject.SetActiveRecursively(visible);
+		menuLot100Button_g.gameObject.SetActiveRecursively(visible);
 
 	}
 
-	public void EnableButtonAll(bool flag) {
-		on_ = !flag;
-		backSceneButton_g.controlIsEnabled      = flag;
-		deckButton_g.controlIsEnabled           = flag;
-		menuItemListButton_g.controlIsEnabled     = flag;
-		menuLot1Button_g.controlIsEnabled        = flag;
-		menuLot5Button_g.controlIsEnabled        = flag;
+	public void EnableButtonAll(bool enable) {
+		on_ = !enable;
+		backSceneButton_g.controlIsEnabled      = enable;
+		deckButton_g.controlIsEnabled           = enable;
+		menuItemListButton_g.controlIsEnabled     = enable;
+		menuLot1Button_g.controlIsEnabled        = enable;
+		menuLot5Button_g.controlIsEnabled        = enable;
 	}
 
-	void enableSceneButton(UIButton button, bool flg) {
-		button.gameObject.active = flg;
-		button.gameObject.SetActiveRecursively(flg);
+	void enableSceneButton(UIButton button, bool visible) {
+		button.gameObject.active = visible;
+		button.gameObject.SetActiveRecursively(visible);
 	}
 
 	private bool onBackButton_ = false;
@@ -478,9 +478,9 @@ public class onikuji : MonoBehaviour {
 		activeMenu_.term();
 		// Undoes the x offset the slave menu applied to the soul limit label, so it must run
 		// before the menu is cleared and only once per menu.
-		Vector3 v = master_.soul_limit_normal_g.transform.localPosition;
-		v.x -= onikujiSlave.MenuOffsetX;
-		master_.soul_limit_normal_g.transform.localPosition = v;
+		Vector3 labelPos = master_.soul_limit_normal_g.transform.localPosition;
+		labelPos.x -= onikujiSlave.MenuOffsetX;
+		master_.soul_limit_normal_g.transform.localPosition = labelPos;
 		clearActiveMenu();
 		master_.soul_limit_normal_g.gameObject.SetActiveRecursively(false);
 		master_.setMenuText(true);
@@ -842,29 +842,29 @@ public class onikuji : MonoBehaviour {
 		// GlobalCamera、WinCamera、MainCamera 以外の OrthoGraphic カメラのサイズを変更する
 		Camera[] cameras = FindObjectsOfType(typeof(Camera)) as Camera[];
 		
-		foreach(Camera camera in cameras)
+		foreach(Camera sceneCamera in cameras)
 		{
 			// Only orthographic cameras other than these three shared ones are resized.
-			if(camera.isOrthoGraphic
-				&&(camera.name != "GlobalCamera")
-				&&(camera.name != "WinCamera")
-				&&(camera.name != "MainCamera"))
+			if(sceneCamera.isOrthoGraphic
+				&&(sceneCamera.name != "GlobalCamera")
+				&&(sceneCamera.name != "WinCamera")
+				&&(sceneCamera.name != "MainCamera"))
 			{
-				camera.orthographicSize = orthoSize;
+				sceneCamera.orthographicSize = orthoSize;
 
 			}
 		}
 	}
 
 	// 抽選数表示の解像度調整
-	public static void AdjustEffCountNum(GameObject go) {
+	public static void AdjustEffCountNum(GameObject countObject) {
 		// Positive only when the screen is narrower than 16:9; e.g. 4:3 gives 1.7778 - 1.3333 =
 		// 0.4444, shifting the counter left by about 102 units. Wider screens leave it in place.
-		float deff = 1.7777778f - (float)Screen.width/(float)Screen.height;
-		if (0 < deff) {
-			Vector3 v = go.transform.localPosition;
-			v.x -= deff * 230.0f;
-			go.transform.localPosition = v;
+		float aspectGap = 1.7777778f - (float)Screen.width/(float)Screen.height;
+		if (0 < aspectGap) {
+			Vector3 pos = countObject.transform.localPosition;
+			pos.x -= aspectGap * 230.0f;
+			countObject.transform.localPosition = pos;
 		}
 	}
 

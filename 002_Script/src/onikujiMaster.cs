@@ -158,25 +158,24 @@ public class onikujiMaster : MonoBehaviour {
         onikuji_.onMenuSelect( type );
     }
     //ガチャ詳細に入ったので、一時的にテキストを非表示にする
-    public void setMenuText( bool flag ) {
+    public void setMenuText( bool visible ) {
         for( int i = 0; i < menus_.Length; ++i ) {
-            menus_[i].soulLimitText_.gameObject.SetActiveRecursively( flag );
+            menus_[i].soulLimitText_.gameObject.SetActiveRecursively( visible );
         }
-        soul_limit_message_g.gameObject.SetActiveRecursively( flag );
-        onikuji_.soulLimitMessage_.gameObject.SetActiveRecursively( flag );
+        soul_limit_message_g.gameObject.SetActiveRecursively( visible );
+        onikuji_.soulLimitMessage_.gameObject.SetActiveRecursively( visible );
         // The notes are always in the opposite state to the menu texts.
-        onikuji_.notesBase_.SetActiveRecursively( !flag );
+        onikuji_.notesBase_.SetActiveRecursively( !visible );
     }
 
     string select_ = "";
     public string getLotPriceText( int num ) {
         string message_data = "ONIKUJI_MSG_SOUL_" + select_.ToUpper();
-        string name = ( ( onikujiWork.OnikujiLot )onikujiWork.Type_ ).ToString();
+        string lotName = ( ( onikujiWork.OnikujiLot )onikujiWork.Type_ ).ToString();
         // Total cost is the per-draw cost times num, e.g. 300 per draw with num 10 gives "3000"
         // followed by the unit message.
-        int cost = Singleton<LotteryTableAccessor>.Instance.getCost( name ) * num;
-        string ret = cost.ToString() + Singleton<MessageTableAccessor>.Instance.getMessage( message_data );
-        return ret;
+        int cost = Singleton<LotteryTableAccessor>.Instance.getCost( lotName ) * num;
+        return cost.ToString() + Singleton<MessageTableAccessor>.Instance.getMessage( message_data );
     }
 
     //boosterガチャを始める

@@ -14,11 +14,11 @@ public class onikujiMenuItem : MonoBehaviour {
     private onikujiWork worker_;
 
     //初期化
-    public void init( onikujiWork.OnikujiType onikujiType, string mouseOverPrefabName, bool flg, onikujiWork worker, System.Action<onikujiWork.OnikujiType> callback ) {
+    public void init( onikujiWork.OnikujiType onikujiType, string mouseOverPrefabName, bool isOpen, onikujiWork worker, System.Action<onikujiWork.OnikujiType> callback ) {
         worker_ = worker;
         // Despite the name, true means the item is open and takes clicks; Update returns at once
         // when it is false.
-        bDisable_ = flg;
+        bDisable_ = isOpen;
         onikujiType_ = onikujiType;
 
         //コールバック登録
@@ -26,9 +26,9 @@ public class onikujiMenuItem : MonoBehaviour {
 
         //値設定
         if( this.fixedString_g != null ) {
-            int value = worker.getSoul( onikujiType_ );
-            Debug.Log( "@@@@ " + value.ToString() );
-            fixedString_g.changeStr( value.ToString() );
+            int soulCount = worker.getSoul( onikujiType_ );
+            Debug.Log( "@@@@ " + soulCount.ToString() );
+            fixedString_g.changeStr( soulCount.ToString() );
         }
     }
 
@@ -74,8 +74,8 @@ public class onikujiMenuItem : MonoBehaviour {
 
     public void update() {
         if( this.fixedString_g != null ) {
-            int value = worker_.getSoul( onikujiType_ );
-            fixedString_g.changeStr( value.ToString() );
+            int soulCount = worker_.getSoul( onikujiType_ );
+            fixedString_g.changeStr( soulCount.ToString() );
         }
     }
 }

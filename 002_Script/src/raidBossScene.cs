@@ -78,11 +78,11 @@ using System.Collections.Generic;
 		
 		ServiceLocator<Fader>.Instance.play(0.0f, 0.5f);
 		
-		GlobalCamera sceneDragObject = ServiceLocator<GloabalObjectRead>.Instance.StatusObject;
-		if(sceneDragObject != null){
-			StatusView scene =  sceneDragObject.GetComponent<StatusView>();
-			scene.enableGotoMypage(false);
-			scene.setTimerView(true);
+		GlobalCamera statusObject = ServiceLocator<GloabalObjectRead>.Instance.StatusObject;
+		if(statusObject != null){
+			StatusView statusView =  statusObject.GetComponent<StatusView>();
+			statusView.enableGotoMypage(false);
+			statusView.setTimerView(true);
 		}
 
 		createList ();
@@ -739,12 +739,12 @@ using System.Collections.Generic;
 	/// <summary>
 	/// ボタンを一括で無効にする
 	/// </summary>
-	public void EnableButtonAll(bool flag)
+	public void EnableButtonAll(bool enable)
 	{
-		on_ = !flag;
-		deckButton_.controlIsEnabled = flag;
-		kujiButton_.controlIsEnabled = flag;
-		rankButton_.controlIsEnabled = flag;
-		rewardButton_.controlIsEnabled = flag;
+		on_ = !enable;
+		deckButton_.controlIsEnabled = enable;
+		kujiButton_.controlIsEnabled = enable;
+		rankButton_.controlIsEnabled = enable;
+		rewardButton_.controlIsEnabled = enable;
 	}
 }

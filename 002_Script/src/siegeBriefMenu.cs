@@ -248,11 +248,11 @@ public class siegeBriefMenu : MonoBehaviour
 
 	private bool setupDayInfo()
 	{
-		GameObject p = SceneResources.load<GameObject>("infoDay");
-		dayInfo_ = Instantiate(p, new Vector3(0.0f, 0.0f, 0.0f), Quaternion.identity) as GameObject;
+		GameObject dayInfoPrefab = SceneResources.load<GameObject>("infoDay");
+		dayInfo_ = Instantiate(dayInfoPrefab, new Vector3(0.0f, 0.0f, 0.0f), Quaternion.identity) as GameObject;
 		dayInfo_.transform.parent = this.transform;
 
-		string name = "";
+		string childPath = "";
 		Transform ct;
 		PackedSprite sp;
 
@@ -276,16 +276,16 @@ public class siegeBriefMenu : MonoBehaviour
 		// other slots show desc_.Winner[i]. For example, with Day = 1, day0 shows Winner[0], day1
 		// shows "fighting" and day2 shows Winner[2].
 		for (int i = 0; i < 3; ++i) {
-			name = string.Format("day{0}/dayName", i);
-			ct = dayInfo_.transform.FindChild(name);
+			childPath = string.Format("day{0}/dayName", i);
+			ct = dayInfo_.transform.FindChild(childPath);
 			if (null != ct) {
 				sp = ct.GetComponent<PackedSprite>();
 				if (null != sp) {
 					sp.PlayAnim(i);
 				}
 			}
-			name = string.Format("day{0}/dayResult", i);
-			ct = dayInfo_.transform.FindChild(name);
+			childPath = string.Format("day{0}/dayResult", i);
+			ct = dayInfo_.transform.FindChild(childPath);
 			if (null != ct) {
 				sp = ct.GetComponent<PackedSprite>();
 				if (null != sp) {
@@ -321,11 +321,11 @@ public class siegeBriefMenu : MonoBehaviour
 		bg_.requestLoadTexture(desc_.Stage);
 
 		// 攻防ステージによって変わる.
-		GameObject p = SceneResources.load<GameObject>("eff_Siege_Back_Fire_Root");
-		if (null == p) {
+		GameObject effectPrefab = SceneResources.load<GameObject>("eff_Siege_Back_Fire_Root");
+		if (null == effectPrefab) {
 			return false;
 		}
-		effect_ = Instantiate(p) as GameObject;
+		effect_ = Instantiate(effectPrefab) as GameObject;
 		effect_.transform.parent = transform;
 		// Shifts the effect vertically by half the difference from a 720-high screen. Integer
 		// division applies, so a ScreenHeight of 640 gives (720-640)/2 = 40.
