@@ -49,8 +49,8 @@ public class mypageInvitation : mypageTask
 
 	public override bool init(string key)
 	{
-		// The request starts before the ymbga cleanup below, but its reply runs later and checks
-		// tweetButton for null, so the cleared reference stops it before the code is drawn.
+		// The request starts before the ymbga cleanup below, but its reply runs later, draws the code
+		// and then checks tweetButton for null, so the cleared reference only skips the share button.
 		getInvitationCode();
 
 		mypage_.enableAvatar(false);
@@ -134,12 +134,12 @@ public class mypageInvitation : mypageTask
 				HashAccessor accessor = new HashAccessor((System.Collections.Hashtable)result);
 				invitationCode_ = accessor.getHash("invitation")["myCode"].ToString();
 
+				SysfontIntroText_.updateSysfont(invitationCode_);
+
 				if (null == tweetButton)
 				{
 					return;
 				}
-
-				SysfontIntroText_.updateSysfont(invitationCode_);
 
 				if (0 == invitationCode_.Length)
 				{

@@ -778,6 +778,27 @@ public class SocialTests
 		}
 	}
 
+	// On the ymbga container init removes the share button, and the player's code is still drawn in its field.
+	[Fact]
+	public void InvitationCodeShownWithoutShareButton()
+	{
+		using (var server = LoggedIn())
+		{
+			TestScene.AddSceneResources();
+			new GameObject("MainCamera").AddComponent<Camera>().tag = "MainCamera";
+			Engine.Prefabs["ChatSkin"] = new GUISkin { customStyles = new[] { new GUIStyle { name = "mypageInvitationCode" } } };
+			ServiceLocator<Configs>.Instance.Container = Configs.ContainerType.ymbga;
+			var invitation = Wired<mypageInvitation>();
+			TestScene.Make<PackedSprite>("body", invitation.gameObject);
+			invitation.setup(Mypage());
+			invitation.init(string.Empty);
+			var code = invitation.GetComponentInChildren<SysFontText>();
+			Until(() => code.Text == "K7Q2M9");
+
+			Assert.Null(invitation.tweetButton);
+		}
+	}
+
 	// The battle log tab as mypage opens it on the attack logs: one row a log on the first page (its prefab wired), the
 	// replay offered only where the log has details.
 	[Fact]
