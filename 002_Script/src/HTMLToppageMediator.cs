@@ -470,7 +470,7 @@ public class HTMLToppageMediator : HTMLToppageMediatorBase
 		os = "android";
 		string sec = "https://www.gameportal.example/platform/gamelogin_chk";
 		string server = "2";
-		string url = "http://" + ServiceLocator<Configs>.Instance.ServerBase +"/server/oniMobileMyCrad.php?redi=3&imei="+ GetMobileUID() + "&server=" + server + "&url=" + sec + "&os=" + os;
+		string url = "https://" + ServiceLocator<Configs>.Instance.ServerBase +"/server/oniMobileMyCrad.php?redi=3&imei="+ GetMobileUID() + "&server=" + server + "&url=" + sec + "&os=" + os;
 		Application.OpenURL(url);
 	}
 

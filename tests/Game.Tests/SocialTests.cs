@@ -799,6 +799,18 @@ public class SocialTests
 		}
 	}
 
+	// The top page's ID-link button opens the link page on the game's server over https: the device's identifier rides in its address.
+	[Fact]
+	public void IdLinkOpensOverHttps()
+	{
+		using (var server = LoggedIn())
+		{
+			new GameObject("toppage").AddComponent<HTMLToppageMediator>().onIdLink4TW();
+
+			Assert.StartsWith("https://" + ServiceLocator<Configs>.Instance.ServerBase + "/server/oniMobileMyCrad.php?redi=3&imei=", Engine.OpenedURLs.Last());
+		}
+	}
+
 	// The battle log tab as mypage opens it on the attack logs: one row a log on the first page (its prefab wired), the
 	// replay offered only where the log has details.
 	[Fact]
