@@ -401,12 +401,18 @@ public class onikujiWork : MonoBehaviour {
 			}
 
 			// キャラであれば配列番号を保存しておく
-			if (Singleton<ItemsTableAccessor>.Instance.getCategory(prize.id) == "character") {
-				// charaIndex numbers the character prizes in the order the prizes hash is
-				// enumerated; it is used to look up charaList, which is filled from a separate
-				// hash, so the two orders must correspond.
-				prize.charaIndex = charaIndex;
-				++charaIndex;
+			if (Singleton<ItemsTableAccessor>.Instance.getCategory(prize.id) == "character" && charaHash != null) {
+				// charaIndex is the place in charaList (filled below in the characters hash's order)
+				// of the first character not yet taken whose baseId is this prize's parameter id.
+				string baseId = Singleton<ItemsTableAccessor>.Instance.getParameterId(prize.id);
+				charaIndex = 0;
+				foreach (DictionaryEntry charaEntry in charaHash) {
+					if ((string)((Hashtable)charaEntry.Value)["baseId"] == baseId && !lot_.prizeList.Exists(taken => taken.charaIndex == charaIndex)) {
+						prize.charaIndex = charaIndex;
+						break;
+					}
+					++charaIndex;
+				}
 			}
 
 			// 報酬を追加

@@ -182,6 +182,29 @@ public class ShopTests
 		}
 	}
 
+	// A draw of several characters: each character prize gets a character of its own baseId, none twice, whatever order the
+	// answer's prizes and characters come in.
+	[Fact]
+	public void LotteryPrizesGetTheirOwnCharacters()
+	{
+		TestScene.WithResponses(responses =>
+		{
+			using (var server = new StandInServer(responses))
+			{
+				Login(server);
+				var work = Lottery();
+				onikujiWork.Type_ = onikujiWork.OnikujiType.purple;
+				bool drawn = false;
+				work.executeLot("oni", 8, r => drawn = true);
+				Assert.True(Engine.RunUntil(() => drawn, 100), Errors());
+				foreach (var prize in work.getLot().prizeList)
+					Assert.Equal(Singleton<ItemsTableAccessor>.Instance.getParameterId(prize.id), work.getChara(prize.charaIndex).baseId);
+				Assert.Equal(8, work.getLot().prizeList.Select(p => p.charaIndex).Distinct().Count());
+			}
+		}, "politic/lottery/lot", "{\"prizes\":{\"0\":{\"item02_00001\":1},\"1\":{\"item02_00002\":1},\"2\":{\"item02_00003\":1},\"3\":{\"item02_00012\":1},\"4\":{\"item02_00001\":1},\"5\":{\"item02_00002\":1},\"6\":{\"item02_00003\":1},\"7\":{\"item02_00012\":1}},"
+			+ "\"characters\":{\"c1\":{\"baseId\":\"chara01\"},\"c2\":{\"baseId\":\"chara02\"},\"c3\":{\"baseId\":\"chara03\"},\"c4\":{\"baseId\":\"chara1_00012_01\"},\"c5\":{\"baseId\":\"chara01\"},\"c6\":{\"baseId\":\"chara02\"},\"c7\":{\"baseId\":\"chara03\"},\"c8\":{\"baseId\":\"chara1_00012_01\"}}}");
+	}
+
 	// The global window camera and the lottery's result window with its prize plate.
 	static void ResultWindow()
 	{
