@@ -36,6 +36,7 @@ public class vsSettingMacroProvisionWindow : WindowBase
 	{
 		// Reset so the text field shows again when the window is set up again.
 		isComplete_ = false;
+		writeWord_ = (string)parameter.hash["writeString"];
 
 		return base.setup(parameter);;
 	}

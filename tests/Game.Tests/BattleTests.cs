@@ -453,6 +453,24 @@ public class BattleTests : IDisposable
 		}
 	}
 
+	// The word check window as vsSetting opens it: the word it is given (writeString) is shown to be typed.
+	[Fact]
+	public void MacroProvisionWindowShowsTheWord()
+	{
+		using (var server = new StandInServer())
+		{
+			TestScene.LogIn(server);
+			TestScene.AddSceneResources();
+			TestScene.Windows();
+			new GameObject("MainCamera") { tag = "MainCamera" }.AddComponent<Camera>();
+			Engine.Prefabs["ChatSkin"] = new GUISkin { customStyles = new[] { new GUIStyle { name = "macroProvision" } } };
+			TestScene.Prefab<vsSettingMacroProvisionWindow>("macroProvisionWindow2");
+			var window = ServiceLocator<WindowController>.Instance.create("macroProvisionWindow2", "minokiti", new Hashtable { { "writeString", "K7Q2" } }, true, false, true, r => { });
+			Engine.Step(2);
+			Assert.Contains("K7Q2", window.GetComponentsInChildren<SysFontText>().Select(t => t.Text));
+		}
+	}
+
 	[Fact]
 	public void NoBattleModeAsksNothing()
 	{
