@@ -1002,14 +1002,14 @@ public class BattleFlowManager : MonoBehaviour
                 BattleDebug.Log("not found root model [" + track.root.name + "] in hierarchy..., try instanciation.", debugID_g);
                 rootObject = prefabManager.instance(track.root.name, track.pos, Quaternion.identity);
 
-                patchPosition(rootObject, track.root.name);
-                patchScale(rootObject, track.root.name);
-
                 if (rootObject == null)
                 {
                     BattleDebug.LogWarning("failed to instanciate " + track.root.name, debugID_g);
                     continue;
                 }
+
+                patchPosition(rootObject, track.root.name);
+                patchScale(rootObject, track.root.name);
             }
 
             BattleDebug.Log("success to get timeline from " + prefubName + ".", debugID_g);

@@ -109,6 +109,26 @@ public class BattleTests : IDisposable
 		}
 	}
 
+	// A timeline track whose root prefab is missing (here the fade, which gets a scale patch) is passed over.
+	[Fact]
+	public void TrackWithAMissingRootIsPassedOver()
+	{
+		using (var server = new StandInServer())
+		{
+			TestScene.LogIn(server);
+			Singleton<BattleCategory>.Instance.category = BattleCategory.Category.VS;
+			Singleton<QuestDataCache>.Instance.IsPlaying = false;
+			Engine.Exceptions.Clear();
+			BattleScene();
+			GameObject.Find("BattleEnvironment").AddComponent<BattlePrefabManager>();
+			var fade = new GameObject("btl_Fade_00");
+			fade.SetActive(false);
+			TestScene.Prefab<BattleEventTimeline>("Intro_0001").tracks.Add(new BattleEventTimeline.Track { root = fade, model = fade });
+			Assert.True(Engine.RunUntil(() => GameObject.Find("BattleResultPrefab(Clone)") != null, 900));
+			Assert.Empty(Engine.Exceptions);
+		}
+	}
+
 	// The skip button, once the intro shows it, drops the clips still to play and brings the result up at once.
 	[Fact]
 	public void SkipButtonGoesStraightToTheResult()
