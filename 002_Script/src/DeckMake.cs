@@ -1080,11 +1080,15 @@ public class DeckMake : DeckModeObject
                             errorString = item.Value.ToString();
                         }
                     }
-                    // On an error reason the callback is never invoked and the change flags are
-                    // left set.
+                    // On an error reason the callback gets false and the change flags are left
+                    // set.
                     if (errorString.Length != 0)
                     {
                         Debug.Log("error !! " + errorString);
+                        if (callback != null)
+                        {
+                            callback.Invoke(false);
+                        }
                         return;
                     }
                     else if (attackWarning.Length != 0 && attackWarning.CompareTo("none") != 0)

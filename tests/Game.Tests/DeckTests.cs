@@ -304,6 +304,25 @@ public class DeckTests
 	}
 
 	[Fact]
+	public void DeckSaveRefusedAnswersTheClose()
+	{
+		TestScene.WithResponses(responses =>
+		{
+			using (var server = new StandInServer(responses))
+			{
+				var deck = OpenDeck(server, true);
+				var make = (DeckMake)deck.mode_.deckMake_;
+				// An edited deck refused with an error reason that GameRestarter shows no dialog for: the close is answered, false.
+				Assert.True(deck.getCharacter("4", false).LastFablic.posting(make.questPanel_.CharacterPosts_[0], false));
+				bool? closed = null;
+				make.endCall(ok => closed = ok);
+				Assert.True(Engine.RunUntil(() => closed != null, 200));
+				Assert.False(closed.Value);
+			}
+		}, "deck/setDecks", "{\"errorReason\":\"hoge\"}");
+	}
+
+	[Fact]
 	public void SavedDeckWithATacticsNoLongerHeldStillOpens()
 	{
 		TestScene.WithResponses(responses =>
