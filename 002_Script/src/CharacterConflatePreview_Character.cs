@@ -552,7 +552,7 @@ public class CharacterConflatePreview_Character : CharacterConflatePreviewRoot
     /// <summary>
     /// Locks or unlocks the selected card on the server and updates the buttons once the server
     /// confirms. The status flag is set to true while waiting and gets its final value only on
-    /// success; after a failure it stays true.
+    /// success; after a failure it gets back the value it had.
     /// </summary>
     private IEnumerator protectOrRelease(bool isProtect)
     {
@@ -569,6 +569,7 @@ public class CharacterConflatePreview_Character : CharacterConflatePreviewRoot
             }
         }
         CharacterStatus changeStatus = (CharacterStatus)fablic_.ParentBase.Status;
+        bool wasProtect = changeStatus.Protect;
         changeStatus.Protect = true;
 
         //API通信処理
@@ -628,6 +629,10 @@ public class CharacterConflatePreview_Character : CharacterConflatePreviewRoot
             {
                 callbackProtectOrRelease_();
             }
+        }
+        else
+        {
+            changeStatus.Protect = wasProtect;
         }
 
         // Runs on failure too, so the sale button is always re-enabled.

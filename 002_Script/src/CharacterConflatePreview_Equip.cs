@@ -274,7 +274,8 @@ public class CharacterConflatePreview_Equip : CharacterConflatePreviewRoot
             }
         }
         EquipStatus changeStatus = fablic_.ParentBase.Status as EquipStatus;
-        // The flag stays true if the request fails, because only success writes isProtect.
+        // The flag is true while the request runs; a failure puts back the value it had.
+        bool wasProtect = changeStatus.Protect;
         changeStatus.Protect = true;
 
         //API通信処理
@@ -343,6 +344,10 @@ public class CharacterConflatePreview_Equip : CharacterConflatePreviewRoot
             {
                 callbackProtectOrRelease_();
             }
+        }
+        else
+        {
+            changeStatus.Protect = wasProtect;
         }
 
         // The sale button is refreshed on success and on failure.

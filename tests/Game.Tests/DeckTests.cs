@@ -740,6 +740,30 @@ public class DeckTests
 		}
 	}
 
+	[Fact]
+	public void RefusedLockLeavesCardAndEquipmentUnlocked()
+	{
+		TestScene.WithResponses(responses =>
+		{
+			using (var server = new StandInServer(responses))
+			{
+				var deck = OpenDeck(server, true, true);
+				var character = (CharacterConflatePreview_Character)deck.preview_.characterPreview_;
+				var equipment = TestScene.Make<CharacterConflatePreview_Equip>("Equipment", deck.preview_.gameObject);
+				Wire(equipment, "protect", "protectRelease");
+				// The server's answers name neither card 4 nor equipment 22: both stay unlocked, as on the server.
+				character.Fablic = deck.getCharacter("4", false).LastFablic;
+				character.protectCard();
+				Assert.True(Engine.RunUntil(() => server.Calls.Any(c => c.Key == "deck/setCharacterProtect") && !character.IsChangingProtect, 100));
+				Assert.False(((CharacterStatus)deck.getCharacter("4", false).Status).Protect);
+				equipment.Fablic = deck.getEquip("22", false).LastFablic;
+				equipment.protectCard();
+				Assert.True(Engine.RunUntil(() => server.Calls.Any(c => c.Key == "deck/setEquipProtect") && !equipment.IsChangingProtect, 100));
+				Assert.False(((EquipStatus)deck.getEquip("22", false).Status).Protect);
+			}
+		}, "deck/setCharacterProtect", "{}", "deck/setEquipProtect", "{}");
+	}
+
 	// The request's parameters in name order, one left out.
 	static string Without(string json, string left)
 	{
