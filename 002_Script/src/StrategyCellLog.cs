@@ -174,6 +174,7 @@ public class StrategyCellLog : MonoBehaviour
 		}
 		
 		GUISysfontReplacer logText = logTexts_[logIndex_++ % logTexts_.Length];
+		logText.sysFontText().FontColor = color;
 		logText.updateSysfont(msg);
 	}
 	

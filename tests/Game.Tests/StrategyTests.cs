@@ -543,6 +543,28 @@ public class StrategyTests : IDisposable
 			+ "\"1\":{\"turn\":8,\"flags\":{\"teamCount\":1},\"field\":{\"occupied\":\"b\"},\"info\":{\"b\":{\"prevPlayerCount\":4,\"status\":1}},\"damage\":{}}}");
 	}
 
+	// The cell log window: a line a log, each in its team's colour.
+	[Fact]
+	public void CellLogLinesShowInTheirTeamsColour()
+	{
+		using (LoggedIn())
+		{
+			TestScene.AddSceneResources();
+			Engine.Prefabs["ChatSkin"] = new GUISkin();
+			TestScene.Prefab<MeshRenderer>("logText").gameObject.AddComponent<TextMesh>();
+			new GameObject("MainCamera") { tag = "MainCamera" }.AddComponent<Camera>();
+			var log = Wire(new GameObject("cellLogWindow").AddComponent<StrategyCellLog>());
+			Engine.Step(1);
+			log.addLog(new Hashtable { { "logType", "attack" }, { "name", "Kai" }, { "team", "a" }, { "score", 120.0 } });
+			log.addLog(new Hashtable { { "logType", "attack" }, { "name", "Goro" }, { "team", "b" }, { "score", 80.0 } });
+
+			var lines = log.GetComponentsInChildren<SysFontText>(true);
+			Assert.Equal("Goro attacked: 80 pt", lines[1].Text);
+			Assert.Equal(new Color(0.6117647f, 0.7490196f, 0.9843137f, 1.0f), lines[0].FontColor);
+			Assert.Equal(new Color(1.0f, 0.4745098f, 0.39215687f, 1.0f), lines[1].FontColor);
+		}
+	}
+
 	[Fact]
 	public void LogWindowWithoutLogsShowsNoData()
 	{
