@@ -910,10 +910,6 @@ public class StrategyCommandSelector : StrategyFSMBase
 				{
 					transition(new State(error));
 				}
-				
-				// Dropped after the transition, so the Exit of march has already run clear on
-				// it.
-				this.moveableRegionSelector_ = null;
 			});
 			break;
 		
@@ -922,7 +918,9 @@ public class StrategyCommandSelector : StrategyFSMBase
 			break;
 		
 		case Signal.Exit:
+			// Dropped once cleared, before the next state's Enter builds its own selector.
 			moveableRegionSelector_.clear();
+			moveableRegionSelector_ = null;
 			break;
 		}
 		

@@ -244,6 +244,32 @@ public class StrategyTests : IDisposable
 			+ "\"proficiency\":15,\"currentForceSize\":300,\"aroundEffect\":0,\"resources\":{\"food\":{\"amount\":90}}}" } : new string[0]);
 	}
 
+	// A region pick called off (march, strategize, revenge) goes back to waiting for a command, the map's own region
+	// selector kept to update and clear.
+	[Theory]
+	[InlineData(StrategyHUDController.MenuResult.march, "moveableRegionSelector_")]
+	public void RegionPickCalledOffKeepsTheWaitingSelector(StrategyHUDController.MenuResult command, string pick)
+	{
+		TestScene.WithResponses(responses =>
+		{
+			using (LoggedIn(responses))
+			{
+				Loaded(Status());
+				var strategy = OpenWarMap(responses);
+				var flags = BindingFlags.NonPublic | BindingFlags.Instance;
+				var selector = (StrategyCommandSelector)typeof(StrategyStateController).GetField("currentState_", flags).GetValue(strategy.state_);
+				Func<string, object> part = name => typeof(StrategyCommandSelector).GetField(name, flags).GetValue(selector);
+				var waiting = part("moveableRegionSelector_");
+				selector.call((int)command);
+				((FSMBase)part(pick)).call(StrategyFSMBase.Signal.cancel);
+
+				Assert.Equal(StrategyHUDController.CommandModeType.input, strategy.hudController_.CommandMode);
+				Assert.NotNull(waiting);
+				Assert.NotNull(part("moveableRegionSelector_"));
+			}
+		});
+	}
+
 	// The log button: the troop's cell's report in the log window (place and turn, both sides, each side's rankers); back gives
 	// the map its buttons again, and the window opens again the same.
 	[Fact]
