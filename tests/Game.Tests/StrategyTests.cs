@@ -248,6 +248,7 @@ public class StrategyTests : IDisposable
 	// selector kept to update and clear.
 	[Theory]
 	[InlineData(StrategyHUDController.MenuResult.march, "moveableRegionSelector_")]
+	[InlineData(StrategyHUDController.MenuResult.strategize, "strategizeRegionSelector_")]
 	public void RegionPickCalledOffKeepsTheWaitingSelector(StrategyHUDController.MenuResult command, string pick)
 	{
 		TestScene.WithResponses(responses =>
