@@ -1550,7 +1550,7 @@ public class StrategyCommandSelector : StrategyFSMBase
 					transition(new State(error));
 				}
 				
-				this.moveableRegionSelector_ = null;
+				this.strategizeRegionSelector_ = null;
 			});
 			break;
 		

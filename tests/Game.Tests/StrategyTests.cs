@@ -249,6 +249,7 @@ public class StrategyTests : IDisposable
 	[Theory]
 	[InlineData(StrategyHUDController.MenuResult.march, "moveableRegionSelector_")]
 	[InlineData(StrategyHUDController.MenuResult.strategize, "strategizeRegionSelector_")]
+	[InlineData(StrategyHUDController.MenuResult.revenge, "strategizeRegionSelector_")]
 	public void RegionPickCalledOffKeepsTheWaitingSelector(StrategyHUDController.MenuResult command, string pick)
 	{
 		TestScene.WithResponses(responses =>
