@@ -255,12 +255,13 @@ public class StrategyIconField : UnityEngine.MonoBehaviour
         UnityEngine.Vector2 offset = UnityEngine.Vector2.zero;
 
         offset.x = tempPos.x < 0 ? -(0f) : 0;
-        offset.y = tempPos.z < 0 ? -(0f) : 0;
+        offset.y = tempPos.y < 0 ? -(0f) : 0;
 
-        // Truncation toward zero sends both -0.5 and 0.5 to cell 0, so cells near the origin catch
-        // positions from both sides; the offsets below are zero and change nothing.
-        float x = tempPos.x / GridSize + offset.x;
-        float y = tempPos.z / GridSize + offset.y;
+        // The inverse of getGridToWorldPosition: x and y re-centred on the board, y growing downward.
+        // Truncation toward zero sends both -0.5 and 0.5 to cell 0, so cell 0 catches positions
+        // from just past the board's edge too; the offsets added are zero and change nothing.
+        float x = (tempPos.x + (GridSize * ( WidthNum >> 1 ))) / GridSize + offset.x;
+        float y = (-tempPos.y + (GridSize * ( HeightNum >> 1))) / GridSize + offset.y;
 
         return new UnityEngine.Vector2((int)x, (int)y);                                                 
     }
@@ -269,9 +270,7 @@ public class StrategyIconField : UnityEngine.MonoBehaviour
         UnityEngine.Vector2 gridPos)
     {
         UnityEngine.Vector3 wldPos = UnityEngine.Vector3.zero;
-        // Inverse of nothing above: cell (0,0) on a 10x10 board maps to world (-1020, 1020, 0),
-        // with y growing downward, while the world-to-grid conversion divides x and z without
-        // re-centring.
+        // Cell (0,0) on a 10x10 board maps to world (-1020, 1020, 0), with y growing downward.
         wldPos.x =  gridPos.x * GridSize - (GridSize * ( WidthNum >> 1 ));
         wldPos.y = -gridPos.y * GridSize + (GridSize * ( HeightNum >> 1));
         return wldPos;

@@ -415,6 +415,17 @@ public class StrategyTests : IDisposable
 		}, emptyDeck ? new[] { "deck/getDecks", "{\"strategy\":{\"0\":{\"ids\":{\"4\":101}},\"1\":{\"ids\":{\"4\":\"empty\"}}}}" } : new string[0]);
 	}
 
+	// The war map's cells: a point within a cell snaps to the cell's own position and back to the cell.
+	[Fact]
+	public void MapPositionSnapsToItsCell()
+	{
+		var field = new GameObject("iconField").AddComponent<StrategyIconField>();
+		field.widthNum_ = field.heightNum_ = 10;
+		var cell = field.getGridToWorldPosition(new Vector2(3, 2));
+		Assert.Equal(new Vector2(3, 2), field.getWorldToGridPosition(cell));
+		Assert.Equal(cell, field.getSnapWorldPosition(cell + new Vector3(50, -50, 0)));
+	}
+
 	[Fact]
 	public void CommandOfADeadTroopFails()
 	{
