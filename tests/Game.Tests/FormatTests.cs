@@ -43,6 +43,15 @@ public class FormatTests
 		Assert.Equal(zlib, unpacked["k"]);
 	}
 
+	[Fact]
+	public void PackedTableKeepsJsonLists()
+	{
+		var record = new Dictionary<string, object> { { "range", new List<object> { 1L, -1L } }, { "gold", 30L } };
+		var unpacked = (IDictionary<object, object>)new JsonTablePacker().Unpack(new JsonTablePacker().Pack(record));
+		Assert.Equal(new object[] { 1.0, -1.0 }, unpacked["range"]);
+		Assert.Equal(30.0, unpacked["gold"]);
+	}
+
 	[Theory]
 	[InlineData(new byte[] { 0x93, 0x01 })]                 // array of 3 with one element
 	[InlineData(new byte[] { 0xda, 0x00, 0x64, 0x41 })]     // raw of 100 bytes with one

@@ -124,6 +124,17 @@ namespace MsgPack
 				}
 				return;
 			}
+
+			// Lists (a JSON array comes as List<object>) are written as arrays.
+			IList list = o as IList;
+			if (list != null) {
+				writer.WriteArrayHeader (list.Count);
+				foreach (object item in list) {
+					Pack (writer, item);
+				}
+				return;
+			}
+			throw new NotSupportedException ();
 		}
 
 		/// <summary>
