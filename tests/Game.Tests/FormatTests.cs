@@ -52,6 +52,14 @@ public class FormatTests
 		Assert.Equal(30.0, unpacked["gold"]);
 	}
 
+	[Fact]
+	public void PackedTableKeepsJsonStrings()
+	{
+		var unpacked = (IDictionary<object, object>)new JsonTablePacker().Unpack(new JsonTablePacker().Pack(new Hashtable { { "a", "" }, { "b", "Spear" } }));
+		Assert.Equal("", unpacked["a"]);
+		Assert.Equal("Spear", unpacked["b"]);
+	}
+
 	[Theory]
 	[InlineData(new byte[] { 0x93, 0x01 })]                 // array of 3 with one element
 	[InlineData(new byte[] { 0xda, 0x00, 0x64, 0x41 })]     // raw of 100 bytes with one

@@ -273,9 +273,9 @@ namespace MsgPack
 				// byte[]. Compressed lists from JsonToTable therefore stay binary.
 				if(rawbyte.Length > 2 && rawbyte[0] == 0x78 && rawbyte[1] == 0x9C)	//zlibOK
 					return rawbyte;
-				// Drops the last byte as a terminator, matching the trailing \0 that JsonToTable
-				// writes. A zero-length raw gives a count of -1, which GetString rejects.
-				return System.Text.Encoding.UTF8.GetString (rawbyte, 0, (int)reader.Length - 1);
+				// Drops a trailing \0 terminator, as packed tables write; strings packed without one,
+				// as Pack writes them (empty ones too), come back whole.
+				return System.Text.Encoding.UTF8.GetString (rawbyte, 0, rawbyte.Length > 0 && rawbyte[rawbyte.Length - 1] == 0 ? rawbyte.Length - 1 : rawbyte.Length);
 		 
 			case TypePrefixes.Array16:
 			case TypePrefixes.Array32:
