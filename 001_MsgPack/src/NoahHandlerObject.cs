@@ -526,15 +526,17 @@ public class NoahHandlerObject : MonoBehaviour, NoahUnity.NoahHandlerInterface {
 				return true;
 			}
 						
+			// Success keeps the shop entry queued for its Close; Close and any other result remove it.
 			string strTmp = ht["result"].ToString();
 			switch (NoahUnity.Noah.ConvertResultState(int.Parse(strTmp))) {
 				case NoahUnity.Noah.ResultState.Success:
 					//	処理成功
+					bResult = false;
 					break;
 
 				case NoahUnity.Noah.ResultState.Close:
 					// ショップ閉じた
-					bResult = false;
+					bResult = true;
 					break;
 			}
 			base.responder(cbkind,arg);
