@@ -39,9 +39,10 @@ public class LayerInvisible
 	}
 	
 	/// <summary>
-	/// The layer is released and put back into the camera masks only when the finalizer runs.
+	/// Releases the layer and puts it back into the camera masks; called at the owning scene's
+	/// destroy, on the main thread, so the finalizer then finds nothing left to do.
 	/// </summary>
-	~LayerInvisible()
+	public void release()
 	{
 		if (layerInvisible_ >= 0)
 		{
@@ -49,6 +50,14 @@ public class LayerInvisible
 			updateCamera(false);
 			layerInvisible_ = -1;
 		}
+	}
+
+	/// <summary>
+	/// A layer not released before is released and put back into the camera masks here.
+	/// </summary>
+	~LayerInvisible()
+	{
+		release();
 	}
 	
 	void updateCamera(bool bClear)

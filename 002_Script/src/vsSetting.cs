@@ -268,6 +268,7 @@ public class vsSetting : UnityEngine.MonoBehaviour {
     }
     
     private void OnDestroy() {
+        Singleton<LayerInvisible>.Instance.release();
         Singleton<LayerInvisible>.clear();
         this.destoryHierarchy();
     }

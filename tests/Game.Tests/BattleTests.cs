@@ -491,6 +491,25 @@ public class BattleTests : IDisposable
 		}
 	}
 
+	// Leaving vsSetting puts the layer its LayerInvisible took out of the UI cameras' masks back at once.
+	[Fact]
+	public void VsSettingGivesBackItsHidingLayerOnDestroy()
+	{
+		using (var server = new StandInServer())
+		{
+			TestScene.LogIn(server);
+			var uiCamera = new GameObject("UICamera").AddComponent<Camera>();
+			UIManager.instance.AddCamera(uiCamera, -1, 0, 0);
+			Singleton<LayerInvisible>.clear();
+			var vs = VsSettingScene();
+			Engine.Step(1);
+			Assert.NotEqual(-1, uiCamera.cullingMask);
+			UnityEngine.Object.Destroy(vs.gameObject);
+			Engine.Step(1);
+			Assert.Equal(-1, uiCamera.cullingMask);
+		}
+	}
+
 	[Fact]
 	public void NoBattleModeAsksNothing()
 	{
