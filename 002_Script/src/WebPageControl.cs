@@ -1169,7 +1169,7 @@ public class WebPageControl : MonoBehaviour
 		Configs		con = ServiceLocator<Configs> .Instance;
 		string	baseUrl	= string.Empty;
 
-		baseUrl = "http://" + con.ServerBase + "/client/sp/";
+		baseUrl = "https://" + con.ServerBase + "/client/sp/";
 
 		return baseUrl;
 	}

@@ -807,4 +807,11 @@ public class CoreRestTests
 		}
 		finally { Engine.Reachability = NetworkReachability.ReachableViaLocalAreaNetwork; }
 	}
+
+	[Fact]
+	public void WebPagesLoadOverHttps()
+	{
+		Fresh();
+		Assert.StartsWith("https://", ServiceLocator<WebPageControl>.Instance.getToppageHtmlUrl("top.html"));
+	}
 }
