@@ -109,6 +109,26 @@ public class BattleTests : IDisposable
 		}
 	}
 
+	// A timeline track whose root prefab is missing (here the fade, which gets a scale patch) is passed over.
+	[Fact]
+	public void TrackWithAMissingRootIsPassedOver()
+	{
+		using (var server = new StandInServer())
+		{
+			TestScene.LogIn(server);
+			Singleton<BattleCategory>.Instance.category = BattleCategory.Category.VS;
+			Singleton<QuestDataCache>.Instance.IsPlaying = false;
+			Engine.Exceptions.Clear();
+			BattleScene();
+			GameObject.Find("BattleEnvironment").AddComponent<BattlePrefabManager>();
+			var fade = new GameObject("btl_Fade_00");
+			fade.SetActive(false);
+			TestScene.Prefab<BattleEventTimeline>("Intro_0001").tracks.Add(new BattleEventTimeline.Track { root = fade, model = fade });
+			Assert.True(Engine.RunUntil(() => GameObject.Find("BattleResultPrefab(Clone)") != null, 900));
+			Assert.Empty(Engine.Exceptions);
+		}
+	}
+
 	// The skip button, once the intro shows it, drops the clips still to play and brings the result up at once.
 	[Fact]
 	public void SkipButtonGoesStraightToTheResult()
@@ -450,6 +470,43 @@ public class BattleTests : IDisposable
 			Assert.False(vs.maskObj_.enabled);
 			Assert.Equal(UIButton.CONTROL_STATE.NORMAL, vs.goSimpleVsButton_.controlState);
 			Assert.Empty(Engine.Exceptions);
+		}
+	}
+
+	// The word check window as vsSetting opens it: the word it is given (writeString) is shown to be typed.
+	[Fact]
+	public void MacroProvisionWindowShowsTheWord()
+	{
+		using (var server = new StandInServer())
+		{
+			TestScene.LogIn(server);
+			TestScene.AddSceneResources();
+			TestScene.Windows();
+			new GameObject("MainCamera") { tag = "MainCamera" }.AddComponent<Camera>();
+			Engine.Prefabs["ChatSkin"] = new GUISkin { customStyles = new[] { new GUIStyle { name = "macroProvision" } } };
+			TestScene.Prefab<vsSettingMacroProvisionWindow>("macroProvisionWindow2");
+			var window = ServiceLocator<WindowController>.Instance.create("macroProvisionWindow2", "minokiti", new Hashtable { { "writeString", "K7Q2" } }, true, false, true, r => { });
+			Engine.Step(2);
+			Assert.Contains("K7Q2", window.GetComponentsInChildren<SysFontText>().Select(t => t.Text));
+		}
+	}
+
+	// Leaving vsSetting puts the layer its LayerInvisible took out of the UI cameras' masks back at once.
+	[Fact]
+	public void VsSettingGivesBackItsHidingLayerOnDestroy()
+	{
+		using (var server = new StandInServer())
+		{
+			TestScene.LogIn(server);
+			var uiCamera = new GameObject("UICamera").AddComponent<Camera>();
+			UIManager.instance.AddCamera(uiCamera, -1, 0, 0);
+			Singleton<LayerInvisible>.clear();
+			var vs = VsSettingScene();
+			Engine.Step(1);
+			Assert.NotEqual(-1, uiCamera.cullingMask);
+			UnityEngine.Object.Destroy(vs.gameObject);
+			Engine.Step(1);
+			Assert.Equal(-1, uiCamera.cullingMask);
 		}
 	}
 

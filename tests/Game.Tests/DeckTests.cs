@@ -304,6 +304,25 @@ public class DeckTests
 	}
 
 	[Fact]
+	public void DeckSaveRefusedAnswersTheClose()
+	{
+		TestScene.WithResponses(responses =>
+		{
+			using (var server = new StandInServer(responses))
+			{
+				var deck = OpenDeck(server, true);
+				var make = (DeckMake)deck.mode_.deckMake_;
+				// An edited deck refused with an error reason that GameRestarter shows no dialog for: the close is answered, false.
+				Assert.True(deck.getCharacter("4", false).LastFablic.posting(make.questPanel_.CharacterPosts_[0], false));
+				bool? closed = null;
+				make.endCall(ok => closed = ok);
+				Assert.True(Engine.RunUntil(() => closed != null, 200));
+				Assert.False(closed.Value);
+			}
+		}, "deck/setDecks", "{\"errorReason\":\"hoge\"}");
+	}
+
+	[Fact]
 	public void SavedDeckWithATacticsNoLongerHeldStillOpens()
 	{
 		TestScene.WithResponses(responses =>
@@ -719,6 +738,30 @@ public class DeckTests
 				server.Calls.Where(c => c.Key == "deck/setCharacterProtect").Select(c => Without(c.Value, "token")));
 			Assert.Equal("{\"enable\":true,\"equipIds\":[\"22\"]}", Without(Sent(server, "deck/setEquipProtect"), "token"));
 		}
+	}
+
+	[Fact]
+	public void RefusedLockLeavesCardAndEquipmentUnlocked()
+	{
+		TestScene.WithResponses(responses =>
+		{
+			using (var server = new StandInServer(responses))
+			{
+				var deck = OpenDeck(server, true, true);
+				var character = (CharacterConflatePreview_Character)deck.preview_.characterPreview_;
+				var equipment = TestScene.Make<CharacterConflatePreview_Equip>("Equipment", deck.preview_.gameObject);
+				Wire(equipment, "protect", "protectRelease");
+				// The server's answers name neither card 4 nor equipment 22: both stay unlocked, as on the server.
+				character.Fablic = deck.getCharacter("4", false).LastFablic;
+				character.protectCard();
+				Assert.True(Engine.RunUntil(() => server.Calls.Any(c => c.Key == "deck/setCharacterProtect") && !character.IsChangingProtect, 100));
+				Assert.False(((CharacterStatus)deck.getCharacter("4", false).Status).Protect);
+				equipment.Fablic = deck.getEquip("22", false).LastFablic;
+				equipment.protectCard();
+				Assert.True(Engine.RunUntil(() => server.Calls.Any(c => c.Key == "deck/setEquipProtect") && !equipment.IsChangingProtect, 100));
+				Assert.False(((EquipStatus)deck.getEquip("22", false).Status).Protect);
+			}
+		}, "deck/setCharacterProtect", "{}", "deck/setEquipProtect", "{}");
 	}
 
 	// The request's parameters in name order, one left out.

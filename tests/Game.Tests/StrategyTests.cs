@@ -244,6 +244,34 @@ public class StrategyTests : IDisposable
 			+ "\"proficiency\":15,\"currentForceSize\":300,\"aroundEffect\":0,\"resources\":{\"food\":{\"amount\":90}}}" } : new string[0]);
 	}
 
+	// A region pick called off (march, strategize, revenge) goes back to waiting for a command, the map's own region
+	// selector kept to update and clear.
+	[Theory]
+	[InlineData(StrategyHUDController.MenuResult.march, "moveableRegionSelector_")]
+	[InlineData(StrategyHUDController.MenuResult.strategize, "strategizeRegionSelector_")]
+	[InlineData(StrategyHUDController.MenuResult.revenge, "strategizeRegionSelector_")]
+	public void RegionPickCalledOffKeepsTheWaitingSelector(StrategyHUDController.MenuResult command, string pick)
+	{
+		TestScene.WithResponses(responses =>
+		{
+			using (LoggedIn(responses))
+			{
+				Loaded(Status());
+				var strategy = OpenWarMap(responses);
+				var flags = BindingFlags.NonPublic | BindingFlags.Instance;
+				var selector = (StrategyCommandSelector)typeof(StrategyStateController).GetField("currentState_", flags).GetValue(strategy.state_);
+				Func<string, object> part = name => typeof(StrategyCommandSelector).GetField(name, flags).GetValue(selector);
+				var waiting = part("moveableRegionSelector_");
+				selector.call((int)command);
+				((FSMBase)part(pick)).call(StrategyFSMBase.Signal.cancel);
+
+				Assert.Equal(StrategyHUDController.CommandModeType.input, strategy.hudController_.CommandMode);
+				Assert.NotNull(waiting);
+				Assert.NotNull(part("moveableRegionSelector_"));
+			}
+		});
+	}
+
 	// The log button: the troop's cell's report in the log window (place and turn, both sides, each side's rankers); back gives
 	// the map its buttons again, and the window opens again the same.
 	[Fact]
@@ -385,6 +413,17 @@ public class StrategyTests : IDisposable
 				Assert.Equal(470, Singleton<UserStatus>.Instance.getResourceValue(UserStatus.resourcesGoldKeyName_g));
 			}
 		}, emptyDeck ? new[] { "deck/getDecks", "{\"strategy\":{\"0\":{\"ids\":{\"4\":101}},\"1\":{\"ids\":{\"4\":\"empty\"}}}}" } : new string[0]);
+	}
+
+	// The war map's cells: a point within a cell snaps to the cell's own position and back to the cell.
+	[Fact]
+	public void MapPositionSnapsToItsCell()
+	{
+		var field = new GameObject("iconField").AddComponent<StrategyIconField>();
+		field.widthNum_ = field.heightNum_ = 10;
+		var cell = field.getGridToWorldPosition(new Vector2(3, 2));
+		Assert.Equal(new Vector2(3, 2), field.getWorldToGridPosition(cell));
+		Assert.Equal(cell, field.getSnapWorldPosition(cell + new Vector3(50, -50, 0)));
 	}
 
 	[Fact]
@@ -541,6 +580,28 @@ public class StrategyTests : IDisposable
 			+ "\"b\":{\"prevPlayerCount\":5,\"afterPlayerCount\":3,\"prevForceSize\":900,\"afterForceSize\":700,\"status\":7}},"
 			+ "\"damage\":{\"0\":{\"a\":{\"forwardSword\":120}},\"1\":{\"b\":{\"backGun\":80}}},\"detail\":{}},"
 			+ "\"1\":{\"turn\":8,\"flags\":{\"teamCount\":1},\"field\":{\"occupied\":\"b\"},\"info\":{\"b\":{\"prevPlayerCount\":4,\"status\":1}},\"damage\":{}}}");
+	}
+
+	// The cell log window: a line a log, each in its team's colour.
+	[Fact]
+	public void CellLogLinesShowInTheirTeamsColour()
+	{
+		using (LoggedIn())
+		{
+			TestScene.AddSceneResources();
+			Engine.Prefabs["ChatSkin"] = new GUISkin();
+			TestScene.Prefab<MeshRenderer>("logText").gameObject.AddComponent<TextMesh>();
+			new GameObject("MainCamera") { tag = "MainCamera" }.AddComponent<Camera>();
+			var log = Wire(new GameObject("cellLogWindow").AddComponent<StrategyCellLog>());
+			Engine.Step(1);
+			log.addLog(new Hashtable { { "logType", "attack" }, { "name", "Kai" }, { "team", "a" }, { "score", 120.0 } });
+			log.addLog(new Hashtable { { "logType", "attack" }, { "name", "Goro" }, { "team", "b" }, { "score", 80.0 } });
+
+			var lines = log.GetComponentsInChildren<SysFontText>(true);
+			Assert.Equal("Goro attacked: 80 pt", lines[1].Text);
+			Assert.Equal(new Color(0.6117647f, 0.7490196f, 0.9843137f, 1.0f), lines[0].FontColor);
+			Assert.Equal(new Color(1.0f, 0.4745098f, 0.39215687f, 1.0f), lines[1].FontColor);
+		}
 	}
 
 	[Fact]
