@@ -755,15 +755,20 @@ public class SocialTests
 		}
 	}
 
-	// The invitation tab as mypage opens it: the player's own code is fetched, shown in its field, and sharing is enabled.
-	[Fact]
-	public void InvitationCodeShown()
+	// The invitation tab as mypage opens it: the player's own code is fetched, shown in its field, and sharing is enabled; on the
+	// ymbga container init removes the share button, and the code is still drawn.
+	[Theory]
+	[InlineData(false)]
+	[InlineData(true)]
+	public void InvitationCodeShown(bool ymbga)
 	{
 		using (var server = LoggedIn())
 		{
 			TestScene.AddSceneResources();
 			new GameObject("MainCamera").AddComponent<Camera>().tag = "MainCamera";
 			Engine.Prefabs["ChatSkin"] = new GUISkin { customStyles = new[] { new GUIStyle { name = "mypageInvitationCode" } } };
+			if (ymbga)
+				ServiceLocator<Configs>.Instance.Container = Configs.ContainerType.ymbga;
 			var owner = Mypage();
 			var invitation = Wired<mypageInvitation>();
 			TestScene.Make<PackedSprite>("body", invitation.gameObject);
@@ -773,29 +778,11 @@ public class SocialTests
 			Until(() => code.Text == "K7Q2M9");
 
 			Assert.Contains(server.Calls, c => c.Key == "invitation/getMyCode");
-			Assert.Equal(UIButton.CONTROL_STATE.NORMAL, invitation.tweetButton.controlState);
+			if (ymbga)
+				Assert.Null(invitation.tweetButton);
+			else
+				Assert.Equal(UIButton.CONTROL_STATE.NORMAL, invitation.tweetButton.controlState);
 			Assert.False(owner.avatar_g.gameObject.activeSelf, Errors());
-		}
-	}
-
-	// On the ymbga container init removes the share button, and the player's code is still drawn in its field.
-	[Fact]
-	public void InvitationCodeShownWithoutShareButton()
-	{
-		using (var server = LoggedIn())
-		{
-			TestScene.AddSceneResources();
-			new GameObject("MainCamera").AddComponent<Camera>().tag = "MainCamera";
-			Engine.Prefabs["ChatSkin"] = new GUISkin { customStyles = new[] { new GUIStyle { name = "mypageInvitationCode" } } };
-			ServiceLocator<Configs>.Instance.Container = Configs.ContainerType.ymbga;
-			var invitation = Wired<mypageInvitation>();
-			TestScene.Make<PackedSprite>("body", invitation.gameObject);
-			invitation.setup(Mypage());
-			invitation.init(string.Empty);
-			var code = invitation.GetComponentInChildren<SysFontText>();
-			Until(() => code.Text == "K7Q2M9");
-
-			Assert.Null(invitation.tweetButton);
 		}
 	}
 
